@@ -1,0 +1,9 @@
+namespace Minerex.Common.Utilities
+{
+    /// <summary>
+    /// Placeholder type with no members.
+    /// </summary>
+    internal class NamespaceDoc
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
+{
+    public enum ApplyMarkupType
+    {
+        FullMarkup,
+        PartialRefresh, 
+        FullRefresh
+    }
+}

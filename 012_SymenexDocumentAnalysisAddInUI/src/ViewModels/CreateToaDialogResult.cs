@@ -1,0 +1,13 @@
+namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
+{
+    /// <summary>
+    /// Cancel is one of the values, so every path through the dialog returns one of these four.
+    /// </summary>
+    public enum CreateToaDialogResult
+    {
+        InsertAtCursor,
+        InsertAtTop,
+        Replace,
+        Cancel
+    }
+}

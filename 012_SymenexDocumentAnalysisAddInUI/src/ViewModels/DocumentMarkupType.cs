@@ -1,0 +1,9 @@
+namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
+{
+    public enum DocumentMarkupType
+    {
+        Highlight,
+        Underline,
+        Border
+    }
+}

@@ -1,0 +1,13 @@
+namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
+{
+    /// <summary>
+    /// None, followed by the stages of upload, processing and download.
+    /// </summary>
+    public enum RefreshButtonState
+    {
+        None,
+        Uploading,
+        Processing,
+        Downloading
+    }
+}

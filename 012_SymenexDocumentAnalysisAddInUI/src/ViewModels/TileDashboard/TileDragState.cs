@@ -1,0 +1,9 @@
+namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TileDashboard
+{
+    public enum TileDragState
+    {
+        None,
+        OverLeft,
+        OverRight
+    }
+}

@@ -1,0 +1,8 @@
+namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TreeDashboard
+{
+    public enum TreeFooterType
+    {
+        Standard,
+        Loa
+    }
+}

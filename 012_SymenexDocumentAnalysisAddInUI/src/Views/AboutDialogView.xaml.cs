@@ -1,0 +1,15 @@
+using Symenex.DocumentAnalysis.AddIn.UI.Dialogs;
+
+namespace Symenex.DocumentAnalysis.AddIn.UI.Views
+{
+    public partial class AboutDialogView : BaseWindow
+    {
+        /// <summary>
+        /// Window shell only; behaviour comes from BaseWindow and the XAML.
+        /// </summary>
+        public AboutDialogView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Symenex.DocumentAnalysis.Core.Citations
+{
+    internal enum AuthorityClass
+    {
+        Case,
+        LegislationOrRule,
+        Custom
+    }
+}

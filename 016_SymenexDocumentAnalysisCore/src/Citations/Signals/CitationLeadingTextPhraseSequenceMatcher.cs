@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+
+namespace Symenex.DocumentAnalysis.Core.Citations.Signals
+{
+    /// <summary>
+    /// Supplies the leading-text phrase patterns.
+    /// </summary>
+    public class CitationLeadingTextPhraseSequenceMatcher : PhraseSequenceMatcher
+    {
+        protected override IEnumerable<string> Patterns { get { return Shared.CitationLeadingText; } }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Symenex.DocumentAnalysis.Core.EditingMistakes.Accents
+{
+    internal enum InstanceCategory
+    {
+        Accent,
+        NoAccent
+    }
+}

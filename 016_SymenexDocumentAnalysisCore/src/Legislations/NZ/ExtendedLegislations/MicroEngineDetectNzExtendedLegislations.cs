@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+
+
+using Symenex.DocumentAnalysis.Core.Common;
+using Symenex.DocumentAnalysis.Core.Common.Plus;
+using Symenex.NaturalLanguageProcessor;
+
+namespace Symenex.DocumentAnalysis.Core.Legislations.NZ.ExtendedLegislations
+{
+    // <RULE> RULE1084: MicroEngine Detect New Zealand Extended Legislations</RULE>
+    internal class MicroEngineDetectNzExtendedLegislations : MicroEngineDetectLegislationsBase
+    {
+        protected override EGroupName GroupName => EGroupName.NzLegislations;
+
+        protected override PatternMatcherBase GetMatcher()
+        {
+            return new DetectNzExtendedLegislationsMatcher();
+        }
+        /// <summary>
+        /// Replaces any earlier value of LegislationsNz with this engine's results.
+        /// </summary>
+        public override void Register(SoftResponse response, MicroEngineDocument<SequentialTokenPlus> document, List<TokenResult> tokenResults)
+        {
+            document.Matches.LegislationsNz = tokenResults;
+        }
+
+        public override void Think(SoftResponse response, PreferencesPlus preferences)
+        {
+            // Overlapping legislations are excluded here, while MicroEngineDetectNzLegislations
+            // keeps them.
+            ProcessResponse(response, preferences, excludeOverlappedLegislations: true);
+        }
+    }
+}

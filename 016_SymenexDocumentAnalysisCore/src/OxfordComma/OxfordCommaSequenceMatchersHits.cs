@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+
+namespace Symenex.DocumentAnalysis.Core.OxfordComma
+{
+  /// <summary>
+  /// Pattern set for Oxford comma hits, with quotes normalized by ReplaceQuotes.
+  /// </summary>
+  internal class OxfordCommaSequenceMatchersHits : OxfordCommaSequenceMatchersBase
+  {
+    #region Properties
+    protected override IEnumerable<string> Patterns => SequenceMatcherBase.ReplaceQuotes(Shared.OxfordCommaPatternsHits);
+    #endregion
+  }
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+
+using Symenex.DocumentAnalysis.Core.Common;
+using Symenex.DocumentAnalysis.Core.Common.Comparers;
+using Symenex.DocumentAnalysis.Core.Common.Plus;
+
+using Symenex.NaturalLanguageProcessor;
+using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+
+namespace Symenex.DocumentAnalysis.Core.TypedToa
+{
+	internal class TypedToaHeaderSequenceMatcher : SequenceMatcherBase
+	{
+		#region SequenceMatcherBase overrides
+
+		protected override IEnumerable<string> Patterns
+		{
+			get
+			{
+				return ReplaceQuotes(
+					Shared.ToaHeaderNames);
+			}
+		}
+		/// <summary>
+		/// Literal heading words compare ignoring case, so "TABLE OF AUTHORITIES" and "Table of
+		/// Authorities" both match.
+		/// </summary>
+		protected override ITokenComparerPlus GetEnforcedTextComparer(ISequentialToken token)
+		{
+			return new TokenComparerPlus(token.Text, StringComparison.OrdinalIgnoreCase, false, false);
+		}
+
+		protected override ITokenComparerPlus GetComparer(ISequentialToken tokenCondition, int comparerCount)
+		{
+			return base.GetComparer(tokenCondition, comparerCount);
+		}
+
+		#endregion SequenceMatcherBase overrides
+	}
+}

@@ -1,0 +1,16 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace Symenex.DocumentAnalysis.Core.Common
+{
+    /// <summary>
+    /// Unknown is 0, so an unset value reads as Unknown.
+    /// </summary>
+    public enum AbbreviationResultType
+    {
+        Unknown = 0,
+        AbbreviationInstance,
+        AbbreviationDescriptionInstance,
+        AbbreviationInlineDefinedInstance
+    }
+
+}

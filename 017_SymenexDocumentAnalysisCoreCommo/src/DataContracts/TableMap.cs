@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+namespace Symenex.DocumentAnalysis.Core.Common.DataContracts
+{
+    /// <summary>
+    /// Class TableMap.
+    /// </summary>
+    [DataContract]
+    public class TableMap
+    {
+        /// <summary>
+        /// Starts with an empty list so NestingLevel never throws on a new instance.
+        /// </summary>
+        public TableMap()
+        {
+            TableKeys = new List<TableKey>();
+        }
+
+        /// <summary>
+        /// Derived from TableKeys and has no setter. A serializer that needs a setter on read may
+        /// reject it or drop it. It throws if TableKeys is set to null.
+        /// </summary>
+        [DataMember]
+        public int NestingLevel
+        {
+            get { return TableKeys.Count; }
+        }
+        [DataMember]
+        public List<TableKey> TableKeys { get; set; }
+
+        [DataMember]
+        public string TableId { get; set; }
+
+    }
+}

@@ -1,0 +1,136 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Symenex.DocumentAnalysis.Core.Common
+{
+	/// <summary>
+	/// Flags enum serialized under an explicit contract namespace; changing the namespace or a
+	/// member name breaks stored or exchanged data. Values are powers of two so states combine,
+	/// e.g. Flagged | Hidden = 3.
+	/// </summary>
+	[DataContract(Namespace = "http://www.symenex.example/2015/shared")]
+	[Flags]
+	public enum EGuiState
+	{
+		[EnumMember]
+		None = 0,
+		[EnumMember]
+		Flagged = 1,
+		[EnumMember]
+		Hidden = 2,
+		/// <summary>
+		/// Kept so older serialized data carrying this member still deserializes; removing it would
+		/// break reading such data.
+		/// </summary>
+		[Obsolete("Do not use, left only for compatibility with CC versions 4.3 and before.")]
+		[EnumMember]
+		Read = 4,
+		[EnumMember]
+		IgnoreAlways = 8,
+		[EnumMember]
+		ExternalDocument = 16,
+		[EnumMember]
+		Fixed = 32// Do not move duplicated text
+	}
+
+	[DataContract]
+	[Flags]
+	public enum EFontStyle
+	{
+		[EnumMember]
+		None = 0,
+		[EnumMember]
+		Italic = 1,
+		[EnumMember]
+		Bold = 2,
+		[EnumMember]
+		Regular = 4
+	}
+
+	[DataContract]
+	public enum EFontUnderlineStyle
+	{
+		[EnumMember]
+		None,
+		[EnumMember]
+		Single,
+		[EnumMember]
+		Words,
+		[EnumMember]
+		Double,
+		[EnumMember]
+		Thick,
+		[EnumMember]
+		Dotted,
+		[EnumMember]
+		DottedHeavy,
+		[EnumMember]
+		Dash,
+		[EnumMember]
+		DashedHeavy,
+		[EnumMember]
+		DashLong,
+		[EnumMember]
+		DashLongHeavy,
+		[EnumMember]
+		DotDash,
+		[EnumMember]
+		DashDotHeavy,
+		[EnumMember]
+		DotDotDash,
+		[EnumMember]
+		DashDotDotHeavy,
+		[EnumMember]
+		Wave,
+		[EnumMember]
+		WavyHeavy,
+		[EnumMember]
+		WavyDouble,
+		[EnumMember]
+		Undefined
+	}
+
+	[DataContract]
+	public enum EResourceType
+	{
+		[EnumMember]
+		Recognize,
+		[EnumMember]
+		Ignore
+	}
+
+	[DataContract]
+	[Flags]
+	public enum ETrackChanges
+	{
+		[EnumMember]
+		None = 0,
+		[EnumMember]
+		Delete = 1,
+		[EnumMember]
+		Insert = 2,
+		[EnumMember]
+		Comment = 4
+	}
+
+	[DataContract]
+	public enum ETrackChangesView
+	{
+		[EnumMember]
+		None,
+		[EnumMember]
+		Final,
+		[EnumMember]
+		Original,
+		[EnumMember]
+		ShowMarkup
+	}
+
+	[DataContract]
+	public enum EUpgrade
+	{
+		[EnumMember]
+		UpgradeHeader
+	}
+
+}

@@ -1,0 +1,14 @@
+namespace Symenex.DocumentAnalysis.Core.Common
+{
+    /// <summary>
+    /// Selects which part of an entry a list is built from.
+    /// </summary>
+    public enum EValueToList
+    {
+        Key,
+        Value,
+        Code,
+        Symbol,
+        Name
+    }
+}

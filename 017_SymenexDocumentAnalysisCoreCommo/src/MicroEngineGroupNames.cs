@@ -1,0 +1,379 @@
+using System.Collections.Generic;
+
+namespace Symenex.DocumentAnalysis.Core.Common
+{
+    /// <summary>
+    /// Static catalogue of every result category. Each category is built once, in the static
+    /// constructor, and is then reachable through several dictionaries keyed by different fields of
+    /// the same record.
+    /// </summary>
+    public static class MicroEngineGroupNames
+    {
+        public static string DefaultGrooupId = "000";
+        /// <summary>
+        /// The static constructor runs before any member of this class is first used. By the time
+        /// any caller reads a lookup, every dictionary has already been filled.
+        /// </summary>
+        static MicroEngineGroupNames()
+        {
+            GroupsByGroup = new Dictionary<EGroupName, MicroEngineGroupName>();
+            GroupsByGroupId = new Dictionary<string, MicroEngineGroupName>();
+            GroupsByAbrName = new Dictionary<string, MicroEngineGroupName>();
+            // This set is filled independently of the table below. None of the engine names
+            // registered in this class appear in it.
+            UnchangeableMicroEngineNames = new HashSet<string>() { "MicroEngineRisk"};
+            // organize based on level and append to end. Don't change existing numbers
+            GroupsByGroup[EGroupName.CompanyName] = new MicroEngineGroupName("GRCN", "MicroEngineCompanyName", EGroupName.CompanyName, "CompanyName", 0, "wdColorSkyBlue", EGroup.Specifics);
+            // Entries use the indexer rather than Add, so registering the same EGroupName twice
+            // silently replaces the earlier record instead of throwing.
+            GroupsByGroup[EGroupName.Currency] = new MicroEngineGroupName("GRC", "MicroEngineCurrency", EGroupName.Currency, "Currency", 1, "wdColorSkyBlue", EGroup.Specifics);
+            GroupsByGroup[EGroupName.Dates] = new MicroEngineGroupName("GRD", "MicroEngineDates", EGroupName.Dates, "Dates", 2, "wdColorSkyBlue", EGroup.Specifics);
+            GroupsByGroup[EGroupName.UsAddresses] = new MicroEngineGroupName("GRUSA", "MicroEngineUsAddresses", EGroupName.UsAddresses, "UsAddresses", 3, "wdColorSkyBlue", EGroup.Specifics);
+            GroupsByGroup[EGroupName.PersonsName] = new MicroEngineGroupName("GRPN", "MicroEnginePersonsName", EGroupName.PersonsName, "PersonsName", 4, "wdColorSkyBlue", EGroup.Specifics);
+
+            // Terms and Definitions group [550-799]
+            GroupsByGroup[EGroupName.TermDefinitionInLine] = new MicroEngineGroupName("GRTDIL", "MicroEngineTermsDefinitions", EGroupName.TermDefinitionInLine, "TermDefinitionInLine", 5, "wdColorSkyBlue", EGroup.Definitions);
+            GroupsByGroup[EGroupName.TermDefinitionSectionTable] = new MicroEngineGroupName("GRTDST", "MicroEngineTermsDefinitions", EGroupName.TermDefinitionSectionTable, "TermDefinitionSectionTable", 6, "wdColorSkyBlue", EGroup.Definitions);
+            GroupsByGroup[EGroupName.TermDefinitionDuplicatedTerms] = new MicroEngineGroupName("GRDT", "MicroEngineDuplicatedTerms", EGroupName.TermDefinitionDuplicatedTerms, "TermDefinitionDuplicatedTerms", 7, "wdColorRed", EGroup.Definitions);
+            GroupsByGroup[EGroupName.TermDefinitionDefinedNotUsed] = new MicroEngineGroupName("GRTDNU", "MicroEngineTermsDefinedNotUsed", EGroupName.TermDefinitionDefinedNotUsed, "TermDefinitionDefinedNotUsed", 8, "wdColorRed", EGroup.Definitions);
+            GroupsByGroup[EGroupName.TermDefinitionUsedBeforeDefined] = new MicroEngineGroupName("GRTUBD", "MicroEngineTermsUsedBeforeDefined", EGroupName.TermDefinitionUsedBeforeDefined, "TermDefinitionUsedBeforeDefined", 9, "wdColorRed", EGroup.Definitions);
+            GroupsByGroup[EGroupName.TermDefinitionInconsistentCapitalization] = new MicroEngineGroupName("GRDIC", "MicroEngineInconsistentCapitalization", EGroupName.TermDefinitionInconsistentCapitalization, "TermDefinitionInconsistentCapitalization", 10, "wdColorRed", EGroup.Definitions);
+            GroupsByGroup[EGroupName.TermDefinitionInstanceInconsistentCapitalization] = new MicroEngineGroupName("GRIIC", "MicroEngineInstanceInconsistentCapitalization", EGroupName.TermDefinitionInstanceInconsistentCapitalization, "TermDefinitionInstanceInconsistentCapitalization", 11, "wdColorRed", EGroup.Definitions);
+            GroupsByGroup[EGroupName.TermDefinitionOutOfAlphabeticalOrder] = new MicroEngineGroupName("GRSOOAO", "MicroEngineOutOfAlphabeticalOrder", EGroupName.TermDefinitionOutOfAlphabeticalOrder, "TermDefinitionOutOfAlphabeticalOrder", 12, "wdColorRed", EGroup.Definitions);
+            GroupsByGroup[EGroupName.TermDefinitionUsedNotDefined] = new MicroEngineGroupName("GRTUBND", "MicroEngineTermsUsedButNotDefined", EGroupName.TermDefinitionUsedNotDefined, "TermDefinitionUsedNotDefined", 13, "wdColorRed", EGroup.Ubnd);
+            
+            // Legislation and References group [800-1199]
+            GroupsByGroup[EGroupName.LegislationReferencesUs] = new MicroEngineGroupName("GRLRUS", "MicroEngineDetectUsExtendedLegislations", EGroupName.LegislationReferencesUs, "LegislationReferencesUs", 14, "wdColorSkyBlue", EGroup.Legislation);
+            GroupsByGroup[EGroupName.DefinitionReferences] = new MicroEngineGroupName("GRDR", "MicroEngineDefinitionReferences", EGroupName.DefinitionReferences, "DefinitionReferences", 15, "wdColorSkyBlue", EGroup.References);
+            GroupsByGroup[EGroupName.SectionReferences] = new MicroEngineGroupName("GRSR", "MicroEngineSectionReferences", EGroupName.SectionReferences, "SectionReferences", 16, "wdColorSkyBlue", EGroup.References);
+            GroupsByGroup[EGroupName.ExternalDocumentReferences] = new MicroEngineGroupName("GREDR", "MicroEngineExternalDocumentReferences", EGroupName.ExternalDocumentReferences, "ExternalDocumentReferences", 17, "wdColorSkyBlue", EGroup.References);
+            GroupsByGroup[EGroupName.AmbiguousSectionReferences] = new MicroEngineGroupName("GRASR", "MicroEngineAmbiguousSectionReferences", EGroupName.AmbiguousSectionReferences, "AmbiguousSectionReferences", 18, "wdColorRed", EGroup.References);
+            GroupsByGroup[EGroupName.SectionReferencesNotFound] = new MicroEngineGroupName("GRSRNF", "MicroEngineSectionReferencesNotFound", EGroupName.SectionReferencesNotFound, "SectionReferencesNotFound", 19, "wdColorRed", EGroup.References);
+            GroupsByGroup[EGroupName.SectionReferencesOutOfDate] = new MicroEngineGroupName("GRSROOD", "MicroEngineSectionReferencesOutOfDate", EGroupName.SectionReferencesOutOfDate, "SectionReferencesOutOfDate", 20, "wdColorRed", EGroup.References);
+            GroupsByGroup[EGroupName.ClauseReferences] = new MicroEngineGroupName("GRCR", "MicroEngineClauseReferences", EGroupName.ClauseReferences, "ClauseReferences", 21, "wdColorRed", EGroup.References);
+            GroupsByGroup[EGroupName.NumberingList] = new MicroEngineGroupName("X_NL", "MicroEngineDetectRawNumbering", EGroupName.NumberingList, "NumberingList", 22, "wdColorSkyBlue", EGroup.Skeep);
+            GroupsByGroup[EGroupName.NumberingTyped] = new MicroEngineGroupName("X_NT", "MicroEngineDetectRawNumbering", EGroupName.NumberingTyped, "NumberingTyped", 23, "wdColorSkyBlue", EGroup.Numbering);
+            GroupsByGroup[EGroupName.ListnumList] = new MicroEngineGroupName("X_LL", "MicroEngineDetectRawNumbering", EGroupName.ListnumList, "ListnumList", 24, "wdColorSkyBlue", EGroup.Numbering);
+            GroupsByGroup[EGroupName.ListnumTyped] = new MicroEngineGroupName("X_LT", "MicroEngineDetectRawNumbering", EGroupName.ListnumTyped, "ListnumTyped", 25, "wdColorSkyBlue", EGroup.Numbering);
+            GroupsByGroup[EGroupName.ReferenceList] = new MicroEngineGroupName("X_RL", "MicroEngineDetectRawNumbering", EGroupName.ReferenceList, "ReferenceList", 26, "wdColorSkyBlue", EGroup.References);
+            GroupsByGroup[EGroupName.ReferenceTyped] = new MicroEngineGroupName("X_RT", "MicroEngineDetectRawNumbering", EGroupName.ReferenceTyped, "ReferenceTyped", 27, "wdColorSkyBlue", EGroup.References);
+
+            // Specifics [1800-1999]
+            GroupsByGroup[EGroupName.WorldLocation] = new MicroEngineGroupName("GRWL", "MicroEngineWorldLocations", EGroupName.WorldLocation, "WorldLocation", 28, "wdColorSkyBlue", EGroup.Specifics);
+            GroupsByGroup[EGroupName.BusinessTitle] = new MicroEngineGroupName("GRBT", "MicroEngineDetectBusinessTitle", EGroupName.BusinessTitle, "BusinessTitle", 29, "wdColorSkyBlue", EGroup.Specifics);
+            
+            // Common Terms [2000-1999]
+            GroupsByGroup[EGroupName.WorldLanguage] = new MicroEngineGroupName("CTGRL", "MicroEngineDetectWorldLanguages", EGroupName.WorldLanguage, "WorldLanguage", 30, "wdColorSkyBlue", EGroup.CommonTerms);
+            GroupsByGroup[EGroupName.DepartmentAndAgency] = new MicroEngineGroupName("CTGRDA", "MicroEngineDetectAgencies", EGroupName.DepartmentAndAgency, "DepartmentAndAgency", 31, "wdColorSkyBlue", EGroup.CommonTerms);
+            GroupsByGroup[EGroupName.Holiday] = new MicroEngineGroupName("CTGRH", "MicroEngineDetectHolidays", EGroupName.Holiday, "Holiday", 32, "wdColorSkyBlue", EGroup.CommonTerms);
+            
+            // Specifics [1800-1999]
+            GroupsByGroup[EGroupName.UkAddress] = new MicroEngineGroupName("GRUKA", "MicroEngineUkAddress", EGroupName.UkAddress, "UkAddress", 33, "wdColorSkyBlue", EGroup.Specifics);
+            GroupsByGroup[EGroupName.AusAddress] = new MicroEngineGroupName("GRAUA", "MicroEngineAusAddress", EGroupName.AusAddress, "AusAddress", 34, "wdColorSkyBlue", EGroup.Specifics);
+            GroupsByGroup[EGroupName.CaAddress] = new MicroEngineGroupName("GRCAA", "MicroEngineCaAddress", EGroupName.CaAddress, "CaAddress", 35, "wdColorSkyBlue", EGroup.Specifics);
+            GroupsByGroup[EGroupName.NzAddress] = new MicroEngineGroupName("GRNZA", "MicroEngineNzAddress", EGroupName.NzAddress, "NzAddress", 36, "wdColorSkyBlue", EGroup.Specifics);
+            
+            //another Common Terms [2000-1999]
+            GroupsByGroup[EGroupName.Miscellaneous] = new MicroEngineGroupName("CTGRM", "MicroEngineMiscellaneous", EGroupName.Miscellaneous, "Miscellaneous", 37, "wdColorSkyBlue", EGroup.CommonTerms);
+            
+            //another Specifics [1800-1999]
+            GroupsByGroup[EGroupName.SocialEmailUkHealth] = new MicroEngineGroupName("X_SEUKH", "MicroEngineSocialEmailUkHealth", EGroupName.SocialEmailUkHealth, "SocialEmailUkHealth", 38, "wdColorSkyBlue", EGroup.Specifics);
+            GroupsByGroup[EGroupName.PhoneNumber] = new MicroEngineGroupName("GRPHN", "MicroEnginePhoneNumber", EGroupName.PhoneNumber, "PhoneNumber", 39, "wdColorSkyBlue", EGroup.Specifics);
+            GroupsByGroup[EGroupName.CreditCard] = new MicroEngineGroupName("GRCCN", "MicroEngineCreditCardNumber", EGroupName.CreditCard, "CreditCard", 40, "wdColorSkyBlue", EGroup.Specifics);
+            GroupsByGroup[EGroupName.NINO] = new MicroEngineGroupName("GRNINO", "MicroEngineSocialEmailUkHealth", EGroupName.NINO, "NINO", 41, "wdColorSkyBlue", EGroup.Specifics);
+            GroupsByGroup[EGroupName.SocialSecurity] = new MicroEngineGroupName("GRSS", "MicroEngineSocialEmailUkHealth", EGroupName.SocialSecurity, "SocialSecurity", 42, "wdColorSkyBlue", EGroup.Specifics);
+            GroupsByGroup[EGroupName.Email] = new MicroEngineGroupName("GREMAIL", "MicroEngineSocialEmailUkHealth", EGroupName.Email, "Email", 43, "wdColorSkyBlue", EGroup.Specifics);
+            
+            //another Editing Mistakes [1540-1550]
+            GroupsByGroup[EGroupName.EditingMistakesDuplicate] = new MicroEngineGroupName("GREMDUP", "MicroEngineEditingMistakes", EGroupName.EditingMistakesDuplicate, "EditingMistakesDuplicate", 44, "wdColorRed", EGroup.EditingMistakes);
+            GroupsByGroup[EGroupName.EditingMistakesMissing] = new MicroEngineGroupName("GREMMIS", "MicroEngineEditingMistakes", EGroupName.EditingMistakesMissing, "EditingMistakesMissing", 45, "wdColorRed", EGroup.EditingMistakes);
+            GroupsByGroup[EGroupName.EditingMistakesWrittenNumber] = new MicroEngineGroupName("GREMWNUM", "MicroEngineEditingMistakes", EGroupName.EditingMistakesWrittenNumber, "EditingMistakesWrittenNumber", 46, "wdColorRed", EGroup.EditingMistakes);
+            GroupsByGroup[EGroupName.EditingMistakesSpacing] = new MicroEngineGroupName("GREMSPAC", "MicroEngineEditingMistakes", EGroupName.EditingMistakesSpacing, "EditingMistakesSpacing", 47, "wdColorRed", EGroup.EditingMistakes);
+            GroupsByGroup[EGroupName.EditingMistakesTypo] = new MicroEngineGroupName("GREMTO", "MicroEngineEditingMistakes", EGroupName.EditingMistakesTypo, "EditingMistakesTypo", 48, "wdColorRed", EGroup.EditingMistakes);
+            // Hyphenation through HeadingCase take orders 300-304 rather than continuing the run
+            // at 49. Anything that sorts by order places them after most other categories.
+            GroupsByGroup[EGroupName.EditingMistakesHyphenation] = new MicroEngineGroupName("GREMHY", "MicroEngineEditingMistakes", EGroupName.EditingMistakesHyphenation, "EditingMistakesHyphenation", 300, "wdColorRed", EGroup.EditingMistakes);
+            GroupsByGroup[EGroupName.EditingMistakesAccents] = new MicroEngineGroupName("GREMACC", "MicroEngineEditingMistakes", EGroupName.EditingMistakesAccents, "EditingMistakesAccents", 301, "wdColorRed", EGroup.EditingMistakes);
+            GroupsByGroup[EGroupName.EditingMistakesNumerals] = new MicroEngineGroupName("GREMNUM", "MicroEngineEditingMistakes", EGroupName.EditingMistakesNumerals, "EditingMistakesNumerals", 302, "wdColorRed", EGroup.EditingMistakes);
+            GroupsByGroup[EGroupName.EditingMistakesContractions] = new MicroEngineGroupName("GREMCON", "MicroEngineEditingMistakes", EGroupName.EditingMistakesContractions, "EditingMistakesContractions", 303, "wdColorRed", EGroup.EditingMistakes);
+            // This record passes the same string twice where its neighbours pass a
+            // "MicroEngine..." engine name. Lookups by engine name find it under that shared
+            // string.
+            GroupsByGroup[EGroupName.EditingMistakesHeadingCase] = new MicroEngineGroupName("GREMHC", "EditingMistakesHeadingCase", EGroupName.EditingMistakesHeadingCase, "EditingMistakesHeadingCase", 304, "wdColorRed", EGroup.EditingMistakes);
+
+            // Common Terms [2000-1999]
+            GroupsByGroup[EGroupName.UsTimeZone] = new MicroEngineGroupName("GRUTZ", "MicroEngineTimeZones", EGroupName.UsTimeZone, "UsTimeZone", 49, "wdColorSkyBlue", EGroup.CommonTerms);
+
+            // Editing Mistakes [1540-1550]
+            GroupsByGroup[EGroupName.EditingMistakesInconsistent] = new MicroEngineGroupName("GREMINC", "MicroEngineEditingMistakes", EGroupName.EditingMistakesInconsistent, "EditingMistakesInconsistent", 50, "wdColorRed", EGroup.EditingMistakes);
+
+            // Special
+            GroupsByGroup[EGroupName.IgnoreResult] = new MicroEngineGroupName("X_NONE", "None", EGroupName.IgnoreResult, "IgnoreResult", 51, "wdColorWhite", EGroup.Skeep);
+
+            // Common Terms [2000-1999]
+            GroupsByGroup[EGroupName.Culture] = new MicroEngineGroupName("CTGRC", "MicroEngineDetectCultures", EGroupName.Culture, "Culture", 52, "wdColorSkyBlue", EGroup.CommonTerms);
+            GroupsByGroup[EGroupName.PolicyStandard] = new MicroEngineGroupName("CTGRPS", "MicroEngineDetectPoliciesAndStandards", EGroupName.PolicyStandard, "PolicyStandard", 53, "wdColorSkyBlue", EGroup.CommonTerms);
+            GroupsByGroup[EGroupName.WrittenNumber] = new MicroEngineGroupName("CTGRWN", "MicroEngineDetectWrittenNumbers", EGroupName.WrittenNumber, "WrittenNumber", 54, "wdColorSkyBlue", EGroup.CommonTerms);
+            GroupsByGroup[EGroupName.Unit] = new MicroEngineGroupName("CTGRU", "MicroEngineDetectUnits", EGroupName.Unit, "Unit", 55, "wdColorSkyBlue", EGroup.CommonTerms);
+
+            // Legislation and References group [800-1199]
+            GroupsByGroup[EGroupName.LegislationReferencesUk] = new MicroEngineGroupName("GRLRUK", "MicroEngineDetectUkExtendedLegislations", EGroupName.LegislationReferencesUk, "LegislationReferencesUk", 56, "wdColorSkyBlue", EGroup.Legislation);
+
+            // Specifics [1800-1999]
+            GroupsByGroup[EGroupName.FederalEmployerIdentificationNumber] = new MicroEngineGroupName("GFEIN", "MicroEngineSocialEmailUkHealth", EGroupName.FederalEmployerIdentificationNumber, "FederalEmployerIdentificationNumber", 57, "wdColorSkyBlue", EGroup.Specifics);
+            
+            // Editing Mistakes [1540-1550]
+            GroupsByGroup[EGroupName.Inappropriate] = new MicroEngineGroupName("GREMTO", "MicroEngineEditingMistakes", EGroupName.Inappropriate, "Inappropriate", 58, "wdColorRed", EGroup.EditingMistakes);
+            // Like the other incomplete-item entries, this passes the plain sky-blue colour, not
+            // red, even though it belongs to a problem section.
+            GroupsByGroup[EGroupName.IncompleteItemBracketed] = new MicroEngineGroupName("GRIIBR", "MicroEngineIncompleteItems", EGroupName.IncompleteItemBracketed, "IncompleteItemBracketed", 59, "wdColorSkyBlue", EGroup.IncompleteItems);
+            GroupsByGroup[EGroupName.IncompleteItemBullet] = new MicroEngineGroupName("GRIIBL", "MicroEngineIncompleteItems", EGroupName.IncompleteItemBullet, "IncompleteItemBullet", 60, "wdColorSkyBlue", EGroup.IncompleteItems);
+            GroupsByGroup[EGroupName.IncompleteItemColoredText] = new MicroEngineGroupName("GRIICT", "MicroEngineIncompleteItems", EGroupName.IncompleteItemColoredText, "IncompleteItemColoredText", 61, "wdColorSkyBlue", EGroup.IncompleteItems);
+            GroupsByGroup[EGroupName.IncompleteItemStrikethrough] = new MicroEngineGroupName("GRIIS", "MicroEngineIncompleteItems", EGroupName.IncompleteItemStrikethrough, "IncompleteItemStrikethrough", 62, "wdColorSkyBlue", EGroup.IncompleteItems);
+            GroupsByGroup[EGroupName.IncompleteItemFieldQuestionMark] = new MicroEngineGroupName("GRIIQM", "MicroEngineIncompleteItems", EGroupName.IncompleteItemFieldQuestionMark, "IncompleteItemFieldQuestionMark", 63, "wdColorSkyBlue", EGroup.IncompleteItems);
+            // The first code string here repeats the one used for IncompleteItemStrikethrough.
+            // Whichever secondary dictionary is keyed by that field keeps only one of the two.
+            GroupsByGroup[EGroupName.IncompleteItemFieldSpaces] = new MicroEngineGroupName("GRIIS", "MicroEngineIncompleteItems", EGroupName.IncompleteItemFieldSpaces, "IncompleteItemFieldSpaces", 64, "wdColorSkyBlue", EGroup.IncompleteItems);
+            GroupsByGroup[EGroupName.IncompleteItemFieldUnderscore] = new MicroEngineGroupName("GRIIU", "MicroEngineIncompleteItems", EGroupName.IncompleteItemFieldUnderscore, "IncompleteItemFieldUnderscore", 65, "wdColorSkyBlue", EGroup.IncompleteItems);
+            GroupsByGroup[EGroupName.IncompleteItemFieldX] = new MicroEngineGroupName("GRIIX", "MicroEngineIncompleteItems", EGroupName.IncompleteItemFieldX, "IncompleteItemFieldX", 66, "wdColorSkyBlue", EGroup.IncompleteItems);
+            GroupsByGroup[EGroupName.IncompleteItemHighlight] = new MicroEngineGroupName("GRIIH", "MicroEngineIncompleteItems", EGroupName.IncompleteItemHighlight, "IncompleteItemHighlight", 67, "wdColorSkyBlue", EGroup.IncompleteItems);
+            GroupsByGroup[EGroupName.InconsistentPhrase] = new MicroEngineGroupName("GRIP", "MicroEngineInconsistentPhrases", EGroupName.InconsistentPhrase, "InconsistentPhrase", 68, "wdColorSkyBlue", EGroup.InconsistentPhrases);
+            GroupsByGroup[EGroupName.InconsistentCase] = new MicroEngineGroupName("GRIC", "MicroEngineInconsistentPhrases", EGroupName.InconsistentCase, "InconsistentCase", 69, "wdColorSkyBlue", EGroup.InconsistentPhrases);
+            GroupsByGroup[EGroupName.IncompleteMultipleGroup] = new MicroEngineGroupName("GRIMG", "MicroEngineIncompleteItems", EGroupName.IncompleteMultipleGroup, "IncompleteMultipleGroup", 70, "wdColorSkyBlue", EGroup.IncompleteItems);
+            GroupsByGroup[EGroupName.IncompleteQuestionGroup] = new MicroEngineGroupName("GRIQG", "MicroEngineIncompleteItems", EGroupName.IncompleteQuestionGroup, "IncompleteQuestionGroup", 71, "wdColorSkyBlue", EGroup.IncompleteItems);
+
+            // Special
+            GroupsByGroup[EGroupName.Abbreviation] = new MicroEngineGroupName("X_ABBR", "MicroEngineAbbreviations", EGroupName.Abbreviation, "Abbreviation", 72, "wdColorSkyBlue", EGroup.None);
+            GroupsByGroup[EGroupName.AbbreviationDefinitionLoa] = new MicroEngineGroupName("X_ABBRD", "MicroEngineAbbreviations", EGroupName.AbbreviationDefinitionLoa, "AbbreviationDefinitionLoa", 73, "wdColorSkyBlue", EGroup.None);
+            // The abbreviation QC entries reuse one code and one engine name. The EGroupName key
+            // and the per-entry name string are what tell them apart.
+            GroupsByGroup[EGroupName.AbbreviationQCShouldBeInLoaTable] = new MicroEngineGroupName("X_ABBRD", "MicroEngineAbbreviations", EGroupName.AbbreviationQCShouldBeInLoaTable, "AbbreviationQCShouldBeInLoaTable", 83, "wdColorSkyBlue", EGroup.None);
+            GroupsByGroup[EGroupName.AbbreviationQCShouldNotBeInLoaTable] = new MicroEngineGroupName("X_ABBRD", "MicroEngineAbbreviations", EGroupName.AbbreviationQCShouldNotBeInLoaTable, "AbbreviationQCShouldNotBeInLoaTable", 84, "wdColorSkyBlue", EGroup.None);
+            GroupsByGroup[EGroupName.AbbreviationQCShouldBeAbbreviated] = new MicroEngineGroupName("X_ABBRD", "MicroEngineAbbreviations", EGroupName.AbbreviationQCShouldBeAbbreviated, "AbbreviationQCShouldBeAbbreviated", 85, "wdColorSkyBlue", EGroup.None);
+            GroupsByGroup[EGroupName.AbbreviationQCShouldBeExpanded] = new MicroEngineGroupName("X_ABBRD", "MicroEngineAbbreviations", EGroupName.AbbreviationQCShouldBeExpanded, "AbbreviationQCShouldBeExpanded", 86, "wdColorSkyBlue", EGroup.None);
+            GroupsByGroup[EGroupName.AbbreviationQCShouldBeInlineDefined] = new MicroEngineGroupName("X_ABBRD", "MicroEngineAbbreviations", EGroupName.AbbreviationQCShouldBeInlineDefined, "AbbreviationQCShouldBeInlineDefined", 87, "wdColorSkyBlue", EGroup.None);
+            GroupsByGroup[EGroupName.AbbreviationDocumentSectionSynopsis] = new MicroEngineGroupName("X_ABBRD", "MicroEngineAbbreviations", EGroupName.AbbreviationDocumentSectionSynopsis, "AbbreviationDocumentSectionSynopsis", 88, "wdColorSkyBlue", EGroup.None);
+            GroupsByGroup[EGroupName.AbbreviationDocumentSectionExecutiveSummary] = new MicroEngineGroupName("X_ABBRD", "MicroEngineAbbreviations", EGroupName.AbbreviationDocumentSectionExecutiveSummary, "AbbreviationDocumentSectionExecutiveSummary", 89, "wdColorSkyBlue", EGroup.None);
+            GroupsByGroup[EGroupName.AbbreviationDocumentSectionBody] = new MicroEngineGroupName("X_ABBRD", "MicroEngineAbbreviations", EGroupName.AbbreviationDocumentSectionBody, "AbbreviationDocumentSectionBody", 90, "wdColorSkyBlue", EGroup.None);
+            GroupsByGroup[EGroupName.AbbreviationDocumentSectionReferences] = new MicroEngineGroupName("X_ABBRD", "MicroEngineAbbreviations", EGroupName.AbbreviationDocumentSectionReferences, "AbbreviationDocumentSectionReferences", 91, "wdColorSkyBlue", EGroup.None);
+            // Orders jump from 91 to 200 and from 98 to 100. Order values are not contiguous, so
+            // code must not treat them as array indices.
+            GroupsByGroup[EGroupName.AbbreviationQCUnknown] = new MicroEngineGroupName("X_ABBRD", "MicroEngineAbbreviations", EGroupName.AbbreviationQCUnknown, "AbbreviationQCUnknown", 200, "wdColorSkyBlue", EGroup.None);
+            GroupsByGroup[EGroupName.AbbreviationQCInconsistentDefinition] = new MicroEngineGroupName("X_ABBRD", "MicroEngineAbbreviations", EGroupName.AbbreviationQCInconsistentDefinition, "AbbreviationQCInconsistentDefinition", 201, "wdColorSkyBlue", EGroup.None);
+            GroupsByGroup[EGroupName.AbbreviationQCDuplicateDefinition] = new MicroEngineGroupName("X_ABBRD", "MicroEngineAbbreviations", EGroupName.AbbreviationQCDuplicateDefinition, "AbbreviationQCDuplicateDefinition", 202, "wdColorSkyBlue", EGroup.None);
+
+            // Specifics [1800-1999]
+            GroupsByGroup[EGroupName.NumberingInconsistentNonStartingValue] = new MicroEngineGroupName("GRNINSV", "MicroEngineNumberingInconsistentNonStartingValue", EGroupName.NumberingInconsistentNonStartingValue, "NumberingInconsistentNonStartingValue", 74, "wdColorSkyBlue", EGroup.Numbering);
+            GroupsByGroup[EGroupName.NumberingInconsistentOutOfOrder] = new MicroEngineGroupName("GRNIOOO", "MicroEngineNumberingInconsistentOutOfOrder", EGroupName.NumberingInconsistentOutOfOrder, "NumberingInconsistentOutOfOrder", 75, "wdColorSkyBlue", EGroup.Numbering);
+            GroupsByGroup[EGroupName.NumberingInconsistentRepeated] = new MicroEngineGroupName("GRNIR", "MicroEngineNumberingInconsistentRepeated", EGroupName.NumberingInconsistentRepeated, "NumberingInconsistentRepeated", 76, "wdColorSkyBlue", EGroup.Numbering);
+            GroupsByGroup[EGroupName.NumberingInconsistentSkippedValue] = new MicroEngineGroupName("GRNISV", "MicroEngineNumberingInconsistentSkippedValue", EGroupName.NumberingInconsistentSkippedValue, "NumberingInconsistentSkippedValue", 77, "wdColorSkyBlue", EGroup.Numbering);
+            GroupsByGroup[EGroupName.NumberingInconsistentIncompatibleFormat] = new MicroEngineGroupName("GRNIIF", "MicroEngineNumberingInconsistentIncompatibleFormat", EGroupName.NumberingInconsistentIncompatibleFormat, "NumberingInconsistentIncompatibleFormat", 78, "wdColorSkyBlue", EGroup.Numbering);
+
+            // Legislation and References group [800-1199]
+            GroupsByGroup[EGroupName.LegislationReferencesCa] = new MicroEngineGroupName("GRLRCA", "MicroEngineDetectCaExtendedLegislations", EGroupName.LegislationReferencesCa, "LegislationReferencesCa", 79, "wdColorSkyBlue", EGroup.Legislation);
+
+            // Specifics [1800-1999]
+            GroupsByGroup[EGroupName.SocialInsuranceNumber] = new MicroEngineGroupName("GRSIN", "MicroEngineSocialEmailUkHealth", EGroupName.SocialInsuranceNumber, "SocialInsuranceNumber", 80, "wdColorSkyBlue", EGroup.Specifics);
+
+            // Legislation and References group [800-1199]
+            GroupsByGroup[EGroupName.LegislationReferencesAus] = new MicroEngineGroupName("GRLRAUS", "MicroEngineDetectAusExtendedLegislations", EGroupName.LegislationReferencesAus, "LegislationReferencesAus", 81, "wdColorSkyBlue", EGroup.Legislation);
+            
+            // QC Exclusive
+            GroupsByGroup[EGroupName.LegislationReferencesNz] = new MicroEngineGroupName("GRLRNZ", "MicroEngineDetectNzExtendedLegislations", EGroupName.LegislationReferencesNz, "LegislationReferencesNz", 82, "wdColorSkyBlue", EGroup.Legislation);
+
+            // Legislation and References group [800-1199]
+            GroupsByGroup[EGroupName.ReferencesHierarchy] = new MicroEngineGroupName("GRRH", "MicroEngineReferencesHierarchy", EGroupName.ReferencesHierarchy, "ReferencesHierarchy", 92, "wdColorSkyBlue", EGroup.References);
+            
+            // Special
+            GroupsByGroup[EGroupName.AbbreviationDefinitionMasterList] = new MicroEngineGroupName("X_ABBRD", "MicroEngineAbbreviations", EGroupName.AbbreviationDefinitionMasterList, "AbbreviationDefinitionMasterList", 93, "wdColorSkyBlue", EGroup.None);
+
+            // Phrases
+            GroupsByGroup[EGroupName.ImproperPhrase] = new MicroEngineGroupName("IPIP", "MicroEngineImproperPhrases", EGroupName.ImproperPhrase, "ImproperPhrases", 94, "wdColorSkyBlue", EGroup.InconsistentPhrases);
+            // This entry is stored under its own enum key, but the record itself carries
+            // EGroupName.ImproperPhrase and order 94, the same as the entry above. A record read
+            // from the GroupsByGroup value therefore reports ImproperPhrase, not
+            // ImproperPhraseQCReview.
+            GroupsByGroup[EGroupName.ImproperPhraseQCReview] = new MicroEngineGroupName("IPIP", "MicroEngineImproperPhrases", EGroupName.ImproperPhrase, "ImproperPhraseQCReview", 94, "wdColorSkyBlue", EGroup.InconsistentPhrases);
+            // This entry also shares ImproperPhrase and order 94 inside the record. Only the
+            // dictionary key and the name string differ from the two entries above.
+            GroupsByGroup[EGroupName.ImproperPhraseQCReplace] = new MicroEngineGroupName("IPIP", "MicroEngineImproperPhrases", EGroupName.ImproperPhrase, "ImproperPhraseQCReplace", 94, "wdColorSkyBlue", EGroup.InconsistentPhrases);
+
+            // Phrases diplicates for sections
+            GroupsByGroup[EGroupName.PhrasesDocumentSectionSynopsis] = new MicroEngineGroupName("IPIP", "MicroEngineImproperPhrases", EGroupName.ImproperPhrase, "PhrasesDocumentSectionSynopsis", 288, "wdColorSkyBlue", EGroup.None);
+            GroupsByGroup[EGroupName.PhrasesDocumentSectionExecutiveSummary] = new MicroEngineGroupName("IPIP", "MicroEngineImproperPhrases", EGroupName.ImproperPhrase, "PhrasesDocumentSectionExecutiveSummary", 289, "wdColorSkyBlue", EGroup.None);
+            GroupsByGroup[EGroupName.PhrasesDocumentSectionBody] = new MicroEngineGroupName("IPIP", "MicroEngineImproperPhrases", EGroupName.ImproperPhrase, "PhrasesDocumentSectionBody", 290, "wdColorSkyBlue", EGroup.None);
+            GroupsByGroup[EGroupName.PhrasesDocumentSectionReferences] = new MicroEngineGroupName("IPIP", "MicroEngineImproperPhrases", EGroupName.ImproperPhrase, "PhrasesDocumentSectionReferences", 291, "wdColorSkyBlue", EGroup.None);
+
+            // Special
+            GroupsByGroup[EGroupName.SectionReferencesTyped] = new MicroEngineGroupName("GRSRT", "MicroEngineSectionReferencesTyped", EGroupName.SectionReferencesTyped, "SectionReferencesTyped", 95, "wdColorSkyBlue", EGroup.References);
+            GroupsByGroup[EGroupName.DefinitionReferencesTyped] = new MicroEngineGroupName("GRDRT", "MicroEngineDefinitionReferencesTyped", EGroupName.DefinitionReferencesTyped, "DefinitionReferencesTyped", 96, "wdColorSkyBlue", EGroup.References);
+            GroupsByGroup[EGroupName.AbbreviationQcInconsistentAbbreviationInstance] = new MicroEngineGroupName("X_ABBRD", "MicroEngineAbbreviations", EGroupName.AbbreviationQcInconsistentAbbreviationInstance, "AbbreviationQcInconsistentAbbreviationInstance", 97, "wdColorSkyBlue", EGroup.None);
+            GroupsByGroup[EGroupName.AbbreviationQcInconsistentDescriptionInstance] = new MicroEngineGroupName("X_ABBRD", "MicroEngineAbbreviations", EGroupName.AbbreviationQcInconsistentDescriptionInstance, "AbbreviationQcInconsistentDescriptionInstance", 98, "wdColorSkyBlue", EGroup.None);
+            GroupsByGroup[EGroupName.AbbreviationQcDocumentTableDefinitionIssue] = new MicroEngineGroupName("X_ABBRD", "MicroEngineAbbreviations", EGroupName.AbbreviationQcDocumentTableDefinitionIssue, "AbbreviationQcDocumentTableDefinitionIssue", 100, "wdColorSkyBlue", EGroup.None);
+
+            // References
+            GroupsByGroup[EGroupName.CitationReferencesUs] = new MicroEngineGroupName("GRCRUS", "MicroEngineDetectUsCitations", EGroupName.CitationReferencesUs, "CitationReferencesUs", 101, "wdColorSkyBlue", EGroup.References);
+            GroupsByGroup[EGroupName.CitationReferencesAus] = new MicroEngineGroupName("GRCRAUS", "MicroEngineDetectAusCitations", EGroupName.CitationReferencesAus, "CitationReferencesAus", 102, "wdColorSkyBlue", EGroup.References);
+            GroupsByGroup[EGroupName.CitationReferencesCa] = new MicroEngineGroupName("GRCRCA", "MicroEngineDetectCaCitations", EGroupName.CitationReferencesCa, "CitationReferencesCa", 103, "wdColorSkyBlue", EGroup.References);
+            GroupsByGroup[EGroupName.CitationReferencesNz] = new MicroEngineGroupName("GRCRNZ", "MicroEngineDetectNzCitations", EGroupName.CitationReferencesNz, "CitationReferencesNz", 104, "wdColorSkyBlue", EGroup.References);
+            GroupsByGroup[EGroupName.CitationReferencesUk] = new MicroEngineGroupName("GRCRUK", "MicroEngineDetectUkCitations", EGroupName.CitationReferencesUk, "CitationReferencesUk", 105, "wdColorSkyBlue", EGroup.References);
+
+            // Specifics [1800-1999]
+            GroupsByGroup[EGroupName.Measurements] = new MicroEngineGroupName("GRM", "MicroEngineDetectMeasurements", EGroupName.Measurements, "Measurements", 106, "wdColorSkyBlue", EGroup.Specifics);
+            
+            // Editing Mistakes [1540-1550]
+            GroupsByGroup[EGroupName.OxfordCommaSuggestion] = new MicroEngineGroupName("GROCS", "MicroEngineOxfordComma", EGroupName.OxfordCommaSuggestion, "OxfordCommaSuggestion", 107, "wdColorSkyBlue", EGroup.EditingMistakes);
+            GroupsByGroup[EGroupName.OxfordCommaHit] = new MicroEngineGroupName("GROCH", "MicroEngineOxfordComma", EGroupName.OxfordCommaHit, "OxfordCommaHit", 108, "wdColorSkyBlue", EGroup.EditingMistakes);
+
+            // Specifics [1800-1999]
+            GroupsByGroup[EGroupName.Fractions] = new MicroEngineGroupName("GRF", "MicroEngineFractions", EGroupName.Fractions, "Fractions", 109, "wdColorSkyBlue", EGroup.None);
+
+            // Cross and inner references (for us)
+            GroupsByGroup[EGroupName.CitationReferencesUsFederal] = new MicroEngineGroupName("GCUSF", "MicroEngineDetectUsCitationsFederal", EGroupName.CitationReferencesUsFederal, "CitationReferencesUsFederal", 110, "wdColorSkyBlue", EGroup.None);
+            GroupsByGroup[EGroupName.CitationReferencesUsState] = new MicroEngineGroupName("GCUSS", "MicroEngineDetectUsCitationsState", EGroupName.CitationReferencesUsState, "CitationReferencesUsState", 111, "wdColorSkyBlue", EGroup.None);
+
+            // Specifics [1800-1999]
+            GroupsByGroup[EGroupName.InAddress] = new MicroEngineGroupName("GRINA", "MicroEngineInAddress", EGroupName.InAddress, "InAddress", 112, "wdColorSkyBlue", EGroup.Specifics);
+            GroupsByGroup[EGroupName.ALikeAddress] = new MicroEngineGroupName("GRALA", "MicroEngineALikeAddress", EGroupName.ALikeAddress, "ALikeAddress", 113, "wdColorSkyBlue", EGroup.Specifics);
+            GroupsByGroup[EGroupName.BusinessNumbersAus] = new MicroEngineGroupName("GRBNAUS", "MicroEngineDetectAusBusinessNumbers", EGroupName.BusinessNumbersAus, "BusinessNumbersAus", 114, "wdColorSkyBlue", EGroup.Specifics);
+            
+            // Category abbreviations
+            GroupsByGroup[EGroupName.TaCodeReferences] = new MicroEngineGroupName("GRTACR", "MicroEngineTaCodeReferences", EGroupName.TaCodeReferences, "TaCodeReferences", 115, "wdColorSkyBlue", EGroup.None);
+            // This entry shares its code and engine with TaCodeReferences but sits under a
+            // different parent section, Legislation instead of None.
+            GroupsByGroup[EGroupName.TaCodeLegislation] = new MicroEngineGroupName("GRTACR", "MicroEngineTaCodeReferences", EGroupName.TaCodeLegislation, "TaCodeLegislation", 116, "wdColorSkyBlue", EGroup.Legislation);
+
+            // Raw
+            GroupsByGroup[EGroupName.TocTyped] = new MicroEngineGroupName("X_TOCT", "MicroEngineTocTyped", EGroupName.TocTyped, "TocTyped", 700, "wdColorSkyBlue", EGroup.None);
+            GroupsByGroup[EGroupName.ListTyped] = new MicroEngineGroupName("X_LISTT", "MicroEngineListTyped", EGroupName.ListTyped, "ListTyped", 701, "wdColorSkyBlue", EGroup.None);
+            GroupsByGroup[EGroupName.ToaTyped] = new MicroEngineGroupName("X_TOAT", "MicroEngineToaTyped", EGroupName.ToaTyped, "ToaTyped", 702, "wdColorSkyBlue", EGroup.None);
+
+            // Legislation and References group [800-1199]
+            
+            GroupsByGroup[EGroupName.LegislationReferencesUsFederal] = new MicroEngineGroupName("GRLRUSF", "MicroEngineDetectUsExtendedLegislations", EGroupName.LegislationReferencesUsFederal, "LegislationReferencesUsFederal", 703, "wdColorSkyBlue", EGroup.Legislation);
+            GroupsByGroup[EGroupName.LegislationReferencesUsState] = new MicroEngineGroupName("GRLRUSS", "MicroEngineDetectUsLegislationsState", EGroupName.LegislationReferencesUsState, "LegislationReferencesUsState", 704, "wdColorSkyBlue", EGroup.Legislation);
+            GroupsByGroup[EGroupName.RuleReferencesUs] = new MicroEngineGroupName("GRRRUS", "MicroEngineDetectUsRulesFederal", EGroupName.RuleReferencesUs, "RuleReferencesUs", 705, "wdColorSkyBlue", EGroup.Legislation);
+            GroupsByGroup[EGroupName.RuleReferencesUsFederal] = new MicroEngineGroupName("GRRRUSF", "MicroEngineDetectUsRulesFederal", EGroupName.RuleReferencesUsFederal, "RuleReferencesUsFederal", 706, "wdColorSkyBlue", EGroup.Legislation);
+            GroupsByGroup[EGroupName.RuleReferencesUsState] = new MicroEngineGroupName("GRRRUSS", "MicroEngineDetectUsRulesState", EGroupName.RuleReferencesUsState, "RuleReferencesUsState", 707, "wdColorSkyBlue", EGroup.Legislation);
+
+            // This entry shares its engine with the other TaCode entries but has its own code, so
+            // the code-keyed lookup keeps it separate.
+            GroupsByGroup[EGroupName.TaCodeRules] = new MicroEngineGroupName("GRTACRU", "MicroEngineTaCodeReferences", EGroupName.TaCodeRules, "TaCodeRules", 708, "wdColorSkyBlue", EGroup.None);
+
+            // The secondary indexes are derived only after every entry above has been added. Any
+            // category added after this loop, outside the constructor, would be missing from them.
+            // Many records repeat a code, an engine name or a name string. Where two records
+            // produce the same key, the one enumerated later overwrites the earlier, so each
+            // secondary dictionary can hold fewer entries than GroupsByGroup. For example, dozens
+            // of abbreviation entries collapse to one engine-name entry.
+            foreach (var groupGrouping in GroupsByGroup)
+            {
+                GroupsByGroupId[groupGrouping.Value.GroupId] = groupGrouping.Value;
+                // Reading this property inside the constructor triggers its lazy build from the
+                // already complete GroupsByGroup. This assignment then rewrites the same keys with
+                // the same values.
+                GroupsByGroupNameId[groupGrouping.Value.GroupNameId] = groupGrouping.Value;
+                // As with the line above, the getter's lazy fill runs first, and the loop then
+                // reassigns identical pairs.
+                GroupsByEngineName[groupGrouping.Value.EngineName] = groupGrouping.Value;
+                GroupsByAbrName[groupGrouping.Value.AbrGroupName] = groupGrouping.Value;
+            }
+        }
+
+
+        /// <summary>
+        /// This is the primary table and the only one holding every category. The enum key is
+        /// unique, while the fields used by the other dictionaries are not.
+        /// </summary>
+        public static Dictionary<EGroupName, MicroEngineGroupName> GroupsByGroup { get; private set; }
+
+        /// <summary>
+        /// Code-keyed index. When several categories share a code, it returns only one of them.
+        /// </summary>
+        public static Dictionary<string, MicroEngineGroupName> GroupsByGroupId { get; private set; }
+
+        /// <summary>
+        /// Name-keyed index that rebuilds itself from GroupsByGroup whenever it is null. Setting it
+        /// to null therefore forces a fresh rebuild on the next read, while setting any other
+        /// dictionary replaces the index wholesale with no check against GroupsByGroup.
+        /// </summary>
+        public static Dictionary<string, MicroEngineGroupName> GroupsByGroupNameId
+        {
+            get
+            {
+                // The null check makes a rebuild happen at most once after each reset to null. It
+                // is not guarded by a lock, so two threads reading right after a reset may each
+                // build their own copy, and the last one to be stored wins.
+                if (_groupsByGroupName == null)
+                {
+                    _groupsByGroupName = new Dictionary<string, MicroEngineGroupName>();
+                    // The rebuild uses the same overwrite rule as the constructor loop: the later
+                    // record wins when a name repeats.
+                    foreach (var groupGrouping in GroupsByGroup)
+                    {
+                        _groupsByGroupName[groupGrouping.Value.GroupNameId] = groupGrouping.Value;
+                    }
+                }
+
+                return _groupsByGroupName;
+            }
+
+            // The setter is public, so any caller can swap in a different map. Readers holding the
+            // old reference keep seeing the old contents.
+            set
+            {
+                _groupsByGroupName = value;
+            }
+        }
+
+        /// <summary>
+        /// Engine-keyed index with the same lazy rebuild-on-null behaviour as GroupsByGroupNameId.
+        /// Because many categories share one engine, each engine name maps to a single record,
+        /// namely the last one enumerated for it.
+        /// </summary>
+        public static Dictionary<string, MicroEngineGroupName> GroupsByEngineName
+        {
+            get
+            {
+                // The rebuild runs only when the backing field is null, for example after a caller
+                // assigns null through the setter.
+                if (_groupsByEngineName == null)
+                {
+                    _groupsByEngineName = new Dictionary<string, MicroEngineGroupName>();
+                    foreach (var groupGrouping in GroupsByGroup)
+                    {
+                        _groupsByEngineName[groupGrouping.Value.EngineName] = groupGrouping.Value;
+                    }
+                }
+
+                return _groupsByEngineName;
+            }
+
+            // Replacing this map bypasses GroupsByGroup entirely. Later reads return whatever the
+            // caller stored until it is set back to null.
+            set
+            {
+                _groupsByEngineName = value;
+            }
+        }
+
+        /// <summary>
+        /// Keyed by each record's name string. For the improper-phrase entry this string is
+        /// "ImproperPhrases", which does not match its enum name, so lookups by the enum's text
+        /// would miss it.
+        /// </summary>
+        public static Dictionary<string, MicroEngineGroupName> GroupsByAbrName { get; private set; }
+
+        private static Dictionary<string, MicroEngineGroupName> _groupsByGroupName;
+
+        private static Dictionary<string, MicroEngineGroupName> _groupsByEngineName;
+
+        /// <summary>
+        /// This is a public mutable field, so its contents can be changed by any caller after the
+        /// static constructor has run.
+        /// </summary>
+        public static HashSet<string> UnchangeableMicroEngineNames;
+
+        public static bool UpdatedNames { get; set; }
+    }
+}

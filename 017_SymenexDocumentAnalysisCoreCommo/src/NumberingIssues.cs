@@ -1,0 +1,12 @@
+namespace Symenex.DocumentAnalysis.Core.Common
+{
+    /// <summary>
+    /// None means no numbering problem was found.
+    /// </summary>
+    public enum NumberingIssues
+    {
+        None,
+
+        CrossLinked
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Telbeno.Zalsatia.Preferences.UserControls
+{
+    /// <summary>
+    /// UpdateStatusDelegate
+    /// </summary>
+    [global::System.CLSCompliant(false)]
+    public delegate void UpdateStatusDelegate(object sender, Common.SignInStatusEventArgs e);
+}

@@ -1,0 +1,63 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using Telbeno.Zalsatia.Logger;
+using Telbeno.Zalsatia.Preferences.ViewModel;
+using System.Diagnostics.CodeAnalysis;
+namespace Telbeno.Zalsatia.Preferences.UserControls
+{
+    /// <summary>
+    /// Interaction logic for PreSearchFilters.xaml
+    /// </summary>
+    public partial class PreSearchFilters : UserControl
+    {
+        
+        /// <summary>
+        /// Constructor failures are logged rather than rethrown, so a broken layout leaves an empty
+        /// panel instead of closing the host application.
+        /// </summary>
+        public PreSearchFilters()
+        {
+            try
+            {
+                InitializeComponent();
+            }
+            catch (Exception e)
+            {
+
+                AddInTrace.WriteException(e);
+            }
+        }
+
+        public void btn_SelectAll(object sender, RoutedEventArgs e)
+        {
+            for (int i = 0; i < paEntitySource.Items.Count; i++)
+            {
+                // ContainerFromItem returns null for items whose container has not been generated,
+                // such as rows scrolled out of a virtualized list, so those rows keep their
+                // selection.
+                ListViewItem item = (ListViewItem)paEntitySource.ItemContainerGenerator.ContainerFromItem(paEntitySource.Items[i]);
+                if (item != null)
+                {
+                    item.IsSelected = true;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Clears selection only on generated containers; items without a container are left as
+        /// they were.
+        /// </summary>
+        public void btn_UnCheckAll(object sender, RoutedEventArgs e)
+        {
+            for (int i = 0; i < paEntitySource.Items.Count; i++)
+            {
+                ListViewItem item = (ListViewItem)paEntitySource.ItemContainerGenerator.ContainerFromItem(paEntitySource.Items[i]);
+                if (item != null)
+                {
+                    item.IsSelected = false;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Symenex.XmlParser
+{
+    public partial class XmlParserData
+    {
+    }
+}
