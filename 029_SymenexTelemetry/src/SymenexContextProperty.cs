@@ -25,6 +25,20 @@ namespace Symenex.Telemetry
         ApplicationName,
         InstallationType,
         ProcessBitness,
-        ProductType
+        ProductType,
+        OfficeVersion,
+        EnglishLocale,
+        Language,
+        OperatingSystemVersion,
+        UserName,
+        Username,
+        UserId,
+        UserEmail,
+        UserAccountEmail,
+        AddinVersion,
+        Environment,
+        ProductKey,
+        RibbonPath,
+        InstallType
     }
 }

@@ -47,7 +47,7 @@ namespace Telbeno.Zalsatia.UserStorageDataUpdater
 
                             // The last path segment is the folder's own name, reused as the
                             // subfolder name under the roaming LMOLA folder.
-                            string[] splitAppFolder = appFolder.Split('\\');
+                            string[] splitAppFolder = appFolder.Split('\\', '/');
 
                             if (!Directory.Exists(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + UsaConstants.ZalsaRenZalsatiaLaPathSlash + splitAppFolder[splitAppFolder.Length - 1]))
                             {
@@ -107,7 +107,7 @@ namespace Telbeno.Zalsatia.UserStorageDataUpdater
                     foreach (string lmolaAppFolder in lmolaAppFolders)
                     {
                         string[] dataFiles = Directory.GetFiles(lmolaAppFolder);
-                        string[] splitAppFolder = lmolaAppFolder.Split('\\');
+                        string[] splitAppFolder = lmolaAppFolder.Split('\\', '/');
                         if (!Directory.Exists(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + UsaConstants.ZalsaRenZalsatiaLaPathSlash + splitAppFolder[splitAppFolder.Length - 1]))
                         {
                             Directory.CreateDirectory(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + UsaConstants.ZalsaRenZalsatiaLaPathSlash + splitAppFolder[splitAppFolder.Length - 1]);
