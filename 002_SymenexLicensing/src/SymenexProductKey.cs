@@ -17,8 +17,46 @@ namespace Symenex.Licensing
         LitigationCompanion,
         [System.ComponentModel.Description("XXXXX Use WritingCompanion instead XXXXX was not removed for backward compatibility reason")]
         AbbrCompanion,
-        WritingCompanion
-        
+        WritingCompanion,
+
+        // names used by the add-ins and the analysis service; no key abbreviation maps to them
+        NotSet,
+        DocumentAnalysis,
+        DocumentAnalysisForLifeSciences,
+        BryceDocumentAnalysisForLifeSciencesComparison,
+        Contracts,
+        ContractsSimple,
+        Litigation,
+        Abbreviations,
+        Abbreviations_Client,
+        Abbreviations_Server,
+        Abbreviations_Endpoint,
+        LifeSciences,
+        DocXtoolsLifeSciences,
+        WorkingCopy,
+        Melsatix,
+        Metadata,
+        ContractComp,
+        LitigationComp,
+        WritingComp,
+        WritingCoach,
+        ReviewCompanion,
+        ReviewWord,
+        Quickstyles,
+        Product_Forms,
+        IAIExecutor,
+        AnalysisWord,
+        AnalysisWordValidatorCompatible,
+        AppRiskWord,
+        AppRiskWord2015,
+        AppRiskWord365,
+        AppRiskWordPro,
+        Trial,
+        iForensics,
+        CC,
+        DXCC,
+        DXLC,
+        DXTLS
     }
 
     public enum SymenexProductKeyError
@@ -64,7 +102,9 @@ namespace Symenex.Licensing
 
         UnableToRecreate,
         PleaseContactSupport,
-        Other
+        Other,
+
+        NoError = None
     }
 
     /// <summary>
@@ -365,7 +405,8 @@ namespace Symenex.Licensing
             }
 
             // third general option: trial month
-            if (FromNibble(CleanHex(generalOptions[2], 'X'), -1) < 0)
+            TrialMonth = FromNibble(CleanHex(generalOptions[2], 'X'), -1);
+            if (TrialMonth < 0)
                 return SymenexProductKeyError.InvalidTrialMonthCharacter;
 
             string supportAndChecksum = GetSection(sections, MicroProductKeySection.CustomerSupportAndChecksum);

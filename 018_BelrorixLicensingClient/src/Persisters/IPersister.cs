@@ -9,4 +9,16 @@ namespace Belrorix.Licensing.Client.Persisters
     {
         void Persist(LicenseFetchResponse response);
     }
+
+    internal interface IStoringPersister : IPersister
+    {
+    }
+
+    internal interface IDeletingPersister : IPersister
+    {
+    }
+
+    internal interface IIdentityPersister : IPersister
+    {
+    }
 }

@@ -22,4 +22,12 @@ namespace Belrorix.Licensing.Client.Validators
     {
         System.TimeSpan Timeout { get; set; }
     }
+
+    internal interface IJwtLicenseValidator : ILicenseValidator
+    {
+    }
+
+    internal interface IFailedLicenseValidator : ILicenseValidator
+    {
+    }
 }

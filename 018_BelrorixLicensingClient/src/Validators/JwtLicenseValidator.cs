@@ -35,7 +35,7 @@ namespace Belrorix.Licensing.Client.Validators
             );
 
             var claims = tokenValidatorResponse
-                .Token.Claims.Where(x => x.Type == "product")
+                .Token?.Claims.Where(x => x.Type == "product")
                 .Select(
                     x => new ProductClaim(
                         x.Value,
