@@ -1282,6 +1282,7 @@ namespace Symenex.Common
             Open,
             Close,
             Neutral,
+            Both = Neutral,
         }
         public static readonly HashSet<string> StraightQuotesStrings = new HashSet<string> 
         { 

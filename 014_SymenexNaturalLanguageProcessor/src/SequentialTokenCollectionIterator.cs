@@ -8,7 +8,7 @@ namespace Symenex.NaturalLanguageProcessor
     /// <summary>
     /// This is a sequential token collection iterator that will use a bidirectional linked list (using ISequentialToken)
     /// </summary>
-    public class SequentialTokenCollectionIterator : ISequentialTokenCollectionIterator
+    public class SequentialTokenCollectionIterator : ISequentialTokenCollectionIterator, IEnumerator<ISequentialToken>
     {
         public ISequentialToken First
         {

@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using Symenex.NaturalLanguageProcessor.Common;
 
 namespace Symenex.DocumentAnalysis.Core.Common
 {

@@ -6,7 +6,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Serialization;
 using Symenex.DocumentAnalysis.Core.Common.Properties;
-using Symenex.NaturalLanguageProcessor.Common;
 
 namespace Symenex.DocumentAnalysis.Core.Common
 {

@@ -81,6 +81,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
 		PhraseGroupList,
 		PhraseGroup,
 		PhraseValue,
+		None,
 	}
 
 	/// <summary>
@@ -397,7 +398,9 @@ namespace Symenex.DocumentAnalysis.Core.Common
 		[EnumMember]
 		InfoNoRisk,
 		[EnumMember]
-		Abbreviations
+		Abbreviations,
+		[EnumMember]
+		Report
 	}
 
 	#endregion //General Terms

@@ -291,7 +291,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
                                 // the same comparer can consume more tokens, so it is tried again
                                 // on the next token.
                                 if ((compareResult & CompareResult.PartialMatch) > 0 ||
-                                    ((result & CompareResult.PartialMatch) > 0 && (compareResult & CompareResult.MatchAndSpecIsFullMatch) > 0))
+                                    ((result & CompareResult.PartialMatch) > 0 && (compareResult & CompareResult.FullMatch) > 0))
                                 {
                                     var nextToken = GetNextToken(comparer, token, searchCriteria, searchContext);
                                     stack.Push(new Param { Node = node, FindState = FindState.Compare, Token = nextToken });
@@ -310,7 +310,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
                         
                         // Children are explored only when this comparer has fully matched its
                         // spec.
-                        if (((node.Comparer.GetCompareResult(searchContext) & CompareResult.MatchAndSpecIsFullMatch) > 0))
+                        if (((node.Comparer.GetCompareResult(searchContext) & CompareResult.FullMatch) > 0))
                         {
                             if (param.Node.IsValidAsLeaf)
                             {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 
 using Symenex.Common;
-using Symenex.NaturalLanguageProcessor.Common;using Symenex.DocumentAnalysis.Core.Common;
+using Symenex.DocumentAnalysis.Core.Common;
 
 namespace Symenex.DocumentAnalysis.Core.Common
 {

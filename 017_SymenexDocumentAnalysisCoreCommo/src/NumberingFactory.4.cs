@@ -1,5 +1,4 @@
 using System;
-using Symenex.NaturalLanguageProcessor.Common;
 using System.Collections.Generic;
 
 

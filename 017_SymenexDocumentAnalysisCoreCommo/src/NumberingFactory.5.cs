@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Symenex.NaturalLanguageProcessor.Common;
 
 namespace Symenex.DocumentAnalysis.Core.Common
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Xml.XPath;
 using Symenex.DocumentAnalysis.Core.Common.Properties;
-using Symenex.NaturalLanguageProcessor.Common;
 
 namespace Symenex.DocumentAnalysis.Core.Common
 {

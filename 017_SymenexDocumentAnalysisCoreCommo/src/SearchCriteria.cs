@@ -16,6 +16,9 @@ namespace Symenex.DocumentAnalysis.Core.Common
 
         public Dictionary<string, List<string>> CategoriesRequired { get; private set; }
 
+        public SearchCriteria() : this(null, false, null, false)
+        { }
+
         public SearchCriteria(SearchCriteria searchCriteria) :
             this(searchCriteria.CategoriesRequired, searchCriteria.TokenSelectionCriteria.SingleLineRestriction, searchCriteria.TokenSelectionCriteria.CategoriesIgnored, searchCriteria.TokenSelectionCriteria.PunctuationIgnored, searchCriteria.TokenSelectionCriteria.PunctuationIgnoredExceptions)
         { }

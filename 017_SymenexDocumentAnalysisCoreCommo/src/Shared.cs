@@ -873,7 +873,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
 
             // Matching is by flag intersection, so a token styled with both flags, for example
             // bold and italic, passes a check for either one.
-            if ((processingToken.FontStyle & fontStyle) == EFontStyle.none)
+            if ((processingToken.FontStyle & fontStyle) == EFontStyle.None)
             {
                 falseCount++;
             }
@@ -888,7 +888,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
             }
             // A token that lacks fontStyle adds two to falseCount, once above and once here. Any
             // nonzero count fails the paragraph, so only the zero case matters.
-            if ((processingToken.FontStyle & fontStyle) == EFontStyle.none || processingToken.FontUnderlineStyle != fontUnderlineStyle)
+            if ((processingToken.FontStyle & fontStyle) == EFontStyle.None || processingToken.FontUnderlineStyle != fontUnderlineStyle)
             {
                 // Fires when the style misses or the underline differs exactly.
                 falseCount++;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using Symenex.NaturalLanguageProcessor.Resources;
 
 namespace Symenex.DocumentAnalysis.Core.Common.DataContracts
 {

@@ -146,10 +146,10 @@ namespace Symenex.DocumentAnalysis.Core.Common.Plus
                 case TokenResultSeverity.Error:
                     microEngineResult.Severity = Severity.Error;
                     break;
-                case TokenResultSeverity.Information:
+                case TokenResultSeverity.Info:
                     microEngineResult.Severity = Severity.Info;
                     break;
-                case TokenResultSeverity.Okay:
+                case TokenResultSeverity.Success:
                     microEngineResult.Severity = Severity.Success;
                     break;
                 case TokenResultSeverity.Warning:

@@ -37,7 +37,7 @@ namespace Symenex.DocumentAnalysis.Core.Common.Reports
             var reportGroupMap = new Dictionary<string, string>();
             foreach (var microEngineTile in microEngineResponse.Tiles)
             {
-                if (microEngineTile.Type == EMicroEngineTileType.Report)
+                if (microEngineTile.Type == ETitleType.Report)
                 {
                     foreach (var microEngineGroup in microEngineTile.Groups)
                     {

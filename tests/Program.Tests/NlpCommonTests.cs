@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using System.Linq;
+using Symenex.DocumentAnalysis.Core.Common;
+using Symenex.DocumentAnalysis.Core.Common.DataContracts;
+using Symenex.DocumentAnalysis.Core.Common.Helpers;
+using Symenex.NaturalLanguageProcessor;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class NlpCommonTests
+    {
+        // Straight quotes are ambiguous (Both): they open or close depending on the stack.
+        [Theory]
+        [InlineData("( a )", null)]
+        [InlineData("\" a \"", null)]
+        [InlineData("( ' )", ")")]
+        [InlineData("a )", ")")]
+        [InlineData("( a", "(")]
+        [InlineData("\u201C a \"", "\"")]
+        public void FirstUnpairedEnclosingPunctuation(string text, string expected)
+        {
+            var tokens = text.Split(' ').Select(t => new Token(t)).ToList();
+            Assert.Equal(expected, Token.GetFirstUnpairedEnclosingPunctuation(null, 1, tokens)?.Text);
+        }
+
+        [Fact]
+        public void ShapeSettingsForRequestDropsUnparsableAndEmptyEntries()
+        {
+            var settings = new SettingsResponse
+            {
+                DictionaryEntries = new List<DictionarySetting>
+                {
+                    new DictionarySetting { Category = "CompanyName", ResourceType = "Ignore", ResourceName = "Acme" },
+                    new DictionarySetting { Category = "NoSuchGroup", ResourceType = "Ignore", ResourceName = "X" },
+                },
+                DefinedTermSettings = new List<DefinedTermSetting>(),
+                MasterLists = new List<MasterListSetting>
+                {
+                    new MasterListSetting { Id = 1, Abbreviations = new List<MasterListValueSetting>() },
+                    new MasterListSetting { Id = 2, Abbreviations = new List<MasterListValueSetting> { new MasterListValueSetting { AbbreviatedForm = "LLC", LoaRule = "bogus", ExpandRule = "" } } },
+                },
+            };
+            var shaped = DataShaperHelper.ShapeSettingsForRequest(settings);
+            Assert.Equal("Acme", Assert.Single(shaped.DictionaryAddendums).Value);
+            var list = Assert.Single(shaped.MasterLists);
+            Assert.Equal(2, list.Id);
+            Assert.Equal(ELoaRule.QualityCheckRuleDependent, Assert.Single(list.Abbreviations).LoaRule);
+        }
+    }
+}
