@@ -1,0 +1,175 @@
+using System;
+using System.Configuration;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using Symenex.Coordinator.Client.CoordinatorService;
+
+namespace Symenex.Coordinator.Client
+{
+    /// <summary>
+    /// A connection to the coordinator at <see cref="Address"/>. Subscribing opens this client's own
+    /// callback endpoint on a free loopback port; the events it subscribed to arrive there and are
+    /// raised as <see cref="CoordinatorCommunicate"/>, whose handlers answer by changing the data.
+    /// </summary>
+    public class CoordinatorClient : IDisposable
+    {
+        /// <summary>The coordinator's address: the "CoordinatorAddress" app setting, or the address the hosting service listens on by default.</summary>
+        public static string Address { get; set; } = ConfigurationManager.AppSettings["CoordinatorAddress"] ?? "net.tcp://127.0.0.1:8739/Symenex/Coordinator";
+
+        private ChannelFactory<ICoordinator> _factory;
+        private ServiceHost _callbackHost;
+        private string _callbackAddress;
+
+        public event EventHandler<CoordinatorData> CoordinatorCommunicate;
+
+        /// <summary>Whether the last call reached the coordinator.</summary>
+        public bool OnLine { get; private set; }
+
+        public bool Subscribe(Application application, Operation operation)
+        {
+            try
+            {
+                if (_callbackHost == null)
+                {
+                    var listener = new TcpListener(IPAddress.Loopback, 0);
+                    listener.Start();
+                    var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                    listener.Stop();
+                    _callbackAddress = string.Format("net.tcp://127.0.0.1:{0}/Symenex/CoordinatorCallback", port);
+                    _callbackHost = new ServiceHost(new CallbackReceiver(this));
+                    _callbackHost.AddServiceEndpoint(typeof(ICoordinatorCallback), CreateBinding(), _callbackAddress);
+                    _callbackHost.Open();
+                }
+            }
+            catch (Exception)
+            {
+                CloseCallbackHost();
+                return OnLine = false;
+            }
+
+            var subscribed = false;
+            return Call(c => subscribed = c.Subscribe(application, operation, _callbackAddress)) && subscribed;
+        }
+
+        public void Unsubscribe(Application application, Operation operation)
+        {
+            if (_callbackAddress != null)
+            {
+                Call(c => c.Unsubscribe(application, operation, _callbackAddress));
+            }
+        }
+
+        public void UnsubscribeAll()
+        {
+            if (_callbackAddress != null)
+            {
+                Call(c => c.UnsubscribeAll(_callbackAddress));
+            }
+        }
+
+        /// <summary>On success the data is replaced by the subscribers' answer and true is returned; false when the coordinator cannot be reached.</summary>
+        public bool SendCoordinatorEvent(ref CoordinatorData data)
+        {
+            var request = data;
+            CoordinatorData reply = null;
+            if (!Call(c => reply = c.SendCoordinatorEvent(request)))
+            {
+                return false;
+            }
+
+            data = reply;
+            return true;
+        }
+
+        public void CloseCommunication()
+        {
+            if (_factory != null)
+            {
+                try
+                {
+                    _factory.Close();
+                }
+                catch (Exception)
+                {
+                    _factory.Abort();
+                }
+                _factory = null;
+            }
+            CloseCallbackHost();
+            OnLine = false;
+        }
+
+        public void Dispose()
+        {
+            CloseCommunication();
+        }
+
+        internal static Binding CreateBinding()
+        {
+            // Document XML is sent whole, so the message and string limits are lifted.
+            var binding = new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = int.MaxValue };
+            binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
+            binding.ReaderQuotas.MaxArrayLength = int.MaxValue;
+            return binding;
+        }
+
+        private bool Call(Action<ICoordinator> call)
+        {
+            if (_factory == null)
+            {
+                _factory = new ChannelFactory<ICoordinator>(CreateBinding(), Address);
+            }
+
+            IClientChannel channel = null;
+            try
+            {
+                // Mono connects here already, so an unreachable coordinator fails inside the try too.
+                channel = (IClientChannel)_factory.CreateChannel();
+                call((ICoordinator)channel);
+                channel.Close();
+                return OnLine = true;
+            }
+            catch (Exception)
+            {
+                channel?.Abort();
+                return OnLine = false;
+            }
+        }
+
+        private void CloseCallbackHost()
+        {
+            if (_callbackHost != null)
+            {
+                try
+                {
+                    _callbackHost.Close();
+                }
+                catch (Exception)
+                {
+                    _callbackHost.Abort();
+                }
+                _callbackHost = null;
+                _callbackAddress = null;
+            }
+        }
+
+        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false)]
+        private class CallbackReceiver : ICoordinatorCallback
+        {
+            private readonly CoordinatorClient _client;
+
+            public CallbackReceiver(CoordinatorClient client)
+            {
+                _client = client;
+            }
+
+            public CoordinatorData Communicate(CoordinatorData data)
+            {
+                _client.CoordinatorCommunicate?.Invoke(_client, data);
+                return data;
+            }
+        }
+    }
+}
