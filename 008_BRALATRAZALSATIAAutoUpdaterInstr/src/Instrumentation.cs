@@ -334,7 +334,7 @@ namespace BRALATRA.ZALSATIA.AutoUpdater.Instrumentation
                     // in upper case.
                     switch (serviceClientType.ToUpper())
                     {
-                        case "LMOINSTRUMENTATIONSERVICE":
+                        case "ZALSATIAINSTRUMENTATIONSERVICE":
                             serviceClient = new InstrumentationServiceClient();
                             break;
                         default:

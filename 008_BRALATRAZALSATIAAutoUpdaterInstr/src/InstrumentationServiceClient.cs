@@ -5,6 +5,7 @@ namespace BRALATRA.ZALSATIA.AutoUpdater.Instrumentation
     using BRALATRA.ZALSATIA.AutoUpdater.Instrumentation.Entities;
     using BRALATRA.ZALSATIA.AutoUpdater.Instrumentation.Interfaces;
     using BRALATRA.ZALSATIA.AutoUpdater.Client.Utilities;
+    using BRALATRA.ZALSATIA.Shared.Contracts.Data;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using Microsoft.Shell;
-using IWshRuntimeLibrary;
 using System.ServiceProcess;
 using BRALATRA.ZALSATIA.AutoUpdater.Client.Utilities;
 

@@ -101,6 +101,8 @@ namespace BRALATRA.ZALSATIA.AutoUpdater.Client.UI
                 //to refresh the toogle button content 
                 var prCtrl = new ProductViewModel(); 
                 ProductListBox.ItemsSource = prCtrl.Products;
+                // Apply must store the list the check boxes edit.
+                _viewModel = prCtrl;
                 WinCheckUpdate.SetWindowToBottomRightOfScreen();
                 WinCheckUpdate.Topmost = true;
             }

@@ -76,7 +76,7 @@ namespace BRALATRA.ZALSATIA.AutoUpdater.Client.UI.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;Mute&gt;.
+        ///   Looks up a localized string similar to Check for new updates.
         /// </summary>
         internal static string CheckUpdate {
             get {
@@ -121,7 +121,7 @@ namespace BRALATRA.ZALSATIA.AutoUpdater.Client.UI.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to E&amp;xit.
+        ///   Looks up a localized string similar to Exit.
         /// </summary>
         internal static string Exit {
             get {
@@ -149,7 +149,7 @@ namespace BRALATRA.ZALSATIA.AutoUpdater.Client.UI.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &amp;Options.
+        ///   Looks up a localized string similar to Options.
         /// </summary>
         internal static string OptionsMenuItem {
             get {
@@ -204,7 +204,7 @@ namespace BRALATRA.ZALSATIA.AutoUpdater.Client.UI.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;View Updates.
+        ///   Looks up a localized string similar to View Updates.
         /// </summary>
         internal static string UpdateTooltip {
             get {
@@ -213,7 +213,7 @@ namespace BRALATRA.ZALSATIA.AutoUpdater.Client.UI.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &amp;View Updates.
+        ///   Looks up a localized string similar to Review available updates.
         /// </summary>
         internal static string viewupdate {
             get {
