@@ -940,10 +940,10 @@ namespace Symenex.NaturalLanguageProcessor
                         {
                             message = (date.DayOfWeek == System.DayOfWeek.Sunday) ? "Date is a Sunday (not a weekday)." : "Date is a Saturday (not a weekday).";
                             // A weekend falling on the first or last day of the month is reported
-                            // only as a Hint.
+                            // only as Info.
                             if (this.DayOfMonthAbsolute == 1 || this.DayOfMonthAbsolute == DateBuilder.MaximumValidDayOfMonth(this.DayOfMonthAbsolute, this.MonthAbsolute, this.YearAbsoluteWithCentury))
                             {
-                                severity = TokenResultSeverity.Hint;
+                                severity = TokenResultSeverity.Info;
                             }
                             AddIssue(issues, firstToken ?? this.YearToken, DateMessageCategory.Questionable, message, severity: severity);
                         }
@@ -976,7 +976,7 @@ namespace Symenex.NaturalLanguageProcessor
         {
             if (holidayHasYear)
             {
-                if (HolidayHelper.GetHolidayName(date) != Holiday.None)
+                if (HolidayHelper.GetHolidayName(date) != HolidayHelper.HolidaysUnitedStates.None)
                 {
                     message = "Date is an observed holiday.";
                     TokenResultSeverity severity = TokenResultSeverity.Warning;
@@ -985,7 +985,7 @@ namespace Symenex.NaturalLanguageProcessor
             }
             else
             {
-                if (HolidayHelper.GetHolidayNameWithoutYear(date) != Holiday.None)
+                if (HolidayHelper.GetHolidayNameWithoutYear(date) != HolidayHelper.HolidaysUnitedStates.None)
                 {
                     message = "Date is an observed holiday.";
                     TokenResultSeverity severity = TokenResultSeverity.Warning;

@@ -117,7 +117,7 @@ namespace Symenex.NaturalLanguageProcessor
             if (TokenDatePatterns.DatePatternsByWord.TryGetValue(text, out patterns)) { return true; }
 
             //try again after removing ending plural and possessive
-            text = text.RemovePluralAndPossessive();
+            text = NaturalWordHelper.RemovePluralAndPossessive(text);
             if (TokenDatePatterns.DatePatternsByWord.TryGetValue(text, out patterns)) { return true; }
 
             return false;
@@ -326,7 +326,7 @@ namespace Symenex.NaturalLanguageProcessor
                 if (text == "CardinalNumber")
                 {
                     long foundNumber;
-                    if (this._cardinalNumbers.TryGetCardinalNumber(token.Text, out foundNumber))
+                    if (MicroDictionaries.TryGetCardinalNumber(this._cardinalNumbers, token.Text, out foundNumber))
                     {
                         var dateToFill = _date;
                         if (pattern.Subcategory == "DatePeriodQuantity")
@@ -517,7 +517,7 @@ namespace Symenex.NaturalLanguageProcessor
                         if (token.NumericValueAsInt.ToString().Length == 4 && token.HasCategory("IntegerWithCommas") && !this._date.HasDayOfMonth && !this._date.HasMonth)
                         {
                             ISequentialToken chechDeleteMe = _tokens.Next(token);
-                            if (chechDeleteMe != null && chechDeleteMe.HasCategory("Word") && chechDeleteMe.Text.IsPlural())
+                            if (chechDeleteMe != null && chechDeleteMe.HasCategory("Word") && StringPluralization.IsPlural(chechDeleteMe.Text))
                             {
                                 return 0;
                             }
@@ -723,7 +723,7 @@ namespace Symenex.NaturalLanguageProcessor
                 // The last flag tells the tagger whether the span contains tokens beyond the
                 // pattern's literal separators, meaning dateinfo.Count differs from
                 // sumOfPatternTokenCounts.
-                dateinfo.AddCategoriesToTokens("DateStart", "DateEnd", "Date", null, dateinfo.Count != sumOfPatternTokenCounts, true);
+                Token.AddCategoriesToTokens(dateinfo, "DateStart", "DateEnd", "Date", null, dateinfo.Count != sumOfPatternTokenCounts, true);
                 if (this._results != null)
                 {
                     var theseResults = new List<DateTokenResult>();
@@ -937,7 +937,7 @@ namespace Symenex.NaturalLanguageProcessor
         public DateBuilder EndDate;
         public TokenDatePattern Pattern;
 
-        public DateTokenResult(List<IToken> tokens, DateBuilder date, DateBuilder endDate, TokenDatePattern pattern, DateMessageCategory messageCategory = DateMessageCategory.None, string message = null, TokenResultSeverity severity = TokenResultSeverity.Unknown) 
+        public DateTokenResult(List<IToken> tokens, DateBuilder date, DateBuilder endDate, TokenDatePattern pattern, DateMessageCategory messageCategory = DateMessageCategory.None, string message = null, TokenResultSeverity severity = TokenResultSeverity.None) 
             : base(tokens, "Dates", DateMessageCategoryToString(messageCategory), message, severity) 
         { 
             this.Date = date;

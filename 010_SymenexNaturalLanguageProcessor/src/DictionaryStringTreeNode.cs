@@ -324,7 +324,7 @@ namespace Symenex.NaturalLanguageProcessor
                     // Reads words until the end of the line; an empty field ends the line, so two
                     // tabs in a row cut off the rest of the line.
                     var text = sourceReader.ReadTabDelimited().TrimSafe();
-                    if (StringReaderMicro.IsNotComment(ignoreComments, text))
+                    if (StringReaderMicro.IsNotComment(ignoreComments, text, true))
                     {
                         DictionaryStringTreeNode currentNode = root;
                         while (!string.IsNullOrEmpty(text))

@@ -29,8 +29,8 @@ namespace Symenex.NaturalLanguageProcessor
         public bool CanMatchClaimed;
 
         public DictionaryStringTreeNodeFind(TokenLinkedList tokens, DictionaryStringTreeNode tree
-            , DictionaryStringTreeSequenceFound callWhenFound, DictionaryStringTreeSequenceHelpMatchChild callForHelpMatchingChild
-            , bool isForgiving, bool canMatchPossessive, bool canMatchClaimed)
+            , DictionaryStringTreeSequenceFound callWhenFound = null, DictionaryStringTreeSequenceHelpMatchChild callForHelpMatchingChild = null
+            , bool isForgiving = false, bool canMatchPossessive = false, bool canMatchClaimed = false)
         {
             Tokens = tokens;
             Tree = tree;

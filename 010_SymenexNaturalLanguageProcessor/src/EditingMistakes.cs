@@ -208,7 +208,7 @@ namespace Symenex.NaturalLanguageProcessor
 								if (thisIsNotADecimal)
 								{
 									var message = $"{token.Text} decimal or whole number";
-									var tokenResult = new TokenResult(new List<IToken>{token}, GroupInconsistentPunctuation, message, "Consider adding space or removing preceding periods to avoid ambiguity.", TokenResultSeverity.Likely);
+									var tokenResult = new TokenResult(new List<IToken>{token}, GroupInconsistentPunctuation, message, "Consider adding space or removing preceding periods to avoid ambiguity.", TokenResultSeverity.Warning);
 									AddOrRejectResult(editingMistakes, tokenResult);
 								}
 							}
@@ -226,7 +226,7 @@ namespace Symenex.NaturalLanguageProcessor
 										suggestion += $" ({NaturalWordHelper.TextDiffersHow(token.Text, commonReplacement, true)})";
 									}
 									token.AddCategories("Typo");
-									var tokenResult = new TokenResult(new List<IToken>{token}, GroupTypo, message, suggestion, TokenResultSeverity.Certain);
+									var tokenResult = new TokenResult(new List<IToken>{token}, GroupTypo, message, suggestion, TokenResultSeverity.Error);
 									AddOrRejectResult(editingMistakes, tokenResult);
 								}
 								else
@@ -254,7 +254,7 @@ namespace Symenex.NaturalLanguageProcessor
 												suggestion += $" ({NaturalWordHelper.TextDiffersHow(token.Text, commonReplacement, true)})";
 											}
 											token.AddCategories("Typo");
-											var tokenResult = new TokenResult(new List<IToken>{token}, GroupTypo, message, suggestion, TokenResultSeverity.Certain);
+											var tokenResult = new TokenResult(new List<IToken>{token}, GroupTypo, message, suggestion, TokenResultSeverity.Error);
 											AddOrRejectResult(editingMistakes, tokenResult);
 										}
 									}
@@ -270,7 +270,7 @@ namespace Symenex.NaturalLanguageProcessor
 										if (inappropriateValue != 1 || !token.HasCategory("Capitalized"))
 										{
 											var message = $"{token.Text}";
-											var certainty = TokenResultSeverity.Certain;
+											var certainty = TokenResultSeverity.Error;
 											string suggestion;
 											if (inappropriateValue == 0)
 											{
@@ -279,7 +279,7 @@ namespace Symenex.NaturalLanguageProcessor
 											else
 											{
 												suggestion = "This word may or may not be appropriate depending on context.";
-												certainty = TokenResultSeverity.Likely;
+												certainty = TokenResultSeverity.Warning;
 											}
 											token.AddCategories(GroupInappropriate);
 											var tokenResult = new TokenResult(new List<IToken> {token}, GroupInappropriate, message, suggestion, certainty);
@@ -330,7 +330,7 @@ namespace Symenex.NaturalLanguageProcessor
 													{
 														suggestion = $"More than one {token.Text} in a row. Delete if extra.";
 													}
-													var tokenResult = new TokenResult(new List<IToken>{token}, GroupDuplicate, message, suggestion, TokenResultSeverity.Certain);
+													var tokenResult = new TokenResult(new List<IToken>{token}, GroupDuplicate, message, suggestion, TokenResultSeverity.Error);
 													AddOrRejectResult(editingMistakes, tokenResult);
 												}
 											}
@@ -340,8 +340,8 @@ namespace Symenex.NaturalLanguageProcessor
 												if (token.HasCategory("Word") && IsTokenAbleToBeDuplicate(token))
 												{
 													var message = $"Duplicate {token.Text}";
-													var suggestion = $"More than one {StringHelper.LeftDoubleQuote}{token.Text}{StringHelper.RightDoubleQuote} in a row. Delete if extra.";
-													var tokenResult = new TokenResult(new List<IToken>{token}, GroupDuplicate, message, suggestion, TokenResultSeverity.Certain);
+													var suggestion = $"More than one {StringHelper.LeftCurlyDoubleQuoteString}{token.Text}{StringHelper.RightCurlyDoubleQuoteString} in a row. Delete if extra.";
+													var tokenResult = new TokenResult(new List<IToken>{token}, GroupDuplicate, message, suggestion, TokenResultSeverity.Error);
 													AddOrRejectResult(editingMistakes, tokenResult);
 												}
 											}
@@ -538,7 +538,7 @@ namespace Symenex.NaturalLanguageProcessor
 				{
 					isValiationToken = tokens.NextRestrictive(isValiationToken);
 				}
-				if (isValiationToken == null || !isValiationToken.Text.IsPunctuation() || isValiationToken.Text == StringHelper.ForwardSlash)
+				if (isValiationToken == null || !isValiationToken.Text.IsPunctuation() || isValiationToken.Text == "/")
 				{
 					return;
 				}
@@ -570,7 +570,7 @@ namespace Symenex.NaturalLanguageProcessor
 							if (checkForDescription.HasCategory("DigitFollowedByLettersAndDigits", "MathNumber"))
 							{
 								var eraAbbreviation = tokens.PreviousRestrictive(checkForDescription);
-								if (eraAbbreviation != null && eraAbbreviation.Text == StringHelper.ForwardSlash)
+								if (eraAbbreviation != null && eraAbbreviation.Text == "/")
 								{
 									return;
 								}
@@ -608,8 +608,8 @@ namespace Symenex.NaturalLanguageProcessor
 						if (cardinalToken2 != null)
 						{
 							var gobblegook = TokenLinkedList.ToITokenList(cardinalToken1, cardinalToken2);
-							gobblegook.AddCategoriesToTokens(null, null, "CardinalNumber");
-							gobblegook.AddCategoriesToTokens(null, null, "RedundantNumber");
+							Token.AddCategoriesToTokens(gobblegook, null, null, "CardinalNumber");
+							Token.AddCategoriesToTokens(gobblegook, null, null, "RedundantNumber");
 							// Both sides are tagged redundant even when they match, so later
 							// passes can recognise the restated number.
 							mathToken.AddCategories("RedundantNumber");
@@ -624,7 +624,7 @@ namespace Symenex.NaturalLanguageProcessor
 									{
 										suggestion = $"The written number ({text}) doesn't match {absoluteValueMath}. Do you mean {absoluteValueCardinal}?";
 									}
-									var tokenResult = new TokenResult(new List<IToken>{mathToken}, _categorizer.Group, message, suggestion, TokenResultSeverity.Certain);
+									var tokenResult = new TokenResult(new List<IToken>{mathToken}, _categorizer.Group, message, suggestion, TokenResultSeverity.Error);
 									tokenResult.AddToHighlights(cardinalToken1, cardinalToken2);
 									AddOrRejectResult(results, tokenResult);
 								}
@@ -783,7 +783,7 @@ namespace Symenex.NaturalLanguageProcessor
 				{
 					var message = "Missing punctuation";
 					var suggestion = "Missing punctuation at the end of the sentence.";
-					var tokenResult = new TokenResult(new List<IToken>{endOfLineToken}, GroupMissing, message, suggestion, TokenResultSeverity.Likely);
+					var tokenResult = new TokenResult(new List<IToken>{endOfLineToken}, GroupMissing, message, suggestion, TokenResultSeverity.Warning);
 					AddOrRejectResult(results, tokenResult);
 				}
 			}

@@ -1,7 +1,4 @@
 using Symenex.Common;
-using Symenex.Common.Source;
-using Symenex.Common.Source.ArtificialIntelligence.NeuralNetwork;
-using Symenex.NaturalLanguageProcessor.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -654,7 +651,7 @@ namespace Symenex.NaturalLanguageProcessor
                     }
                     documents.Add(string.Join(" ", sentenceWords));
                 }
-                root = DictionaryStringTreeNode.Build(string.Join("\r\n", documents), "ExternalDocuments");
+                root = DictionaryStringTreeNode.Build(string.Join("\r\n", documents), "ExternalDocuments", false, skipThisManyInitialLines: 0);
             }
             return root;
         }

@@ -1,4 +1,3 @@
-using Symenex.NaturalLanguageProcessor.Common;
 using System;
 
 namespace Symenex.NaturalLanguageProcessor

@@ -1,4 +1,3 @@
-using Symenex.NaturalLanguageProcessor.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -750,11 +750,11 @@ namespace Symenex.NaturalLanguageProcessor
 									}
 									// The result points at the best matching member's tokens and
 									// its child at the deviating span.
-									TokenResult result = new TokenResult( probable, @"InconsistentCase", originalText, explain, TokenResultSeverity.Information ) { Text = originalText };
+									TokenResult result = new TokenResult( probable, @"InconsistentCase", originalText, explain, TokenResultSeverity.Info ) { Text = originalText };
 									result.AddReplacement( replacementText );
 									if ( result.Children == null ) { result.Children = new List<ITokenResult>(); }
 									// Original as child of sentence of paragraph replacement
-									result.Children.Add( new TokenResult( family, @"InconsistentCase", null, null, TokenResultSeverity.Information ) );
+									result.Children.Add( new TokenResult( family, @"InconsistentCase", null, null, TokenResultSeverity.Info ) );
 									results.Add( result );
 								}
 							}

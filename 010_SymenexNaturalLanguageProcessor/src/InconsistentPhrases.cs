@@ -7,7 +7,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Symenex.Common;
-using MicroDictionaries;
+using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using Symenex.NaturalLanguageProcessor;
 
 #endregion
@@ -655,7 +655,7 @@ namespace Symenex.NaturalLanguageProcessor {
 									// The copies are trimmed to the differing words for the
 									// message. The untrimmed lists stay the spans of the result.
 									if (ReducePro(alphaNormalized, betaNormalized)) {
-										severity = TokenResultSeverity.Spelling;
+										severity = TokenResultSeverity.Warning;
 									}
 									string correct = TokenHelper.GetCombinedText(alphaNormalized, " ", null, null);
 									string candidate = TokenHelper.GetCombinedText(betaNormalized, " ", null, null);

@@ -69,7 +69,7 @@ namespace Symenex.NaturalLanguageProcessor
         {
             dictionariesFolderPath = FixOrDefaultDictionariesPath(dictionariesFolderPath);
 
-            var date = PathAndFileHelper.MostRecentDate(dictionariesFolderPath, "*.tsv");
+            var date = PathAndFileHelper.MostRecentDate(dictionariesFolderPath, "*.tsv", SearchOption.TopDirectoryOnly);
 
             return date;
         }
@@ -560,7 +560,7 @@ namespace Symenex.NaturalLanguageProcessor
                     continue;
                 }
 
-                var nameWords = StringHelper.FromDelimited(usState.Name);
+                var nameWords = StringHelper.FromDelimited(usState.Name, ' ');
                 if (nameWords == null || nameWords.Count <= 0 || nameWords.Count >= 3)
                 {
                     continue;

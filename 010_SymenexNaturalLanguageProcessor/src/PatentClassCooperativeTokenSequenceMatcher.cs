@@ -1,5 +1,4 @@
 using Symenex.Common;
-using Symenex.NaturalLanguageProcessor.Common;
 
 namespace Symenex.NaturalLanguageProcessor
 {

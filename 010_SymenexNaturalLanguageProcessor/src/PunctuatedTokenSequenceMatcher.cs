@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Symenex.Common;
-using Symenex.NaturalLanguageProcessor.Common;
 
 namespace Symenex.NaturalLanguageProcessor
 {

@@ -5,8 +5,6 @@ namespace Symenex.NaturalLanguageProcessor
     using System.Diagnostics;
     using System.Diagnostics.CodeAnalysis;
     using System.Linq;
-    using LibraryShared;
-    using MicroDictionaryBuilder;
     using System.Collections;
 
     public class SimilarSpelling
@@ -344,10 +342,10 @@ namespace Symenex.NaturalLanguageProcessor
                                 if (includeRejections)
                                 {
                                     typoVariation.DiagnosticMessageWhenNotAValidResult = "#1140 Is an acronym or initialism definition";
-                                    occurrence.AddCategory("Acronym");
+                                    Token.AddCategory(occurrence, "Acronym");
                                 }
 
-                                acronym.AddCategory("AcronymDefinition");
+                                Token.AddCategory(acronym, "AcronymDefinition");
                                 doAcronymDefinitionAgain = true;
                             }
                             else if (token.HasCategory("Capitalized") && _tokens.IsImmediatelyFollowedBy(token, "-") && IsANameOnSameLine(_tokens.Next(token, 2), token))
@@ -473,7 +471,7 @@ namespace Symenex.NaturalLanguageProcessor
                                                 // Both "-like" and "like" endings are removed. The
                                                 // remaining stem must be non-empty, so the bare word
                                                 // "like" is not accepted this way.
-                                                if (Symenex.Common.StringHelper.RemoveEnding(text, StringComparison.InvariantCultureIgnoreCase, ref withoutLike, "-like", "like") >= 0 && !string.IsNullOrEmpty(withoutLike))
+                                                if (Symenex.Common.StringHelper.RemoveEnding(text, StringComparison.InvariantCultureIgnoreCase, out withoutLike, "-like", "like") >= 0 && !string.IsNullOrEmpty(withoutLike))
                                                 {
                                                     if (dictionaries.SpellingValid.ContainsKey(withoutLike) || dictionaries.SpellingValidScientific.ContainsKey(withoutLike))
                                                     {
@@ -497,7 +495,7 @@ namespace Symenex.NaturalLanguageProcessor
                                                         typoVariation.AddSuggestedReplacement(replacement, false);
                                                     }
                                                 }
-                                                else if (!dictionaries.SpellingValid.ContainsKey(text.RemovePluralAndPossessive()))
+                                                else if (!dictionaries.SpellingValid.ContainsKey(NaturalWordHelper.RemovePluralAndPossessive(text)))
                                                 {
                                                     // Capitalized and uppercase unknown words are left
                                                     // unmarked here, since they may be names or
@@ -869,7 +867,7 @@ namespace Symenex.NaturalLanguageProcessor
                             if (firstToken != null)
                             {
                                 string text = firstToken.Text;
-                                if (suspectText.ShouldTryTextDiffersByOne(text, true) && suspectText.TextDiffersByOne(text, true) && !string.IsNullOrEmpty(text))
+                                if (NaturalWordHelper.ShouldTryTextDiffersByOne(suspectText, text, true) && NaturalWordHelper.TextDiffersByOne(suspectText, text, true) && !string.IsNullOrEmpty(text))
                                 {
                                     string userMessageRejected = string.Empty;
                                     int numberOfTextOccurrances = occurrence.Count;
@@ -877,8 +875,8 @@ namespace Symenex.NaturalLanguageProcessor
                                     // The candidate is shown in its own most common case for the
                                     // case comparison. It is recased to the suspect's case only
                                     // once it has passed all the earlier tests.
-                                    text = text.ToCase(mostCommonCase);
-                                    NaturalWordVariation variation = suspectText.IsEndingANaturalWordVariation(text);
+                                    text = NaturalWordHelper.ToCase(text, mostCommonCase);
+                                    NaturalWordVariation variation = NaturalWordHelper.IsEndingANaturalWordVariation(suspectText, text);
                                     bool isUnit = dictionaries.Units.ContainsKey(suspectText);
                                     if (exceptions != null && exceptions.Contains(text))
                                     {
@@ -962,16 +960,16 @@ namespace Symenex.NaturalLanguageProcessor
                                         }
                                         else
                                         {
-                                            if (text.IsAnArticle(StringComparison.InvariantCultureIgnoreCase) &&
-                                                (previousText.IsAnArticle(StringComparison.InvariantCultureIgnoreCase) || nextText.IsAnArticle(StringComparison.InvariantCultureIgnoreCase)))
+                                            if (NaturalWordHelper.IsAnArticle(text, StringComparison.InvariantCultureIgnoreCase) &&
+                                                (NaturalWordHelper.IsAnArticle(previousText, StringComparison.InvariantCultureIgnoreCase) || NaturalWordHelper.IsAnArticle(nextText, StringComparison.InvariantCultureIgnoreCase)))
                                             {
                                                 userMessageRejected = "#1575 repeated article";
                                             }
-                                            else if (text.IsAnArticle(StringComparison.InvariantCultureIgnoreCase) && Symenex.Common.StringHelper.IsPunctuation(nextText))
+                                            else if (NaturalWordHelper.IsAnArticle(text, StringComparison.InvariantCultureIgnoreCase) && Symenex.Common.StringHelper.IsPunctuation(nextText))
                                             {
                                                 userMessageRejected = "#1577 article before punctuation";
                                             }
-                                            else if (!suspectTextCase.IsSameCaseAllowFirstCapitializedToMatchLower(mostCommonCase))
+                                            else if (!NaturalWordHelper.IsSameCaseAllowFirstCapitializedToMatchLower(suspectTextCase, mostCommonCase))
                                             {
                                                 userMessageRejected = "#1580 case";
                                             }
@@ -997,7 +995,7 @@ namespace Symenex.NaturalLanguageProcessor
                                                 }
                                                 else
                                                 {
-                                                    text = text.ToCase(suspectTextCase);
+                                                    text = NaturalWordHelper.ToCase(text, suspectTextCase);
 
                                                     if (CheckAgainstTypoReplacementScore != null)
                                                     {
@@ -1126,7 +1124,7 @@ namespace Symenex.NaturalLanguageProcessor
             Dictionary<string, List<string>> result = new Dictionary<string, List<string>>(comparer);
             if (suspects != null && replacements != null)
             {
-                Dictionary<int, HashSet<string>> replacementsOrganizedByLength = replacements.OrganizeByLength((comparer) ?? StringComparer.OrdinalIgnoreCase);
+                Dictionary<int, HashSet<string>> replacementsOrganizedByLength = NaturalWordHelper.OrganizeByLength(replacements, (comparer) ?? StringComparer.OrdinalIgnoreCase);
                 // With no non-empty replacement groups the result stays empty, with no key for any
                 // suspect.
                 if (replacementsOrganizedByLength.Count > 0)
@@ -1174,7 +1172,7 @@ namespace Symenex.NaturalLanguageProcessor
             // lengthOffset, not with the suspect itself.
             if (suggestedReplacements != null && !string.IsNullOrEmpty(suspect) && replacementsOrganizedByLength != null && suspect.Length + lengthOffset >= minimumLength)
             {
-                string suspectCase = suspect.Case(true);
+                string suspectCase = NaturalWordHelper.Case(suspect, true);
                 TL itemsWithProperLength;
                 if (replacementsOrganizedByLength.TryGetValue(suspect.Length + lengthOffset, out itemsWithProperLength))
                 {
@@ -1182,15 +1180,15 @@ namespace Symenex.NaturalLanguageProcessor
                     {
                         foreach (string text in itemsWithProperLength)
                         {
-                            if (!string.IsNullOrEmpty(text) && suspect.TextDiffersByOne(text, true))
+                            if (!string.IsNullOrEmpty(text) && NaturalWordHelper.TextDiffersByOne(suspect, text, true))
                             {
-                                var variation = suspect.IsEndingANaturalWordVariation(text);
+                                var variation = NaturalWordHelper.IsEndingANaturalWordVariation(suspect, text);
                                 // Tense, plural and possessive variants are excluded, and a
                                 // capitalized suspect may match a lowercase word.
                                 if (variation == NaturalWordVariation.None)
                                 {
-                                    var textCase = text.Case(true);
-                                    if (suspectCase.IsSameCaseAllowCapitializedToMatchLower(textCase))
+                                    var textCase = NaturalWordHelper.Case(text, true);
+                                    if (NaturalWordHelper.IsSameCaseAllowCapitializedToMatchLower(suspectCase, textCase))
                                     {
                                         // The add is locked on the collection itself so that
                                         // callers running several offsets in parallel can share

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Symenex.Common;
-using Symenex.NaturalLanguageProcessor.Common;
 
 namespace Symenex.NaturalLanguageProcessor
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using MicroDictionaries;
+using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.NaturalLanguageProcessor
 {

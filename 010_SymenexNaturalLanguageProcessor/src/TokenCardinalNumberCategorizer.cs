@@ -1,5 +1,4 @@
 using Symenex.Common;
-using Symenex.NaturalLanguageProcessor.Common;
 using System;
 using System.Collections.Generic;
 
@@ -543,7 +542,7 @@ namespace Symenex.NaturalLanguageProcessor
                     Group, 
                     unexpectedLabel,
                     explanation, 
-                    TokenResultSeverity.Mistake);
+                    TokenResultSeverity.Error);
                 _issues.Add(added);
             }
         }
@@ -561,7 +560,7 @@ namespace Symenex.NaturalLanguageProcessor
                     Group,
                     unexpectedLabel,
                     explanation,
-                    TokenResultSeverity.Mistake);
+                    TokenResultSeverity.Error);
                 _issues.Add(added);
             }
         }
@@ -579,7 +578,7 @@ namespace Symenex.NaturalLanguageProcessor
                     Group,
                     unexpectedLabel,
                     explanation,
-                    TokenResultSeverity.Mistake);
+                    TokenResultSeverity.Error);
                 _issues.Add(added);
             }
         }
@@ -595,7 +594,7 @@ namespace Symenex.NaturalLanguageProcessor
                     Group,
                     unexpectedLabel,
                     explanation,
-                    TokenResultSeverity.Mistake);
+                    TokenResultSeverity.Error);
                 added.AddReplacement(singular);
                 _issues.Add(added);
             }
@@ -627,7 +626,7 @@ namespace Symenex.NaturalLanguageProcessor
                     Group,
                     unexpectedLabel,
                     explanation,
-                    TokenResultSeverity.Mistake);
+                    TokenResultSeverity.Error);
                 _issues.Add(added);
             }
         }
@@ -645,7 +644,7 @@ namespace Symenex.NaturalLanguageProcessor
                     Group,
                     unexpectedLabel,
                     explanation,
-                    TokenResultSeverity.Mistake);
+                    TokenResultSeverity.Error);
                 _issues.Add(added);
             }
         }
@@ -673,7 +672,7 @@ namespace Symenex.NaturalLanguageProcessor
                     Group,
                     unexpectedLabel,
                     explanation,
-                    TokenResultSeverity.Mistake);
+                    TokenResultSeverity.Error);
                 if (string.IsNullOrEmpty(writtenNumber) == false)
                 {
                     added.AddReplacement(writtenNumber);
@@ -701,7 +700,7 @@ namespace Symenex.NaturalLanguageProcessor
                     Group,
                     unexpectedLabel,
                     explanation,
-                    TokenResultSeverity.Mistake);
+                    TokenResultSeverity.Error);
                 // The earlier token that made this one unexpected is highlighted alongside it.
                 added.AddToHighlights(afterSeeingThisToken);
                 issues.Add(added);

@@ -322,12 +322,12 @@ namespace Symenex.NaturalLanguageProcessor
                                                     sampleTokens = similarPhrase.Phrases[0];
                                                 }
 
-                                                var replacement = TokenHelper.GetCombinedText(similarPhrase.Phrases[0], caseTexts: cases);
+                                                var replacement = TokenHelper.GetCombinedText(similarPhrase.Phrases[0], convertToCases: cases);
                                                 // A single variant right next to this phrase, or one
                                                 // differing only by Roman numerals ("Fund II" and
                                                 // "Fund III"), is a separate entity, not a typo.
                                                 if (similarPhrase.Phrases.Count != 1 || (!tokens.FirstOrLastAdjacent(phrases, similarPhrase.Phrases[0])
-                                                    && !NaturalWordHelper.LikelyADifferenceInRomanNumerals(source, replacement)))
+                                                    && !NaturalWordHelper.LikelyADifferenceInRomanNumerals(source, replacement, true, true)))
                                                 {
                                                     var replacementCountPossibleApostrophes = NaturalWordHelper.CountPossibleApostrophes(replacement);
                                                     // A difference of exactly one possible apostrophe is
@@ -506,7 +506,7 @@ namespace Symenex.NaturalLanguageProcessor
                 // A single token that matched only through spelling differences is not allowed to
                 // grow leftwards. If capitalized words come before it, the whole match is dropped.
                 if (startToken == endToken && endingNode != null && !string.Equals(endToken.Text, endingNode.Text, StringComparison.OrdinalIgnoreCase)
-                    && endToken.Text.GetFormOfPossessive() == FormOfPossessive.None && endingNode.Text.GetFormOfPossessive() == FormOfPossessive.None)
+                    && NaturalWordHelper.GetFormOfPossessive(endToken.Text) == FormOfPossessive.None && NaturalWordHelper.GetFormOfPossessive(endingNode.Text) == FormOfPossessive.None)
                 {
                     disallowDot = true;
                 }
@@ -1275,9 +1275,9 @@ namespace Symenex.NaturalLanguageProcessor
 
                 // Old technique tags are removed so each token keeps only the technique that
                 // marked it last.
-                phraseTokens.RemoveCategoriesThatStartWith("Technique");
+                Token.RemoveCategoriesThatStartWith(phraseTokens, "Technique");
 
-                phraseTokens.AddCategoriesToTokens("NameStart", "NameEnd", "CompanyName", technique);
+                Token.AddCategoriesToTokens(phraseTokens, "NameStart", "NameEnd", "CompanyName", technique);
 
                 if (_multiPass != null)
                 {
@@ -1307,7 +1307,7 @@ namespace Symenex.NaturalLanguageProcessor
                 // spelling is not capitalized is an ordinary word, not a company, so the match is
                 // rejected.
                 DictionarySpelling newSpelling;
-                if (startToken == endToken && startToken.Text != endingNode.Text && MicroDictionaries.Shared.SpellingValid.TryGetValue(startToken.Text, out newSpelling) && newSpelling != null && !newSpelling.Text.StartsWithCapitalLetter())
+                if (startToken == endToken && startToken.Text != endingNode.Text && MicroDictionaries.Shared.SpellingValid.TryGetValue(startToken.Text, out newSpelling) && newSpelling != null && !NaturalWordHelper.StartsWithCapitalLetter(newSpelling.Text))
                 {
                     return false;
                 }
@@ -1394,7 +1394,7 @@ namespace Symenex.NaturalLanguageProcessor
                     phraseTokens = TokenLinkedList.ToITokenList(startToken, extendedEndingToken);
                 }
 
-                phraseTokens.AddCategoriesToTokens("NameStart", "NameEnd", "CompanyName", technique);
+                Token.AddCategoriesToTokens(phraseTokens, "NameStart", "NameEnd", "CompanyName", technique);
 
                 if (_multiPass != null)
                 {
@@ -1817,7 +1817,7 @@ namespace Symenex.NaturalLanguageProcessor
                             var dbatokens = TokenLinkedList.ToITokenList(dbastart, dbaend);
                             foreach (var dbatoken in dbatokens)
                             {
-                                if (dbatoken != null && dbatoken.HasCategory("Word") && fullName.Contains(dbatoken.Text, StringComparison.OrdinalIgnoreCase) != null)
+                                if (dbatoken != null && dbatoken.HasCategory("Word") && Token.Contains(fullName, dbatoken.Text, StringComparison.OrdinalIgnoreCase) != null)
                                 {
                                     containFullName = true;
                                 }

@@ -829,7 +829,7 @@ namespace Symenex.NaturalLanguageProcessor
                             // A bracketed number such as "(1999)" or "[1969-70]" counts as a year.
                             // After the hyphen a two- or four-digit whole number is allowed, and
                             // the closing mark must match the opening one.
-                            if (tokenPreceding.Text == StringHelper.OpenParenthesesString || tokenPreceding.Text == StringHelper.OpenSquareString)
+                            if (tokenPreceding.Text == StringHelper.LeftParenthesisString || tokenPreceding.Text == StringHelper.LeftBracketString)
                             {
                                 var tokenPossibleHyphen = tokens.NextRestrictive(token);
                                 if (tokenPossibleHyphen != null)
@@ -858,10 +858,10 @@ namespace Symenex.NaturalLanguageProcessor
                                     {
                                         switch (tokenPossibleHyphen.Text)
                                         {
-                                            case StringHelper.CloseParenthesesString:
-                                                return tokenPreceding.Text == StringHelper.OpenParenthesesString;
-                                            case StringHelper.CloseSquareString:
-                                                return tokenPreceding.Text == StringHelper.OpenSquareString;
+                                            case StringHelper.RightParenthesisString:
+                                                return tokenPreceding.Text == StringHelper.LeftParenthesisString;
+                                            case StringHelper.RightBracketString:
+                                                return tokenPreceding.Text == StringHelper.LeftBracketString;
                                         }
                                     }
                                 }

@@ -1,5 +1,4 @@
 using Symenex.Common;
-using Symenex.NaturalLanguageProcessor.Common;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -113,12 +112,12 @@ namespace Symenex.NaturalLanguageProcessor
                     {
                         if (!casesDoesNotIncludeNonWords || token.HasCategory("Word"))
                         {
-                            text = text.ToCase(convertToCases[i++], text.Case());
+                            text = NaturalWordHelper.ToCase(text, convertToCases[i++], NaturalWordHelper.Case(text));
                         }
                     }
                     else if (convertToCase != null)
                     {
-                        text = text.ToCase(convertToCase, text.Case());
+                        text = NaturalWordHelper.ToCase(text, convertToCase, NaturalWordHelper.Case(text));
                     }
                     resultTokens.Append(text);
 

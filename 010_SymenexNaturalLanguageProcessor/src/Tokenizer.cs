@@ -3,6 +3,7 @@ using Symenex.NaturalLanguageProcessor;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using TokenCategoryName = Symenex.NaturalLanguageProcessor.TokenCategory;
 
 namespace Symenex.NaturalLanguageProcessor
 {
@@ -113,7 +114,7 @@ namespace Symenex.NaturalLanguageProcessor
                         // This is the index where the trailing run of letters begins. The month
                         // test only runs when it is greater than 0, so a token made entirely of
                         // letters is never split.
-                        int indexOfCategoryChange = token.Text.IndexOfCharacterMatchGoingBackwards(new StringHelper.CharacterTest(char.IsLetter));
+                        int indexOfCategoryChange = StringHelper.IndexOfCharacterMatchGoingBackwards(token.Text, new StringHelper.CharacterTest(char.IsLetter));
                         if (indexOfCategoryChange > 0)
                         {
                             string lettersAfter = token.Text.SubstringSafe(indexOfCategoryChange);
@@ -131,7 +132,7 @@ namespace Symenex.NaturalLanguageProcessor
                                 };
                                 // PrepareToInsert is called before Recategorize and Insert, and is
                                 // given the split offset.
-                                tokens.PrepareToInsert(token, newToken, indexOfCategoryChange);
+                                tokens.PrepareToInsert(token, newToken, indexOfCategoryChange, false);
                                 // The matchers are created lazily, at most once per call, and only
                                 // when a split actually happens.
                                 if (letterMatcher == null)
@@ -170,7 +171,7 @@ namespace Symenex.NaturalLanguageProcessor
                                         };
                                         // This reuses indexOfCategoryChange from the month split
                                         // as the offset, not an offset within the number.
-                                        tokens.PrepareToInsert(possibleMonthAndDay, newNumberToken, indexOfCategoryChange);
+                                        tokens.PrepareToInsert(possibleMonthAndDay, newNumberToken, indexOfCategoryChange, false);
                                         Recategorize(possibleMonthAndDay, numberMatcher);
                                         Recategorize(newNumberToken, numberMatcher);
                                         tokens.Insert(possibleMonthAndDay, newNumberToken);

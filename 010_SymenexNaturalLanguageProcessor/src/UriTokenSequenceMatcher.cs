@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Symenex.NaturalLanguageProcessor.Common;
 
 namespace Symenex.NaturalLanguageProcessor
 {
