@@ -1283,6 +1283,7 @@ namespace Symenex.Common
             Close,
             Neutral,
             Both = Neutral,
+            Opening = Open,
         }
         public static readonly HashSet<string> StraightQuotesStrings = new HashSet<string> 
         { 

@@ -10,7 +10,11 @@ namespace Symenex.DocumentAnalysis.Core.Common
         Unknown = 0,
         AbbreviationInstance,
         AbbreviationDescriptionInstance,
-        AbbreviationInlineDefinedInstance
+        AbbreviationInlineDefinedInstance,
+        Abbreviation = AbbreviationInstance,
+        Description = AbbreviationDescriptionInstance,
+        AbbreviationDefinition = 4,
+        Definition = 5
     }
 
 }

@@ -9,6 +9,8 @@ namespace Symenex.DocumentAnalysis.Core.Common
     public enum AnalysisResultSet
     {
         [EnumMember] All,
-        [EnumMember] Dashboard
+        [EnumMember] Dashboard,
+        [EnumMember] Limit,
+        [EnumMember] None
     }
 }

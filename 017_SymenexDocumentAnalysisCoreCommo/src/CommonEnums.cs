@@ -50,7 +50,15 @@ namespace Symenex.DocumentAnalysis.Core.Common
 
 		MatchCase = 0x00000008,
 		MatchFormat = 0x00000010,
-		MatchSpacing = 0x00000020
+		MatchSpacing = 0x00000020,
+		Bold = 0x40,
+		BoldIgnoreCaps = 0x80,
+		Italics = 0x100,
+		ItalicsIgnoreCaps = 0x200,
+		Spacing = 0x400,
+		SpacingIgnoreCaps = 0x800,
+		Capitalization = 0x1000,
+		Formatting = 0x2000
 	}
 
 	#endregion // ProperPhrase
@@ -82,6 +90,9 @@ namespace Symenex.DocumentAnalysis.Core.Common
 		PhraseGroup,
 		PhraseValue,
 		None,
+		Word,
+		EnforceIgnore,
+		TermType
 	}
 
 	/// <summary>
@@ -114,7 +125,17 @@ namespace Symenex.DocumentAnalysis.Core.Common
 		OrdText = 0x200000,
 		Ordinal = 0x400000,
 		Roman = 0x800000,
-		Charformat = 0x1000000
+		Charformat = 0x1000000,
+		fullPathNotIncludingTheItem = 0x2000000,
+		NumberedItemNormalContext = 0x4000000,
+		SeparatorAndNumberingPrefix = D,
+		FormatAll = Mergeformat,
+		UpdateRef = H,
+		ParagraphNumber = N,
+		RelativeContext = R,
+		SuppressNonDigitNonDelimiterText = T,
+		SuppressTheAboveNumberInRelativeContext = T,
+		Invalid = None
 	}
 
 	/// <summary>
@@ -159,13 +180,16 @@ namespace Symenex.DocumentAnalysis.Core.Common
 		Document,
 		Frequency,
 		Text,
-		Category
+		Category,
+		ByRiskThenOccurrence,
+		NumTimesEncountered
 	}
 
 	public enum ESortOrder
 	{
 		Asc,
-		Desc
+		Desc,
+		Descending
 	}
 
 	[DataContract]
@@ -190,7 +214,28 @@ namespace Symenex.DocumentAnalysis.Core.Common
 		[EnumMember]
 		FooterFirstPage,
 		[EnumMember]
-		Unknown
+		Unknown,
+		[EnumMember]
+		AllStoryTypes,
+		[EnumMember]
+		None,
+		[EnumMember]
+		FootnoteSeparator,
+		[EnumMember]
+		FootnoteContinuationSeparator,
+		[EnumMember]
+		EndnoteSeparator,
+		[EnumMember]
+		EndnoteContinuationSeparator,
+		[EnumMember]
+		StoryRangeOther,
+		MainText = Main,
+		HeaderOdd = HeaderPrimary,
+		HeaderFirst = HeaderFirstPage,
+		FooterOdd = FooterPrimary,
+		FooterFirst = FooterFirstPage,
+		[EnumMember]
+		Figure
 	}
 
 	[DataContract]
@@ -289,7 +334,14 @@ namespace Symenex.DocumentAnalysis.Core.Common
 		[EnumMember]
 		ReferenceList,
 		[EnumMember]
-		ReferenceTyped
+		ReferenceTyped,
+		[EnumMember]
+		ListNumFromAnotherDocument,
+		ListNumField = ListNumList,
+		[EnumMember]
+		Auto,
+		[EnumMember]
+		Text
 	}
 
 	#endregion // Numbering and Definition
@@ -325,7 +377,10 @@ namespace Symenex.DocumentAnalysis.Core.Common
 	{
 		Child,
 		Parent,
-		Both
+		Both,
+		NotDefined,
+		Unknown,
+		OCCURRENCE
 	}
 
 	/// <summary>
@@ -358,7 +413,15 @@ namespace Symenex.DocumentAnalysis.Core.Common
 		[EnumMember]
 		IncompleteItems = 512,
 		[EnumMember]
-		InconsistentPhrases = 1024
+		InconsistentPhrases = 1024,
+		[EnumMember]
+		ProcessingUnbounded = 2048,
+		[EnumMember]
+		ProcessingDefinition = 4096,
+		[EnumMember]
+		ProcessingSpecific = 8192,
+		[EnumMember]
+		Auto = 16384
 	}
 
 	/// <summary>
@@ -400,7 +463,13 @@ namespace Symenex.DocumentAnalysis.Core.Common
 		[EnumMember]
 		Abbreviations,
 		[EnumMember]
-		Report
+		Report,
+		[EnumMember]
+		Percentage,
+		[EnumMember]
+		ETitleMarkDocument,
+		[EnumMember]
+		Markdocument
 	}
 
 	#endregion //General Terms
@@ -425,7 +494,19 @@ namespace Symenex.DocumentAnalysis.Core.Common
 		[EnumMember]
 		AbbrCompanion = 9,
 		[EnumMember]
-		WritingCompanion = 10
+		WritingCompanion = 10,
+		[EnumMember]
+		Wordengine = 11,
+		[EnumMember]
+		Unknown = 12,
+		[EnumMember]
+		AppRiskWord = 13,
+		[EnumMember]
+		AppRiskWord2015 = 14,
+		[EnumMember]
+		iForensics = 15,
+		[EnumMember]
+		AppRiskWord365 = 16
 	}
 
 	[DataContract]
@@ -436,7 +517,10 @@ namespace Symenex.DocumentAnalysis.Core.Common
 		[EnumMember]
 		AlwaysExclude, // Always excluded
 		[EnumMember]
-		AlwaysInclude // Always included
+		AlwaysInclude, // Always included
+		Default = QualityCheckRuleDependent,
+		Include = AlwaysInclude,
+		Omit = AlwaysExclude
 	}
 
 	/// <summary>
@@ -472,6 +556,31 @@ namespace Symenex.DocumentAnalysis.Core.Common
 		/// </summary>
 		InstanceWithUniqueParentsText,
 		EditingMistakes,
-		Hierarchy
+		Hierarchy,
+		BySequenceNumber,
+		BySubcategory,
+		DontIndex,
+		Grouped,
+		InconsistentUsage,
+		InstanceGuiOnParent,
+		InstanceSoft,
+		InstanceTextSemanticTrim,
+		MacroGroup,
+		None,
+		NumberingInstances,
+		ParentChildDocument,
+		ReferenceAuto,
+		Regular,
+		SameStart,
+		SectionReference,
+		SingleForGroup,
+		TableEntry,
+		TaggedMatch,
+		TextEditMaker,
+		TextSource,
+		TypedToa,
+		Undefined,
+		Ungrouped,
+		VariantsNoMismatch
 	}
 }

@@ -12,6 +12,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
     {
         [EnumMember] Text,
         [EnumMember] Document,
-        [EnumMember] Xml
+        [EnumMember] Xml,
+        [EnumMember] Openxml
     }
 }

@@ -21,6 +21,26 @@ namespace Symenex.DocumentAnalysis.Core.Common
 
         [EnumMember] GenericRule,          // deprecate in favor of UsFederalRule and UsStateRule
         [EnumMember] UsFederalRule,
-        [EnumMember] UsStateRule
+        [EnumMember] UsStateRule,
+        [EnumMember] None = 10,
+        [EnumMember] Constitution = 11,
+        [EnumMember] Custom = 12,
+        [EnumMember] Resource = 13,
+        [EnumMember] Journal = 14,
+        [EnumMember] Regulation = 15,
+        [EnumMember] Authority = 16,
+        [EnumMember] Dictionary = 17,
+        [EnumMember] UserExceptionAdd = 18,
+        [EnumMember] UserExceptionRemove = 19,
+        Cases = GenericCaseCitation,
+        FedCases = UsFederalCaseCitation,
+        StateCases = UsStateCaseCitation,
+        Statutes = GenericLegislation,
+        FedStatutes = UsFederalLegislation,
+        StateStatutes = UsStateLegislation,
+        GenericRules = GenericRule,
+        FedRules = UsFederalRule,
+        StateRules = UsStateRule,
+        Generic = Uncategorized
     }
 }

@@ -30,7 +30,26 @@ namespace Symenex.DocumentAnalysis.Core.Common
 		[EnumMember]
 		ExternalDocument = 16,
 		[EnumMember]
-		Fixed = 32// Do not move duplicated text
+		Fixed = 32,// Do not move duplicated text
+		[EnumMember]
+		Deleted = 64,
+		[EnumMember]
+		Info = 128,
+		[EnumMember]
+		Risk = 256,
+		[EnumMember]
+		Users = 512,
+		[EnumMember]
+		RelatedDocuments = 1024,
+		FromOtherDocument = ExternalDocument,
+		HiddenAlways = IgnoreAlways,
+		HiddenInDocument = Hidden,
+		[EnumMember]
+		FirstReviewed = 2048,
+		[EnumMember]
+		LaterReviewed = 4096,
+		[EnumMember]
+		InDocLevelOnly = 8192
 	}
 
 	[DataContract]
@@ -44,7 +63,12 @@ namespace Symenex.DocumentAnalysis.Core.Common
 		[EnumMember]
 		Bold = 2,
 		[EnumMember]
-		Regular = 4
+		Regular = 4,
+		[EnumMember]
+		BoundingBox = 8,
+		[EnumMember]
+		Dotted = 16,
+		Normal = Regular
 	}
 
 	[DataContract]
@@ -87,7 +111,12 @@ namespace Symenex.DocumentAnalysis.Core.Common
 		[EnumMember]
 		WavyDouble,
 		[EnumMember]
-		Undefined
+		Undefined,
+		[EnumMember]
+		FontOnly,
+		[EnumMember]
+		Hidden,
+		WordNotUnderlined = None
 	}
 
 	[DataContract]
@@ -123,7 +152,19 @@ namespace Symenex.DocumentAnalysis.Core.Common
 		[EnumMember]
 		Original,
 		[EnumMember]
-		ShowMarkup
+		ShowMarkup,
+		[EnumMember]
+		NoChanges,
+		[EnumMember]
+		Simple,
+		[EnumMember]
+		PreviewChanges,
+		[EnumMember]
+		MarkIn,
+		[EnumMember]
+		MarkOut,
+		[EnumMember]
+		NoMarkups
 	}
 
 	[DataContract]

@@ -23,5 +23,16 @@ namespace Symenex.DocumentAnalysis.Core.Common
         InsertLoa = 14,
         InsertToa = 15,
         ShowToa = 16,
+        Fixed = 17,
+        Shown = 18,
+        Hidden = 19,
+        Forgotten = 20,
+        Unhidden = 21,
+        Flagged = 22,
+        Unflagged = 23,
+        Hide = 24,
+        ChangeFlag = 25,
+        Mark = 26,
+        CreateAbbreviation = 27
     }
 }

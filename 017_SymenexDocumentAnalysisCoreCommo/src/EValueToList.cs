@@ -9,6 +9,23 @@ namespace Symenex.DocumentAnalysis.Core.Common
         Value,
         Code,
         Symbol,
-        Name
+        Name,
+        AllCategoryValues,
+        Append,
+        DelimitedValue,
+        First,
+        FirstWordOfValue,
+        GroupNameId,
+        Last,
+        LastWordOfValue,
+        List,
+        No,
+        NoList,
+        None,
+        Second,
+        SingleValue,
+        Split,
+        Values,
+        Yes
     }
 }

@@ -25,7 +25,8 @@ namespace Symenex.DocumentAnalysis.Core.Common
     {
         [EnumMember] UpperCase = 0,
         [EnumMember] LowerCase,
-        [EnumMember] Capitalized
+        [EnumMember] Capitalized,
+        [EnumMember] None = 3
     };
 
 
@@ -49,7 +50,12 @@ namespace Symenex.DocumentAnalysis.Core.Common
     {
         [EnumMember] QualityCheckRuleDependent = 0,
         [EnumMember] AlwaysAbbreviate,
-        [EnumMember] AlwaysExpand
+        [EnumMember] AlwaysExpand,
+        Default = QualityCheckRuleDependent,
+        Normal = QualityCheckRuleDependent,
+        Abbreviate = AlwaysAbbreviate,
+        Expand = AlwaysExpand,
+        [EnumMember] Insert = 3
     };
 
 
@@ -166,7 +172,11 @@ namespace Symenex.DocumentAnalysis.Core.Common
         /// <summary>
         /// Empty is -1 and so differs from None, which is 0.
         /// </summary>
-        [EnumMember] Empty = -1          // No field code detected. This can happen when processing a file saved by another application like Pandoc
+        [EnumMember] Empty = -1,          // No field code detected. This can happen when processing a file saved by another application like Pandoc
+        [EnumMember] EQ = 100,
+        [EnumMember] MergeFormat = 101,
+        [EnumMember] MasterTableOfContents = 102,
+        [EnumMember] NumberingText = 103
     }
 
 
@@ -193,7 +203,16 @@ namespace Symenex.DocumentAnalysis.Core.Common
         [EnumMember] Subscript = 0x8,
         [EnumMember] SmallCaps = 0x10,
         [EnumMember] AllCaps = 0x20,
-        [EnumMember] Hidden = 0x40
+        [EnumMember] Hidden = 0x40,
+        [EnumMember] Emboss = 0x80,
+        [EnumMember] Imprint = 0x100,
+        [EnumMember] Outline = 0x200,
+        [EnumMember] Shadow = 0x400,
+        NoEffect = None,
+        SubScript = Subscript,
+        SuperScript = Superscript,
+        Strike = Strikethrough,
+        Dstrike = DoubleStrikethrough
     }
 
 

@@ -28,6 +28,34 @@ namespace Symenex.DocumentAnalysis.Core.Common
         Warning,
 
         [EnumMember]
-        Error
+        Error,
+
+        [EnumMember]
+        Critical,
+
+        [EnumMember]
+        Fatal,
+
+        [EnumMember]
+        AutoRejected,
+
+        [EnumMember]
+        Hidden,
+
+        [EnumMember]
+        Low,
+        ERROR = Error,
+        [EnumMember]
+        BlackList,
+        [EnumMember]
+        GrayList,
+        [EnumMember]
+        High,
+        [EnumMember]
+        Medium,
+        [EnumMember]
+        Risk,
+        [EnumMember]
+        Completed
     }
 }

@@ -2,7 +2,6 @@ using System.Collections.Concurrent;
 using System.Diagnostics.Contracts;
 using System.Linq;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
-using Symenex.DocumentAnalysis.Core.Common.Section;
 using Symenex.XmlParser.Properties;
 using NETCore = Symenex.DocumentAnalysis.Core.Common;
 
@@ -250,7 +249,7 @@ namespace Symenex.XmlParser
                 // A paragraph whose first character is a tracked deletion reports no numbering,
                 // even when numbering is mapped.
                 if (!_xmlParserData.MapNumbering.TryGetValue(_indexParagraph, out info) || 
-                    TrackChangesFirstCharacterInParagraph == NETCore.ETrackChanges.Deletion)
+                    TrackChangesFirstCharacterInParagraph == NETCore.ETrackChanges.Delete)
                     return null;
 
                 return info;
@@ -400,7 +399,7 @@ namespace Symenex.XmlParser
                 if (_xmlParserData.MapParagraphJustification.Count > 0 && _xmlParserData.MapParagraphJustification.ContainsKey(_indexParagraph))
                     return _xmlParserData.MapParagraphJustification[_indexParagraph];
 
-                return NETCore.EJustfication.Undefined;
+                return NETCore.EJustfication.Unknown;
             }
         }
 
@@ -554,12 +553,12 @@ namespace Symenex.XmlParser
                 Dictionary<int, NETCore.EFontEffect> info;
 
                 if (!_xmlParserData.MapFontEffect.TryGetValue(_indexParagraph, out info))
-                    return NETCore.EFontEffect.Undefined;
+                    return NETCore.EFontEffect.None;
 
                 NETCore.EFontEffect info1;
 
                 if (!info.TryGetValue(_indexCharacterParagraph, out info1))
-                    return NETCore.EFontEffect.Undefined;
+                    return NETCore.EFontEffect.None;
 
                 return info1;
             }
@@ -573,12 +572,12 @@ namespace Symenex.XmlParser
                 Dictionary<int, NETCore.EFontStyle> info;
 
                 if (!_xmlParserData.MapFontStyle.TryGetValue(_indexParagraph, out info))
-                    return NETCore.EFontStyle.Undefined;
+                    return NETCore.EFontStyle.None;
 
                 NETCore.EFontStyle info1;
 
                 if (!info.TryGetValue(_indexCharacterParagraph, out info1))
-                    return NETCore.EFontStyle.Undefined;
+                    return NETCore.EFontStyle.None;
 
                 return info1;
             }
@@ -611,12 +610,12 @@ namespace Symenex.XmlParser
                 Dictionary<int, NETCore.ETrackChanges> info;
 
                 if (!_xmlParserData.MapTrackChanges.TryGetValue(_indexParagraph, out info))
-                    return NETCore.ETrackChanges.Undefined;
+                    return NETCore.ETrackChanges.None;
 
                 NETCore.ETrackChanges info1;
 
                 if (!info.TryGetValue(_indexCharacterParagraph, out info1))
-                    return NETCore.ETrackChanges.Undefined;
+                    return NETCore.ETrackChanges.None;
 
                 return info1;
             }
@@ -677,13 +676,13 @@ namespace Symenex.XmlParser
                 Dictionary<int, NETCore.ETrackChanges> info;
 
                 if (!_xmlParserData.MapTrackChanges.TryGetValue(_indexParagraph, out info))
-                    return NETCore.ETrackChanges.Undefined;
+                    return NETCore.ETrackChanges.None;
 
                 NETCore.ETrackChanges info1;
 
                 // Character position 0 is taken to be the paragraph's first character.
                 if (!info.TryGetValue(0, out info1))
-                    return NETCore.ETrackChanges.Undefined;
+                    return NETCore.ETrackChanges.None;
 
                 return info1;
             }

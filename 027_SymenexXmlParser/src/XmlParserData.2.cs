@@ -95,7 +95,7 @@ namespace Symenex.XmlParser
             string styleFontHightlight = string.Empty;
             Indent styleIndent = null;
             Indent paragraphIndent = null;
-            EJustfication styleParagraphJustification = EJustfication.wdAlignParagraphLeft;
+            EJustfication styleParagraphJustification = EJustfication.Left;
             short styleFontSize = 0, styleFontSizeComplexScript = 0;
 
             // LEVEL RESTART AND OVERWRITE
@@ -115,7 +115,7 @@ namespace Symenex.XmlParser
             Dictionary<int, Dictionary<EStoryType, string>> mapSections = new Dictionary<int, Dictionary<EStoryType, string>>();
 
             // TRACK CHANGES
-            ETrackChanges trackChangesStyle = ETrackChanges.NoOp;
+            ETrackChanges trackChangesStyle = ETrackChanges.None;
 
             BookmarksHelper bookmarksHelper = new BookmarksHelper();
 
@@ -165,7 +165,7 @@ namespace Symenex.XmlParser
 
             // The last subscript or superscript state seen. When it changes, a new countable
             // element starts.
-            EFontEffect lastFontEffect = EFontEffect.NoEffect;
+            EFontEffect lastFontEffect = EFontEffect.None;
 
             #region Read Loop
             // One iteration handles one node. Nested loops below read whole property blocks at
@@ -288,9 +288,9 @@ namespace Symenex.XmlParser
                         // The reference mark inside a note is only emitted when the main story is
                         // being parsed with a forced footnote or endnote story type. In every
                         // other case it is skipped.
-                        if ((storyTypeCurrent != EStoryType.MainDocument) ||
-                            !((forcedStoryType == EStoryType.Footnotes) ||
-                              (forcedStoryType == EStoryType.Endnotes)))
+                        if ((storyTypeCurrent != EStoryType.Main) ||
+                            !((forcedStoryType == EStoryType.Footnote) ||
+                              (forcedStoryType == EStoryType.Endnote)))
                         {
                             break;
                         }
@@ -369,7 +369,7 @@ namespace Symenex.XmlParser
                         boolFootnoteReference = true;
 
                         // Put the anchor in the first paragraph of the footnote.
-                        footnoteCommentAnchor = new Anchor(footnoteCommentId, EStoryType.Footnotes,
+                        footnoteCommentAnchor = new Anchor(footnoteCommentId, EStoryType.Footnote,
                             lstParagraphIndexsInCell);
 
                         AddAnchor(mapData.MapParagraphStoryTypeElementIndexes, footnoteCommentKeyToUpdate,
@@ -431,7 +431,7 @@ namespace Symenex.XmlParser
                         boolEndnoteReference = true;
 
                         // Put the anchor in the first paragraph of the endnote.
-                        endnoteCommentAnchor = new Anchor(endnoteCommentId, EStoryType.Endnotes,
+                        endnoteCommentAnchor = new Anchor(endnoteCommentId, EStoryType.Endnote,
                             lstParagraphIndexsInCell);
 
                         AddAnchor(mapData.MapParagraphStoryTypeElementIndexes, endnoteCommentKeyToUpdate,
@@ -462,7 +462,7 @@ namespace Symenex.XmlParser
 
                         endnoteCommentId = xmlReader.GetAttribute("w:id");
 
-                        MapFootnoteEndnoteId(mapAnchors, EStoryType.Endnotes, endnoteCommentId, lastParagraph, stringBuilderCurrent.Length - 1);
+                        MapFootnoteEndnoteId(mapAnchors, EStoryType.Endnote, endnoteCommentId, lastParagraph, stringBuilderCurrent.Length - 1);
 
                         // For an element node, xmlReader.Value is empty, so only FieldCodeEnd is
                         // passed as the text for bookmark bookkeeping.
@@ -491,7 +491,7 @@ namespace Symenex.XmlParser
 
                         footnoteCommentId = xmlReader.GetAttribute("w:id");
 
-                        MapFootnoteEndnoteId(mapAnchors, EStoryType.Footnotes, footnoteCommentId, lastParagraph, stringBuilderCurrent.Length - 1);
+                        MapFootnoteEndnoteId(mapAnchors, EStoryType.Footnote, footnoteCommentId, lastParagraph, stringBuilderCurrent.Length - 1);
 
                         AddBookmarkInfo(xmlReader.Value + Characters.FieldCodeEnd, mapData.MapBookmarks,
                             mapBookmarkProperties, lastParagraph, stringBuilderCurrent);
@@ -583,7 +583,7 @@ namespace Symenex.XmlParser
                             break;
                         }
 
-                        trackChangesFollower.NewAnnotation(ETrackChanges.NoOp, !boolIsTrackChange);
+                        trackChangesFollower.NewAnnotation(ETrackChanges.None, !boolIsTrackChange);
 
                         break;
                     }
@@ -618,8 +618,8 @@ namespace Symenex.XmlParser
                                     boolShowParagraphMarker = true;
                                 }
                                 else if (
-                                    ((fieldCodesFollower.FieldCode == EFieldCode.FieldAdvance ||
-                                      fieldCodesFollower.FieldCode == EFieldCode.FieldMergeFormat) &&
+                                    ((fieldCodesFollower.FieldCode == EFieldCode.Advance ||
+                                      fieldCodesFollower.FieldCode == EFieldCode.MergeFormat) &&
                                      boolShowHiddenText) == true)
                                 {
                                     boolShowParagraphMarker = true;
@@ -852,7 +852,7 @@ namespace Symenex.XmlParser
                                                         ilvlParagraph = strIlvlReference;
                                                         counterParagraph = lastParagraph;
 
-                                                        numberingElementParagraph = new NumberingElement(ENumberingObjectType.Numbering, -1)
+                                                        numberingElementParagraph = new NumberingElement(ENumberingObjectType.NumberingList, -1)
                                                         {
                                                             Ilvl = Convert.ToInt32(strIlvlReference),
                                                             NumId = numIdReference
@@ -988,8 +988,8 @@ namespace Symenex.XmlParser
 
                                     fontAttributesFollower.StyleOverride(paragraphStyleName, EStyleType.Paragraph);
                                     // A style with the vanish effect hides the paragraph.
-                                    if ((fontAttributesFollower.Attributes.FontEffect & EFontEffect.Vanish) ==
-                                        EFontEffect.Vanish)
+                                    if ((fontAttributesFollower.Attributes.FontEffect & EFontEffect.Hidden) ==
+                                        EFontEffect.Hidden)
                                     {
                                         // performs the hidden paragraph check
                                         boolVanish = true;
@@ -1029,7 +1029,7 @@ namespace Symenex.XmlParser
                                     // paragraph style type for vanish. The other lookups use the
                                     // character type, except for the theme colour.
                                     if (numberingData.GetFontEffect(localContent, EStyleType.Paragraph) ==
-                                        EFontEffect.Vanish)
+                                        EFontEffect.Hidden)
                                     {
                                         boolVanish = true;
                                     }
@@ -1070,7 +1070,7 @@ namespace Symenex.XmlParser
                                     {
                                         boolNumberingFromPNumPr = true;
 
-                                        numberingElementParagraph = new NumberingElement(ENumberingObjectType.Numbering, -1);
+                                        numberingElementParagraph = new NumberingElement(ENumberingObjectType.NumberingList, -1);
 
                                         if (string.IsNullOrEmpty(paragraphStyleName))
                                         {
@@ -1250,12 +1250,12 @@ namespace Symenex.XmlParser
                                         }
                                         else
                                         {
-                                            styleParagraphJustification = EJustfication.wdAlignParagraphNone;
+                                            styleParagraphJustification = EJustfication.Unknown;
                                         }
                                     }
                                     catch
                                     {
-                                        styleParagraphJustification = EJustfication.wdAlignParagraphNone;
+                                        styleParagraphJustification = EJustfication.Unknown;
                                     }
 
                                     #endregion
@@ -1371,7 +1371,7 @@ namespace Symenex.XmlParser
                                 case "w:smallCaps":
 
                                     #region  Parse w:smallCaps (smallcaps)
-                                    UpdateFontEffect(xmlReader, fontAttributesFollower.Attributes, EFontEffect.Smallcaps, "0");
+                                    UpdateFontEffect(xmlReader, fontAttributesFollower.Attributes, EFontEffect.SmallCaps, "0");
 
                                     break;
 
@@ -1380,7 +1380,7 @@ namespace Symenex.XmlParser
                                 case "w:caps":
 
                                     #region  Parse w:caps (allcaps)
-                                    UpdateFontEffect(xmlReader, fontAttributesFollower.Attributes, EFontEffect.Allcaps, "0");
+                                    UpdateFontEffect(xmlReader, fontAttributesFollower.Attributes, EFontEffect.AllCaps, "0");
 
                                     break;
 
@@ -1510,7 +1510,7 @@ namespace Symenex.XmlParser
                                     }
                                     else
                                     {
-                                        trackChangesStyle = ETrackChanges.NoOp;
+                                        trackChangesStyle = ETrackChanges.None;
                                     }
                                     #endregion
                                     break;
@@ -1632,7 +1632,7 @@ namespace Symenex.XmlParser
                                                 }
 
                                                 if (numberingData.GetFontEffect(localContent, EStyleType.Paragraph) ==
-                                                    EFontEffect.Vanish)
+                                                    EFontEffect.Hidden)
                                                 {
                                                     boolVanishParagraph = true;
                                                 }
@@ -1678,7 +1678,7 @@ namespace Symenex.XmlParser
                                                 }
                                                 else
                                                 {
-                                                    trackChangesStyle = ETrackChanges.NoOp;
+                                                    trackChangesStyle = ETrackChanges.None;
                                                 }
                                                 #endregion
                                                 break;
@@ -1760,8 +1760,8 @@ namespace Symenex.XmlParser
                         // paragraph style hides the whole run from the start.
                         fontAttributesFollower.NewRun();
 
-                        if (((fontAttributesFollower.Attributes.FontEffect & EFontEffect.Vanish) ==
-                             EFontEffect.Vanish) == true)
+                        if (((fontAttributesFollower.Attributes.FontEffect & EFontEffect.Hidden) ==
+                             EFontEffect.Hidden) == true)
                         {
                             boolVanishText = true;
                         }
@@ -1830,8 +1830,8 @@ namespace Symenex.XmlParser
 
                                     fontAttributesFollower.StyleOverride(localContent, EStyleType.Character);
 
-                                    if ((fontAttributesFollower.Attributes.FontEffect & EFontEffect.Vanish) ==
-                                        EFontEffect.Vanish)
+                                    if ((fontAttributesFollower.Attributes.FontEffect & EFontEffect.Hidden) ==
+                                        EFontEffect.Hidden)
                                     {
                                         boolVanishText = true;
                                     }
@@ -1921,7 +1921,7 @@ namespace Symenex.XmlParser
                                 case "w:smallCaps":
 
                                     #region  Parse w:smallCaps (smallcaps)
-                                    UpdateFontEffect(xmlReader, fontAttributesFollower.Attributes, EFontEffect.Smallcaps, "0");
+                                    UpdateFontEffect(xmlReader, fontAttributesFollower.Attributes, EFontEffect.SmallCaps, "0");
 
                                     break;
 
@@ -1930,7 +1930,7 @@ namespace Symenex.XmlParser
                                 case "w:caps":
 
                                     #region  Parse w:caps (allcaps)
-                                    UpdateFontEffect(xmlReader, fontAttributesFollower.Attributes, EFontEffect.Allcaps, "0");
+                                    UpdateFontEffect(xmlReader, fontAttributesFollower.Attributes, EFontEffect.AllCaps, "0");
 
                                     break;
                                 #endregion
@@ -1942,7 +1942,7 @@ namespace Symenex.XmlParser
                                     // This updates the effect in the font follower, and
                                     // boolVanishText separately controls whether the run's content
                                     // is skipped.
-                                    UpdateFontEffect(xmlReader, fontAttributesFollower.Attributes, EFontEffect.Vanish, "0");
+                                    UpdateFontEffect(xmlReader, fontAttributesFollower.Attributes, EFontEffect.Hidden, "0");
 
                                     string value_vanish = xmlReader.GetAttribute("w:val");
 
@@ -2456,7 +2456,7 @@ namespace Symenex.XmlParser
                     {
                         // Inside a MERGEFORMAT field, a break becomes a vertical tab in the
                         // instruction text instead of output.
-                        if (fieldCodesFollower.HasFieldCodes && fieldCodesFollower.FieldCode == EFieldCode.FieldMergeFormat)
+                        if (fieldCodesFollower.HasFieldCodes && fieldCodesFollower.FieldCode == EFieldCode.MergeFormat)
                         {
                             fieldCodesFollower.InstrText = Convert.ToChar(0x0B).ToString();
 
@@ -2521,13 +2521,13 @@ namespace Symenex.XmlParser
                         // GOTOBUTTON fields.
                         if (boolBlockingText || (fieldCodesFollower.HasFieldCodes &&
                                                  !fieldCodesFollower.FieldCodesEnum.Contains(
-                                                     EFieldCode.FieldEQ) &&
+                                                     EFieldCode.EQ) &&
                                                  !fieldCodesFollower.FieldCodesEnum.Contains(
-                                                     EFieldCode.FieldMacroButton) &&
+                                                     EFieldCode.MacroButton) &&
                                                  !fieldCodesFollower.FieldCodesEnum.Contains(
-                                                     EFieldCode.FieldAutoNum) &&
+                                                     EFieldCode.AutoNum) &&
                                                  !fieldCodesFollower.FieldCodesEnum.Contains(
-                                                     EFieldCode.FieldGotoButton)))
+                                                     EFieldCode.GoToButton)))
                         {
                             break;
                         }
@@ -2607,7 +2607,7 @@ namespace Symenex.XmlParser
                                 // end.
                                 switch (fieldCodesFollower.FieldCode)
                                 {
-                                    case EFieldCode.FieldMergeFormat:
+                                    case EFieldCode.MergeFormat:
                                     {
                                         AddField(mapData.RawFields, fieldCodesFollower);
                                         break;
@@ -2692,7 +2692,7 @@ namespace Symenex.XmlParser
                             if (tmpInstr.StartsWith("REF", StringComparison.InvariantCultureIgnoreCase))
                             {
                                 fieldCodesFollower.NumberingElement = new NumberingElement(
-                                    ENumberingObjectType.Reference,
+                                    ENumberingObjectType.ReferenceList,
                                     referenceOtherId++)
                                 {
                                     ElementStart = stringBuilderCurrent.Length
@@ -3048,9 +3048,9 @@ namespace Symenex.XmlParser
                                 }
                             }
                             else if (fieldCodesFollower.IsInstrText &&
-                                fieldCodesFollower.FieldCode == EFieldCode.FieldListnum)
+                                fieldCodesFollower.FieldCode == EFieldCode.ListNum)
                             {
-                                NumberingElement listnumNumberingElement = new NumberingElement(ENumberingObjectType.ListNum,
+                                NumberingElement listnumNumberingElement = new NumberingElement(ENumberingObjectType.ListNumList,
                                     -1);
 
                                 DecodeListNumDefinition(listnumNumberingElement,
@@ -3221,9 +3221,9 @@ namespace Symenex.XmlParser
 
                                 continue;
                             }
-                            else if (fieldCodesFollower.IsInstrText && fieldCodesFollower.FieldCode == EFieldCode.FieldRef && !fieldCodesFollower.Lock)
+                            else if (fieldCodesFollower.IsInstrText && fieldCodesFollower.FieldCode == EFieldCode.Ref && !fieldCodesFollower.Lock)
                             {
-                                fieldCodesFollower.NumberingElement = new NumberingElement(ENumberingObjectType.Reference,
+                                fieldCodesFollower.NumberingElement = new NumberingElement(ENumberingObjectType.ReferenceList,
                                     referenceOtherId++)
                                 {
                                     ElementStart = stringBuilderCurrent.Length
@@ -3333,7 +3333,7 @@ namespace Symenex.XmlParser
                                             // The note id is mapped at the current end of the
                                             // builder, because no placeholder character is
                                             // appended on this path.
-                                            MapFootnoteEndnoteId(mapAnchors, EStoryType.Endnotes, endnoteCommentId, lastParagraph, stringBuilderCurrent.Length);
+                                            MapFootnoteEndnoteId(mapAnchors, EStoryType.Endnote, endnoteCommentId, lastParagraph, stringBuilderCurrent.Length);
 
                                             break;
 
@@ -3345,7 +3345,7 @@ namespace Symenex.XmlParser
 
                                             footnoteCommentId = xmlReader.GetAttribute("w:id");
 
-                                            MapFootnoteEndnoteId(mapAnchors, EStoryType.Footnotes, footnoteCommentId, lastParagraph, stringBuilderCurrent.Length);
+                                            MapFootnoteEndnoteId(mapAnchors, EStoryType.Footnote, footnoteCommentId, lastParagraph, stringBuilderCurrent.Length);
 
                                             break;
 
@@ -3409,7 +3409,7 @@ namespace Symenex.XmlParser
                         symbolCharacter = string.Empty;
 
                         if (trackChangesFollower.Attributes != null &&
-                            trackChangesFollower.Attributes.TrackChange != ETrackChanges.NoOp)
+                            trackChangesFollower.Attributes.TrackChange != ETrackChanges.None)
                         {
                             if (mapData.MapTrackChanges.ContainsKey(lastParagraph) == false)
                             {
@@ -3451,7 +3451,7 @@ namespace Symenex.XmlParser
                         }
 
                         if (fontAttributesFollower.Attributes != null &&
-                            fontAttributesFollower.Attributes.FontUnderlineStyle != EFontUnderlineStyle.UnderlineNone)
+                            fontAttributesFollower.Attributes.FontUnderlineStyle != EFontUnderlineStyle.None)
                         {
                             if (!mapData.MapFontUnderlineStyle.ContainsKey(lastParagraph))
                             {
@@ -3564,7 +3564,7 @@ namespace Symenex.XmlParser
                         {
                             if (footnoteCommentAnchor == null)
                             {
-                                MapFootnoteEndnoteId(mapAnchors, EStoryType.Footnotes, footnoteCommentId,
+                                MapFootnoteEndnoteId(mapAnchors, EStoryType.Footnote, footnoteCommentId,
                                     lastParagraph, stringBuilderCurrent.Length,
                                     stringBuilderCurrent.Length + xmlReader.Value.Length);
                             }
@@ -3580,7 +3580,7 @@ namespace Symenex.XmlParser
                         {
                             if (endnoteCommentAnchor == null)
                             {
-                                MapFootnoteEndnoteId(mapAnchors, EStoryType.Endnotes, endnoteCommentId, lastParagraph,
+                                MapFootnoteEndnoteId(mapAnchors, EStoryType.Endnote, endnoteCommentId, lastParagraph,
                                     stringBuilderCurrent.Length, stringBuilderCurrent.Length + xmlReader.Value.Length);
                             }
                             else
@@ -3631,7 +3631,7 @@ namespace Symenex.XmlParser
                         }
 
                         if (fontAttributesFollower.Attributes != null &&
-                            (fontAttributesFollower.Attributes.FontEffect != EFontEffect.NoEffect))
+                            (fontAttributesFollower.Attributes.FontEffect != EFontEffect.None))
                         {
                             if (!mapData.MapFontEffect.ContainsKey(lastParagraph))
                             {
@@ -3678,12 +3678,12 @@ namespace Symenex.XmlParser
                                         lastFontEffect = EFontEffect.Superscript;
                                     }
                                 }
-                                else if (lastFontEffect != EFontEffect.NoEffect)
+                                else if (lastFontEffect != EFontEffect.None)
                                 {
                                     // Only needed to start the counting of the new element.
                                     AddElement(mapData.MapNewWords, lastParagraph, index);
 
-                                    lastFontEffect = EFontEffect.NoEffect;
+                                    lastFontEffect = EFontEffect.None;
                                 }
                             }
 
@@ -3696,10 +3696,10 @@ namespace Symenex.XmlParser
                                 stringBuilderCurrent.Append(string.Empty.PadRight(xmlReader.Value.Length,
                                     Characters.Space));
                             }
-                            else if ((fontAttributesFollower.Attributes.FontEffect & EFontEffect.Smallcaps) ==
-                                     EFontEffect.Smallcaps ||
-                                     (fontAttributesFollower.Attributes.FontEffect & EFontEffect.Allcaps) ==
-                                     EFontEffect.Allcaps)
+                            else if ((fontAttributesFollower.Attributes.FontEffect & EFontEffect.SmallCaps) ==
+                                     EFontEffect.SmallCaps ||
+                                     (fontAttributesFollower.Attributes.FontEffect & EFontEffect.AllCaps) ==
+                                     EFontEffect.AllCaps)
                             {
                                 // Small caps and all caps are stored in upper case, so the text
                                 // matches what is displayed. ToUpper uses the current culture.
@@ -3714,12 +3714,12 @@ namespace Symenex.XmlParser
                         {
                             // Plain text after subscript or superscript begins a new element, as
                             // in the effect branch above.
-                            if (lastFontEffect != EFontEffect.NoEffect)
+                            if (lastFontEffect != EFontEffect.None)
                             {
                                 // Only needed to start the counting of the new element.
                                 AddElement(mapData.MapNewWords, lastParagraph, stringBuilderCurrent.Length);
 
-                                lastFontEffect = EFontEffect.NoEffect;
+                                lastFontEffect = EFontEffect.None;
                             }
 
                             if (fieldCodesFollower.HasFieldCodes && fieldCodesFollower.AfterSeparator &&
@@ -3768,7 +3768,7 @@ namespace Symenex.XmlParser
 
                         stringBuilderCurrent.Append(Characters.ParagraphEnd);
 
-                        if (trackChangesStyle != ETrackChanges.NoOp)
+                        if (trackChangesStyle != ETrackChanges.None)
                         {
                             // Inside a table with text wrapping (boolHandlingTable), a deleted
                             // paragraph mark is not recorded. Any other tracked change on the mark
@@ -3788,7 +3788,7 @@ namespace Symenex.XmlParser
 
                             // The paragraph-mark change applies to one mark only, so it is reset
                             // whether or not it was recorded.
-                            trackChangesStyle = ETrackChanges.NoOp;
+                            trackChangesStyle = ETrackChanges.None;
                         }
 
                         // Justification is written for every committed paragraph, including the

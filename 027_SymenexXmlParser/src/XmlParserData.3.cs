@@ -204,9 +204,9 @@ namespace Symenex.XmlParser
 							storyType = EStoryType.Unknown;
 							switch (stringType)
 							{
-								case "first": storyType = EStoryType.Header_First; break;
-								case "even": storyType = EStoryType.Header_Even; break;
-								case "default": storyType = EStoryType.Header_Default; break;
+								case "first": storyType = EStoryType.HeaderFirstPage; break;
+								case "even": storyType = EStoryType.HeaderEven; break;
+								case "default": storyType = EStoryType.HeaderPrimary; break;
 							}
 							break;
 						}
@@ -219,9 +219,9 @@ namespace Symenex.XmlParser
 							storyType = EStoryType.Unknown;
 							switch (stringType)
 							{
-								case "first": storyType = EStoryType.Footer_First; break;
-								case "even": storyType = EStoryType.Footer_Even; break;
-								case "default": storyType = EStoryType.Footer_Default; break;
+								case "first": storyType = EStoryType.FooterFirstPage; break;
+								case "even": storyType = EStoryType.FooterEven; break;
+								case "default": storyType = EStoryType.FooterPrimary; break;
 							}
 							break;
 						}
@@ -254,34 +254,34 @@ namespace Symenex.XmlParser
 						{
 							if (boolTitlePage)
 							{
-								AddEntryToMapSectionIndexStoryTypesIfPreviousExists(EStoryType.Header_First, tmpMapSectionIndexStoryTypes, sectionIndex, sectionIndex - 1, EStoryType.Unknown);
-								AddEntryToMapSectionIndexStoryTypesIfPreviousExists(EStoryType.Footer_First, tmpMapSectionIndexStoryTypes, sectionIndex, sectionIndex - 1, EStoryType.Unknown);
+								AddEntryToMapSectionIndexStoryTypesIfPreviousExists(EStoryType.HeaderFirstPage, tmpMapSectionIndexStoryTypes, sectionIndex, sectionIndex - 1, EStoryType.Unknown);
+								AddEntryToMapSectionIndexStoryTypesIfPreviousExists(EStoryType.FooterFirstPage, tmpMapSectionIndexStoryTypes, sectionIndex, sectionIndex - 1, EStoryType.Unknown);
 							}
 							if (boolEvenOdd)
 							{
-								AddEntryToMapSectionIndexStoryTypesIfPreviousExists(EStoryType.Header_Even, tmpMapSectionIndexStoryTypes, sectionIndex, sectionIndex - 1, EStoryType.Unknown);
-								AddEntryToMapSectionIndexStoryTypesIfPreviousExists(EStoryType.Footer_Even, tmpMapSectionIndexStoryTypes, sectionIndex, sectionIndex - 1, EStoryType.Unknown);
+								AddEntryToMapSectionIndexStoryTypesIfPreviousExists(EStoryType.HeaderEven, tmpMapSectionIndexStoryTypes, sectionIndex, sectionIndex - 1, EStoryType.Unknown);
+								AddEntryToMapSectionIndexStoryTypesIfPreviousExists(EStoryType.FooterEven, tmpMapSectionIndexStoryTypes, sectionIndex, sectionIndex - 1, EStoryType.Unknown);
 							}
 							// The previous default part is also stored under the even slot of this
 							// section, so even pages fall back to the default header or footer
 							// when none of their own exists.
-							AddEntryToMapSectionIndexStoryTypesIfPreviousExists(EStoryType.Header_Even, tmpMapSectionIndexStoryTypes, sectionIndex, sectionIndex - 1, EStoryType.Header_Default);
-							AddEntryToMapSectionIndexStoryTypesIfPreviousExists(EStoryType.Footer_Even, tmpMapSectionIndexStoryTypes, sectionIndex, sectionIndex - 1, EStoryType.Footer_Default);
+							AddEntryToMapSectionIndexStoryTypesIfPreviousExists(EStoryType.HeaderEven, tmpMapSectionIndexStoryTypes, sectionIndex, sectionIndex - 1, EStoryType.HeaderPrimary);
+							AddEntryToMapSectionIndexStoryTypesIfPreviousExists(EStoryType.FooterEven, tmpMapSectionIndexStoryTypes, sectionIndex, sectionIndex - 1, EStoryType.FooterPrimary);
 						}
 						else
 						{
 							if (boolTitlePage)
 							{
-								AddPreviousEntryToMapSectionIndexStoryTypesIfIsNoSectionValue(mapFileNameByStoryType, EStoryType.Header_First, tmpMapSectionIndexStoryTypes, sectionIndex, EStoryType.Unknown);
-								AddPreviousEntryToMapSectionIndexStoryTypesIfIsNoSectionValue(mapFileNameByStoryType, EStoryType.Footer_First, tmpMapSectionIndexStoryTypes, sectionIndex, EStoryType.Unknown);
+								AddPreviousEntryToMapSectionIndexStoryTypesIfIsNoSectionValue(mapFileNameByStoryType, EStoryType.HeaderFirstPage, tmpMapSectionIndexStoryTypes, sectionIndex, EStoryType.Unknown);
+								AddPreviousEntryToMapSectionIndexStoryTypesIfIsNoSectionValue(mapFileNameByStoryType, EStoryType.FooterFirstPage, tmpMapSectionIndexStoryTypes, sectionIndex, EStoryType.Unknown);
 							}
 							if (boolEvenOdd)
 							{
-								AddPreviousEntryToMapSectionIndexStoryTypesIfIsNoSectionValue(mapFileNameByStoryType, EStoryType.Header_Even, tmpMapSectionIndexStoryTypes, sectionIndex, EStoryType.Unknown);
-								AddPreviousEntryToMapSectionIndexStoryTypesIfIsNoSectionValue(mapFileNameByStoryType, EStoryType.Footer_Even, tmpMapSectionIndexStoryTypes, sectionIndex, EStoryType.Unknown);
+								AddPreviousEntryToMapSectionIndexStoryTypesIfIsNoSectionValue(mapFileNameByStoryType, EStoryType.HeaderEven, tmpMapSectionIndexStoryTypes, sectionIndex, EStoryType.Unknown);
+								AddPreviousEntryToMapSectionIndexStoryTypesIfIsNoSectionValue(mapFileNameByStoryType, EStoryType.FooterEven, tmpMapSectionIndexStoryTypes, sectionIndex, EStoryType.Unknown);
 							}
-							AddPreviousEntryToMapSectionIndexStoryTypesIfIsNoSectionValue(mapFileNameByStoryType, EStoryType.Header_Even, tmpMapSectionIndexStoryTypes, sectionIndex, EStoryType.Header_Default);
-							AddPreviousEntryToMapSectionIndexStoryTypesIfIsNoSectionValue(mapFileNameByStoryType, EStoryType.Footer_Even, tmpMapSectionIndexStoryTypes, sectionIndex, EStoryType.Footer_Default);
+							AddPreviousEntryToMapSectionIndexStoryTypesIfIsNoSectionValue(mapFileNameByStoryType, EStoryType.HeaderEven, tmpMapSectionIndexStoryTypes, sectionIndex, EStoryType.HeaderPrimary);
+							AddPreviousEntryToMapSectionIndexStoryTypesIfIsNoSectionValue(mapFileNameByStoryType, EStoryType.FooterEven, tmpMapSectionIndexStoryTypes, sectionIndex, EStoryType.FooterPrimary);
 						}
 					}
 					// The index moves on once per closed sectPr, so the next call fills the next
@@ -293,12 +293,12 @@ namespace Symenex.XmlParser
 				{
 					switch (storyType)
 					{
-						case EStoryType.Header_First:
-						case EStoryType.Header_Even:
-						case EStoryType.Header_Default:
-						case EStoryType.Footer_First:
-						case EStoryType.Footer_Even:
-						case EStoryType.Footer_Default:
+						case EStoryType.HeaderFirstPage:
+						case EStoryType.HeaderEven:
+						case EStoryType.HeaderPrimary:
+						case EStoryType.FooterFirstPage:
+						case EStoryType.FooterEven:
+						case EStoryType.FooterPrimary:
 							{
 								if (storyType != EStoryType.Unknown && !string.IsNullOrEmpty(stringVPath))
 								{
@@ -449,7 +449,7 @@ namespace Symenex.XmlParser
 
 		private static bool MarkTrackChanges(Dictionary<int, Dictionary<int, ETrackChanges>> mapTrackChanges, TrackChangesFollower trackChangesFollower, int intParagraphCount, StringBuilder sb)
 		{
-			bool ret = trackChangesFollower.Attributes != null && trackChangesFollower.Attributes.TrackChange != ETrackChanges.Unknown;
+			bool ret = trackChangesFollower.Attributes != null && trackChangesFollower.Attributes.TrackChange != ETrackChanges.None;
 			if (ret)
 			{
 				if (!mapTrackChanges.ContainsKey(intParagraphCount))
@@ -530,7 +530,7 @@ namespace Symenex.XmlParser
 		/// </summary>
 		public static NumberingElement DecodeListNumDefinition(string stringListNum)
 		{
-			NumberingElement referenceElement = new NumberingElement(ENumberingObjectType.Reference, -1);
+			NumberingElement referenceElement = new NumberingElement(ENumberingObjectType.ReferenceList, -1);
 			DecodeListNumDefinition(referenceElement, stringListNum);
 			return referenceElement;
 		}

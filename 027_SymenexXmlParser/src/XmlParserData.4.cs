@@ -57,11 +57,11 @@ namespace Symenex.XmlParser
                             // \d.
                             if (string.Compare(word, "mergeformat", StringComparison.OrdinalIgnoreCase) == 0)
                             {
-                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.MergeFormat;
+                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.Mergeformat;
                             }
                             else if (string.Compare(word, "charformat", StringComparison.OrdinalIgnoreCase) == 0)
                             {
-                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.CharFormat;
+                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.Charformat;
                             }
                             else if (string.Compare(word, "caps", StringComparison.OrdinalIgnoreCase) == 0)
                             {
@@ -73,19 +73,19 @@ namespace Symenex.XmlParser
                             }
                             else if (string.Compare(word, "Upper", StringComparison.OrdinalIgnoreCase) == 0)
                             {
-                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.UpperCase;
+                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.Upper;
                             }
                             else if (string.Compare(word, "Lower", StringComparison.OrdinalIgnoreCase) == 0)
                             {
-                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.LowerCase;
+                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.Lower;
                             }
                             else if (string.Compare(word, "alphabetic", StringComparison.OrdinalIgnoreCase) == 0 && !string.Equals(word, "ALPHABETIC", StringComparison.Ordinal))
                             {
-                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.Alphabetic;
+                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.alphabetic;
                             }
                             else if (string.Compare(word, "ALPHABETIC", StringComparison.OrdinalIgnoreCase) == 0)
                             {
-                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.AlphabeticUpperCase;
+                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.ALPHABETIC;
                             }
                             else if (string.Compare(word, "Arabic", StringComparison.OrdinalIgnoreCase) == 0)
                             {
@@ -131,40 +131,40 @@ namespace Symenex.XmlParser
                         switch (word)
                         {
                             case "f":
-                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.FootnoteRef;
+                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.F;
                                 break;
 
                             case "h":
-                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.InsertHyperlink;
+                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.H;
                                 break;
 
                             case "n":
-                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.InsertParagraphNumberInFullContext;
+                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.N;
                                 break;
 
                             case "p":
-                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.InsertPosition;
+                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.P;
                                 break;
 
                             case "r":
-                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.InsertParagraphNumberInRelativeContext;
+                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.R;
                                 break;
 
                             case "t":
-                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.InsertTruncatedOrNonDelimiterDocumentNumber;
+                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.T;
                                 break;
 
                             case "w":
-                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.InsertParagraphNumberInSuppresNonDelimiterContext;
+                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.W;
                                 break;
 
                             case "*":
-                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.RefUseSeparator;
+                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.Star;
                                 boolRefSwitchUsed = true;
                                 break;
 
                             case "d":
-                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.InsertMasterDocumentReference;
+                                result.RefSwitch |= DocumentAnalysis.Core.Common.ERefSwitch.D;
                                 boolRefDSwitch = true;
                                 break;
 
@@ -180,7 +180,7 @@ namespace Symenex.XmlParser
                 }
             }
             /// specific cases
-            if ((result.RefSwitch & DocumentAnalysis.Core.Common.ERefSwitch.InsertMasterDocumentReference) == DocumentAnalysis.Core.Common.ERefSwitch.InsertMasterDocumentReference && string.IsNullOrEmpty(result.RefDString))
+            if ((result.RefSwitch & DocumentAnalysis.Core.Common.ERefSwitch.D) == DocumentAnalysis.Core.Common.ERefSwitch.D && string.IsNullOrEmpty(result.RefDString))
             {
                 result.RefDString = Characters.Space.ToString();
             }
@@ -251,7 +251,7 @@ namespace Symenex.XmlParser
         {
             // Style, underline and effect are stored only when they differ from the default, so a
             // character missing from those maps has the default value.
-            if (attributesFollower.Attributes != null && attributesFollower.Attributes.FontStyle != EFontStyle.EFontStyle_Regular)
+            if (attributesFollower.Attributes != null && attributesFollower.Attributes.FontStyle != EFontStyle.Regular)
             {
                 if (!mapFontStyle.ContainsKey(intParagraphCount))
                 {
@@ -264,7 +264,7 @@ namespace Symenex.XmlParser
                 mapFontStyle[intParagraphCount].Add(intCharacterIndex, attributesFollower.Attributes.FontStyle);
             }
 
-            if (attributesFollower.Attributes != null && attributesFollower.Attributes.FontUnderlineStyle != EFontUnderlineStyle.EFontUnderlineStyle_None)
+            if (attributesFollower.Attributes != null && attributesFollower.Attributes.FontUnderlineStyle != EFontUnderlineStyle.None)
             {
                 // font underline.
                 if (!mapFontUnderlineStyle.ContainsKey(intParagraphCount))
@@ -307,7 +307,7 @@ namespace Symenex.XmlParser
 
             mapFontSizeComplexScript[intParagraphCount][intCharacterIndex] = fontSizeComplexScript;
 
-            if (attributesFollower.Attributes != null && attributesFollower.Attributes.FontEffect != EFontEffect.EFontEffect_None)
+            if (attributesFollower.Attributes != null && attributesFollower.Attributes.FontEffect != EFontEffect.None)
             {
                 // font effect
                 if (!mapFontEffect.ContainsKey(intParagraphCount))
@@ -319,7 +319,7 @@ namespace Symenex.XmlParser
             }
 
             // track changes.
-            if (trackChangesFollower.Attributes != null && trackChangesFollower.Attributes.TrackChange != ETrackChanges.ETrackChanges_None)
+            if (trackChangesFollower.Attributes != null && trackChangesFollower.Attributes.TrackChange != ETrackChanges.None)
             {
                 if (!trackChanges.ContainsKey(intParagraphCount))
                 {

@@ -134,7 +134,7 @@ namespace Symenex.XmlParser
 
                                 // 17.17.4.3
                                 case "w:caps":
-                                    UpdateFontEffect(xmlReader, readerstyle, EFontEffect.Caps, "0");
+                                    UpdateFontEffect(xmlReader, readerstyle, EFontEffect.AllCaps, "0");
                                     break;
 
                                 // 17.2.3.42
@@ -450,14 +450,14 @@ namespace Symenex.XmlParser
                 returnValue = new FontIq();
             }
 
-            // An absent hint maps to EHint.Default.
+            // An absent hint maps to EHint.Unknown.
             if (string.IsNullOrEmpty(hint))
             {
-                returnValue.Hint = FontIq.EHint.Default;
+                returnValue.Hint = FontIq.EHint.Unknown;
             }
             else if (string.CompareOrdinal(hint, "default") == 0)
             {
-                returnValue.Hint = FontIq.EHint.EastAsian;
+                returnValue.Hint = FontIq.EHint.EastAsia;
             }
             else
             {
@@ -1008,7 +1008,7 @@ namespace Symenex.XmlParser
 
                                 // 17.17.4.3
                                 case "w:caps":
-                                    UpdateFontEffect(xmlReader, listlevel.Attributes, EFontEffect.Caps, "0");
+                                    UpdateFontEffect(xmlReader, listlevel.Attributes, EFontEffect.AllCaps, "0");
                                     break;
 
                                 // 17.2.3.42

@@ -211,9 +211,9 @@ namespace Symenex.XmlParser
                 // A deletion nested directly inside an insertion is reported as both Deleted and
                 // Inserted. Only the immediate parent is checked, and only when that parent is
                 // exactly Inserted with no other flags.
-                if (result.HasFlag(ETrackChanges.Deleted) && PreviousAttributes != null && PreviousAttributes.TrackChange == ETrackChanges.Inserted)
+                if (result.HasFlag(ETrackChanges.Delete) && PreviousAttributes != null && PreviousAttributes.TrackChange == ETrackChanges.Insert)
                 {
-                    result |= ETrackChanges.Inserted;
+                    result |= ETrackChanges.Insert;
                 }
                 return result;
             }
@@ -307,7 +307,7 @@ namespace Symenex.XmlParser
             {
                 get
                 {
-                    return _stack.Count != 0 ? Peek.FieldCode : EFieldCode.Invalid;
+                    return _stack.Count != 0 ? Peek.FieldCode : EFieldCode.None;
                 }
             }
 
@@ -405,7 +405,7 @@ namespace Symenex.XmlParser
                     // all.
                     field.FieldCode = Shared.FieldCodes.TryGetValue(parts[0], out parsedFieldCode)
                                           ? parsedFieldCode
-                                          : EFieldCode.NotFound;
+                                          : EFieldCode.Custom;
                 }
             }
             
@@ -736,7 +736,7 @@ namespace Symenex.XmlParser
             {
                 // For the main document story, the range always covers every paragraph, whatever
                 // index was set.
-                return _counterStoryType == EStoryType.Document ? 0 : _indexParagraph;
+                return _counterStoryType == EStoryType.Main ? 0 : _indexParagraph;
             }
         }
 
@@ -745,7 +745,7 @@ namespace Symenex.XmlParser
             get
             {
                 Int32 paragraphIndex = _indexParagraph;
-                if (_counterStoryType != EStoryType.Document)
+                if (_counterStoryType != EStoryType.Main)
                 {
                     // The range runs up to, but not including, the next paragraph that starts a
                     // paragraph of the same story type. Paragraphs without a story entry, or of
@@ -771,7 +771,7 @@ namespace Symenex.XmlParser
             List<XmlParserChunkData> listMetadata = new List<XmlParserChunkData>();
             int startIndex = 0;
             int lastIndex = 0;
-            EStoryType lastStoryType = EStoryType.Document;
+            EStoryType lastStoryType = EStoryType.Main;
             // Each pass starts at the paragraph after the last one placed in a chunk, so chunks
             // never overlap and together they cover every paragraph in MapText. MapStoryType must
             // hold an entry for every index it is asked for, or the lookup throws.

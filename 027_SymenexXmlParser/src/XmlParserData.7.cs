@@ -1,5 +1,4 @@
 using Symenex.DocumentAnalysis.Core.Common;
-using Symenex.DocumentAnalysis.Core.Common.Section;
 
 namespace Symenex.XmlParser
 {
@@ -19,11 +18,11 @@ namespace Symenex.XmlParser
             private static string DecodeRefSwitch(NETCore.ERefSwitch refSwitch, string refDString)
             {
                 StringBuilder sb = new StringBuilder();
-                if (refSwitch.HasFlag(NETCore.ERefSwitch.w))
+                if (refSwitch.HasFlag(NETCore.ERefSwitch.W))
                     sb.Append(@"\w "); 
-                if (refSwitch.HasFlag(NETCore.ERefSwitch.n))
+                if (refSwitch.HasFlag(NETCore.ERefSwitch.N))
                     sb.Append(@"\n ");
-                if (refSwitch.HasFlag(NETCore.ERefSwitch.d))
+                if (refSwitch.HasFlag(NETCore.ERefSwitch.D))
                 {
                     // The d switch always carries an argument. When refDString is null or empty a
                     // single space is written through dTextTemplate instead, so the switch is
@@ -35,19 +34,19 @@ namespace Symenex.XmlParser
                     else
                         sb.Append(string.Format(dTextTemplate, NETCore.Characters.Space));
                 } 
-                if (refSwitch.HasFlag(NETCore.ERefSwitch.h))
+                if (refSwitch.HasFlag(NETCore.ERefSwitch.H))
                     sb.Append(@"\h ");
-                if (refSwitch.HasFlag(NETCore.ERefSwitch.f))
+                if (refSwitch.HasFlag(NETCore.ERefSwitch.F))
                     sb.Append(@"\f ");
-                if (refSwitch.HasFlag(NETCore.ERefSwitch.p))
+                if (refSwitch.HasFlag(NETCore.ERefSwitch.P))
                     sb.Append(@"\p ");
-                if (refSwitch.HasFlag(NETCore.ERefSwitch.r))
+                if (refSwitch.HasFlag(NETCore.ERefSwitch.R))
                     sb.Append(@"\r ");
-                if (refSwitch.HasFlag(NETCore.ERefSwitch.t))
+                if (refSwitch.HasFlag(NETCore.ERefSwitch.T))
                     sb.Append(@"\t ");
                 // Format switches are written only when the asterisk flag is set. Caps, Upper,
                 // Roman and the other format flags are ignored without it.
-                if (refSwitch.HasFlag(NETCore.ERefSwitch.asterisk))
+                if (refSwitch.HasFlag(NETCore.ERefSwitch.Star))
                 {
                     if (refSwitch.HasFlag(NETCore.ERefSwitch.Caps))
                     {
@@ -122,7 +121,7 @@ namespace Symenex.XmlParser
                         sb.Append(" \\* ");
                         sb.Append("Charformat");
                     }
-                    if (refSwitch.HasFlag(NETCore.ERefSwitch.MERGEFORMAT))
+                    if (refSwitch.HasFlag(NETCore.ERefSwitch.Mergeformat))
                     {
                         sb.Append(" \\* ");
                         sb.Append("MERGEFORMAT");

@@ -63,7 +63,7 @@ namespace Symenex.XmlParser
             MapText = GetParsedData(this, stringXml, boolShowFieldCodes, boolShowHiddenText, isForcedStoryType, forcedStoryType, hashsetNumberingKeyWords, NumberingFactory);
         }
 
-        public XmlParserData(int docId, string stringText, bool initiateNumberingData = true, ETrackChangesView trackChangesView = ETrackChangesView.Default, EStoryType forcedStoryType = EStoryType.StoryCorpoDoTexto)
+        public XmlParserData(int docId, string stringText, bool initiateNumberingData = true, ETrackChangesView trackChangesView = ETrackChangesView.None, EStoryType forcedStoryType = EStoryType.Main)
         {
             DocumentId = docId;
             TrackChangesView = trackChangesView;
@@ -123,7 +123,7 @@ namespace Symenex.XmlParser
             }
         }
 
-        public XmlParserData(int docId, string[] stringsText, ETrackChangesView trackChangesView = ETrackChangesView.Default)
+        public XmlParserData(int docId, string[] stringsText, ETrackChangesView trackChangesView = ETrackChangesView.None)
         {
             DocumentId = docId;
             TrackChangesView = trackChangesView;
@@ -376,13 +376,13 @@ namespace Symenex.XmlParser
                                         switch (stringPkgName)
                                         {
                                             case "/word/document.xml":
-                                                forcedStoryTypeToUse = EStoryType.StoryCorpoDoTexto;
+                                                forcedStoryTypeToUse = EStoryType.Main;
                                                 break;
                                             case "/word/endnotes.xml":
-                                                forcedStoryTypeToUse = EStoryType.StoryEndnote;
+                                                forcedStoryTypeToUse = EStoryType.Endnote;
                                                 break;
                                             case "/word/footnotes.xml":
-                                                forcedStoryTypeToUse = EStoryType.StoryFootnote;
+                                                forcedStoryTypeToUse = EStoryType.Footnote;
                                                 break;
                                         }
 
@@ -629,7 +629,7 @@ namespace Symenex.XmlParser
                             break;
                         }
                         case "a:fontScheme":
-                            fontRange = EFontRange.Undefined;
+                            fontRange = EFontRange.Unknown;
                             while (xmlReader.Read())
                             {
                                 if (xmlReader.NodeType != XmlNodeType.Whitespace)
@@ -656,7 +656,7 @@ namespace Symenex.XmlParser
                                                 numberingData.Theme = new ThemeIq();
                                             }
                                             // A font child met before any majorFont or minorFont
-                                            // tag is filed under EFontRange.Undefined.
+                                            // tag is filed under EFontRange.Unknown.
                                             if (!numberingData.Theme.Fonts.ContainsKey(fontRange))
                                             {
                                                 numberingData.Theme.Fonts.Add(fontRange, new Dictionary<string, ThemeFontIq>());

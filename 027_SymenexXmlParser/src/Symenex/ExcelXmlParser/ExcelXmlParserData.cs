@@ -165,7 +165,7 @@ namespace Symenex.ExcelXmlParser
                                 font.FontStyle = font.FontStyle | EFontStyle.Italic; 
                                 break;
                             case "u":
-                                font.FontUnderlineStyle = EFontUnderlineStyle.Underline;
+                                font.FontUnderlineStyle = EFontUnderlineStyle.Single;
                                 break;
                             case "vertAlign":
                                 var alignValue = xmlReader.GetAttribute("val");
