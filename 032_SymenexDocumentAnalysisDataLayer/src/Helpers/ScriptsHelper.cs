@@ -56,9 +56,10 @@ namespace Symenex.DocumentAnalysis.DataLayer.Helpers
 
                 var scriptName = GetScriptName(file).Split(' ');
 
+                // Without a "Part N.ext" pair the version field still carries the extension ("1.0.sql").
                 if (string.CompareOrdinal(scriptLanguage, scriptName[0]) == 0
-                    && double.TryParse(scriptName[2], NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var scriptVersion)
-                    && scriptVersion >= startingVersion)
+                    && double.TryParse(string.CompareOrdinal(scriptName[scriptName.Length - 2], "Part") == 0 ? scriptName[2] : Path.GetFileNameWithoutExtension(scriptName[2]), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var scriptVersion)
+                    && scriptVersion > startingVersion)
                 {
                     int scriptPartNumber = 1;
                     var length = scriptName.Length;
@@ -86,8 +87,8 @@ namespace Symenex.DocumentAnalysis.DataLayer.Helpers
 
         public static string GetScriptName(string scriptPath)
         {
-            // With no backslash, LastIndexOf gives -1 and the whole path is returned.
-            var indexOfLastSlash = scriptPath.LastIndexOf(@"\", StringComparison.Ordinal);
+            // With no backslash or slash, LastIndexOfAny gives -1 and the whole path is returned.
+            var indexOfLastSlash = scriptPath.LastIndexOfAny(new[] { '\\', '/' });
             return scriptPath.Substring(indexOfLastSlash + 1, scriptPath.Length - (indexOfLastSlash + 1));
         }
     }

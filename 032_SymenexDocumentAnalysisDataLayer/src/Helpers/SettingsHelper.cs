@@ -64,9 +64,10 @@ namespace Symenex.DocumentAnalysis.DataLayer.Helpers
 
             using (var memoryStream = new MemoryStream())
             {
-                // The transform leaves the stream positioned at its end; Import reads from that
-                // position.
+                // The transform leaves the stream positioned at its end; it is rewound so Import
+                // reads the converted settings.
                 doc.Transform(xpath, null, memoryStream);
+                memoryStream.Position = 0;
                 isSuccessful = Import(memoryStream, dataStore, user, xmlSchemaDefinitionPath);
             }
 

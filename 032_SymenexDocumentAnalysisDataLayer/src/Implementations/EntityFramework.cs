@@ -10,6 +10,7 @@ using Symenex.DocumentAnalysis.DataLayer.Helpers;
 using Symenex.DocumentAnalysis.DataLayer.Models;
 using Symenex.DocumentAnalysis.DataLayer.Extensions;
 using MasterListValue = Symenex.DocumentAnalysis.DataLayer.Models.MasterListValue;
+using MasterList = Symenex.DocumentAnalysis.DataLayer.Models.MasterList;
 
 namespace Symenex.DocumentAnalysis.DataLayer.Implementations
 {

@@ -10,7 +10,6 @@ using Symenex.DocumentAnalysis.DataLayer.Helpers;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.DataContracts;
 using System.IO;
-using Symenex.DocumentAnalysis.Core.Common.Utilities;
 
 namespace Symenex.DocumentAnalysis.DataLayer.Implementations
 {
