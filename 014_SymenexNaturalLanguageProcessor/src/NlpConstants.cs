@@ -151,6 +151,11 @@ namespace Symenex.NaturalLanguageProcessor
         public const string PersonsName = "PersonsName";
         public const string GivenName = "GivenName";
         public const string Surname = "Surname";
+        public const string GivenOrSurname = "GivenOrSurname";
+        public const string UppercaseInitials2 = "UppercaseInitials2";
+        public const string UppercaseInitials3 = "UppercaseInitials3";
+        public const string AndCardinalNumbers = "AndCardinalNumbers";
+        public const string Space = "Space";
 
         public const string HyphenatedNumber = "HyphenatedNumber";
         public const string MagnitudeModifier = "MagnitudeModifier";
