@@ -129,7 +129,7 @@ namespace Symenex.NaturalLanguageProcessor
         /// </summary>
         /// <param name="word">The words to parse</param>
         /// <returns>In standard english towns is plural</returns>
-        public static bool IsPlural(string word)
+        public static bool IsPlural(this string word)
         {
             // This runs before CanProcess, so a capitalized word ending in "ese" counts as plural
             // even if it would fail the letters-only check; a null word throws here.
@@ -242,7 +242,7 @@ namespace Symenex.NaturalLanguageProcessor
         /// The pluralized form and any alternative plurals are added to the set; the input word
         /// itself is added only when Pluralize returns it unchanged.
         /// </summary>
-        public static void AddPlural(string word, HashSet<string> addHere)
+        public static void AddPlural(this string word, HashSet<string> addHere)
         {
             if (addHere == null)
             {
@@ -390,7 +390,7 @@ namespace Symenex.NaturalLanguageProcessor
         /// </summary>
         /// <param name="word">The word to singularize</param>
         /// <returns>Singular word</returns>
-        public static string Singularize(string word)
+        public static string Singularize(this string word)
         {
             // Words failing CanProcess, including pronouns and non-letter words, are returned
             // unchanged.
@@ -591,7 +591,7 @@ namespace Symenex.NaturalLanguageProcessor
         /// </summary>
         /// <param name="word">The word to strip out the possessives from</param>
         /// <returns>The simplified form</returns>
-        public static string RemovePossessivesAndSingularPlural(string word)
+        public static string RemovePossessivesAndSingularPlural(this string word)
         {
             if (string.IsNullOrEmpty(word))
             {
@@ -637,7 +637,7 @@ namespace Symenex.NaturalLanguageProcessor
         /// Adds up to four forms of the word, for example "box(s)", "box[s]", "box(es)" and
         /// "box[es]"; nothing is added when the word cannot be processed, and a null set throws.
         /// </summary>
-        public static void GetSingularPluralForms(string singularForm, HashSet<string> singularPluralForms)
+        public static void GetSingularPluralForms(this string singularForm, HashSet<string> singularPluralForms)
         {
             var word = CreateSingularAndPluralWithParenthesis(singularForm);
             if (!string.IsNullOrEmpty(word))

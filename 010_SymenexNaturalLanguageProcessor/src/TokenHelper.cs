@@ -35,10 +35,16 @@ namespace Symenex.NaturalLanguageProcessor
         }
 
         /// <summary>
+        /// Extension forms of Token.AddCategory for token lists.
+        /// </summary>
+        public static void AddCategory(this IEnumerable<IToken> tokens, string category) => Token.AddCategory(tokens, category);
+        public static void AddCategory(this IEnumerable<IToken> tokens, HashSet<string> categories) => Token.AddCategory(tokens, categories);
+
+        /// <summary>
         /// Joins tokens, writing a separator only where the previous token has white space after or
         /// the current one has it before, and never before the first token.
         /// </summary>
-        public static String GetCombinedText(IEnumerable<IToken> tokens,
+        public static String GetCombinedText(this IEnumerable<IToken> tokens,
             String whiteSpace = " ",
             String convertToCase = null,
             List<String> convertToCases = null,
