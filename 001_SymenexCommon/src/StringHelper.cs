@@ -105,7 +105,7 @@ namespace Symenex.Common
         /// </summary>
         /// <param name="original"></param>
         /// <returns></returns>
-        public static string NormalizeCurly(string original)
+        public static string NormalizeCurly(this string original)
         {
             string retVal = original ?? string.Empty;
             if (!string.IsNullOrEmpty(original))
@@ -1368,7 +1368,7 @@ namespace Symenex.Common
         /// <param name="stringToCheck">The string to check.</param>
         /// <param name="exclusions">The strings to ignore.</param>
         /// <returns></returns>
-        public static EnclosingPunctuationType GetEnclosingPunctuationType(string stringToCheck, HashSet<string> exclusions = null)
+        public static EnclosingPunctuationType GetEnclosingPunctuationType(this string stringToCheck, HashSet<string> exclusions = null)
         {
             if (!string.IsNullOrEmpty(stringToCheck))
             {
@@ -1451,7 +1451,7 @@ namespace Symenex.Common
         /// </summary>
         /// <param name="punctuationToMatch">The punctuation to match.</param>
         /// <returns></returns>
-        public static string GetMatchingPunctuatation(string punctuationToMatch)
+        public static string GetMatchingPunctuatation(this string punctuationToMatch)
         {
             string wrapUpPunctuation = string.Empty;
             if(!string.IsNullOrEmpty(punctuationToMatch))

@@ -8,6 +8,9 @@ using Symenex.Coordinator.Client.CoordinatorService;
 using Symenex.Coordinator.Library;
 using Xunit;
 
+// Tests start servers on free loopback ports and set process-wide addresses: run them one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Program.Tests
 {
     public class CoordinatorTests
