@@ -23,7 +23,7 @@ namespace Program.Tests
             CoordinatorClient.Address = $"net.tcp://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/Symenex/Coordinator";
             listener.Stop();
             var host = new ServiceHost(typeof(CoordinatorService), new Uri(CoordinatorClient.Address));
-            host.AddServiceEndpoint(typeof(ICoordinator), new NetTcpBinding(SecurityMode.None), "");
+            host.AddServiceEndpoint(typeof(ICoordinator), CoordinatorClient.CreateBinding(), "");
             host.Open();
             return host;
         }

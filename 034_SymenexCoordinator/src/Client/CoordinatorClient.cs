@@ -106,13 +106,17 @@ namespace Symenex.Coordinator.Client
             CloseCommunication();
         }
 
-        internal static Binding CreateBinding()
+        public static Binding CreateBinding()
         {
             // Document XML is sent whole, so the message and string limits are lifted.
             var binding = new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = int.MaxValue };
             binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
             binding.ReaderQuotas.MaxArrayLength = int.MaxValue;
-            return binding;
+            // No transactions flow; under Mono that element leaves an ambient transaction on the thread
+            // that opens a host or channel, which later database connections there would enlist in.
+            var custom = new CustomBinding(binding);
+            custom.Elements.Remove<TransactionFlowBindingElement>();
+            return custom;
         }
 
         private bool Call(Action<ICoordinator> call)
