@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Symenex.DocumentAnalysis.Core.Common;
-using Symenex.DocumentAnalysis.Core.Common.Attributes;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.DocumentAnalysis.Core.Helpers;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+using ECategory = Symenex.NaturalLanguageProcessor.TokenCategory;
 
 namespace Symenex.DocumentAnalysis.Core
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     class CategoryMarker
     {
         /// <summary>

@@ -217,6 +217,14 @@ namespace Symenex.DocumentAnalysis.Core
 		}
 
 		/// <summary>
+		/// A category set holding just this category name, as the trigger merges take it.
+		/// </summary>
+		public static HashSet<string> ToCategoryHashSet(this string category)
+		{
+			return new HashSet<string> { category };
+		}
+
+		/// <summary>
 		/// Gets a collection containing the text values of each <see cref="TokenResult"/> instance in the collection.
 		/// </summary>
 		/// <param name="tokenResults"></param>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.Common;
 
 namespace Symenex.DocumentAnalysis.Core
 {

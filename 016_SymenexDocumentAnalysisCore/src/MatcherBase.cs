@@ -3,7 +3,6 @@ using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.DocumentAnalysis.Core.Helpers;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using Symenex.XmlParser;
 using System;
 using System.Collections.Generic;
@@ -15,6 +14,7 @@ using System.Threading;
 
 namespace Symenex.DocumentAnalysis.Core
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     public abstract class MatcherBase : ILocalizable
     {
         protected abstract object LockingObject { get; }
@@ -308,14 +308,14 @@ namespace Symenex.DocumentAnalysis.Core
                 }
                 else if (dataToProcess is HashSet<UkLegislationAct>)
                     cacheStringLists = SetCache(cacheVersion, cacheName, ((HashSet<UkLegislationAct>)dataToProcess).Select(x => x.ActName).ToList());
-                else if (dataToProcess is HashSet<Currency>)
+                else if (dataToProcess is HashSet<Symenex.NaturalLanguageProcessor.Currency>)
                 {
-                    if (keyOrValue == EValueToList.CurrencySymbol)
-                        cacheStringLists = SetCache(cacheVersion, cacheName, ((HashSet<Currency>)dataToProcess).Where(x => x.Symbol != "*").Select(x => x.Symbol).ToList());
-                    else if (keyOrValue == EValueToList.CurrencyCode)
-                        cacheStringLists = SetCache(cacheVersion, cacheName, ((HashSet<Currency>)dataToProcess).Where(x => x.Code != "*").Select(x => x.Code).ToList());
-                    else if (keyOrValue == EValueToList.CurrencyName)
-                        cacheStringLists = SetCache(cacheVersion, cacheName, ((HashSet<Currency>)dataToProcess).Where(x => x.Name != "*").Select(x => x.Name).ToList());
+                    if (keyOrValue == EValueToList.Symbol)
+                        cacheStringLists = SetCache(cacheVersion, cacheName, ((HashSet<Symenex.NaturalLanguageProcessor.Currency>)dataToProcess).Where(x => x.Symbol != "*").Select(x => x.Symbol).ToList());
+                    else if (keyOrValue == EValueToList.Code)
+                        cacheStringLists = SetCache(cacheVersion, cacheName, ((HashSet<Symenex.NaturalLanguageProcessor.Currency>)dataToProcess).Where(x => x.Code != "*").Select(x => x.Code).ToList());
+                    else if (keyOrValue == EValueToList.Name)
+                        cacheStringLists = SetCache(cacheVersion, cacheName, ((HashSet<Symenex.NaturalLanguageProcessor.Currency>)dataToProcess).Where(x => x.Name != "*").Select(x => x.Name).ToList());
                 }
                 else if (dataToProcess is Dictionary<string, long>)
                     cacheStringLists = SetCache(cacheVersion, cacheName, ((Dictionary<string, long>)dataToProcess).Keys.ToList());
@@ -345,7 +345,7 @@ namespace Symenex.DocumentAnalysis.Core
             if (tokenize)
             {
                 var sequentialTokens = TokenizerPlus.GetSequentialTokens(
-                    new XmlParserData(0, textToTokenize, false, ETrackChangesView.FinalWithMarkup, EStoryType.MainDocument)
+                    new XmlParserData(0, textToTokenize, false, ETrackChangesView.ShowMarkup, EStoryType.Main)
                     , true);
                 var sequentialTokensPlus = new List<List<string>>();
                 var noTextMatchesSubstitutes = true;

@@ -9,7 +9,7 @@ namespace Symenex.DocumentAnalysis.Core
     {
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.Category;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace Symenex.DocumentAnalysis.Core
             {
                 if (doc.Id == 0)
                 {
-                    Dictionary<string, List<ISequentialTokenPlus>> seedDataSortByText = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.Text);
+                    Dictionary<string, List<ISequentialTokenPlus>> seedDataSortByText = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.TokenText);
                     if (seedDataSortByText == null)
                     {
                         response.Messages.Add(new MicroEngineMessage

@@ -205,13 +205,13 @@ namespace Symenex.DocumentAnalysis.Core
 
             switch (WordAuthorityCategoryToAuthorityType(category, preferencesWordCategoryToAuthorityType))
             {
-                case EAuthorityType.Case:
+                case EAuthorityType.GenericCaseCitation:
                     groupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.AUTH00000108].GroupNameId;
                     break;
                 case EAuthorityType.Constitution:
                     groupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.AUTH00000119].GroupNameId;
                     break;
-                case EAuthorityType.Statute:
+                case EAuthorityType.GenericLegislation:
                     groupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.AUTH00000120].GroupNameId;
                     break;
                 case EAuthorityType.Custom:
@@ -226,10 +226,10 @@ namespace Symenex.DocumentAnalysis.Core
                 case EAuthorityType.Regulation:
                     groupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.AUTH00000137].GroupNameId;
                     break;
-                case EAuthorityType.Other:
+                case EAuthorityType.Uncategorized:
                     groupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.AUTH00000138].GroupNameId;
                     break;
-                case EAuthorityType.Rule:
+                case EAuthorityType.GenericRule:
                     groupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.AUTH00000139].GroupNameId;
                     break;
                 case EAuthorityType.None:
@@ -252,13 +252,13 @@ namespace Symenex.DocumentAnalysis.Core
 
             switch (WordAuthorityCategoryToAuthorityType(category, preferencesWordCategoryToAuthorityType))
             {
-                case EAuthorityType.Case:
+                case EAuthorityType.GenericCaseCitation:
                     engineName = MicroEngineGroupNames.GroupsByGroup[EGroupName.AUTH00000108].EngineName;
                     break;
                 case EAuthorityType.Constitution:
                     engineName = MicroEngineGroupNames.GroupsByGroup[EGroupName.AUTH00000119].EngineName;
                     break;
-                case EAuthorityType.Statute:
+                case EAuthorityType.GenericLegislation:
                     engineName = MicroEngineGroupNames.GroupsByGroup[EGroupName.AUTH00000120].EngineName;
                     break;
                 case EAuthorityType.Custom:
@@ -273,10 +273,10 @@ namespace Symenex.DocumentAnalysis.Core
                 case EAuthorityType.Regulation:
                     engineName = MicroEngineGroupNames.GroupsByGroup[EGroupName.AUTH00000137].EngineName;
                     break;
-                case EAuthorityType.Other:
+                case EAuthorityType.Uncategorized:
                     engineName = MicroEngineGroupNames.GroupsByGroup[EGroupName.AUTH00000138].EngineName;
                     break;
-                case EAuthorityType.Rule:
+                case EAuthorityType.GenericRule:
                     engineName = MicroEngineGroupNames.GroupsByGroup[EGroupName.AUTH00000139].EngineName;
                     break;
                 case EAuthorityType.None:
@@ -317,7 +317,7 @@ namespace Symenex.DocumentAnalysis.Core
             if (inString == null) return null;
             // Example: "F.11th 2222" and "F11th  2222" both become "f.11th2222" or "f11th2222"
             // with all spaces dropped. Periods are kept, so these two still differ.
-            inString = inString.ToLower().GetNormalizedTextSpacesHyphensApostrophes();
+            inString = Shared.GetNormalizedTextSpacesHyphensApostrophes(inString.ToLower());
             // Vertical tab (U+000B) is treated as a space so it is removed along with the spaces
             // below.
             inString = inString.Replace('\u000B', Characters.Space);

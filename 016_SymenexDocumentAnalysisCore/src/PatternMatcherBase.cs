@@ -6,6 +6,7 @@ using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.DocumentAnalysis.Core.Helpers;
 using Symenex.NaturalLanguageProcessor;
+using ECategory = Symenex.NaturalLanguageProcessor.TokenCategory;
 
 namespace Symenex.DocumentAnalysis.Core
 {
@@ -119,7 +120,7 @@ namespace Symenex.DocumentAnalysis.Core
             for (int index = 0; index < tokens.Count; index++)
             {
                 ISequentialTokenPlus token = tokens[index];
-                SearchResults searchResults = rootMatcherTreeNode.FindMatch(token, SearchCriteria, searchContext);
+                SearchResults searchResults = MatcherTreeNode.FindMatch(rootMatcherTreeNode, token, SearchCriteria, searchContext);
                 if (searchResults != null && searchResults.MatchFound)
                 {
                     TokenResult tokenResult = OnPatternMatch(searchResults, searchContext);

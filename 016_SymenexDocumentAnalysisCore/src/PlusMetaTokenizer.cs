@@ -113,7 +113,7 @@ namespace Symenex.DocumentAnalysis.Core
         /// the story type changes.
         /// </summary>
         private int _trackChangesSkippedCharacterCorrection;
-        private EStoryType _currentStoryType = EStoryType.Undefined;
+        private EStoryType _currentStoryType = EStoryType.Unknown;
         private NumberingElement _previousReferenceElement;
         /// <summary>
         /// A single shared instance, used to avoid allocating on every character. Peek and Create
@@ -204,11 +204,11 @@ namespace Symenex.DocumentAnalysis.Core
 
                 // This test must keep the same visibility rules as the switch in Create. If they
                 // differ, a peeked character would not be the one Create later takes.
-                if (TrackChangesView == ETrackChangesView.NoChanges && !_xmlParserDataChunk.TrackChanges.HasFlag(ETrackChanges.Inserted) ||
-                    TrackChangesView == ETrackChangesView.Original && !_xmlParserDataChunk.TrackChanges.HasFlag(ETrackChanges.Inserted) ||
-                    TrackChangesView == ETrackChangesView.Current ||
+                if (TrackChangesView == ETrackChangesView.NoChanges && !_xmlParserDataChunk.TrackChanges.HasFlag(ETrackChanges.Insert) ||
+                    TrackChangesView == ETrackChangesView.Original && !_xmlParserDataChunk.TrackChanges.HasFlag(ETrackChanges.Insert) ||
+                    TrackChangesView == ETrackChangesView.Final ||
                     (TrackChangesView == ETrackChangesView.Simple &&
-                    (_xmlParserDataChunk.TrackChanges == ETrackChanges.None || _xmlParserDataChunk.TrackChanges == ETrackChanges.Inserted)))
+                    (_xmlParserDataChunk.TrackChanges == ETrackChanges.None || _xmlParserDataChunk.TrackChanges == ETrackChanges.Insert)))
                 {
                     break;
                 }
@@ -354,10 +354,10 @@ namespace Symenex.DocumentAnalysis.Core
             int indenTab = 0;
             int indenText = 0;
             var sequentialToken = new SequentialTokenPlus();
-            sequentialToken.StoryType = EStoryType.Undefined;
+            sequentialToken.StoryType = EStoryType.Unknown;
             sequentialToken.DocumentId = _xmlParserDataChunk.DocumentId;
             sequentialToken.FontSize = -1;
-            sequentialToken.Justification = EJustfication.Undefined;
+            sequentialToken.Justification = EJustfication.Unknown;
 
             // Holds the final number of characters in the text builder. It is used to advance
             // _characterIndex and _tokenId, and it detects single-character tokens.
@@ -431,7 +431,7 @@ namespace Symenex.DocumentAnalysis.Core
                         // virtual paragraph is skipped without moving the offset, so it has no
                         // effect on positions.
                         case ETrackChangesView.NoChanges:
-                            if (!_xmlParserDataChunk.TrackChanges.HasFlag(ETrackChanges.Inserted))
+                            if (!_xmlParserDataChunk.TrackChanges.HasFlag(ETrackChanges.Insert))
                             {
                                 if (position == null)
                                 {
@@ -473,7 +473,7 @@ namespace Symenex.DocumentAnalysis.Core
                         // Simple shows only unchanged or purely inserted text. Text with any other
                         // flag combination is skipped.
                         case ETrackChangesView.Simple:
-                            if (_xmlParserDataChunk.TrackChanges == ETrackChanges.None || _xmlParserDataChunk.TrackChanges == ETrackChanges.Inserted)
+                            if (_xmlParserDataChunk.TrackChanges == ETrackChanges.None || _xmlParserDataChunk.TrackChanges == ETrackChanges.Insert)
                             {
                                 if (position == null)
                                 {
@@ -503,7 +503,7 @@ namespace Symenex.DocumentAnalysis.Core
 
                                     // After a hidden paragraph end, the offset restarts only when
                                     // the end carries no changes or carries an insertion.
-                                    if ((_xmlParserDataChunk.TrackChanges == ETrackChanges.None || _xmlParserDataChunk.TrackChanges.HasFlag(ETrackChanges.Inserted)))
+                                    if ((_xmlParserDataChunk.TrackChanges == ETrackChanges.None || _xmlParserDataChunk.TrackChanges.HasFlag(ETrackChanges.Insert)))
                                     {
                                         _trackChangesSkippedCharacterCorrection = 0;
                                     }
@@ -518,7 +518,7 @@ namespace Symenex.DocumentAnalysis.Core
                         // Original also hides inserted text, but its offsets keep counting the
                         // hidden characters, and hidden paragraph ends are not subtracted.
                         case ETrackChangesView.Original:
-                            if (!_xmlParserDataChunk.TrackChanges.HasFlag(ETrackChanges.Inserted))
+                            if (!_xmlParserDataChunk.TrackChanges.HasFlag(ETrackChanges.Insert))
                             {
                                 if (position == null)
                                 {
@@ -550,7 +550,7 @@ namespace Symenex.DocumentAnalysis.Core
                             break;
 
                         // Current shows everything, so no character is skipped or subtracted.
-                        case ETrackChangesView.Current:
+                        case ETrackChangesView.Final:
                             if (position == null)
                             {
                                 position = new Position(_xmlParserDataChunk.ParagraphStoryLineNumber - _trackChangesSkippedParagraphCorrection, _trackChangesSkippedCharacterCorrection);
@@ -902,8 +902,8 @@ namespace Symenex.DocumentAnalysis.Core
 
             switch (sequentialToken.StoryType)
             {
-                case EStoryType.Header:
-                case EStoryType.Footer:
+                case EStoryType.HeaderPrimary:
+                case EStoryType.FooterPrimary:
                 case EStoryType.FootnoteSeparator:
                 case EStoryType.FootnoteContinuationSeparator:
                 case EStoryType.EndnoteSeparator:
@@ -1073,11 +1073,11 @@ namespace Symenex.DocumentAnalysis.Core
                 {
                     tokenPlus.AddCategories("Toc");
                 }
-                else if (listFieldCodes.Contains(EFieldCode.TableOfAuthorities))
+                else if (listFieldCodes.Contains(EFieldCode.TOA))
                 {
                     tokenPlus.AddCategories("Toa");
                 }
-                else if (listFieldCodes.Contains(EFieldCode.TableOfContents))
+                else if (listFieldCodes.Contains(EFieldCode.TOC))
                 {
                     tokenPlus.AddCategories("Toc");
                 }
@@ -1345,8 +1345,8 @@ namespace Symenex.DocumentAnalysis.Core
                     UpdateFontEffect(attributes, EFontEffect.Outline, sequentialTokenPlus);
                     UpdateFontEffect(attributes, EFontEffect.Shadow, sequentialTokenPlus);
                     UpdateFontEffect(attributes, EFontEffect.Imprint, sequentialTokenPlus);
-                    UpdateFontEffect(attributes, EFontEffect.Strike, sequentialTokenPlus);
-                    UpdateFontEffect(attributes, EFontEffect.DoubleStrike, sequentialTokenPlus);
+                    UpdateFontEffect(attributes, EFontEffect.Strikethrough, sequentialTokenPlus);
+                    UpdateFontEffect(attributes, EFontEffect.DoubleStrikethrough, sequentialTokenPlus);
                     UpdateFontEffect(attributes, EFontEffect.Subscript, sequentialTokenPlus);
                 }
 

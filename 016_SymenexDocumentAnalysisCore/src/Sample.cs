@@ -27,7 +27,7 @@
          private IDataStore DataContext { get; set; }
          private string GraphicsPath { get; set; }
          public TilesConfig TileContext { get; set; }
-         private readonly EMicroEngineSeedType _requestedSeedTypes = EMicroEngineSeedType.Analysis;
+         private readonly EMicroEngineSeedType _requestedSeedTypes = (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
  
         /// <summary>
         /// The data store is chosen by the "DataContextSource" app setting: "SQL" uses Entity
@@ -129,7 +129,7 @@
              bool showHiddenText,
              bool showFieldCodes,
              string[] fileNamesToProcess,
-             ETrackChangesView trackChangesView = ETrackChangesView.Current
+             ETrackChangesView trackChangesView = ETrackChangesView.Final
              )
          {
              var response = new SoftResponse();
@@ -150,7 +150,7 @@
                      xmlRawText = OpcToXml.XmlToXmlNoGraphics(xmlRawText, "Invalid XML file format");
                      response.AddProcessingTime("DocxToXml.XmlToXmlNoGraphics", sw.ElapsedMilliseconds);
                      sw.Restart();
-                     xmlParserData = new XmlParserData(i, xmlRawText, showFieldCodes, showHiddenText, trackChangesView, NumberingFactory.HashSetNumberingKeyWords, false, EStoryType.MainStory);
+                     xmlParserData = new XmlParserData(i, xmlRawText, showFieldCodes, showHiddenText, trackChangesView, NumberingFactory.HashSetNumberingKeyWords, false, EStoryType.Main);
                  }
                  else if (string.Compare(Path.GetExtension(fileNameToProcess), ".docx", StringComparison.OrdinalIgnoreCase) == 0 ||
                           string.Compare(Path.GetExtension(fileNameToProcess), ".docm", StringComparison.OrdinalIgnoreCase) == 0 ||
@@ -161,7 +161,7 @@
                      xmlRawText = OpcToXml.ConvertOpcToXml(fileNameToProcess).ToString();
                      response.AddProcessingTime("DocxToXml.OpcToFlat", sw.ElapsedMilliseconds);
                      sw.Restart();
-                     xmlParserData = new XmlParserData(i, xmlRawText, showFieldCodes, showHiddenText, trackChangesView, NumberingFactory.HashSetNumberingKeyWords, false, EStoryType.MainStory);
+                     xmlParserData = new XmlParserData(i, xmlRawText, showFieldCodes, showHiddenText, trackChangesView, NumberingFactory.HashSetNumberingKeyWords, false, EStoryType.Main);
                  }
                  else if (string.Compare(Path.GetExtension(fileNameToProcess), ".txt", StringComparison.OrdinalIgnoreCase) == 0)
                  {

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using Symenex.DocumentAnalysis.DataLayer.DataLayer.DatabaseObjects;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.DocumentAnalysis.Core.Helpers;
 using Symenex.XmlParser;
 using Symenex.NaturalLanguageProcessor;
+using ECategory = Symenex.NaturalLanguageProcessor.TokenCategory;
 
 namespace Symenex.DocumentAnalysis.Core
 {

@@ -47,10 +47,10 @@ namespace Symenex.DocumentAnalysis.Core
                         case EResultGroupingType.Text:
                             PopulateResultTextGrouping(response, lazyPopulationSet.TokenResults, lazyPopulationSet.EngineType, lazyPopulationSet.GroupNameId, lazyPopulationSet.GroupName, lazyPopulationSet.TokenCategories, false, (result, text) => text);
                             break;
-                        case EResultGroupingType.TextRemoveFinalDot:
+                        case EResultGroupingType.TextIgnoreFinalDot:
                             PopulateResultTextGrouping(response, lazyPopulationSet.TokenResults, lazyPopulationSet.EngineType, lazyPopulationSet.GroupNameId, lazyPopulationSet.GroupName, lazyPopulationSet.TokenCategories, true, (result, text) => text);
                             break;
-                        case EResultGroupingType.PopularForm:
+                        case EResultGroupingType.TextInMostPopularForm:
                             PopulateResultTextGroupingByMostPopularForm(response, lazyPopulationSet.TokenResults, lazyPopulationSet.EngineType, lazyPopulationSet.GroupNameId, lazyPopulationSet.GroupName, lazyPopulationSet.TokenCategories);
                             break;
                         case EResultGroupingType.Instance:
@@ -72,7 +72,7 @@ namespace Symenex.DocumentAnalysis.Core
                             PopulateResultInstanceGuiStateGroupingParentGuiState(response, lazyPopulationSet.TokenResults, lazyPopulationSet.EngineType, lazyPopulationSet.GroupNameId, lazyPopulationSet.GroupName, lazyPopulationSet.TokenCategories, false);
                             break;
                         case EResultGroupingType.TextEditMaker:
-                            PopulateResultTextGrouping(response, lazyPopulationSet.TokenResults, lazyPopulationSet.EngineType, lazyPopulationSet.GroupNameId, lazyPopulationSet.GroupName, lazyPopulationSet.TokenCategories, false, EditingMistakes.GetTrimmedTokenText);
+                            PopulateResultTextGrouping(response, lazyPopulationSet.TokenResults, lazyPopulationSet.EngineType, lazyPopulationSet.GroupNameId, lazyPopulationSet.GroupName, lazyPopulationSet.TokenCategories, false, NaturalLanguageProcessor.EditingMistakes.GetTrimmedTokenText);
                             break;
                         case EResultGroupingType.TableEntry:
                             PopulateResultHierarchy(response, lazyPopulationSet.TokenResults, lazyPopulationSet.EngineType, lazyPopulationSet.GroupNameId, lazyPopulationSet.GroupName, lazyPopulationSet.TokenCategories);
@@ -581,7 +581,7 @@ namespace Symenex.DocumentAnalysis.Core
                         {
                             if (microEngineResult == null) 
                             {
-                                microEngineResult = MicroEngineResultPlus.GetMicroEngineResult(microEngineType, groupName, tokenResult, EGuiState.Default, null);
+                                microEngineResult = MicroEngineResultPlus.GetMicroEngineResult(microEngineType, groupName, tokenResult, EGuiState.None, null);
                             }
                             microEngineResult.Sources.Add(microEnginePhrase);
                         }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
+using Symenex.NaturalLanguageProcessor;
 
 namespace Symenex.DocumentAnalysis.Core
 {
@@ -33,5 +34,33 @@ namespace Symenex.DocumentAnalysis.Core
         public static readonly HashSet<string> IncludeInOxfordCommaWord = new HashSet<string>(ExcludedFromOxfordCommaTriggers) { "Word" };
 
         public static readonly HashSet<string> CapitalizedUppercase = new HashSet<string> {"Capitalized", "Uppercase"};
+
+        /// <summary>
+        /// Single category names, the same strings as <see cref="TokenCategory"/> gives them.
+        /// </summary>
+        public const string Capitalized = TokenCategory.Capitalized;
+        public const string Lowercase = TokenCategory.Lowercase;
+        public const string MixedCase = TokenCategory.MixedCase;
+        public const string Uppercase = TokenCategory.Uppercase;
+        public const string Word = TokenCategory.Word;
+        public const string Preposition = TokenCategory.Preposition;
+        public const string NumberingTyped = TokenCategory.NumberingTyped;
+        public const string TermDefinition = TokenCategory.TermDefinition;
+        public const string TermDefinitionALike = TokenCategory.TermDefinitionALike;
+        public const string TermDefinitionDescription = TokenCategory.TermDefinitionDescription;
+        public const string TermInstance = TokenCategory.TermInstance;
+        public const string TermInstanceALike = TokenCategory.TermInstanceALike;
+        public const string TermInconsistentCapsCandidateExclusion = TokenCategory.TermInconsistentCapsCandidateExclusion;
+        public const string TermInconsistentCapsPhraseExclusion = TokenCategory.TermInconsistentCapsPhraseExclusion;
+        public const string UsAddressState = TokenCategory.UsAddressState;
+        public const string UsAddressStateCode = TokenCategory.UsAddressStateCode;
+        public const string DepartmentAndAgencyStopWord = TokenCategory.DepartmentAndAgencyStopWord;
+        public const string DepartmentAndAgencyPartAus = TokenCategory.DepartmentAndAgencyPartAus;
+        public const string DepartmentAndAgencyPartCa = TokenCategory.DepartmentAndAgencyPartCa;
+        public const string DepartmentAndAgencyPartEu = TokenCategory.DepartmentAndAgencyPartEu;
+        public const string DepartmentAndAgencyPartNon = TokenCategory.DepartmentAndAgencyPartNon;
+        public const string DepartmentAndAgencyPartUk = TokenCategory.DepartmentAndAgencyPartUk;
+        public const string DepartmentAndAgencyPartUn = TokenCategory.DepartmentAndAgencyPartUn;
+        public const string DepartmentAndAgencyPartUs = TokenCategory.DepartmentAndAgencyPartUs;
     }
 }

@@ -182,7 +182,7 @@ namespace Symenex.DocumentAnalysis.Core
         /// Adds to the set, in place, the possessive forms of every entry, in both apostrophe
         /// styles. The original entries stay in the set.
         /// </summary>
-        public static void AddPossessiveForms(HashSet<string> textToMakePossessive)
+        public static void AddPossessiveForms(this HashSet<string> textToMakePossessive)
         {
             // Loop over a snapshot, because adding to a HashSet while enumerating it would throw.
             // New forms are not themselves expanded.

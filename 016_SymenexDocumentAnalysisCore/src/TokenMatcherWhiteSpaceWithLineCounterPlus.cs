@@ -14,7 +14,7 @@ namespace Symenex.DocumentAnalysis.Core
         public int LineCount;
         public TokenMatcherWhiteSpaceWithLineCounterPlus()
         {
-            StartsWithFilter = TokenMatcherStartsWithFilter.Whitespace;
+            StartsWithFilter = TokenMatcherStartsWithFilter.WhiteSpace;
             // Whitespace is matched but not emitted as a token of its own.
             _supressToken = true;
         }
@@ -45,9 +45,9 @@ namespace Symenex.DocumentAnalysis.Core
             // Each whitespace character extends the match; the first other character ends it.
             if (char.IsWhiteSpace(mostRecentCharacter) || mostRecentCharacter == LeftToRightMark)
             {
-                return TokenMatch.MatchAndIndicateMatcherWishToAddMore;
+                return TokenMatch.Exact;
             }
-            return TokenMatch.NoMatchAndNoMatchIsPossibleEvenIfMoreCharactersAreAdded;
+            return TokenMatch.None;
         }
     }
 

@@ -3,11 +3,11 @@ using System.Threading.Tasks;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using Symenex.XmlParser;
 
 namespace Symenex.DocumentAnalysis.Core
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     /// <summary>
     /// Functions for tokenizing the text of parsed documents.
     /// </summary>
@@ -22,7 +22,7 @@ namespace Symenex.DocumentAnalysis.Core
             {
                 // The single chunk covers entries 0 to Count - 1 of the main story; with zero
                 // entries the end index is -1.
-                sequentialTokens.Concatenate(GetSequentialTokensSingleThread(new XmlParserChunk(source, new XmlParserChunkData(EStoryType.MainStory, 0, source.MapText.Count - 1)), simpleMatchersOnly));
+                sequentialTokens.Concatenate(GetSequentialTokensSingleThread(new XmlParserChunk(source, new XmlParserChunkData(EStoryType.Main, 0, source.MapText.Count - 1)), simpleMatchersOnly));
             }
             else
             {
@@ -62,20 +62,20 @@ namespace Symenex.DocumentAnalysis.Core
             var result = new TokenLinkedList();
             var metaTokenize = new PlusMetaTokenizer(source);
             metaTokenize.SimpleMatchersOnly = simpleMatchersOnly;
-            result.MetaTokenize(metaTokenize, mainMatchers);
+            Tokenizer.MetaTokenize(result, metaTokenize, mainMatchers);
             // Apostrophes are merged before punctuated sequences so the merge sees them attached
             // to the preceding word.
-            result.MergeApostropheAtEnd();
+            Tokenizer.MergeApostropheAtEnd(result);
 
             var mp = new List<TokenSequenceMatcher> { new PunctuatedTokenSequenceMatcher(Shared.Punctuated) };
-            result.Merge(mp, true);
+            Tokenizer.Merge(result, mp, true);
 
             if (!simpleMatchersOnly)
             {
-                result.CheckForDates();
+                Tokenizer.CheckForDates(result);
             }
             // Dot numbers are checked after dates so parts of a date are not taken as dot numbers.
-            result.CheckForDotNumbers(new List<string> { "InTable" }, false);
+            Tokenizer.CheckForDotNumbers(result, new List<string> { "InTable" }, false);
 
             var matchers = new List<TokenSequenceMatcher>
             {
@@ -100,11 +100,11 @@ namespace Symenex.DocumentAnalysis.Core
                 // with e-mail, ID, card and phone matching.
                 matchers.Add(new UriTokenSequenceMatcher(15));
             }
-            result.Merge(matchers, true);
+            Tokenizer.Merge(result, matchers, true);
             if (!simpleMatchersOnly)
             {
-                result.CheckForParenthesisNumbering();
-                result.CheckForMeasurementUnits();
+                Tokenizer.CheckForParenthesisNumbering(result);
+                Tokenizer.CheckForMeasurementUnits(result);
                 PlusMetaTokenizer.MarkLineSentenceIndex(result);
             }
             return result;
@@ -112,7 +112,7 @@ namespace Symenex.DocumentAnalysis.Core
 
         private static void PopulateTokens(List<XmlParserChunkData> chunkDataList, Dictionary<int, TokenLinkedList> cacheResults, TokenLinkedList tokens)
         {
-            var lastStoryType = EStoryType.MainStory;
+            var lastStoryType = EStoryType.Main;
             var runnerNumberAdjust = 0;
             for (var i = 0; i < chunkDataList.Count; i++)
             {

@@ -23,7 +23,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
             this(searchCriteria.CategoriesRequired, searchCriteria.TokenSelectionCriteria.SingleLineRestriction, searchCriteria.TokenSelectionCriteria.CategoriesIgnored, searchCriteria.TokenSelectionCriteria.PunctuationIgnored, searchCriteria.TokenSelectionCriteria.PunctuationIgnoredExceptions)
         { }
 
-        public SearchCriteria(Dictionary<string, List<string>> categoriesRequired, bool singleLineRestriction, HashSet<string> categoriesIgnored, bool punctuationIgnored, HashSet<string> punctuationIgnoredExceptions = null)
+        public SearchCriteria(Dictionary<string, List<string>> categoriesRequired, bool singleLineRestriction, HashSet<string> categoriesIgnored = null, bool punctuationIgnored = false, HashSet<string> punctuationIgnoredExceptions = null)
         {
             TokenSelectionCriteria = new TokenSelectionCriteria(categoriesIgnored, singleLineRestriction, punctuationIgnored, punctuationIgnoredExceptions);
             CategoriesRequired = categoriesRequired;

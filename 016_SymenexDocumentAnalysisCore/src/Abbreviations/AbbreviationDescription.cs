@@ -2,7 +2,6 @@ using System.Linq;
 using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Subjects;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.Common;
 
 namespace Symenex.DocumentAnalysis.Core.Abbreviations
 {

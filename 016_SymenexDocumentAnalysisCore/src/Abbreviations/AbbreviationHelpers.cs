@@ -2,7 +2,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
 {
     using Symenex.DocumentAnalysis.Core.Abbreviations.Instances;
     using Symenex.DocumentAnalysis.Core.Common;
-    using Symenex.DocumentAnalysis.Core.Common.Helpers.WordML;
+    using static Symenex.DocumentAnalysis.Core.Common.Helpers.WordML;
     using Symenex.DocumentAnalysis.Core.Common.Plus;
     using Symenex.DocumentAnalysis.Core.Helpers;
     using Symenex.DocumentAnalysis.Core.Subjects;
@@ -183,11 +183,11 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
                         tokenResultPhrase.FixMarkups =
                             tokenResultPhrase.FixMarkups ?? new Dictionary<int, string>();
                         tokenResultPhrase.FixMarkups.Add(
-                            (int)AbbreviationResultType.Abbreviation,
+                            (int)AbbreviationResultType.AbbreviationInstance,
                             xml1);
 
                         tokenResultPhrase.FixMarkups.Add(
-                            (int)AbbreviationResultType.Description,
+                            (int)AbbreviationResultType.AbbreviationDescriptionInstance,
                             new Paragraph(descriptionInstance.Tokens).ToXml());
                     }
                 }
@@ -235,10 +235,10 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
                         tokenResultPhrase.FixMarkups =
                             tokenResultPhrase.FixMarkups ?? new Dictionary<int, string>();
                         tokenResultPhrase.FixMarkups.Add(
-                            (int)AbbreviationResultType.Abbreviation,
+                            (int)AbbreviationResultType.AbbreviationInstance,
                             abbreviationXml);
                         tokenResultPhrase.FixMarkups.Add(
-                            (int)AbbreviationResultType.Description,
+                            (int)AbbreviationResultType.AbbreviationDescriptionInstance,
                             descriptionXml);
 
                         IEnumerable<IToken> replacementTokens;
@@ -262,7 +262,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
                         }
 
                         tokenResultPhrase.FixMarkups.Add(
-                            (int)AbbreviationResultType.UsageInstance,
+                            (int)AbbreviationResultType.AbbreviationInstance,
                             new Paragraph(replacementTokens).ToXml());
                     }
                 }
@@ -284,8 +284,8 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
                 definition.Tokens.Any(x => x.HasCategory(NonBreakingCategories)) == false))
             {
                 var comparer = new SequentialTokenPlusEqualityComparer(
-                    compareTokenText: true, 
-                    caseInsensitive: true);
+                    true, 
+                    true);
 
                 var instanceDescription = definitionInstance.Description.Tokens.ToList();
                 // Delimiters are left out so the abbreviation lines up token by token with the

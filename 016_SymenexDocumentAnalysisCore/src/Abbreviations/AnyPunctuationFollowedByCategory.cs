@@ -21,11 +21,11 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
 
             if (compareResult == CompareResult.NoMatch)
             {
-                if (token.Text.IsPunctuation() && !token.HasCategory(Categories.InlineAbbreviationDelimiter))
+                if (token.Text.IsPunctuation() && !token.HasCategory(TokenCategory.InlineAbbreviationDelimiter))
                 {
                     // Unknown lets the punctuation be taken without counting as a real match, and
                     // the result is pushed so the sequence keeps going.
-                    compareResult = CompareResult.Unknown;
+                    compareResult = CompareResult.NoMatch;
                 }
 
                 base.PushResultIfMatch(searchContext, compareResult);

@@ -9,7 +9,7 @@ using Symenex.DocumentAnalysis.Core.Abbreviations.Instances;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.DocumentAnalysis.Core.Subjects;
-using Symenex.DocumentAnalysis.Core.Subjects.Comparers;
+using static Symenex.DocumentAnalysis.Core.Subjects.Comparers;
 using Symenex.DocumentAnalysis.Core.Subjects.DocumentSection;
 using Symenex.NaturalLanguageProcessor;
 using Symenex.DocumentAnalysis.Core.Subjects.Instances;

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Symenex.DocumentAnalysis.Core.Common;
-using Symenex.DocumentAnalysis.Core.Enumerations;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.XmlParser.DocumentPlusBase;
 
 namespace Symenex.DocumentAnalysis.Core.Abbreviations
 {

@@ -2,7 +2,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
 {
     using Symenex.DocumentAnalysis.Core.Abbreviations.Instances;
     using Symenex.DocumentAnalysis.Core.Common;
-    using Symenex.DocumentAnalysis.Core.Common.Helpers.WordML;
+    using static Symenex.DocumentAnalysis.Core.Common.Helpers.WordML;
     using Symenex.DocumentAnalysis.Core.Common.Plus;
     using Symenex.DocumentAnalysis.Core.Subjects;
     using Symenex.DocumentAnalysis.Core.Subjects.Instances;
@@ -136,15 +136,15 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
 
                 if (instance is AbbreviationInstance)
                 {
-                    instanceTextSearchResult.Type = (int)AbbreviationResultType.Abbreviation;
+                    instanceTextSearchResult.Type = (int)AbbreviationResultType.AbbreviationInstance;
                 }
                 else if (instance is AbbreviationDescriptionInstance)
                 {
-                    instanceTextSearchResult.Type = (int)AbbreviationResultType.Description;
+                    instanceTextSearchResult.Type = (int)AbbreviationResultType.AbbreviationDescriptionInstance;
                 }
                 else if (instance is DefinitionUsageInstance)
                 {
-                    instanceTextSearchResult.Type = (int)AbbreviationResultType.UsageInstance;
+                    instanceTextSearchResult.Type = (int)AbbreviationResultType.AbbreviationInstance;
                 }
 
                 tokenResult.Children?.Add(instanceTextSearchResult);
@@ -238,19 +238,19 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
             {
                 if (source is AbbreviationInstance)
                 {
-                    return AbbreviationResultType.Abbreviation;
+                    return AbbreviationResultType.AbbreviationInstance;
                 }
                 if (source is AbbreviationDescriptionInstance)
                 {
-                    return AbbreviationResultType.Description;
+                    return AbbreviationResultType.AbbreviationDescriptionInstance;
                 }
                 if (source is DefinitionUsageInstance)
                 {
-                    return AbbreviationResultType.UsageInstance;
+                    return AbbreviationResultType.AbbreviationInstance;
                 }
             }
 
-            return AbbreviationResultType.None;
+            return AbbreviationResultType.Unknown;
         }
     }
 }

@@ -1,14 +1,15 @@
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using System;
 using System.Collections.Generic;
 using Symenex.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
+using MetaCharacters = Symenex.NaturalLanguageProcessor.TokenCategory;
 
 namespace Symenex.DocumentAnalysis.Core.Abbreviations
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     /// <summary>
     /// Builds sequence patterns by crossing every configured delimiter template with every
     /// abbreviation pattern type.

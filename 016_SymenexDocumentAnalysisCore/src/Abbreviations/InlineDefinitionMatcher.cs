@@ -3,13 +3,14 @@ using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.DocumentAnalysis.Core.Helpers;
 using Symenex.DocumentAnalysis.Core.References.Raw.Cache;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Categories = Symenex.NaturalLanguageProcessor.TokenCategory;
 
 namespace Symenex.DocumentAnalysis.Core.Abbreviations
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     /// <summary>
     /// Finds inline definitions such as a term followed by its short form between delimiters, and
     /// hands new ones to the aggregator. Matching state is static and shared by all instances,

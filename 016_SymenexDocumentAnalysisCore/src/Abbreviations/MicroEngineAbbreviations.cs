@@ -10,7 +10,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
     {
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.GetAbbreviationTokens;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         /// <summary>
@@ -30,8 +30,8 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
                 // Only the document with id 0 is processed; any others are ignored.
                 if (document.Id == 0)
                 {
-                    var seedQuick = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokensByText);
-                    var seedSuper = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokensByCategory);
+                    var seedQuick = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+                    var seedSuper = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
 
                     // Both seed dictionaries are required; when either is missing, an error
                     // message is added and the document is skipped.

@@ -43,7 +43,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
 
             // Only weak matches are length-checked; a punctuation result from the base is left as
             // it is.
-            if (compareResult == CompareResult.WeakMatch)
+            if (compareResult == CompareResult.FullMatch)
             {
                 if (token.Text.Length < this.MinLength || this.MaxLength < token.Text.Length)
                 {

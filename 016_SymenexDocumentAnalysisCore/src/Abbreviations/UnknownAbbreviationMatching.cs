@@ -105,7 +105,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
 		/// Any root may start a match, and "." is passed as an analysis term so dotted forms can
 		/// take part in matching.
 		/// </summary>
-		protected override SearchCriteria SearchCriteria => new SearchCriteria(fastTermsByCategory: null, allowMatchAnyRoot: true, inputContainsStopWords: false, documentAnalysisTerms: new HashSet<string>() { "." });
+		protected override SearchCriteria SearchCriteria => new SearchCriteria(categoriesRequired: null, singleLineRestriction: true, punctuationIgnored: false, punctuationIgnoredExceptions: new HashSet<string>() { "." });
 
 		#endregion
 		#region Constructors
@@ -211,7 +211,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
 				{
 					// A reference node with siblings marks a numbered subsection, which is
 					// excluded.
-					if (reference.Node.HasOlderSibling() || reference.Node.HasYoungerSibling())
+					if (reference.Node.HasOlderSibling(true) || reference.Node.HasYoungerSibling(true))
 					{
 						//Do not capture subsections as unknown abbrevs
 						return null;
@@ -319,7 +319,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
 			// A token passes if it is not a word or it is an uppercase word; a paragraph in which
 			// every token passes is treated as all-caps and skipped.
 			Predicate<ISequentialToken> testLowercaseWord = t => !t.HasCategory("Word") || t.HasCategory("Uppercase");
-			if (token.AllParagraphTokensMeetCriteria(testLowercaseWord))
+			if (Shared.AllParagraphTokensMeetCriteria(token, testLowercaseWord))
 			{
 				return false;
 			}

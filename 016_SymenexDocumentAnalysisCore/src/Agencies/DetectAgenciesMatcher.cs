@@ -5,10 +5,10 @@ using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.NaturalLanguageProcessor;
 using Symenex.NaturalLanguageProcessor.Locations.US;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.DocumentAnalysis.Core.Agencies
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     /// <summary>
     /// This class is in charge of detecting all candidates (define by all possible name variations)
     /// of anything considered a government agency in the U.S., Canada, UK,
@@ -110,7 +110,7 @@ namespace Symenex.DocumentAnalysis.Core.Agencies
 
         private static readonly string[] NotValidSurroundedCategories = { SpecializedTokenCategories.Capitalized, SpecializedTokenCategories.MixedCase, SpecializedTokenCategories.Uppercase };
 
-        private static readonly string GrpName = MicroEngineGroupNames.GroupsByGroup[EGroupName.AGENCIES].GroupNameId;
+        private static readonly string GrpName = MicroEngineGroupNames.GroupsByGroup[EGroupName.DepartmentAndAgency].GroupNameId;
 
         protected override string GroupNameId
         {

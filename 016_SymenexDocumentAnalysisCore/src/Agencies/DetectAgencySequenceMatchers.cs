@@ -6,11 +6,11 @@ using Symenex.Common;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
-using Symenex.NaturalLanguageProcessor.ParserRules;
 
 namespace Symenex.DocumentAnalysis.Core.Agencies
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
+    using Symenex.DocumentAnalysis.Core.Common.Plus;
     /// <summary>
     /// Sequence matchers used to detect government departments and agencies.
     /// </summary>
@@ -167,40 +167,40 @@ namespace Symenex.DocumentAnalysis.Core.Agencies
             {
                 if (token == null)
                 {
-                    return CompareResult.MisMatch;
+                    return CompareResult.NoMatch;
                 }
 
                 // A stop word always ends the run, even when it is capitalized.
                 if (token.HasCategory(SpecializedTokenCategories.DepartmentAndAgencyStopWord))
                 {
-                    return CompareResult.MisMatch; //Stop the process
+                    return CompareResult.NoMatch; //Stop the process
                 }
-                var result = CompareResult.MisMatch;
+                var result = CompareResult.NoMatch;
                 CapitalizedTextComparerState state = GetState<CapitalizedTextComparerState>(searchContext);
 
                 if (GetResultsCount(searchContext) > 0)
                 {
-                    if (CapitalizedComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+                    if (CapitalizedComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
                         state.RepeatsCount++;
-                        result = state.RepeatsCount > MaxCapitalizedWords ? CompareResult.MisMatch : CompareResult.Continue;
+                        result = state.RepeatsCount > MaxCapitalizedWords ? CompareResult.NoMatch : CompareResult.PartialMatch;
                     }
-                    else if (PrepositionComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+                    else if (PrepositionComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
                         state.RepeatsCount++;
-                        result = state.RepeatsCount > MaxCapitalizedWords ? CompareResult.MisMatch : CompareResult.ContinueNoSave;
+                        result = state.RepeatsCount > MaxCapitalizedWords ? CompareResult.NoMatch : CompareResult.PartialMatch;
                     }
                     else if (_allowedParts.Contains(token.Text))
                     {
                         // Punctuation does not add to the count, but it still fails once the limit
                         // has already been passed.
-                        result = state.RepeatsCount > MaxCapitalizedWords ? CompareResult.MisMatch : CompareResult.ContinueNoSave;
+                        result = state.RepeatsCount > MaxCapitalizedWords ? CompareResult.NoMatch : CompareResult.PartialMatch;
                     }
                 }
-                else if (CapitalizedComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+                else if (CapitalizedComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                 {
                     state.RepeatsCount++;
-                    result = CompareResult.Continue;
+                    result = CompareResult.PartialMatch;
                 }
 
                 PushResultIfMatch(searchContext, result);

@@ -21,7 +21,7 @@ namespace Symenex.DocumentAnalysis.Core.Agencies
         /// </summary>
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.ExclusiveTermsAndExcludedTokenCategories;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)
@@ -40,9 +40,9 @@ namespace Symenex.DocumentAnalysis.Core.Agencies
                     stopWordSeedsAndSequenceAndExcludedWordCategories =
                         document.Seeds.GetMicroEngineSeedDictionary(document.Id,
                             EMicroEngineSeedType
-                                .StopWordsAndSequenceAndExcludedWordCategories);
+                                .TokenCategoryType);
                 Dictionary<string, List<ISequentialTokenPlus>> exclusiveTermsSeeds =
-                    document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.AgencyList);
+                    document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
 
                 // BUG 11706 Frequent crashing on parsing test LOAs
                 if (stopWordSeedsAndSequenceAndExcludedWordCategories == null || exclusiveTermsSeeds == null)

@@ -40,7 +40,7 @@ namespace Symenex.DocumentAnalysis.Core.BusinessNumbers
             var state = GetState<List<int>>(searchContext);
 
             //detect mismatch on step
-            if ((GetCompareResult(searchContext) == CompareResult.MisMatch) &&               
+            if ((GetCompareResult(searchContext) == CompareResult.NoMatch) &&               
                 state.Count > 0)
             {
                 // A failed earlier step leaves partial digits behind; clearing them makes this
@@ -50,7 +50,7 @@ namespace Symenex.DocumentAnalysis.Core.BusinessNumbers
             if (state.Count == 0)
             {
                 result = TwoDigitNumberComparer.EqualsPlus(searchContext, token);
-                if (result == CompareResult.Match)
+                if (result == CompareResult.FullMatch)
                 {
                     // The two-digit comparer has already matched, so the token is assumed to hold
                     // only digits and Parse does not throw here. For example 51 adds 5 and 1.
@@ -58,13 +58,13 @@ namespace Symenex.DocumentAnalysis.Core.BusinessNumbers
 
                     state.Add(num / 10);
                     state.Add(num % 10);
-                    result = CompareResult.ContinueNoSave;
+                    result = CompareResult.PartialMatch;
                 }
             }
             else if (state.Count == 2 || state.Count == 5)
             {
                 result = ThreeDigitNumberComparer.EqualsPlus(searchContext, token);
-                if (result == CompareResult.Match)
+                if (result == CompareResult.FullMatch)
                 {
                     int num = int.Parse(token.Text);
                     // Splits a three-digit group into its hundreds, tens and units digits, so 824
@@ -73,13 +73,13 @@ namespace Symenex.DocumentAnalysis.Core.BusinessNumbers
                     state.Add(num / 10 / 10);
                     state.Add((num / 10) % 10);
                     state.Add(num % 10);
-                    result = CompareResult.ContinueNoSave;
+                    result = CompareResult.PartialMatch;
                 }
             }
             else if (state.Count == 8)
             {
                 result = ThreeDigitNumberComparer.EqualsPlus(searchContext, token);
-                if (result == CompareResult.Match)
+                if (result == CompareResult.FullMatch)
                 {
                     int num = int.Parse(token.Text);
                     state.Add(num / 10 / 10);
@@ -90,7 +90,7 @@ namespace Symenex.DocumentAnalysis.Core.BusinessNumbers
                     // digit rule is kept as a match.
                     if (!_validator.Validate(state))
                     {
-                        result = CompareResult.MisMatch;
+                        result = CompareResult.NoMatch;
                     }
 
                     // The list is cleared whether the check passes or fails, so the next number
@@ -103,10 +103,10 @@ namespace Symenex.DocumentAnalysis.Core.BusinessNumbers
             {
                 // Any other list length cannot arise from the steps above, and it is treated as a
                 // mismatch.
-                result = CompareResult.MisMatch;
+                result = CompareResult.NoMatch;
             }
 
-            if (result == CompareResult.MisMatch)
+            if (result == CompareResult.NoMatch)
             {
                 state.Clear();
             }

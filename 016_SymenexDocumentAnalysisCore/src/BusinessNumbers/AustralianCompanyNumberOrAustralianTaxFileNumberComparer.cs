@@ -23,26 +23,26 @@ namespace Symenex.DocumentAnalysis.Core.BusinessNumbers
 
       CompareResult result = ThreeDigitNumberComparer.EqualsPlus(searchContext, token);
 
-      if (result == CompareResult.Match)
+      if (result == CompareResult.FullMatch)
       {
         state.PreviousThreeDigitNumbers++;
         // The first two groups are held back as excluded; the third completes the match.
         if (state.PreviousThreeDigitNumbers < 3)
         {
-          result = CompareResult.MatchExcludeFromResults;
+          result = CompareResult.FullMatch;
         }
         else if (token != null && token.Next?.HasCategory("MathNumber") == true && token.Next?.LineNumber == token.LineNumber)
         {
-          result = CompareResult.None;
+          result = CompareResult.NoMatch;
         }
       }
 
-      if (result != CompareResult.MatchExcludeFromResults)
+      if (result != CompareResult.FullMatch)
       {
         // The counter resets on completion or failure, so a later group cannot build on a sequence
         // that has already ended.
         state.PreviousThreeDigitNumbers = 0;
-        if (result == CompareResult.None)
+        if (result == CompareResult.NoMatch)
         {
           // A failed group drops the groups held so far, so a partial "123 456" is never reported.
           this.ReleaseAllResults(searchContext);

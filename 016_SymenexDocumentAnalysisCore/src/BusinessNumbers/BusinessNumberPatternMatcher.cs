@@ -1,9 +1,7 @@
 using Symenex.DocumentAnalysis.Core.Citations.US.DocketNumber;
-using Symenex.DocumentAnalysis.Core.Citations.US_FedState.Reporter.Comparers;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
-using Symenex.DocumentAnalysis.Core.Common.Trees;
 using Symenex.NaturalLanguageProcessor;
 using System;
 using System.Collections.Generic;

@@ -29,7 +29,7 @@ namespace Symenex.DocumentAnalysis.Core.BusinessNumbers
         /// </summary>
         protected EGroupName GroupName
         {
-            get { return EGroupName.AUSTRALIAN_BUSINESS_NUMBER; }
+            get { return EGroupName.BusinessNumbersAus; }
         }
 
 
@@ -61,10 +61,10 @@ namespace Symenex.DocumentAnalysis.Core.BusinessNumbers
                 // response is skipped.
                 if (document.Id == 0)
                 {
-                    var candidateSeeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.CandidateSeed);
+                    var candidateSeeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
                     var documentSentencesByNumber =
                         document.Seeds.GetMicroEngineSeedDictionary(document.Id,
-                                                                    EMicroEngineSeedType.DocumentSentencesByNumber);
+                                                                    EMicroEngineSeedType.TokenText);
 
                     // Both seed dictionaries are required. If either is missing, a critical error
                     // message is added and this document is skipped without stopping the loop.
@@ -73,7 +73,7 @@ namespace Symenex.DocumentAnalysis.Core.BusinessNumbers
                         response.Messages.Add(new MicroEngineMessage()
                         {
                             EngineName = this.GetMicroEngineType(),
-                            Severity = Severity.CriticalError,
+                            Severity = Severity.Critical,
                             Message = string.Format(Resources.DocumentMissingSeedDataMessage, document.Name)
                         });
                         continue;
@@ -99,8 +99,8 @@ namespace Symenex.DocumentAnalysis.Core.BusinessNumbers
                             response.Register(
                                     matches, 
                                     document.Id,
-                                    MicroEngineGroupNames.GroupsByGroup[EGroupName.AUSTRALIAN_BUSINESS_NUMBER].EngineName,
-                                    MicroEngineGroupNames.GroupsByGroup[EGroupName.AUSTRALIAN_BUSINESS_NUMBER].GroupNameId,
+                                    MicroEngineGroupNames.GroupsByGroup[EGroupName.BusinessNumbersAus].EngineName,
+                                    MicroEngineGroupNames.GroupsByGroup[EGroupName.BusinessNumbersAus].GroupNameId,
                                     Member.GetName(() => document.Matches.AustralianBusinessNumbers),
                                     EResultGroupingType.None,
                                     false

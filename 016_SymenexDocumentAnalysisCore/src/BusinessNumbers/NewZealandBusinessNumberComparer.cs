@@ -22,12 +22,12 @@ namespace Symenex.DocumentAnalysis.Core.BusinessNumbers
     public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
     {
       var result = ThirteenDigitNumberComparer.EqualsPlus(searchContext, token);
-      if (result == CompareResult.Match)
+      if (result == CompareResult.FullMatch)
       {
         // A null token text fails the check, so the result falls back to None.
         if (_validator.Validate(token?.Text) == false)
         {
-          result = CompareResult.None;
+          result = CompareResult.NoMatch;
         }
       }
       

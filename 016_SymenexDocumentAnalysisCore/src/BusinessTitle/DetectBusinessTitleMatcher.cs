@@ -2,11 +2,11 @@ using Symenex.Common;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using System.Collections.Generic;
 
 namespace Symenex.DocumentAnalysis.Core.BusinessTitle
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     /// <summary>
     /// Finds business job titles, using title parts from a localized dictionary as triggers.
     /// </summary>
@@ -61,7 +61,7 @@ namespace Symenex.DocumentAnalysis.Core.BusinessTitle
         {
             // For Spanish and for tokens that are not words, every token is a candidate; otherwise
             // a word must be capitalised, mixed case, upper case or a preposition.
-            if (token.HasCategory("Word") && Shared.GetCurrentAnalysisLanguage() != "ES")
+            if (token.HasCategory("Word") && MicroDictionaries.GetCurrentAnalysisLanguage() != "ES")
             {
                 if (token.HasCategory(ValidCategories))
                 {

@@ -17,7 +17,7 @@ namespace Symenex.DocumentAnalysis.Core.BusinessTitle
 
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.EsdBusinessTitle;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)
@@ -28,9 +28,9 @@ namespace Symenex.DocumentAnalysis.Core.BusinessTitle
                 // skipped.
                 if (document.Id == 0)
                 {
-                    var seeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.Esds);
+                    var seeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
                     var fieldNames = document.Seeds
-                        .GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.EsdFieldNames);
+                        .GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
                     // Without seeds or field names no tokens can be processed, so an error is
                     // reported and nothing is registered for this document.
                     if ((seeds == null) || (fieldNames == null))

@@ -25,59 +25,59 @@ namespace Symenex.DocumentAnalysis.Core.Citations
 
 		public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
 		{
-			CompareResult result = CompareResult.NotPassed;
+			CompareResult result = CompareResult.NoMatch;
 			// The number of tokens already matched selects the expected token; the steps must stay
 			// in this order.
 			switch (GetResultsCount(searchContext))
 			{
 				case 0:
-					if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+					if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
-						result = CompareResult.MatchedToNext;
+						result = CompareResult.PartialMatch;
 					}
 
 					break;
 				case 1:
-					if (ArabicNumberComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+					if (ArabicNumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
-						result = CompareResult.MatchedToNext;
+						result = CompareResult.PartialMatch;
 					}
 
 					break;
 				case 2:
-					if (FedTextComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+					if (FedTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
-						result = CompareResult.MatchedToNext;
+						result = CompareResult.PartialMatch;
 					}
 
 					break;
 				case 3:
 					//little dot
-					if (DotTextComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+					if (DotTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
-						result = CompareResult.MatchedToNext;
+						result = CompareResult.PartialMatch;
 					}
 
 					break;
 				case 4:
-					if (RegTextComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+					if (RegTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
-						result = CompareResult.MatchedToNext;
+						result = CompareResult.PartialMatch;
 					}
 					break;
 				case 5:
 					//little dot
-					if (DotTextComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+					if (DotTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
-						result = CompareResult.MatchedToNext;
+						result = CompareResult.PartialMatch;
 					}
 					break;
 				case 6:
 					// Only the final page integer returns Matched; every earlier step returns
 					// MatchedToNext.
-					if (PageComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+					if (PageComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
-						result = CompareResult.Matched;
+						result = CompareResult.FullMatch;
 					}
 					break;
 			}

@@ -22,21 +22,21 @@ namespace Symenex.DocumentAnalysis.Core.Citations
 
 		public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
 		{
-			CompareResult result = CompareResult.NotPassed;
+			CompareResult result = CompareResult.NoMatch;
 			// The count of tokens already pushed acts as the position within the pattern.
 			switch (GetResultsCount(searchContext))
 			{
 				case 0:
-					if (TextComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+					if (TextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
-						result = CompareResult.MatchedToNext;
+						result = CompareResult.PartialMatch;
 					}
 
 					break;
 				case 1:
-					if (OpenBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+					if (OpenBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
-						result = CompareResult.MatchedToNext;
+						result = CompareResult.PartialMatch;
 					}
 
 					break;
@@ -44,13 +44,13 @@ namespace Symenex.DocumentAnalysis.Core.Citations
 					{
 						// Reference-number tokens are accepted only on an insensitive match, and
 						// any number of them may come before the closing bracket.
-						if (LikeReferenceNumberComparer.EqualsPlus(searchContext, token) == CompareResult.InsensitiveMatched)
+						if (LikeReferenceNumberComparer.EqualsPlus(searchContext, token) == (CompareResult.FullMatch | CompareResult.PartialMatch))
 						{
-							result = CompareResult.MatchedToNext;
+							result = CompareResult.PartialMatch;
 						}
-						else if (CloseBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+						else if (CloseBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 						{
-							result = CompareResult.Matched;
+							result = CompareResult.FullMatch;
 						}
 						break;
 					}

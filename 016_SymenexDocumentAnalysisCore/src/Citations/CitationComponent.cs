@@ -28,7 +28,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                 if (string.IsNullOrEmpty(_text))
                 {
                     // Added a space, odd but if we are only using the Text to insert then we don't care.
-                    _text = Tokens.GetCombinedText(splitText: " ");
+                    _text = Tokens.GetCombinedText(" ");
                 }
 
                 return _text;

@@ -402,10 +402,10 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                         {
                             var incorrectCitationTokenResult = new TokenResult(
                                 textSources: tokenResult.TextSources,
-                                groupNameId: ErrorGroupNameId,
-                                text: null,
+                                group: ErrorGroupNameId,
+                                messageTitle: null,
                                 message: Resources.CitationInconsistentCapitalization,
-                                tokenResultSeverity: TokenResultSeverity.ReviewSuggestion)
+                                severity: TokenResultSeverity.ReviewSuggestion)
                             {
                                 EngineName = MicroEngineGroupNames.GroupsByGroupNameId[tokenResult.GroupNameId].EngineName,
                                 Text = capitalizedCitations[correctConformedText.Text].TaggedForm == CitationForm.Undefined ? capitalizedCitations[correctConformedText.Text].GetNoPinciteString() : correctConformedText.Text,
@@ -623,10 +623,10 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                             var parentTokenResultText = _citationHolder[childCitation];
                             var toolTip = new TokenResult(
                                 textSources: parentTokenResultText.TextSources,
-                                groupNameId: ErrorGroupNameId,
-                                text: null,
+                                group: ErrorGroupNameId,
+                                messageTitle: null,
                                 message: Resources.CitationShortformUsedWithoutLongform,
-                                tokenResultSeverity: TokenResultSeverity.Warning)
+                                severity: TokenResultSeverity.Warning)
                             {
                                 EngineName = MicroEngineGroupNames.GroupsByGroupNameId[parentTokenResultText.GroupNameId].EngineName,
                                 Text = currentLongText,
@@ -693,10 +693,10 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                         var tokenResult = _citationHolder[citation];
                         var toolTip = new TokenResult(
                             textSources: tokenResult.TextSources,
-                            groupNameId: ErrorGroupNameId,
-                            text: null,
+                            group: ErrorGroupNameId,
+                            messageTitle: null,
                             message: Resources.CitationShortformUsedWithoutLongform,
-                            tokenResultSeverity: TokenResultSeverity.Warning)
+                            severity: TokenResultSeverity.Warning)
                         {
                             EngineName = MicroEngineGroupNames.GroupsByGroupNameId[tokenResult.GroupNameId].EngineName,
                         };

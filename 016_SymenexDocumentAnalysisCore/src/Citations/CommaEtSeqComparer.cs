@@ -58,23 +58,23 @@ namespace Symenex.DocumentAnalysis.Core.Citations
 		{
 			if (token is null)
 			{
-				return CompareResult.NotPassed;
+				return CompareResult.NoMatch;
 			}
 
-			CompareResult result = CompareResult.NotPassed;
+			CompareResult result = CompareResult.NoMatch;
 			CommaEtSeqState state = GetState<CommaEtSeqState>(searchContext);
 
 			int noRes = GetResultsCount(searchContext);
 			if (noRes == 0)
 			{
-				if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+				if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 				{
-					result = CompareResult.MatchedToNext;
+					result = CompareResult.PartialMatch;
 					state.IsStartWithComma = true;
 				}
-				else if (EtTextComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+				else if (EtTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 				{
-					result = CompareResult.MatchedToNext;
+					result = CompareResult.PartialMatch;
 					state.IsStartWithComma = false;
 				}
 			}
@@ -85,27 +85,27 @@ namespace Symenex.DocumentAnalysis.Core.Citations
 				switch (noRes + (state.IsStartWithComma ? 0 : 1))
 				{
 					case 1:
-						if (EtTextComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+						if (EtTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 						{
-							result = CompareResult.MatchedToNext;
+							result = CompareResult.PartialMatch;
 						}
 
 						break;
 					case 2:
 						//seq
-						if (SeqTextComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+						if (SeqTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 						{
 							// "seq" is returned as InsensitiveMatched, which is neither
 							// MatchedToNext nor Matched; how the caller continues from it depends
 							// on the base search.
-							result = CompareResult.InsensitiveMatched;
+							result = (CompareResult.FullMatch | CompareResult.PartialMatch);
 						}
 
 						break;
 					case 3:
-						if (DotTextComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+						if (DotTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 						{
-							result = CompareResult.Matched;
+							result = CompareResult.FullMatch;
 						}
 
 						break;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Symenex.Common;
-using Symenex.DocumentAnalysis.Core.Common.Interfaces;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.NaturalLanguageProcessor;
 
@@ -90,7 +89,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                     return false;
                 // Collects the longest run of underlined or italic tokens on the same line; at
                 // least the one just before the match is taken.
-                if (previous.FontUnderlineStyle != Common.EFontUnderlineStyle.Default ||
+                if (previous.FontUnderlineStyle != Common.EFontUnderlineStyle.Undefined ||
                     previous.FontStyle.HasFlag(Common.EFontStyle.Italic))
                 {
                     List<ISequentialToken> tokensBetweenUnderlines = new List<ISequentialToken>();
@@ -99,7 +98,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                     while (previous != null &&
                            previous.LineNumber == firstToken.LineNumber &&
                             (
-                              previous.FontUnderlineStyle != Common.EFontUnderlineStyle.Default ||
+                              previous.FontUnderlineStyle != Common.EFontUnderlineStyle.Undefined ||
                               previous.FontStyle.HasFlag(Common.EFontStyle.Italic)
                             ))
                     {

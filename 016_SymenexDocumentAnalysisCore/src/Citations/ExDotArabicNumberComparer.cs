@@ -25,54 +25,54 @@ namespace Symenex.DocumentAnalysis.Core.Citations
 
 		public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
 		{
-			CompareResult result = CompareResult.NotPassed;
+			CompareResult result = CompareResult.NoMatch;
 			// Position within the sequence is the number of tokens already matched, so cases 0 to
 			// 5 must stay in token order.
 			switch (GetResultsCount(searchContext))
 			{
 				case 0:
-					if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+					if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
-						result = CompareResult.MatchedToNext;
+						result = CompareResult.PartialMatch;
 					}
 
 					break;
 				case 1:
-					if (ExTextComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+					if (ExTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
-						result = CompareResult.MatchedToNext;
+						result = CompareResult.PartialMatch;
 					}
 
 					break;
 				case 2:
-					if (DotTextComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+					if (DotTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
-						result = CompareResult.MatchedToNext;
+						result = CompareResult.PartialMatch;
 					}
 
 					break;
 				case 3:
-					if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+					if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
-						result = CompareResult.MatchedToNext;
+						result = CompareResult.PartialMatch;
 					}
 
 					break;
 				case 4:
-					if (ArabicNumberComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+					if (ArabicNumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
 						// Steps before the last return MatchedToNext so the search keeps going;
 						// only the closing parenthesis yields Matched.
-						result = CompareResult.MatchedToNext;
+						result = CompareResult.PartialMatch;
 					}
 
 					break;
 				case 5:
 					// A count beyond five falls through every case and leaves the result
 					// NotPassed.
-					if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+					if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
-						result = CompareResult.Matched;
+						result = CompareResult.FullMatch;
 					}
 					break;
 			}

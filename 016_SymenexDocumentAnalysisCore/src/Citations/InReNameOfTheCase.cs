@@ -56,15 +56,15 @@ namespace Symenex.DocumentAnalysis.Core.Citations
 
             // Word, hyphen and period tokens keep Equal so the run can end on them, and are
             // flagged removable while analysing.
-            if (res == CompareResult.Equal) res |= CompareResult.RemovableWhileAnalyzing;
+            if (res == CompareResult.FullMatch) res |= CompareResult.PartialMatch;
             else
             {
                 // A comma or ampersand only links parts of the name, so a hit becomes
                 // RemovableWhileAnalyzing without Equal and the run cannot end on a separator.
                 res = SeparatorTextComparer.EqualsPlus(searchContext, token);
 
-                if (res == CompareResult.Equal)
-                    res = CompareResult.RemovableWhileAnalyzing;
+                if (res == CompareResult.FullMatch)
+                    res = CompareResult.PartialMatch;
             }
 
             // Only matches are pushed; the pushed count is the state that later calls rely on.

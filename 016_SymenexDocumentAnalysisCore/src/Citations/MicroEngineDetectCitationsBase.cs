@@ -25,7 +25,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
         /// <summary>
         /// Gets the pattern matcher.
         /// </summary>
-        protected abstract Citations.PatternMatcherBase GetMatcher();
+        protected abstract PatternMatcherBase GetMatcher();
 
         protected abstract EGroupName GroupName { get; }
 
@@ -44,7 +44,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
 
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.Citations;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         protected virtual void CategorizeCitationComponents(Dictionary<string, List<ISequentialTokenPlus>> seedDataSortByText, Dictionary<string, List<ISequentialTokenPlus>> seedDataSortByCategory)
@@ -124,9 +124,9 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                 // response is skipped without a message.
                 if (document.Id == 0)
                 {
-                    Dictionary<string, List<ISequentialTokenPlus>> seedDataSortByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.SortByText);
+                    Dictionary<string, List<ISequentialTokenPlus>> seedDataSortByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
 
-                    Dictionary<string, List<ISequentialTokenPlus>> seedDataSortByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.SortByCategory);
+                    Dictionary<string, List<ISequentialTokenPlus>> seedDataSortByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
 
                     // Both seed dictionaries are needed by the matcher, so a document lacking
                     // either gets an error message and is skipped rather than failing the whole
@@ -194,7 +194,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                             // Registration runs in a fixed order: merge, recategorize, clear
                             // docket candidates, filter numbers, then register. The number filter
                             // runs after the recategorize hook so it sees the final categories.
-                            MergeTaCodeResults(tokenResults, EAuthorityType.Caselaw, document);
+                            MergeTaCodeResults(tokenResults, EAuthorityType.GenericCaseCitation, document);
 
                             RecategorizeCitationComponents(tokenResults);
 

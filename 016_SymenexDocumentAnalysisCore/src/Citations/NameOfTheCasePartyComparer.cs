@@ -21,16 +21,16 @@ namespace Symenex.DocumentAnalysis.Core.Citations
 		public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
 		{
 			CompareResult result = base.EqualsPlus(searchContext, token);
-			if ((result & CompareResult.Matched) != CompareResult.Matched)
+			if ((result & CompareResult.FullMatch) != CompareResult.FullMatch)
 			{
-				return CompareResult.NotPassed;
+				return CompareResult.NoMatch;
 			}
 
 			// Tokens that also carry the whole-case-name category are rejected, so a party name is
 			// never taken from inside a full case name.
 			if (token.HasCategories("NameOfCase"))
 			{
-				return CompareResult.NotPassed;
+				return CompareResult.NoMatch;
 			}
 
 			if (FontStyle != EFontStyle.None || FontUnderlineStyle != EFontUnderlineStyle.None || FontEffect != EFontEffect.None)
@@ -44,7 +44,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
 				}
 				else
 				{
-					return CompareResult.NotPassed;
+					return CompareResult.NoMatch;
 				}
 			}
 			else

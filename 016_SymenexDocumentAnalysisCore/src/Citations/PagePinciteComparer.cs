@@ -21,30 +21,30 @@ namespace Symenex.DocumentAnalysis.Core.Citations
 
 		public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
 		{
-			CompareResult result = CompareResult.NotPassed;
+			CompareResult result = CompareResult.NoMatch;
 			// Each case checks one token in order; only the second integer completes the match.
 			switch (GetResultsCount(searchContext))
 			{
 				case 0:
-					if (ArabicNumberComparer1.EqualsPlus(searchContext, token) == CompareResult.Matched)
+					if (ArabicNumberComparer1.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
-						result = CompareResult.MatchedToNext;
+						result = CompareResult.PartialMatch;
 					}
 
 					break;
 				case 1:
-					if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+					if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
-						result = CompareResult.MatchedToNext;
+						result = CompareResult.PartialMatch;
 					}
 
 					break;
 				// The two integer comparers behave the same; keeping them separate lets each step
 				// be configured independently.
 				case 2:
-					if (ArabicNumberComparer2.EqualsPlus(searchContext, token) == CompareResult.Matched)
+					if (ArabicNumberComparer2.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
-						result = CompareResult.Matched;
+						result = CompareResult.FullMatch;
 					}
 					break;
 			}

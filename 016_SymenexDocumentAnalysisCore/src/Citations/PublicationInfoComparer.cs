@@ -28,13 +28,13 @@ namespace Symenex.DocumentAnalysis.Core.Citations
 			return TokenSelectCriteria;
 		}
 
-		public PublicationInfoComparer(bool optional) : base(false, optional) { }
+		public PublicationInfoComparer(bool optional) : base(false, optional, false) { }
 
 		public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
 		{
 			if (token is null)
 			{
-				return CompareResult.NotPassed;
+				return CompareResult.NoMatch;
 			}
 
 			ISequentialToken prevN = token.Previous;
@@ -42,38 +42,38 @@ namespace Symenex.DocumentAnalysis.Core.Citations
 			// so the span cannot run across a sentence break.
 			if (prevN != null && prevN.SentenceNumber != token.SentenceNumber && prevN.Text != ":")
 			{
-				return CompareResult.NotPassed;
+				return CompareResult.NoMatch;
 			}
 
-			CompareResult isPassed = CompareResult.NotPassed;
+			CompareResult isPassed = CompareResult.NoMatch;
 
 			if (GetResultsCount(searchContext) == 0)
 			{
-				if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+				if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 				{
-					isPassed = CompareResult.MatchedToNext;
+					isPassed = CompareResult.PartialMatch;
 				}
 			}
 			else
 			{
-				if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.Matched)
+				if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 				{
 					// A ")" only completes the match when a year sits directly before it;
 					// otherwise the whole match fails.
 					if (prevN != null && prevN.HasCategory("Year"))
 					{
-						isPassed = CompareResult.Matched;
+						isPassed = CompareResult.FullMatch;
 					}
 					else
 					{
-						isPassed = CompareResult.NotPassed;
+						isPassed = CompareResult.NoMatch;
 					}
 				}
 				else
 				{
 					// Every other token inside the parentheses is consumed and the match
 					// continues.
-					isPassed = CompareResult.MatchedToNext;
+					isPassed = CompareResult.PartialMatch;
 				}
 			}
 

@@ -77,11 +77,11 @@ namespace Symenex.DocumentAnalysis.Core.Citations
             }
             else if (string.Compare(tokenCondition.Text, "ArabicNumbersOrLetters", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                tokenComparer = new TokenComparerPlus(isOptional: Optional, enforcedCategories: new[] { "MixedLettersAndDigits", "Integer", "SingleLetter" });
+                tokenComparer = new TokenComparerPlus(false, Optional, false, false, new[] { "MixedLettersAndDigits", "Integer", "SingleLetter" });
             }
             else if (string.Compare(tokenCondition.Text, "RomanNumeral", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                tokenComparer = new TokenComparerPlus(isOptional: Optional, isInterior: true, enforcedCategories: new[] { "RomanNumeral" });
+                tokenComparer = new TokenComparerPlus(false, Optional, false, true, new[] { "RomanNumeral" });
             }
             else if (string.Compare(tokenCondition.Text, "UppercaseWord", StringComparison.OrdinalIgnoreCase) == 0)
             {
@@ -104,7 +104,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
             }
             else if (string.Compare(tokenCondition.Text, "MixedNumberLetter", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                tokenComparer = new TokenComparerPlus(isOptional: Optional, enforcedCategories: new[] { "MixedLettersAndDigits" });
+                tokenComparer = new TokenComparerPlus(false, Optional, false, false, new[] { "MixedLettersAndDigits" });
             }
             // Added to support section in 21 day Aussie 9720
             // Test: SectionSign AfterMarkNumbers followed by Alphanumeric (eg “24-1(a), “14-3(ii)”)
@@ -116,7 +116,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
             {
                 // Unlike LikeReferenceNumber, this accepts only tokens already typed as references
                 // or numbering, not plain numbers.
-                tokenComparer = new TokenComparerPlus(isOptional: Optional, isPrefix: true, isInterior: true, enforcedCategories: new[] { "ReferenceTyped", "ReferenceList", "NumberingTyped" });
+                tokenComparer = new TokenComparerPlus(false, Optional, true, true, new[] { "ReferenceTyped", "ReferenceList", "NumberingTyped" });
             }
             // Similar to like reference number except requires two or more 
             // tokens where the last token is an enabling ReferenceTyped
@@ -143,7 +143,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                 // The party name has to carry italic styling with font-only underlining and no
                 // font effect, as well as matching as text.
                 tokenComparer = new NameOfTheCasePartyComparer(false,
-                                                                  EFontStyle.Italics,
+                                                                  EFontStyle.Italic,
                                                                   EFontUnderlineStyle.FontOnly,
                                                                   EFontEffect.None);
             }
@@ -204,11 +204,11 @@ namespace Symenex.DocumentAnalysis.Core.Citations
         /// 1. 'Rule 1(a): Example 1, See Article 4.3(b)(i): Example 1, See Article 8(b): Example 2, See Article 9(e)(i), Article 9(f):,
         /// 2. 'c.3(b), c.4(e)(ii); c.3 (cf)'
         ///</remarks>
-        public static ITokenComparerPlus GetLikeReferenceNumberComparer(bool optional)
+        public static ITokenComparerPlus GetLikeReferenceNumberComparer(bool optional = false)
         {
             // This is a wider set than ReferenceTyped: plain, dotted, hyphenated and alphanumeric
             // numbers are accepted too, so "4.3(b)(i)" and "c.3" style items match.
-            return new TokenComparerPlus(isSink: false, isOptional: optional, isPrefix: true, isInterior: true, enforcedCategories: new[]
+            return new TokenComparerPlus(false, optional, true, true, new[]
                                             {
                                                 "Integer",
                                                 "DotNumber",
@@ -243,7 +243,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
         /// <summary>
         /// The reference type comparer.
         /// </summary>
-        static readonly TokenComparerPlus ReferenceTypeComparer = new TokenComparerPlus(isSink: false, isOptional: false, isPrefix: false, isInterior: false, enforcedCategories: new[]
+        static readonly TokenComparerPlus ReferenceTypeComparer = new TokenComparerPlus(false, false, false, false, new[]
                                             {
                                                 "ReferenceTyped",
                                                 "ReferenceList",
@@ -290,20 +290,20 @@ namespace Symenex.DocumentAnalysis.Core.Citations
         /// </summary>
         public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
         {
-            CompareResult result = CompareResult.Unknown;
+            CompareResult result = CompareResult.NoMatch;
             // With two or more results the switch has no case, so the result stays Unknown.
             switch (GetResultsCount(searchContext))
             {
                 case 0:
                     // "of" alone only continues the match; the sequence is not a complete instance
                     // until a year follows.
-                    if (TextComparer.EqualsPlus(searchContext, token) == CompareResult.OptimisticInstance)
+                    if (TextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        result = CompareResult.OptimisticMatch;
+                        result = CompareResult.PartialMatch;
                     }
                     else if (token.HasCategory("Year"))
                     {
-                        result = CompareResult.OptimisticInstance;
+                        result = CompareResult.FullMatch;
                     }
                     break;
                 // Once "of" has been pushed, only a year is accepted; any other token leaves the
@@ -311,7 +311,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                 case 1:
                     if (token.HasCategory("Year"))
                     {
-                        result = CompareResult.OptimisticInstance;
+                        result = CompareResult.FullMatch;
                     }
                     break;
             }
@@ -344,24 +344,24 @@ namespace Symenex.DocumentAnalysis.Core.Citations
         /// </summary>
         public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
         {
-            CompareResult result = CompareResult.Unknown;
+            CompareResult result = CompareResult.NoMatch;
             int count = GetResultsCount(searchContext);
             // With no results yet, only "(" can start the match; any other first token leaves the
             // result Unknown.
             if (count == 0)
             {
-                if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.OptimisticInstance)
+                if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                 {
-                    result = CompareResult.OptimisticMatch;
+                    result = CompareResult.PartialMatch;
                 }
             }
-            else if (DateComparer.EqualsPlus(searchContext, token) == CompareResult.Incompatible)
+            else if (DateComparer.EqualsPlus(searchContext, token) == CompareResult.NoMatch)
             {
-                result = CompareResult.OptimisticMatch;
+                result = CompareResult.PartialMatch;
             }
-            else if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.OptimisticInstance)
+            else if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
             {
-                result = CompareResult.OptimisticInstance;
+                result = CompareResult.FullMatch;
             }
             PushResultIfMatch(searchContext, result);
             return result;
@@ -412,13 +412,13 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                 new TokenComparerPlus("item", StringComparison.OrdinalIgnoreCase, false, false),
                 new TokenComparerPlus("items", StringComparison.OrdinalIgnoreCase, false, false)
         }, false);
-        private static readonly TokenComparerPlus ReferenceTypedComparer = new TokenComparerPlus(isSink: false, isOptional: false, isPrefix: true, isInterior: true, enforcedCategories: new[]
+        private static readonly TokenComparerPlus ReferenceTypedComparer = new TokenComparerPlus(false, false, true, true, new[]
                                             {
                                                 "ReferenceTyped",
                                                 "ReferenceList",
                                                 "NumberingTyped"
                                             });
-        private static readonly TokenComparerPlus LikeNumberComparer = new TokenComparerPlus(isSink: false, isOptional: false, isPrefix: false, isInterior: true, enforcedCategories: new[] {
+        private static readonly TokenComparerPlus LikeNumberComparer = new TokenComparerPlus(false, false, false, true, new[] {
                                                 "Integer",
                                                 "DotNumber",
                                                 "HyphenatedNumber",
@@ -439,32 +439,32 @@ namespace Symenex.DocumentAnalysis.Core.Citations
         /// </summary>
         public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
         {
-            CompareResult result = CompareResult.Unknown;
+            CompareResult result = CompareResult.NoMatch;
             switch (GetResultsCount(searchContext))
             {
                 case 0:
-                    if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.OptimisticInstance)
+                    if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        result = CompareResult.OptimisticMatch;
+                        result = CompareResult.PartialMatch;
                     }
                     break;
                 case 1:
                     // Only one abbreviation is accepted, and only when it directly follows the
                     // comma; the list matches both singular and plural forms, ignoring case.
-                    if (AnyReferencePartsTextComparer.EqualsPlus(searchContext, token) == CompareResult.OptimisticInstance)
+                    if (AnyReferencePartsTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        result = CompareResult.OptimisticMatch;
+                        result = CompareResult.PartialMatch;
                     }
                     break;
                 default:
                     // The number-like check has to run before the reference-typed check, because a
                     // token may carry both kinds of category and would otherwise be accepted.
-                    if (LikeNumberComparer.EqualsPlus(searchContext, token) == CompareResult.OptimisticInstance)
+                    if (LikeNumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
                         // A bare number-like token here (for example ", s 5") is rejected, so only
                         // tokens typed as a reference, reference list or numbering can complete
                         // the sequence after the abbreviation.
-                        result = CompareResult.Incompatible;
+                        result = CompareResult.NoMatch;
                     }
                     else
                     {

@@ -12,7 +12,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
     internal class TokenCompererPlusTextStyleEffectAndUnderline : TokenComparerPlus
     {
         internal TokenCompererPlusTextStyleEffectAndUnderline
-            (string text, bool optional, EFontStyle style = EFontStyle.Default, EFontUnderlineStyle underline = EFontUnderlineStyle.Default)
+            (string text, bool optional, EFontStyle style = EFontStyle.None, EFontUnderlineStyle underline = EFontUnderlineStyle.Undefined)
             : base(text, StringComparison.OrdinalIgnoreCase, optional, false)
         {
             Optional = optional;
@@ -22,23 +22,23 @@ namespace Symenex.DocumentAnalysis.Core.Citations
 
         public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
         {
-            if (base.EqualsPlus(searchContext, token) != CompareResult.Equal)
-                return CompareResult.NotEqual;
+            if (base.EqualsPlus(searchContext, token) != CompareResult.FullMatch)
+                return CompareResult.NoMatch;
 
             // Style and effect are flags, so the token must carry every requested flag and may
             // carry more; for example, a request for Italic matches Bold|Italic.
-            if (FontStyle != EFontStyle.Default && (FontStyle & token.FontStyle) != FontStyle)
-                return CompareResult.NotEqual;
+            if (FontStyle != EFontStyle.None && (FontStyle & token.FontStyle) != FontStyle)
+                return CompareResult.NoMatch;
 
             // Underline is compared for equality, not as flags.
-            if (FontUnderlineStyle != EFontUnderlineStyle.Default &&
+            if (FontUnderlineStyle != EFontUnderlineStyle.Undefined &&
                 FontUnderlineStyle != token.FontUnderlineStyle)
-                return CompareResult.NotEqual;
+                return CompareResult.NoMatch;
 
-            if (FontEffect != EFontEffect.Default && (FontEffect & token.FontEffect) != FontEffect)
-                return CompareResult.NotEqual;
+            if (FontEffect != EFontEffect.None && (FontEffect & token.FontEffect) != FontEffect)
+                return CompareResult.NoMatch;
 
-            return CompareResult.Equal;
+            return CompareResult.FullMatch;
         }
     }
 }

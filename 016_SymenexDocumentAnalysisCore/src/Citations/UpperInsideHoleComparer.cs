@@ -26,7 +26,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
 
         public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
         {
-            CompareResult res = CompareResult.NotEqual;
+            CompareResult res = CompareResult.NoMatch;
 
             // The number of results pushed so far is the position within "(", uppercase, ")"; from
             // three onward every token fails.
@@ -35,19 +35,19 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                 case 0:
                     // The opening parenthesis and the uppercase token are only removable steps, so
                     // a match cannot stop partway through.
-                    if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.Equal)
-                        res = CompareResult.RemovableWhileAnalyzing;
+                    if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                        res = CompareResult.PartialMatch;
                     break;
 
                 case 1:
-                    if (UppercaseComparer.EqualsPlus(searchContext, token) == CompareResult.Equal)
-                        res = CompareResult.RemovableWhileAnalyzing;
+                    if (UppercaseComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                        res = CompareResult.PartialMatch;
                     break;
 
                 case 2:
                     // Only the closing parenthesis yields Equal, which completes the match.
-                    if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.Equal)
-                        res = CompareResult.Equal;
+                    if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                        res = CompareResult.FullMatch;
                     break;
             }
 

@@ -2,7 +2,8 @@ using System.Text;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
+using SearchContext = Symenex.DocumentAnalysis.Core.Common.SearchContext;
 
 namespace Symenex.DocumentAnalysis.Core.Comparers
 {
@@ -29,11 +30,11 @@ namespace Symenex.DocumentAnalysis.Core.Comparers
 			{
 				// Matching is by exact token text against the localized preposition sets; French
 				// is tested only when English did not match.
-				if ((_includeEnglishPrepositions && Shared.GetLocalizedHashSet(LocalizedDictionaryType.Prepositions, "EN", true).Contains(token.Text))
-					|| (_includeFrenchPrepositions && Shared.GetLocalizedHashSet(LocalizedDictionaryType.Prepositions, "FR", true).Contains(token.Text)))
-					return CompareResult.MatchFound;
+				if ((_includeEnglishPrepositions && MicroDictionaries.Shared.GetLocalizedHashSet(LocalizedDictionaryType.Prepositions, "EN", true).Contains(token.Text))
+					|| (_includeFrenchPrepositions && MicroDictionaries.Shared.GetLocalizedHashSet(LocalizedDictionaryType.Prepositions, "FR", true).Contains(token.Text)))
+					return CompareResult.FullMatch;
 			}
-			return CompareResult.Disallowed;
+			return CompareResult.NoMatch;
 		}
 		/// <summary>
 		/// IEP and IFP mark which language sets are on, so comparers that differ in these flags

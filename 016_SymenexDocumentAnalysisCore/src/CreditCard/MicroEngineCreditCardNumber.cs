@@ -18,7 +18,7 @@ namespace Symenex.DocumentAnalysis.Core.CreditCard
 				
                 document.Matches.CreditCards = values;
 
-                response.Register(values, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.CreditCardNumber].GroupNameId, Member.GetName(() => document.Matches.CreditCards));
+                response.Register(values, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.CreditCard].GroupNameId, Member.GetName(() => document.Matches.CreditCards));
             }
         }
     }

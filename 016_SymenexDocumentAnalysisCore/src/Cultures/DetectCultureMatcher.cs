@@ -1,16 +1,16 @@
 using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.NaturalLanguageProcessor;
 
 namespace Symenex.DocumentAnalysis.Core.Cultures
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 	internal class DetectCultureMatcher : MatcherBase
 	{
 		#region static readonly fields
 		static readonly object Lock = new object();
-		static readonly string GrpName = MicroEngineGroupNames.GroupsByGroup[EGroupName.Cultures].GroupNameId;
+		static readonly string GrpName = MicroEngineGroupNames.GroupsByGroup[EGroupName.Culture].GroupNameId;
 		private static readonly string[] NotValidSurroundedCategories = new[]{"Capitalized", "MixedCase", "Uppercase"};
         private static readonly HashSet<string> MatchCategories = new HashSet<string> { "Culture" };
 		#endregion

@@ -1,7 +1,7 @@
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.DocumentAnalysis.Core.Cultures
 {
@@ -14,15 +14,15 @@ namespace Symenex.DocumentAnalysis.Core.Cultures
 		{
 			// This engine reports the Currency seed type and reads the same currency seed
 			// dictionaries as the currency engine.
-			return EMicroEngineSeedType.Currency;
+			return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
 		}
 		public override void Think(SoftResponse response, PreferencesPlus preferences)
         {
             foreach (var document in response.Documents)
             {
 				if (document.Id != 0) continue;
-                var seedsByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.Currency);
-				var seedsByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.CurrencyCategory);
+                var seedsByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+				var seedsByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
 				// Only a missing text dictionary skips the document; seedsByCategory may be null
 				// when it reaches the matcher.
 				if (seedsByText == null) 
@@ -34,12 +34,12 @@ namespace Symenex.DocumentAnalysis.Core.Cultures
                 //  Identifies all Cultures
 				var startingOrdinal = 0;
 				// The ordinal starts at zero for each document.
-				var cultures = new DetectCultureMatcher().ProcessTokens(seedsByText, seedsByCategory, ref startingOrdinal);
+				var cultures = new DetectCultureMatcher().ProcessTokens(seedsByText, seedsByCategory, ref startingOrdinal, null);
 				
                 document.Matches.Cultures = cultures;
                 // Registered with the default grouping options, unlike the currency and company
                 // engines.
-                response.Register(cultures, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.Cultures].GroupNameId, Member.GetName(()=>document.Matches.Cultures));
+                response.Register(cultures, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.Culture].GroupNameId, Member.GetName(()=>document.Matches.Cultures));
             }
         }
     }

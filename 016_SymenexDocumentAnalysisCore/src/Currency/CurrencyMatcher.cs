@@ -64,30 +64,30 @@ namespace Symenex.DocumentAnalysis.Core.Currency
         "CurrencySymbol",
       };      
 
-      MergeTriggers(CacheVersion, "CurrencyCode", TextTriggers, MicroDictionaries.Shared.Currencies, categoriesExceptions, valueToList: EValueToList.Key, useBaseSteam: false);
+      MergeTriggers(CacheVersion, "CurrencyCode", TextTriggers, MicroDictionaries.Shared.Currencies, categoriesExceptions, keyOrValue: EValueToList.Key, singularizeText: false);
       MergeTriggers(CacheVersion, "CurrencyName", TextTriggers, MicroDictionaries.Shared.Currencies, categoriesExceptionsLong, true, true, true, true, true, false, EValueToList.Value, false);
-      MergeTriggers(CacheVersion, "CurrencySymbol", TextTriggers, MicroDictionaries.Shared.Currencies, categoriesExceptionsSymbol, valueToList: EValueToList.Symbol, useBaseSteam: false);
+      MergeTriggers(CacheVersion, "CurrencySymbol", TextTriggers, MicroDictionaries.Shared.Currencies, categoriesExceptionsSymbol, keyOrValue: EValueToList.Symbol, singularizeText: false);
 
       categoriesExceptions = new HashSet<string>
       {
         "OrdinalNumber",
       };
-      MergeTriggers(CacheVersion, "OrdinaryNumbers", TextTriggers, MicroDictionaries.Shared.OrdinalNumbers, categoriesExceptions, useBaseSteam: false);
+      MergeTriggers(CacheVersion, "OrdinaryNumbers", TextTriggers, MicroDictionaries.Shared.OrdinalNumbers, categoriesExceptions, singularizeText: false);
 
       categoriesExceptions = new HashSet<string>
       {
         "CardinalNumber",
       };
-      MergeTriggers(CacheVersion, "CardinalNumbers", TextTriggers, MicroDictionaries.Shared.CardinalNumbers, categoriesExceptions, useBaseSteam: false);
+      MergeTriggers(CacheVersion, "CardinalNumbers", TextTriggers, MicroDictionaries.Shared.CardinalNumbers, categoriesExceptions, singularizeText: false);
 
     }
 
     protected override SearchCriteria SearchCriteria => new SearchCriteria(
-      ignoreCategories:null,
-      ignorePunctuation: true,
-      ignoredHavingCategories: IgnoredHavingCategories,
-      ignoreWhiteSpace:false,
-      punctuationIgnoreExceptions: PunctuationIgnoredExceptions
+      categoriesRequired:null,
+      punctuationIgnored: true,
+      categoriesIgnored: IgnoredHavingCategories,
+      singleLineRestriction:false,
+      punctuationIgnoredExceptions: PunctuationIgnoredExceptions
       );
 
     public void ProcessResults(List<TokenResult> results)

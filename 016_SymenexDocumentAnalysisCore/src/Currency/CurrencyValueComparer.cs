@@ -38,9 +38,9 @@ namespace Symenex.DocumentAnalysis.Core.Currency
 			// A disallowed result from the base category check ends the comparison before any
 			// suffix parsing, so tokens outside the two allowed categories never reach the text
 			// checks below.
-			if (base.EqualsPlus(searchContext, token) == CompareResult.Disallowed) return CompareResult.Disallowed;
-			var result = CompareResult.Disallowed;
-			if (token.HasCategory("MathNumber")) result = CompareResult.MatchFound;
+			if (base.EqualsPlus(searchContext, token) == CompareResult.NoMatch) return CompareResult.NoMatch;
+			var result = CompareResult.NoMatch;
+			if (token.HasCategory("MathNumber")) result = CompareResult.FullMatch;
 			else if (token.HasCategory("DigitFollowedByLettersAndDigits"))
 			{
 				// Tokens in this category are taken to have at least one character, so len - 1 is
@@ -58,7 +58,7 @@ namespace Symenex.DocumentAnalysis.Core.Currency
 					if (tokenLinkedList != null && tokenLinkedList.Count == 1)
 					{
 						var node = tokenLinkedList.First;
-						if (node != null && node.HasCategory("MathNumber")) result = CompareResult.MatchFound;
+						if (node != null && node.HasCategory("MathNumber")) result = CompareResult.FullMatch;
 					}
 				}
 			}

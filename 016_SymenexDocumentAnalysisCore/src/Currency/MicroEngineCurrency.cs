@@ -13,7 +13,7 @@ namespace Symenex.DocumentAnalysis.Core.Currency
     {
 		public override EMicroEngineSeedType GetSeedType()
 		{
-			return EMicroEngineSeedType.CurrencyValue;
+			return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
 		}
 
 		public override void Think(SoftResponse response, PreferencesPlus preferences)
@@ -23,8 +23,8 @@ namespace Symenex.DocumentAnalysis.Core.Currency
                 // Only the document with Id 0 is analysed; every other document is skipped.
                 if (document.Id != 0) continue;
 
-				var seedsByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.Currency);
-				var seedsByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.CurrencyCategory);
+				var seedsByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+				var seedsByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
 				// Both seed dictionaries are required; if either is missing, an error message is
 				// recorded and only this document is skipped.
 				if (seedsByText == null) 
@@ -43,9 +43,9 @@ namespace Symenex.DocumentAnalysis.Core.Currency
 				CurrencyMatcher matcher = new CurrencyMatcher();
 				// The same startingOrdinal is passed by ref to both matchers, so the negotiables
 				// run carries on from wherever the currency run left it.
-				var values = matcher.ProcessTokens(seedsByText, seedsByCategory, ref startingOrdinal);
+				var values = matcher.ProcessTokens(seedsByText, seedsByCategory, ref startingOrdinal, null);
 				NegotiablesMatcher cmatcher = new NegotiablesMatcher();
-				var cvalues = cmatcher.ProcessTokens(seedsByText, seedsByCategory, ref startingOrdinal);
+				var cvalues = cmatcher.ProcessTokens(seedsByText, seedsByCategory, ref startingOrdinal, null);
 
 				// Post-processing runs only on the currency values, before the negotiable results
 				// are appended, so cvalues never go through ProcessResults.
@@ -54,7 +54,7 @@ namespace Symenex.DocumentAnalysis.Core.Currency
 				// The combined list is stored on the document and registered under the currency
 				// group, without grouping.
 				document.Matches.CurrencyInstances = values;
-                response.Register(values, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.__Currency].GroupNameId, Member.GetName(() => document.Matches.CurrencyInstances), EResultGroupingType.None, false);
+                response.Register(values, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.Currency].GroupNameId, Member.GetName(() => document.Matches.CurrencyInstances), EResultGroupingType.None, false);
 			}
         }
     }

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using Symenex.Common;
 
 namespace Symenex.DocumentAnalysis.Core.Currency
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 	/// <summary>
 	///    Token Collection Matcher specific to Currency
 	/// </summary>

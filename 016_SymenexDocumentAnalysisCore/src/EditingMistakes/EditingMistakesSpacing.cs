@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Symenex.NaturalLanguageProcessor;
+using FontEffect = Symenex.DocumentAnalysis.Core.Common.EFontEffect;
 
 namespace Symenex.DocumentAnalysis.Core.EditingMistakes
 {
@@ -285,7 +286,7 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes
                 // Auto-numbering and field-code tokens are never checked, but they still become
                 // previous. A following punctuation mark then measures its space-before against
                 // them.
-                if (nextPlus.ShouldBePartOfAutoNumbering())
+                if (Shared.ShouldBePartOfAutoNumbering(nextPlus))
                 {
                     previous = nextPlus;
                     continue;
@@ -925,7 +926,7 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes
                                 return true;
                             }
 
-                            if (!previous.IsMathSymbol() && !previous.HasCategory("MathNumber", "SingleLetter"))
+                            if (!TokenDatePatterns.IsMathSymbol(previous) && !previous.HasCategory("MathNumber", "SingleLetter"))
                             {
                                 return true;
                             }

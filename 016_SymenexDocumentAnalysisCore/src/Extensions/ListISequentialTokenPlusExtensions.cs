@@ -23,7 +23,7 @@ namespace Symenex.DocumentAnalysis.Core.Extensions
 
       foreach (var token in tokenList)
       {
-        if (token.FontUnderlineStyle != EFontUnderlineStyle.Underline)
+        if (token.FontUnderlineStyle != EFontUnderlineStyle.Single)
           nonUnderlined++;
       }
 
@@ -95,7 +95,7 @@ namespace Symenex.DocumentAnalysis.Core.Extensions
                 token = token.Previous as ISequentialTokenPlus)
       {
         numberOfTokenChecked++;
-        if (token.FontUnderlineStyle != EFontUnderlineStyle.Underline)
+        if (token.FontUnderlineStyle != EFontUnderlineStyle.Single)
           numberOfNonUnderlined++;
       }
 
@@ -108,7 +108,7 @@ namespace Symenex.DocumentAnalysis.Core.Extensions
       {
         numberOfTokenChecked++;
 
-        if (token.FontUnderlineStyle != EFontUnderlineStyle.Underline)
+        if (token.FontUnderlineStyle != EFontUnderlineStyle.Single)
           numberOfNonUnderlined++;
       }
 

@@ -6,7 +6,7 @@ using Symenex.NaturalLanguageProcessor;
 
 namespace Symenex.DocumentAnalysis.Core.Helpers
 {
-    internal class SequentialTokenHelper
+    internal static class SequentialTokenHelper
     {
         public static ISequentialToken FindNextTokenWhere(Predicate<ISequentialToken> predicate, ISequentialToken start, ISequentialToken end = null)
         {
@@ -48,7 +48,7 @@ namespace Symenex.DocumentAnalysis.Core.Helpers
             return token;
         }
 
-        public static ISequentialToken FindMatchingDelimiter(ISequentialToken tokenToMatch, ISequentialToken exit = null, int maxTokensToCheck = int.MaxValue, bool confineToParagraph = true)
+        public static ISequentialToken FindMatchingDelimiter(this ISequentialToken tokenToMatch, ISequentialToken exit = null, int maxTokensToCheck = int.MaxValue, bool confineToParagraph = true)
         {
             var openParenCount = 0;
             var openBracketCount = 0;
@@ -94,7 +94,7 @@ namespace Symenex.DocumentAnalysis.Core.Helpers
             return nextToken;
         }
 
-        public static IEnumerable<ISequentialToken> GetTokensInBetween(ISequentialToken first, ISequentialToken last)
+        public static IEnumerable<ISequentialToken> GetTokensInBetween(this ISequentialToken first, ISequentialToken last)
         {
             var list = new List<ISequentialToken>();
 
@@ -112,7 +112,7 @@ namespace Symenex.DocumentAnalysis.Core.Helpers
             return list;
         }
 
-        public static IEnumerable<ISequentialToken> GetFullHyphenatedTokenGroup(ISequentialToken token)
+        public static IEnumerable<ISequentialToken> GetFullHyphenatedTokenGroup(this ISequentialToken token)
         {
             var tokens = new List<ISequentialToken>();
 
@@ -195,7 +195,7 @@ namespace Symenex.DocumentAnalysis.Core.Helpers
             return firstToken;
         }
 
-        public static bool HasHyphenatedToken(ISequentialToken token)
+        public static bool HasHyphenatedToken(this ISequentialToken token)
         {
             var maybeHyphen = token?.Next;
 

@@ -15,7 +15,7 @@ namespace Symenex.DocumentAnalysis.Core.Holidays
         /// must go through this lock.
         /// </summary>
         private static readonly object Lock = new object();
-        private static readonly string GrpName = MicroEngineGroupNames.GroupsByGroup[EGroupName.Holidays].GroupNameId;
+        private static readonly string GrpName = MicroEngineGroupNames.GroupsByGroup[EGroupName.Holiday].GroupNameId;
         private static readonly HashSet<string> MatchCategories = new HashSet<string> { "Holiday" };
         private static TextTreeNode _textTriggers;
 

@@ -8,7 +8,7 @@ namespace Symenex.DocumentAnalysis.Core.Holidays
     {
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.Date;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         /// <summary>
@@ -22,8 +22,8 @@ namespace Symenex.DocumentAnalysis.Core.Holidays
                 if (document.Id != 0)
                     continue;
 
-                var dateSeeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.Date);
-                var monthSeeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.MonthCtx);
+                var dateSeeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+                var monthSeeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
                 // Without date seeds there is nothing to match, so a failure message is recorded
                 // and the document is skipped.
                 if (null == dateSeeds)
@@ -31,7 +31,7 @@ namespace Symenex.DocumentAnalysis.Core.Holidays
                     response.Messages.Add(new MicroEngineMessage
                     {
                         EngineName = GetMicroEngineType(),
-                        Severity = Severity.Failure,
+                        Severity = Severity.Error,
                         Message = string.Format("Document: {0} - missing seed data", document.Name)
                     });
                     continue;
@@ -43,7 +43,7 @@ namespace Symenex.DocumentAnalysis.Core.Holidays
                 var matcher = new DetectHolidayMatcher();
                 var results = matcher.ProcessTokens(dateSeeds, monthSeeds, ref lastParagraphW, SpecializedTokenCategories.ExcludedFromResultsEmpty);
                 document.Matches.Holidays = results;
-                response.Register(results, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.Holidays].GroupNameId, Member.GetName(()=>document.Matches.Holidays));
+                response.Register(results, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.Holiday].GroupNameId, Member.GetName(()=>document.Matches.Holidays));
             }
         }
     }

@@ -8,7 +8,7 @@ namespace Symenex.DocumentAnalysis.Core.ImproperPhrases
     using Symenex.DocumentAnalysis.Core.ImproperPhrases.DatabasePhraseList;
     using Symenex.DocumentAnalysis.Core.ImproperPhrases.DocumentSection;
     using Symenex.DocumentAnalysis.Core.ImproperPhrases.Instances;
-    using Symenex.DocumentAnalysis.Core.Subjects.Comparers;
+    using static Symenex.DocumentAnalysis.Core.Subjects.Comparers;
     using Symenex.NaturalLanguageProcessor;
 
     /// <summary>

@@ -10,7 +10,7 @@ namespace Symenex.DocumentAnalysis.Core.ImproperPhrases
     {
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.ImproperPhrase;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)
@@ -22,8 +22,8 @@ namespace Symenex.DocumentAnalysis.Core.ImproperPhrases
                 // Only the document with Id 0 is analysed; every other document in the response is
                 // skipped.
                 if (document.Id != 0) continue;
-                var inclusiveList = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.ImproperPhrase);
-                var exclusiveList = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.ExcludedImproperPhrase);
+                var inclusiveList = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+                var exclusiveList = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
 
                 // Without improper phrase seeds there is nothing to match, so the document gets an
                 // error message and the loop moves on. A missing exclusion list does not stop the
@@ -40,7 +40,7 @@ namespace Symenex.DocumentAnalysis.Core.ImproperPhrases
                     continue;
                 }
 
-                preferences.GetAdds(EGroupName.ImproperPhrases);
+                preferences.GetAdds(EGroupName.ImproperPhrase);
 
                 var docPhrases = new DocumentPhrases(document, inclusiveList, exclusiveList);
                 docPhrases.FindPhrases(preferences);

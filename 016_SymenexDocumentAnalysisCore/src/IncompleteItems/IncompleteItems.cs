@@ -7,6 +7,7 @@ using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.NaturalLanguageProcessor;
 using Symenex.Common;
+using FontEffect = Symenex.DocumentAnalysis.Core.Common.EFontEffect;
 
 namespace Symenex.DocumentAnalysis.Core.IncompleteItems
 {
@@ -22,17 +23,17 @@ namespace Symenex.DocumentAnalysis.Core.IncompleteItems
     ////////////////////////////////////////////////////////////////////////////////
     // Groups
 
-    public static readonly string IncompleteFieldUnderscoreGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteFieldUnderscore].GroupNameId;
-    public static readonly string IncompleteFieldSpacesGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteFieldSpaces].GroupNameId;
-    public static readonly string IncompleteFieldXGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteFieldX].GroupNameId;
-    public static readonly string IncompleteFieldQuestionMarkGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteFieldQuestionMark].GroupNameId;
-    public static readonly string IncompleteHighlightGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteHighlight].GroupNameId;
-    public static readonly string IncompleteColorGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteColor].GroupNameId;
-    public static readonly string IncompleteStrikethoughGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteStrikethough].GroupNameId;
-    public static readonly string IncompleteBulletGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteBullet].GroupNameId;
-    public static readonly string IncompleteBracketGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteBracket].GroupNameId;
-    public static readonly string IncompleteMultipleGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteMultiple].GroupNameId;
-    public static readonly string IncompleteQuestionGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteQuestion].GroupNameId;
+    public static readonly string IncompleteFieldUnderscoreGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteItemFieldUnderscore].GroupNameId;
+    public static readonly string IncompleteFieldSpacesGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteItemFieldSpaces].GroupNameId;
+    public static readonly string IncompleteFieldXGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteItemFieldX].GroupNameId;
+    public static readonly string IncompleteFieldQuestionMarkGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteItemFieldQuestionMark].GroupNameId;
+    public static readonly string IncompleteHighlightGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteItemHighlight].GroupNameId;
+    public static readonly string IncompleteColorGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteItemColoredText].GroupNameId;
+    public static readonly string IncompleteStrikethoughGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteItemStrikethrough].GroupNameId;
+    public static readonly string IncompleteBulletGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteItemBullet].GroupNameId;
+    public static readonly string IncompleteBracketGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteItemBracketed].GroupNameId;
+    public static readonly string IncompleteMultipleGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteMultipleGroup].GroupNameId;
+    public static readonly string IncompleteQuestionGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.IncompleteQuestionGroup].GroupNameId;
     public static readonly Dictionary<string, string> GroupAsString = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
     {
       // Keep Displayed in the same order they are listed below:

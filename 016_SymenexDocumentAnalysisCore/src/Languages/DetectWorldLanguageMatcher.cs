@@ -3,10 +3,10 @@ using Symenex.Common;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.DocumentAnalysis.Core.Languages
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     /// <summary>
     /// Matches names of world languages in a document's tokens, dropping any match that has a
     /// lowercase word not preceded by a hyphen.
@@ -15,7 +15,7 @@ namespace Symenex.DocumentAnalysis.Core.Languages
     {
         private static readonly object Lock = new object();
         private static readonly string GrpName =
-            MicroEngineGroupNames.GroupsByGroup[EGroupName.WorldLanguages].GroupNameId;
+            MicroEngineGroupNames.GroupsByGroup[EGroupName.WorldLanguage].GroupNameId;
         private static readonly HashSet<string> MatchCategories = new HashSet<string> {
             "WorldLanguage"
         };

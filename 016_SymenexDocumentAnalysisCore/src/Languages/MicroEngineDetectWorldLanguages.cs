@@ -15,7 +15,7 @@ namespace Symenex.DocumentAnalysis.Core.Languages
 
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.RootSeed;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)
@@ -29,10 +29,10 @@ namespace Symenex.DocumentAnalysis.Core.Languages
                 }
 
                 Dictionary<string, List<Symenex.DocumentAnalysis.Core.Common.Plus.ISequentialTokenPlus>> seeds =
-                    document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.RootSeed);
+                    document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
 
                 Dictionary<string, List<Symenex.DocumentAnalysis.Core.Common.Plus.ISequentialTokenPlus>> globalSeeds =
-                    document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.GlobalSeed);
+                    document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
 
                 // Without root seeds there is nothing to match, so an error message is logged and
                 // this document is skipped; missing global seeds are passed on as they are.
@@ -60,7 +60,7 @@ namespace Symenex.DocumentAnalysis.Core.Languages
                 response.Register(results,
                     document.Id,
                     GetMicroEngineType(),
-                    MicroEngineGroupNames.GroupsByGroup[EGroupName.WorldLanguages].GroupNameId,
+                    MicroEngineGroupNames.GroupsByGroup[EGroupName.WorldLanguage].GroupNameId,
                     Member.GetName(() => document.Matches.WorldLanguages));
             }
         }

@@ -36,32 +36,32 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
             {
                 case 0:
                     // Ready to start and may or may not match
-                    if (TextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+                    if (TextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        result = CompareResult.StartMatch;
+                        result = CompareResult.PartialMatch;
                     }
 
                     break;
                 case 1:
                     // Have already matched the word "at", looking for "["
                     // "at" + "["
-                    if (OpenBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+                    if (OpenBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        result = CompareResult.StartMatch;
+                        result = CompareResult.PartialMatch;
                     }
 
                     break;
                 default:
                     // Have already matched the word "at" and "[", looking for last part "section 21" + "]"
-                    if (LikeReferenceNumberComparer.EqualsPlus(searchContext, token) == CompareResult.EndMatch)
+                    if (LikeReferenceNumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
                         //// "at" + "[" + "section 123"
-                        result = CompareResult.StartMatch;
+                        result = CompareResult.PartialMatch;
                     }
-                    else if (CloseBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+                    else if (CloseBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
                         //// "at" + "[" + "section 123" + "]" 
-                        result = CompareResult.Match;
+                        result = CompareResult.FullMatch;
                     }
 
                     break;

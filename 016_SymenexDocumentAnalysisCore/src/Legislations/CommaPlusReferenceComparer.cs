@@ -95,28 +95,28 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
             {
                 case 0:
                     // Ready to start and may or may not match
-                    if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+                    if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        result = CompareResult.StartMatch;
+                        result = CompareResult.PartialMatch;
                     }
 
                     break;
                 case 1:
                     // Have already matched the comma, looking for the first reference
                     // "," + "section"
-                    if (AnyReferencePartsTextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+                    if (AnyReferencePartsTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        result = CompareResult.StartMatch;
+                        result = CompareResult.PartialMatch;
                     }
 
                     break;
                 default:
                     // Have already matched the comma and first reference, looking for more references 
-                    if (LikeNumberComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+                    if (LikeNumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
                         // EndMatch lets the sequence finish on the number while still allowing
                         // further tokens, such as more numbers after another comma.
-                        result = CompareResult.EndMatch;
+                        result = CompareResult.FullMatch;
                     }
                     else
                     {

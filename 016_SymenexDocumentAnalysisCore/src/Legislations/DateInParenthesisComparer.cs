@@ -4,6 +4,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
     using Common;
     using Common.Comparers;
     using NaturalLanguageProcessor;
+    using Common.Plus;
 
 
     /// <summary>
@@ -29,21 +30,21 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
 
         public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
         {
-            var compareResult = CompareResult.None;
+            var compareResult = CompareResult.NoMatch;
 
             if (GetResultsCount(searchContext) == 0)
             {
-                if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.PlainTextMatch)
-                    compareResult = CompareResult.TextAndCategoryMatch;
+                if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                    compareResult = CompareResult.FullMatch;
             }
             else
             {
                 // Once "(" has been seen, date tokens keep the match open. The first ")" closes
                 // it, even if no date came before it.
-                if (DateComparer.EqualsPlus(searchContext, token) == CompareResult.Success)
-                    compareResult = CompareResult.TextAndCategoryMatch;
-                else if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.PlainTextMatch)
-                    compareResult = CompareResult.PlainTextMatch;
+                if (DateComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                    compareResult = CompareResult.FullMatch;
+                else if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                    compareResult = CompareResult.FullMatch;
             }
 
             // Only matches are pushed, so GetResultsCount counts the tokens accepted so far.

@@ -3,7 +3,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
     using System.Collections.Generic;
     using Common;
     using NaturalLanguageProcessor;
-    using NaturalLanguageProcessor.MicroDictionaries;
+    using static NaturalLanguageProcessor.MicroDictionaries;
 
     /// <summary>
     /// Base for matchers that find extended legislation keywords. Triggers, lock and sequence
@@ -33,7 +33,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
             // Entries of this dictionary are kept out of the merged triggers.
             var excludedDictionaries = new HashSet<string> { "LegislationExtendedKeyWord" };
 
-            MergeTriggers(CacheVersion, "LegislationExtendedKeywords", TextTriggers, Shared.LegislationExtendedKeywords,
+            MergeTriggers(CacheVersion, "LegislationExtendedKeywords", TextTriggers, MicroDictionaries.Shared.LegislationExtendedKeywords,
                 excludedDictionaries);
         }
 

@@ -6,7 +6,6 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
     using Common;
     using Common.Comparers;
     using NaturalLanguageProcessor;
-    using Comparer = Common.Comparers.Comparer;
     using StringHelper = Symenex.Common.StringHelper;
 
     public abstract class LegislationSequenceMatcherBase : SequenceMatcherBase

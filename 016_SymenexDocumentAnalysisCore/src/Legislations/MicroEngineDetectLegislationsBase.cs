@@ -21,7 +21,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
 
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.Legislation;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         /// <summary>
@@ -38,8 +38,8 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
                     continue;
                 }
 
-                var seedsUsLegislation = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.UsLegislation);
-                var seedsMixedNumber = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.MixedNumber);
+                var seedsUsLegislation = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+                var seedsMixedNumber = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
                 // Both the UsLegislation and MixedNumber seed dictionaries are needed by
                 // ProcessTokens; if either is missing the document gets a warning and is skipped,
                 // and any other documents are still processed.
@@ -69,7 +69,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
 
                 // Results are merged before registration so that Register receives the merged
                 // list.
-                MergeTaCodeResults(tokenResults, EAuthorityType.Legislation, document);
+                MergeTaCodeResults(tokenResults, EAuthorityType.GenericLegislation, document);
                 Register(response, document, tokenResults);
             }
         }

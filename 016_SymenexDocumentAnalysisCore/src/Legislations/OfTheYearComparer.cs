@@ -4,6 +4,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
     using Common;
     using Common.Comparers;
     using NaturalLanguageProcessor;
+    using Common.Plus;
 
     /// <summary>
     /// Comparer for "of the year"
@@ -27,7 +28,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
 
         public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
         {
-            var compareResult = CompareResult.None;
+            var compareResult = CompareResult.NoMatch;
             switch (GetResultsCount(searchContext))
             {
                 // The step is chosen by how many tokens this comparer has already accepted in the
@@ -35,15 +36,15 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
                 case 0:
                     // "of" as the first token reports a partial match so the year can follow. A
                     // year alone completes the match at once.
-                    if (TextComparer.EqualsPlus(searchContext, token) == CompareResult.PlainTextMatch)
-                        compareResult = CompareResult.TextAndCategoryMatch;
+                    if (TextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                        compareResult = CompareResult.FullMatch;
                     else if (token.HasCategory("Year"))
-                        compareResult = CompareResult.PlainTextMatch;
+                        compareResult = CompareResult.FullMatch;
                     break;
                 // After "of" only a year is accepted; any other token ends the match with None.
                 case 1:
                     if (token.HasCategory("Year"))
-                        compareResult = CompareResult.PlainTextMatch;
+                        compareResult = CompareResult.FullMatch;
                     break;
             }
 

@@ -52,19 +52,19 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
             if (GetResultsCount(searchContext) == 0)
             {
                 // "("
-                if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+                if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                 {
-                    result = CompareResult.StartMatch;
+                    result = CompareResult.PartialMatch;
                 }
             }
             else
             {
-                if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+                if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                 {
                     // "(" + "2012" + ") "
                     if (previousToken != null && previousToken.HasCategory("Year"))
                     {
-                        result = CompareResult.Match;
+                        result = CompareResult.FullMatch;
                     }
                     else
                     {
@@ -75,7 +75,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
                 {
                     // Any token other than ")" inside the parentheses keeps the match open, so the
                     // year check depends only on the token just before ")".
-                    result = CompareResult.StartMatch;
+                    result = CompareResult.PartialMatch;
                 }
             }
 

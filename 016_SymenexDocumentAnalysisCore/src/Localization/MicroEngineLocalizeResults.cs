@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.DocumentAnalysis.Core.Localization
 {
@@ -13,7 +13,7 @@ namespace Symenex.DocumentAnalysis.Core.Localization
         public override void Think(SoftResponse response, PreferencesPlus preferences)
         {
             // ensrure that populated result sets have localized group names available for use in response
-            response.UpdateLocalizationGroupInfo();
+            Common.Localization.UpdateLocalizationGroupInfo(response);
 
             // localize populated result sets
             ApplyLocalizedStrings(response, response.LocalizedGroupNames);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Symenex.Common;
-using Symenex.Common.Exceptions;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.NaturalLanguageProcessor;

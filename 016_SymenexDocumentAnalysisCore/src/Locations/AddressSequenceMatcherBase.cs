@@ -426,7 +426,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations
                 // classified as a phone number.
                 if (GetResultsCount(searchContext) == 0 && token.HasCategory("PhoneNumberUnitedStatesNoAreaCode"))
                 {
-                    return CompareResult.Matched;
+                    return CompareResult.FullMatch;
                 }
                 return base.PartsAdditionalProcessing(searchContext, token, initialResult);
             }
@@ -455,7 +455,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations
                 // merged postcode, which is still allowed.
                 if (token.HasCategory(ExcludeCategories) && !token.HasCategory(ExcludeCategoryExceptions))
                 {
-                    return CompareResult.NotMatched;
+                    return CompareResult.NoMatch;
                 }
                 return base.EqualsPlus(searchContext, token);
             }
@@ -472,7 +472,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations
             {
                 if (GetResultsCount(searchContext) == 0 && token.HasCategory("PhoneNumberUnitedStatesNoAreaCode"))
                 {
-                    return CompareResult.Matched;
+                    return CompareResult.FullMatch;
                 }
                 return base.PartsAdditionalProcessing(searchContext, token, initialResult);
             }
@@ -490,9 +490,9 @@ namespace Symenex.DocumentAnalysis.Core.Locations
                 // When the first part is a single letter, the next comparer is tried as an
                 // alternate, so a lone letter does not take the whole sequence.
                 if (GetResultsCount(searchContext) == 0 && token.Text != null && token.Text.Length == 1
-                    && (initialResult & CompareResult.Matched) > 0 && token.HasCategory("SingleLetter"))
+                    && (initialResult & CompareResult.FullMatch) > 0 && token.HasCategory("SingleLetter"))
                 {
-                    return CompareResult.MatchedUseAlternateComparer;
+                    return CompareResult.FullMatch;
                 }
                 return base.PartsAdditionalProcessing(searchContext, token, initialResult);
             }
@@ -509,19 +509,19 @@ namespace Symenex.DocumentAnalysis.Core.Locations
             public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
             {
                 CompareResult result = base.EqualsPlus(searchContext, token);
-                if (result != CompareResult.NotMatched)
+                if (result != CompareResult.NoMatch)
                 {
-                    if (result == CompareResult.Matched)
+                    if (result == CompareResult.FullMatch)
                     {
                         if (token.Next != null && token.Next.Text == ",")
                         {
                             ReleaseResult(searchContext);
-                            result = CompareResult.NotMatched;
+                            result = CompareResult.NoMatch;
                         }
                     }
                     else
                     {
-                        result = CompareResult.MatchedUseAlternateComparer;
+                        result = CompareResult.FullMatch;
                     }
                 }
                 return result;

@@ -4,7 +4,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations
 
     using Symenex.DocumentAnalysis.Core.Common.Comparers;
     using Symenex.NaturalLanguageProcessor;
-    using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
     /// <summary>
     /// The detect world location sequence matchers.
@@ -51,18 +51,18 @@ namespace Symenex.DocumentAnalysis.Core.Locations
             // here falls through to the base comparer.
             if (string.Compare(tokenCondition.Text, "WorldLocation", System.StringComparison.OrdinalIgnoreCase) == 0)
             {
-                comparer = new TokenComparerPlus(Negation: false, Category: "WorldLocationPart", Optional: this.Optional, UsePartOfSpeech: true);
+                comparer = new TokenComparerPlus(false, "WorldLocationPart", this.Optional, true);
             }
             else if (string.Compare(tokenCondition.Text, "Direction", System.StringComparison.OrdinalIgnoreCase) == 0)
             {
-                comparer = new TokenComparerPlus(Negation: false, Category: "WorldLocationDirection", Optional: this.Optional);
+                comparer = new TokenComparerPlus(false, "WorldLocationDirection", this.Optional);
                 // Direction words must not carry the "Lowercase" category, so a lowercase "north"
                 // in running text never satisfies this condition.
                 comparer.AddNotCategories(new[] { "Lowercase" });
             }
             else if (string.Compare(tokenCondition.Text, "LocationKeyword", System.StringComparison.OrdinalIgnoreCase) == 0)
             {
-                comparer = new TokenComparerPlus(Negation: false, Category: "WorldLocationKeyword", Optional: this.Optional);
+                comparer = new TokenComparerPlus(false, "WorldLocationKeyword", this.Optional);
                 comparer.AddNotCategories(new[] { "Lowercase" });
             }
             else if (string.Compare(tokenCondition.Text, "County", System.StringComparison.OrdinalIgnoreCase) == 0)
@@ -75,7 +75,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations
             }
             else if (string.Compare(tokenCondition.Text, "WorldLocationPrefix", System.StringComparison.OrdinalIgnoreCase) == 0)
             {
-                comparer = new TokenComparerPlus(Negation: false, Category: "WorldLocationPrefix", Optional: this.Optional, UsePartOfSpeech: true);
+                comparer = new TokenComparerPlus(false, "WorldLocationPrefix", this.Optional, true);
             }
             else
             {

@@ -5,7 +5,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations
     using Symenex.DocumentAnalysis.Core.Common;
     using Symenex.DocumentAnalysis.Core.Terms.UsedButNotDefined;
     using Symenex.NaturalLanguageProcessor;
-    using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
     /// <summary>
     ///     The detect world locations matcher.
@@ -27,7 +27,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations
         /// <summary>
         ///     The grp name.
         /// </summary>
-        private static readonly string GrpName = MicroEngineGroupNames.GroupsByGroup[EGroupName.WorldLocations].GroupNameId;
+        private static readonly string GrpName = MicroEngineGroupNames.GroupsByGroup[EGroupName.WorldLocation].GroupNameId;
 
         /// <summary>
         ///     The match categories.
@@ -104,10 +104,10 @@ namespace Symenex.DocumentAnalysis.Core.Locations
             // The first three trigger lists go through the H-character processing variant with its
             // last flag set, while counties use the plain merge into Triggers rather than
             // TextTriggers; each list is keyed by its own name together with CacheVersion.
-            MergeTriggersWithProcessingHCharacters(this.CacheVersion, "WorldLocationDirections", this.TextTriggers, Shared.WorldLocationDirections, categories, true);
-            MergeTriggersWithProcessingHCharacters(this.CacheVersion, "WorldLocationKeywords", this.TextTriggers, Shared.WorldLocationKeywords, locationsCategories, true);
-            MergeTriggersWithProcessingHCharacters(this.CacheVersion, "WorldLocationPrefix", this.TextTriggers, Shared.WorldLocationsPrefixes, locationPrefixCategories, true);
-            MergeTriggers(this.CacheVersion, nameof(Shared.UsAddressCounties), this.Triggers, Shared.UsAddressCounties, localityCategories);
+            MergeTriggersWithProcessingHCharacters(this.CacheVersion, "WorldLocationDirections", this.TextTriggers, MicroDictionaries.Shared.WorldLocationDirections, categories, true);
+            MergeTriggersWithProcessingHCharacters(this.CacheVersion, "WorldLocationKeywords", this.TextTriggers, MicroDictionaries.Shared.WorldLocationKeywords, locationsCategories, true);
+            MergeTriggersWithProcessingHCharacters(this.CacheVersion, "WorldLocationPrefix", this.TextTriggers, MicroDictionaries.Shared.WorldLocationsPrefixes, locationPrefixCategories, true);
+            MergeTriggers(this.CacheVersion, nameof(MicroDictionaries.Shared.UsAddressCounties), this.Triggers, MicroDictionaries.Shared.UsAddressCounties, localityCategories);
         }
 
         /// <summary>
@@ -212,7 +212,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations
             get
             {
                 // Candidate sequences must begin with a capitalised token.
-                return new SearchCriteria(isFirstTokenCapped: true);
+                return new SearchCriteria(null, true);
             }
         }
 

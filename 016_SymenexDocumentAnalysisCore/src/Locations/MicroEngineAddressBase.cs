@@ -5,6 +5,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations
     using Symenex.DocumentAnalysis.Core.Common;
     using Symenex.DocumentAnalysis.Core.Common.Plus;
     using Symenex.DocumentAnalysis.Core.Properties;
+    using Symenex.NaturalLanguageProcessor;
 
     /// <summary>
     ///     The micro engine address base.
@@ -31,7 +32,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations
         /// </returns>
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.Tfidf;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         #endregion
@@ -53,8 +54,8 @@ namespace Symenex.DocumentAnalysis.Core.Locations
                 // Only the document with Id 0 is processed; all others are skipped.
                 if (document.Id == 0)
                 {
-                    Dictionary<string, List<ISequentialTokenPlus>> setOfTokens = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.Matched);
-                    Dictionary<string, List<ISequentialTokenPlus>> setOfTokensSeed = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.MatchedGlobal);
+                    Dictionary<string, List<ISequentialTokenPlus>> setOfTokens = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+                    Dictionary<string, List<ISequentialTokenPlus>> setOfTokensSeed = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
                     // Only missing Matched seeds raise the warning; a null MatchedGlobal seed is
                     // passed on to the matcher as it is.
                     if (setOfTokens == null)

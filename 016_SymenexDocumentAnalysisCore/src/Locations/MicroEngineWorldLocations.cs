@@ -5,6 +5,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations
     using Symenex.DocumentAnalysis.Core.Common;
     using Symenex.DocumentAnalysis.Core.Common.Plus;
     using Symenex.DocumentAnalysis.Core.Properties;
+    using Symenex.NaturalLanguageProcessor;
 
     /// <summary>
     /// The micro engine world locations.
@@ -24,7 +25,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations
         /// </returns>
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.Tfidf;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         /// <summary>
@@ -42,8 +43,8 @@ namespace Symenex.DocumentAnalysis.Core.Locations
             {
                 if (document.Id == 0)
                 {
-                    var setOfTokens = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.Matched);
-                    var setOfTokensSeed = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.MatchedGlobal);
+                    var setOfTokens = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+                    var setOfTokensSeed = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
 
                     // Unlike the address engines, this engine needs both seed sets and warns if
                     // either one is missing.
@@ -74,7 +75,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations
                         mergedResults,
                         document.Id,
                         this.GetMicroEngineType(),
-                        MicroEngineGroupNames.GroupsByGroup[EGroupName.WorldLocations].GroupNameId,
+                        MicroEngineGroupNames.GroupsByGroup[EGroupName.WorldLocation].GroupNameId,
                         Member.GetName(() => document.Matches.WorldLocations));
                 }
             }

@@ -2,10 +2,10 @@ using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Properties;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.DocumentAnalysis.Core.Measurements
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
   internal class MeasurementPatternMatcher : PatternMatcherBase
   {
     #region Members

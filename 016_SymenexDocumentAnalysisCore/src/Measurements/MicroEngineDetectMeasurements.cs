@@ -18,7 +18,7 @@ namespace Symenex.DocumentAnalysis.Core.Measurements
       return new MeasurementPatternMatcher();
     }
 
-    protected EGroupName GroupName => EGroupName.DetectMeasurements;
+    protected EGroupName GroupName => EGroupName.Measurements;
 
     public override void Think(SoftResponse response, PreferencesPlus preferences)
     {
@@ -32,8 +32,8 @@ namespace Symenex.DocumentAnalysis.Core.Measurements
         // Only the document with Id 0 is processed.
         if (document.Id == 0)
         {
-          var hitSeeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.DetectMeasurementsHit);
-          var trumpSeeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.DetectMeasurementsTrump);
+          var hitSeeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+          var trumpSeeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
 
           // Missing seed data is reported as an error for that document, and processing moves on
           // to the next one.
@@ -58,7 +58,7 @@ namespace Symenex.DocumentAnalysis.Core.Measurements
             ProcessTokens(results);
             if (registerResults)
             {
-              response.Register(results, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.DetectMeasurements].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.DetectMeasurements].GroupNameId, Member.GetName(() => document.Matches.Measurements));
+              response.Register(results, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.Measurements].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.Measurements].GroupNameId, Member.GetName(() => document.Matches.Measurements));
               if (document.Matches.Measurements != null)
               {
                 // Appends to any existing list, so running this again adds duplicates.

@@ -1,12 +1,13 @@
 using System;
 using System.Collections.Generic;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+using Symenex.NaturalLanguageProcessor;
 
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 
 namespace Symenex.DocumentAnalysis.Core.Miscellaneous
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     /// <summary>
     /// Matches tokens against the localized miscellaneous term triggers and tags each hit with the
     /// MiscellaneousPart category.
@@ -73,7 +74,7 @@ namespace Symenex.DocumentAnalysis.Core.Miscellaneous
         static readonly LocalizedObjectStore MatcherStore = new LocalizedObjectStore();
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.Hierarchical;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)
@@ -84,8 +85,8 @@ namespace Symenex.DocumentAnalysis.Core.Miscellaneous
                 // skipped.
                 if (doc.Id == 0)
                 {
-                    var entityDictAll = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.Hierarchical);
-                    var excludedDictAll = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.Terminal);
+                    var entityDictAll = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.TokenText);
+                    var excludedDictAll = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.TokenText);
 
                     // Without hierarchical seed data nothing can be matched, so an error message
                     // is recorded and the loop moves on to the next document. A null terminal seed

@@ -5,9 +5,10 @@ using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Context;
 using Symenex.DocumentAnalysis.Core.Context.Punctuation.WithoutPunctuation;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using Environment = System.Environment;
 using System.Linq.Expressions;
+using Symenex.DocumentAnalysis.Core.Common.Plus;
 
 namespace Symenex.DocumentAnalysis.Core.OxfordComma
 {
@@ -19,17 +20,17 @@ namespace Symenex.DocumentAnalysis.Core.OxfordComma
     {
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.TokensPlusPunctuation;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)
         {
             foreach (MicroEngineDocument<SequentialTokenPlus> document in response.Documents)
             {
-                if (document.Id == (int)EDocuments.Document)
+                if (document.Id == DocumentId.Inputs.ApplicationDocument)
                 {
-                    Dictionary<string, List<ISequentialTokenPlus>> seedsByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.Text);
-                    Dictionary<string, List<ISequentialTokenPlus>> seedsByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.Category);
+                    Dictionary<string, List<ISequentialTokenPlus>> seedsByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+                    Dictionary<string, List<ISequentialTokenPlus>> seedsByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
 
                     // Both seed dictionaries are needed. When one is missing, an error message is
                     // added and the document is skipped with no results.

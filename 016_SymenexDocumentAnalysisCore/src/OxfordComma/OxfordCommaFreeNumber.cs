@@ -17,7 +17,7 @@ namespace Symenex.DocumentAnalysis.Core.OxfordComma
 
         static OxfordCommaFreeNumber()
         {
-            NumberComparer = new TokenComparerPlus(false, NaturalLanguageProcessor.Categories.MathNumber, false, false, false) { NotCategories = new HashSet<string> { "OCT" } };
+            NumberComparer = new TokenComparerPlus(false, NaturalLanguageProcessor.TokenCategory.MathNumber, false, false, false) { NotCategories = new HashSet<string> { "OCT" } };
             HyphonComparer = new TokenComparerPlus(true, false, false, false, Characters.Hyphens.ToArray());
         }
 

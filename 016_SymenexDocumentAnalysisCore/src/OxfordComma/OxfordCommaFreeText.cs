@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
-using Categories = Symenex.NaturalLanguageProcessor.Categories;
+using Categories = Symenex.NaturalLanguageProcessor.TokenCategory;
 
 namespace Symenex.DocumentAnalysis.Core.OxfordComma
 {

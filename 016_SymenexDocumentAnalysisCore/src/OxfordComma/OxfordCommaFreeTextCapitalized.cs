@@ -17,7 +17,7 @@ namespace Symenex.DocumentAnalysis.Core.OxfordComma
 
         static OxfordCommaFreeTextCapitalized()
         {
-            WordComparer = new TokenComparerPlus(false, NaturalLanguageProcessor.Categories.Word, false, false, false) { NotCategories = new HashSet<string> { "OCT" }, Categories = new HashSet<string> { NaturalLanguageProcessor.Categories.Capitalized, NaturalLanguageProcessor.Categories.Preposition } };
+            WordComparer = new TokenComparerPlus(false, NaturalLanguageProcessor.TokenCategory.Word, false, false, false) { NotCategories = new HashSet<string> { "OCT" }, Categories = new HashSet<string> { NaturalLanguageProcessor.TokenCategory.Capitalized, NaturalLanguageProcessor.TokenCategory.Preposition } };
             HyphonComparer = new TokenComparerPlus(true, false, false, false, Characters.Hyphens.ToArray());
         }
 

@@ -17,7 +17,7 @@ namespace Symenex.DocumentAnalysis.Core.OxfordComma
 
         static OxfordCommaFreeTextNumber()
         {
-            WordComparer = new TokenComparerPlus(false, NaturalLanguageProcessor.Categories.Word, false, false, false) { NotCategories = new HashSet<string> { "OCT" }, Categories = new HashSet<string> { NaturalLanguageProcessor.Categories.HyphenatedNumber, NaturalLanguageProcessor.Categories.MixedLettersAndDigits, NaturalLanguageProcessor.Categories.MixedLettersAndDigitsHyphenated, NaturalLanguageProcessor.Categories.LetterFollowedByDigitsAndLetters } };
+            WordComparer = new TokenComparerPlus(false, NaturalLanguageProcessor.TokenCategory.Word, false, false, false) { NotCategories = new HashSet<string> { "OCT" }, Categories = new HashSet<string> { NaturalLanguageProcessor.TokenCategory.HyphenatedNumber, NaturalLanguageProcessor.TokenCategory.MixedLettersAndDigits, NaturalLanguageProcessor.TokenCategory.MixedLettersAndDigitsHyphenated, NaturalLanguageProcessor.TokenCategory.LetterFollowedByDigitsAndLetters } };
             HyphonComparer = new TokenComparerPlus(true, false, false, false, Characters.Hyphens.ToArray());
         }
 

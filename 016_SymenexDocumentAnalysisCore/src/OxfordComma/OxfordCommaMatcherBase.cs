@@ -3,8 +3,7 @@ using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Properties;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.Extensions;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using Environment = System.Environment;
 
 namespace Symenex.DocumentAnalysis.Core.OxfordComma
@@ -105,7 +104,7 @@ namespace Symenex.DocumentAnalysis.Core.OxfordComma
         {
             get
             {
-                return new SearchCriteria(null, setDefaultExclusion: true, categoriesIgnored: CategoriesIgnored);
+                return new SearchCriteria(null, true, categoriesIgnored: CategoriesIgnored);
             }
         }
     }

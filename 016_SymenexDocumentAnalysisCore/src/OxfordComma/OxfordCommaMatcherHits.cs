@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Properties;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.Extensions;
 
 namespace Symenex.DocumentAnalysis.Core.OxfordComma
 {

@@ -3,10 +3,10 @@ using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.DocumentAnalysis.Core.Properties;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.DocumentAnalysis.Core.OxfordComma
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
   /// <summary>
   /// Suggestion-side Oxford comma matcher; matches are tagged "OCS" and the pattern set and
   /// matchers are shared across instances through static fields.

@@ -36,9 +36,9 @@ namespace Symenex.DocumentAnalysis.Core.OxfordComma
             else if (String.Compare(tokenCondition.Text, "OxfordCommaTrigger", StringComparison.OrdinalIgnoreCase) == 0)
             {
                 // A trigger word counts only when it is tagged "OCT" and is also lowercase.
-                comparer = new TokenComparerPlus(Optional, "OCT", captureString: false, stemCompare: false, addToResults: false);
+                comparer = new TokenComparerPlus(false, "OCT", Optional, false, false);
                 comparer.EnforcedCategories = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.HashSet<string>>();
-                comparer.EnforcedCategories["OCT"] = new System.Collections.Generic.HashSet<string>(new[] { NaturalLanguageProcessor.Categories.Lowercase });
+                comparer.EnforcedCategories["OCT"] = new System.Collections.Generic.HashSet<string>(new[] { NaturalLanguageProcessor.TokenCategory.Lowercase });
             }
             else if (String.Compare(tokenCondition.Text, "Comma", StringComparison.OrdinalIgnoreCase) == 0)
             {

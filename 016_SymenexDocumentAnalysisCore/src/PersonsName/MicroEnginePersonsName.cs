@@ -2,16 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using Symenex.Common;
 using Symenex.NaturalLanguageProcessor;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
-using Symenex.DocumentAnalysis.Core.Common.DataLayer;
 
 namespace Symenex.DocumentAnalysis.Core.PersonsName
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     #region Matchers
 
     /// <summary>
@@ -53,7 +52,7 @@ namespace Symenex.DocumentAnalysis.Core.PersonsName
 
         protected override ITokenComparerPlus GetCapitalizedComparer()
         {
-            return new TokenComparerPlus(TokenCategory.Capitalized, inverse: false);
+            return new TokenComparerPlus(TokenCategory.Capitalized);
         }
         /// <summary>
         /// Conditions are checked in this order and the first name that matches wins, so the order
@@ -66,32 +65,32 @@ namespace Symenex.DocumentAnalysis.Core.PersonsName
             if (string.Compare(tokenCondition.Text, TokenCategory.GivenName, StringComparison.OrdinalIgnoreCase) == 0)
             {
                 // to match a token that must be a GivenName, we must match on GivenNames
-                return new TokenComparerPlus(TokenCategory.GivenName, inverse: false);
+                return new TokenComparerPlus(TokenCategory.GivenName);
             }
             else if (string.Compare(tokenCondition.Text, TokenCategory.Surname, StringComparison.OrdinalIgnoreCase) == 0)
             {
                 // to match a token that must be a Surname, we match on Surname
-                return new TokenComparerPlus(TokenCategory.Surname, inverse: false);
+                return new TokenComparerPlus(TokenCategory.Surname);
             }
             else if (string.Compare(tokenCondition.Text, TokenCategory.GivenOrSurname, StringComparison.OrdinalIgnoreCase) == 0)
             {
                 // to match a token that must be GivenOrSurname, we match on GivenOrSurname
-                return new TokenComparerPlus(new HashSet<string> { TokenCategory.Surname, TokenCategory.GivenName }, inverse: false);
+                return new TokenComparerPlus(new HashSet<string> { TokenCategory.Surname, TokenCategory.GivenName });
             }
             else if (string.Compare(tokenCondition.Text, TokenCategory.NameSuffix, StringComparison.OrdinalIgnoreCase) == 0)
             {
                 // to match a token that must be a NameSuffix, we match on NameSuffixes
-                return new TokenComparerPlus(TokenCategory.NameSuffix, inverse: false);
+                return new TokenComparerPlus(TokenCategory.NameSuffix);
             }
             else if (string.Compare(tokenCondition.Text, TokenCategory.NamePrefix, StringComparison.OrdinalIgnoreCase) == 0)
             {
                 // to match a token that must be a NamePrefix, we match on NamePrefixes
-                return new TokenComparerPlus(TokenCategory.NamePrefix, inverse: false);
+                return new TokenComparerPlus(TokenCategory.NamePrefix);
             }
             else if (string.Compare(tokenCondition.Text, TokenCategory.NameInitial, StringComparison.OrdinalIgnoreCase) == 0)
             {
                 // to match a token that must be a NameInitial, we match on NameInitials
-                return new TokenComparerPlus(TokenCategory.NameInitial, inverse: false);
+                return new TokenComparerPlus(TokenCategory.NameInitial);
             }
             else if (string.Compare(tokenCondition.Text, TokenCategory.UppercaseInitials2, StringComparison.OrdinalIgnoreCase) == 0)
             {
@@ -110,7 +109,7 @@ namespace Symenex.DocumentAnalysis.Core.PersonsName
             else if (string.Compare(tokenCondition.Text, TokenCategory.SurnamePrefix, StringComparison.OrdinalIgnoreCase) == 0)
             {
                 // to match a token that must be a SurnamePrefix, we match on SurnamePrefixes
-                return new TokenComparerPlus(TokenCategory.SurnamePrefix, inverse: false);
+                return new TokenComparerPlus(TokenCategory.SurnamePrefix);
             }
 
             else
@@ -224,7 +223,7 @@ namespace Symenex.DocumentAnalysis.Core.PersonsName
         {
             get
             {
-                return new SearchCriteria(isStatefulSearch: EnforceCategories, matchAll: true, exclusions: null, includeExcludedMatches: false, enforceExclusions: null);
+                return new SearchCriteria(EnforceCategories, true, null, false, null);
             }
         }
 
@@ -374,7 +373,7 @@ namespace Symenex.DocumentAnalysis.Core.PersonsName
         {
             get
             {
-                return new SearchCriteria(isStatefulSearch: EnforceCategories, matchAll: true, exclusions: null, includeExcludedMatches: false, enforceExclusions: null);
+                return new SearchCriteria(EnforceCategories, true, null, false, null);
             }
         }
 
@@ -403,7 +402,7 @@ namespace Symenex.DocumentAnalysis.Core.PersonsName
     {
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.ByCategory;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)
@@ -414,8 +413,8 @@ namespace Symenex.DocumentAnalysis.Core.PersonsName
                 {
                     // Reads the hierarchical and terminal seeds, although the seed type reported
                     // for this engine is ByCategory.
-                    var entityDictAll = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.Hierarchical);
-                    var excludedDictAll = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.Terminal);
+                    var entityDictAll = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.TokenText);
+                    var excludedDictAll = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.TokenText);
 
                     if (entityDictAll == null)
                     {

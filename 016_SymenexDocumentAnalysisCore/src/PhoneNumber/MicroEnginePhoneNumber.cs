@@ -26,7 +26,7 @@ namespace Symenex.DocumentAnalysis.Core.PhoneNumber
                     document.Matches.PhoneNumbers = phoneNumbers;
 
                     response.Register(phoneNumbers, document.Id, GetMicroEngineType(),
-                                      MicroEngineGroupNames.GroupsByGroup[EGroupName.PHONE_NUMBER].GroupNameId,
+                                      MicroEngineGroupNames.GroupsByGroup[EGroupName.PhoneNumber].GroupNameId,
                         Member.GetName(() => document.Matches.PhoneNumbers));
 
 

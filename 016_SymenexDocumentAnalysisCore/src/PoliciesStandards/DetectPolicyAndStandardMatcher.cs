@@ -39,7 +39,7 @@ namespace Symenex.DocumentAnalysis.Core.PoliciesStandards
             }
         }
 
-        private static readonly string GrpName = MicroEngineGroupNames.GroupsByGroup[EGroupName.PoliciesStandards].GroupNameId;
+        private static readonly string GrpName = MicroEngineGroupNames.GroupsByGroup[EGroupName.PolicyStandard].GroupNameId;
         protected override string GroupNameId
         {
             get { return GrpName; }

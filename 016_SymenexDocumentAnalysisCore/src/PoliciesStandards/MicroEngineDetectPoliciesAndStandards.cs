@@ -17,7 +17,7 @@ namespace Symenex.DocumentAnalysis.Core.PoliciesStandards
         /// </returns>
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.ObjectLocator;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         /// <summary>
@@ -36,8 +36,8 @@ namespace Symenex.DocumentAnalysis.Core.PoliciesStandards
                 }
 
                 // Headers may be null. Only missing terms stop the search.
-                var seedTerms = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.ObjectLocator);
-                var seedHeaders = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.SectionTitleTypes);
+                var seedTerms = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.TokenText);
+                var seedHeaders = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.TokenText);
 
                 //if no seed terms, don't run
                 if (seedTerms == null)
@@ -56,7 +56,7 @@ namespace Symenex.DocumentAnalysis.Core.PoliciesStandards
                 doc.Matches.PoliciesAndStandards = results;
                 // The member name recorded comes from the PoliciesAndStandards property through an
                 // expression, so renaming that property changes the registered name.
-                response.Register(results, doc.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.PoliciesStandards].GroupNameId, Member.GetName(() => doc.Matches.PoliciesAndStandards));
+                response.Register(results, doc.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.PolicyStandard].GroupNameId, Member.GetName(() => doc.Matches.PoliciesAndStandards));
             }
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common;
-using Symenex.DocumentAnalysis.Core.Common.Extensions;
 using Symenex.NaturalLanguageProcessor;
 
 namespace Symenex.DocumentAnalysis.Core.References

@@ -2,7 +2,6 @@ using Symenex.Common;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
-using Symenex.DocumentAnalysis.Core.ContentArea;
 using Symenex.DocumentAnalysis.Core.Helpers;
 using Symenex.NaturalLanguageProcessor;
 

@@ -111,7 +111,7 @@ namespace Symenex.DocumentAnalysis.Core.References
             {
                 if (token == null)
                 {
-                    return CompareResult.NotEqual; // This comparer may not be used if this token is null!
+                    return CompareResult.NoMatch; // This comparer may not be used if this token is null!
                 }
 
                 CompareResult retValue;
@@ -124,14 +124,14 @@ namespace Symenex.DocumentAnalysis.Core.References
                 {
                     if (token.HasCategory("DotNumber"))
                     {
-                        retValue = CompareResult.Match;
+                        retValue = CompareResult.FullMatch;
                     }
                     else
                     {
                         retValue = DottedNumberComparers[state.ComparerIndex].EqualsPlus(searchContext, token);
-                        if (retValue == CompareResult.Match)
+                        if (retValue == CompareResult.FullMatch)
                         {
-                            retValue = CompareResult.MatchAndStop;
+                            retValue = CompareResult.FullMatch;
                         }
                     }
                 }
@@ -140,9 +140,9 @@ namespace Symenex.DocumentAnalysis.Core.References
                     // Alternates between the integer and the dot comparer.
                     state.ComparerIndex = state.ComparerIndex == 0 ? 1 : 0;
                     retValue = DottedNumberComparers[state.ComparerIndex].EqualsPlus(searchContext, token);
-                    if (retValue == CompareResult.Match)
+                    if (retValue == CompareResult.FullMatch)
                     {
-                        retValue |= CompareResult.MatchAndStop;
+                        retValue |= CompareResult.FullMatch;
                         // Every further match becomes the new full-match end, so a trailing "."
                         // can extend the match without ending it.
                         ResetLastFullMatch(searchContext);
@@ -172,9 +172,9 @@ namespace Symenex.DocumentAnalysis.Core.References
             public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
             {
                 var result = base.EqualsPlus(searchContext, token);
-                if (result != CompareResult.NotEqual && token != null && token.Previous != null && token.Previous.LineNumber == token.LineNumber)
+                if (result != CompareResult.NoMatch && token != null && token.Previous != null && token.Previous.LineNumber == token.LineNumber)
                 {
-                    result = CompareResult.NotEqual;
+                    result = CompareResult.NoMatch;
                 }
                 return result;
             }
@@ -194,15 +194,15 @@ namespace Symenex.DocumentAnalysis.Core.References
             /// </summary>
             public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
             {
-                var result = CompareResult.NotEqual;
-                if (base.EqualsPlus(searchContext, token) == CompareResult.Match && token.Text.Length > 2)
+                var result = CompareResult.NoMatch;
+                if (base.EqualsPlus(searchContext, token) == CompareResult.FullMatch && token.Text.Length > 2)
                 {
                     var firstCharIsDigit = Char.IsDigit(token.Text[0]);
                     int number; // Dummy argument...
                     // The output value is not used. Only whether the parse succeeds counts.
                     if (Int32.TryParse(token.Text.Substring(firstCharIsDigit ? 0 : 1, token.Text.Length - 1), out number))
                     {
-                        result = CompareResult.Match;
+                        result = CompareResult.FullMatch;
                     }
                 }
                 return result;
@@ -222,8 +222,8 @@ namespace Symenex.DocumentAnalysis.Core.References
             /// </summary>
             public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
             {
-                var result = CompareResult.NotEqual;
-                if (base.EqualsPlus(searchContext, token) == CompareResult.Match && token.Text.Length > 2)
+                var result = CompareResult.NoMatch;
+                if (base.EqualsPlus(searchContext, token) == CompareResult.FullMatch && token.Text.Length > 2)
                 {
                     // Make sure that, once converted, the first char we find is either an alpha or a digit. When any
                     // intermediate character returns a different category type, count it. If the count equals one, 
@@ -244,7 +244,7 @@ namespace Symenex.DocumentAnalysis.Core.References
                     }
                     if (count == 1)
                     {
-                        result = CompareResult.Match;
+                        result = CompareResult.FullMatch;
                     }
                 }
                 return result;

@@ -8,7 +8,6 @@ using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.DocumentAnalysis.Core.Comparers;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.Common;
 
 namespace Symenex.DocumentAnalysis.Core.References
 {
@@ -138,15 +137,15 @@ namespace Symenex.DocumentAnalysis.Core.References
                 CompareResult ret = _comparer.EqualsPlus(searchContext, token);
                 // Only a full Match is passed to OnMatch and then completed. Other results are
                 // pushed as they are.
-                if (ret == CompareResult.Match)
+                if (ret == CompareResult.FullMatch)
                 {
                     ret = OnMatch(token, ret);
-                    if (ret == CompareResult.Match)
+                    if (ret == CompareResult.FullMatch)
                     {
                         // The last full match is reset before MatchComplete is added, so the
                         // completed token becomes the new point of reference.
                         ResetLastFullMatch(searchContext);
-                        ret |= CompareResult.MatchComplete;
+                        ret |= CompareResult.FullMatch;
                     }
                 }
 
@@ -236,7 +235,7 @@ namespace Symenex.DocumentAnalysis.Core.References
                     // Only a MatchComplete opens clause mode. A bare Match from the clause
                     // comparer means its closing mark was reached, and CheckClause has already
                     // turned that into a completed, reset clause.
-                    if (ret == CompareResult.MatchComplete)
+                    if (ret == CompareResult.FullMatch)
                         state.ClauseMode = true;
                 }
 
@@ -249,7 +248,7 @@ namespace Symenex.DocumentAnalysis.Core.References
                     // and lets a bracketed clause start.
                     if (ret == CompareResult.NoMatch && (token.HasCategory("SingleLetter") || token.HasCategory("Integer")) && IsAcceptableAppendedToken(token))
                     {
-                        ret = CompareResult.Match | CompareResult.MatchComplete;
+                        ret = CompareResult.FullMatch | CompareResult.FullMatch;
                         state.CanAcceptAppendedToken = false;
                         state.CanStartClauseMode = true;
                     }
@@ -261,7 +260,7 @@ namespace Symenex.DocumentAnalysis.Core.References
                     // closes off both appending and clause starts.
                     if (token.Next == null || token.Next.HasCategory("ReferenceNumbering"))
                     {
-                        ret = CompareResult.Match | CompareResult.MatchComplete;
+                        ret = CompareResult.FullMatch | CompareResult.FullMatch;
                         state.CanAcceptAppendedToken = false;
                         state.CanStartClauseMode = false;
                     }
@@ -285,11 +284,11 @@ namespace Symenex.DocumentAnalysis.Core.References
                 // Match without MatchComplete comes back only when the closing mark is seen. The
                 // clause is then whole, so the result is completed and all cluster and clause
                 // state is cleared for the next reference.
-                if (ret == CompareResult.Match)
+                if (ret == CompareResult.FullMatch)
                 {
                     ResetLastFullMatch(searchContext);
 
-                    ret |= CompareResult.MatchComplete;
+                    ret |= CompareResult.FullMatch;
                     Reset(searchContext);
                 }
 
@@ -354,7 +353,7 @@ namespace Symenex.DocumentAnalysis.Core.References
                     if (StringHelper.EnclosingPunctuationStrings.TryGetValue(token.Text, out closingPunctuationType) && 
                        (closingPunctuationType == StringHelper.EnclosingPunctuationType.Opening || closingPunctuationType == StringHelper.EnclosingPunctuationType.Both) &&
                        StringHelper.EnclosingPunctuationPairStrings.TryGetValue(token.Text, out state.ClosingPunctuation))
-                       found = CompareResult.MatchComplete;
+                       found = CompareResult.FullMatch;
                 }
                 else if (!state.FirstCapitalized)
                 {
@@ -364,11 +363,11 @@ namespace Symenex.DocumentAnalysis.Core.References
                     if (token.Text != state.ClosingPunctuation)
                     {
                         if (StringHelper.IsPunctuation(token.Text))
-                            found = CompareResult.MatchComplete;
+                            found = CompareResult.FullMatch;
                         else if (token.HasCategory(ReferenceCapitalizedCategories))
                         {
                             state.FirstCapitalized = true;
-                            found = CompareResult.MatchComplete;
+                            found = CompareResult.FullMatch;
                         } 
                     }
                 }
@@ -377,14 +376,14 @@ namespace Symenex.DocumentAnalysis.Core.References
                     // Reaching the stored closing mark yields a plain Match, without
                     // MatchComplete, to signal the end of the title.
                     if (token.Text == state.ClosingPunctuation)
-                        found = CompareResult.Match;
+                        found = CompareResult.FullMatch;
                     else
                     {
                         // Inside the title, words of any case, prepositions and punctuation all
                         // keep the clause going.
                         if (ClauseTextPartComparer.EqualsPlus(searchContext, token) != CompareResult.NoMatch ||
                             StringHelper.IsPunctuation(token.Text))
-                            found = CompareResult.MatchComplete;
+                            found = CompareResult.FullMatch;
                     }
                 }
 
@@ -434,7 +433,7 @@ namespace Symenex.DocumentAnalysis.Core.References
                     return CompareResult.NoMatch;
 
                 CompareResult ret = _comparer.EqualsPlus(searchContext, token);
-                if ((ret & CompareResult.Match) != 0)
+                if ((ret & CompareResult.FullMatch) != 0)
                 {
                     // Singular means the text is unchanged once plural and possessive endings are
                     // removed.
@@ -455,7 +454,7 @@ namespace Symenex.DocumentAnalysis.Core.References
             /// </summary>
             protected virtual CompareResult OnSingularMatch (bool singular, CompareResult result)
             {
-                return singular ? result : (result & ~CompareResult.Match);
+                return singular ? result : (result & ~CompareResult.FullMatch);
             }
         }
 
@@ -471,7 +470,7 @@ namespace Symenex.DocumentAnalysis.Core.References
             /// </summary>
             protected override CompareResult OnSingularMatch(bool singular, CompareResult result)
             {
-                return singular ? (result & ~CompareResult.Match) : result;
+                return singular ? (result & ~CompareResult.FullMatch) : result;
             }
         }
     }

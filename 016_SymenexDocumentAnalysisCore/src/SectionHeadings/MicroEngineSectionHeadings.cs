@@ -22,7 +22,7 @@ namespace Symenex.DocumentAnalysis.Core.SectionHeadings
         public const string EngineDescriptor = "MicroEngineSectionHeadings";
         public const string SectionHeadingsDataSet = "SectionHeadingsDataSet";
 
-        public override EMicroEngineSeedType GetSeedType() { return EMicroEngineSeedType.SectionHeadings; }
+        public override EMicroEngineSeedType GetSeedType() { return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType); }
 
         /// <summary>
         /// Returns null when the document is null or when no section headings data has been stored
@@ -148,7 +148,7 @@ namespace Symenex.DocumentAnalysis.Core.SectionHeadings
             {
                 if (document.Id == 0)
                 {
-                    Dictionary<string, List<ISequentialTokenPlus>> sortedTokensByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.SortedCategoryTokensByText);
+                    Dictionary<string, List<ISequentialTokenPlus>> sortedTokensByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
                     if (sortedTokensByText == null)
                         response.Messages.Add(new MicroEngineMessage()
                         {
@@ -158,7 +158,7 @@ namespace Symenex.DocumentAnalysis.Core.SectionHeadings
                         });
                     else
                     {
-                        Dictionary<string, List<ISequentialTokenPlus>> sortedTokensByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.SortedCategoryTokensByCategory);
+                        Dictionary<string, List<ISequentialTokenPlus>> sortedTokensByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
                         if (sortedTokensByCategory == null)
                             response.Messages.Add(new MicroEngineMessage()
                             {

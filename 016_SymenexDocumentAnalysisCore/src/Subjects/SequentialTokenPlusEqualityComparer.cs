@@ -566,7 +566,7 @@ namespace Symenex.DocumentAnalysis.Core.Subjects
     {
       // Unlike the normalized check, this compares the raw Text without null checks; the caller
       // has already checked the tokens for null.
-      return string.Equals(token1.Text.RemovePluralAndPossessive(), token2.Text.RemovePluralAndPossessive(), stringComparison);
+      return string.Equals(NaturalWordHelper.RemovePluralAndPossessive(token1.Text), NaturalWordHelper.RemovePluralAndPossessive(token2.Text), stringComparison);
     }
 
     /// <summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Symenex.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
-using Symenex.DocumentAnalysis.Core.Common.Shared;
+using static Symenex.DocumentAnalysis.Core.Common.Shared;
 using Symenex.NaturalLanguageProcessor;
 
 namespace Symenex.DocumentAnalysis.Core.Subjects
@@ -81,7 +81,7 @@ namespace Symenex.DocumentAnalysis.Core.Subjects
     {
       // Unlike the other members, this does not guard against an empty token collection before
       // calling InTable on the first token.
-      get { return FirstToken.InTable(); }
+      get { return Table.InTable(FirstToken); }
     }
 
     /// <summary>
@@ -278,7 +278,7 @@ namespace Symenex.DocumentAnalysis.Core.Subjects
     {
       // Throws if Tokens is null, but the constructor rejects a null collection, so this holds for
       // every instance.
-      return Tokens.GetCombinedText(" ", delimiter2: null, ignoreCasingOnFirstWordInSentence: true, includesSpaces: true);
+      return Tokens.GetCombinedText(" ", null, null, true, true);
     }
   }
 }

@@ -47,8 +47,8 @@ namespace Symenex.DocumentAnalysis.Core.TaCodes
 				// is skipped without a message.
 				if (document.Id == 0)
 				{
-					var documentDictionary = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.Document);
-					var table = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.Table);
+					var documentDictionary = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+					var table = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
 					if (documentDictionary == null || table == null)
 					{
 						response.Messages.Add(new MicroEngineMessage()
@@ -563,32 +563,32 @@ namespace Symenex.DocumentAnalysis.Core.TaCodes
 				if (result.TableOfAuthoritiesCategory != 0)
 				{
 					EAuthorityType localType;
-					authorityType = preferencesWordCategoryToAuthorityType.TryGetValue(result.TableOfAuthoritiesCategory, out localType) ? localType : EAuthorityType.Unknown;
+					authorityType = preferencesWordCategoryToAuthorityType.TryGetValue(result.TableOfAuthoritiesCategory, out localType) ? localType : EAuthorityType.Uncategorized;
 				}
 				else
 				{
-					authorityType = EAuthorityType.Unknown;
+					authorityType = EAuthorityType.Uncategorized;
 				}
 
-				if (authorityType == EAuthorityType.Unknown)
+				if (authorityType == EAuthorityType.Uncategorized)
 				{
 					customResults.Add(result);
 					results.RemoveAt(i);
 				}
-				else if (authorityType != EAuthorityType.CitationState && authorityType != EAuthorityType.CitationFederal && authorityType != EAuthorityType.CitationGeneral)
+				else if (authorityType != EAuthorityType.UsStateCaseCitation && authorityType != EAuthorityType.UsFederalCaseCitation && authorityType != EAuthorityType.GenericCaseCitation)
 				{
 					switch (authorityType)
 					{
-						case EAuthorityType.LegislationGeneral:
-						case EAuthorityType.LegislationFederal:
-						case EAuthorityType.LegislationState:
+						case EAuthorityType.GenericLegislation:
+						case EAuthorityType.UsFederalLegislation:
+						case EAuthorityType.UsStateLegislation:
 							legislationResults.Add(result);
 							results.RemoveAt(i);
 							break;
 
-						case EAuthorityType.RuleGeneral:
-						case EAuthorityType.RuleFederal:
-						case EAuthorityType.RuleState:
+						case EAuthorityType.GenericRule:
+						case EAuthorityType.UsFederalRule:
+						case EAuthorityType.UsStateRule:
 							ruleResults.Add(result);
 							results.RemoveAt(i);
 							break;
@@ -609,36 +609,36 @@ namespace Symenex.DocumentAnalysis.Core.TaCodes
 				EAuthorityType authorityType;
 				if (!preferencesWordCategoryToAuthorityType.TryGetValue(field.Category, out authorityType))
 				{
-					authorityType = EAuthorityType.Unknown;
+					authorityType = EAuthorityType.Uncategorized;
 				}
 
 				switch (authorityType)
 				{
-					case EAuthorityType.CitationGeneral:
+					case EAuthorityType.GenericCaseCitation:
 						triggerList = _generalCitationTriggers;
 						break;
-					case EAuthorityType.LegislationGeneral:
+					case EAuthorityType.GenericLegislation:
 						triggerList = _generalLegislationTriggers;
 						break;
-					case EAuthorityType.LegislationFederal:
+					case EAuthorityType.UsFederalLegislation:
 						triggerList = _legislationFederalTriggers;
 						break;
-					case EAuthorityType.LegislationState:
+					case EAuthorityType.UsStateLegislation:
 						triggerList = _legislationStateTriggers;
 						break;
-					case EAuthorityType.RuleGeneral:
+					case EAuthorityType.GenericRule:
 						triggerList = _generalRuleTriggers;
 						break;
-					case EAuthorityType.RuleFederal:
+					case EAuthorityType.UsFederalRule:
 						triggerList =  _ruleFederalTriggers;
 						break;
-					case EAuthorityType.RuleState:
+					case EAuthorityType.UsStateRule:
 						triggerList = _ruleStateTriggers;
 						break;
-					case EAuthorityType.CitationFederal:
+					case EAuthorityType.UsFederalCaseCitation:
 						 triggerList = _citationFederalTriggers;
 						 break;
-					case EAuthorityType.CitationState:
+					case EAuthorityType.UsStateCaseCitation:
 						triggerList = _citationStateTriggers;
 						break;
 					// Categories not in the preferences, and citation or other types not listed,

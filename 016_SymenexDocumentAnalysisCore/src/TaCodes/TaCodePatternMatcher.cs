@@ -32,25 +32,25 @@ namespace Symenex.DocumentAnalysis.Core.TaCodes
             {
                 // Plural tokens are built for every trigger, so a trigger and its plural form both
                 // match under the same category.
-                MergeTriggers(Triggers, t, triggers, buildPluralToken: true, isGeneratedSynonym: false, checkTextTriggers: true);
+                MergeTriggers(Triggers, t, triggers, true, false, true);
             }
             // A fresh set is created for each kind instead of clearing the old one, so the set
             // already passed to MergeTriggers for the previous kind is left unchanged.
             triggers = new HashSet<string> { "TaCitationState" };
             foreach (var t in CitationStateTriggers)
             {
-                MergeTriggers(Triggers, t, triggers, buildPluralToken: true, isGeneratedSynonym: false, checkTextTriggers: true);
+                MergeTriggers(Triggers, t, triggers, true, false, true);
             }
             triggers = new HashSet<string> { "TaCitationFederal" };
             foreach (var t in CitationFederalTriggers)
             {
-                MergeTriggers(Triggers, t, triggers, buildPluralToken: true, isGeneratedSynonym: false, checkTextTriggers: true);
+                MergeTriggers(Triggers, t, triggers, true, false, true);
             }
 
             triggers = new HashSet<string> { "TaLegislation" };
             foreach (var t in GeneralLegislationTriggers)
             {
-                MergeTriggers(Triggers, t, triggers, buildPluralToken: true, isGeneratedSynonym: false, checkTextTriggers: true);
+                MergeTriggers(Triggers, t, triggers, true, false, true);
             }
             // Legislation and rule triggers are merged federal before state, while citations are
             // merged state before federal; a word present in both lists ends up with both
@@ -58,34 +58,34 @@ namespace Symenex.DocumentAnalysis.Core.TaCodes
             triggers = new HashSet<string> { "TaLegislationFederal" };
             foreach (var t in LegislationFederalTriggers)
             {
-                MergeTriggers(Triggers, t, triggers, buildPluralToken: true, isGeneratedSynonym: false, checkTextTriggers: true);
+                MergeTriggers(Triggers, t, triggers, true, false, true);
             }
             triggers = new HashSet<string> { "TaLegislationState" };
             foreach (var t in LegislationStateTriggers)
             {
-                MergeTriggers(Triggers, t, triggers, buildPluralToken: true, isGeneratedSynonym: false, checkTextTriggers: true);
+                MergeTriggers(Triggers, t, triggers, true, false, true);
             }
 
             triggers = new HashSet<string> { "TaRule" };
             foreach (var t in GeneralRuleTriggers)
             {
-                MergeTriggers(Triggers, t, triggers, buildPluralToken: true, isGeneratedSynonym: false, checkTextTriggers: true);
+                MergeTriggers(Triggers, t, triggers, true, false, true);
             }
             triggers = new HashSet<string> { "TaRuleFederal" };
             foreach (var t in RuleFederalTriggers)
             {
-                MergeTriggers(Triggers, t, triggers, buildPluralToken: true, isGeneratedSynonym: false, checkTextTriggers: true);
+                MergeTriggers(Triggers, t, triggers, true, false, true);
             }
             triggers = new HashSet<string> { "TaRuleState" };
             foreach (var t in RuleStateTriggers)
             {
-                MergeTriggers(Triggers, t, triggers, buildPluralToken: true, isGeneratedSynonym: false, checkTextTriggers: true);
+                MergeTriggers(Triggers, t, triggers, true, false, true);
             }
 
             triggers = new HashSet<string> { "TaCustom" };
             foreach (var t in CustomTriggers)
             {
-                MergeTriggers(Triggers, t, triggers, buildPluralToken: true, isGeneratedSynonym: false, checkTextTriggers: true);
+                MergeTriggers(Triggers, t, triggers, true, false, true);
             }
             
         }
@@ -119,15 +119,15 @@ namespace Symenex.DocumentAnalysis.Core.TaCodes
         /// EGroupName entry makes construction throw.
         /// </summary>
         private readonly string _taCodeGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.TaCode].GroupNameId;
-        private readonly string _citationUsGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.CitationsUs].GroupNameId;
-        private readonly string _citationUsFederalGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.CitationsUsFederal].GroupNameId;
-        private readonly string _citationStateGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.CitationsUsState].GroupNameId;
-        private readonly string _legislationGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.USLegislation].GroupNameId;
-        private readonly string _legislationFederalGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.USLegislationFederal].GroupNameId;
-        private readonly string _legislationStateGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.USLegislationState].GroupNameId;
-        private readonly string _ruleGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.USRule].GroupNameId;
-        private readonly string _ruleFederalGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.USRuleFederal].GroupNameId;
-        private readonly string _ruleStateGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.USRuleState].GroupNameId;
+        private readonly string _citationUsGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.CitationReferencesUs].GroupNameId;
+        private readonly string _citationUsFederalGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.CitationReferencesUsFederal].GroupNameId;
+        private readonly string _citationStateGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.CitationReferencesUsState].GroupNameId;
+        private readonly string _legislationGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationReferencesUs].GroupNameId;
+        private readonly string _legislationFederalGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationReferencesUsFederal].GroupNameId;
+        private readonly string _legislationStateGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationReferencesUsState].GroupNameId;
+        private readonly string _ruleGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.RuleReferencesUs].GroupNameId;
+        private readonly string _ruleFederalGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.RuleReferencesUsFederal].GroupNameId;
+        private readonly string _ruleStateGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.RuleReferencesUsState].GroupNameId;
 
         protected override object LockingObject { get; } = new object();
 

@@ -1,9 +1,9 @@
 using Symenex.DocumentAnalysis.Core.Common;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using System.Collections.Generic;
 
 namespace Symenex.DocumentAnalysis.Core.TimeZones
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     /// <summary>
     /// Finds US time zones. The triggers and sequence matcher are static, so every instance shares
     /// them.

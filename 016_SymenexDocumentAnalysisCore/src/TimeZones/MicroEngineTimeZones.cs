@@ -11,7 +11,7 @@ namespace Symenex.DocumentAnalysis.Core.TimeZones
 	{
 		public override EMicroEngineSeedType GetSeedType()
 		{
-			return (EMicroEngineSeedType.GeographicalDocumentStructures);
+			return ((EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType));
 		}
 
 		public override void Think(
@@ -24,9 +24,9 @@ namespace Symenex.DocumentAnalysis.Core.TimeZones
 				if (document.Id == 0)
 				{
 					var resultTypeDictionary = document.Seeds.GetMicroEngineSeedDictionary(
-						document.Id, EMicroEngineSeedType.UnicodePunctuationCharacterStream);
+						document.Id, EMicroEngineSeedType.TokenText);
 					var tokenTypeDictionary = document.Seeds.GetMicroEngineSeedDictionary(
-						document.Id, EMicroEngineSeedType.TokenPunctuationCharacterStream);
+						document.Id, EMicroEngineSeedType.TokenText);
 
 					// Both seed streams are needed. If either is missing, a critical message is
 					// logged and no time zone result is set or registered for this document.
@@ -36,7 +36,7 @@ namespace Symenex.DocumentAnalysis.Core.TimeZones
 							new MicroEngineMessage
 							{
 								EngineName = GetMicroEngineType(),
-								Severity = Severity.E_CRITICAL,
+								Severity = Severity.Critical,
 								Message = string.Format(
 									"Document: {0} - missing seed data", document.Name)
 							});

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.Common.Diagnostics;
 
 namespace Symenex.DocumentAnalysis.Core.TypedList
 {
@@ -21,7 +20,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedList
         /// </summary>
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.AnalysisProcessResultsSequentialAnalyzeTyped;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)
@@ -32,8 +31,8 @@ namespace Symenex.DocumentAnalysis.Core.TypedList
                 if (document.Id == 0)
                 {
                     // Prepare analysis for tokens
-                    var seed = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.AnalysisSequentialAnalyze);
-                    var concatenatedSeed = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.ProcessConcatenateTokens);
+                    var seed = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+                    var concatenatedSeed = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
 
                     if (seed == null)
                     {

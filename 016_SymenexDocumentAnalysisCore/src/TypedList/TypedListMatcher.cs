@@ -6,13 +6,13 @@ using System.Threading;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
-using Symenex.DocumentAnalysis.Core.Common.Shared;
 using Symenex.DocumentAnalysis.Core.Helpers;
 using Symenex.NaturalLanguageProcessor;
 using Symenex.XmlParser;
 
 namespace Symenex.DocumentAnalysis.Core.TypedList
 {
+    using static Symenex.DocumentAnalysis.Core.Common.Shared;
     /// <summary>
     /// Finds typed (numbered or keyword-led) list entries that follow a heading line, groups
     /// entries on nearby lines or table rows, and tags accepted groups with the "ListTyped"
@@ -176,7 +176,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedList
                     // Only NumberingTyped instances of the table of contents, table of authorities and typed table of contents groups are considered.
                     var tocGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.GroupToc].GroupNameId;
                     var toaGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.GroupToa].GroupNameId;
-                    var tocTypedGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.GroupTocTyped].GroupNameId;
+                    var tocTypedGroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.TocTyped].GroupNameId;
 
                     if (DocumentMatchSet != null)
                     {
@@ -922,7 +922,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedList
                     // go on to a token that is followed by a tab.
                     if (base.EqualsPlus(searchContext, token) != CompareResult.NoMatch)
                     {
-                        compareResult = token.HasTabAfter ? CompareResult.Match : CompareResult.Optional;
+                        compareResult = token.HasTabAfter ? CompareResult.FullMatch : CompareResult.PartialMatch;
                         SetLastResult(searchContext, compareResult);
                     }
 

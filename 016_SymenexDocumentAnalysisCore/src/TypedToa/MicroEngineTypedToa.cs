@@ -11,7 +11,6 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
 
     using Citations;
     using Helpers;
-    using Common.Plus.AdditionalDefinitions.Seeds;
 
     /// <summary>
     /// Finalizes authority detection for document 0 only, then marks the typed table-of-authorities
@@ -53,7 +52,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
         {
             get
             {
-                return _wordCategoryToAuthorityType.ContainsValue(EAuthorityType.Rule);
+                return _wordCategoryToAuthorityType.ContainsValue(EAuthorityType.GenericRule);
             }
         }
 
@@ -101,8 +100,8 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
                     // new work
                     List<TokenResult> typedToaSectionHeaders = new List<TokenResult>();
                     // get the headers.
-                    Dictionary<string, List<ISequentialTokenPlus>> headerRowsTokensByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.ToaHeaders);
-                    Dictionary<string, List<ISequentialTokenPlus>> noHardReturnRowsTokensByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.NoHardReturnRows);
+                    Dictionary<string, List<ISequentialTokenPlus>> headerRowsTokensByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+                    Dictionary<string, List<ISequentialTokenPlus>> noHardReturnRowsTokensByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
                     // Without header seeds the typed section cannot be found, so a critical
                     // message is logged and this document gets no typed TOA registration.
                     if (headerRowsTokensByCategory == null)
@@ -151,7 +150,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
                         {
                             // With no header match, the first token carrying the
                             // TableOfAuthorities field code starts the section.
-                            if (token.FieldCodes != null && token.FieldCodes.Contains(EFieldCode.TableOfAuthorities))
+                            if (token.FieldCodes != null && token.FieldCodes.Contains(EFieldCode.TOA))
                             {
                                 firstTypedEntryToken = token;
                                 typedToaSectionTokens.Add(token);
@@ -174,7 +173,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
                         {
                             // An entry or a TOA-field token commits the pending filler and
                             // restores the full 3-line allowance.
-                            if (candidateToken.HasCategory("TypedToaEntry") || (candidateToken.FieldCodes != null && candidateToken.FieldCodes.Contains(EFieldCode.TableOfAuthorities)))
+                            if (candidateToken.HasCategory("TypedToaEntry") || (candidateToken.FieldCodes != null && candidateToken.FieldCodes.Contains(EFieldCode.TOA)))
                             {
                                 linesToAccept = 3; // reset to gather more lines
                                 typedToaSectionTokens.AddRange(candidateHeaderTokens);
@@ -208,7 +207,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
                             typedToaToken.AddCategories("TypedToa");
                         }
                         // The whole section becomes one TokenResult in the TypedToa group.
-                        typedToaSectionHeaders.Add(new TokenResult(new List<IToken>(typedToaSectionTokens), MicroEngineGroupNames.GroupsByGroup[EGroupName.TypedToa].GroupNameId));
+                        typedToaSectionHeaders.Add(new TokenResult(new List<IToken>(typedToaSectionTokens), MicroEngineGroupNames.GroupsByGroup[EGroupName.ToaTyped].GroupNameId));
                     }
 
                     // Appends to any typed TOA results already present instead of replacing them.
@@ -222,7 +221,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
                     }
 
                     // register the result
-                    response.Register(document.Matches.ToaTyped, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.TypedToa].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.TypedToa].GroupNameId, Member.GetName(() => document.Matches.ToaTyped), EResultGroupingType.TypedToa);
+                    response.Register(document.Matches.ToaTyped, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.ToaTyped].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.ToaTyped].GroupNameId, Member.GetName(() => document.Matches.ToaTyped), EResultGroupingType.TypedToa);
                 }
             }
         }
@@ -404,13 +403,13 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
             // US case categorization
             ReclassifyUsAuthorityByTokenCategory(
                         document.Matches.CitationsUs,
-                        EAuthorityType.CaseUsFederal,
+                        EAuthorityType.UsFederalCaseCitation,
                         new string[] { "TaCitationFederal", "UsCitationFederalReporter" },
                         EGroupName.CasesInternationalUsFederal,
-                        EAuthorityType.CaseUsState,
+                        EAuthorityType.UsStateCaseCitation,
                         new string[] { "TaCitationState", "UsCitationStateReporter" },
                         EGroupName.CasesInternationalUsState,
-                        EAuthorityType.CaseUs,
+                        EAuthorityType.GenericCaseCitation,
                         federalResults,
                         stateResults);
             // FixStateFederalGroupings gets the generic list and both split lists after the split.
@@ -432,13 +431,13 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
                 // US legislation categorization
                 ReclassifyUsAuthorityByTokenCategory(
                             document.Matches.LegislationsUs,
-                            EAuthorityType.LegislationUsFederal,
+                            EAuthorityType.UsFederalLegislation,
                             new string[] { "TaLegislationFederal", "UsLegislationFederal" },
                             EGroupName.LegislationsInternationalUsFederal,
-                            EAuthorityType.LegislationUsState,
+                            EAuthorityType.UsStateLegislation,
                             new string[] { "TaLegislationState", "UsLegislationState" },
                             EGroupName.LegislationsInternationalUsState,
-                            EAuthorityType.Legislation,
+                            EAuthorityType.GenericLegislation,
                             federalResults,
                             stateResults);
                 // When the preference is off, LegislationsUsFederal and LegislationsUsState keep
@@ -454,13 +453,13 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
             // US rule categorization
             ReclassifyUsAuthorityByTokenCategory(
                         document.Matches.RulesUs,
-                        EAuthorityType.RuleUsFederal,
+                        EAuthorityType.UsFederalRule,
                         new string[] { "TaRuleFederal", "UsRuleFederal" },
                         EGroupName.RulesInternationalUsFederal,
-                        EAuthorityType.RuleUsState,
+                        EAuthorityType.UsStateRule,
                         new string[] { "TaRuleState", "UsRuleState" },
                         EGroupName.RulesInternationalUsState,
-                        EAuthorityType.Rule,
+                        EAuthorityType.GenericRule,
                         federalResults,
                         stateResults);
             CitationGrouper.FixStateFederalGroupings(document.Matches.RulesUs, federalResults, stateResults, EGroupName.RulesInternationalUsFederal, EGroupName.RulesInternationalUsState);
@@ -511,9 +510,9 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
 
                     switch (authorityTypeToMatch)
                     {
-                        case EAuthorityType.Legislation:
-                        case EAuthorityType.LegislationUsFederal:
-                        case EAuthorityType.LegislationUsState:
+                        case EAuthorityType.GenericLegislation:
+                        case EAuthorityType.UsFederalLegislation:
+                        case EAuthorityType.UsStateLegislation:
                             if (legislationMatchCollection == null)
                             {
                                 // The new list is stored on the document and kept locally, so
@@ -523,9 +522,9 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
                             legislationMatchCollection.Add(tokenResult);
                             break;
 
-                        case EAuthorityType.CaseUsState:
-                        case EAuthorityType.CaseUsFederal:
-                        case EAuthorityType.CaseUs:
+                        case EAuthorityType.UsStateCaseCitation:
+                        case EAuthorityType.UsFederalCaseCitation:
+                        case EAuthorityType.GenericCaseCitation:
                             if (citationsMatchCollection == null)
                             {
                                 citationsMatchCollection = document.Matches.CitationsUs = new List<TokenResult>();
@@ -533,9 +532,9 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
                             citationsMatchCollection.Add(tokenResult);
                             break;
 
-                        case EAuthorityType.Rule:
-                        case EAuthorityType.RuleUsFederal:
-                        case EAuthorityType.RuleUsState:
+                        case EAuthorityType.GenericRule:
+                        case EAuthorityType.UsFederalRule:
+                        case EAuthorityType.UsStateRule:
                             if (rulesMatchCollection == null)
                             {
                                 rulesMatchCollection = document.Matches.RulesUs = new List<TokenResult>();
@@ -1319,21 +1318,21 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
             List<TokenResult> collection = null;
             switch (authType)
             {
-                case EAuthorityType.CaseUs:
-                case EAuthorityType.CaseUsFederal:
-                case EAuthorityType.CaseUsState:
+                case EAuthorityType.GenericCaseCitation:
+                case EAuthorityType.UsFederalCaseCitation:
+                case EAuthorityType.UsStateCaseCitation:
                     collection = document.Matches.TaCodeCitations;
                     break;
 
-                case EAuthorityType.Legislation:
-                case EAuthorityType.LegislationUsFederal:
-                case EAuthorityType.LegislationUsState:
+                case EAuthorityType.GenericLegislation:
+                case EAuthorityType.UsFederalLegislation:
+                case EAuthorityType.UsStateLegislation:
                     collection = document.Matches.TaCodeLegislation;
                     break;
 
-                case EAuthorityType.Rule:
-                case EAuthorityType.RuleUsFederal:
-                case EAuthorityType.RuleUsState:
+                case EAuthorityType.GenericRule:
+                case EAuthorityType.UsFederalRule:
+                case EAuthorityType.UsStateRule:
                     collection = document.Matches.TaCodeRules;
                     break;
 

@@ -17,7 +17,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
 			// Runs a comparer over the rest of the token's line without touching the caller's
 			// search context. Stops at the first False or at any result with the True bit set;
 			// reaching line end returns the last result, which may be HalfTrue.
-			CompareResult rval = CompareResult.False;
+			CompareResult rval = CompareResult.NoMatch;
 			SearchContext searchContext = new SearchContext();
 			ISequentialTokenPlus wrk = token;
 			for (int line = wrk.LineNumber;
@@ -25,7 +25,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
 				wrk = wrk.Next as ISequentialTokenPlus)
 			{
 				rval = tokenComparer.EqualsPlus(searchContext, wrk);
-				if (rval == CompareResult.False || (rval & CompareResult.True) != CompareResult.False)
+				if (rval == CompareResult.NoMatch || (rval & CompareResult.FullMatch) != CompareResult.NoMatch)
 				{
 					break;
 				}

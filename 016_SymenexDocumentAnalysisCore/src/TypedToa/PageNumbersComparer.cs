@@ -49,7 +49,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
 
 		public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
 		{
-			CompareResult rval = CompareResult.False;
+			CompareResult rval = CompareResult.NoMatch;
 			// Only the first page token is checked for the tab and for "passim"; later tokens just
 			// continue the list.
 			bool haveResults = GetResultsCount(searchContext) > 0;
@@ -58,34 +58,34 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
 				// with a maximum of three white space characters between the start and the first page number.
 				&& (!token.HasWhiteSpaceBefore || token.WhiteSpaceBeforeCount > 3))
 			{
-				rval = CompareResult.False;
+				rval = CompareResult.NoMatch;
 			}
-			else if (!haveResults && CompareResult.True == this._passimComparer.Match(token) )
+			else if (!haveResults && CompareResult.FullMatch == this._passimComparer.Match(token) )
 			{
 				// "passim" counts only as the last token on its line.
 				if (token.Next == null || token.LineNumber != token.Next.LineNumber)
 				{
-					rval = CompareResult.True;
+					rval = CompareResult.FullMatch;
 				}
 				else
 				{
-					rval = CompareResult.False;
+					rval = CompareResult.NoMatch;
 				}
 			}
 			else
 			{
 				rval = this._pagesComparer.EqualsPlus(searchContext, token);
-				if (rval != CompareResult.False)
+				if (rval != CompareResult.NoMatch)
 				{
 					// More tokens on the same line keep the match open (HalfTrue); the last token
 					// on the line completes it.
 					if( token.Next != null && token.LineNumber == token.Next.LineNumber)
 					{
-						rval = CompareResult.HalfTrue;
+						rval = CompareResult.PartialMatch;
 					}
 					else
 					{
-						rval = CompareResult.True;
+						rval = CompareResult.FullMatch;
 					}
 				}
 			}

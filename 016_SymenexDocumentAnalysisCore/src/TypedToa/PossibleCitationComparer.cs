@@ -31,7 +31,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
 
 		public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
 		{
-			CompareResult rval = CompareResult.False;
+			CompareResult rval = CompareResult.NoMatch;
 
 			State state = GetState<State>(searchContext);
 			if (!state.HaveStart)
@@ -44,16 +44,16 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
 					state.HaveStart = true;
 					// A one-word authority completes at once when the tab leader follows directly;
 					// otherwise more words are expected.
-					rval = IsTabLeader((ISequentialTokenPlus)token.Next) ? CompareResult.True : CompareResult.HalfTrue;
+					rval = IsTabLeader((ISequentialTokenPlus)token.Next) ? CompareResult.FullMatch : CompareResult.PartialMatch;
 				}
 			}
 			else if (IsTabLeader((ISequentialTokenPlus)token.Next))
 			{
-				rval = CompareResult.True;
+				rval = CompareResult.FullMatch;
 			}
 			else if (token.Next != null && token.Next.LineNumber == token.LineNumber)
 			{// this was already a match. More words until the tab leader is found.
-				rval = CompareResult.HalfTrue;
+				rval = CompareResult.PartialMatch;
 			}
 			this.PushResultIfMatch(searchContext, rval);
 			return rval;
@@ -85,7 +85,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
 				{// "…" is specific to the test file for Table 5 of the test data file.
 					// Looks ahead along the line with a fresh search context to see whether the
 					// dots add up to a full leader.
-					rval = (TabLeaderComparer.Match(token) & CompareResult.True) != CompareResult.False;
+					rval = (TabLeaderComparer.Match(token) & CompareResult.FullMatch) != CompareResult.NoMatch;
 				}
 			}
 			return rval;

@@ -22,7 +22,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
 
 		public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
 		{
-			CompareResult rval = CompareResult.False;
+			CompareResult rval = CompareResult.NoMatch;
 			State state = GetState<State>(searchContext);
 			if (token.Text == "." || token.Text == "…")
 			{//"…" is specific to the test file for Table 5 of the test data file.
@@ -57,7 +57,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
 					// An ellipsis counts as three dots.
 					state.LeaderCount += 3;
 				}
-				rval = CompareResult.HalfTrue;
+				rval = CompareResult.PartialMatch;
 			}
 			// At least four columns of leader are needed: ". . ." scores 1+1+1+1+1 = 5 and
 			// completes on its third dot, while a single "." with one trailing space scores 2 and
@@ -68,10 +68,10 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
 				// False.
 				if (token.Text == "." || token.Text == "…")
 				{//"…" is specific to the test file for Table 5 of the test data file.
-					rval |= CompareResult.True;
+					rval |= CompareResult.FullMatch;
 				}
 			}
-			if (rval != CompareResult.False)
+			if (rval != CompareResult.NoMatch)
 			{
 				state.HaveFirstToken = true;
 			}

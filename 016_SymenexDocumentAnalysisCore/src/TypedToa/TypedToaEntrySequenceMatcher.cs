@@ -6,10 +6,10 @@ using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.DocumentAnalysis.Core.TypedToa
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 	internal class TypedToaEntrySequenceMatcher : SequenceMatcherBase
 	{
 		#region SequenceMatcherBase overrides

@@ -4,8 +4,6 @@ namespace Symenex.DocumentAnalysis.Core.TypedToc
 
     using Symenex.NaturalLanguageProcessor;
     using Core.Common;
-    using Core.Common.MicroEngineGroups;
-    using Core.Common.MicroEngines;
     using Core.Common.Plus;
 
     /// <summary>
@@ -22,7 +20,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToc
 
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.TypedToc;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)
@@ -33,8 +31,8 @@ namespace Symenex.DocumentAnalysis.Core.TypedToc
                 if (document.Id != 0)
                     continue;
 
-                var toc = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TocNumbering);
-                var toc2 = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.Toc2);
+                var toc = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+                var toc2 = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
 
                 // A missing Toc2 seed is not checked here and is passed to the matcher as is, but
                 // a missing TocNumbering seed skips the document with a Fatal message.

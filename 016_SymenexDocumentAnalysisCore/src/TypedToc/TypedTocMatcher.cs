@@ -382,8 +382,8 @@ namespace Symenex.DocumentAnalysis.Core.TypedToc
 			}
 			public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
 			{
-				if (token == null) { return CompareResult.Fail; }
-				CompareResult compareResult = CompareResult.Fail;
+				if (token == null) { return CompareResult.NoMatch; }
+				CompareResult compareResult = CompareResult.NoMatch;
 
 				var isLast = SearchCriteria.SelectNextToken(token) == null;
 				var state = GetState<State>(searchContext);
@@ -393,13 +393,13 @@ namespace Symenex.DocumentAnalysis.Core.TypedToc
 				switch (state.MatchCount)
 				{
 					case 0:
-						if (base.EqualsPlus(searchContext, token) != (CompareResult.Fail))
+						if (base.EqualsPlus(searchContext, token) != (CompareResult.NoMatch))
 						{
 							// If we are Roman Numeral discard any numbers that are greater than roman numeral 49.
 							if (!token.HasCategory("RomanNumeral") || token.NumericValue <= MaxRomanNumeral)
 							{
-								compareResult = isLast ? CompareResult.Pass : CompareResult.Success;
-								if (compareResult == CompareResult.Success)
+								compareResult = isLast ? CompareResult.FullMatch : CompareResult.FullMatch;
+								if (compareResult == CompareResult.FullMatch)
 								{
 									SetLastResult(searchContext, compareResult);
 									state.MatchCount++;
@@ -410,7 +410,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToc
 					case 1:
 						if (token.Text == "." && isLast && !token.HasCategory("ReferenceTyped"))
 						{
-							compareResult = CompareResult.Pass;
+							compareResult = CompareResult.FullMatch;
 							PushResultIfMatch(searchContext, compareResult);
 						}
 
@@ -461,34 +461,34 @@ namespace Symenex.DocumentAnalysis.Core.TypedToc
 			/// </summary>
 			public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
 			{
-				CompareResult result = CompareResult.Fail;
-				if (base.EqualsPlus(searchContext, token) != (CompareResult.Fail))
+				CompareResult result = CompareResult.NoMatch;
+				if (base.EqualsPlus(searchContext, token) != (CompareResult.NoMatch))
 				{
 					int count = GetResultsCount(searchContext);
 					if (count < MinSequenceLength)
 					{
-						result = CompareResult.Success;
+						result = CompareResult.FullMatch;
 					}
 					else if (count <= MaxSequenceLength)
 					{
 						if (SearchCriteria.SelectNextToken(token) == null)
 						{
-							result = CompareResult.Pass;
+							result = CompareResult.FullMatch;
 						}
 						else if (count == MaxSequenceLength)
 						{
-							result = CompareResult.Fail;
+							result = CompareResult.NoMatch;
 						}
 						else
 						{
-							result = CompareResult.Success;
+							result = CompareResult.FullMatch;
 						}
 					}
 					else
 					{
-						result = CompareResult.Fail;
+						result = CompareResult.NoMatch;
 					}
-					if (result == CompareResult.Fail)
+					if (result == CompareResult.NoMatch)
 					{
 						// After a failure, the last full match is cleared so that a partial
 						// sequence is not reported.
@@ -510,7 +510,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToc
 				// If the first token is not prefixed by a tab then stop processing.
 				if (GetResultsCount(searchContext) != 0 || token.HasTabBefore)
 					return base.EqualsPlus(searchContext, token);
-				return CompareResult.Fail;
+				return CompareResult.NoMatch;
 			}
 		}
 	}

@@ -1,14 +1,14 @@
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using System.Collections.Generic;
 
 namespace Symenex.DocumentAnalysis.Core.Units
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     internal class DetectUnitsMatcher : PatternMatcherBase
     {
         private static readonly object Lock = new object();
-        private static readonly string GrpName = MicroEngineGroupNames.GroupsByGroup[EGroupName.Units].GroupNameId;
+        private static readonly string GrpName = MicroEngineGroupNames.GroupsByGroup[EGroupName.Unit].GroupNameId;
         private static readonly HashSet<string> MatchCategories = new HashSet<string> { "CommonTermUnit" };
         private static TextTreeNode _textTriggers;
 
@@ -87,7 +87,7 @@ namespace Symenex.DocumentAnalysis.Core.Units
 
         protected override SearchCriteria SearchCriteria
         {
-            get { return new SearchCriteria(null, ExactMatch: true, TextExclusions: null, RespectCase: false, NameExclusions: null); }
+            get { return new SearchCriteria(null, true, null, false, null); }
         }
 
         protected override HashSet<string> MatcherCategories

@@ -9,7 +9,7 @@ namespace Symenex.DocumentAnalysis.Core.Units
     {
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.GroupParagraphs;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)
@@ -18,8 +18,8 @@ namespace Symenex.DocumentAnalysis.Core.Units
             {
                 // Only the document with Id 0 is processed; every other document is skipped.
                 if (doc.Id != 0) continue;
-                var tokens = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.GroupParagraphsTokens);
-                var triggers = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.GroupParagraphsTriggers);
+                var tokens = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.TokenText);
+                var triggers = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.TokenText);
                 // A document missing either seed dictionary gets a warning and no unit results,
                 // and the loop moves on to the next document.
                 if (tokens == null || triggers == null)
@@ -39,7 +39,7 @@ namespace Symenex.DocumentAnalysis.Core.Units
                 // The same match set is stored on the document and registered on the response
                 // under the Units group name.
                 doc.Matches.Units = matches;
-                response.Register(matches, doc.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.Units].GroupNameId, nameof(doc.Matches.Units));
+                response.Register(matches, doc.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.Unit].GroupNameId, nameof(doc.Matches.Units));
             }
         }
     }

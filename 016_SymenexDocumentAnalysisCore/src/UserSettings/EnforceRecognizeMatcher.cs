@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus; using Symenex.DocumentAnalysis.Core.Helpers;
 
 namespace Symenex.DocumentAnalysis.Core.UserSettings
@@ -20,8 +19,8 @@ namespace Symenex.DocumentAnalysis.Core.UserSettings
             foreach (string item in data)
             {
                 MatcherBase.MergeTriggersWithProcessingHCharacters(rootTreeNode, item, tokenCategories,
-                    caseSensitive: true, punctuationWhitespaceSensitive: true, parseOptionalBrackets: false,
-                    parseOptionalBraces: false, parseOptionalApostrophies: true, parseOptionalHyphens: false);
+                    true, true, false,
+                    false, true, false);
             }
             return rootTreeNode;
         }
@@ -62,7 +61,7 @@ namespace Symenex.DocumentAnalysis.Core.UserSettings
             // position order.
             filtered.Sort(Comparisons.GetCompareITokenPosition());
             MatcherTreeNode root2 = GetRootMatcherTreeNode(data);
-            SearchCriteria searchCriteria = new SearchCriteria(new Dictionary<string, List<string>>(), true, null, ignoreSomeSearchableCategores: false, null);
+            SearchCriteria searchCriteria = new SearchCriteria(new Dictionary<string, List<string>>(), true, null, false, null);
             SearchContext ctx = new SearchContext();
             for (int i = 0; i < filtered.Count; i++)
             {

@@ -15,7 +15,7 @@ namespace Symenex.DocumentAnalysis.Core.UserSettings
         {
             // Must run before the lookup below, which reads GroupsByLocalizedGroupName to map each
             // result's group name back to its groups.
-            Localization.UpdateLocalizationGroupInfo(response);
+            Common.Localization.UpdateLocalizationGroupInfo(response);
             Dictionary<EGroupName, HashSet<string>> dictionaryEnforceIgnore = GetEnforceIgnoreDictionary(preferences);
             
             // With no ignore terms, the results are left untouched and nothing further is looked
@@ -100,7 +100,7 @@ namespace Symenex.DocumentAnalysis.Core.UserSettings
 
                         switch (preferenceElementType)
                         {
-                            case EPreferenceElementType.Text:
+                            case EPreferenceElementType.TokenResultText:
                                 {
                                     // Only entries with Subtract set become ignore terms; other
                                     // Text entries are passed over.

@@ -13,7 +13,7 @@ namespace Symenex.DocumentAnalysis.Core.UserSettings
     {
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.EnforceRecognize;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 		/// <summary>
 		/// Only the document with Id 0 is searched; any other document is skipped.
@@ -31,10 +31,10 @@ namespace Symenex.DocumentAnalysis.Core.UserSettings
 				
                 // Matching runs on the Filtering seeds. When they are missing, a warning is
                 // recorded and the document gets no matches from this engine, without throwing.
-                var seeds = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.Filtering);
+                var seeds = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.TokenText);
                 if (seeds == null)
                 {
-                    response.Messages.Add(new MicroEngineMessage() { EngineName = GetMicroEngineType(), Severity = Severity.Warn, Message = string.Format("Document: {0} - missing seed data", doc.Name) });
+                    response.Messages.Add(new MicroEngineMessage() { EngineName = GetMicroEngineType(), Severity = Severity.Warning, Message = string.Format("Document: {0} - missing seed data", doc.Name) });
                     continue;
                 }
 

@@ -18,7 +18,7 @@ namespace Symenex.DocumentAnalysis.Core.WarmUp
     public static class Common
     {
         //-------------------------------------------------------------------------------------------------------------------------
-        public static Dictionary<string, IMicroEngine> InitiateMicroEngines(List<string> exeMap, ref EMicroEngineSeedType requestedSeedTypes)
+        public static Dictionary<string, IMicroEngine> InitiateMicroEngines(this List<string> exeMap, ref EMicroEngineSeedType requestedSeedTypes)
         {
             // Engines are registered in this fixed order, but that is only the warm-up order. The
             // order in which engines run comes from the response's ExeMap in RunMicroEngines.
@@ -140,7 +140,7 @@ namespace Symenex.DocumentAnalysis.Core.WarmUp
             seedType |= microEngine.GetSeedType();
         }
         //-------------------------------------------------------------------------------------------------------------------------
-        public static void RunMicroEngines(Dictionary<string, IMicroEngine> engineList, SoftResponse rawResponse, PreferencesPlus preferences)
+        public static void RunMicroEngines(this Dictionary<string, IMicroEngine> engineList, SoftResponse rawResponse, PreferencesPlus preferences)
         {
             // The language is stored in a named data slot on the current thread, so engines read
             // it only when they run on this same thread. A null AnalysisLanguage falls back to
@@ -216,7 +216,7 @@ namespace Symenex.DocumentAnalysis.Core.WarmUp
         /// authority-type map, but nothing else. A request without AnalysisPreferences gets the map
         /// and the language only. Each settings section is applied only when it is present.
         /// </summary>
-        public static PreferencesPlus GetPreferencesPlus(TokenizeAndAnalyzeDocumentRequest request)
+        public static PreferencesPlus GetPreferencesPlus(this TokenizeAndAnalyzeDocumentRequest request)
         {
             PreferencesPlus returnValue = new PreferencesPlus();
 
@@ -310,10 +310,10 @@ namespace Symenex.DocumentAnalysis.Core.WarmUp
                 returnValue.AddGroupNamePreferences(category, new PreferenceData()
                 {
                     EngineDataType = EPreferenceDataType.Word,
-                    Subtract = resourceType == EResourceType.Exception,
+                    Subtract = resourceType == EResourceType.Ignore,
                     PreferenceDataElementsByElementType = new Dictionary<EPreferenceElementType, string>()
                     {
-                        [EPreferenceElementType.Value] = word
+                        [EPreferenceElementType.TokenResultText] = word
                     }
                 });
             }
@@ -345,15 +345,15 @@ namespace Symenex.DocumentAnalysis.Core.WarmUp
 
                 switch (brackets)
                 {
-                    case EBracketType.AngleBrackets:
+                    case EBracketType.Chevron:
                         bracketOpen = Characters.ChevronOpen;
                         bracketClose = Characters.ChevronClose;
                         break;
-                    case EBracketType.BigBrackets:
+                    case EBracketType.CurlyBraces:
                         bracketOpen = '{';
                         bracketClose = '}';
                         break;
-                    case EBracketType.StandardBrackets:
+                    case EBracketType.Parenthesis:
                         bracketOpen = '(';
                         bracketClose = ')';
                         break;
@@ -455,18 +455,18 @@ namespace Symenex.DocumentAnalysis.Core.WarmUp
 
                         PreferenceData termDefinitionData = new PreferenceData()
                         {
-                            EngineDataType = EPreferenceDataType.WordsRegExPattern
+                            EngineDataType = EPreferenceDataType.Pattern
                         };
                         AddFontAttributes(textFormatting, termDefinitionData);
                         AddCapitalizedAttributes(capitalization, termDefinitionData);
 
                         if (stringPhraseBuilder.Length > 0)
                         {
-                            termDefinitionData.PreferenceDataElementsByElementType[EPreferenceElementType.EndMarker] = stringPhraseBuilder.ToString();
+                            termDefinitionData.PreferenceDataElementsByElementType[EPreferenceElementType.DefinitionFollowingText] = stringPhraseBuilder.ToString();
                         }
                         if (stringWordBuilder.Length > 0)
                         {
-                            termDefinitionData.PreferenceDataElementsByElementType[EPreferenceElementType.StartMarker] = stringWordBuilder.ToString();
+                            termDefinitionData.PreferenceDataElementsByElementType[EPreferenceElementType.DefinitionPrecedingText] = stringWordBuilder.ToString();
                         }
                         returnValue.AddMicroEnginePreferences(nameof(Terms.Definitions.MicroEngineTermsDefinitions), termDefinitionData);
                     }
@@ -499,18 +499,18 @@ namespace Symenex.DocumentAnalysis.Core.WarmUp
 
                     PreferenceData termDefinitionData = new PreferenceData()
                     {
-                        EngineDataType = EPreferenceDataType.WordsRegExPattern
+                        EngineDataType = EPreferenceDataType.Pattern
                     };
                     AddFontAttributes(textFormatting, termDefinitionData);
                     AddCapitalizedAttributes(capitalization, termDefinitionData);
 
                     if (stringPhraseBuilder.Length > 0)
                     {
-                        termDefinitionData.PreferenceDataElementsByElementType[EPreferenceElementType.EndMarker] = stringPhraseBuilder.ToString();
+                        termDefinitionData.PreferenceDataElementsByElementType[EPreferenceElementType.DefinitionFollowingText] = stringPhraseBuilder.ToString();
                     }
                     if (stringWordBuilder.Length > 0)
                     {
-                        termDefinitionData.PreferenceDataElementsByElementType[EPreferenceElementType.StartMarker] = stringWordBuilder.ToString();
+                        termDefinitionData.PreferenceDataElementsByElementType[EPreferenceElementType.DefinitionPrecedingText] = stringWordBuilder.ToString();
                     }
                     returnValue.AddMicroEnginePreferences(nameof(Terms.Definitions.MicroEngineTermsDefinitions), termDefinitionData);
                 }
@@ -533,12 +533,12 @@ namespace Symenex.DocumentAnalysis.Core.WarmUp
                     //Create Master List object:
                     PreferenceData masterListData = new PreferenceData()
                     {
-                        EngineDataType = EPreferenceDataType.MasterListObject,
+                        EngineDataType = EPreferenceDataType.MasterList,
                         PreferenceDataElementsByElementType =
                         {
                             [EPreferenceElementType.MasterListId] = masterList.Id.ToString(),
                             [EPreferenceElementType.MasterListName] = masterList.Name,
-                            [EPreferenceElementType.MinimumAbbrOccurCount] = masterList.MinimumAbbrOccurCount.ToString()
+                            [EPreferenceElementType.QcMinimumAbbrOccurCount] = masterList.MinimumAbbrOccurCount.ToString()
                         }
                     };
                     returnValue.AddMicroEnginePreferences(microEngineName, masterListData);
@@ -548,14 +548,14 @@ namespace Symenex.DocumentAnalysis.Core.WarmUp
                     {
                         PreferenceData maListAbbrPd = new PreferenceData()
                         {
-                            EngineDataType = EPreferenceDataType.AbbreviationObject,
+                            EngineDataType = EPreferenceDataType.MasterListAbbr,
                             PreferenceDataElementsByElementType =
                             {
                                 [EPreferenceElementType.MasterListId] = masterList.Id.ToString(),
-                                [EPreferenceElementType.AbbrevObjectAbbreviatedForm] = maListAbbr.AbbreviatedForm,
-                                [EPreferenceElementType.AbbrevObjectExpandedForm] = maListAbbr.ExpandedForm,
-                                [EPreferenceElementType.LoaRules] = maListAbbr.LoaRule.ToString(),
-                                [EPreferenceElementType.ExpandRules] = maListAbbr.ExpandRule.ToString()
+                                [EPreferenceElementType.AbbreviatedForm] = maListAbbr.AbbreviatedForm,
+                                [EPreferenceElementType.ExpandedForm] = maListAbbr.ExpandedForm,
+                                [EPreferenceElementType.TableQcRule] = maListAbbr.LoaRule.ToString(),
+                                [EPreferenceElementType.UsageQcRule] = maListAbbr.ExpandRule.ToString()
                             }
                         };
 
@@ -579,11 +579,11 @@ namespace Symenex.DocumentAnalysis.Core.WarmUp
                 {
                     PreferenceData phraseGroupListObject = new PreferenceData()
                     {
-                        EngineDataType = EPreferenceDataType.PhraseGroupListObject,
+                        EngineDataType = EPreferenceDataType.PhraseGroupList,
                         PreferenceDataElementsByElementType =
                         {
-                            [EPreferenceElementType.PhraseGroupListObjectId] = phraseGroupSetting.Id.ToString(),
-                            [EPreferenceElementType.PhraseGroupListObjectName] = phraseGroupSetting.Name
+                            [EPreferenceElementType.PhraseListId] = phraseGroupSetting.Id.ToString(),
+                            [EPreferenceElementType.PhraseListName] = phraseGroupSetting.Name
                         }
                     };
                     returnValue.AddMicroEnginePreferences(microEngineName, phraseGroupListObject);
@@ -596,12 +596,12 @@ namespace Symenex.DocumentAnalysis.Core.WarmUp
                         {
                             PreferenceData phraseGroupObject = new PreferenceData()
                             {
-                                EngineDataType = EPreferenceDataType.PhraseGroupObject,
+                                EngineDataType = EPreferenceDataType.PhraseGroup,
                                 PreferenceDataElementsByElementType =
                                 {
-                                    [EPreferenceElementType.PhraseGroupListObjectId] = phraseGroupSetting.Id.ToString(),
-                                    [EPreferenceElementType.PhraseGroupObjectId] = phraseGroup.Id.ToString(),
-                                    [EPreferenceElementType.PhraseGroupObjectValue] = phraseGroup.Settings.ToString()
+                                    [EPreferenceElementType.PhraseListId] = phraseGroupSetting.Id.ToString(),
+                                    [EPreferenceElementType.PhraseGroupId] = phraseGroup.Id.ToString(),
+                                    [EPreferenceElementType.PhraseGroupSettings] = phraseGroup.Settings.ToString()
                                 }
                             };
                             returnValue.AddMicroEnginePreferences(microEngineName, phraseGroupObject);
@@ -610,13 +610,13 @@ namespace Symenex.DocumentAnalysis.Core.WarmUp
                             {
                                 PreferenceData phraseObject = new PreferenceData()
                                 {
-                                    EngineDataType = EPreferenceDataType.PhraseObject,
+                                    EngineDataType = EPreferenceDataType.PhraseValue,
                                     PreferenceDataElementsByElementType =
                                     {
-                                        [EPreferenceElementType.PhraseGroupObjectId] = phraseGroup.Id.ToString(),
-                                        [EPreferenceElementType.PhraseObjectId] = phraseValue.Id.ToString(),
-                                        [EPreferenceElementType.PhraseObjectValue] = phraseValue.Value,
-                                        [EPreferenceElementType.PhraseObjectIsProper] = phraseValue.IsProper.ToString()
+                                        [EPreferenceElementType.PhraseGroupId] = phraseGroup.Id.ToString(),
+                                        [EPreferenceElementType.PhraseId] = phraseValue.Id.ToString(),
+                                        [EPreferenceElementType.PhraseValue] = phraseValue.Value,
+                                        [EPreferenceElementType.PhraseIsProper] = phraseValue.IsProper.ToString()
                                     }
                                 };
                                 returnValue.AddMicroEnginePreferences(microEngineName, phraseObject);
@@ -781,15 +781,15 @@ namespace Symenex.DocumentAnalysis.Core.WarmUp
         {
             if (((int)textFormatting & (int)ETextFormatting.Bold) == (int)ETextFormatting.Bold)
             {
-                preferenceData.PreferenceDataElementsByElementType[EPreferenceElementType.FontB] = "B";
+                preferenceData.PreferenceDataElementsByElementType[EPreferenceElementType.DefinitionBold] = "B";
             }
             if (((int)textFormatting & (int)ETextFormatting.Italic) == (int)ETextFormatting.Italic)
             {
-                preferenceData.PreferenceDataElementsByElementType[EPreferenceElementType.FontI] = "I";
+                preferenceData.PreferenceDataElementsByElementType[EPreferenceElementType.DefinitionItalic] = "I";
             }
             if (((int)textFormatting & (int)ETextFormatting.Underline) == (int)ETextFormatting.Underline)
             {
-                preferenceData.PreferenceDataElementsByElementType[EPreferenceElementType.FontU] = "U";
+                preferenceData.PreferenceDataElementsByElementType[EPreferenceElementType.DefinitionUnderline] = "U";
             }
         }
 
@@ -801,15 +801,15 @@ namespace Symenex.DocumentAnalysis.Core.WarmUp
         {
             if (textCapitalization == ECapitalization.Capitalized)
             {
-                preferenceData.PreferenceDataElementsByElementType[EPreferenceElementType.FontCap] = "Cap";
+                preferenceData.PreferenceDataElementsByElementType[EPreferenceElementType.DefinitionCapitalized] = "Cap";
             }
             else if (textCapitalization == ECapitalization.UpperCase)
             {
-                preferenceData.PreferenceDataElementsByElementType[EPreferenceElementType.FontUp] = "Up";
+                preferenceData.PreferenceDataElementsByElementType[EPreferenceElementType.DefinitionUppercase] = "Up";
             }
             else if (textCapitalization == ECapitalization.None)
             {
-                preferenceData.PreferenceDataElementsByElementType[EPreferenceElementType.FontLo] = "Lo";
+                preferenceData.PreferenceDataElementsByElementType[EPreferenceElementType.DefinitionLowercase] = "Lo";
             }
         }
 

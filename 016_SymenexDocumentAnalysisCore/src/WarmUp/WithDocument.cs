@@ -9,18 +9,15 @@ using System.Reflection;
 
 namespace Symenex.DocumentAnalysis.Core.WarmUp
 {
-    using PickerModels.APiDraftersPickerModels.Common;
     using Symenex.NaturalLanguageProcessor;
-    using Common;
-    using Common.Docx;
-    using Common.MicroEngineGroups;
-    using Common.MicroEngines;
-    using Common.Plus;
+    using Symenex.DocumentAnalysis.Core.Common;
+    using Symenex.DocumentAnalysis.Core.Common.Docx;
+    using Symenex.DocumentAnalysis.Core.Common.Plus;
     using Symenex.XmlParser;
     using Symenex.DocumentAnalysis.DataLayer;
     using Symenex.DocumentAnalysis.DataLayer.Implementations;
     using Symenex.DocumentAnalysis.DataLayer.Interfaces;
-    using NaturalLanguageProcessor.MicroDictionaries;
+    using static NaturalLanguageProcessor.MicroDictionaries;
 
     /// <summary>
     /// Runs the embedded sample contract through the full analysis pipeline once and returns the
@@ -46,11 +43,11 @@ namespace Symenex.DocumentAnalysis.Core.WarmUp
                         response.AddMessage("WarmUp::WithDocument", Severity.Fatal, "Missing embeded Symenex.DocumentAnalysis.Core.WarmUp.WarmUp.docx file used in WarmUp");
                     }
                     var warmUpDocument = OpcToXml.ConvertOpcToXml(stram).ToString();
-                    var xmlData = new XmlParserData(0, warmUpDocument, false, false, ETrackChangesView.PreviewChanges, NumberingFactory.HashSetNumberingKeyWords, false, EStoryType.MainDocument);
+                    var xmlData = new XmlParserData(0, warmUpDocument, false, false, ETrackChangesView.PreviewChanges, NumberingFactory.HashSetNumberingKeyWords, false, EStoryType.Main);
 
                     var tokenList = TokenizerPlus.GetSequentialTokens(xmlData, false);
 
-                    var seedType = EMicroEngineSeedType.Nothing;
+                    var seedType = EMicroEngineSeedType.None;
 
                     IDataStore dataStore = null;
                     // Only "SQL" and "SQLite" produce a data store; any other value, a missing key

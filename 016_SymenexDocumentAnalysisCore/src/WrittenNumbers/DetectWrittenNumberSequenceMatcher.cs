@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
-using Symenex.DocumentAnalysis.Core.Currency.NegotiablesSequenceMatchers;
+using static Symenex.DocumentAnalysis.Core.Currency.NegotiablesSequenceMatchers;
 using Symenex.NaturalLanguageProcessor;
-using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.DocumentAnalysis.Core.WrittenNumbers
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     /// <summary>
     /// Matches the written-number patterns; a pattern token named "AndCardinalNumbers" gets its own
     /// comparer, every other token falls back to the base comparer.

@@ -4,10 +4,10 @@ using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Helpers;
 using Symenex.DocumentAnalysis.Core.Terms.UsedButNotDefined;
 using Symenex.NaturalLanguageProcessor;
-using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.DocumentAnalysis.Core.WrittenNumbers
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     /// <summary>
     /// Finds runs of cardinal-number words, keeps only those with a capitalized word in an
     /// acceptable place, and tags them "WrittenNumber".

@@ -16,7 +16,7 @@ namespace Symenex.DocumentAnalysis.Core.WrittenNumbers
         /// <returns></returns>
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.DetectWrittenNumbers;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         /// <summary>
@@ -33,8 +33,8 @@ namespace Symenex.DocumentAnalysis.Core.WrittenNumbers
                 // Every other document id is skipped.
                 if (microEngineDocument.Id == 0)
                 {
-                    var documentSeeds = microEngineDocument.Seeds.GetMicroEngineSeedDictionary(microEngineDocument.Id, EMicroEngineSeedType.WrittenNumbers);
-                    var documentHeadingSeeds = microEngineDocument.Seeds.GetMicroEngineSeedDictionary(microEngineDocument.Id, EMicroEngineSeedType.RunningHeadings);
+                    var documentSeeds = microEngineDocument.Seeds.GetMicroEngineSeedDictionary(microEngineDocument.Id, EMicroEngineSeedType.TokenText);
+                    var documentHeadingSeeds = microEngineDocument.Seeds.GetMicroEngineSeedDictionary(microEngineDocument.Id, EMicroEngineSeedType.TokenText);
                     // If either seed set is missing, an error message is logged and the document
                     // is skipped; nothing is registered for it.
                     if (documentSeeds == null || documentHeadingSeeds == null)

@@ -15,7 +15,7 @@ namespace Symenex.DocumentAnalysis.Core.Common.Comparers
         #region Constructors
 
         private List<ITokenComparerPlus> _allComparers = new List<ITokenComparerPlus>();
-        public AnyComparer(List<ITokenComparerPlus> comparers, bool optional)
+        public AnyComparer(List<ITokenComparerPlus> comparers, bool optional = false)
             : base(string.Empty, true)
         {
             Optional = optional;

@@ -14,7 +14,7 @@ namespace Symenex.DocumentAnalysis.Core.Common.Comparers
     {
         private List<ITokenComparerPlus> _comparers = new List<ITokenComparerPlus>();
 
-        public AnySingleTokenComparer(List<ITokenComparerPlus> comparers, bool optional)
+        public AnySingleTokenComparer(List<ITokenComparerPlus> comparers, bool optional = false)
             : base(string.Empty, false)
         {
             Optional = optional;

@@ -22,7 +22,7 @@ namespace Symenex.DocumentAnalysis.Core.Common.Comparers
         /// </summary>
         /// <param name="category"></param>
         /// <param name="stackResults"></param>
-        protected CustomComparerBase(string category, bool stackResults)
+        protected CustomComparerBase(string category, bool stackResults = false)
             : base(category, stackResults)
         {
             Init();

@@ -20,7 +20,7 @@ namespace Symenex.DocumentAnalysis.Core.Common.Comparers
 
         #region Constructors
 
-        public GroupComparer(List<ITokenComparerPlus> comparers, bool optional)
+        public GroupComparer(List<ITokenComparerPlus> comparers, bool optional = false)
             : base(string.Empty, false)
         {
             Optional = optional;

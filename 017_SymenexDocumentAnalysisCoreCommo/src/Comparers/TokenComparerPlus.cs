@@ -98,7 +98,7 @@ namespace Symenex.DocumentAnalysis.Core.Common.Comparers
         }
 
         public TokenComparerPlus(string value, StringComparison stringComparison,
-            bool optional, bool stackResults = false) : base(value, stringComparison, optional)
+            bool optional = false, bool stackResults = false) : base(value, stringComparison, optional)
         {
             StackResults = stackResults;
             InitiatePlusProperties();

@@ -1,16 +1,14 @@
 using Symenex.DocumentAnalysis.Core.Common;
-using Symenex.DocumentAnalysis.Core.Common.Helpers.WordML;
+using static Symenex.DocumentAnalysis.Core.Common.Helpers.WordML;
 using Symenex.DocumentAnalysis.Core.Subjects;
 using Symenex.DocumentAnalysis.Core.Subjects.Instances;
 using Symenex.DocumentAnalysis.DataLayer;
-using Symenex.DocumentAnalysis.DataLayer.Subject;
 using Symenex.NaturalLanguageProcessor;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using Symenex.DocumentAnalysis.Core.Abbreviations.DocumentTable;
-using Symenex.NaturalLanguageProcessor.Common.Helpers.Strings;
 
 namespace Symenex.DocumentAnalysis.Core.Abbreviations.AnalysisResults
 {

@@ -282,37 +282,37 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.DocumentSection
 
     internal class AbbreviationDocumentSectionBody : BaseAbbreviationsDocumentSection
     {
-        protected override EGroupName ResultGroupNameKind { get; } = EGroupName.AbbreviationBody;
+        protected override EGroupName ResultGroupNameKind { get; } = EGroupName.AbbreviationDocumentSectionBody;
     }
 
 
     internal class AbbreviationDocumentSectionExecutiveSummary : BaseAbbreviationsDocumentSection
     {
-        protected override EGroupName ResultGroupNameKind { get; } = EGroupName.AbbreviationExecutiveSummary;
+        protected override EGroupName ResultGroupNameKind { get; } = EGroupName.AbbreviationDocumentSectionExecutiveSummary;
     }
 
 
     internal class AbbreviationDocumentSectionSynopsis : BaseAbbreviationsDocumentSection
     {
-        protected override EGroupName ResultGroupNameKind { get; } = EGroupName.AbbreviationSynopsis;
+        protected override EGroupName ResultGroupNameKind { get; } = EGroupName.AbbreviationDocumentSectionSynopsis;
     }
 
 
     internal class AbbreviationDocumentSectionReferences : BaseAbbreviationsDocumentSection
     {
-        protected override EGroupName ResultGroupNameKind { get; } = EGroupName.AbbreviationReferences;
+        protected override EGroupName ResultGroupNameKind { get; } = EGroupName.AbbreviationDocumentSectionReferences;
     }
 
 
     internal class AbbreviationDocumentSectionAppendix : BaseAbbreviationsDocumentSection
     {
-        protected override EGroupName ResultGroupNameKind { get; } = EGroupName.AbbreviationBody;
+        protected override EGroupName ResultGroupNameKind { get; } = EGroupName.AbbreviationDocumentSectionBody;
     }
 
 
     internal class AbbreviationDocumentSectionAppendixList : BaseAbbreviationsDocumentSection
     {
-        protected override EGroupName ResultGroupNameKind { get; } = EGroupName.AbbreviationReferences;
+        protected override EGroupName ResultGroupNameKind { get; } = EGroupName.AbbreviationDocumentSectionReferences;
 
     }
 

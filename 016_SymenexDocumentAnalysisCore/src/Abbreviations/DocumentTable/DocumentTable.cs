@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
-using Symenex.DocumentAnalysis.Core.Common.Process;
 using Symenex.DocumentAnalysis.Core.Subjects;
 using Symenex.NaturalLanguageProcessor;
 
@@ -92,7 +91,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.DocumentTable
                     ISequentialToken secondToken = firstToken.Next;
                     // A numbered caption may be a field code rather than a literal number, so the
                     // field check comes before the number check.
-                    if ((firstToken.FieldCodes?.Contains(EFieldCode.FormulaCode)) ?? false)
+                    if ((firstToken.FieldCodes?.Contains(EFieldCode.Formula)) ?? false)
                         return true;
                     if ((secondToken?.HasCategory("MathNumber", "CardinalNumber")) ?? false )
                         return true;
@@ -186,17 +185,17 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.DocumentTable
         /// </summary>
         private static ISequentialTokenPlus GetTableCellFirstToken(ISequentialTokenPlus tableToken)
         {
-            ISequentialTokenPlus firstInLine = tableToken.FindFirstTokenInLine();
+            ISequentialTokenPlus firstInLine = Shared.FindFirstTokenInLine(tableToken);
             if (firstInLine?.TableCell != null)
             {
                 var thisCell = firstInLine.TableCell;
-                var priorInLine = (firstInLine.Previous as ISequentialTokenPlus).FindFirstTokenInLine();
+                var priorInLine = Shared.FindFirstTokenInLine(firstInLine.Previous as ISequentialTokenPlus);
                 while (priorInLine?.TableCell != null)
                 {
                     if (priorInLine.TableCell.Row != thisCell.Row || priorInLine.TableCell.TableId != thisCell.TableId)
                         break;
                     firstInLine = priorInLine;
-                    priorInLine = (firstInLine.Previous as ISequentialTokenPlus).FindFirstTokenInLine();
+                    priorInLine = Shared.FindFirstTokenInLine(firstInLine.Previous as ISequentialTokenPlus);
                 }
 
                 return firstInLine;

@@ -681,7 +681,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.DocumentTable
 					       tokPlus.HasCategory("TitleAllowedLowercase") || tokPlus.FontStyle.HasFlag(EFontStyle.Bold);
 				}
 
-				return token.AllParagraphTokensMeetCriteria(IsWordOrLowercaseAndWasOriginallyUpcase);
+				return Shared.AllParagraphTokensMeetCriteria(token, IsWordOrLowercaseAndWasOriginallyUpcase);
 			}
 
 			return true;

@@ -1,5 +1,4 @@
 using Symenex.DocumentAnalysis.Core.Common.Plus;
-using Symenex.DocumentAnalysis.Core.Common.Process;
 
 namespace Symenex.DocumentAnalysis.Core.Abbreviations.DocumentTable
 {

@@ -48,7 +48,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.Instances
             {
                 this.EqualityComparer =
                     new SequentialTokenPlusEqualityComparer(
-                        ignoreCase: true, normalizeCharacters: false);
+                        normalizedTextComparison: false);
             }
 
             // This captures the comparison mode in effect before any match, so OnEndMatch has a
@@ -210,17 +210,17 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.Instances
                 return null;
             }
 
-            if (tokens.IsLikelyAlphaNumberingScheme())
+            if (SubjectHelpers.IsLikelyAlphaNumberingScheme(tokens))
             {
                 return null;
             }
 
-            if (tokens.IsRomanNumeralPrecededByNumberingKeyword())
+            if (SubjectHelpers.IsRomanNumeralPrecededByNumberingKeyword(tokens))
             {
                 return null;
             }
 
-            if (tokens.SpansMultipleTableCells())
+            if (SubjectHelpers.SpansMultipleTableCells(tokens))
             {
                 return null;
             }
@@ -256,7 +256,8 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.Instances
                 TextTreeNode.AddSequenceGroups(
                     tokens,
                     meaninglessGroupId,
-                    new HashSet<string>(this.CategoriesToApplyOnFind));
+                    new HashSet<string>(this.CategoriesToApplyOnFind),
+                    null);
             }
 
             return instance;

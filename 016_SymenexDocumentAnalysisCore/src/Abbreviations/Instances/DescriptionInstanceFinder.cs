@@ -60,7 +60,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.Instances
         protected override IAbbreviationDescriptionInstance CreateInstance(System.Collections.Generic.IEnumerable<IToken> instanceTokens, IAbbreviationDefinition definition) =>
             IsLikelyTableFooterDescription(instanceTokens)
             ? null
-            : new AbbreviationDescriptionInstance(instanceTokens, _isPluralInstance ? InstanceFormKind.PluralForm : InstanceFormKind.SingularForm, "AbbreviationDescriptionInstance");
+            : new AbbreviationDescriptionInstance(instanceTokens, _isPluralInstance ? InstanceFormKind.Plural : InstanceFormKind.Singular, "AbbreviationDescriptionInstance");
 
         protected override void OnEndMatch()
         {

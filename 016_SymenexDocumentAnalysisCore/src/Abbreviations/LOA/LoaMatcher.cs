@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.Misc;
 
 namespace Symenex.DocumentAnalysis.Core.Abbreviations.LOA
 {

@@ -56,7 +56,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.MasterList
 					var DataType = preferenceData.EngineDataType;
 					switch (DataType)
 					{
-						case EPreferenceDataType.Master:
+						case EPreferenceDataType.MasterList:
 							var masterList = (Symenex.DocumentAnalysis.Core.Common.MasterList)preferenceData;
 							// The first list with a given Id wins; later duplicates are ignored.
 							if (masterList != null && !masterListsMap.ContainsKey(masterList.Id))
@@ -68,7 +68,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.MasterList
 								}
 							}
 							break;
-						case EPreferenceDataType.Abbreviation:
+						case EPreferenceDataType.MasterListAbbr:
 							var abbreviation = (MasterListAbbreviation)preferenceData;
 							if (abbreviation != null)
 							{
@@ -112,11 +112,11 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.MasterList
 		{
 			switch (instanceLoaInclusion)
 			{
-				case ELoaRule.UsageCountDependent:
+				case ELoaRule.QualityCheckRuleDependent:
 					return AbbreviationLoaInclusion.InstanceCountDependent;
-				case ELoaRule.AlwaysExcludeFromLoa:
+				case ELoaRule.AlwaysExclude:
 					return AbbreviationLoaInclusion.AlwaysExclude;
-				case ELoaRule.AlwaysIncludeInLoa:
+				case ELoaRule.AlwaysInclude:
 					return AbbreviationLoaInclusion.AlwaysInclude;
 				default:
 					throw new NotSupportedException(); 
@@ -131,7 +131,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.MasterList
 		{
 			switch (instanceForm)
 			{
-				case EExpandRule.Normal:
+				case EExpandRule.QualityCheckRuleDependent:
 					return AbbreviationInstanceForm.Variable;
 				case EExpandRule.AlwaysAbbreviate:
 					return AbbreviationInstanceForm.AlwaysAbbreviate;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Abbreviations.QualityCheck;
 using Symenex.NaturalLanguageProcessor;
 using Symenex.DocumentAnalysis.Core.Common;
-using Symenex.DocumentAnalysis.Core.Common.Helpers.WordML;
+using static Symenex.DocumentAnalysis.Core.Common.Helpers.WordML;
 
 namespace Symenex.DocumentAnalysis.Core.Abbreviations.MasterList
 {

@@ -5,6 +5,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.QualityCheck
   using Symenex.DocumentAnalysis.Core.Properties;
   using Symenex.DocumentAnalysis.Core.Subjects;
   using Symenex.NaturalLanguageProcessor;
+  using Symenex.DocumentAnalysis.Core.Abbreviations.AnalysisResults;
 
   internal static class AbbreviationUsageQualityChecker
   {

@@ -3,6 +3,7 @@ using Symenex.DocumentAnalysis.Core.Abbreviations.Instances;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Subjects;
 using Symenex.DocumentAnalysis.Core.Subjects.ValueRefs;
+using Symenex.DocumentAnalysis.Core.Abbreviations.AnalysisResults;
 
 
 namespace Symenex.DocumentAnalysis.Core.Abbreviations.QualityCheck

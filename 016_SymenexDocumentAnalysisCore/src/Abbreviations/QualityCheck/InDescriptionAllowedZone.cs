@@ -1,12 +1,12 @@
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
-using Symenex.DocumentAnalysis.Core.Common.Shared;
 using Symenex.DocumentAnalysis.Core.Subjects;
 using Symenex.NaturalLanguageProcessor;
 using System.Linq;
 
 namespace Symenex.DocumentAnalysis.Core.Abbreviations.QualityCheck
 {
+    using static Symenex.DocumentAnalysis.Core.Common.Shared;
     /// <summary>
     /// Decides whether a full description may appear where the abbreviation is already defined. On
     /// success FoundInZone records which zone matched.

@@ -6,10 +6,10 @@ using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.DocumentAnalysis.Core.Legislations;
 using Symenex.DocumentAnalysis.Core.Legislations.AUS;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.DocumentAnalysis.Core.Citations.AUS  
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
   /// <summary>
   /// Maps the Australian pattern placeholders to dictionary-category comparers or to the structural
   /// page and paragraph comparers below.
@@ -166,23 +166,23 @@ namespace Symenex.DocumentAnalysis.Core.Citations.AUS
       switch (GetResultsCount(searchContext))
         {
         case 0:
-          if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+          if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
             {
-            result = CompareResult.TentativeMatch;
+            result = CompareResult.FullMatch;
             }
           break;
 
         case 1:
-          if (HyphenComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+          if (HyphenComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
             {
             result = CompareResult.PartialMatch;
             }
           break;
 
         case 2:
-          if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+          if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
             {
-            result =  CompareResult.Match;
+            result =  CompareResult.FullMatch;
             }
           break;
         }
@@ -219,52 +219,52 @@ namespace Symenex.DocumentAnalysis.Core.Citations.AUS
       switch (GetResultsCount(searchContext))
         {
         case 0:
-          if (OpenBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+          if (OpenBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
             {
             result = CompareResult.PartialMatch;
             }
           break;
 
         case 1:
-          if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+          if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
             {
             result = CompareResult.PartialMatch;
             }
           break;
         case 2:
-          if (CloseBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+          if (CloseBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
             {
             // A single bracketed paragraph is tentative, which lets "[12]" stand alone while a
             // following hyphen can extend it.
-            result = CompareResult.TentativeMatch;
+            result = CompareResult.FullMatch;
             }
           break;
 
         case 3:
-          if (HyphenComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+          if (HyphenComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
             {
             result = CompareResult.PartialMatch;
             }
           break;
         case 4:
-          if (OpenBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+          if (OpenBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
             {
             result = CompareResult.PartialMatch;
             }
           break;
 
         case 5:
-          if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+          if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
             {
             result = CompareResult.PartialMatch;
             }
           break;
         case 6:
-          if (CloseBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+          if (CloseBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
             {
             // Only the closing bracket of the second paragraph makes a full match, for example the
             // "]" in "[12]-[15]".
-            result = CompareResult.Match;
+            result = CompareResult.FullMatch;
             }
           break;
         }

@@ -4,11 +4,11 @@ using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.DocumentAnalysis.Core.Helpers;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using Resources = Symenex.DocumentAnalysis.Core.Properties.Resources;
 
 namespace Symenex.DocumentAnalysis.Core.Citations.AUS
   {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
   /// <summary>
   /// Finds Australian citations; the triggers and sequence matchers are static and shared by all
   /// instances, built under the shared lock.
@@ -22,7 +22,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.AUS
         "Citation"
       };
 
-    private static readonly string GrpName = MicroEngineGroupNames.GroupsByGroup[EGroupName.AusCitation].GroupNameId;
+    private static readonly string GrpName = MicroEngineGroupNames.GroupsByGroup[EGroupName.CitationReferencesAus].GroupNameId;
 
     private static TextTreeNode _textTriggers;
     private static DetectAusCitationSequenceMatchers _matchers;

@@ -52,24 +52,24 @@ namespace Symenex.DocumentAnalysis.Core.Citations.AUS
 
         public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
         {
-            CompareResult result = CompareResult.None;
+            CompareResult result = CompareResult.NoMatch;
 
             // The opening parenthesis is tried only as the first token; once something has matched
             // it is not accepted again.
             if (this.GetResultsCount(searchContext) == 0)
             {
-                if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+                if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                 {
-                    result = CompareResult.NotMatchedExcludeFromResults;
+                    result = CompareResult.NoMatch;
                 }
             }
-            else if (CourtNameComparer.EqualsPlus(searchContext, token) == CompareResult.MatchExcludeFromResults)
+            else if (CourtNameComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
             {
-                result = CompareResult.NotMatchedExcludeFromResults;
+                result = CompareResult.NoMatch;
             }
-            else if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+            else if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
             {
-                result = CompareResult.Match;
+                result = CompareResult.FullMatch;
             }
 
             this.PushResultIfMatch(searchContext, result);

@@ -1,6 +1,7 @@
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.NaturalLanguageProcessor;
+using Symenex.DocumentAnalysis.Core.Common.Plus;
 
 namespace Symenex.DocumentAnalysis.Core.Citations.AUS
 {
@@ -47,7 +48,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.AUS
 
         public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
         {
-            CompareResult result = CompareResult.None;
+            CompareResult result = CompareResult.NoMatch;
 
             PinpointReferenceComparerState state = this.GetState<PinpointReferenceComparerState>(searchContext);
             // No results yet means a new reference list is starting, so a leading comma is allowed
@@ -57,11 +58,11 @@ namespace Symenex.DocumentAnalysis.Core.Citations.AUS
                 state.IsAllowedComma = true;
             }
 
-            if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+            if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
             {
                 if (state.IsAllowedComma)
                 {
-                    result = CompareResult.NotMatchedExcludeFromResults;
+                    result = CompareResult.NoMatch;
 
                     // After a comma the next reference starts fresh, so results held by the page
                     // and paragraph comparers from the previous reference are dropped.
@@ -89,28 +90,28 @@ namespace Symenex.DocumentAnalysis.Core.Citations.AUS
             CompareResult pinpointPageResult = PinpointPagesComparer.EqualsPlus(searchContext, token);
             CompareResult pinpointParagraphsResult = PinpointParagraphsComparer.EqualsPlus(searchContext, token);
 
-            if ((pinpointPageResult == CompareResult.Match) || (pinpointPageResult == CompareResult.MatchExcludeFromResults))
+            if ((pinpointPageResult == CompareResult.FullMatch) || (pinpointPageResult == CompareResult.FullMatch))
             {
-                result = CompareResult.MatchExcludeFromResults;
+                result = CompareResult.FullMatch;
                 state.IsAllowedComma = true;
             }
 
-            if (pinpointParagraphsResult == CompareResult.MatchExcludeFromResults)
+            if (pinpointParagraphsResult == CompareResult.FullMatch)
             {
-                result = CompareResult.MatchExcludeFromResults;
+                result = CompareResult.FullMatch;
                 state.IsAllowedComma = true;
             }
 
             // A full paragraph match takes priority; a not-matched-excluded answer from either
             // comparer counts only when no paragraph matched, and it forbids a comma.
-            if (pinpointParagraphsResult == CompareResult.Match)
+            if (pinpointParagraphsResult == CompareResult.FullMatch)
             {
-                result = CompareResult.MatchExcludeFromResults;
+                result = CompareResult.FullMatch;
                 state.IsAllowedComma = true;
             }
-            else if ((pinpointPageResult == CompareResult.NotMatchedExcludeFromResults) || (pinpointParagraphsResult == CompareResult.NotMatchedExcludeFromResults))
+            else if ((pinpointPageResult == CompareResult.NoMatch) || (pinpointParagraphsResult == CompareResult.NoMatch))
             {
-                result = CompareResult.NotMatchedExcludeFromResults;
+                result = CompareResult.NoMatch;
                 state.IsAllowedComma = false;
             }
 

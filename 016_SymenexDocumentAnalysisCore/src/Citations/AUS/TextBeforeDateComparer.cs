@@ -1,11 +1,9 @@
-using Symenex.DocumentAnalysis.Core.Citations.US_FedState.Reporter.Comparers;
 using Symenex.DocumentAnalysis.Core.Comparers;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
-using Symenex.DocumentAnalysis.Core.Common.Trees;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using System;
 using System.Collections.Generic;
 
@@ -43,7 +41,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.AUS
         {
             if (token == null)
             {
-                return CompareResult.None;
+                return CompareResult.NoMatch;
             }
 
             var previous = token.Previous;
@@ -51,7 +49,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.AUS
             // previous sentence.
             if ((previous != null) && (previous.SentenceNumber != token.SentenceNumber))
             {
-                return CompareResult.None;
+                return CompareResult.NoMatch;
             }
 
             return base.EqualsPlus(searchContext, token);

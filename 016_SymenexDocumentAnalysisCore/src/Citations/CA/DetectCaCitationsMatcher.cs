@@ -8,7 +8,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.CA
     using Helpers;
 
     using NaturalLanguageProcessor;
-    using NaturalLanguageProcessor.MicroDictionaries;
+    using static NaturalLanguageProcessor.MicroDictionaries;
 
     /// <summary>
     /// Finds Canadian citations with pattern sequences over triggers built from acts, courts,
@@ -25,7 +25,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.CA
         };
 
         private static readonly string GrpName =
-            MicroEngineGroupNames.GroupsByGroup[EGroupName.CaCitation].GroupNameId;
+            MicroEngineGroupNames.GroupsByGroup[EGroupName.CitationReferencesCa].GroupNameId;
 
         private static TextTreeNode _textTriggers;
 
@@ -63,7 +63,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.CA
                 CacheVersion,
                 "CaLegislationActs",
                 TextTriggers,
-                Shared.CaLegislationActs,
+                MicroDictionaries.Shared.CaLegislationActs,
                 legislationTitles,
                 true,
                 false,
@@ -85,7 +85,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.CA
 
             // Court abbreviations are the dictionary keys and are added one by one; the full court
             // names are the values and are merged below.
-            foreach (var courtAbbreviation in Shared.CaCourtNames)
+            foreach (var courtAbbreviation in MicroDictionaries.Shared.CaCourtNames)
             {
                 MergeTriggers(
                     TextTriggers,
@@ -103,7 +103,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.CA
                 CacheVersion,
                 "CaCourtNames",
                 TextTriggers,
-                Shared.CaCourtNames,
+                MicroDictionaries.Shared.CaCourtNames,
                 courtNames,
                 true,
                 false,
@@ -125,7 +125,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.CA
 
             // As with courts, the keys are reporter abbreviations and the values are reporter
             // names.
-            foreach (var reporterAbbreviation in Shared.CaReporterAbbreviations)
+            foreach (var reporterAbbreviation in MicroDictionaries.Shared.CaReporterAbbreviations)
             {
                 MergeTriggers(TextTriggers, reporterAbbreviation.Key, reporterAbbreviations, true, false, true, true, true, false);
             }
@@ -134,7 +134,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.CA
                 CacheVersion,
                 "CaReporterNames",
                 TextTriggers,
-                Shared.CaReporterAbbreviations,
+                MicroDictionaries.Shared.CaReporterAbbreviations,
                 reporterNames,
                 true,
                 false,
@@ -155,7 +155,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.CA
                 CacheVersion,
                 "UkRegnalYears",
                 TextTriggers,
-                Shared.UkRegnalYears,
+                MicroDictionaries.Shared.UkRegnalYears,
                 years,
                 true,
                 false,

@@ -29,7 +29,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.CA
       return new DetectCaCitationsMatcher();
     }
 
-    protected override EGroupName GroupName => EGroupName.CaCitation;
+    protected override EGroupName GroupName => EGroupName.CitationReferencesCa;
 
     public override void Register(SoftResponse response, MicroEngineDocument<SequentialTokenPlus> document,
       List<TokenResult> tokenResults)

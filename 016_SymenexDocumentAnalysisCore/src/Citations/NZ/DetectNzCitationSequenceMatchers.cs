@@ -4,12 +4,12 @@ using System.Globalization;
 using System.Text;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 
 namespace Symenex.DocumentAnalysis.Core.Citations.NZ
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     /// <summary>
     /// Supplies the New Zealand citation patterns and maps their named token conditions to
     /// comparers. Any condition name not handled here falls through to the base class.
@@ -186,35 +186,35 @@ namespace Symenex.DocumentAnalysis.Core.Citations.NZ
             public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
             {
                 if (token == null)
-                    return CompareResult.Mismatch;
+                    return CompareResult.NoMatch;
 
-                CompareResult result = CompareResult.Mismatch;
+                CompareResult result = CompareResult.NoMatch;
 
                 var state = GetState<BlockNameState>(searchContext);
                 // A result already recorded means we are past the first word of the name.
                 if (GetResultsCount(searchContext) > 0)
                 {
-                    if (CapitalizedComparer.EqualsPlus(searchContext, token) == CompareResult.Match
-                     || PrepositionComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+                    if (CapitalizedComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch
+                     || PrepositionComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
                         state.RepeatsCount++;
                         // The counter is incremented before the test, so with a cap of 5 the sixth
                         // capitalised or preposition token returns Mismatch.
-                        result = state.RepeatsCount > MaxCapitalizedWords ? CompareResult.Mismatch : CompareResult.MatchWithRepeat;
+                        result = state.RepeatsCount > MaxCapitalizedWords ? CompareResult.NoMatch : (CompareResult.FullMatch | CompareResult.PartialMatch);
                     }
-                    else if (MixedNumberComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+                    else if (MixedNumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
                         // Match rather than MatchWithRepeat, so the trailing number closes the
                         // name and nothing after it is consumed.
-                        result = CompareResult.Match;
+                        result = CompareResult.FullMatch;
                     }
                 }
                 else
                 {
-                    if (CapitalizedComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+                    if (CapitalizedComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
                         state.RepeatsCount++;
-                        result = CompareResult.MatchWithRepeat;
+                        result = (CompareResult.FullMatch | CompareResult.PartialMatch);
                     }
                 }
 
@@ -281,43 +281,43 @@ namespace Symenex.DocumentAnalysis.Core.Citations.NZ
 
             public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
             {
-                var result = CompareResult.Mismatch;
+                var result = CompareResult.NoMatch;
                 // The step index is the number of tokens already accepted. This only works because
                 // mismatches are never pushed.
                 switch (GetResultsCount(searchContext))
                 {
                     case 0: // ,
-                        if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
-                            result = CompareResult.MatchWithRepeat;
+                        if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                            result = (CompareResult.FullMatch | CompareResult.PartialMatch);
                         break;
                     case 1: // (
                         // Round and square brackets are both accepted, and the closing bracket is
                         // not required to be the same kind as the opening one.
-                        if (AnyOpenBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
-                            result = CompareResult.MatchWithRepeat;
+                        if (AnyOpenBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                            result = (CompareResult.FullMatch | CompareResult.PartialMatch);
                         break;
                     case 2: // year
-                        if (YearComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
-                            result = CompareResult.MatchWithRepeat;
+                        if (YearComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                            result = (CompareResult.FullMatch | CompareResult.PartialMatch);
                         break;
                     case 3: // )
-                        if (AnyCloseBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
-                            result = CompareResult.MatchWithRepeat;
+                        if (AnyCloseBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                            result = (CompareResult.FullMatch | CompareResult.PartialMatch);
                         break;
                     // Every step up to here returns MatchWithRepeat, so the sequence cannot end
                     // before it reaches the reporter and page part.
                     case 4: // reporter or case number of a volume
-                        if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
-                            result = CompareResult.MatchWithRepeat;
+                        if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                            result = (CompareResult.FullMatch | CompareResult.PartialMatch);
                         break;
                     default:
                         // A complete reporter abbreviation keeps the sequence open for more
                         // tokens. A number after the fifth token finishes it as Match, and any
                         // other token is a mismatch.
-                        if (NzReporterAbbreviationComparer.EqualsPlus(searchContext, token) == CompareResult.Complete)
-                            result = CompareResult.MatchWithRepeat;
-                        else if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
-                            result = CompareResult.Match;
+                        if (NzReporterAbbreviationComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                            result = (CompareResult.FullMatch | CompareResult.PartialMatch);
+                        else if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                            result = CompareResult.FullMatch;
                         break;
                 }
 

@@ -6,7 +6,6 @@ using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.DocumentAnalysis.Core.Helpers;
 using Symenex.DocumentAnalysis.Core.Properties;
 using Symenex.NaturalLanguageProcessor;
-using MicroDictNz = Symenex.NaturalLanguageProcessor.MicroDictionaries.Shared;
 
 namespace Symenex.DocumentAnalysis.Core.Citations.NZ
 {
@@ -48,7 +47,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.NZ
             // legislation dictionary
             string key1 = "NzLegislationActs";
             var categories1 = new HashSet<string> { "NzLegislationNameOfAct" };
-            MergeTriggers(dict, key1, TextTriggers, MicroDictNz.NzLegislationActs, categories1, true, false, true, true, true,
+            MergeTriggers(dict, key1, TextTriggers, MicroDictionaries.Shared.NzLegislationActs, categories1, true, false, true, true, true,
                           false);
 
             // court abbr
@@ -57,22 +56,22 @@ namespace Symenex.DocumentAnalysis.Core.Citations.NZ
             var categories2b = new HashSet<string> { "NzCourtName" };
             // Court keys are merged one at a time as abbreviations; the cached merge below adds
             // the values as full court names.
-            foreach (KeyValuePair<string, HashSet<string>> courtWordOrAbbr in MicroDictNz.NzCourtNames)
+            foreach (KeyValuePair<string, HashSet<string>> courtWordOrAbbr in MicroDictionaries.Shared.NzCourtNames)
             {
                 MergeTriggers(TextTriggers, courtWordOrAbbr.Key, categories2a, true, false, true, true, true, false);  
             }
-            MergeTriggers(dict, key2, TextTriggers, MicroDictNz.NzCourtNames, categories2b, true, false, true, true, true,
+            MergeTriggers(dict, key2, TextTriggers, MicroDictionaries.Shared.NzCourtNames, categories2b, true, false, true, true, true,
                           false, EValueToList.Second);
 
             // reporter
             string key3 = "NzReporterNames";
             var categories3a = new HashSet<string> { "NzReporterAbbreviation" };
             var categories3b = new HashSet<string> { "NzReporterName" };
-            foreach (KeyValuePair<string, HashSet<string>> reporterAbbrOrName in MicroDictNz.NzReporterAbbreviations)
+            foreach (KeyValuePair<string, HashSet<string>> reporterAbbrOrName in MicroDictionaries.Shared.NzReporterAbbreviations)
             {
                 MergeTriggers(TextTriggers, reporterAbbrOrName.Key, categories3a, true, false, true, true, true, false);  
             }
-            MergeTriggers(dict, key3, TextTriggers, MicroDictNz.NzReporterAbbreviations, categories3b, true, false, true, true, true,
+            MergeTriggers(dict, key3, TextTriggers, MicroDictionaries.Shared.NzReporterAbbreviations, categories3b, true, false, true, true, true,
                           false, EValueToList.Second);      
 
             // regnalYears
@@ -80,19 +79,19 @@ namespace Symenex.DocumentAnalysis.Core.Citations.NZ
             // The NZ matcher reuses the UK regnal year dictionary and category, so both engines
             // tag regnal years the same way.
             HashSet<string> categories4 = new HashSet<string> { "UkRegnalYear" };
-            MergeTriggers(dict, key4, TextTriggers, MicroDictNz.UkRegnalYears, categories4, true, false, true, true, true, false);
+            MergeTriggers(dict, key4, TextTriggers, MicroDictionaries.Shared.UkRegnalYears, categories4, true, false, true, true, true, false);
 
             // maori land court names
             string key5 = "NzMaoriLandCourtNames";
             HashSet<string> categories5 = new HashSet<string> { "NzMaoriLandCourtName" };
-            MergeTriggers(dict, key5, TextTriggers, MicroDictNz.NzMaoriLandCourtNames, categories5, true, false, true, true, true, false);
+            MergeTriggers(dict, key5, TextTriggers, MicroDictionaries.Shared.NzMaoriLandCourtNames, categories5, true, false, true, true, true, false);
 
             // NZ Cities
             string key6 = "NzAddressCities";
             HashSet<string> categories6 = new HashSet<string> {"NzAddressPostTown"};
             // These city triggers go to the Triggers property, not to TextTriggers like every
             // other merge in this method.
-            MergeTriggers(dict, key6, Triggers, MicroDictNz.NzAddressCities, categories6, true, false, true, true, true, false);
+            MergeTriggers(dict, key6, Triggers, MicroDictionaries.Shared.NzAddressCities, categories6, true, false, true, true, true, false);
         }
         #endregion
 

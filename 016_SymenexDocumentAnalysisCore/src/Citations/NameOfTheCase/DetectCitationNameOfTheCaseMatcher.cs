@@ -4,13 +4,13 @@ using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.DocumentAnalysis.Core.Extensions;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace Symenex.DocumentAnalysis.Core.Citations.NameOfTheCase
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     /// <summary>
     /// DetectCitationNameOfTheCaseMatcher finds the cases' names in the document by looking for the versus keyword (v., v, versus...) followed and preceded by capitalized words.
     /// The longest sequence is kept as a name of the case.

@@ -20,7 +20,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.NameOfTheCase
         
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.Date;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)
@@ -34,8 +34,8 @@ namespace Symenex.DocumentAnalysis.Core.Citations.NameOfTheCase
                     continue;
                 }
 
-                Dictionary<string, List<ISequentialTokenPlus>> sortedTokensByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.SortedToken);
-                Dictionary<string, List<ISequentialTokenPlus>> sortedTokensByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.SortedTokensByCategory);
+                Dictionary<string, List<ISequentialTokenPlus>> sortedTokensByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+                Dictionary<string, List<ISequentialTokenPlus>> sortedTokensByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
                 // Both seed dictionaries are needed by the matchers below, so a missing one is
                 // reported as an error and the document is left without matches.
                 if (sortedTokensByText == null || sortedTokensByCategory == null)

@@ -6,7 +6,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.Reporter
     using Common.Plus;
 
     using NaturalLanguageProcessor;
-    using NaturalLanguageProcessor.MicroDictionaries;
+    using static NaturalLanguageProcessor.MicroDictionaries;
 
     /// <summary>
     /// Tags reporter abbreviations and reporter names with "UsCitationReporter". All tagging
@@ -61,7 +61,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.Reporter
                 CacheVersion,
                 "UsCitationReporterAbbreviation",
                 TextTriggers,
-                Shared.UsReporterAbbreviations,
+                MicroDictionaries.Shared.UsReporterAbbreviations,
                 ReporterCategories,
                 true,
                 false,
@@ -78,7 +78,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.Reporter
                 CacheVersion,
                 "UsCitationReporterName",
                 TextTriggers,
-                Shared.UsReporterAbbreviations,
+                MicroDictionaries.Shared.UsReporterAbbreviations,
                 ReporterNameCategories,
                 true,
                 false,

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using Symenex.NaturalLanguageProcessor;
 
 namespace Symenex.DocumentAnalysis.Core.Citations.Reporter
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     /// <summary>
     /// Tags state reporter abbreviations and names through text triggers only.
     /// </summary>

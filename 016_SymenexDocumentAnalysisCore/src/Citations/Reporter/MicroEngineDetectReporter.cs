@@ -30,7 +30,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.Reporter
 
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.Citations;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)
@@ -40,8 +40,8 @@ namespace Symenex.DocumentAnalysis.Core.Citations.Reporter
                 // Only the document with Id 0 is processed.
                 if (document.Id == 0)
                 {
-                    var sortedTokensByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.Text);
-                    var sortedTokensByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.Category);
+                    var sortedTokensByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+                    var sortedTokensByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
 
                     if (sortedTokensByText == null || sortedTokensByCategory == null)
                     {
@@ -67,7 +67,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.Reporter
 
                     // The category dictionary is fetched again from the rebuilt seeds so that it
                     // includes the tags the matcher added.
-                    sortedTokensByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.Category);
+                    sortedTokensByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
 
                     var selectedTokens = new List<ISequentialTokenPlus>();
 

@@ -33,7 +33,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.Reporter
 
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.Citations;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)
@@ -43,8 +43,8 @@ namespace Symenex.DocumentAnalysis.Core.Citations.Reporter
                 // Only the document with Id 0 is processed; every other document is skipped.
                 if (document.Id == 0)
                 {
-                    var sortedTokensByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.Text);
-                    var sortedTokensByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.Category);
+                    var sortedTokensByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+                    var sortedTokensByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
 
                     // Both seed dictionaries are needed, so a document missing either one gets an
                     // error message and is skipped.
@@ -74,7 +74,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.Reporter
 
                     // The category dictionary is fetched again from the rebuilt seeds so that it
                     // includes the categories the matcher has just added.
-                    sortedTokensByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.Category);
+                    sortedTokensByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
 
                     var selectedTokens = new List<ISequentialTokenPlus>();
 

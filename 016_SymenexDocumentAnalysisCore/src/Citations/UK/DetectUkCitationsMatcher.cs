@@ -7,7 +7,6 @@ using Symenex.DocumentAnalysis.Core.Legislations;
 using Symenex.DocumentAnalysis.Core.Helpers;
 using Symenex.DocumentAnalysis.Core.Properties;
 using Symenex.NaturalLanguageProcessor;
-using MicroDictUk = Symenex.NaturalLanguageProcessor.MicroDictionaries.Shared;
 
 namespace Symenex.DocumentAnalysis.Core.Citations.UK
 {
@@ -54,7 +53,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.UK
             // legislation dictionary
             string key1 = "UkLegislationActs";
             var categories1 = new HashSet<string> { "UkLegislationNameOfAct" };
-            MergeTriggers(dict, key1, TextTriggers, MicroDictUk.UkLegislationActs, categories1, true, false, true, true, true,
+            MergeTriggers(dict, key1, TextTriggers, MicroDictionaries.Shared.UkLegislationActs, categories1, true, false, true, true, true,
                           false);
 
             // court abbr
@@ -62,7 +61,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.UK
             var categories2b = new HashSet<string> { "UkCourtName" };
             // Each court entry adds two triggers: the key as an abbreviation and the value as the
             // full court name.
-            foreach (KeyValuePair<string, string> courtWordOrAbbr in MicroDictUk.UkCourtNames)
+            foreach (KeyValuePair<string, string> courtWordOrAbbr in MicroDictionaries.Shared.UkCourtNames)
             {
                 MergeTriggers(TextTriggers, courtWordOrAbbr.Key, categories2a, true, false, true, true, true, false);
                 MergeTriggers(TextTriggers, courtWordOrAbbr.Value, categories2b, true, false, true, true, true, false);
@@ -73,19 +72,19 @@ namespace Symenex.DocumentAnalysis.Core.Citations.UK
             var categories3b = new HashSet<string> { "UkReporterName" };
             // Abbreviations are merged one key at a time here; the names come from the values in
             // the cached merge below.
-            foreach (KeyValuePair<string, HashSet<string>> reporterAbbrOrName in MicroDictUk.UkReporterAbbreviations)
+            foreach (KeyValuePair<string, HashSet<string>> reporterAbbrOrName in MicroDictionaries.Shared.UkReporterAbbreviations)
             {
                 MergeTriggers(TextTriggers, reporterAbbrOrName.Key, categories3a, true, false, true, true, true, false);  
             }
             // EValueToList.Second selects the value side of the reporter dictionary, so these
             // triggers carry the reporter-name category.
-            MergeTriggers(dict, key3, TextTriggers, MicroDictUk.UkReporterAbbreviations, categories3b, true, false, true, true, true,
+            MergeTriggers(dict, key3, TextTriggers, MicroDictionaries.Shared.UkReporterAbbreviations, categories3b, true, false, true, true, true,
                           false, EValueToList.Second); 
             
             // regnalYears
             string key4 = "UkRegnalYears";
             HashSet<string> categories4 = new HashSet<string> { "UkRegnalYear" };
-            MergeTriggers(dict, key4, TextTriggers, MicroDictUk.UkRegnalYears, categories4, true, false, true, true, true, false);
+            MergeTriggers(dict, key4, TextTriggers, MicroDictionaries.Shared.UkRegnalYears, categories4, true, false, true, true, true, false);
         }
         #endregion
 
@@ -162,7 +161,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.UK
     {
         protected override IEnumerable<string> Patterns
         {
-            get { return ReplaceQuotes(MicroDictUk.UkCitationPatterns); }
+            get { return ReplaceQuotes(MicroDictionaries.Shared.UkCitationPatterns); }
         }
         
         protected override ITokenComparerPlus GetComparer(ISequentialToken tokenCondition, Int32 comparerCount)

@@ -6,11 +6,11 @@ using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.DocumentAnalysis.Core.Properties;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using Characters = Symenex.DocumentAnalysis.Core.Common.Characters;
 
 namespace Symenex.DocumentAnalysis.Core.Citations.US
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     /// <summary>
     /// Adds an "In re" trigger and case-name tagging to the base trigger set. Its matches carry the
     /// "UsCitation" and "Citation" categories.

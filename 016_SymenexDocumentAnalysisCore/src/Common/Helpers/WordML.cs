@@ -283,18 +283,18 @@ namespace Symenex.DocumentAnalysis.Core.Common.Helpers
                 if (seqToken != null)
                 {
                     // Sup wins over Sub when both flags are set; only one vertAlign is written.
-                    if (seqToken.FontEffect.HasFlag(EFontEffect.Sup))
+                    if (seqToken.FontEffect.HasFlag(EFontEffect.Superscript))
                     {
                         lstRunProps.Add(new RunProperty.VerticalAlignment
                         {
-                            Value = EFontEffect.Sup.ToString().ToLowerInvariant()
+                            Value = EFontEffect.Superscript.ToString().ToLowerInvariant()
                         });
                     }
-                    else if (seqToken.FontEffect.HasFlag(EFontEffect.Sub))
+                    else if (seqToken.FontEffect.HasFlag(EFontEffect.Subscript))
                     {
                         lstRunProps.Add(new RunProperty.VerticalAlignment
                         {
-                            Value = EFontEffect.Sub.ToString().ToLowerInvariant()
+                            Value = EFontEffect.Subscript.ToString().ToLowerInvariant()
                         });
                     }
                     if (seqToken.FontStyle.HasFlag(EFontStyle.Italic))
@@ -575,8 +575,8 @@ namespace Symenex.DocumentAnalysis.Core.Common.Helpers
                 {
                     // Value is compared case-insensitively with "Sub" or "Sup" against the
                     // matching flag on the token.
-                    if (token != null && ((token.FontEffect & EFontEffect.Sub) > 0 && string.Equals(Value, EFontEffect.Sub.ToString(), StringComparison.OrdinalIgnoreCase) ||
-                       (token.FontEffect & EFontEffect.Sup) > 0 && string.Equals(Value, EFontEffect.Sup.ToString(), StringComparison.OrdinalIgnoreCase)))
+                    if (token != null && ((token.FontEffect & EFontEffect.Subscript) > 0 && string.Equals(Value, EFontEffect.Subscript.ToString(), StringComparison.OrdinalIgnoreCase) ||
+                       (token.FontEffect & EFontEffect.Superscript) > 0 && string.Equals(Value, EFontEffect.Superscript.ToString(), StringComparison.OrdinalIgnoreCase)))
                     {
                         return true;
                     }

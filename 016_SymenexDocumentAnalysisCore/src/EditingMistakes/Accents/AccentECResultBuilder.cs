@@ -11,7 +11,7 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes.Accents
     /// </summary>
     class AccentECResultBuilder
     {
-        string accentInconsistencyGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.EditingMistakeAccents].GroupNameId;
+        string accentInconsistencyGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.EditingMistakesAccents].GroupNameId;
 
         public Dictionary<InstanceCategory, List<IToken>> Instances = new Dictionary<InstanceCategory, List<IToken>>()
             {{ InstanceCategory.Accent, new List<IToken>()}, { InstanceCategory.NoAccent, new List<IToken>()}};

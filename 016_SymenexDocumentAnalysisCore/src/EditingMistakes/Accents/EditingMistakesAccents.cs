@@ -43,7 +43,7 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes.Accents
                 {
                     // Keys are lowercased singular, non-possessive forms, so the set holds each
                     // word once whatever its case or ending.
-                    var key = token.Text.RemovePluralAndPossessive().ToLower();
+                    var key = NaturalWordHelper.RemovePluralAndPossessive(token.Text).ToLower();
 
                     AccentWords.Add(key);
                 }
@@ -84,13 +84,13 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes.Accents
         {
             // Variations are tried in enumeration order, and only the first one found in the seed
             // dictionary is used. Matches for any other variation are not included.
-            using (var enumerator = new PluralPossessiveHelper(searchText, useSingular: true, usePlural: true, usePossessive: true, useCapitalization: false).GetEnumerator())
+            using (var enumerator = new PluralPossessiveHelper(searchText, true, true, true, false).GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
                     var variation = enumerator.Current;
 
-                    if (Document.Seeds.GetMicroEngineSeedDictionary(Document.Id, EMicroEngineSeedType.DocumentText).TryGetValue(variation, out var matches))
+                    if (Document.Seeds.GetMicroEngineSeedDictionary(Document.Id, EMicroEngineSeedType.TokenText).TryGetValue(variation, out var matches))
                     {
                         return matches;
                     }

@@ -15,7 +15,7 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes.Contractions
     {
         MicroEngineDocument<SequentialTokenPlus> Document;
         HashSet<TokenResult> Issues;
-        string ContractionGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.EditingMistakeContractions].GroupNameId;
+        string ContractionGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.EditingMistakesContractions].GroupNameId;
 
         public EditingMistakesContractions(MicroEngineDocument<SequentialTokenPlus> document)
         {
@@ -44,7 +44,7 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes.Contractions
                     // Each apostrophe is swapped for each quote character, so typographic
                     // apostrophe variants are found too.
                     var cleanedContraction = contraction.Replace('\'', quote);
-                    if (Document.Seeds.GetMicroEngineSeedDictionary(Document.Id, EMicroEngineSeedType.Simple).TryGetValue(cleanedContraction, out List<ISequentialTokenPlus> contractionInstances))
+                    if (Document.Seeds.GetMicroEngineSeedDictionary(Document.Id, EMicroEngineSeedType.TokenText).TryGetValue(cleanedContraction, out List<ISequentialTokenPlus> contractionInstances))
                     {
                         foreach(var contractionInstance in contractionInstances)
                         {

@@ -72,7 +72,7 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes.Hyphens
             // further matches.
             foreach (var number in MicroDictionaries.Shared.CardinalNumbers)
             {
-                if (number.Value >= 0 && Document.Seeds.GetMicroEngineSeedDictionary(Document.Id, EMicroEngineSeedType.Simple).TryGetValue(number.Key, out _))
+                if (number.Value >= 0 && Document.Seeds.GetMicroEngineSeedDictionary(Document.Id, EMicroEngineSeedType.TokenText).TryGetValue(number.Key, out _))
                 {
                     GetPatternResult(HyphenationFactory.GetCompoundNumbers(), HyphenatedTokenCategory.Number);
                     break;
@@ -80,7 +80,7 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes.Hyphens
             }
             foreach (var fraction in MicroDictionaries.Shared.CardinalFractions)
             {
-                if (fraction.Value >= 0 && Document.Seeds.GetMicroEngineSeedDictionary(Document.Id, EMicroEngineSeedType.Simple).TryGetValue(fraction.Key, out _))
+                if (fraction.Value >= 0 && Document.Seeds.GetMicroEngineSeedDictionary(Document.Id, EMicroEngineSeedType.TokenText).TryGetValue(fraction.Key, out _))
                 {
                     GetPatternResult(HyphenationFactory.GetFractions(), HyphenatedTokenCategory.Fraction);
                     break;
@@ -93,7 +93,7 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes.Hyphens
         void FindDocumentHyphenations()
         {
             // The document's own compounds are seeded from every hyphen token it contains.
-            if (Document.Seeds.GetMicroEngineSeedDictionary(Document.Id, EMicroEngineSeedType.Simple).TryGetValue("-", out List<ISequentialTokenPlus> hyphens))
+            if (Document.Seeds.GetMicroEngineSeedDictionary(Document.Id, EMicroEngineSeedType.TokenText).TryGetValue("-", out List<ISequentialTokenPlus> hyphens))
             {
                 foreach (var hyphen in hyphens)
                 {
@@ -220,7 +220,7 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes.Hyphens
             {
                 foreach (var text in new PluralPossessiveHelper(hyphenation.Compound, true, true, true, false))
                 {
-                    if (Document.Seeds.GetMicroEngineSeedDictionary(Document.Id, EMicroEngineSeedType.Simple).TryGetValue(text, out List<ISequentialTokenPlus> compoundCandidates))
+                    if (Document.Seeds.GetMicroEngineSeedDictionary(Document.Id, EMicroEngineSeedType.TokenText).TryGetValue(text, out List<ISequentialTokenPlus> compoundCandidates))
                     {
                         foreach (var candidate in compoundCandidates)
                         {
@@ -234,7 +234,7 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes.Hyphens
             // variant, occurs in the document.
             foreach (var text in new PluralPossessiveHelper(hyphenation.Tokens.First().Text, true, true, true, false))
             {
-                if (Document.Seeds.GetMicroEngineSeedDictionary(Document.Id, EMicroEngineSeedType.Simple).TryGetValue(text, out List<ISequentialTokenPlus> textCandidates))
+                if (Document.Seeds.GetMicroEngineSeedDictionary(Document.Id, EMicroEngineSeedType.TokenText).TryGetValue(text, out List<ISequentialTokenPlus> textCandidates))
                 {
                     foreach (var candidate in textCandidates)
                     {
@@ -257,7 +257,7 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes.Hyphens
                             {
                                 resultBuilder.Instances[InstanceCategory.Space].Add(comparisonCandidate);
                             }
-                            else if (result == CompareResult.Equals)
+                            else if (result == CompareResult.FullMatch)
                             {
                                 resultBuilder.Instances[InstanceCategory.Hyphen].Add(comparisonCandidate);
                             }
@@ -352,7 +352,7 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes.Hyphens
                         }
                     }
                 }
-                var combinedText = TokenHelper.GetCombinedText(fullCandidate, " ", excludeCategories: null, dontTrim: true, dontCollapseSpaces: true); // Prefixes ignore all space variations
+                var combinedText = TokenHelper.GetCombinedText(fullCandidate, " ", null, null, true, true); // Prefixes ignore all space variations
                 if(MicroDictionaries.Shared.EditingCheckerPrefixesIgnored.Contains(combinedText))
                 {
                     return false;

@@ -36,7 +36,7 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes.Hyphens
 		HyphenatedTokenCategory Category;
 		string TitleText;
 		bool _multipleUniqueTextsInAllInstances = false;
-		string hyphenationInconsistencyGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.HyphenationInconsistency].GroupNameId;
+		string hyphenationInconsistencyGroup = MicroEngineGroupNames.GroupsByGroup[EGroupName.EditingMistakesHyphenation].GroupNameId;
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="HyphenationECResultBuilder"/> class.

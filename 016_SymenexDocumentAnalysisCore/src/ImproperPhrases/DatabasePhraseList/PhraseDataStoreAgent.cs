@@ -65,7 +65,7 @@ namespace Symenex.DocumentAnalysis.Core.ImproperPhrases.DatabasePhraseList
                     var type = pref.EngineDataType;
                     switch (type)
                     {
-                        case EPreferenceDataType.PhraseGroupListSetting: // lists
+                        case EPreferenceDataType.PhraseGroupList: // lists
                             // The direct cast throws on a type mismatch; that exception ends the
                             // whole load through the catch in GetPhraseGroupLists.
                             var phraseGroupList = (PhraseGroupListSetting)pref;
@@ -80,7 +80,7 @@ namespace Symenex.DocumentAnalysis.Core.ImproperPhrases.DatabasePhraseList
                             }
                             break;
 
-                        case EPreferenceDataType.PhraseGroupSetting: // Groups
+                        case EPreferenceDataType.PhraseGroup: // Groups
                             var phraseGroup = (PhraseGroupSetting)pref;
                             if (phraseGroup != null)
                             {
@@ -91,7 +91,7 @@ namespace Symenex.DocumentAnalysis.Core.ImproperPhrases.DatabasePhraseList
                             }
                             break;
 
-                        case EPreferenceDataType.PhraseValueSetting: // Phrases
+                        case EPreferenceDataType.PhraseValue: // Phrases
                             var phrase = (PhraseValueSetting)pref;
                             if (phrase != null)
                             {

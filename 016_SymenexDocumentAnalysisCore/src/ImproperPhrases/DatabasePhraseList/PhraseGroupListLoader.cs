@@ -4,9 +4,8 @@ namespace Symenex.DocumentAnalysis.Core.ImproperPhrases.DatabasePhraseList
     using System.Linq;
 
     using Symenex.DocumentAnalysis.Core.Common;
-    using Symenex.DocumentAnalysis.Core.Common.Helpers.WordML;
+    using static Symenex.DocumentAnalysis.Core.Common.Helpers.WordML;
     using Symenex.NaturalLanguageProcessor;
-    using Symenex.NaturalLanguageProcessor.Common;
 
     /// <summary>
     /// The phrase group list loader.

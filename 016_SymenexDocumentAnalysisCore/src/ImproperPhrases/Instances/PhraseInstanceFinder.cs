@@ -5,7 +5,6 @@ using Symenex.NaturalLanguageProcessor;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Symenex.NaturalLanguageProcessor.Common;
 using Symenex.DocumentAnalysis.Core.Common;
 
 namespace Symenex.DocumentAnalysis.Core.ImproperPhrases.Instances
@@ -39,7 +38,7 @@ namespace Symenex.DocumentAnalysis.Core.ImproperPhrases.Instances
             {
                 // Requires the chip tag of the category to match and compares normalized rather
                 // than exact text.
-                this.EqualityComparer = new SequentialTokenPlusEqualityComparer(requireChipTagOfCategory: true, useExactText: false);
+                this.EqualityComparer = new SequentialTokenPlusEqualityComparer(true, false);
             }
         }
 

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using Symenex.Common;
 using Symenex.DocumentAnalysis.Core.Common;
-using Symenex.DocumentAnalysis.Core.Common.Helpers.WordML;
+using static Symenex.DocumentAnalysis.Core.Common.Helpers.WordML;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.DocumentAnalysis.Core.ImproperPhrases.Instances;
 using Symenex.DocumentAnalysis.Core.Properties;
@@ -28,8 +28,8 @@ namespace Symenex.DocumentAnalysis.Core.ImproperPhrases.QualityCheck
             InvalidInstance
         }
 
-        private string _review = MicroEngineGroupNames.GroupsByGroup[EGroupName.IP_Review].GroupNameId;
-        private string _replace = MicroEngineGroupNames.GroupsByGroup[EGroupName.IP_Replace].GroupNameId;
+        private string _review = MicroEngineGroupNames.GroupsByGroup[EGroupName.ImproperPhraseQCReview].GroupNameId;
+        private string _replace = MicroEngineGroupNames.GroupsByGroup[EGroupName.ImproperPhraseQCReplace].GroupNameId;
 
         public void Validate(IPhraseGroup group, IDictionary<IPhrase, IPhraseInstanceCollection> instancesByPhrase, ICollection<ITokenResult> results)
         {
@@ -263,11 +263,11 @@ namespace Symenex.DocumentAnalysis.Core.ImproperPhrases.QualityCheck
                 {
                     // Bold, italics and underline are required only where the proper token has
                     // them. Subscript and superscript must match exactly in both directions.
-                    if (sequentialTokenPlusProperList.FontStyle.HasFlag(EFontStyle.IsBold) && !sequentialTokenPlusInstanceList.FontStyle.HasFlag(EFontStyle.IsBold))
+                    if (sequentialTokenPlusProperList.FontStyle.HasFlag(EFontStyle.Bold) && !sequentialTokenPlusInstanceList.FontStyle.HasFlag(EFontStyle.Bold))
                     {
                         result = QcResult.Fail;
                     }
-                    if (sequentialTokenPlusProperList.FontStyle.HasFlag(EFontStyle.IsItalic) && !sequentialTokenPlusInstanceList.FontStyle.HasFlag(EFontStyle.IsItalic))
+                    if (sequentialTokenPlusProperList.FontStyle.HasFlag(EFontStyle.Italic) && !sequentialTokenPlusInstanceList.FontStyle.HasFlag(EFontStyle.Italic))
                     {
                         result = QcResult.Fail;
                     }
@@ -318,8 +318,8 @@ namespace Symenex.DocumentAnalysis.Core.ImproperPhrases.QualityCheck
                 return "";
             }
 
-            var bold          = properTokens.Any(x => x.FontStyle.HasFlag(EFontStyle.IsBold));
-            var italics       = properTokens.Any(x => x.FontStyle.HasFlag(EFontStyle.IsItalic));
+            var bold          = properTokens.Any(x => x.FontStyle.HasFlag(EFontStyle.Bold));
+            var italics       = properTokens.Any(x => x.FontStyle.HasFlag(EFontStyle.Italic));
             var underline     = properTokens.Any(x => x.FontUnderlineStyle != EFontUnderlineStyle.None);
             var subscript     = properTokens.Any(x => x.FontEffect.HasFlag(EFontEffect.Subscript));
             var superscript   = properTokens.Any(x => x.FontEffect.HasFlag(EFontEffect.Superscript));

@@ -24,24 +24,24 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.AUS
 
         public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
         {
-            var compareResult = CompareResult.NotEqual;
+            var compareResult = CompareResult.NoMatch;
             var resultsCount = GetResultsCount(searchContext);
             // With no result pushed yet, only "(" can start the match; anything else leaves the
             // result NotEqual.
             if (resultsCount == 0)
             {
-                if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.Equal)
+                if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                 {
-                    compareResult = CompareResult.EqualButNoMore;
+                    compareResult = CompareResult.FullMatch;
                 }
             }
-            else if (CourtNameComparer.EqualsPlus(searchContext, token) == CompareResult.EqualAndEnough)
+            else if (CourtNameComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
             {
-                compareResult = CompareResult.EqualButNoMore;
+                compareResult = CompareResult.FullMatch;
             }
-            else if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.Equal)
+            else if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
             {
-                compareResult = CompareResult.Equal;
+                compareResult = CompareResult.FullMatch;
             }
 
             // Only matching results are pushed, so the results count grows by one per accepted

@@ -4,11 +4,10 @@ using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.AbbreviationServices;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.DocumentAnalysis.Core.Legislations.AUS
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     /// <summary>
     /// Maps the placeholder names in the Australian patterns to comparers; names are compared
     /// case-insensitively.
@@ -150,19 +149,19 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.AUS
 
         public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
         {
-            CompareResult compareResult = CompareResult.False;
+            CompareResult compareResult = CompareResult.NoMatch;
             // The count of results pushed so far is the position inside the range.
             switch (GetResultsCount(searchContext))
             {
                 case 0:
-                    if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.True) compareResult = CompareResult.NotComplete;
+                    if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch) compareResult = CompareResult.PartialMatch;
                     break;
                 case 1:
                     // A hyphen gives Continue, because the range cannot end on it.
-                    if (HyphenComparer.EqualsPlus(searchContext, token) == CompareResult.True) compareResult = CompareResult.Continue;
+                    if (HyphenComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch) compareResult = CompareResult.PartialMatch;
                     break;
                 case 2:
-                    if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.True) compareResult = CompareResult.True;
+                    if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch) compareResult = CompareResult.FullMatch;
                     break;
             }
             // Only a match is pushed, so a False leaves the position unchanged.
@@ -192,30 +191,30 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.AUS
 
         public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
         {
-            CompareResult compareResult = CompareResult.False;
+            CompareResult compareResult = CompareResult.NoMatch;
             switch (GetResultsCount(searchContext))
             {
                 case 0:
-                    if (OpenBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.True) compareResult = CompareResult.Continue;
+                    if (OpenBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch) compareResult = CompareResult.PartialMatch;
                     break;
                 case 1:
-                    if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.True) compareResult = CompareResult.Continue;
+                    if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch) compareResult = CompareResult.PartialMatch;
                     break;
                 case 2:
                     // State 3 is reached only after this NotComplete has been pushed.
-                    if (CloseBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.True) compareResult = CompareResult.NotComplete;
+                    if (CloseBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch) compareResult = CompareResult.PartialMatch;
                     break;
                 case 3:
-                    if (HyphenComparer.EqualsPlus(searchContext, token) == CompareResult.True) compareResult = CompareResult.Continue;
+                    if (HyphenComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch) compareResult = CompareResult.PartialMatch;
                     break;
                 case 4:
-                    if (OpenBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.True) compareResult = CompareResult.Continue;
+                    if (OpenBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch) compareResult = CompareResult.PartialMatch;
                     break;
                 case 5:
-                    if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.True) compareResult = CompareResult.Continue;
+                    if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch) compareResult = CompareResult.PartialMatch;
                     break;
                 case 6:
-                    if (CloseBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.True) compareResult = CompareResult.True;
+                    if (CloseBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch) compareResult = CompareResult.FullMatch;
                     break;
             }
             PushResultIfMatch(searchContext, compareResult);
@@ -254,17 +253,17 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.AUS
 
         public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
         {
-            CompareResult compareResult = CompareResult.False;
+            CompareResult compareResult = CompareResult.NoMatch;
             PinpointReferenceComparerState state = GetState<PinpointReferenceComparerState>(searchContext);
             if (GetResultsCount(searchContext) == 0)
                 state.IsAllowedComma = true;
-            if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.True)               
+            if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)               
             {
                 // A comma is taken only after a complete page or paragraph item; two commas in a
                 // row, or a comma inside an open range, give False.
                 if (state.IsAllowedComma)
                 {
-                    compareResult = CompareResult.Continue;
+                    compareResult = CompareResult.PartialMatch;
                     // A comma ends the current item, so both sub-comparers restart for the next
                     // one.
                     PinpointPagesComparer.ReleaseAllResults(searchContext);
@@ -287,26 +286,26 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.AUS
             // Both sub-comparers see every token; whichever fits sets the result.
             CompareResult pinpointPagesResult = PinpointPagesComparer.EqualsPlus(searchContext, token);
             CompareResult pinpointParagraphsResult = PinpointParagraphsComparer.EqualsPlus(searchContext, token);
-            if (pinpointPagesResult == CompareResult.True || pinpointPagesResult == CompareResult.NotComplete)
+            if (pinpointPagesResult == CompareResult.FullMatch || pinpointPagesResult == CompareResult.PartialMatch)
             {
-                result = CompareResult.NotComplete;
+                result = CompareResult.PartialMatch;
                 state.IsAllowedComma = true;
             }
-            if (pinpointParagraphsResult == CompareResult.NotComplete)
+            if (pinpointParagraphsResult == CompareResult.PartialMatch)
             {
-                result = CompareResult.NotComplete;
+                result = CompareResult.PartialMatch;
                 state.IsAllowedComma = true;
             }
             // A finished paragraph range takes precedence; in every case the list stays
             // NotComplete so that more items may follow.
-            if (pinpointParagraphsResult == CompareResult.True)
+            if (pinpointParagraphsResult == CompareResult.FullMatch)
             {
-                result = CompareResult.NotComplete;
+                result = CompareResult.PartialMatch;
                 state.IsAllowedComma = true;
             }
-            else if (pinpointPagesResult == CompareResult.Continue || pinpointParagraphsResult == CompareResult.Continue)
+            else if (pinpointPagesResult == CompareResult.PartialMatch || pinpointParagraphsResult == CompareResult.PartialMatch)
             {
-                result = CompareResult.Continue;
+                result = CompareResult.PartialMatch;
                 state.IsAllowedComma = false;
             }
             return result;
@@ -343,12 +342,12 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.AUS
         public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
         {
             if (token == null)
-                return CompareResult.False;
+                return CompareResult.NoMatch;
             ISequentialToken previous = token.Previous;
             // The token before must be in the same sentence, so the text cannot reach into the
             // previous sentence.
             if (previous != null && previous.SentenceNumber != token.SentenceNumber)
-                return CompareResult.False;
+                return CompareResult.NoMatch;
             return base.EqualsPlus(searchContext, token);
         }
     }

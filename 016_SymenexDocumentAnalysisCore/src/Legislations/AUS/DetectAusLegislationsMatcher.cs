@@ -4,6 +4,7 @@ using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.DocumentAnalysis.Core.Helpers;
 using Symenex.NaturalLanguageProcessor;
+using MicroEngineTokenCategories = Symenex.NaturalLanguageProcessor.TokenCategory;
 
 namespace Symenex.DocumentAnalysis.Core.Legislations.AUS
 {

@@ -131,29 +131,29 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.NZ
             public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
             {
                 if (token == null)
-                    return CompareResult.CompareFailed;
-                var compareResult = CompareResult.CompareFailed;
+                    return CompareResult.NoMatch;
+                var compareResult = CompareResult.NoMatch;
                 var state = this.GetState<BlockNameState>(searchContext);
                 // The pushed-results count is what separates the first token from later ones. Only
                 // a capitalized word can start a name, never a preposition or number.
                 if (GetResultsCount(searchContext) > 0)
                 {
-                    if (CapitalizedComparer.EqualsPlus(searchContext, token) == CompareResult.CompareSuccess || PrepositionComparer.EqualsPlus(searchContext, token) == CompareResult.CompareSuccess)
+                    if (CapitalizedComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch || PrepositionComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
                         state.RepeatsCount++;
                         // Words only keep the match open. A number after them is what gives
                         // CompareSuccess.
-                        compareResult = state.RepeatsCount > MaxCapitalizedWords ? CompareResult.CompareFailed : CompareResult.CompareCompleted;
+                        compareResult = state.RepeatsCount > MaxCapitalizedWords ? CompareResult.NoMatch : CompareResult.PartialMatch;
                     }
-                    else if (MixedNumberComparer.EqualsPlus(searchContext, token) == CompareResult.CompareSuccess)
+                    else if (MixedNumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.CompareSuccess;
+                        compareResult = CompareResult.FullMatch;
                     }
                 }
-                else if (CapitalizedComparer.EqualsPlus(searchContext, token) == CompareResult.CompareSuccess)
+                else if (CapitalizedComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                 {
                     state.RepeatsCount++;
-                    compareResult = CompareResult.CompareCompleted;
+                    compareResult = CompareResult.PartialMatch;
                 }
                 // Pushing the result raises GetResultsCount, which moves the next token into the
                 // later branch.
@@ -197,40 +197,40 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.NZ
             }
             public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
             {
-                var compareResult = CompareResult.CompareFailed;
+                var compareResult = CompareResult.NoMatch;
                 // The number of results already pushed is the position within the part, so each
                 // case tests the token expected there.
                 switch (GetResultsCount(searchContext))
                 {
                     case 0:
-                        if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.CompareSuccess)
-                            compareResult = CompareResult.CompareCompleted;
+                        if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                            compareResult = CompareResult.PartialMatch;
                         break;
                     case 1:
                         // "(" and "[" are accepted here, and ")" and "]" at position 3.
-                        if (AnyOpenBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.CompareSuccess)
-                            compareResult = CompareResult.CompareCompleted;
+                        if (AnyOpenBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                            compareResult = CompareResult.PartialMatch;
                         break;
                     case 2:
-                        if (YearComparer.EqualsPlus(searchContext, token) == CompareResult.CompareSuccess)
-                            compareResult = CompareResult.CompareCompleted;
+                        if (YearComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                            compareResult = CompareResult.PartialMatch;
                         break;
                     case 3:
-                        if (AnyCloseBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.CompareSuccess)
-                            compareResult = CompareResult.CompareCompleted;
+                        if (AnyCloseBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                            compareResult = CompareResult.PartialMatch;
                         break;
                     case 4:
-                        if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.CompareSuccess)
-                            compareResult = CompareResult.CompareCompleted;
+                        if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                            compareResult = CompareResult.PartialMatch;
                         break;
                     default:
                         // The reporter abbreviation is tested for CompareFinished, not
                         // CompareSuccess. It completes this step only once the whole abbreviation
                         // has been read.
-                        if (NzReporterAbbreviationComparer.EqualsPlus(searchContext, token) == CompareResult.CompareFinished)
-                            compareResult = CompareResult.CompareCompleted;
-                        else if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.CompareSuccess)
-                            compareResult = CompareResult.CompareSuccess;
+                        if (NzReporterAbbreviationComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                            compareResult = CompareResult.PartialMatch;
+                        else if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                            compareResult = CompareResult.FullMatch;
                         break;
                 }
                 PushResultIfMatch(searchContext, compareResult);

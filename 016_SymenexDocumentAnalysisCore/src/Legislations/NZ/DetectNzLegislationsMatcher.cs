@@ -19,7 +19,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.NZ
         /// </summary>
         private static readonly object Lock = new object();
         private static readonly HashSet<string> MatchCategories = new HashSet<string> { "NzLegislation" };
-        private static readonly string GrpName = MicroEngineGroupNames.GroupsByGroup[EGroupName.NzLegislations].GroupNameId;
+        private static readonly string GrpName = MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationReferencesNz].GroupNameId;
 
         #region Public Properties And Methods
         protected override object LockingObject => Lock;

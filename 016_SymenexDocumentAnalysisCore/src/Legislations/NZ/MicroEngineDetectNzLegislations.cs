@@ -9,7 +9,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.NZ
     // <RULE> RULE1083: MicroEngine New Zealand Legislations </RULE>
     internal class MicroEngineDetectNzLegislations : MicroEngineDetectLegislationsBase
     {
-        protected override EGroupName GroupName => EGroupName.NzLegislations;
+        protected override EGroupName GroupName => EGroupName.LegislationReferencesNz;
 
         protected override PatternMatcherBase GetMatcher()
         {

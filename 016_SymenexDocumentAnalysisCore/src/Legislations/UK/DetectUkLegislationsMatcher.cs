@@ -3,10 +3,11 @@ using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.DocumentAnalysis.Core.Helpers;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+using CategoryLibrary = Symenex.NaturalLanguageProcessor.TokenCategory;
 
 namespace Symenex.DocumentAnalysis.Core.Legislations.UK
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     /// <summary>
     /// Finds UK legislation citations from dictionary triggers and pattern sequences, then tags the
     /// accepted matches with the UkLegislation category.
@@ -48,7 +49,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.UK
             // Acts are merged through the cached overload keyed by "UkLegislationActs", using the
             // first value of each entry as the token text.
             MergeTriggers(CacheVersion, "UkLegislationActs", TextTriggers, Shared.UkLegislationActs, textCategories, true, false,
-                true, tokenValueToList: EValueToList.First);
+                true, keyOrValue: EValueToList.First);
 
             HashSet<string> textCategories2 =
                 new HashSet<string>
@@ -86,7 +87,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.UK
                 MergeTriggers(TextTriggers, item.Key, textCategories4, true, false, true, true);
             }
             MergeTriggers(CacheVersion, "UkReporterNames", TextTriggers, Shared.UkReporterAbbreviations, textCategories5, true, false,
-                true, tokenValueToList: EValueToList.Last);
+                true, keyOrValue: EValueToList.Last);
 
             HashSet<string> textCategories6 =
                 new HashSet<string>
@@ -95,7 +96,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.UK
                 };
 
             MergeTriggers(CacheVersion, "UkRegnalYears", TextTriggers, Shared.UkRegnalYears, textCategories6, true, false,
-                true, tokenValueToList: EValueToList.First);
+                true, keyOrValue: EValueToList.First);
         }
 
         /// <summary>

@@ -36,51 +36,51 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US
         {
             // Steps 0 to 5 return EqualButNoMore to keep consuming tokens. Only the page at step 6
             // returns Equal, so a partial tail such as ", 12 Fed." never completes.
-            var compareResult = CompareResult.NotEqual;
+            var compareResult = CompareResult.NoMatch;
             var resultsCount = GetResultsCount(searchContext);
             switch (resultsCount)
             {
                 case 0:
-                    if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.Equal)
+                    if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.EqualButNoMore;
+                        compareResult = CompareResult.FullMatch;
                     }
                     break;
                 case 1:
-                    if (ArabicNumberComparer.EqualsPlus(searchContext, token) == CompareResult.Equal)
+                    if (ArabicNumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.EqualButNoMore;
+                        compareResult = CompareResult.FullMatch;
                     }
                     break;
                 case 2:
-                    if (FedTextComparer.EqualsPlus(searchContext, token) == CompareResult.Equal)
+                    if (FedTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.EqualButNoMore; ;
+                        compareResult = CompareResult.FullMatch; ;
                     }
                     break;
                 case 3:
-                    if (DotTextComparer.EqualsPlus(searchContext, token) == CompareResult.Equal)
+                    if (DotTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.EqualButNoMore; ;
+                        compareResult = CompareResult.FullMatch; ;
                     }
                     break;
 
                 case 4:
-                    if (RegTextComparer.EqualsPlus(searchContext, token) == CompareResult.Equal)
+                    if (RegTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.EqualButNoMore;
+                        compareResult = CompareResult.FullMatch;
                     }
                     break;
                 case 5:
-                    if (DotTextComparer.EqualsPlus(searchContext, token) == CompareResult.Equal)
+                    if (DotTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.EqualButNoMore; ;
+                        compareResult = CompareResult.FullMatch; ;
                     }
                     break;
                 case 6:
-                    if (PageComparer.EqualsPlus(searchContext, token) == CompareResult.Equal)
+                    if (PageComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.Equal;
+                        compareResult = CompareResult.FullMatch;
                     }
                     break;
             }

@@ -76,12 +76,12 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US
 			// token leaves the result as NoMatch.
 			if (resultCount == 0)
 			{
-				if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+				if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 				{
 					nextCompareResult = CompareResult.PartialMatch;
 					state.IsStartWithComma = true;
 				}
-				else if (EtTextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+				else if (EtTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 				{
 					nextCompareResult = CompareResult.PartialMatch;
 					state.IsStartWithComma = false;
@@ -96,25 +96,25 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US
 			switch (resultCount + (state.IsStartWithComma ? 0 : 1))
 			{
 				case 1:
-					if (EtTextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+					if (EtTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
 						nextCompareResult = CompareResult.PartialMatch;
 					}
 					break;
 				case 2:
-					if (SeqTextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+					if (SeqTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
 						// After "seq" the match may already stand, but can still extend to take
 						// the trailing dot.
-						nextCompareResult = CompareResult.MatchCanContinue;
+						nextCompareResult = (CompareResult.FullMatch | CompareResult.PartialMatch);
 					}
 					break;
 				case 3:
-					if (DotTextComparer.EqualsPlus(searchContext, token) == CompareResult.Match)
+					if (DotTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
 						// The dot closes the sequence; no later step exists, so any further count
 						// falls through as NoMatch.
-						nextCompareResult = CompareResult.Match;
+						nextCompareResult = CompareResult.FullMatch;
 					}
 					break;
 			}

@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
-using Symenex.DocumentAnalysis.Core.Legislations.Canada;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
+using static Symenex.NaturalLanguageProcessor.TokenCategory;
 
 namespace Symenex.DocumentAnalysis.Core.Legislations.US
 {

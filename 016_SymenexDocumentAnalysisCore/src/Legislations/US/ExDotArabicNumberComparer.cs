@@ -32,44 +32,44 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US
         {
             // A token that does not fit the expected position leaves NotEqual and ends the match;
             // only the closing ")" at step 5 returns Equal to complete it.
-            var compareResult = CompareResult.NotEqual;
+            var compareResult = CompareResult.NoMatch;
             var resultsCount = GetResultsCount(searchContext);
             switch (resultsCount)
             {
                 case 0:
-                    if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.Equal)
+                    if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.EqualButNoMore;
+                        compareResult = CompareResult.FullMatch;
                     }
                     break;
                 case 1:
-                    if (ExTextComparer.EqualsPlus(searchContext, token) == CompareResult.Equal)
+                    if (ExTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.EqualButNoMore;
+                        compareResult = CompareResult.FullMatch;
                     }
                     break;
                 case 2:
-                    if (DotTextComparer.EqualsPlus(searchContext, token) == CompareResult.Equal)
+                    if (DotTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.EqualButNoMore; ;
+                        compareResult = CompareResult.FullMatch; ;
                     }
                     break;
                 case 3:
-                    if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.Equal)
+                    if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.EqualButNoMore;
+                        compareResult = CompareResult.FullMatch;
                     }
                     break;
                 case 4:
-                    if (ArabicNumberComparer.EqualsPlus(searchContext, token) == CompareResult.Equal)
+                    if (ArabicNumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.EqualButNoMore;
+                        compareResult = CompareResult.FullMatch;
                     }
                     break;
                 case 5:
-                    if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.Equal)
+                    if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.Equal; ;
+                        compareResult = CompareResult.FullMatch; ;
                     }
                     break;
             }

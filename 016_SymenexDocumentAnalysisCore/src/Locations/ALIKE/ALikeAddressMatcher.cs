@@ -6,12 +6,11 @@ using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.Common;
-using Symenex.DocumentAnalysis.Core.Location;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.DocumentAnalysis.Core.Locations.ALIKE
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     public class ALikeAddressMatcher : AddressMatcherBase
     {
         private class ALikeSequenceMatchers : AddressSequenceMatcherBase
@@ -555,34 +554,34 @@ namespace Symenex.DocumentAnalysis.Core.Locations.ALIKE
             public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
             {
                 var comparerCount = GetResultsCount(searchContext);
-                var res = CompareResult.None;
+                var res = CompareResult.NoMatch;
                 switch (comparerCount)
                 {
                     case 0:
                         if (token.HasCategory(FirstPartCategories))
                         {
-                            res = CompareResult.NewStart;
+                            res = CompareResult.PartialMatch;
                         }
                         res = PartsAdditionalProcessing(searchContext, token, res);
                         break;
                     case 1:
                         if (Separators.Contains(token.Text))
-                            res = CompareResult.NewStart;
+                            res = CompareResult.PartialMatch;
                         else
                             if (token.HasCategory(SecondPartCategories) && token.Previous != null && Separators.Contains(token.Previous.Text))
-                                res = CompareResult.Advance;
+                                res = CompareResult.PartialMatch;
                         res = PartsAdditionalProcessing(searchContext, token, res);
                         // Completing a match clears the pushed results, so the next token starts
                         // again from state 0.
-                        if (res == CompareResult.Advance)
-                            ChangeAllResults(searchContext, CompareResult.None);
+                        if (res == CompareResult.PartialMatch)
+                            ChangeAllResults(searchContext, CompareResult.NoMatch);
                         break;
                     case 2:
                         if (token.HasCategory(SecondPartCategories))
-                            res = CompareResult.Advance;
+                            res = CompareResult.PartialMatch;
                         res = PartsAdditionalProcessing(searchContext, token, res);
-                        if (res == CompareResult.Advance)
-                            ChangeAllResults(searchContext, CompareResult.None);
+                        if (res == CompareResult.PartialMatch)
+                            ChangeAllResults(searchContext, CompareResult.NoMatch);
                         break;
                 }
                 PushResultIfMatch(searchContext, res);
@@ -631,32 +630,32 @@ namespace Symenex.DocumentAnalysis.Core.Locations.ALIKE
             public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
             {
                 var comparerCount = GetResultsCount(searchContext);
-                var res = CompareResult.None;
+                var res = CompareResult.NoMatch;
                 switch (comparerCount)
                 {
                     case 0:
                         if (token.HasCategory(FirstPartCategories) && !token.HasCategory(FirstPartNotCategories))
                         {
-                            res = CompareResult.NewStart;
+                            res = CompareResult.PartialMatch;
                         }
                         res = PartsAdditionalProcessing(searchContext, token, res);
                         break;
                     case 1:
                         if (Separators.Contains(token.Text))
-                            res = CompareResult.NewStart;
+                            res = CompareResult.PartialMatch;
                         else
                             if (token.HasCategory(SecondPartCategories) && !token.HasCategory(SecondPartNotCategories) && token.Previous != null && Separators.Contains(token.Previous.Text))
-                            res = CompareResult.Advance;
+                            res = CompareResult.PartialMatch;
                         res = PartsAdditionalProcessing(searchContext, token, res);
-                        if (res == CompareResult.Advance)
-                            ChangeAllResults(searchContext, CompareResult.None);
+                        if (res == CompareResult.PartialMatch)
+                            ChangeAllResults(searchContext, CompareResult.NoMatch);
                         break;
                     case 2:
                         if (token.HasCategory(SecondPartCategories) && !token.HasCategory(SecondPartNotCategories))
-                            res = CompareResult.Advance;
+                            res = CompareResult.PartialMatch;
                         res = PartsAdditionalProcessing(searchContext, token, res);
-                        if (res == CompareResult.Advance)
-                            ChangeAllResults(searchContext, CompareResult.None);
+                        if (res == CompareResult.PartialMatch)
+                            ChangeAllResults(searchContext, CompareResult.NoMatch);
                         break;
                 }
                 PushResultIfMatch(searchContext, res);

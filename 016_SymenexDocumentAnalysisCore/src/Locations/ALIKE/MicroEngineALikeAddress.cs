@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common;
-using Symenex.DocumentAnalysis.Core.Common.CategoryItem;
-using Symenex.DocumentAnalysis.Core.Common.MicroEngines;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.NaturalLanguageProcessor;
 
@@ -16,7 +14,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.ALIKE
         /// Selects the ALIKE group, whose id is looked up in MicroEngineGroupNames.GroupsByGroup
         /// when the results are registered.
         /// </summary>
-        protected override EGroupName GroupName => EGroupName.GroupAddressesALike;
+        protected override EGroupName GroupName => EGroupName.ALikeAddress;
 
         protected override AddressMatcherBase GetMatcher()
         {

@@ -3,7 +3,6 @@ using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Locations;
 using Symenex.DocumentAnalysis.Core.Locations.AddressValidation.AUS;
 using Symenex.NaturalLanguageProcessor;
-using static Symenex.NaturalLanguageProcessor.MicroDictionaries.Shared;
 
 using System;
 using System.Collections.Generic;
@@ -30,7 +29,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AUS
             /// </summary>
             private static readonly HashSet<string> LotValues = new HashSet<string>() { "Lot", "LOT", "Section", "SECTION" };
 
-            protected override IEnumerable<string> Patterns => AusAddressPatterns;
+            protected override IEnumerable<string> Patterns => MicroDictionaries.Shared.AusAddressPatterns;
 
             protected override ITokenComparerPlus GetCountryComparer()
             {
@@ -140,32 +139,32 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AUS
         protected override void BuildTriggers()
         {
             var triggerCategories = new HashSet<string>() { "AusAddressCity" };
-            MergeTriggers(CacheVersion, "AusAddressCities", Triggers, AusAddressCities, triggerCategories);
+            MergeTriggers(CacheVersion, "AusAddressCities", Triggers, MicroDictionaries.Shared.AusAddressCities, triggerCategories);
 
             // Postcodes get the generic "AddressPostCode" category as well as the Australian one.
             triggerCategories = new HashSet<string>() { "AddressPostCode", "AusAddressPostCode" };
-            MergeTriggers(CacheVersion, "AusAddressPostCodes", Triggers, AusAddressPostCodes, triggerCategories);
+            MergeTriggers(CacheVersion, "AusAddressPostCodes", Triggers, MicroDictionaries.Shared.AusAddressPostCodes, triggerCategories);
 
             triggerCategories = new HashSet<string>() { "AusAddressCountry" };
-            MergeTriggers(CacheVersion, "AusAddressCountries", Triggers, AusAddressCountries, triggerCategories);
+            MergeTriggers(CacheVersion, "AusAddressCountries", Triggers, MicroDictionaries.Shared.AusAddressCountries, triggerCategories);
 
             triggerCategories = new HashSet<string>() { "AusAddressState" };
-            MergeTriggers(CacheVersion, "AusAddressStates", Triggers, AusAddressStates, triggerCategories);
+            MergeTriggers(CacheVersion, "AusAddressStates", Triggers, MicroDictionaries.Shared.AusAddressStates, triggerCategories);
 
             triggerCategories = new HashSet<string>() { "AusAddressPoBox" };
-            MergeTriggers(CacheVersion, "AusAddressPoBox", Triggers, AusAddressPoBox, triggerCategories);
+            MergeTriggers(CacheVersion, "AusAddressPoBox", Triggers, MicroDictionaries.Shared.AusAddressPoBox, triggerCategories);
 
             triggerCategories = new HashSet<string>() { "AusAddressUnit" };
-            MergeTriggers(CacheVersion, "AusAddressUnits", Triggers, AusAddressUnits, triggerCategories);
+            MergeTriggers(CacheVersion, "AusAddressUnits", Triggers, MicroDictionaries.Shared.AusAddressUnits, triggerCategories);
 
             triggerCategories = new HashSet<string>() { "AusAddressFloor" };
-            MergeTriggers(CacheVersion, "AusAddressFloors", Triggers, AusAddressFloors, triggerCategories);
+            MergeTriggers(CacheVersion, "AusAddressFloors", Triggers, MicroDictionaries.Shared.AusAddressFloors, triggerCategories);
 
             triggerCategories = new HashSet<string>() { "AusAddressStreetType" };
-            MergeTriggers(CacheVersion, "AusAddressStreetTypes", Triggers, AusAddressStreetTypes, triggerCategories);
+            MergeTriggers(CacheVersion, "AusAddressStreetTypes", Triggers, MicroDictionaries.Shared.AusAddressStreetTypes, triggerCategories);
 
             triggerCategories = new HashSet<string>() { "AusAddressStreetDirection" };
-            MergeTriggers(CacheVersion, "AusAddressStreetDirections", Triggers, AusAddressStreetDirections, triggerCategories);
+            MergeTriggers(CacheVersion, "AusAddressStreetDirections", Triggers, MicroDictionaries.Shared.AusAddressStreetDirections, triggerCategories);
         }
 
         /// <summary>
@@ -175,7 +174,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AUS
         protected override TokenResult OnPatternMatch(SearchResults searchResults, SearchContext searchContext)
         {
             AusAddressValidation ausAddressValidation = new AusAddressValidation();
-            TokenResult tokenResult = ausAddressValidation.ValidateAddressMatchResults(searchResults, MicroEngineGroupNames.GroupsByGroup[EGroupName.C_Address_AU].GroupNameId, searchContext);
+            TokenResult tokenResult = ausAddressValidation.ValidateAddressMatchResults(searchResults, MicroEngineGroupNames.GroupsByGroup[EGroupName.AusAddress].GroupNameId, searchContext);
             // The match categories are added after validation, whatever validation returns.
             searchResults.Match.AddCategory(MatcherCategories);
             return tokenResult;

@@ -11,7 +11,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AUS
     /// </summary>
     public class MicroEngineAusAddress : MicroEngineAddressBase
     {
-        protected override EGroupName GroupName  => EGroupName.C_Address_AU;
+        protected override EGroupName GroupName  => EGroupName.AusAddress;
 
         public MicroEngineAusAddress()
         {

@@ -73,7 +73,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation
                 {
                     toReturn = true;
                 }
-                else if (comparerResult != CompareResult.NotMatch)
+                else if (comparerResult != CompareResult.NoMatch)
                 {
                     toReturn = true;
                 }

@@ -1,6 +1,5 @@
 using System;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.DocumentAnalysis.Core.Common.Exceptions;
 
 namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation
 {

@@ -2,7 +2,6 @@ using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.NaturalLanguageProcessor;
-using static Symenex.NaturalLanguageProcessor.MicroDictionaries.Shared;
 
 using System;
 using System.Collections.Generic;
@@ -36,7 +35,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.CA
         /// </summary>
         private class CaAddressSequenceMatchers : AddressSequenceMatcherBase
         {
-            protected override IEnumerable<string> Patterns => CaAddressPatterns;
+            protected override IEnumerable<string> Patterns => MicroDictionaries.Shared.CaAddressPatterns;
 
             protected override ITokenComparerPlus GetCountryComparer()
             {
@@ -167,29 +166,29 @@ namespace Symenex.DocumentAnalysis.Core.Locations.CA
             var triggerCategories = new HashSet<string>() { "CaAddressCity" };
             // Postcodes get the generic "AddressPostCode" category as well as the Canadian one;
             // every other list gets its own category only.
-            MergeTriggers(CacheVersion, "CaAddressCities", Triggers, CaAddressCities, triggerCategories);
+            MergeTriggers(CacheVersion, "CaAddressCities", Triggers, MicroDictionaries.Shared.CaAddressCities, triggerCategories);
             triggerCategories = new HashSet<string>() { "AddressPostCode", "CaAddressPostCode" };
-            MergeTriggers(CacheVersion, "CaAddressPostCodes", Triggers, CaAddressPostCodes, triggerCategories);
+            MergeTriggers(CacheVersion, "CaAddressPostCodes", Triggers, MicroDictionaries.Shared.CaAddressPostCodes, triggerCategories);
             triggerCategories = new HashSet<string>() { "CaAddressCountry" };
-            MergeTriggers(CacheVersion, "CaAddressCountries", Triggers, CaAddressCountries, triggerCategories);
+            MergeTriggers(CacheVersion, "CaAddressCountries", Triggers, MicroDictionaries.Shared.CaAddressCountries, triggerCategories);
             triggerCategories = new HashSet<string>() { "CaAddressState" };
-            MergeTriggers(CacheVersion, "CaAddressStates", Triggers, CaAddressStates, triggerCategories);
+            MergeTriggers(CacheVersion, "CaAddressStates", Triggers, MicroDictionaries.Shared.CaAddressStates, triggerCategories);
 
             triggerCategories = new HashSet<string>() { "CaAddressPoBox" };
-            MergeTriggers(CacheVersion, "CaAddressPoBox", Triggers, CaAddressPoBox, triggerCategories);
+            MergeTriggers(CacheVersion, "CaAddressPoBox", Triggers, MicroDictionaries.Shared.CaAddressPoBox, triggerCategories);
 
             triggerCategories = new HashSet<string>() { "CaAddressUnit" };
-            MergeTriggers(CacheVersion, "CaAddressUnits", Triggers, CaAddressUnits, triggerCategories);
+            MergeTriggers(CacheVersion, "CaAddressUnits", Triggers, MicroDictionaries.Shared.CaAddressUnits, triggerCategories);
             triggerCategories = new HashSet<string>() { "CaAddressStationId" };
-            MergeTriggers(CacheVersion, "CaAddressStationIds", Triggers, CaAddressStationIds, triggerCategories);
+            MergeTriggers(CacheVersion, "CaAddressStationIds", Triggers, MicroDictionaries.Shared.CaAddressStationIds, triggerCategories);
             triggerCategories = new HashSet<string>() { "CaAddressStreetDirection" };
-            MergeTriggers(CacheVersion, "CaAddressStreetDirections", Triggers, CaAddressStreetDirections, triggerCategories);
+            MergeTriggers(CacheVersion, "CaAddressStreetDirections", Triggers, MicroDictionaries.Shared.CaAddressStreetDirections, triggerCategories);
             triggerCategories = new HashSet<string>() { "CaAddressStreetType" };
-            MergeTriggers(CacheVersion, "CaAddressStreetTypes", Triggers, CaAddressStreetTypes, triggerCategories);
+            MergeTriggers(CacheVersion, "CaAddressStreetTypes", Triggers, MicroDictionaries.Shared.CaAddressStreetTypes, triggerCategories);
             triggerCategories = new HashSet<string>() { "CaAddressDeliveryIdentifier" };
-            MergeTriggers(CacheVersion, "CaAddressDeliveryIdentifiers", Triggers, CaAddressDeliveryIdentifiers, triggerCategories);
+            MergeTriggers(CacheVersion, "CaAddressDeliveryIdentifiers", Triggers, MicroDictionaries.Shared.CaAddressDeliveryIdentifiers, triggerCategories);
             triggerCategories = new HashSet<string>() { "CaAddressFloor" };
-            MergeTriggers(CacheVersion, "CaAddressFloors", Triggers, CaAddressFloors, triggerCategories);
+            MergeTriggers(CacheVersion, "CaAddressFloors", Triggers, MicroDictionaries.Shared.CaAddressFloors, triggerCategories);
         }
 
         /// <summary>

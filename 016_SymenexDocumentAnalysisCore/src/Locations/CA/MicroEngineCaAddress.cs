@@ -11,7 +11,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.CA
     /// </summary>
     public class MicroEngineCaAddress : MicroEngineAddressBase
     {
-        protected override EGroupName GroupName => EGroupName.C_Address_CA;
+        protected override EGroupName GroupName => EGroupName.CaAddress;
 
         public MicroEngineCaAddress()
         {

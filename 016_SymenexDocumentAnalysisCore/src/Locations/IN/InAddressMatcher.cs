@@ -7,11 +7,11 @@ using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using Symenex.XmlParser;
 
 namespace Symenex.DocumentAnalysis.Core.Locations.IN
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 	public class InAddressMatcher : AddressMatcherBase
     {
         #region Fields
@@ -992,43 +992,43 @@ namespace Symenex.DocumentAnalysis.Core.Locations.IN
 
             public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
             {
-                CompareResult returnValue = CompareResult.NotEql;
+                CompareResult returnValue = CompareResult.NoMatch;
                 switch (GetResultsCount(searchContext))
                 {
                     case 0:
                         if (token.HasCategory(FirstPartCategories))
                         {
-                            returnValue = CompareResult.Pass;
+                            returnValue = CompareResult.FullMatch;
                         }
                         returnValue = PartsAdditionalProcessing(searchContext, token, returnValue);
                         break;
                     case 1:
                         if (Separators.Contains(token.Text))
                         {
-                            returnValue = CompareResult.Pass;
+                            returnValue = CompareResult.FullMatch;
                         }
                         else if (token.HasCategory(SecondPartCategories) && token.Previous != null && Separators.Contains(token.Previous.Text))
                         {
-                            returnValue = CompareResult.Eql;
+                            returnValue = CompareResult.FullMatch;
                         }
                         returnValue = PartsAdditionalProcessing(searchContext, token, returnValue);
-                        if (returnValue == CompareResult.Eql)
+                        if (returnValue == CompareResult.FullMatch)
                         {
                             // On the final part, the earlier Pass results are rewritten to NotEql.
                             // This follows the base class's convention for closing a multi-token
                             // match.
-                            ChangeAllResults(searchContext, CompareResult.NotEql);
+                            ChangeAllResults(searchContext, CompareResult.NoMatch);
                         }
                         break;
                     case 2:
                         if (token.HasCategory(SecondPartCategories))
                         {
-                            returnValue = CompareResult.Eql;
+                            returnValue = CompareResult.FullMatch;
                         }
                         returnValue = PartsAdditionalProcessing(searchContext, token, returnValue);
-                        if (returnValue == CompareResult.Eql)
+                        if (returnValue == CompareResult.FullMatch)
                         {
-                            ChangeAllResults(searchContext, CompareResult.NotEql);
+                            ChangeAllResults(searchContext, CompareResult.NoMatch);
                         }
                         break;
                 }
@@ -1106,10 +1106,10 @@ namespace Symenex.DocumentAnalysis.Core.Locations.IN
                 CompareResult result = base.EqualsPlus(searchContext, token);
                 // The check runs only on the first pushed result and only when there is no
                 // whitespace on either side of the hyphen. "A - 400001" with spaces still matches.
-                if (result == CompareResult.Pass && GetResultsCount(searchContext) == 1 && token.Previous != null && Symenex.Common.StringHelper.HyphenStrings.Contains(token.Previous.Text)
+                if (result == CompareResult.FullMatch && GetResultsCount(searchContext) == 1 && token.Previous != null && Symenex.Common.StringHelper.HyphenStrings.Contains(token.Previous.Text)
                     && !token.HasWhiteSpaceBefore && !token.Previous.HasWhiteSpaceBefore)
                 {
-                    result=CompareResult.NotEql;
+                    result=CompareResult.NoMatch;
                     // The pushed result is released so that the rejected token leaves no partial
                     // state in the search context.
                     ReleaseResult(searchContext);

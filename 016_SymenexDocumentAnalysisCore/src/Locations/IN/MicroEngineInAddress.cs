@@ -6,7 +6,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.IN
 {
     public class MicroEngineInAddress : MicroEngineAddressBase
     {
-        protected override EGroupName GroupName { get { return EGroupName.INADDRESSES; } }
+        protected override EGroupName GroupName { get { return EGroupName.InAddress; } }
 
         protected override AddressMatcherBase GetMatcher()
         {

@@ -6,6 +6,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.US
     using Symenex.DocumentAnalysis.Core.Common.Plus;
     using Symenex.DocumentAnalysis.Core.Locations;
     using Symenex.DocumentAnalysis.Core.Properties;
+    using Symenex.NaturalLanguageProcessor;
 
     /// <summary>
     ///     The micro engine locations.
@@ -22,7 +23,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.US
         /// </returns>
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.Tfidf;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         /// <summary>
@@ -40,8 +41,8 @@ namespace Symenex.DocumentAnalysis.Core.Locations.US
             {
                 if (document.Id == 0)
                 {
-                    var setOfTokens = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.Matched);
-                    var setOfTokensSeed = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.MatchedGlobal);
+                    var setOfTokens = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+                    var setOfTokensSeed = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
 
                     // Only missing Matched seeds stop processing; setOfTokensSeed may be null when
                     // it is passed on.

@@ -4,11 +4,10 @@ namespace Symenex.DocumentAnalysis.Core.Locations.US
 	using System.Linq;
 	using Symenex.DocumentAnalysis.Core.Common;
 	using Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US;
-	using Symenex.DocumentAnalysis.Core.Locations.Common;
 	using Symenex.NaturalLanguageProcessor;
 	using Symenex.NaturalLanguageProcessor.Locations;
 	using Symenex.NaturalLanguageProcessor.Locations.US;
-	using Symenex.NaturalLanguageProcessor.MicroDictionaries.Shared;
+	using Category = Symenex.NaturalLanguageProcessor.TokenCategory;
 
 	/// <summary>
 	/// Matcher for US addresses: builds the shared trigger tree from US dictionaries and postal
@@ -98,7 +97,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.US
 
 			if (triggers != null)
 			{
-				foreach (UsPostalCode postalCode in UsAddressPostalCodes.Values)
+				foreach (UsPostalCode postalCode in MicroDictionaries.Shared.UsAddressPostalCodes.Values)
 				{
 					switch (postalCode.CodeType)
 					{
@@ -126,7 +125,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.US
 				// Use merge triggers to match cities from all zip codes
 				MergeTriggers( cacheVersion, "UsAddress_City", 
 					triggers, 
-					new List<string>( UsAddressPostalCodes.Values.Select( x => x.City ) ), 
+					new List<string>( MicroDictionaries.Shared.UsAddressPostalCodes.Values.Select( x => x.City ) ), 
 					city );
 
 				// do the same with for expected addressee and acceptable and unacceptable cities
@@ -135,7 +134,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.US
 				// either kind matches as a city.
 				List<string> acceptableCitiesList = new List<string>();
 				List<string> unacceptableCitiesList = new List<string>();
-				foreach (UsPostalCode postalCode in UsAddressPostalCodes.Values)
+				foreach (UsPostalCode postalCode in MicroDictionaries.Shared.UsAddressPostalCodes.Values)
 				{
 					// Each of these lists is optional per postal code; a null one is skipped.
 					if (postalCode.ExpectedAddressee != null)
@@ -175,22 +174,22 @@ namespace Symenex.DocumentAnalysis.Core.Locations.US
 			// Each dictionary gets its own single-category set, so every entry is tagged with
 			// exactly one category.
 			HashSet<string> oneToOne = new HashSet<string>() { Category.UsAddressSecondaryUnit };
-			MergeTriggers( CacheVersion, "UsAddressSecondaryUnit", Triggers, UsAddressSecondaryUnit, oneToOne );
+			MergeTriggers( CacheVersion, "UsAddressSecondaryUnit", Triggers, MicroDictionaries.Shared.UsAddressSecondaryUnit, oneToOne );
 
 			oneToOne = new HashSet<string>() { Category.UsAddressStreetSuffix };
-			MergeTriggers( CacheVersion, "UsAddressStreetSuffixes", Triggers, UsAddressStreetSuffixes, oneToOne );
+			MergeTriggers( CacheVersion, "UsAddressStreetSuffixes", Triggers, MicroDictionaries.Shared.UsAddressStreetSuffixes, oneToOne );
 
 			oneToOne = new HashSet<string>() { Category.UsAddressStreetPrefix };
-			MergeTriggers( CacheVersion, "UsAddressStreetPrefixes", Triggers, UsAddressStreetPrefixes, oneToOne );
+			MergeTriggers( CacheVersion, "UsAddressStreetPrefixes", Triggers, MicroDictionaries.Shared.UsAddressStreetPrefixes, oneToOne );
 
 			oneToOne = new HashSet<string>() { Category.UsAddressCountry };
-			MergeTriggers( CacheVersion, "UsAddressCountries", Triggers, UsAddressCountries, oneToOne );
+			MergeTriggers( CacheVersion, "UsAddressCountries", Triggers, MicroDictionaries.Shared.UsAddressCountries, oneToOne );
 
 			oneToOne = new HashSet<string>() { Category.UsAddressCounty };
-			MergeTriggers( CacheVersion, "UsAddressCounties", Triggers, UsAddressCounties, oneToOne );
+			MergeTriggers( CacheVersion, "UsAddressCounties", Triggers, MicroDictionaries.Shared.UsAddressCounties, oneToOne );
 
 			oneToOne = new HashSet<string>() { Category.UsAddressState };
-			foreach (UsState state in UsAddressStates.Values)
+			foreach (UsState state in MicroDictionaries.Shared.UsAddressStates.Values)
 			{
 				// A state is merged by its code, its name and any other forms. The code is merged
 				// with a different second flag than the name and other forms.
@@ -209,19 +208,19 @@ namespace Symenex.DocumentAnalysis.Core.Locations.US
 			MergeUsPostalCodes(Triggers, CacheVersion);
 
 			oneToOne = new HashSet<string>() { Category.UsPoBox };
-			foreach (string poBox in AddressPoBox)
+			foreach (string poBox in MicroDictionaries.Shared.AddressPoBox)
 			{
 				MergeTriggers(Triggers, poBox, oneToOne, true, false, true, true /* accept all */, true, false);
 			}
 
 			oneToOne = new HashSet<string>() { Category.OrdinalNumber };
-			MergeTriggers( CacheVersion, "OrdinalNumbers", Triggers, OrdinalNumbers, oneToOne );
+			MergeTriggers( CacheVersion, "OrdinalNumbers", Triggers, MicroDictionaries.Shared.OrdinalNumbers, oneToOne );
 
 			oneToOne = new HashSet<string>() { Category.CardinalNumber };
-			MergeTriggers( CacheVersion, "CardinalNumbers", Triggers, CardinalNumbers, oneToOne );
+			MergeTriggers( CacheVersion, "CardinalNumbers", Triggers, MicroDictionaries.Shared.CardinalNumbers, oneToOne );
 
 			oneToOne = new HashSet<string>() { Category.NumberLeading };
-			MergeTriggers( CacheVersion, "NumberLeading", Triggers, NumberLeading, oneToOne );
+			MergeTriggers( CacheVersion, "NumberLeading", Triggers, MicroDictionaries.Shared.NumberLeading, oneToOne );
 		}
 
 		/// <summary>Gets the sequence matchers.</summary>
@@ -269,7 +268,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.US
 			// Validation produces the result; the match categories are added to the matched token
 			// regardless of that outcome.
 			UsAddressValidation validator = new UsAddressValidation();
-			TokenResult result = validator.ValidateAddressMatchResults( searchResults, MicroEngineGroupNames.GroupsByGroup[ EGroupName.UsAddress ].GroupNameId, searchContext );
+			TokenResult result = validator.ValidateAddressMatchResults( searchResults, MicroEngineGroupNames.GroupsByGroup[ EGroupName.UsAddresses ].GroupNameId, searchContext );
 			Token.AddCategory( searchResults.Match, MatcherCategories );
 			return result;
 		}

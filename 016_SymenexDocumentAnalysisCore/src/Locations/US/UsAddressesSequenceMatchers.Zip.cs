@@ -2,11 +2,10 @@ using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
-using Symenex.DocumentAnalysis.Core.Locations.Common;
 using Symenex.NaturalLanguageProcessor;
 using Symenex.NaturalLanguageProcessor.Locations;
 using Symenex.NaturalLanguageProcessor.Locations.US;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries.Shared;
+using Category = Symenex.NaturalLanguageProcessor.TokenCategory;
 
 namespace Symenex.DocumentAnalysis.Core.Locations.US
 {
@@ -88,7 +87,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.US
 
 				CompareResult result = initialResult;
 
-				if ( ( initialResult != CompareResult.Failure ) && ( token != null ) )
+				if ( ( initialResult != CompareResult.NoMatch ) && ( token != null ) )
 				{
 					switch ( GetResultsCount( searchContext ) )
 					{
@@ -98,7 +97,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.US
 							// if the count->0 then we need a zip regardless here
 							if ( token.Text.Length != 5 )
 							{
-								result = CompareResult.Failure;
+								result = CompareResult.NoMatch;
 							}
 
 							break;
@@ -109,8 +108,8 @@ namespace Symenex.DocumentAnalysis.Core.Locations.US
 							// if the count-> 2, the extension must be 4 digits long
 							if ( token.Text.Length != 4 )
 							{
-								result = CompareResult.Failure;
-								ChangeAllResults( searchContext, CompareResult.Failure );
+								result = CompareResult.NoMatch;
+								ChangeAllResults( searchContext, CompareResult.NoMatch );
 							}
 							break;
 						default:

@@ -1,12 +1,11 @@
 using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
-using Symenex.DocumentAnalysis.Core.Locations.Common;
 using Symenex.NaturalLanguageProcessor;
 using Symenex.NaturalLanguageProcessor.Locations.US;
 using Symenex.XmlParser;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries.Shared;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
+using Category = Symenex.NaturalLanguageProcessor.TokenCategory;
 
 namespace Symenex.DocumentAnalysis.Core.Locations.US
 {
@@ -23,7 +22,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.US
 		/// </summary>
 		protected override IEnumerable<string> Patterns
 		{
-			get { return UsAddressPatterns; }
+			get { return MicroDictionaries.Shared.UsAddressPatterns; }
 		}
 
 		protected override ITokenComparerPlus GetStateComparer()

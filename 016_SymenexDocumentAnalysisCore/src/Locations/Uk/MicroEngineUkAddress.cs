@@ -4,11 +4,8 @@ namespace Symenex.DocumentAnalysis.Core.Locations.Uk
 
 	using Symenex.DocumentAnalysis.Core.Common;
 	using Symenex.DocumentAnalysis.Core.Common.Plus;
-	using Symenex.DocumentAnalysis.Core.Common.Serializable;
-	using Symenex.DocumentAnalysis.Core.Locations.Common;
 	using Symenex.NaturalLanguageProcessor;
 	using Symenex.NaturalLanguageProcessor.Locations;
-	using Symenex.NaturalLanguageProcessor.Locations.UK;
 	using System.Linq.Expressions;
 
 

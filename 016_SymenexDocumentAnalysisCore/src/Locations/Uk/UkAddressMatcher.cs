@@ -3,11 +3,11 @@ using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using System.Linq;
 
 namespace Symenex.DocumentAnalysis.Core.Locations.Uk
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     /// <summary>
     /// Finds UK addresses by matching the shared UK patterns against tagged tokens, keeping only
     /// candidates that start within MaxAddressLengthBeforePostCode words before a postcode unless

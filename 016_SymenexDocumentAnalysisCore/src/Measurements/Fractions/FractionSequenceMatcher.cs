@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.DocumentAnalysis.Core.Measurements.Fractions
 {

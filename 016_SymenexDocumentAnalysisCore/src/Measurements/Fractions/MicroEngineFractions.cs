@@ -17,7 +17,7 @@ namespace Symenex.DocumentAnalysis.Core.Measurements.Fractions
       return new FractionPatternMatcher();
     }
 
-    protected EGroupName GroupName => EGroupName.DetectFractions;
+    protected EGroupName GroupName => EGroupName.Fractions;
 
     public override void Think(SoftResponse response, PreferencesPlus preferences)
     {
@@ -32,8 +32,8 @@ namespace Symenex.DocumentAnalysis.Core.Measurements.Fractions
         if (document.Id == 0)
         {
           // Reuses the measurement seed types, since there are no fraction-specific seeds.
-          var hitSeeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.DetectMeasurementsHit);
-          var trumpSeeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.DetectMeasurementsTrump);
+          var hitSeeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+          var trumpSeeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
 
           if (hitSeeds == null || trumpSeeds == null)
           {
@@ -55,7 +55,7 @@ namespace Symenex.DocumentAnalysis.Core.Measurements.Fractions
           {
             if (registerResults)
             {
-              response.Register(results, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.DetectFractions].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.DetectFractions].GroupNameId, Member.GetName(() => document.Matches.Fractions));
+              response.Register(results, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.Fractions].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.Fractions].GroupNameId, Member.GetName(() => document.Matches.Fractions));
               if (document.Matches.Fractions != null)
               {
                 document.Matches.Fractions.AddRange(results);

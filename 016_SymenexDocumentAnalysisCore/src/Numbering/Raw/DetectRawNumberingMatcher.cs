@@ -1,13 +1,12 @@
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
-using Symenex.DocumentAnalysis.Core.Common.Plus.CharacterStream;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace Symenex.DocumentAnalysis.Core.Numbering.Raw
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     /// <summary>
     /// Matches numbering and cross-reference patterns. Each match is tagged either as typed
     /// numbering or as a typed reference.
@@ -17,7 +16,7 @@ namespace Symenex.DocumentAnalysis.Core.Numbering.Raw
         private static readonly object Lock = new object();
         private static TextTreeNode _textTriggers;
         private static DetectRawNumberingSequenceMatchers _matchers;
-        private static readonly string NumberingGroupName = MicroEngineGroupNames.GroupsByGroup[EGroupName.NUMBERING_REFERENCE_TYPED].GroupNameId;
+        private static readonly string NumberingGroupName = MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceTyped].GroupNameId;
         private static readonly string ReferenceGroupName = MicroEngineGroupNames.GroupsByGroup[EGroupName.NUMBERING_REFERENCE_LIST_TYPED].GroupNameId;
 
 
@@ -154,27 +153,27 @@ namespace Symenex.DocumentAnalysis.Core.Numbering.Raw
                 // of these keeps the previous token's group.
                 if (token.HasCategory("NumberingList"))
                 {
-                    groupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.NUMBERING_LIST].GroupNameId;
+                    groupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingList].GroupNameId;
                 }
                 else if (token.HasCategory("ListnumList"))
                 {
-                    groupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.NUMBERING_LISTNUM_LIST].GroupNameId;
+                    groupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.ListnumList].GroupNameId;
                 }
                 else if (token.HasCategory("ReferenceList"))
                 {
-                    groupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.NUMBERING_REFERENCE_LIST].GroupNameId;
+                    groupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceList].GroupNameId;
                 }
 
                 TokenResult tokenResult = null;
 
                 // If the token is part of a reference list, then we go with that grouping
-                if (groupNameId == MicroEngineGroupNames.GroupsByGroup[EGroupName.NUMBERING_REFERENCE_LIST].GroupNameId)
+                if (groupNameId == MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceList].GroupNameId)
                 {
                     // A reference list token with no reference element gives no result and is
                     // dropped.
                     if (token.ReferenceElement != null)
                     {
-                        tokenResult = token.GetReferenceListTokenResult(groupNameId);
+                        tokenResult = Symenex.DocumentAnalysis.Core.Common.Shared.GetReferenceListTokenResult(token, groupNameId);
                     }
                 }
                 else

@@ -1,12 +1,12 @@
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using System.Collections.Generic;
 using static Symenex.Common.StringHelper;
 
 namespace Symenex.DocumentAnalysis.Core.Numbering.Raw
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     /// <summary>
     /// Maps pattern placeholders onto token categories. N stands for numeric forms, A for a single
     /// letter, AA for a repeated letter and R for a Roman numeral. Keyword tokens map to the

@@ -12,7 +12,7 @@ namespace Symenex.DocumentAnalysis.Core.Numbering.Raw
     {
         public override EMicroEngineSeedType GetSeedType()
         {
-            return (EMicroEngineSeedType.GeographicalDocumentStructures);
+            return ((EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType));
         }
 
         public override void Think(
@@ -24,9 +24,9 @@ namespace Symenex.DocumentAnalysis.Core.Numbering.Raw
                 if (document.Id == 0)
                 {
                     var resultTypeDictionary = document.Seeds.GetMicroEngineSeedDictionary(
-                        document.Id, EMicroEngineSeedType.UnicodePunctuationCharacterStream);
+                        document.Id, EMicroEngineSeedType.TokenText);
                     var tokenTypeDictionary = document.Seeds.GetMicroEngineSeedDictionary(
-                        document.Id, EMicroEngineSeedType.TokenPunctuationCharacterStream);
+                        document.Id, EMicroEngineSeedType.TokenText);
 
                     // If either seed stream is missing, a critical message is logged and nothing
                     // is set for this document.
@@ -36,7 +36,7 @@ namespace Symenex.DocumentAnalysis.Core.Numbering.Raw
                             new MicroEngineMessage
                                 {
                                     EngineName = GetMicroEngineType(),
-                                    Severity = Severity.E_CRITICAL,
+                                    Severity = Severity.Critical,
                                     Message = string.Format(
                                         "Document: {0} - missing seed data", document.Name)
                                 });

@@ -19,7 +19,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
         public override EMicroEngineSeedType GetSeedType()
         {
             // This engine only reads seeds stored under this type, as the call in Think shows.
-            return EMicroEngineSeedType.SectionReferences;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
                 //
                 // get seeds
                 //
-                Dictionary<string, List<ISequentialTokenPlus>> seeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.SectionReferences);
+                Dictionary<string, List<ISequentialTokenPlus>> seeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
                 // If the seed data is missing, an error message is recorded and this document is
                 // skipped. None of its three result lists are registered in that case.
                 if (seeds == null)
@@ -51,7 +51,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
                 //
                 // process
                 //
-                SectionReferencesMatcherReturn results = References.SectionReferencesMatcher.Process(document.Tokens, seeds, response.RequestSource);
+                SectionReferencesMatcherReturn results = SectionReferencesMatcher.Process(document.Tokens, seeds, response.RequestSource);
 
 
                 // The found, not-found and out-of-date lists are each handled on their own. A null

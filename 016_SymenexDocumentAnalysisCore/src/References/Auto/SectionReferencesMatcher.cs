@@ -38,11 +38,11 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
 			{
 				if (token.Anchor != null)
 				{
-					if (token.StoryType == EStoryType.MainText)
+					if (token.StoryType == EStoryType.Main)
 					{
 						switch (token.Anchor.StoryType)
 						{
-							case EStoryType.Footnotes:
+							case EStoryType.Footnote:
 								// Only marks with no text, or whose text starts with the footnote
 								// character, are renumbered; marks already carrying custom text
 								// keep it and do not advance the counter.
@@ -54,7 +54,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
 								}
 								break;
 
-							case EStoryType.Endnotes:
+							case EStoryType.Endnote:
 								if (String.IsNullOrEmpty(token.Text) || token.Text[0] == Characters.Footnote)
 								{
 									// Endnotes are numbered with roman numerals taken from a
@@ -94,10 +94,10 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
 						// The reference's shown text with any trailing " above"/" below" cut off
 						// and spacing and marks normalized; every branch below compares its
 						// candidate against this.
-						string displayedText = FormatTextByReference(referenceElement.Text, ERefSwitch.PositionRelative);
+						string displayedText = FormatTextByReference(referenceElement.Text, ERefSwitch.P);
 
 						//- Numbered item (/r)
-						if ((referenceElement.RefSwitch & ERefSwitch.NumberedItemNoContext) != 0)
+						if ((referenceElement.RefSwitch & ERefSwitch.R) != 0)
 						{
 							outOfDateList = seedDataBookmarks[reflBookmark];
 							targetToken = FindTargetToken(outOfDateList, token);
@@ -123,7 +123,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
 						}
 
 						//- Position Relative (/p)
-						if ((referenceElement.RefSwitch & ERefSwitch.PositionRelative) != 0)
+						if ((referenceElement.RefSwitch & ERefSwitch.P) != 0)
 						{
 							// Only the shown wording is checked: "below" is out of date when the
 							// reference sits after the target line, "above" when it sits before
@@ -149,7 +149,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
 						}
 
 						//- Full path, including the item number (/w)
-						if ((referenceElement.RefSwitch & ERefSwitch.FullPathIncludingItemNumber) != 0)
+						if ((referenceElement.RefSwitch & ERefSwitch.W) != 0)
 						{
 							outOfDateList = seedDataBookmarks[reflBookmark];
 							targetToken = FindTargetToken(outOfDateList, token);
@@ -297,7 +297,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
 							// A list item's path key may lack the outline prefix; when the shown
 							// text ends with it, the key of the nearest earlier numbered paragraph
 							// is prepended and the test repeated.
-							if (firstTargetTokenNumberingElement != null && firstTargetTokenNumberingElement.Type == ENumberingObjectType.NumberingListItem) // numbering list item
+							if (firstTargetTokenNumberingElement != null && firstTargetTokenNumberingElement.Type == ENumberingObjectType.ListNumList) // numbering list item
 							{
 								string searchString = FormatTextByReference(firstTargetTokenNumberingElement.KeyBasedOnTextFullPathStopNumberingKeyWords, referenceElement.RefSwitch);
 
@@ -374,7 +374,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
 						}
 
 						//- Numbered item: no context (/n)
-						if ((referenceElement.RefSwitch & ERefSwitch.NumberedItemNoContentExceptSuppressedNumber) != 0 && ((referenceElement.RefSwitch & ERefSwitch.FullPathIncludingItemNumber) == 0 && (referenceElement.RefSwitch & ERefSwitch.fullPathNotIncludingTheItem) == 0 && (referenceElement.RefSwitch & ERefSwitch.NumberedItemNoContext) == 0 && (referenceElement.RefSwitch & ERefSwitch.NumberedItemNormalContext) == 0) || (!String.IsNullOrEmpty(reflBookmark) && outOfDateList.Count == 0))
+						if ((referenceElement.RefSwitch & ERefSwitch.N) != 0 && ((referenceElement.RefSwitch & ERefSwitch.W) == 0 && (referenceElement.RefSwitch & ERefSwitch.fullPathNotIncludingTheItem) == 0 && (referenceElement.RefSwitch & ERefSwitch.R) == 0 && (referenceElement.RefSwitch & ERefSwitch.NumberedItemNormalContext) == 0) || (!String.IsNullOrEmpty(reflBookmark) && outOfDateList.Count == 0))
 						{
 							outOfDateList = seedDataBookmarks[reflBookmark];
 
@@ -391,7 +391,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
 								outOfDateList.RemoveAt(0);
 							}
 
-							string searchString = FormatTextByReference(Shared.GenerateTextForReferences(outOfDateList), ERefSwitch.PositionRelative);
+							string searchString = FormatTextByReference(Shared.GenerateTextForReferences(outOfDateList), ERefSwitch.P);
 
 							if (String.Compare(searchString, displayedText, StringComparison.OrdinalIgnoreCase) != 0)
 							{
@@ -631,17 +631,17 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
 			{
 				// Numbering items are handled in any position; list items are linked only after
 				// some element has been collected.
-				if (token.NumberingElement != null && token.NumberingElement.Type == ENumberingObjectType.NumberingItem)
+				if (token.NumberingElement != null && token.NumberingElement.Type == ENumberingObjectType.NumberingList)
 				{
 					if (returnCollection.Count > 0)
 					{
 						NumberingElement lastNumberingElement = returnCollection.Last();
 
-						if (lastNumberingElement.Type == ENumberingObjectType.NumberingItem)
+						if (lastNumberingElement.Type == ENumberingObjectType.NumberingList)
 						{
 							AssignParentForNumberingListElement(lastNumberingElement, token, numberingElementCache);
 						}
-						else if (lastNumberingElement.Type == ENumberingObjectType.NumberingListItem && numberingElementTokenLookup[lastNumberingElement].Justification != EJustfication.Center)
+						else if (lastNumberingElement.Type == ENumberingObjectType.ListNumList && numberingElementTokenLookup[lastNumberingElement].Justification != EJustfication.Center)
 						{
 							AssignParentForNumberingListElement(lastNumberingElement, token, numberingElementCache);
 						}
@@ -653,11 +653,11 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
 
 					returnCollection.Add(token.NumberingElement);
 				}
-				else if (token.ListNumElement != null && token.ListNumElement.Type == ENumberingObjectType.NumberingListItem && returnCollection.Count > 0)
+				else if (token.ListNumElement != null && token.ListNumElement.Type == ENumberingObjectType.ListNumList && returnCollection.Count > 0)
 				{
 					NumberingElement lastNumberingElement = returnCollection.Last();
 
-					if (lastNumberingElement.Type == ENumberingObjectType.NumberingItem)
+					if (lastNumberingElement.Type == ENumberingObjectType.NumberingList)
 					{
 						// A list number counts as a child of a numbered paragraph only on the same
 						// line or the line right after it.
@@ -667,7 +667,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
 							token.ListNumElement.Ilvl = lastNumberingElement.Ilvl + 1;
 						}
 					}
-					else if (lastNumberingElement.Type == ENumberingObjectType.NumberingListItem)
+					else if (lastNumberingElement.Type == ENumberingObjectType.ListNumList)
 					{
 						// Same list name or same pattern means a sibling: the list item shares the
 						// parent and level of the previous one.
@@ -685,7 +685,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
 							// otherwise the last numbering element is the parent, one level up.
 							for (int x = returnCollection.Count - 1; x >= 0; x--)
 							{
-								if (returnCollection[x].Type == ENumberingObjectType.NumberingItem || numberingElementTokenLookup[returnCollection[x]].LineNumber != token.LineNumber)
+								if (returnCollection[x].Type == ENumberingObjectType.NumberingList || numberingElementTokenLookup[returnCollection[x]].LineNumber != token.LineNumber)
 								{
 									break;
 								}
@@ -715,7 +715,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
 							// closest earlier numbering item.
 							for (int x = returnCollection.Count - 1; x >= 0; x--)
 							{
-								if (returnCollection[x].Type == ENumberingObjectType.NumberingItem)
+								if (returnCollection[x].Type == ENumberingObjectType.NumberingList)
 								{
 									token.ListNumElement.Parent = returnCollection[x];
 									token.ListNumElement.Ilvl = returnCollection[x].Ilvl + 1;
@@ -820,7 +820,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
 		static string FormatTextByReference(string numberingString, ERefSwitch eRefSwitch)
 		{
 			//- Drop numbering key words when the text holds more than one word.
-			if ((eRefSwitch & ERefSwitch.FootnoteEndnoteReferenceMark) != 0)
+			if ((eRefSwitch & ERefSwitch.F) != 0)
 			{
 				// Numbering key words are dropped only when there is more than one word, so a lone
 				// key word survives.
@@ -855,19 +855,19 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
 					numberingString = numberingString.Substring(0, numberingString.Length - 1);
 				}
 			}
-			else if ((eRefSwitch & ERefSwitch.FullPathIncludingItemNumber) != 0)
+			else if ((eRefSwitch & ERefSwitch.W) != 0)
 			{
 				if (numberingString.EndsWith("."))
 				{
 					numberingString = numberingString.Substring(0, numberingString.Length - 1);
 				}
 			}
-			else if ((eRefSwitch & ERefSwitch.NumberedItemNoContext) != 0 && numberingString.EndsWith("."))
+			else if ((eRefSwitch & ERefSwitch.R) != 0 && numberingString.EndsWith("."))
 			{
 				numberingString = numberingString.Substring(0, numberingString.Length - 1);
 			}
 
-			if ((eRefSwitch & ERefSwitch.PositionRelative) != 0)
+			if ((eRefSwitch & ERefSwitch.P) != 0)
 			{
 				// Only an ending with a leading space is cut, so a word that merely ends in
 				// "above" stays whole.

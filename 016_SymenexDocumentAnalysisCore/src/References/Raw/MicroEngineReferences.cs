@@ -6,30 +6,13 @@ using System.Linq;
 using Symenex.Common;
 using Symenex.XmlParser;
 using Symenex.DocumentAnalysis.DataLayer;
-using Symenex.DocumentAnalysis.Core.Capabilities;
 using Symenex.DocumentAnalysis.Core.Common;
-using Symenex.DocumentAnalysis.Core.References.Raw.Configuration;
 using Symenex.DocumentAnalysis.Core.References.Raw.Cache;
-using Symenex.DocumentAnalysis.Core.NumberingStyle.Raw.Cache;
-using Symenex.DocumentAnalysis.Core.NumberingStyle.Cache;
-using Symenex.DocumentAnalysis.Core.References.Raw.XmlMap;
-using Symenex.NaturalLanguageProcessor.Configuration;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.Common;
-using Symenex.NaturalLanguageProcessor.Configuration.Common;
-using Symenex.NaturalLanguageProcessor.Configuration.Helpers;
 using MethodResult = Symenex.DocumentAnalysis.Core.Common.MicroEngineMessage;
-using Symenex.NaturalLanguageProcessor.Domain.EntityModel;
-using Symenex.NaturalLanguageProcessor.Helpers.Common;
-using EntityAction = Symenex.NaturalLanguageProcessor.Domain.EntityModel.Action;
-using Symenex.DocumentAnalysis.Core.References.Raw.MergeComparers;
-using Symenex.DocumentAnalysis.Core.References.Raw.Model;
 using Symenex.DocumentAnalysis.Core.SectionHeadings;
 using Symenex.DocumentAnalysis.Core.SectionHeadings.Cache;
-using Symenex.DocumentAnalysis.Core.Synonyms.Raw.Configuration;
-using Symenex.DocumentAnalysis.Core.Synonyms.Raw.Cache;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
-using Symenex.NaturalLanguageProcessor.Variables;
 using Symenex.DocumentAnalysis.Core.Common.Helpers;
 #endregion
 
@@ -43,7 +26,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
         {
             // This engine runs at Pass9, after the Pass1 and Pass8 seeds that Think reads have
             // been produced.
-            return Symenex.DocumentAnalysis.Core.Common.EMicroEngineSeedType.Pass9;
+            return Symenex.DocumentAnalysis.Core.Common.(EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         /// <summary>
@@ -372,8 +355,8 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                 }
 
                 response.Register(document.Matches.NumberingInconsistentIncompatibleFormat, document.Id
-                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumbersInconsistentIncompatibleFormat].EngineName
-                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumbersInconsistentIncompatibleFormat].GroupNameId
+                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentIncompatibleFormat].EngineName
+                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentIncompatibleFormat].GroupNameId
                     , Member.GetName(() => document.Matches.NumberingInconsistentIncompatibleFormat)
                     , EResultGroupingType.SectionReference, mergedSubset);
             }
@@ -392,8 +375,8 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                 }
 
                 response.Register(document.Matches.NumberingInconsistentNonStartingValue, document.Id
-                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumbersInconsistentNonStartingValue].EngineName
-                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumbersInconsistentNonStartingValue].GroupNameId
+                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentNonStartingValue].EngineName
+                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentNonStartingValue].GroupNameId
                     , Member.GetName(() => document.Matches.NumberingInconsistentNonStartingValue)
                     , EResultGroupingType.SectionReference, mergedSubset);
             }
@@ -412,8 +395,8 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                 }
 
                 response.Register(document.Matches.NumberingInconsistentOutOfOrder, document.Id
-                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumbersInconsistentOutOfOrder].EngineName
-                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumbersInconsistentOutOfOrder].GroupNameId
+                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentOutOfOrder].EngineName
+                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentOutOfOrder].GroupNameId
                     , Member.GetName(() => document.Matches.NumberingInconsistentOutOfOrder)
                     , EResultGroupingType.SectionReference, mergedSubset);
             }
@@ -432,8 +415,8 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                 }
 
                 response.Register(document.Matches.NumberingInconsistentRepeated, document.Id
-                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumbersInconsistentRepeated].EngineName
-                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumbersInconsistentRepeated].GroupNameId
+                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentRepeated].EngineName
+                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentRepeated].GroupNameId
                     , Member.GetName(() => document.Matches.NumberingInconsistentRepeated)
                     , EResultGroupingType.SectionReference, mergedSubset);
             }
@@ -452,8 +435,8 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                 }
 
                 response.Register(document.Matches.NumberingInconsistentSkippedValue, document.Id
-                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumbersInconsistentSkippedValue].EngineName
-                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumbersInconsistentSkippedValue].GroupNameId
+                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentSkippedValue].EngineName
+                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentSkippedValue].GroupNameId
                     , Member.GetName(() => document.Matches.NumberingInconsistentSkippedValue)
                     , EResultGroupingType.SectionReference, mergedSubset);
             }
@@ -475,10 +458,10 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                 }
 
                 response.Register(document.Matches.ReferencesHierarchy, document.Id
-                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.SectionReferencesHierarchy].EngineName
-                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.SectionReferencesHierarchy].GroupNameId
+                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferencesHierarchy].EngineName
+                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferencesHierarchy].GroupNameId
                     , Member.GetName(() => document.Matches.ReferencesHierarchy)
-                    , EResultGroupingType.ReferenceHierarchy, mergedSubset);
+                    , EResultGroupingType.Hierarchy, mergedSubset);
             }
         }
 
@@ -517,7 +500,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                 // Both the Pass1 and Pass8 seed dictionaries are required. If either is missing,
                 // the document gets a warning message and is skipped, and no references are
                 // produced for it.
-                var firstPassSeeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.Pass1);
+                var firstPassSeeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
                 if (firstPassSeeds == null)
                     ((MicroEngineResponse<SequentialTokenPlus>)response).Messages.Add(new MethodResult()
                     {
@@ -527,7 +510,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                     });
                 else
                 {
-                    var secondPassSeeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.Pass8);
+                    var secondPassSeeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
                     if (secondPassSeeds == null)
                         ((MicroEngineResponse<SequentialTokenPlus>)response).Messages.Add(new MethodResult()
                         {

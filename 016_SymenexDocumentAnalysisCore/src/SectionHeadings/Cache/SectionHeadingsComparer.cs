@@ -4,7 +4,7 @@ namespace Symenex.DocumentAnalysis.Core.SectionHeadings.Cache
     using NaturalLanguageProcessor;
     using Symenex.Common;
     using Symenex.DocumentAnalysis.Core.Common.Plus;
-    using Symenex.DocumentAnalysis.Core.Common.Shared;
+    using static Symenex.DocumentAnalysis.Core.Common.Shared;
 
     /// <summary>
     /// Base for heading matchers of one category; each one keeps the zero-based outline levels at
@@ -137,7 +137,7 @@ namespace Symenex.DocumentAnalysis.Core.SectionHeadings.Cache
                     tokens.Remove(tokens.First);
                     tokens.Remove(tokens.Last);
                     // Only one enclosing pair is removed; "((Term))" becomes "(Term)".
-                    stringToReturn = tokens.GetCombinedText(reseed: true);
+                    stringToReturn = tokens.GetCombinedText();
                 }
             }
 

@@ -109,7 +109,7 @@ namespace Symenex.DocumentAnalysis.Core.SectionHeadings.Cache
                                     }
 
                                     if ((firstOutlineReference != null) && (firstOutlineReference.Node != null) && 
-                                        firstOutlineReference.Node.HasYoungerSiblingWithSameFormat(targetLevelMustMatch: false) && 
+                                        firstOutlineReference.Node.HasYoungerSiblingWithSameFormat(false) && 
                                         (sectionHeading[0].Id < firstOutlineReference.Id) && (token.Id >= firstOutlineReference.Id))
                                     {
                                         continue;
@@ -333,7 +333,7 @@ namespace Symenex.DocumentAnalysis.Core.SectionHeadings.Cache
                 {
                     stringBuilder.AppendFormat("{0}: {1}",
                         "None",
-                        sectionHeading.GetCombinedText(reseed: true));
+                        sectionHeading.GetCombinedText());
                 }
                 else
                 {
@@ -350,7 +350,7 @@ namespace Symenex.DocumentAnalysis.Core.SectionHeadings.Cache
                         }                        
                     }
 
-                    stringBuilder.AppendFormat(": {0}", sectionHeading.GetCombinedText(reseed: true));
+                    stringBuilder.AppendFormat(": {0}", sectionHeading.GetCombinedText());
                 }
                 stringBuilder.Append(System.Environment.NewLine);
 

@@ -38,7 +38,7 @@ namespace Symenex.DocumentAnalysis.Core.Subjects.Instances
 
             DocumentTokensByText = documentTokensByText;
             // By default, matching ignores letter case and font style.
-            EqualityComparer = comparer ?? new SequentialTokenPlusEqualityComparer(ignoreTokenCase: true, ignoreFontStyle: true);
+            EqualityComparer = comparer ?? new SequentialTokenPlusEqualityComparer(true, true);
             SkipTokenTextForNormalization = skipTokenTextForNormalization ?? SkipTokenTextForDefaultNormalization;
         }
 
@@ -98,12 +98,12 @@ namespace Symenex.DocumentAnalysis.Core.Subjects.Instances
         protected virtual bool IsMatch(List<IToken> matchTokens, ISequentialToken startingDocumentToken, out ISequentialToken endingDocumentToken, out InconsistencyKind inconsistency)
         {
             return SequentialTokenPlusEqualityComparer.TokenListMatchesFromStartingToken(
-                subjectTokens: matchTokens,
-                documentStartingToken: startingDocumentToken,
-                comparer: EqualityComparer,
-                skipTokenTextForNormalization: SkipTokenTextForNormalization,
-                resultEndingToken: out endingDocumentToken,
-                outInconsistency: out inconsistency,
+                abbreviationTokens: matchTokens,
+                startingDocumentToken: startingDocumentToken,
+                equalityComparer: EqualityComparer,
+                skipTokenTextForNormalizationPredicate: SkipTokenTextForNormalization,
+                endingDocumentToken: out endingDocumentToken,
+                inconsistency: out inconsistency,
                 onStartMatch: OnStartMatch,
                 onEndMatch: OnEndMatch);
         }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Symenex.DocumentAnalysis.Core.Subjects.Instances.Comparers;
+using static Symenex.DocumentAnalysis.Core.Subjects.Comparers;
 
 namespace Symenex.DocumentAnalysis.Core.Subjects.Instances
 {

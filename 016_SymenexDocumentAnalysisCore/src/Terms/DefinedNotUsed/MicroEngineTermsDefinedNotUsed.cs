@@ -37,7 +37,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.DefinedNotUsed
                     document.Matches.DefinedNotUsedTerms = DefinedNotUsedMatcher.ProcessTokens(definitionsAll);
                     // The findings are registered ungrouped under the defined-not-used group, so
                     // later engines can read them back by that group id.
-                    response.Register(document.Matches.DefinedNotUsedTerms, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinedNotUsed].GroupNameId, Member.GetName(() => document.Matches.DefinedNotUsedTerms), EResultGroupingType.Ungrouped, false);
+                    response.Register(document.Matches.DefinedNotUsedTerms, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionDefinedNotUsed].GroupNameId, Member.GetName(() => document.Matches.DefinedNotUsedTerms), EResultGroupingType.Ungrouped, false);
                 }
             }
         }
@@ -66,7 +66,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.DefinedNotUsed
 
                     // Severity is built as RuleBased and then overridden to HighPriority by the
                     // initializer.
-                    var addResult = new TokenResult(new List<ITokenResultPhrase>(), MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinedNotUsed].GroupNameId, null, null, TokenResultSeverity.RuleBased)
+                    var addResult = new TokenResult(new List<ITokenResultPhrase>(), MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionDefinedNotUsed].GroupNameId, null, null, TokenResultSeverity.RuleBased)
                     {
                         Text = listResult.Text,
                         Message = Properties.Resources.DefinedNotUsedMessage,

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using Symenex.Common;
 using Symenex.NaturalLanguageProcessor;
+using TokensLookup = Symenex.NaturalLanguageProcessor.TokenCategory;
 
 namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
 {

@@ -6,7 +6,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
     using Symenex.DocumentAnalysis.Core.Common;
     using Symenex.DocumentAnalysis.Core.Common.Plus;
     using Symenex.NaturalLanguageProcessor;
-    using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
     /// <summary>
     /// MicroEngineTermsDefinitions
@@ -18,7 +18,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
         /// </summary>
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.TermsDefinitions;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
             }
 
             // Patterns are resolved once and reused for every document.
-            var definitionsPatterns = GetDefinitionsPatterns(Shared.TermsDefintionPatterns, preferences, GetMicroEngineType());
+            var definitionsPatterns = GetDefinitionsPatterns(MicroDictionaries.Shared.TermsDefintionPatterns, preferences, GetMicroEngineType());
 
 
             MicroEngineDocument<SequentialTokenPlus> document0 = null;
@@ -66,9 +66,9 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
             foreach (var document in response.Documents)
             {
                 var tokens = document.Seeds
-                    .GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokensWithCategories);
+                    .GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
                 var tableHeadingTokens = document.Seeds
-                    .GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TableHeadingTokensWithCategories);
+                    .GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
 
                 var termsDefintionsResults = GetMatcher(preferences.AnalysisLanguage)
                     .ProcessTokens(tokens, tableHeadingTokens, definitionsPatterns, document.Id, ref lastMatchedWord);
@@ -101,7 +101,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
                 .Register(
                     summaryTermsDefinitionsInconsistentCapitalization,
                     document0.Id,
-                    MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionsInconsistentCapitalization].EngineName,
+                    MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionInconsistentCapitalization].EngineName,
                     string.Empty,
                     Member.GetName(() => document0.Matches.InconsistentCapitalizedTermDefinitions), EResultGroupingType.None, false);
 
@@ -154,7 +154,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
 
             foreach (var preference in preferenceList)
             {
-                if (preference.EngineDataType != EPreferenceDataType.TermDefintionPattern)
+                if (preference.EngineDataType != EPreferenceDataType.Pattern)
                     continue;
 
                 // Several element types are only flags; the text before and after the term are the
@@ -172,37 +172,37 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
                 {
                     switch (kvp.Key)
                     {
-                        case EPreferenceElementType.BoldInsideDefinedTerm:
+                        case EPreferenceElementType.DefinitionBold:
                             {
                                 b = true;
                                 break;
                             }
-                        case EPreferenceElementType.ItalicInsideDefinedTerm:
+                        case EPreferenceElementType.DefinitionItalic:
                             {
                                 i = true;
                                 break;
                             }
-                        case EPreferenceElementType.UnderlinedInsideDefinedTerm:
+                        case EPreferenceElementType.DefinitionUnderline:
                             {
                                 u = true;
                                 break;
                             }
-                        case EPreferenceElementType.TextBeforeTerm:
+                        case EPreferenceElementType.DefinitionPrecedingText:
                             {
                                 before = kvp.Value;
                                 break;
                             }
-                        case EPreferenceElementType.TextAfterTerm:
+                        case EPreferenceElementType.DefinitionFollowingText:
                             {
                                 term = kvp.Value;
                                 break;
                             }
-                        case EPreferenceElementType.UpperCaseInsideDefinedTerm:
+                        case EPreferenceElementType.DefinitionUppercase:
                             {
                                 upper = true;
                                 break;
                             }
-                        case EPreferenceElementType.LowerCaseInsideDefinedTerm:
+                        case EPreferenceElementType.DefinitionLowercase:
                             {
                                 lower = true;
                                 break;
@@ -242,7 +242,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
 
                 // The first letter of each shared template picks which case it serves, and the
                 // rest is the pattern body.
-                foreach (var s in Shared.TermDefinitionInsideDelimiterText)
+                foreach (var s in MicroDictionaries.Shared.TermDefinitionInsideDelimiterText)
                 {
                     var responseDefiTerm = new StringBuilder();
 

@@ -7,6 +7,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
     using Symenex.DocumentAnalysis.Core.Common.Plus;
     using Symenex.NaturalLanguageProcessor;
     using Symenex.XmlParser;
+    using EXmlParserCategory = Symenex.NaturalLanguageProcessor.TokenCategory;
 
     /// <summary>
     /// TermMatcher
@@ -139,7 +140,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
         /// <param name="fontStyle">fontStyle</param>
         /// <param name="fontEffect">fontEffect</param>
         /// <param name="fontUnderlineStyle">fontUnderlineStyle</param>
-        public TermMatcher(string format, string precedingText = null, string followingText = null, string sampleTerm = "Sample Term", string ignoreThisEndingTokenText = ",", EFontStyle fontStyle = EFontStyle.Normal, EFontEffect fontEffect = EFontEffect.None, EFontUnderlineStyle fontUnderlineStyle = EFontUnderlineStyle.None)
+        public TermMatcher(string format, string precedingText = null, string followingText = null, string sampleTerm = "Sample Term", string ignoreThisEndingTokenText = ",", EFontStyle fontStyle = EFontStyle.Regular, EFontEffect fontEffect = EFontEffect.None, EFontUnderlineStyle fontUnderlineStyle = EFontUnderlineStyle.None)
         {
             // The first failing check sets Error and leaves the token lists and trees null, so
             // IsValid is false for every rejected format.
@@ -201,7 +202,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
         /// <param name="fontStyle">fontStyle</param>
         /// <param name="fontEffect">fontEffect</param>
         /// <param name="fontUnderlineStyle">fontUnderlineStyle</param>
-        public TermMatcher(string describingText, DefinedTermCommon.TermMatcherType type, EFontStyle fontStyle = EFontStyle.Normal, EFontEffect fontEffect = EFontEffect.None, EFontUnderlineStyle fontUnderlineStyle = EFontUnderlineStyle.None)
+        public TermMatcher(string describingText, DefinedTermCommon.TermMatcherType type, EFontStyle fontStyle = EFontStyle.Regular, EFontEffect fontEffect = EFontEffect.None, EFontUnderlineStyle fontUnderlineStyle = EFontUnderlineStyle.None)
         {
             FontStyle = fontStyle;
             FontEffect = fontEffect;

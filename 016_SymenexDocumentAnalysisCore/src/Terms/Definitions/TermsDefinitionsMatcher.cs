@@ -9,7 +9,6 @@ using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.DocumentAnalysis.Core.Helpers;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
-using Symenex.DocumentAnalysis.Core.Common.Ranking;
 using Symenex.NaturalLanguageProcessor;
 
 namespace Symenex.DocumentAnalysis.Core.Terms.Definitions

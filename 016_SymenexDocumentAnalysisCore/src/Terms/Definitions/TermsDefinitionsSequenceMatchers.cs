@@ -73,7 +73,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
             PatternFontStyle = PatternFontStyle | EFontStyle.Regular;
             return true;
           case "U":
-            PatternUnderlineStyle = EFontUnderlineStyle.SingleLine;
+            PatternUnderlineStyle = EFontUnderlineStyle.Single;
             return true;
           case "}":
             _styleTrigger = false;

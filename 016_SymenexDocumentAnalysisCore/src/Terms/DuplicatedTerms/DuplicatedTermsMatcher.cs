@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Symenex.NaturalLanguageProcessor;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Properties;
+using TokensLookup = Symenex.NaturalLanguageProcessor.TokenCategory;
 
 namespace Symenex.DocumentAnalysis.Core.Terms.DuplicatedTerms
 {

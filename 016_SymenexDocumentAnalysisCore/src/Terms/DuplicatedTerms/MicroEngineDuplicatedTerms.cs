@@ -8,7 +8,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.DuplicatedTerms
     {
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.DuplicatedTermsMacthesMicroEngine;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.FalseDefinitionDetection
                 if (document.Id == 0) //THIS IS THE USER DOC
                 {
                     //1. Identify Duplicated Terms
-                    var duplicatedTermsResult = response.GetExistingSet(document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionDuplicate].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionDuplicate].GroupNameId, EResultGroupingType.Ungrouped);
+                    var duplicatedTermsResult = response.GetExistingSet(document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionDuplicatedTerms].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionDuplicatedTerms].GroupNameId, EResultGroupingType.Ungrouped);
                     // Without duplicates there is nothing to reclassify. As in the other checks
                     // below, this returns from Think entirely.
                     if (duplicatedTermsResult == null || duplicatedTermsResult.TokenResults == null || duplicatedTermsResult.TokenResults.Count == 0) return;

@@ -3,7 +3,7 @@ using Symenex.NaturalLanguageProcessor;
 using System.Collections.Generic;
 using System.Linq;
 using Symenex.DocumentAnalysis.Core.Common;
-using Symenex.DocumentAnalysis.Core.Common.Characters;
+using static Symenex.DocumentAnalysis.Core.Common.Characters;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.DocumentAnalysis.Core.Helpers;
 
@@ -326,7 +326,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Instances
                                             // sentence is uppercase or the instance is preceded on
                                             // its line only by typed numbering, as in a numbered
                                             // heading.
-                                            if (!upperCaseOK && (termInstance[0].SentenceIsUppercase() || OneOrMorePrecedingTokensAllWithCategory(termInstance, SpecializedTokenCategories.NumberingTyped))) { upperCaseOK = true; }
+                                            if (!upperCaseOK && (Shared.SentenceIsUppercase(termInstance[0]) || OneOrMorePrecedingTokensAllWithCategory(termInstance, SpecializedTokenCategories.NumberingTyped))) { upperCaseOK = true; }
                                             // Inconsistent matches are reported only when they do
                                             // not look like part of the definition itself and pass
                                             // the exclusion-category checks. Correct-case matches
@@ -447,8 +447,8 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Instances
                     if (termDefinition.GroupNameId == MicroEngineGroupNames.GroupsByGroup[EGroupName.TermNameFormat].GroupNameId)
                     {
                         if (defTokenObject.LineNumber == instTokenObject.LineNumber) { return true; }
-                        var firstLineDefinitionToken = defTokenObject.FindFirstTokenInLine();
-                        var firstLineInstanceToken = instTokenObject.FindFirstTokenInLine();
+                        var firstLineDefinitionToken = Shared.FindFirstTokenInLine(defTokenObject);
+                        var firstLineInstanceToken = Shared.FindFirstTokenInLine(instTokenObject);
                         // Also counts a candidate on another line of the same table row, so a
                         // definition and its explanation split across cells of one row are treated
                         // together.

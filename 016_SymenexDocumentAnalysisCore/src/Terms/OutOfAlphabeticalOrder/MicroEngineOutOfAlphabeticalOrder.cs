@@ -40,15 +40,15 @@ namespace Symenex.DocumentAnalysis.Core.Terms.OutOfAlphabeticalOrder
                     // Only the first text source is carried over, so the result must have at least
                     // one.
                     tokenResult.AddToTextSources(list.TextSources[0].Tokens);
-                    tokenResult.EngineName = MicroEngineGroupNames.GroupsByGroup[EGroupName.TermsOutOfAlphabeticalOrder].EngineName;
-                    tokenResult.GroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.TermsOutOfAlphabeticalOrder].GroupNameId;
+                    tokenResult.EngineName = MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionOutOfAlphabeticalOrder].EngineName;
+                    tokenResult.GroupNameId = MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionOutOfAlphabeticalOrder].GroupNameId;
 
                     tokenResultsToIgnore.Add(tokenResult);
                 }
 
                 document.Matches.OutOfAlphabeticalOrderTerms = tokenResultsToIgnore;
 
-                response.Register(tokenResultsToIgnore, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.TermsOutOfAlphabeticalOrder].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.TermsOutOfAlphabeticalOrder].GroupNameId,
+                response.Register(tokenResultsToIgnore, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionOutOfAlphabeticalOrder].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionOutOfAlphabeticalOrder].GroupNameId,
                 Member.GetName(() => document.Matches.OutOfAlphabeticalOrderTerms));
             }
         }

@@ -10,7 +10,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.UsedBeforeDefined
     {
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.UsedBeforeDefinedTerms;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)

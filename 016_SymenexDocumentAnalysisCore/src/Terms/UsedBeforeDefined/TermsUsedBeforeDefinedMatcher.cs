@@ -23,7 +23,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.UsedBeforeDefined
             }
 
             // Nothing to report without candidates in the used-before-defined group.
-            var listUsedBeforeDefinedTerms = listTermsDefinitions.Where(x => x.GroupNameId == MicroEngineGroupNames.GroupsByGroup[EGroupName.TermsUsedBeforeBeingDefined]
+            var listUsedBeforeDefinedTerms = listTermsDefinitions.Where(x => x.GroupNameId == MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionUsedBeforeDefined]
                 .GroupNameId).ToList();
             if (listUsedBeforeDefinedTerms.Count == 0)
             {
@@ -84,7 +84,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.UsedBeforeDefined
                         // lowercase word.
                         if (token.DocumentId == startingToken.DocumentId && token.StoryType == startingToken.StoryType
                             && token.Id < startingToken.Id && token.LineNumber != startingToken.LineNumber
-                            && token.AnyNonExcludedSentenceWordIsLowercase())
+                            && Shared.AnyNonExcludedSentenceWordIsLowercase(token))
                         {
                             if (parentTokenResult == null)
                             {

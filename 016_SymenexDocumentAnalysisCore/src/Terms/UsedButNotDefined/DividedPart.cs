@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.DocumentAnalysis.Core.Terms.UsedButNotDefined
 {

@@ -21,7 +21,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.UsedButNotDefined
 					var semanticUnits = TermsUsedButNotDefinedGovernor.Elect(candidates, document.Matches);
 					var notDefinedTermsMatches = semanticUnits
 						.Select(c=> new TokenResult(c.Tokens.Cast<IToken>().ToList()
-							, MicroEngineGroupNames.GroupsByGroup[EGroupName.UsedButNotDefinedTerms].GroupNameId
+							, MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionUsedNotDefined].GroupNameId
 							, null
 							, c.Message
 							, TokenResultSeverity.Warning))
@@ -32,7 +32,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.UsedButNotDefined
 					// The property name recorded is taken from the expression so it tracks
 					// renames.
 					response.Register(notDefinedTermsMatches, document.Id, this.GetMicroEngineType()
-						, MicroEngineGroupNames.GroupsByGroup[EGroupName.UsedButNotDefinedTerms].GroupNameId
+						, MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionUsedNotDefined].GroupNameId
 						, Member.GetName(() => document.Matches.UsedButNotDefinedTerms));
 				}
 			}

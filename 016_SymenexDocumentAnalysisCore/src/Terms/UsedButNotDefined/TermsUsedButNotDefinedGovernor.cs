@@ -3,16 +3,15 @@ using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.DocumentAnalysis.Core.Helpers;
 using Symenex.DocumentAnalysis.Core.Properties;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using Symenex.Common;
 using Symenex.XmlParser;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Shared = Symenex.NaturalLanguageProcessor.MicroDictionaries.Shared;
 
 namespace Symenex.DocumentAnalysis.Core.Terms.UsedButNotDefined
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     public static class TermsUsedButNotDefinedGovernor
     {
         private static readonly string[] SpecificAndCommonCategories =
@@ -66,7 +65,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.UsedButNotDefined
                     // The tokenizer can split text differently from spaces, for example around
                     // punctuation, so its space-joined form is added as well to match candidate
                     // text.
-                    var sentForm = TokenizerPlus.GetSequentialTokens(new XmlParserData(0, exclusion.Key, false, ETrackChangesView.NoEdits, EStoryType.StoryRangeOther), true).ToList().Aggregate("", (text, token) => text + " " + token.Text).Trim();
+                    var sentForm = TokenizerPlus.GetSequentialTokens(new XmlParserData(0, exclusion.Key, false, ETrackChangesView.Original, EStoryType.StoryRangeOther), true).ToList().Aggregate("", (text, token) => text + " " + token.Text).Trim();
                     _termsUndefinedExclusions.Add(sentForm);
 
                     var tokens = exclusion.Key.Split();
@@ -415,7 +414,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.UsedButNotDefined
                     var unitToCheck = new SemanticUnit(candidate.HeadToken, termInstances[j]);
 
                     if (j != tokensCount && j + 1 < tokensCount && candidate.Tokens[j + 1].HasCategory("Capitalized", "MixedCase", "Uppercase") &&
-                        unitToCheck.TailToken.Text.GetFormOfPossessive() != StringPossesive.NotPossessive &&
+                        NaturalWordHelper.GetFormOfPossessive(unitToCheck.TailToken.Text) != StringPossesive.NotPossessive &&
                         termInstancesIdentities.FindIndex(tii => tii.Item1 == unitToCheck.HeadToken.TextIndex && tii.Item2 == unitToCheck.LexView) != -1)
                     {
                         addedUnits.Add(unitToCheck);
@@ -858,7 +857,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.UsedButNotDefined
 
         internal static bool IsCandidateInGoodPlace(SemanticUnit u)
         {
-            return ((u.HeadToken as ISequentialTokenPlus).IsCandidateInGoodPlace());
+            return Symenex.DocumentAnalysis.Core.Common.Shared.IsCandidateInGoodPlace(u.HeadToken as ISequentialTokenPlus);
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.Common;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using System;
 using System.Collections.Generic;
 

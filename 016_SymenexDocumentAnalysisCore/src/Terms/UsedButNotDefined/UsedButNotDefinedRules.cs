@@ -1,6 +1,6 @@
 using Symenex.Common;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using System.Collections.Generic;
 
 namespace Symenex.DocumentAnalysis.Core.Terms.UsedButNotDefined
@@ -13,6 +13,21 @@ namespace Symenex.DocumentAnalysis.Core.Terms.UsedButNotDefined
         public static bool CheckBaseRules(this SemanticUnit unit)
         {
             return (unit.Tokens.Count != 1 || !unit.Tokens[0].HasCategory("Preposition")) && unit.LexView.Length > 2;
+        }
+
+        /// <summary>
+        /// True when the unit opens its sentence: before its first token there is nothing, or,
+        /// past any punctuation of the same sentence, a token of an earlier sentence.
+        /// </summary>
+        public static bool IsSentenceHead(this SemanticUnit unit)
+        {
+            var previous = unit.HeadToken?.Previous;
+            while (previous != null && previous.SentenceNumber == unit.HeadToken.SentenceNumber && previous.Text.IsPunctuation())
+            {
+                previous = previous.Previous;
+            }
+
+            return unit.HeadToken != null && (previous == null || previous.SentenceNumber < unit.HeadToken.SentenceNumber);
         }
 
         /// <summary>
@@ -131,7 +146,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.UsedButNotDefined
                 return false;
             }
 
-            foreach (var item in GovernorRules.UsedButNotDefinedBannedCategories)
+            foreach (var item in MicroDictionaries.GovernorRules.UsedButNotDefinedBannedCategories)
             {
                 if (set.Contains(item))
                 {

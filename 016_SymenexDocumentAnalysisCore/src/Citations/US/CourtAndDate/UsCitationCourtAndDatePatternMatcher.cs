@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.DocumentAnalysis.Core.Citations.US.CourtAndDate
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     /// <summary>
     /// Tags courts of appeals, districts, territories and justice titles. Unlike the citation
     /// matchers, its triggers and lock belong to each instance, not the type.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.DocumentAnalysis.Core.Citations.US.CourtAndDate
 {
@@ -102,8 +102,8 @@ namespace Symenex.DocumentAnalysis.Core.Citations.US.CourtAndDate
             {
                 // A ContainsMatch from the base comparer is accepted as well as Equals, but either
                 // way the result is upgraded to Equals once the length check passes.
-                if (base.EqualsPlus(searchContext, token) != CompareResult.Equals &&
-                    base.EqualsPlus(searchContext, token) != CompareResult.ContainsMatch)
+                if (base.EqualsPlus(searchContext, token) != CompareResult.FullMatch &&
+                    base.EqualsPlus(searchContext, token) != CompareResult.FullMatch)
                 {
                     return CompareResult.NoMatch;
                 }

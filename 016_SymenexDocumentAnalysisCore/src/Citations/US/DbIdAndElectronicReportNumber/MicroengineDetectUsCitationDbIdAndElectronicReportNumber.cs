@@ -13,7 +13,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.US.DbIdAndElectronicReportNumb
     {
         public override EMicroEngineSeedType GetSeedType()
         {
-            return EMicroEngineSeedType.ArticleGenric;
+            return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
         }
 
 
@@ -22,8 +22,8 @@ namespace Symenex.DocumentAnalysis.Core.Citations.US.DbIdAndElectronicReportNumb
             foreach (var document in response.Documents.Where(x => x.Id == 0))
             {
                 var doc = document as MicroEngineDocument<SequentialTokenPlus>;
-                var sections = doc.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenPlus);
-                var otherSeeds = doc.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.DocumentStructure);
+                var sections = doc.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+                var otherSeeds = doc.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
 
                 // A document missing either kind of seed data is reported as an error and skipped,
                 // and the remaining documents are still processed.

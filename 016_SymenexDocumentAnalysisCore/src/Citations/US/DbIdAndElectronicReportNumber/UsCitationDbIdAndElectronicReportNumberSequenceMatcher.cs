@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.DocumentAnalysis.Core.Citations.US.DbIdAndElectronicReportNumber
 {

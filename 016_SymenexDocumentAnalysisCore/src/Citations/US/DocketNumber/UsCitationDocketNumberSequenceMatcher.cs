@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.DocumentAnalysis.Core.Citations.US.DocketNumber
 {
@@ -26,7 +26,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.US.DocketNumber
             var status = ArabicNumberComparer.EqualsPlus(searchContext, token);
             // The length rule only narrows a match that is already Equals; other base results are
             // passed on unchanged.
-            if (status == CompareResult.Equals)
+            if (status == CompareResult.FullMatch)
             {
                 if (token.Text.Contains(",") == true || token.Text.Length != _length)
                 {

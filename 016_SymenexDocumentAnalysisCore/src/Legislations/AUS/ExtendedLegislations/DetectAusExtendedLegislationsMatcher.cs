@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common;
+using MicroEngineTokenCategories = Symenex.NaturalLanguageProcessor.TokenCategory;
 
 namespace Symenex.DocumentAnalysis.Core.Legislations.AUS.ExtendedLegislations
 {

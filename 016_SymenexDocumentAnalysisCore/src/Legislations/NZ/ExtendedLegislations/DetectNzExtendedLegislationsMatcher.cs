@@ -11,7 +11,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.NZ.ExtendedLegislations
     {
         private static readonly object Lock = new object();
         private static readonly HashSet<string> MatchCategories = new HashSet<string> { "Legislation" };
-        private static readonly string GrpName = MicroEngineGroupNames.GroupsByGroup[EGroupName.NzLegislations].GroupNameId;
+        private static readonly string GrpName = MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationReferencesNz].GroupNameId;
 
         #region Public Properties And Methods
         protected override object LockingObject => Lock;

@@ -10,7 +10,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.NZ.ExtendedLegislations
     // <RULE> RULE1084: MicroEngine Detect New Zealand Extended Legislations</RULE>
     internal class MicroEngineDetectNzExtendedLegislations : MicroEngineDetectLegislationsBase
     {
-        protected override EGroupName GroupName => EGroupName.NzLegislations;
+        protected override EGroupName GroupName => EGroupName.LegislationReferencesNz;
 
         protected override PatternMatcherBase GetMatcher()
         {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.DocumentAnalysis.Core.Legislations.UK.ExtendedLegislations
 {

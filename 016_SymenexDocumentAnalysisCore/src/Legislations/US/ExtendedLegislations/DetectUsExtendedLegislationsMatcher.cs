@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.NaturalLanguageProcessor;
+using static Symenex.NaturalLanguageProcessor.TokenCategory;
 
 namespace Symenex.DocumentAnalysis.Core.Legislations.US.ExtendedLegislations
 {

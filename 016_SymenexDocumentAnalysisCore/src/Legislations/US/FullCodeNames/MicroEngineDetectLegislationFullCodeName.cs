@@ -11,7 +11,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US.FullCodeNames
 	{
 		public override EMicroEngineSeedType GetSeedType()
 		{
-			return EMicroEngineSeedType.GrammarDevice;
+			return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
 		}
 
 		public override void Think(SoftResponse response, PreferencesPlus preferences)
@@ -21,10 +21,10 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US.FullCodeNames
 			var mResponse = (MicroEngineResponse<SequentialTokenPlus>)response;
 
 			// Only the main document is processed.
-			foreach (var document in mResponse.Documents.Where(_ => _.Id == DocumentKey.Main))
+			foreach (var document in mResponse.Documents.Where(_ => _.Id == DocumentId.Inputs.ApplicationDocument))
 			{
-				var tokensByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.Token);
-				var tokensByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokensByCategory);
+				var tokensByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+				var tokensByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
 				// Without both seed dictionaries the document cannot be matched; an error is
 				// recorded and the next document is processed.
 				if (tokensByText == null || tokensByCategory == null)

@@ -73,8 +73,8 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US.US_State
                 // shape as a hyphenated section number.
                 comparer = new AnyComparer(new List<ITokenComparerPlus>
                 {
-                    new TokenComparerPlus(false, "PhoneNumberUnitedStates", Optional: Optional, allUpper: true),
-                    new TokenComparerPlus(false, "SocialInsuranceNumber", Optional: Optional, allUpper: true),
+                    new TokenComparerPlus(false, "PhoneNumberUnitedStates", optional: Optional, sequence: true),
+                    new TokenComparerPlus(false, "SocialInsuranceNumber", optional: Optional, sequence: true),
                     ShorthandSectionNumberSegmentComparer,
                     new GroupComparer(new List<ITokenComparerPlus>
                     {
@@ -133,8 +133,8 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US.US_State
                 // separate all-dot alternative because the mixed separator already covers it.
                 comparer = new AnyComparer(new List<ITokenComparerPlus>
                 {
-                    new TokenComparerPlus(false, "PhoneNumberUnitedStates", Optional: Optional, allUpper: true),
-                    new TokenComparerPlus(false, "SocialInsuranceNumber", Optional: Optional, allUpper: true),
+                    new TokenComparerPlus(false, "PhoneNumberUnitedStates", optional: Optional, sequence: true),
+                    new TokenComparerPlus(false, "SocialInsuranceNumber", optional: Optional, sequence: true),
                     ShorthandSectionNumberSegmentComparer,
                     new GroupComparer(new List<ITokenComparerPlus>
                     {
@@ -170,7 +170,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US.US_State
             }
             else if (string.Compare(tokenCondition.Text, "EtSeq", System.StringComparison.OrdinalIgnoreCase) == 0)
             {
-                comparer = new CommaEtSeqComparer();
+                comparer = new CommaEtSeqComparer(Optional);
             }
             else if (string.Compare(tokenCondition.Text, "LonghandSectionNumber", System.StringComparison.OrdinalIgnoreCase) == 0)
             {
@@ -192,7 +192,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US.US_State
                 comparer = new AnyComparer(new List<ITokenComparerPlus>
                 {
                     HyphenComparer,
-                    new TokenComparerPlus(true, "to", allUpper: false)
+                    new TokenComparerPlus(true, "to", sequence: false)
                 });
             }
             else if (string.Compare(tokenCondition.Text, "LonghandSectionListIndicator", System.StringComparison.OrdinalIgnoreCase) == 0)
@@ -215,11 +215,11 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US.US_State
             }
             else if (string.Compare(tokenCondition.Text, "SectionSign", System.StringComparison.OrdinalIgnoreCase) == 0)
             {
-                comparer = new TokenComparerPlus(false, "SectionSign", Optional: Optional);
+                comparer = new TokenComparerPlus(false, "SectionSign", optional: Optional);
             }
             else if (string.Compare(tokenCondition.Text, "Date", System.StringComparison.OrdinalIgnoreCase) == 0)
             {
-                comparer = new TokenComparerPlus(false, "Date", Optional: Optional, allUpper: true);
+                comparer = new TokenComparerPlus(false, "Date", optional: Optional, sequence: true);
             }
             else if (string.Compare(tokenCondition.Text, "UnofficialPublisher", System.StringComparison.OrdinalIgnoreCase) == 0)
             {
@@ -237,12 +237,12 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US.US_State
                 // This comparer is not made optional, unlike most category comparers here. It
                 // relies on the "UsLegislationStateIlNameOfAct" category set by the act-name
                 // triggers in DetectUsStateAuthoritiesMatcher.BuildTriggers.
-                comparer = new TokenComparerPlus(false, "UsLegislationStateIlNameOfAct", allUpper: true);
+                comparer = new TokenComparerPlus(false, "UsLegislationStateIlNameOfAct", sequence: true);
             }
             else if (string.Compare(tokenCondition.Text, "State", System.StringComparison.OrdinalIgnoreCase) == 0)
             {
                 // A state name token that also carries the "Lowercase" category is rejected.
-                comparer = new TokenComparerPlus(false, "UsAddressState", Optional: Optional, allUpper: true);
+                comparer = new TokenComparerPlus(false, "UsAddressState", optional: Optional, sequence: true);
                 comparer.AddNotCategories(new[] { "Lowercase" });
             }
             else if (string.Compare(tokenCondition.Text, "Annotated", System.StringComparison.OrdinalIgnoreCase) == 0)
@@ -260,7 +260,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US.US_State
             }
             else if (string.Compare(tokenCondition.Text, "StateSubject", System.StringComparison.OrdinalIgnoreCase) == 0)
             {
-                comparer = new TokenComparerPlus(false, "UsLegislationStateSubject", Optional: Optional, allUpper: true);
+                comparer = new TokenComparerPlus(false, "UsLegislationStateSubject", optional: Optional, sequence: true);
             }
             else if (string.Compare(tokenCondition.Text, "LegislationExtendedKeyWord", System.StringComparison.OrdinalIgnoreCase) == 0)
             {
@@ -276,7 +276,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US.US_State
             }
             else if (string.Compare(tokenCondition.Text, "ArabicNumber", System.StringComparison.OrdinalIgnoreCase) == 0)
             {
-                comparer = new TokenComparerPlus(false, "Integer", Optional: Optional);
+                comparer = new TokenComparerPlus(false, "Integer", optional: Optional);
             } 
             else if (string.Compare(tokenCondition.Text, "MixedNumber", System.StringComparison.OrdinalIgnoreCase) == 0)
             {
@@ -395,11 +395,11 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US.US_State
                     "UsLegislationStateIlIdOfAct"
                 };
                 MergeTriggers(CacheVersion, "LegislationUsStateActIds", TextTriggers, NameOfActDictionary,
-                    temp1, IgnoreCase: false, ForceLowercaseValue: false, CheckForWholeWord: true, AddIdCategoryValue: true, AddListCategoryValue: true,
-                    AddCategoryValue: false, ValueToList: EValueToList.FirstWordOfValue, IsCsv: false);
+                    temp1, false, false, true, true, true,
+                    false, EValueToList.FirstWordOfValue, false);
                 MergeTriggers(CacheVersion, "LegislationUsStateActNames", TextTriggers, NameOfActDictionary,
-                    temp, IgnoreCase: false, ForceLowercaseValue: false, CheckForWholeWord: true, AddIdCategoryValue: true, AddListCategoryValue: true,
-                    AddCategoryValue: false, ValueToList: EValueToList.LastWordOfValue, IsCsv: false);
+                    temp, false, false, true, true, true,
+                    false, EValueToList.LastWordOfValue, false);
             }
         }
 

@@ -6,8 +6,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US.US_State
     using Symenex.DocumentAnalysis.Core.Common;
     using Symenex.DocumentAnalysis.Core.Common.Plus;
     using Symenex.NaturalLanguageProcessor;
-    using Symenex.DocumentAnalysis.Core.Parsers;
-    using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
     /// <summary>
     /// Detects US state legislation references in Bluebook, Illinois and Oregon styles and appends
@@ -30,8 +29,8 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US.US_State
                 // skipped.
                 if (document.Id != 0) continue;
 
-                var seedDataSortByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.FindLegislationUsStatesSortByText);
-                var seedDataSortByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.FindLegislationUsStatesSortByCategory);
+                var seedDataSortByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+                var seedDataSortByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
                 // Both seed dictionaries are needed by the matcher; if either is missing a
                 // critical message is recorded and the document is skipped rather than failing the
                 // whole run.

@@ -5,7 +5,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US.US_State
     using Symenex.DocumentAnalysis.Core.Common;
     using Symenex.DocumentAnalysis.Core.Common.Plus;
     using Symenex.NaturalLanguageProcessor;
-    using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
     /// <summary>
     /// Detects Oregon state court rule references and appends them to the document's RulesUs
@@ -27,8 +27,8 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US.US_State
                 if (document.Id != 0) continue;
 
                 // Uses the same legislation seed types as the legislation engine.
-                var seedDataSortByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.FindLegislationUsStatesSortByText);
-                var seedDataSortByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.FindLegislationUsStatesSortByCategory);
+                var seedDataSortByText = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+                var seedDataSortByCategory = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
                 // Missing seed data records a critical message and skips this document only.
                 if (seedDataSortByText == null || seedDataSortByCategory == null)
                 {

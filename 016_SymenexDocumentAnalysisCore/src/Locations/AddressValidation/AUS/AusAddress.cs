@@ -3,7 +3,7 @@ using Symenex.DocumentAnalysis.Core.Common.Comparers;
 using Symenex.NaturalLanguageProcessor;
 using Symenex.NaturalLanguageProcessor.Locations;
 using Symenex.NaturalLanguageProcessor.Locations.AUS;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries.Caches;
+using EntityTypes = Symenex.NaturalLanguageProcessor.TokenCategory;
 
 namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.AUS
 {

@@ -4,14 +4,12 @@ using System.Linq;
 using Symenex.Common;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
-using Symenex.DocumentAnalysis.Core.Common.TextTokens;
 using Symenex.NaturalLanguageProcessor;
 using Symenex.NaturalLanguageProcessor.Locations;
 using Symenex.NaturalLanguageProcessor.Locations.AUS;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries.Caches;
-using Symenex.NaturalLanguageProcessor.TextTokens;
 using Symenex.DocumentAnalysis.Core.Properties;
 using System.Text;
+using EntityTypes = Symenex.NaturalLanguageProcessor.TokenCategory;
 
 namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.AUS
 {

@@ -10,7 +10,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
     using Symenex.NaturalLanguageProcessor;
     using Symenex.NaturalLanguageProcessor.Locations;
     using Symenex.NaturalLanguageProcessor.Locations.US;
-    using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     #endregion using directives
 
     /// <summary>

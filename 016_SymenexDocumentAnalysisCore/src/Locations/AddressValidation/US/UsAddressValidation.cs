@@ -8,21 +8,13 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
     using System.Text;
 
     using Symenex.DocumentAnalysis.Core.Common;
-    using Symenex.DocumentAnalysis.Core.Common.ScoreEvaluators;
-    using Symenex.DocumentAnalysis.Core.Compression;
-    using Symenex.DocumentAnalysis.Core.IDs;
     using Symenex.DocumentAnalysis.Core.Locations.US;
-    using Symenex.DocumentAnalysis.DataLayer.SqlServer.Stored.RequestTypes;
     using Symenex.DocumentAnalysis.Core.Common.Comparers;
-    using Symenex.DocumentAnalysis.Core.Common.MatchLogger;
     using Symenex.Common;
-    using Symenex.DocumentAnalysis.DataLayer.Mcf.TokenExtractorResults;
     using Symenex.NaturalLanguageProcessor;
     using Symenex.NaturalLanguageProcessor.Locations;
     using Symenex.NaturalLanguageProcessor.Locations.US;
-    using Symenex.NaturalLanguageProcessor.MicroDictionaries;
-    using Symenex.NaturalLanguageProcessor.Sequence;
-    using Symenex.NaturalLanguageProcessor.SequenceMatchers;
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     #endregion using directives
 
     /// <summary>
@@ -322,7 +314,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
                 {
                     invalidStateType = Symenex.DocumentAnalysis.Core.Properties.Resources.AddressUsInvalidStateTypeName;
                     UsState state = null;
-                    if (Shared.UsAddressStates.TryGetValue(usPostalCode.StateCode, out state) &&
+                    if (MicroDictionaries.Shared.UsAddressStates.TryGetValue(usPostalCode.StateCode, out state) &&
                         !string.IsNullOrEmpty(state.Name))
                     {
                         stateText = state.Name;
@@ -414,7 +406,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
                 {
                     // TryGetValue leaves postalCode null when the code is not found, so unknown
                     // codes return null.
-                    Shared.UsAddressPostalCodes.TryGetValue(zipCode, out postalCode);
+                    MicroDictionaries.Shared.UsAddressPostalCodes.TryGetValue(zipCode, out postalCode);
                 }
             }
 

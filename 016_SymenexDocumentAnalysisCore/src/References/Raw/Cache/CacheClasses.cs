@@ -5,7 +5,6 @@ using System.Text;
 using System.Xml.Serialization;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.Common;
 
 namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 {

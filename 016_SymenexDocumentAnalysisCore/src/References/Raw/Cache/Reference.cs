@@ -1,10 +1,8 @@
 using Symenex.Common;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
-using Symenex.DocumentAnalysis.Core.DocumentManagement;
 using Symenex.DocumentAnalysis.Core.SectionHeadings;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -13,6 +11,7 @@ using System.Text;
 
 namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     [DebuggerDisplay("{Keyword} {Number.Format} {DescriptionFromTokens}")]
     public class Reference : TokenGroup<ISequentialTokenPlus>
     {
@@ -791,7 +790,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
         {
             if (!string.IsNullOrEmpty(keyword) && acceptableTargetKeywords != null)
             {
-                string keywordLowercase = keyword.RemovePluralAndPossessive();
+                string keywordLowercase = NaturalWordHelper.RemovePluralAndPossessive(keyword);
                 if (acceptableTargetKeywords.Contains(keywordLowercase))
                     return true;
             }
@@ -803,7 +802,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
         {
             if (acceptableTargetKeywords != null)
             {
-                string keywordLowercase = Keyword.RemovePluralAndPossessive();
+                string keywordLowercase = NaturalWordHelper.RemovePluralAndPossessive(Keyword);
                 if (acceptableTargetKeywords.Contains(keywordLowercase))
                     return true;
             }
@@ -1056,7 +1055,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
         {
             if (reference != null && Number != null && reference.Number != null)
             {
-                decimal value = Number.GetDifference(reference.Number, considerEqualDecorations: true, keywordsMustMatch: false);
+                decimal value = Number.GetDifference(reference.Number, true, false);
                 foreach (decimal difference in differencesAllowed)
                 {
                     if (value == difference)
@@ -1079,7 +1078,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 
                 if (comparisonResult == ComparisonResult.None)
                 {
-                    decimal difference = Number.GetDifference(reference.Number, considerEqualDecorations: false, keywordsMustMatch: false);
+                    decimal difference = Number.GetDifference(reference.Number, false, false);
 
                     if (difference != -1 && difference < 0)
                         return true;

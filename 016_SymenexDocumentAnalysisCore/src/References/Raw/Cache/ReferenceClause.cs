@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
-using Symenex.DocumentAnalysis.Core.References.References;
 using Symenex.NaturalLanguageProcessor;
+using ReferenceCategories = Symenex.NaturalLanguageProcessor.TokenCategory;
 
 namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 {

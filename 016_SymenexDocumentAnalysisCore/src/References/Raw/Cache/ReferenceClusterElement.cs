@@ -6,7 +6,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 		using System.Diagnostics;
 		using Symenex.Common;
 		using Symenex.DocumentAnalysis.Core.Common;
-		using Symenex.DocumentAnalysis.Core.Common.Categories;
+		using ICategoryNames = Symenex.NaturalLanguageProcessor.TokenCategory;
 		using Symenex.DocumentAnalysis.Core.Common.Plus;
 		using Symenex.NaturalLanguageProcessor;
 

@@ -3,7 +3,7 @@ using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.Common;
 using Symenex.NaturalLanguageProcessor;
 using System.Collections.Generic;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 {
@@ -23,7 +23,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
         /// the size of the hashset from a memory-perspective if the tokenId is high
         /// If the tokenId is not high, it is merely returned as is, without modification.
         /// </summary>
-        public static int GetAdjustedId(int tokenId)
+        public static int GetAdjustedId(this int tokenId)
         {
             // The threshold itself is not adjusted: 100000000 is returned unchanged, while
             // 100000001 becomes 1.
@@ -146,7 +146,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
         /// the shared last-name list, so a period after such a name is less likely to count. A null
         /// token gives false.
         /// </summary>
-        public static bool IsNotPeriodOrIsProbablyEndOfSentence(ISequentialToken tokenPlus)
+        public static bool IsNotPeriodOrIsProbablyEndOfSentence(this ISequentialToken tokenPlus)
         {
             if (tokenPlus != null)
             {

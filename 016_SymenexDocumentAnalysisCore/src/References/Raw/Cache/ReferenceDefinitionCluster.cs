@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.NaturalLanguageProcessor;
+using ReferenceCategories = Symenex.NaturalLanguageProcessor.TokenCategory;
 
 namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 {

@@ -206,7 +206,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 		/// Keywords are always merged. Distance, direction and relationship are copied only when
 		/// the source has at least one of them set. Returns true when any field changed.
 		/// </summary>
-		public bool UpdateDirections(ReferenceNavigation navigation, bool updateOnlyIfNoneExists)
+		public bool UpdateDirections(ReferenceNavigation navigation, bool updateOnlyIfNoneExists = false)
 		{
 			var result = false;
 

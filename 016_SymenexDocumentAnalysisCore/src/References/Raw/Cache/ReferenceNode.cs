@@ -6,11 +6,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using Symenex.DocumentAnalysis.Core.Sections.Raw.Cache;
 using Symenex.NaturalLanguageProcessor;
 using Symenex.XmlParser;
-using Symenex.Common.DebugTools;
-using Symenex.Common.Diagnostics;
 using Symenex.Common;
 #endregion
 namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Symenex.DocumentAnalysis.Core.References.References;
-using Symenex.XmlParser.Common;
-using Symenex.DocumentAnalysis.Core.References.Constants;
 
 namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 {
@@ -357,13 +354,13 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
         /// </summary>
         /// <param name="requirementsMet">Requirements a reference needs to meet so that it can be returned.</param>
         /// <returns></returns>
-        public References.References GetReferences( Reference.RequirementsMet requirementsMet = null )
+        public References GetReferences( Reference.RequirementsMet requirementsMet = null )
         {
             // Returns null unless the search was found or ambiguous; otherwise it returns a list
             // that the filter may leave empty.
             if ( TargetFound == true || ResultAmbiguous == true )
             {
-                References.References resultsReferences = new References.References();
+                References resultsReferences = new References();
                 foreach (ReferenceComparisonResult comparisonResult in this)
                 {
                     if (comparisonResult != null && 

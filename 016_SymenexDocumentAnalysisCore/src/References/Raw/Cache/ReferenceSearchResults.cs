@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Symenex.XmlParser.Common;
 
 namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 {

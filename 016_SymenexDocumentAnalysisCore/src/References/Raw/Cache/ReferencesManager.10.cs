@@ -7,11 +7,9 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 		using Symenex.Common;
 		using Symenex.DocumentAnalysis.Core.Common;
 		using Symenex.DocumentAnalysis.Core;
-		using Symenex.DocumentAnalysis.Core.Common.Categories;
+		using ICategoryNames = Symenex.NaturalLanguageProcessor.TokenCategory;
 		using Symenex.DocumentAnalysis.Core.Common.Plus;
 		using Symenex.NaturalLanguageProcessor;
-		using Symenex.NaturalLanguageProcessor.Processor;
-		using Symenex.Xml;
 
 	#endregion
 
@@ -88,7 +86,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 				EFieldCode.Ref,
 				EFieldCode.Hyperlink,
 				EFieldCode.PageRef,
-				EFieldCode.Xe, // Index Entry
+				EFieldCode.IndexEntry, // Index Entry
 			};
 
 			public static readonly List<EFontEffect> FontEffectsThatAreNeverReferences = new List<EFontEffect>

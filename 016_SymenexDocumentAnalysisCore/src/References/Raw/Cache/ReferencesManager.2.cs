@@ -373,7 +373,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 																		    null, null, TokenResultSeverity.None )
 															{
 																Severity = TokenResultSeverity.Error,
-																Message = requestSource == RequestSource.WebApplication
+																Message = requestSource == RequestSource.Web
 																					 ? Properties.Resources.ReferenceNotFoundWebMessage
 																					 : Properties.Resources.ReferenceNotFoundMessage
 															};
@@ -594,8 +594,8 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 				//
 				switch( token.StoryType )
 				{
-					case EStoryType.Footnotes:
-					case EStoryType.Endnotes:
+					case EStoryType.Footnote:
+					case EStoryType.Endnote:
 						// Footnote and endnote text has no outline ancestry, so the path is the
 						// story type name, extended with the note id when the paragraph's first
 						// token carries an anchor.
@@ -619,7 +619,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 						break;
 					// Body text and any other story type are located through the containing
 					// reference in the outline hierarchy.
-					case EStoryType.Body:
+					case EStoryType.Main:
 					default:
 						var containing = this.GetReferenceContaining( token );
 						if( containing != null )

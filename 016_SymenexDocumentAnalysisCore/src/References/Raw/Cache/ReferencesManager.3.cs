@@ -1,17 +1,7 @@
-using Symenex.DocumentAnalysis.Core.Common.Extensions;
-using Symenex.DocumentAnalysis.Core.Common.Interfaces.References;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
-using Symenex.DocumentAnalysis.Core.Database.ReferenceTypeCrossReference;
 using Symenex.DocumentAnalysis.Core.Extensions;
-using Symenex.DocumentAnalysis.Core.Main.RawEngines;
-using Symenex.DocumentAnalysis.Core.References.Cache.Plus;
-using Symenex.DocumentAnalysis.Core.References.Common.Plus;
-using Symenex.DocumentAnalysis.Core.References.DataLayer;
-using Symenex.DocumentAnalysis.DataLayer.Tokenization.Common;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.Common.Classes;
-using Symenex.NaturalLanguageProcessor.Common.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -414,7 +404,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 					foreach (ReferenceCluster referenceCluster in referenceClusters)
 					{
 						StringBuilder data = new StringBuilder();
-						data.AppendFormat("{0} [{1}]", TokenHelper.GetCombinedText<IToken>(referenceCluster.Tokens), referenceCluster.StoryLineNumber);
+						data.AppendFormat("{0} [{1}]", TokenHelper.GetCombinedText(referenceCluster.Tokens), referenceCluster.StoryLineNumber);
 						// The padding makes up the difference from the longest description. For
 						// example, a longest description of 10 and a current one of 4 gives 6
 						// spaces before the tab.
@@ -422,7 +412,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 						for (int spaceCount = 1; spaceCount <= numberOfSpacesToLeftJustifyDescription; spaceCount++)
 							data.Append(" ");
 						data.Append("\t");
-						data.AppendFormat("=> {0}", TokenHelper.GetCombinedText<IToken>(referenceCluster.DescriptionTokens));
+						data.AppendFormat("=> {0}", TokenHelper.GetCombinedText(referenceCluster.DescriptionTokens));
 						data.Append(Environment.NewLine);
 						Byte[] title = (new UTF8Encoding(true)).GetBytes(data.ToString());
 						writeFile.Write(title, 0, title.Length);
@@ -464,12 +454,12 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 						if (!writeNotFoundOnly || referenceSearchResults.AllReferencesFound)
 						{
 							StringBuilder data = new StringBuilder();
-							data.AppendFormat("{0} [{1}]", TokenHelper.GetCombinedText<IToken>(referenceSearchResult.Cluster.Tokens), referenceSearchResult.Cluster.StoryLineNumber);
+							data.AppendFormat("{0} [{1}]", TokenHelper.GetCombinedText(referenceSearchResult.Cluster.Tokens), referenceSearchResult.Cluster.StoryLineNumber);
 							int numberOfSpacesToLeftJustifyDescription = longestDescriptionLength - referenceSearchResult.Cluster.Description.Length;
 							for (int spaceCount = 1; spaceCount <= numberOfSpacesToLeftJustifyDescription; spaceCount++)
 								data.Append(" ");
 							data.Append("\t");
-							data.AppendFormat("=> {0}", TokenHelper.GetCombinedText<IToken>(referenceSearchResult.Cluster.DescriptionTokens));
+							data.AppendFormat("=> {0}", TokenHelper.GetCombinedText(referenceSearchResult.Cluster.DescriptionTokens));
 							data.Append(Environment.NewLine);
 							// Each entry is followed by the result's own text and a blank line.
 							data.Append(referenceSearchResult);

@@ -3,19 +3,17 @@ using System.Collections.Generic;
 using System.Linq;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
-using Symenex.DocumentAnalysis.Core.Common.Utility;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.Characters;
-using Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
 namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 {
+    using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
     public partial class ReferencesManager
     {
         #region ReferenceTargetsInSameParagraph
 
         //Location based
-        public References GetReferenceTargetsInParagraph(Int32 storyLineNumber, EStoryType storyTypeFilter = EStoryType.Any)
+        public References GetReferenceTargetsInParagraph(Int32 storyLineNumber, EStoryType storyTypeFilter = EStoryType.AllStoryTypes)
         {
             References referencesInSequence = new References();
 
@@ -26,7 +24,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                 {
                     if (ReferencesHierarchy.HasReference(referenceInList))
                     {
-                        if (storyTypeFilter == EStoryType.Any || storyTypeFilter == referenceInList.StoryType)
+                        if (storyTypeFilter == EStoryType.AllStoryTypes || storyTypeFilter == referenceInList.StoryType)
                         {
                             referencesInSequence.Add(referenceInList);
                         }
@@ -257,14 +255,14 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                     Reference referenceInList = references[referenceIndex];
                     if (referenceInList != null)
                     {
-                        Reference.ComparisonResult comparisonResult = referenceInList.CompareTo(referenceToFind, matchNuumberSuffix: true, matchNumberExtensions: true);
+                        Reference.ComparisonResult comparisonResult = referenceInList.CompareTo(referenceToFind, true, true);
                         // A target is kept only when both tests pass: its number differs from the
                         // sought number by less than 1, and the comparison reports at least a
                         // partial number match. For example, sought 3 against target 3 gives a
                         // difference of 0 and stays, while 3 against 4 gives 1 and is removed.
                         // When the sought number's format is inconclusive, the smallest difference
                         // across its possible formats is used instead.
-                        if (Math.Abs(referenceToFind.Number.FormatInconclusive == false ? referenceToFind.Number.GetDifference(referenceInList.Number, matchSuffix: true, printMatchups: false) : referenceToFind.Number.GetSmallestDifferenceForInconclusiveFormat(referenceInList.Number)) >= 1M ||
+                        if (Math.Abs(referenceToFind.Number.FormatInconclusive == false ? referenceToFind.Number.GetDifference(referenceInList.Number, true, false) : referenceToFind.Number.GetSmallestDifferenceForInconclusiveFormat(referenceInList.Number)) >= 1M ||
                             (comparisonResult & (Reference.ComparisonResult.NumberPartial | Reference.ComparisonResult.Number)) == 0)
                         {
                             references.RemoveAt(referenceIndex);
@@ -472,10 +470,10 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
             {
                 // The search first tries categories that match as parent or child, and falls back
                 // to an exact-category match only when that finds nothing.
-                List<Reference> termDefinitionTargets = GetTermDefinitionTargets(referenceToFind, matchParentAndChildTermCategories: true);
+                List<Reference> termDefinitionTargets = GetTermDefinitionTargets(referenceToFind, true);
                 if (termDefinitionTargets == null || termDefinitionTargets.Count == 0)
                 {
-                    termDefinitionTargets = GetTermDefinitionTargets(referenceToFind, matchParentAndChildTermCategories: false);
+                    termDefinitionTargets = GetTermDefinitionTargets(referenceToFind, false);
                 }
 
                 // A non-null list always gives a result object, even if it ends up empty.
@@ -597,7 +595,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                     //    Targets were retrieved using keywords but no target was found
                     //      - Look for matching children in the references that matched for keyword
                     //
-                    if (referenceSearchTargets.RetrievedUsingKeywords && !ReferenceTargetWasFound(searchResult, searchRequest, okToGetSectionHeading: true))
+                    if (referenceSearchTargets.RetrievedUsingKeywords && !ReferenceTargetWasFound(searchResult, searchRequest, considerAmbiguousAsFound: true))
                     {
                         // The child search works on a copy, so the original keyword targets stay
                         // unchanged if no child matches.
@@ -721,7 +719,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                             // Stop as soon as a target is accepted, or when the range search
                             // reports that it already covered the full range, since widening
                             // further cannot add candidates.
-                            if (ReferenceTargetWasFound(searchResult, searchRequest, okToGetSectionHeading: true) || directionFilteredReferences.FullRangeUsed)
+                            if (ReferenceTargetWasFound(searchResult, searchRequest, considerAmbiguousAsFound: true) || directionFilteredReferences.FullRangeUsed)
                             {
                                 break;
                             }
@@ -932,7 +930,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                 searchResult = FindReferenceFromDirections(referenceToFind, searchRequest, ReferenceNavigation.Distance.None, ReferenceNavigation.Direction.None, useKeyword: true);
                 // The keywordless retry is skipped when the reference requires a keyword, so such
                 // a reference never matches by number alone.
-                if (!ReferenceTargetWasFound(searchResult, searchRequest, okToGetSectionHeading: true) && !IsReferenceWithRequiredKeyword(referenceToFind, searchRequest))
+                if (!ReferenceTargetWasFound(searchResult, searchRequest, considerAmbiguousAsFound: true) && !IsReferenceWithRequiredKeyword(referenceToFind, searchRequest))
                 {
                     searchResult = FindReferenceFromDirections(referenceToFind, searchRequest, ReferenceNavigation.Distance.None, ReferenceNavigation.Direction.None, useKeyword: false);
                 }

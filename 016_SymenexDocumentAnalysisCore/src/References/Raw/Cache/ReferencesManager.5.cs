@@ -6,8 +6,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
   using Symenex.DocumentAnalysis.Core.Common;
   using Symenex.DocumentAnalysis.Core.Common.Plus;
   using Symenex.NaturalLanguageProcessor;
-  using Symenex.NaturalLanguageProcessor.Common;
-  using Symenex.NaturalLanguageProcessor.MicroDictionaries;
+  using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 
   public partial class ReferencesManager
   {
@@ -81,7 +80,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
         // Once a format ambiguity is settled, the cluster's remaining requests are rewritten using
         // the target keywords. Requests after requestIndex are then searched with the updated
         // keywords.
-        referenceCluster.UpdateSearchRequests(Shared.ReferenceTargetKeywords);
+        referenceCluster.UpdateSearchRequests(MicroDictionaries.Shared.ReferenceTargetKeywords);
       }
       return result;
     }
@@ -185,7 +184,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                     // them rather than copying one.
                     if ((lastSearchResult != null) && lastSearchResult.ResultAmbiguous)
                     {
-                      searchResult = FindReferenceTargetFromAmbiguousSearchResult(referenceSearchResults, referenceToFind);
+                      searchResult = FindReferenceTargetFromAmbiguousSearchResult(referenceSearchResults, referenceToFind, false);
                     }
                     else
                     {
@@ -199,7 +198,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                   searchResult = FindReferenceTargetFromContextPath(searchRequest.ContextPath, referenceToFind, searchRequest.IsSequenceStart, searchRequest.Keyword);
                   // Sequence requests get a single attempt. A lone reference whose first
                   // context-path search fails is retried once with the extra flag set.
-                  if ((!searchRequest.IsSequence) && (!ReferenceTargetWasFound(searchResult, searchRequest)))
+                  if ((!searchRequest.IsSequence) && (!ReferenceTargetWasFound(searchResult, searchRequest, false)))
                   {
                     searchResult = FindReferenceTargetFromContextPath(searchRequest.ContextPath, referenceToFind, searchRequest.IsSequenceStart, searchRequest.Keyword, true);
                   }
@@ -296,7 +295,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
               // Only references whose keyword is significant are considered: either the keyword is
               // required, or it is one of the shared target keywords in singular, plural or
               // possessive form.
-              if ((searchResult.ReferenceToFind.KeywordIsRequired) || (ReferenceCommon.HasSingularOrPluralOrPossessive(Shared.ReferenceTargetKeywords, searchResult.SearchRequest.Keyword)))
+              if ((searchResult.ReferenceToFind.KeywordIsRequired) || (ReferenceCommon.HasSingularOrPluralOrPossessive(MicroDictionaries.Shared.ReferenceTargetKeywords, searchResult.SearchRequest.Keyword)))
               {
                 ReferencesById referenceTargets = GetReferenceTargetsWithKeyword(searchResult.SearchRequest.Keyword);
                 // A keyword that already has targets in the document needs no substitute. Only
@@ -470,7 +469,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
     {
       // Created on first use as a root node for the shared nested-level keywords. Setting it to
       // null makes the next read create a fresh root.
-      get { return _referencesHierarchy ?? (_referencesHierarchy = ReferenceNode.CreateRootReferenceNode(Shared.ReferenceNestedLevelKeywords)); }
+      get { return _referencesHierarchy ?? (_referencesHierarchy = ReferenceNode.CreateRootReferenceNode(MicroDictionaries.Shared.ReferenceNestedLevelKeywords)); }
       protected set { _referencesHierarchy = value; }
     }
 
@@ -534,7 +533,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
     {
       // The outline test is passed in so the cache can decide which headings count as outline
       // entries.
-      get { return _referenceSectionHeadings ?? (_referenceSectionHeadings = new ReferencesBySectionHeadingCache(StringComparer.OrdinalIgnoreCase, IsReferenceOutline)); }
+      get { return _referenceSectionHeadings ?? (_referenceSectionHeadings = new ReferencesBySectionHeadingCache(StringComparer.OrdinalIgnoreCase, IsReferenceOutline, false, false)); }
       set { _referenceSectionHeadings = value; }
     }
 
@@ -704,7 +703,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
         if (_referenceNotFoundIgnoredTextFollowingLongestLength < 0)
         {
           _referenceNotFoundIgnoredTextFollowingLongestLength = 0;
-          foreach (string str in Shared.ReferenceNotFoundIgnoredTextFollowing)
+          foreach (string str in MicroDictionaries.Shared.ReferenceNotFoundIgnoredTextFollowing)
           {
             if ((str != null) && (str.Length > _referenceNotFoundIgnoredTextFollowingLongestLength))
             {

@@ -1,16 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Symenex.MicroServiceUtilities;
-using Symenex.XmlUtilities;
 using Symenex.NaturalLanguageProcessor;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
-using Symenex.DocumentAnalysis.Core.Common.Extensions;
-using Symenex.DocumentAnalysis.Core.Common.IDocument;
-using Symenex.DocumentAnalysis.Core.Common.Interface.References;
-using Symenex.DocumentAnalysis.Core.Common.Plus.IDocument.References;
-using Symenex.DocumentAnalysis.Core.Common.Plus.References;
-using Symenex.DocumentAnalysis.Core.Common.Plus.Extensions;
-using Symenex.DocumentAnalysis.Core.References.Raw.Cache.ReferenceToToken;
 
 namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 {
@@ -305,7 +296,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
             bool result = false;
             if (reference != null)
             {
-                ReferencesInDocument.Add(reference);
+                ReferencesInDocument.Add(reference, true);
                 ReferencesByStoryLineNumber.Add(reference);
                 CreateTokenMapping(reference);
                 result = true;

@@ -3,13 +3,8 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
     using DataLayer;
     using Common;
     using Common.Plus;
-    using Linguistics;
-    using Navigation;
-    using Navigation.Ordering;
     using NaturalLanguageProcessor;
-    using NaturalLanguageProcessor.Common;
-    using NaturalLanguageProcessor.MicroDictionaries;
-    using Site;
+    using static NaturalLanguageProcessor.MicroDictionaries;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -45,7 +40,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
             // Matching keywords, with types ignored, mean both belong to the same keyword series,
             // for example two "Section" numbers, so they are siblings.
             if (potentialParentReference.HasKeyword() &&
-                potentialParentReference.HasMatchingKeywords(reference, compareTypes: false))
+                potentialParentReference.HasMatchingKeywords(reference, false))
             {
                 reference.Node.SetAsSibling(potentialParentReference.Node, ReferencesHierarchy);
                 return;
@@ -173,7 +168,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                 &&
                 parentAndReferenceBothInline
                 &&
-                TextComparison.IsFollowing(comparisonResult)
+                TextComparison.IsFollowing(comparisonResult, true)
                 )
             {
                 return true;
@@ -194,7 +189,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                 {
                     return true;
                 }
-                if (potentialParentReference.HasMatchingKeywords(reference, compareTypes: false))
+                if (potentialParentReference.HasMatchingKeywords(reference, false))
                 {
                     return true;
                 }
@@ -214,7 +209,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                 {
                     return true;
                 }
-                if (potentialParentReference.HasMatchingKeywords(reference, compareTypes: false))
+                if (potentialParentReference.HasMatchingKeywords(reference, false))
                 {
                     return true;
                 }
@@ -238,7 +233,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                 // needed.
                 if (!HasParentLevel(potentialParentReference, reference) && !HasParentIndent(potentialParentReference, reference))
                 {
-                    bool findNode = potentialParentReference.HasMatchingKeywords(reference, compareTypes: false);
+                    bool findNode = potentialParentReference.HasMatchingKeywords(reference, false);
                     if (!findNode)
                     {
                         findNode = !potentialParentReference.HasKeyword() && reference.HasKeyword();
@@ -808,8 +803,8 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                     Reference iteratorReference = referencesInDocument[i];
                     if (iteratorReference != null &&
                         TextComparison.IsCompatible(Reference.GetPlacement(reference, iteratorReference,
-                            ignoreKeyword: true, ignoreDecorators: false, includeTextFormatting: false,
-                            stringComparison: StringComparison.OrdinalIgnoreCase)) && Reference.HasSiblingAlignment(reference, iteratorReference))
+                            true, false, false,
+                            StringComparison.OrdinalIgnoreCase)) && Reference.HasSiblingAlignment(reference, iteratorReference))
                     {
                         return true;
                     }
@@ -893,7 +888,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                                 ReferenceNode lastLoadedSibling = nodesLoaded.Peek();
                                 if(lastLoadedSibling.Parent == reference.Node.Parent)
                                 {
-                                    if(lastLoadedSibling.Reference.HasSameFormat(reference, validateKeyword: true))
+                                    if(lastLoadedSibling.Reference.HasSameFormat(reference, true))
                                     {
                                         nodesLoaded.Pop();
                                     }
@@ -1015,7 +1010,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                         {
                             ReferencesInDocumentRejected.Add(reference);
                         }
-                        else if (reference.IsFollowedByTokensWithText(Shared.ReferenceIgnoredTextFollowing, true, StringComparison.CurrentCultureIgnoreCase))
+                        else if (reference.IsFollowedByTokensWithText(MicroDictionaries.Shared.ReferenceIgnoredTextFollowing, true, StringComparison.CurrentCultureIgnoreCase))
                         {
                             ReferencesInDocumentRejected.Add(reference);
                         }

@@ -4,14 +4,8 @@ using System.Linq;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.DocumentAnalysis.DataLayer;
-using Symenex.DocumentAnalysis.DataLayer.Views;
-using Symenex.DocumentAnalysis.DataLayer.Tables;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.Common;
 
-using Symenex.DocumentAnalysis.Core.LegalDocument;
-using Symenex.DocumentAnalysis.Core.Import;
-using Symenex.DocumentAnalysis.Core.Export;
 
 using Symenex.DocumentAnalysis.Core.References;
 using Symenex.Common;
@@ -846,9 +840,9 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                                 // Left, full or undefined justification makes an outline reference
                                 // a target without further checks; inline references under these
                                 // justifications never are.
-                                case EJustfication.Undefined:
+                                case EJustfication.Unknown:
                                 case EJustfication.Left:
-                                case EJustfication.Full:
+                                case EJustfication.Both:
                                     if (!reference.Inline)
                                     {
                                         isTarget = true;

@@ -18,7 +18,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 		{
 			// Only number-category references that sit in a table and are not of type TargetAuto
 			// are considered; any other reference returns false.
-			if (reference != null && reference.InTable && reference.Type != Symenex.DocumentAnalysis.Core.References.Raw.Reference.ReferenceType.TargetAuto && reference.HasCategory(Symenex.NaturalLanguageProcessor.TokenNumber.NumberCategories))
+			if (reference != null && reference.InTable && reference.Type != Reference.ReferenceType.TargetAuto && reference.HasCategory(TokenNumber.NumberCategories))
 			{
 				bool isProbablyValue = false;
 				// Undecorated numbers count as table values unless their cluster has enough
@@ -144,7 +144,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 
 		protected static bool NumberValueBelowMinimum(Reference referenceToProcess)
 		{
-			if (referenceToProcess.HasCategory(Symenex.NaturalLanguageProcessor.TokenNumber.NumberCategories))
+			if (referenceToProcess.HasCategory(TokenNumber.NumberCategories))
 			{
 				if (referenceToProcess.Number.Value < Decimal.One)
 				{
@@ -157,7 +157,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 
 		protected bool NumberValueExceedsMaximum(Reference referenceToProcess)
 		{
-			if (referenceToProcess.HasCategory(Symenex.NaturalLanguageProcessor.TokenNumber.NumberCategories))
+			if (referenceToProcess.HasCategory(TokenNumber.NumberCategories))
 			{
 				// Values above 99 exceed the maximum; 99 itself does not.
 				if (referenceToProcess.Number.Value > 99)
@@ -189,7 +189,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 			{
 				// An address-category number is only treated as an address when it has no
 				// decorations.
-				if (referenceToProcess.HasCategory("Address") && !referenceToProcess.HasDecorations(true, false) && referenceToProcess.HasCategory(Symenex.NaturalLanguageProcessor.TokenNumber.NumberMathCategories))
+				if (referenceToProcess.HasCategory("Address") && !referenceToProcess.HasDecorations(true, false) && referenceToProcess.HasCategory(TokenNumber.NumberMathCategories))
 				{
 					return true;
 				}
@@ -249,7 +249,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 		{
 			if (referenceToProcess != null)
 			{
-				if (referenceToProcess.HasCategory(Symenex.NaturalLanguageProcessor.TokenNumber.NumberMathCategories) && !referenceToProcess.HasKeyword())
+				if (referenceToProcess.HasCategory(TokenNumber.NumberMathCategories) && !referenceToProcess.HasKeyword())
 				{
 					// Is :250
 					if (!referenceToProcess.FirstToken.HasWhiteSpaceBefore)
@@ -291,7 +291,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 		{
 			if (referenceToProcess != null)
 			{
-				if (referenceToProcess.HasCategory(Symenex.NaturalLanguageProcessor.TokenNumber.NumberMathCategories))
+				if (referenceToProcess.HasCategory(TokenNumber.NumberMathCategories))
 				{
 					// A : 1
 					if (referenceToProcess.LastToken.Next != null)
@@ -301,7 +301,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 							Symenex.NaturalLanguageProcessor.ISequentialToken tokenAfter = referenceToProcess.LastToken.Next.Next;
 							// The repeated math-category test always holds here, because the outer
 							// condition already required it.
-							if (tokenAfter != null && tokenAfter.HasCategory("ReferenceNumbering") && referenceToProcess.HasCategory(Symenex.NaturalLanguageProcessor.TokenNumber.NumberMathCategories))
+							if (tokenAfter != null && tokenAfter.HasCategory("ReferenceNumbering") && referenceToProcess.HasCategory(TokenNumber.NumberMathCategories))
 							{
 								return true;
 							}
@@ -314,7 +314,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 						if (referenceToProcess.FirstToken.Previous.Text == ":" || referenceToProcess.FirstToken.Previous.Text == "to")
 						{
 							Symenex.NaturalLanguageProcessor.ISequentialToken tokenBefore = referenceToProcess.FirstToken.Previous.Previous;
-							if (tokenBefore != null && tokenBefore.HasCategory("ReferenceNumbering") && referenceToProcess.HasCategory(Symenex.NaturalLanguageProcessor.TokenNumber.NumberMathCategories))
+							if (tokenBefore != null && tokenBefore.HasCategory("ReferenceNumbering") && referenceToProcess.HasCategory(TokenNumber.NumberMathCategories))
 							{
 								return true;
 							}
@@ -330,7 +330,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 		{
 			if (referenceToProcess != null)
 			{
-				if (referenceToProcess.HasCategory(Symenex.NaturalLanguageProcessor.TokenNumber.NumberMathCategories))
+				if (referenceToProcess.HasCategory(TokenNumber.NumberMathCategories))
 				{
 					// A / 1
 					if (referenceToProcess.FirstToken.Previous != null)
@@ -466,7 +466,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 
 			if (referenceToProcess != null)
 			{
-				if (referenceToProcess.HasCategory(Symenex.NaturalLanguageProcessor.TokenNumber.NumberMathCategories))
+				if (referenceToProcess.HasCategory(TokenNumber.NumberMathCategories))
 				{
 					// Preceded by part of a phone number
 					if (referenceToProcess.FirstToken.Previous != null)

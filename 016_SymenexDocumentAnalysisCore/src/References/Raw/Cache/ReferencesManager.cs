@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System;
 using Symenex.NaturalLanguageProcessor;
-using Symenex.NaturalLanguageProcessor.Common;
 using Symenex.XmlParser;
 using Symenex.Common;
 using Symenex.DocumentAnalysis.DataLayer;

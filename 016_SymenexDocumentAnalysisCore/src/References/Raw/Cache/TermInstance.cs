@@ -5,7 +5,6 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 		using System.Collections.Generic;
 		using Symenex.Common;
 		using Symenex.DocumentAnalysis.Core.Common;
-		using Symenex.DocumentAnalysis.Core.Common.Categories;
 		using Symenex.DocumentAnalysis.Core.Common.Plus;
 		using Symenex.NaturalLanguageProcessor;
 

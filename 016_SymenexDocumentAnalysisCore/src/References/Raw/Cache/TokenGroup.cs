@@ -1,10 +1,7 @@
 using Symenex.Common;
-using Symenex.DocumentAnalysis.Core.CaptionStructure;
-using Symenex.DocumentAnalysis.Core.CaptionStructure.Formatting;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.DocumentAnalysis.Core.References;
-using Symenex.DocumentAnalysis.Core.References.Common;
 using Symenex.NaturalLanguageProcessor;
 using System;
 using System.Collections.Generic;
@@ -122,7 +119,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                 {
                     return FirstToken.StoryType;
                 }
-                return EStoryType.Invalid;
+                return EStoryType.Unknown;
             }
         }
 
@@ -461,7 +458,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
             // of the first token.
             this.LastTokenNonDelimiter = GetLastTokenOrFollowingDelimiter(FirstTokenNonDelimiter.StoryLineNumber);
             this.TokensAfterIndicateOutline = HasOutlineIndicators();
-            this.Justification = FirstToken == null ? EJustfication.Invalid : FirstToken.Justification;
+            this.Justification = FirstToken == null ? EJustfication.Unknown : FirstToken.Justification;
             this.TableCell = RetrievedTokens.GetTableCell(FirstToken);
             // The column span is only computed for cells in column 0; for any other cell
             // SpansMultipleColumns keeps its previous value.
@@ -499,7 +496,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
         
         public bool IsHeading()
         {
-            if (Justification == EJustfication.Centered)
+            if (Justification == EJustfication.Center)
             {
                 return true;
             }

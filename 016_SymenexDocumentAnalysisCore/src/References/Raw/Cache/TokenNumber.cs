@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
+using TokenizerCategoriesReference = Symenex.NaturalLanguageProcessor.TokenCategory;
+using WordCases = Symenex.NaturalLanguageProcessor.TokenCategory;
 namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 {
 	[DebuggerDisplay("{Type} {Text} {TypePrimitive} {Value}")]
@@ -499,7 +501,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 							// number categories use the tokenizer's NumericValue.
 							if (token.HasCategory(TokenizerCategoriesReference.DotNumber))
 							{
-								retval = token.Text.RoughToDecimal();
+								retval = SimpleConversions.RoughToDecimal(token.Text);
 							}
 							else
 							{
@@ -1154,7 +1156,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 						break;
 					}
 
-					TextComparison.ComparisonResult result = currentTokenNumber.NumberComponents.GetPlacement(cascadingTokenNumber.NumberComponents);
+					TextComparison.ComparisonResult result = currentTokenNumber.NumberComponents.GetPlacement(cascadingTokenNumber.NumberComponents, currentTokenNumber.Category);
 
 					if (result != TextComparison.ComparisonResult.Equal)
 					{
@@ -1214,7 +1216,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 						break;
 					}
 
-					result = currentTokenNumber.NumberComponents.GetPlacement(cascadingTokenNumber.NumberComponents);
+					result = currentTokenNumber.NumberComponents.GetPlacement(cascadingTokenNumber.NumberComponents, currentTokenNumber.Category);
 
 					if (result != TextComparison.ComparisonResult.Equal)
 					{

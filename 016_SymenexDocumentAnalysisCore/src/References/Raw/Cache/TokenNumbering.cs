@@ -1,5 +1,4 @@
 using Symenex.Common;
-using Symenex.DocumentAnalysis.Core.Common.Extensions.Attributes.TechnicalMetadataType;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.NaturalLanguageProcessor;
 using System;
@@ -406,7 +405,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 
 					// With a single token the text is retokenized so that a keyword inside it can
 					// be found and removed before decorations are stripped.
-					return GetNumberUndecorated(sequenceTokenized.SelectCast<ISequentialToken, IToken>().GetCombinedText(" ", null, null, true, true));
+					return GetNumberUndecorated(sequenceTokenized.Cast<IToken>().GetCombinedText(" ", null, null, true, true));
 				}
 
 				List<ISequentialTokenPlus> tokensCloned = new List<ISequentialTokenPlus>(tokens);
@@ -415,7 +414,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 					tokensCloned.RemoveAt(0);
 				}
 
-				return GetNumberUndecorated(tokensCloned.SelectCast<ISequentialTokenPlus, IToken>().GetCombinedText(" ", null, null, true, true));
+				return GetNumberUndecorated(tokensCloned.Cast<IToken>().GetCombinedText(" ", null, null, true, true));
 			}
 
 			return "Inconclusive";
@@ -583,7 +582,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 								// is read as one number; only the first token of that result is
 								// used.
 								List<ISequentialToken> combinedNumberTokenized =
-									TokenNumber.TokenizeThis(numbersWithWhitespace.SelectCast<ISequentialToken, IToken>().GetCombinedText(" ", null, null, true, true));
+									TokenNumber.TokenizeThis(numbersWithWhitespace.Cast<IToken>().GetCombinedText(" ", null, null, true, true));
 								combinedNumberToken = combinedNumberTokenized[0];
 							}
 
@@ -887,7 +886,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 				decimal largestDifference = decimal.MaxValue;
 				foreach (KeyValuePair<string, TokenNumbers> pair in thatNumberFormat.TokenNumbersByType)
 				{
-					TokenNumbers thisTokenNumbers = TokenNumbersByType.Get(pair.Key);
+					TokenNumbers thisTokenNumbers = TokenNumbersByType.GetNumbers(pair.Key);
 					decimal thatTotal;
 					if (thisTokenNumbers != null && thisTokenNumbers.GetIncompatibilities(pair.Value) == TokenNumber.Incompatibilities.None)
 					{
