@@ -6,6 +6,8 @@ using Symenex.DocumentAnalysis.AnalysisClient.Authorization;
 using Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Request;
 using Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Response;
 using DictionaryRequest = Symenex.DocumentAnalysis.AnalysisClient.Data.Settings.DictionaryRequest;
+using DefinedTermSetting = Symenex.DocumentAnalysis.AnalysisClient.Data.Settings.DefinedTermSetting;
+using DictionarySetting = Symenex.DocumentAnalysis.AnalysisClient.Data.Settings.DictionarySetting;
 using Symenex.DocumentAnalysis.AnalysisClient.Data.Settings;
 using Symenex.DocumentAnalysis.AnalysisClient.Extensions;
 using Symenex.DocumentAnalysis.AnalysisClient.Interfaces;

@@ -6,6 +6,7 @@ using AnalysisResponse = Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.R
 using Response = Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Response.Response;
 using Result = Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Response.Result;
 using Token = Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Response.Token;
+using RevisionType = Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Response.RevisionType;
 using Symenex.DocumentAnalysis.AnalysisClient.Extensions;
 using Symenex.DocumentAnalysis.AnalysisClient.Interfaces;
 using Symenex.DocumentAnalysis.Core.Common;

@@ -1,5 +1,4 @@
 using Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Response;
-using Symenex.DocumentAnalysis.Core.Common.Interfaces;
 
 namespace Symenex.DocumentAnalysis.AnalysisClient.Extensions
 {

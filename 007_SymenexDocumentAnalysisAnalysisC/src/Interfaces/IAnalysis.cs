@@ -6,6 +6,7 @@ using Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Response;
 using Symenex.DocumentAnalysis.AnalysisClient.Data.Settings;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Reports;
+using DefinedTermSetting = Symenex.DocumentAnalysis.AnalysisClient.Data.Settings.DefinedTermSetting;
 namespace Symenex.DocumentAnalysis.AnalysisClient.Interfaces
 {
     /// <summary>

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Symenex.DocumentAnalysis.AnalysisClient.Data.Settings;
 using Symenex.DocumentAnalysis.Core.Common;
+using DefinedTermSetting = Symenex.DocumentAnalysis.AnalysisClient.Data.Settings.DefinedTermSetting;
+using DictionarySetting = Symenex.DocumentAnalysis.AnalysisClient.Data.Settings.DictionarySetting;
 namespace Symenex.DocumentAnalysis.AnalysisClient.Interfaces
 {
     /// <summary>

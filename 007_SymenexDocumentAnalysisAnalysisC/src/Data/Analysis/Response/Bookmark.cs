@@ -1,5 +1,3 @@
-using Symenex.DocumentAnalysis.Core.Common.Interfaces;
-
 namespace Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Response
 {
     /// <summary>

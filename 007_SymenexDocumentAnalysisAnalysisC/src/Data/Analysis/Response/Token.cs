@@ -47,7 +47,7 @@ namespace Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Response
         /// Read from the JSON key "TrackChanges".
         /// </summary>
         [JsonProperty("TrackChanges")]
-        public ETrackChanges RevisionType { get; set; }
+        public RevisionType RevisionType { get; set; }
 
         public Dictionary<string, Bookmark> Bookmarks { get; set; }
     }
