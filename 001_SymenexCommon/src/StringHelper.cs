@@ -1284,6 +1284,12 @@ namespace Symenex.Common
             Neutral,
             Both = Neutral,
             Opening = Open,
+            Start = Open,
+            Closing = Close,
+            Ending = Close,
+            // The lookups tell only open from close, not a quotation from a parenthesis.
+            OpenQuotation = Open,
+            OpenParenthesis = Open,
         }
         public static readonly HashSet<string> StraightQuotesStrings = new HashSet<string> 
         { 

@@ -459,7 +459,12 @@ namespace Symenex.NaturalLanguageProcessor
           { LocalizedDictionaryType.MiscellaneousTerms, MiscellaneousTermsFileName },
           { LocalizedDictionaryType.Prepositions, PrepositionsFileName },
           { LocalizedDictionaryType.WorldLanguages, WorldLanguagesFileName },
-          { LocalizedDictionaryType.WorldLocations, WorldLocationsFileName }
+          { LocalizedDictionaryType.WorldLocations, WorldLocationsFileName },
+          { LocalizedDictionaryType.LastNameExclusion, NameSingleWordExclusionsFileName },
+          { LocalizedDictionaryType.MonthNames, MonthsFileName },
+          { LocalizedDictionaryType.NumberingKeyWordLowercaseWords, TitleLowercaseFileName },
+          { LocalizedDictionaryType.Words, TitleLowercaseFileName },
+          { LocalizedDictionaryType.IgnoreCapitalization, TitleLowercaseFileName }
         };
 
         /// <summary>
@@ -1913,7 +1918,12 @@ namespace Symenex.NaturalLanguageProcessor
             MiscellaneousTerms,
             Prepositions,
             WorldLanguages,
-            WorldLocations
+            WorldLocations,
+            LastNameExclusion,
+            MonthNames,
+            NumberingKeyWordLowercaseWords,
+            Words,
+            IgnoreCapitalization
         }
 
 

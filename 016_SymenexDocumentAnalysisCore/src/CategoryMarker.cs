@@ -59,7 +59,7 @@ namespace Symenex.DocumentAnalysis.Core
                         var categories4 = new HashSet<string> { ECategory.WorldLocationPart };
                         // Location and business title lists depend on AnalysisLanguage, so their
                         // cache names carry the language suffix to keep languages apart.
-                        var dictionary4 = Shared.GetLocalizedHashSet(LocalizedDictionaryType.I18N);
+                        var dictionary4 = Shared.GetLocalizedHashSet(LocalizedDictionaryType.WorldLocations);
                         MatcherBase.MergeTriggersWithProcessingHCharacters(MatcherBase.GetCacheVersion(),GetLocalizedCacheName("WorldLocations"), _triggers, dictionary4, categories4, true, true, false, false, true, false);
 
                         var categories5 = new HashSet<string> { ECategory.BusinessTitlePart };

@@ -18,7 +18,11 @@ namespace Symenex.NaturalLanguageProcessor.Locations
             NonStandard,    // those with letters and/or numbers
             PoBox,          // Designates sorting, and not exact location
             Military,       // Designates the location is for a military base
-            Unique          // Designates that the zip code is for a specific address
+            Unique,         // Designates that the zip code is for a specific address
+            State,          // An Australian postcode of a state delivery area
+            USA,            // A postcode of the national system of the country named
+            UK,
+            CANADA
         }
 
         protected PostalCode() { }

@@ -420,7 +420,7 @@ internal class DocumentAbbreviations
             {
                 // Master-list and colliding definitions have no document tokens, so a single empty
                 // token stands in to fill the token result, under the Unknown group.
-                fillTokens = new List<ISequentialTokenPlus> { SequentialTokenPlus.CreateSequentialTokenPlus() };
+                fillTokens = new List<ISequentialToken> { SequentialTokenPlus.CreateSequentialTokenPlus() };
                 groupId = MicroEngineGroupNames.GroupsByGroup[EGroupName.Unknown].GroupNameId;
 
             }

@@ -44,7 +44,7 @@ namespace Symenex.DocumentAnalysis.Core.BusinessTitle
             {
                 "BusinessTitlePart"
             };
-            var localizedWords = Shared.GetLocalizedHashSet(LocalizedDictionaryType.Word);
+            var localizedWords = Shared.GetLocalizedHashSet(LocalizedDictionaryType.BusinessTitles);
             // Triggers are merged into a cache keyed by language and cache version, so each
             // language keeps its own title list.
             MergeTriggers(CacheVersion, GetLocalizedCacheName("BusinessTitles"), TextTriggers, localizedWords, matcherCategories);

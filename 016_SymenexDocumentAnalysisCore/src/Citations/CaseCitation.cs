@@ -1097,12 +1097,12 @@ namespace Symenex.DocumentAnalysis.Core.Citations
             var lookups = new List<CitationLookup>();
             if (AssociatedReporters.Count > 0)
             {
-                // Each associated reporter becomes a Volume lookup. They come first, followed by
-                // the DbId lookups.
+                // Each associated reporter becomes a Reporter lookup. They come first, followed by
+                // the DatabaseIdentifier lookups.
                 lookups.AddRange(AssociatedReporters
                                      .Select(reporter => new CitationLookup
                                          {
-                                             Type = CitationLookupType.Volume,
+                                             Type = CitationLookupType.Reporter,
                                              Value = reporter
                                          }));
             }
@@ -1110,7 +1110,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
             List<CitationComponent> components;
             if (CitationCategories.TryGetValue(CitationCategory.DatabaseIdentifier, out components))
             {
-                lookups.AddRange(components.Select(component => new CitationLookup { Type = CitationLookupType.DbId, Value = component.Text }));
+                lookups.AddRange(components.Select(component => new CitationLookup { Type = CitationLookupType.DatabaseIdentifier, Value = component.Text }));
             }
 
             return lookups;

@@ -114,7 +114,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
             {
                 var citation = new CaseCitation(tokenResult);
                 citation.TaggedForm = tokenResult.CitationForm;
-                if (tokenResult.CitationForm == CitationForm.Undefined)
+                if (tokenResult.CitationForm == CitationForm.Unknown)
                 {
                     // Groups in the exclusion set keep their original text. All other
                     // undefined-form results get their text rewritten to the form without the
@@ -127,7 +127,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                     // After this point an Undefined result is stored as Long or Short, while
                     // TaggedForm on the citation still records Undefined. Later checks rely on
                     // TaggedForm to know whether the form was tagged or inferred.
-                    tokenResult.CitationForm = citation.IsLongForm ? CitationForm.Long : CitationForm.Short;
+                    tokenResult.CitationForm = citation.IsLongForm ? CitationForm.LongForm : CitationForm.ShortForm;
                 }
 
                 this.Citations.Add(citation);
@@ -189,7 +189,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                 {
                     // A citation tagged Short is treated as a short form even when its text parses
                     // as long.
-                    if (!currentCitation.IsLongForm || currentCitation.TaggedForm == CitationForm.Short)
+                    if (!currentCitation.IsLongForm || currentCitation.TaggedForm == CitationForm.ShortForm)
                     {
                         this.GroupShortForms(currentCitation, currentIndex);
                     }
@@ -239,7 +239,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                 for (var citationIndex = currentIndex + 1; citationIndex < this.Citations.Count; citationIndex++)
                 {
                     var otherCitation = this.Citations[citationIndex];
-                    if ((otherCitation.IsLongForm || otherCitation.TaggedForm == CitationForm.Long) &&
+                    if ((otherCitation.IsLongForm || otherCitation.TaggedForm == CitationForm.LongForm) &&
                         (CitationsMatch(otherCitation.ParentCitation, currentCitation) || MatchesTaFlaggedShortLongGroup(otherCitation, currentCitation)))
                     {
                         LinkCitations(otherCitation, currentCitation);
@@ -288,7 +288,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                 for (var citationIndex = currentIndex - 1; citationIndex >= 0; citationIndex--)
                 {
                     var otherCitation = this.Citations[citationIndex];
-                    if ((otherCitation.IsLongForm || otherCitation.TaggedForm == CitationForm.Long) &&
+                    if ((otherCitation.IsLongForm || otherCitation.TaggedForm == CitationForm.LongForm) &&
                         CitationsMatch(otherCitation, currentCitation))
                     {
                         LinkCitations(otherCitation, currentCitation);
@@ -405,10 +405,10 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                                 group: ErrorGroupNameId,
                                 messageTitle: null,
                                 message: Resources.CitationInconsistentCapitalization,
-                                severity: TokenResultSeverity.ReviewSuggestion)
+                                severity: TokenResultSeverity.Info)
                             {
                                 EngineName = MicroEngineGroupNames.GroupsByGroupNameId[tokenResult.GroupNameId].EngineName,
-                                Text = capitalizedCitations[correctConformedText.Text].TaggedForm == CitationForm.Undefined ? capitalizedCitations[correctConformedText.Text].GetNoPinciteString() : correctConformedText.Text,
+                                Text = capitalizedCitations[correctConformedText.Text].TaggedForm == CitationForm.Unknown ? capitalizedCitations[correctConformedText.Text].GetNoPinciteString() : correctConformedText.Text,
                                 Replacements = capitalizationTypes.Select(r => r.Text).ToList()
                             };
 
@@ -496,7 +496,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
 
                 // A long-form key may merge into every later long-form key that matches. A
                 // short-form key merges only into the first matching key, because of the break.
-                if (currentKey.IsLongForm || currentKey.TaggedForm == CitationForm.Long)
+                if (currentKey.IsLongForm || currentKey.TaggedForm == CitationForm.LongForm)
                 {
                     for (int j = i + 1; j < keys.Count; j++)
                     {
@@ -504,7 +504,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                         var comparisonCitation = keys[j];
                         if (CanMergeCitationGroups(currentKey, comparisonCitation, keysToRemove))
                         {
-                            if (comparisonCitation.IsLongForm || comparisonCitation.TaggedForm == CitationForm.Long)
+                            if (comparisonCitation.IsLongForm || comparisonCitation.TaggedForm == CitationForm.LongForm)
                             {
                                 // Moving the earlier group's members into the later key can leave
                                 // duplicate members when several long keys merge in a chain.
@@ -594,7 +594,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                 var parentTokenResult = _citationHolder[parentCitation];
                 // Untagged parents show their text without the pincite. Tagged parents keep their
                 // text as written.
-                var parentTextToSet = parentCitation.TaggedForm == CitationForm.Undefined ? parentCitation.GetNoPinciteString() : parentCitation.AsText;
+                var parentTextToSet = parentCitation.TaggedForm == CitationForm.Unknown ? parentCitation.GetNoPinciteString() : parentCitation.AsText;
                 _groupings[parentCitation].Sort();
                 var toolTips = new List<TokenResult>();
                 var citationsToSetAsParentCitationForm = new List<TokenResult> { _citationHolder[parentCitation] };
@@ -605,7 +605,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                     {
                         // The first child's text becomes the suggested long form in every warning
                         // that this group raises.
-                        currentLongText = childCitation.TaggedForm == CitationForm.Undefined ? childCitation.GetNoPinciteString() : childCitation.AsText;
+                        currentLongText = childCitation.TaggedForm == CitationForm.Unknown ? childCitation.GetNoPinciteString() : childCitation.AsText;
                     }
 
                     if (!foundMainCitation)
@@ -613,7 +613,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                         // Short-form children found before the first real long form get a warning.
                         // If a long form appears later in the group, that warning is changed to
                         // "used before long form".
-                        if (childCitation.TaggedForm == CitationForm.Long || (childCitation.IsLongForm && childCitation.TaggedForm != CitationForm.Short))
+                        if (childCitation.TaggedForm == CitationForm.LongForm || (childCitation.IsLongForm && childCitation.TaggedForm != CitationForm.ShortForm))
                         {
                             foundMainCitation = true;
                         }
@@ -686,7 +686,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
             {
                 // An untagged citation counts as short here only when its text does not parse as
                 // long form. This matches the rule used when grouping.
-                if (citation.TaggedForm == CitationForm.Short || (citation.TaggedForm == CitationForm.Undefined && !citation.IsLongForm))
+                if (citation.TaggedForm == CitationForm.ShortForm || (citation.TaggedForm == CitationForm.Unknown && !citation.IsLongForm))
                 {
                     if (!citation.IsMatched)
                     {

@@ -87,7 +87,7 @@ namespace Symenex.DocumentAnalysis.Core.ImproperPhrases
                     string.Empty, 
                     null,
                     string.Empty,
-                    TokenResultSeverity.Valid);
+                    TokenResultSeverity.Success);
             }
 
             phraseGroup = null;

@@ -847,16 +847,16 @@ namespace Symenex.DocumentAnalysis.Core.IncompleteItems
           if (_shouldMark)
           {
             // Add the IncompleteItem/Field mark identifiers if not already done
-            Token.AddCategoriesToTokens(tokens, markCategory: "IncompleteItem");
+            Token.AddCategoriesToTokens(tokens, start: null, end: null, all: "IncompleteItem");
 
             if (string.IsNullOrEmpty(markCategory) == false)
             {
-              Token.AddCategoriesToTokens(tokens, markCategory: markCategory);
+              Token.AddCategoriesToTokens(tokens, start: null, end: null, all: markCategory);
             }
 
             if (string.IsNullOrEmpty(markCategory2) == false)
             {
-              Token.AddCategoriesToTokens(tokens, markCategory: markCategory2);
+              Token.AddCategoriesToTokens(tokens, start: null, end: null, all: markCategory2);
             }
           }
         }

@@ -33,7 +33,7 @@ namespace Symenex.DocumentAnalysis.Core.Languages
         protected override void BuildTriggers()
         {
             HashSet<string> tokenCategories = new HashSet<string> { "WorldLanguagePart" };
-            HashSet<string> tokenHash = Shared.GetLocalizedHashSet(LocalizedDictionaryType.NoReferenceLanguageIds);
+            HashSet<string> tokenHash = Shared.GetLocalizedHashSet(LocalizedDictionaryType.WorldLanguages);
             // Merges the localized language-name triggers into TextTriggers under the
             // "WorldLanguagePart" category, cached by CacheVersion and language.
             MergeTriggers(CacheVersion, GetLocalizedCacheName("WorldLanguagePart"), TextTriggers, tokenHash, tokenCategories);

@@ -175,7 +175,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations
                         && ReferenceEquals(firstElectedToken[0], tokens[tokens.Count - 1].Next))
                     {
                         // Only add them if location tokens are contigious with location prefix
-                        tokens = firstElectedToken;
+                        tokens = new List<ISequentialToken>(firstElectedToken);
                     }
                     else
                     {

@@ -41,7 +41,7 @@ namespace Symenex.DocumentAnalysis.Core.Miscellaneous
         {
             var categoryNamesHashSet = new HashSet<string> { "MiscellaneousPart" };
             // The localized text dictionary is the source the trigger tree is merged from.
-            var sourceHashSet = Shared.GetLocalizedHashSet(LocalizedDictionaryType.Text, null, true);
+            var sourceHashSet = Shared.GetLocalizedHashSet(LocalizedDictionaryType.MiscellaneousTerms, null, true);
             // Merged through a cache named per language, so each analysis language keeps its own
             // trigger set.
             MergeTriggers(CacheVersion, GetLocalizedCacheName("MiscellaneousTerms"), TextTriggers, sourceHashSet, categoryNamesHashSet, true, true, true, true, true, false);

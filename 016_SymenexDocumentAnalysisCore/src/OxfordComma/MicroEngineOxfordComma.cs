@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Comparers;
-using Symenex.DocumentAnalysis.Core.Context;
-using Symenex.DocumentAnalysis.Core.Context.Punctuation.WithoutPunctuation;
 using Symenex.NaturalLanguageProcessor;
 using static Symenex.NaturalLanguageProcessor.MicroDictionaries;
 using Environment = System.Environment;

@@ -28,7 +28,7 @@ namespace Symenex.DocumentAnalysis.Core.OxfordComma
         protected override TokenResult OnPatternMatch(SearchResults searchResults, SearchContext searchContext)
         {
             List<ISequentialToken> matches = new List<ISequentialToken>(searchResults.Match);
-            TokenResult result = new TokenResult(new List<IToken>(matches), GroupNameId, null, Resources.OxfordCommaHitMessage, TokenResultSeverity.Message) { GroupName = MicroEngineGroupNames.GroupsByGroup[EGroupName.OxfordCommaHit].GroupName };
+            TokenResult result = new TokenResult(new List<IToken>(matches), GroupNameId, null, Resources.OxfordCommaHitMessage, TokenResultSeverity.Info) { GroupName = MicroEngineGroupNames.GroupsByGroup[EGroupName.OxfordCommaHit].GroupName };
 
             // Tagging the matched tokens "OCH" is what stops the comma and free-text comparers
             // from matching them again in the suggestion pass.

@@ -277,7 +277,7 @@ namespace Symenex.DocumentAnalysis.Core.PersonsName
             // contain these tokens are rejected by the check above.
             Token.AddCategory(searchResults.Match, MatcherCategories);
 
-            var result = new TokenResult(new List<IToken>(searchResults.Match), string.Empty, namePartial, null, TokenResultSeverity.Sublime);
+            var result = new TokenResult(new List<IToken>(searchResults.Match), string.Empty, namePartial, null, TokenResultSeverity.Info);
 
             return result;
         }

@@ -63,7 +63,7 @@ namespace Symenex.DocumentAnalysis.Core.References
                                          string.Empty,
                                          TokenHelper.GetCombinedText(searchResults.Match, ' '.ToString()),
                                          null,
-                                         TokenResultSeverity.Nothing);
+                                         TokenResultSeverity.None);
 
             // When ClauseCategories is null, which is the default, the clause search is skipped
             // completely.

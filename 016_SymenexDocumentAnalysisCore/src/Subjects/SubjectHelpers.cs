@@ -220,7 +220,7 @@ namespace Symenex.DocumentAnalysis.Core.Subjects
             return false;
         }
 
-        internal static bool HasSolelyPunctuationCollection(IEnumerable<IReadOnlyCollection<IToken>> tokenCollections)
+        internal static bool HasSolelyPunctuationCollection(params IReadOnlyCollection<IToken>[] tokenCollections)
         {
             bool result = false;
 

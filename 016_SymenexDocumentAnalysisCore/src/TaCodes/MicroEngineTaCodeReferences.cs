@@ -237,7 +237,7 @@ namespace Symenex.DocumentAnalysis.Core.TaCodes
 			// Remove results that overlap intrusively
 			foreach (var locationResult in locationTokenResults)
 			{
-				if (locationResult.CitationForm == CitationForm.FullForm)
+				if (locationResult.CitationForm == CitationForm.LongForm)
 				{
 					// Location results look left of their head token, while the relocated results
 					// below look right.
@@ -246,7 +246,7 @@ namespace Symenex.DocumentAnalysis.Core.TaCodes
 			}
 			foreach (var locationResult in locationMatchesLeftOfText)
 			{
-				if (locationResult.CitationForm == CitationForm.FullForm)
+				if (locationResult.CitationForm == CitationForm.LongForm)
 				{
 					RemoveShortFormResultsWithinLongForm(stringMatchTokenResults, locationResult, lookLeft: false);
 				}

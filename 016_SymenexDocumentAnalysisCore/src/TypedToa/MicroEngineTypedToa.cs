@@ -1585,7 +1585,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
                     if (listCitationsFirstToken <= courtAndDateFirstToken && listCitationsLastToken >= courtAndDateLastToken)
                     {
                         TokenResult courtAndDateItem = listCitationsUsCourtAndDate[cdIdx];
-                        if (courtAndDateItem.Severity == TokenResultSeverity.AHRButChecklist || courtAndDateItem.Severity == TokenResultSeverity.CriticalError)
+                        if (courtAndDateItem.Severity == TokenResultSeverity.Warning || courtAndDateItem.Severity == TokenResultSeverity.Error)
                         {
                             citationItem.Severity = courtAndDateItem.Severity;
                             // Appends the message, so a citation enclosing several flagged items

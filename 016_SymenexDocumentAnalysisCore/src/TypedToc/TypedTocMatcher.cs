@@ -23,6 +23,9 @@ namespace Symenex.DocumentAnalysis.Core.TypedToc
 		private readonly HashSet<string> MatchCategories = new HashSet<string>();
 
 		protected override object LockingObject { get { return Lock; } }
+		// There are no text triggers. Tokens are supplied by PopulateTokensToProcess instead.
+		protected override TextTreeNode TextTriggers { get => null; set { } }
+		protected override void BuildTriggers() { }
 
 		public DocumentMatchSet DocumentMatchSet
 		{

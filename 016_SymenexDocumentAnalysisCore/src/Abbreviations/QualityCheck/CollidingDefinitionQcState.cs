@@ -39,7 +39,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.QualityCheck
 			}
 
 			// The instance tokens are copied into a new list for the result.
-			return new CollidingDefinitionQualityCheckResult(new List<IToken>(instanceTokens), categoryGroupName, resultDisplayFormat, null, TokenResultSeverity.Informational) { Message = message };
+			return new CollidingDefinitionQualityCheckResult(new List<IToken>(instanceTokens), categoryGroupName, resultDisplayFormat, null, TokenResultSeverity.Info) { Message = message };
 		}
 	}
 }

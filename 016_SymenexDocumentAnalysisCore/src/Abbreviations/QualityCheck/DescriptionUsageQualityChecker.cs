@@ -2,7 +2,6 @@ using Symenex.NaturalLanguageProcessor;
 using Symenex.DocumentAnalysis.Core.Abbreviations.Instances;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Subjects;
-using Symenex.DocumentAnalysis.Core.Subjects.ValueRefs;
 using Symenex.DocumentAnalysis.Core.Abbreviations.AnalysisResults;
 
 

@@ -28,7 +28,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.QualityCheck
             {
                 result = new TableFootnoteUsageQualityCheckResult(
                     new List<IToken>(ResultAnchor), categoryGroupName,
-                    AbbreviationDefinition.ResultDisplayFormat, null, TokenResultSeverity.List) { Message = message };
+                    AbbreviationDefinition.ResultDisplayFormat, null, TokenResultSeverity.Info) { Message = message };
 
                 // The first instance is attached explicitly, because the constructor only receives
                 // the anchor.

@@ -96,13 +96,13 @@ namespace Symenex.DocumentAnalysis.Core.Citations.NameOfTheCase
             var versusKeyword = new System.Collections.Generic.HashSet<string> { "VersusKeyword" };
 
             //Versus Keywords
+            // Merging adds to the existing tree and never replaces it.
             MergeTriggers(
                 cacheVersion: CacheVersion, 
-                matcherName: "VersusKeywords", 
-                currentTriggers: Triggers,
-                keyWords: Symenex.NaturalLanguageProcessor.MicroDictionaries.Shared.VersusKeywords,
-                tokenCategories: versusKeyword,
-                existingTreeOveridesNewTree: true);
+                cacheName: "VersusKeywords", 
+                triggers: Triggers,
+                dataToProcess: Symenex.NaturalLanguageProcessor.MicroDictionaries.Shared.VersusKeywords,
+                tokenCategories: versusKeyword);
         }
 
         /// <summary>
@@ -246,7 +246,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.NameOfTheCase
                         // trims must leave at least one token.
                         TrimPageNumber(longestMatch);
 
-                        var result = new TokenResult(new System.Collections.Generic.List<IToken>(longestMatch), string.Empty, null, Core.Properties.Resources.CitationMessage, TokenResultSeverity.Debug);
+                        var result = new TokenResult(new System.Collections.Generic.List<IToken>(longestMatch), string.Empty, null, Core.Properties.Resources.CitationMessage, TokenResultSeverity.Diagnostic);
                         results.Add(result);
 
                         foreach (ISequentialTokenPlus sequentialToken in longestMatch)
@@ -539,11 +539,11 @@ namespace Symenex.DocumentAnalysis.Core.Citations.NameOfTheCase
             {
 
                 MergeStringListIntoTriggers(tree, item, new System.Collections.Generic.HashSet<string>(),
-                                            isCaseSensitive: false,
-                                            isRegexBasedMatch: false,
-                                            replaceExisting: false,
-                                            removeExisting: false,
-                                            useCaseSeparators: false);
+                                            pluralPossessive: false,
+                                            stripTextOfParenthesizedBracketedEss: false,
+                                            singularizeText: false,
+                                            returnSingularPlurals: false,
+                                            checkCanBeMadePossesive: false);
             }
             #endregion
 
@@ -590,26 +590,23 @@ namespace Symenex.DocumentAnalysis.Core.Citations.NameOfTheCase
                 // Here the trigger itself carries NameOfCaseParty, so the category is applied by
                 // the sequence matcher rather than in this method.
                 MergeStringListIntoTriggers(tree, item, new System.Collections.Generic.HashSet<string> { "NameOfCaseParty" },
-                                            isCaseSensitive: false,
-                                            isRegexBasedMatch: false,
-                                            replaceExisting: false,
-                                            removeExisting: false,
-                                            useCaseSeparators: false);
+                                            pluralPossessive: false,
+                                            stripTextOfParenthesizedBracketedEss: false,
+                                            singularizeText: false,
+                                            returnSingularPlurals: false,
+                                            checkCanBeMadePossesive: false);
             }
             #endregion
 
             var tokens = new System.Collections.Generic.List<ISequentialTokenPlus>();
             int matchedCount = 0;
             Symenex.DocumentAnalysis.Core.Common.Plus.TokenSequenceMatcherPlus.MarkTriggersAndPopulateTokens(
-                tokens: documentTokens, 
-                tree: tree, 
-                matchedTokens: tokens, 
-                forceMarkTriggers: false, 
-                matchedCount: ref matchedCount, 
-                tokenCategoriesRequiredToHaveEffect: partyNameRequiredCategories,
-                tokenCategoriesRequiredToAbortMatching: null,
-                tokenCategoriesRequiredToSkip: null,
-                tokenCategoriesExclusionListForNewNodes: null);
+                triggerTokens: documentTokens, 
+                triggers: tree, 
+                tokens: tokens, 
+                ignorePunctuation: false, 
+                categoryId: ref matchedCount, 
+                addTokensWithTheseCategoriesOnly: partyNameRequiredCategories);
 
             return tokens;
         }

@@ -25,7 +25,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.Reporter
             MatcherBaseCategory,
         };
 
-        public override string MatcherName
+        public string MatcherName
         {
             get
             {

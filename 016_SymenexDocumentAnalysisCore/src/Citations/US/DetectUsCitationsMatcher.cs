@@ -67,7 +67,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.US
             CategorizeInReNameOfTheCaseTokens(searchResults);
 
             var resultTokens = new List<ISequentialToken>(searchResults.Match);
-            var retSeed = new TokenResult(new List<IToken>(resultTokens), GroupNameId, null, Resources.CitationMessage, TokenResultSeverity.High);
+            var retSeed = new TokenResult(new List<IToken>(resultTokens), GroupNameId, null, Resources.CitationMessage, TokenResultSeverity.Error);
             resultTokens.AddCategory(MatcherCategories);
             return retSeed;
         }

@@ -62,7 +62,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.US
             var resultTokens = new List<ISequentialToken>(searchResults.Match);
             // The result copies the token list before categories are added, so later changes to
             // resultTokens do not change which tokens it holds.
-            var retSeed = new TokenResult(new List<IToken>(resultTokens), GroupNameId, null, Resources.CitationMessage, TokenResultSeverity.High);
+            var retSeed = new TokenResult(new List<IToken>(resultTokens), GroupNameId, null, Resources.CitationMessage, TokenResultSeverity.Error);
             // Adds categories from MatchCategories, which is empty here, so match tokens get no
             // extra categories.
             resultTokens.AddCategory(MatcherCategories);

@@ -46,7 +46,7 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes.Accents
                 instructionText = Properties.Resources.AccentECEqual;
             }
 
-            TokenResult tokenResult = new TokenResult(new List<IToken>(), accentInconsistencyGroup, "", "", TokenResultSeverity.Suggestion);
+            TokenResult tokenResult = new TokenResult(new List<IToken>(), accentInconsistencyGroup, "", "", TokenResultSeverity.Info);
             tokenResult.Message = instructionText;
             tokenResult.Text = mainText;
 

@@ -33,7 +33,7 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes.Contractions
         {
             // One result is shared by every contraction, so the document gets at least one and at
             // most one contraction issue.
-            TokenResult tokenResult = new TokenResult(new List<IToken>(), ContractionGroup, "", "", TokenResultSeverity.Suggestion);
+            TokenResult tokenResult = new TokenResult(new List<IToken>(), ContractionGroup, "", "", TokenResultSeverity.Info);
             tokenResult.Message = Properties.Resources.ContractionECMessage;
             tokenResult.Text = Properties.Resources.ContractionECTitle;
 

@@ -126,7 +126,7 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes.Hyphens
 			if (usedCategoryCount < 2)
 				return null;
 
-			var result = new TokenResult(new List<IToken>(), hyphenationInconsistencyGroup, "", "", TokenResultSeverity.High);
+			var result = new TokenResult(new List<IToken>(), hyphenationInconsistencyGroup, "", "", TokenResultSeverity.Error);
 
 			foreach (var pair in Instances)
 				foreach (var tokenSet in pair.Value)

@@ -14,6 +14,11 @@ namespace Symenex.DocumentAnalysis.Core.ImproperPhrases.DocumentSection
     internal abstract class BasePhrasesDocumentSection : BaseDocumentSection<IPhrase>, IPhrasesDocumentSection
     {
         /// <summary>
+        /// Returns null when no instance of the phrase was added to this section.
+        /// </summary>
+        public ISubjectInstanceCollection<IPhrase> this[IPhrase index] { get { ISubjectInstanceCollection<IPhrase> results = null; if (SubjectInstancesMap != null && index != null) SubjectInstancesMap.TryGetValue(index, out results); return results; } }
+
+        /// <summary>
         /// Unknown kinds fall back to a body section, so this never returns null.
         /// </summary>
         internal static IPhrasesDocumentSection CreateDocumentSection(DocumentSectionKind sectionKind)

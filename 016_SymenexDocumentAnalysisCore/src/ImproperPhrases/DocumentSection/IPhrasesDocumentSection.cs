@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Symenex.NaturalLanguageProcessor;
 using Symenex.DocumentAnalysis.Core.Subjects.DocumentSection;
 using Symenex.DocumentAnalysis.Core.ImproperPhrases.Instances;
+using Symenex.DocumentAnalysis.Core.Subjects.Instances;
 
 namespace Symenex.DocumentAnalysis.Core.ImproperPhrases.DocumentSection
 {
@@ -11,6 +12,8 @@ namespace Symenex.DocumentAnalysis.Core.ImproperPhrases.DocumentSection
     /// </summary>
     internal interface IPhrasesDocumentSection : ISubjectInstanceAggregator<IPhrase>
     {
+        ISubjectInstanceCollection<IPhrase> this[IPhrase index] { get; }
+
         /// <summary>
         /// Adds phrase usage quality check results for all the phrase and phrase group instances within this document section to the specified collection of results.
         /// </summary>

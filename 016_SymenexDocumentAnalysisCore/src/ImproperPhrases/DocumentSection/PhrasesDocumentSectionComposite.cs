@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using System.Collections.Generic;
 using Symenex.DocumentAnalysis.Core.Subjects.DocumentSection;
 using Symenex.NaturalLanguageProcessor;
@@ -46,6 +48,32 @@ namespace Symenex.DocumentAnalysis.Core.ImproperPhrases.DocumentSection
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Sums matching instances across all sections. Sections that have no collection for the
+        /// phrase add zero.
+        /// </summary>
+        public int GetInstanceCount(IPhrase phrase, Predicate<ISubject> meetsCriteria = null)
+        {
+            int instanceCount = 0;
+            foreach (IPhrasesDocumentSection documentSection in DocumentSections.Values)
+            {
+                var instanceCollection = documentSection?[phrase];
+                if (instanceCollection != null && instanceCollection.Instances != null)
+                {
+                    instanceCount += meetsCriteria != null ? instanceCollection.Instances.Count(instance => meetsCriteria(instance)) : instanceCollection.Instances.Count;
+                }
+            }
+            return instanceCount;
+        }
+
+        /// <summary>
+        /// Returns -1 when no section holds the phrase, which is different from a real count of zero.
+        /// </summary>
+        public int GetPhraseInstanceCount(IPhrase phrase)
+        {
+            return DocumentSections.Values.Any(documentSection => documentSection?[phrase] != null) ? GetInstanceCount(phrase) : -1;
         }
     }
 }

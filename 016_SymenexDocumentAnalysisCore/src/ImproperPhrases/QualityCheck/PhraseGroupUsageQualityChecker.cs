@@ -40,7 +40,7 @@ namespace Symenex.DocumentAnalysis.Core.ImproperPhrases.QualityCheck
                 // single phrase used throughout gives no result.
                 if (instancesByPhrase.Keys.Count() > 1)
                 {
-                    mismatchedPhrase = new TokenResult(new List<IToken>(), _review, "", "", TokenResultSeverity.Ok);
+                    mismatchedPhrase = new TokenResult(new List<IToken>(), _review, "", "", TokenResultSeverity.Success);
                     mismatchedPhrase.Text = string.Join(" | ", group.Phrases);
 
                     // Phrases are ordered by their first instance's position, and ties in count
@@ -87,7 +87,7 @@ namespace Symenex.DocumentAnalysis.Core.ImproperPhrases.QualityCheck
                 // reference, rendered as WordML.
                 if (replaceGroup != null && instancesByPhrase.Keys.Any())
                 {
-                    mismatchedPhrase = new TokenResult(new List<IToken>(), _replace, "", "", TokenResultSeverity.Ok);
+                    mismatchedPhrase = new TokenResult(new List<IToken>(), _replace, "", "", TokenResultSeverity.Success);
                     mismatchedPhrase.Text = new Paragraph(replaceGroup.CorrectPhrases.First().Tokens).ToXml();
                     mismatchedPhrase.TextIsWordML = true;
 

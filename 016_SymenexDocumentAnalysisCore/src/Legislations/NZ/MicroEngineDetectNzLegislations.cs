@@ -26,8 +26,8 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.NZ
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)
         {
-            // Overlapping legislations are kept, unlike in the extended engine, which passes true.
-            ProcessResponse(response, preferences, excludeOverlappedLegislations: false);
+            // Results are not merged with TA codes nor registered here, unlike in the extended engine, which passes true.
+            ProcessResponse(response, preferences, registerResults: false);
         }
     }
 }

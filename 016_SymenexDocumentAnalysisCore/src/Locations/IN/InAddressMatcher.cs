@@ -407,7 +407,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.IN
                 }
                 if (gotWord)
                 {
-                    TokenResult tokenResult = new TokenResult(new List<IToken>(searchResults.Match), string.Empty, TokenHelper.GetCombinedText(searchResults.Match, " ", null), null, TokenResultSeverity.Information);
+                    TokenResult tokenResult = new TokenResult(new List<IToken>(searchResults.Match), string.Empty, TokenHelper.GetCombinedText(searchResults.Match, " ", null), null, TokenResultSeverity.Info);
                     results.Add(tokenResult);
                     // The matched tokens are tagged with the matcher categories so that later
                     // steps can see they already belong to an address.

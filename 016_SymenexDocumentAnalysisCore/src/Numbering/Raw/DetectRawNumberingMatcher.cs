@@ -117,7 +117,7 @@ namespace Symenex.DocumentAnalysis.Core.Numbering.Raw
             // line can see it through CheckThatFolllowsByNymbering.
             searchResults.Match.AddCategory(fixCat);
 
-            return (new TokenResult(new List<IToken>(searchResults.Match), grouNameId, null, null,TokenResultSeverity.Good));
+            return (new TokenResult(new List<IToken>(searchResults.Match), grouNameId, null, null,TokenResultSeverity.Success));
         }
 
         /// <summary>
@@ -178,7 +178,7 @@ namespace Symenex.DocumentAnalysis.Core.Numbering.Raw
                 }
                 else
                 {
-                    tokenResult = new TokenResult(new List<IToken> { token }, groupNameId, null, null,TokenResultSeverity.Good)
+                    tokenResult = new TokenResult(new List<IToken> { token }, groupNameId, null, null,TokenResultSeverity.Success)
                         {
                             Text = token.Text
                         };

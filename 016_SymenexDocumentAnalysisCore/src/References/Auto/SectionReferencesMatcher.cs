@@ -406,7 +406,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
 							// children.
 							if (!dictionaryOfReferenceListOutOfDateResults.ContainsKey(reflBookmark))
 							{
-								TokenResult tokenResult = new TokenResult(new List<IToken>(), MicroEngineGroupNames.GroupsByGroup[EGroupName.SectionReferencesListOutOfDate].GroupNameId, null, null, TokenResultSeverity.Message)
+								TokenResult tokenResult = new TokenResult(new List<IToken>(), MicroEngineGroupNames.GroupsByGroup[EGroupName.SectionReferencesListOutOfDate].GroupNameId, null, null, TokenResultSeverity.Info)
 														  {
 															  EngineName = MicroEngineGroupNames.GroupsByGroup[EGroupName.SectionReferencesListOutOfDate].EngineName,
 															  Children = new List<ITokenResult>()
@@ -457,7 +457,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
 									continue;
 								}
 
-								TokenResult tokenResult = new TokenResult(new List<IToken>(), MicroEngineGroupNames.GroupsByGroup[EGroupName.SectionReferencesList].GroupNameId, null, null, TokenResultSeverity.Message)
+								TokenResult tokenResult = new TokenResult(new List<IToken>(), MicroEngineGroupNames.GroupsByGroup[EGroupName.SectionReferencesList].GroupNameId, null, null, TokenResultSeverity.Info)
 														  {
 															  EngineName = MicroEngineGroupNames.GroupsByGroup[EGroupName.SectionReferencesList].EngineName
 														  };

@@ -26,7 +26,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
         {
             // This engine runs at Pass9, after the Pass1 and Pass8 seeds that Think reads have
             // been produced.
-            return Symenex.DocumentAnalysis.Core.Common.(EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
+            return Common.EMicroEngineSeedType.TokenText | Common.EMicroEngineSeedType.TokenCategoryType;
         }
 
         /// <summary>

@@ -64,14 +64,14 @@ namespace Symenex.DocumentAnalysis.Core.Terms.DefinedNotUsed
                         if (listResult.Children.Count - listResult.Children.Where(x => x.ExpressionLevel < MicroDictionaries.GovernorRules.ThresholdExpressionLevel).Count() > 0) continue;
                     }
 
-                    // Severity is built as RuleBased and then overridden to HighPriority by the
+                    // Severity is built as Warning and then overridden to Error by the
                     // initializer.
-                    var addResult = new TokenResult(new List<ITokenResultPhrase>(), MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionDefinedNotUsed].GroupNameId, null, null, TokenResultSeverity.RuleBased)
+                    var addResult = new TokenResult(new List<ITokenResultPhrase>(), MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionDefinedNotUsed].GroupNameId, null, null, TokenResultSeverity.Warning)
                     {
                         Text = listResult.Text,
                         Message = Properties.Resources.DefinedNotUsedMessage,
                         MessageTitle = Properties.Resources.DefinedNotUsedMessageTitle,
-                        Severity = TokenResultSeverity.HighPriority
+                        Severity = TokenResultSeverity.Error
                     };
                     // The result points at the definition tokens of the original entry, so the
                     // report highlights where the term was defined.

@@ -66,8 +66,8 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
             {
                 case DefinedTermCommon.TermMatcherType.Delimited:
                     return AddTermsDelimited(definedTermsSoFar, termMatcher, alreadyMatchedCategories);
-                case DefinedTermCommon.TermMatcherType.DescribedBefore:
-                case DefinedTermCommon.TermMatcherType.DescribedAfter:
+                case DefinedTermCommon.TermMatcherType.PrecedingText:
+                case DefinedTermCommon.TermMatcherType.FollowingText:
                     return AddTermsDescribed(definedTermsSoFar, termMatcher, alreadyMatchedCategories);
                 default:
                     return string.Format("Unknown matcher type {0} ", termMatcher.Type);

@@ -40,7 +40,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
             "Email", "WorldLocation", "BusinessTitle", "WorldLocationPart", "BusinessTitlePart"
         };
         private TextTreeNode _triggers;
-        private readonly HashSet<string> _prepositions = MicroDictionaries.Shared.GetLocalizedHashSet(MicroDictionaries.LocalizedDictionaryType.Preposition, null, true);
+        private readonly HashSet<string> _prepositions = MicroDictionaries.Shared.GetLocalizedHashSet(MicroDictionaries.LocalizedDictionaryType.Prepositions, null, true);
 
         public TextTreeNode Triggers
         {
@@ -1643,11 +1643,11 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
                             var groupNameId = MicroEngineGroupNames.GroupsByGroup[groupName].GroupNameId;
                             var engineName = MicroEngineGroupNames.GroupsByGroup[groupName].EngineName;
                             
-                            var tokenResult = new TokenResult(new List<IToken>(), groupNameId, null, null, TokenResultSeverity.Message)
+                            var tokenResult = new TokenResult(new List<IToken>(), groupNameId, null, null, TokenResultSeverity.Info)
                                 {
                                     Text = Shared.GenerateText(winger),
                                     EngineName = engineName,
-                                    Severity = termDefintionCategory == "TermDefinitionALike" ? TokenResultSeverity.Warning : TokenResultSeverity.Message
+                                    Severity = termDefintionCategory == "TermDefinitionALike" ? TokenResultSeverity.Warning : TokenResultSeverity.Info
                                 };
 
                             if (tokenResult.TextSources.Count == 0)
@@ -3077,7 +3077,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
 
                     var termTokens = new List<IToken>();
                     var actualTokenResult = new TokenResult(termTokens, MicroEngineGroupNames.GroupsByGroup[EGroupName.TableDefinitions].GroupNameId,
-                        null, null, TokenResultSeverity.Message);
+                        null, null, TokenResultSeverity.Info);
 
                     int indexFrom = 0;
                     for (var i = 0; i < term.Count; i++)

@@ -55,7 +55,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.DuplicatedTerms
                 {
                     // Created with Information severity, then raised to Error by the initializer
                     // below.
-                    var reportableMatch = new TokenResult(new List<IToken>(), MicroEngineGroupNames.GroupsByGroup[EGroupName.DefinedTermsGroup].GroupNameId, null, null, TokenResultSeverity.Information)
+                    var reportableMatch = new TokenResult(new List<IToken>(), MicroEngineGroupNames.GroupsByGroup[EGroupName.DefinedTermsGroup].GroupNameId, null, null, TokenResultSeverity.Info)
                                               {
                                                   Text = kvpDuplicates.Key,
                                                   MessageTitle = Resources.DuplicatedTermsMessageTitle,

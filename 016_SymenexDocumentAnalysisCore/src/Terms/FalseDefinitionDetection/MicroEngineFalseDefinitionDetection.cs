@@ -172,7 +172,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.FalseDefinitionDetection
                             // to.
                             if (((IToken)falseDefinitions[i].Tokens[0]).DocumentId == 0)
                             {
-                                TokenResult tokenResultChild = new TokenResult(falseDefinitions[i].Tokens, tokenResult2.GroupNameId, null, null, TokenResultSeverity.RuleBased);
+                                TokenResult tokenResultChild = new TokenResult(falseDefinitions[i].Tokens, tokenResult2.GroupNameId, null, null, TokenResultSeverity.Warning);
 
                                 if (tokenResult2.Children == null)
                                 {

@@ -177,7 +177,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Instances
                     // definition, so each definition reports its own group, even when a cache is
                     // shared.
                     var tokensResultICapMatch = new TokenResult(new List<ITokenResultPhrase>(), MicroEngineGroupNames.GroupsByGroup[EGroupName.TermNameInconsistentCapitalization].GroupNameId, null, null)
-                        { MessageTitle = termDefinition.MessageTitle, Message = termDefinition.Message, EngineName = MicroEngineGroupNames.GroupsByGroup[EGroupName.TermNameInconsistentCapitalization].EngineName, TextSources = termDefinition.TextSources, Children = new List<ITokenResult>(), Severity = TokenResultSeverity.Low };
+                        { MessageTitle = termDefinition.MessageTitle, Message = termDefinition.Message, EngineName = MicroEngineGroupNames.GroupsByGroup[EGroupName.TermNameInconsistentCapitalization].EngineName, TextSources = termDefinition.TextSources, Children = new List<ITokenResult>(), Severity = TokenResultSeverity.Info };
                     foreach (var tR in tRICList)
                     {
                         var allowedInstance = IsAllowedInstance(definitionForm, localCacheResults, tR.Tokens);
@@ -381,14 +381,14 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Instances
                                                     if (tokensResultICapMatch == null)
                                                     {
                                                         tokensResultICapMatch = new TokenResult(new List<ITokenResultPhrase>(), MicroEngineGroupNames.GroupsByGroup[EGroupName.TermNameInconsistentCapitalization].GroupNameId, null, null)
-                                                            { MessageTitle = termDefinition.MessageTitle, Message = termDefinition.Message, Text = definitionTextReal, EngineName = MicroEngineGroupNames.GroupsByGroup[EGroupName.TermNameInconsistentCapitalization].EngineName, Severity = TokenResultSeverity.Low};
+                                                            { MessageTitle = termDefinition.MessageTitle, Message = termDefinition.Message, Text = definitionTextReal, EngineName = MicroEngineGroupNames.GroupsByGroup[EGroupName.TermNameInconsistentCapitalization].EngineName, Severity = TokenResultSeverity.Info};
                                                         var tokenSourcePhrase = new TokenResultPhrase { Tokens = definitionTokensReal, Anchor = true };
                                                         tokensResultICapMatch.TextSources.Add(tokenSourcePhrase);
                                                         tokensResultICap = tokensResultICapMatch;
                                                     }
 
                                                     var nodeToken = new TokenResult(new List<ITokenResultPhrase>(), MicroEngineGroupNames.GroupsByGroup[EGroupName.TermNameInconsistentCapitalization].GroupNameId, null, null)
-                                                        { MessageTitle = termDefinition.MessageTitle, Message = termDefinition.Message, Text = definitionTextReal, EngineName = MicroEngineGroupNames.GroupsByGroup[EGroupName.TermNameInconsistentCapitalization].EngineName, Severity = TokenResultSeverity.Low};
+                                                        { MessageTitle = termDefinition.MessageTitle, Message = termDefinition.Message, Text = definitionTextReal, EngineName = MicroEngineGroupNames.GroupsByGroup[EGroupName.TermNameInconsistentCapitalization].EngineName, Severity = TokenResultSeverity.Info};
                                                     var sourcePhrase = new TokenResultPhrase { Tokens = termInstanceTokens, Anchor = false };
                                                     nodeToken.TextSources.Add(sourcePhrase);
 

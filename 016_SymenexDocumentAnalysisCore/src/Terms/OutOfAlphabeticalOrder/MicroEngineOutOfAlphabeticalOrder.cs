@@ -36,7 +36,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.OutOfAlphabeticalOrder
                     // Copied so the group, engine and severity can change without altering the
                     // matcher's result.
                     var tokenResult = list.GetShallowCopy(string.Empty, string.Empty);
-                    tokenResult.Severity = TokenResultSeverity.MustConsider;
+                    tokenResult.Severity = TokenResultSeverity.Warning;
                     // Only the first text source is carried over, so the result must have at least
                     // one.
                     tokenResult.AddToTextSources(list.TextSources[0].Tokens);

@@ -102,7 +102,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.UsedBeforeDefined
                                     HelpUrl = childToken.HelpUrl,
                                     OnlyShowIfDiagnosticsEnabled = childToken.OnlyShowIfDiagnosticsEnabled,
                                     CustomSortOrder = childToken.CustomSortOrder,
-                                    Severity = TokenResultSeverity.MustConsider,
+                                    Severity = TokenResultSeverity.Warning,
                                 };
                                 parentTokenResult.AddToTextSources(ListInstance(listItemTextSource));
                                 // The definition source is the parent's anchor; the children are
@@ -122,7 +122,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.UsedBeforeDefined
                                 HelpUrl = childToken.HelpUrl,
                                 OnlyShowIfDiagnosticsEnabled = childToken.OnlyShowIfDiagnosticsEnabled,
                                 CustomSortOrder = childToken.CustomSortOrder,
-                                Severity = TokenResultSeverity.MustConsider,
+                                Severity = TokenResultSeverity.Warning,
                             };
                             newTokenResult.AddToTextSources(ListInstance(tokenResult));
                             parentTokenResult.Children.Add(newTokenResult);

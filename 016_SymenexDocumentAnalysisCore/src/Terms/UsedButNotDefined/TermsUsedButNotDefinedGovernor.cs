@@ -77,17 +77,17 @@ namespace Symenex.DocumentAnalysis.Core.Terms.UsedButNotDefined
 
                     switch ((ExclusionFormsType)exclusion.Value)
                     {
-                        case ExclusionFormsType.Original:
+                        case ExclusionFormsType.AsIs:
                             break;
-                        case ExclusionFormsType.All:
+                        case ExclusionFormsType.OnlyPlural:
                             lastToken.GetSingularPluralForms(forms);
                             lastToken.AddPlural(forms);
                             break;
-                        case ExclusionFormsType.Possessive:
+                        case ExclusionFormsType.OnlyPossessive:
                             forms.Add(lastToken);
                             forms.AddPossessiveForms();
                             break;
-                        case ExclusionFormsType.PluralPossessive:
+                        case ExclusionFormsType.All:
                             var forms0 = new PluralPossessiveHelper(lastToken, true, false, true, false);
                             foreach (var form in forms0)
                                 forms.Add(form);
@@ -414,7 +414,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.UsedButNotDefined
                     var unitToCheck = new SemanticUnit(candidate.HeadToken, termInstances[j]);
 
                     if (j != tokensCount && j + 1 < tokensCount && candidate.Tokens[j + 1].HasCategory("Capitalized", "MixedCase", "Uppercase") &&
-                        NaturalWordHelper.GetFormOfPossessive(unitToCheck.TailToken.Text) != StringPossesive.NotPossessive &&
+                        NaturalWordHelper.GetFormOfPossessive(unitToCheck.TailToken.Text) != FormOfPossessive.None &&
                         termInstancesIdentities.FindIndex(tii => tii.Item1 == unitToCheck.HeadToken.TextIndex && tii.Item2 == unitToCheck.LexView) != -1)
                     {
                         addedUnits.Add(unitToCheck);

@@ -112,7 +112,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.US.CourtAndDate
                 {
                     return CompareResult.NoMatch;
                 }
-                return CompareResult.Equals;
+                return CompareResult.FullMatch;
             }
         }
 

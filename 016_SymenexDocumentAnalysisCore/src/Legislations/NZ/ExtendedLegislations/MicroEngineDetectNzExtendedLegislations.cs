@@ -26,9 +26,9 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.NZ.ExtendedLegislations
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)
         {
-            // Overlapping legislations are excluded here, while MicroEngineDetectNzLegislations
-            // keeps them.
-            ProcessResponse(response, preferences, excludeOverlappedLegislations: true);
+            // Results overlapped by TA codes are dropped and the rest registered here, while MicroEngineDetectNzLegislations
+            // registers none.
+            ProcessResponse(response, preferences, registerResults: true);
         }
     }
 }

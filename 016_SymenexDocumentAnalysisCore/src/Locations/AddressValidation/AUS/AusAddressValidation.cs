@@ -540,7 +540,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.AUS
                 resultGroup,
                 null,
                 null,
-                TokenResultSeverity.Pass ) { Severity = TokenResultSeverity.Pass };
+                TokenResultSeverity.Success ) { Severity = TokenResultSeverity.Success };
             // Errors are checked in priority order and the first group that sets the result stops
             // the rest: unknown postcode, then PO box mismatch both ways, then suburb or state
             // versus postcode, then suburb versus state.

@@ -429,7 +429,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
             UsPostalCode usPostalCode = null;
             // A specific postal code is named only when exactly one distinct standard ZIP code
             // item is involved. With none, or two or more, the general plural message is used.
-            HashSet<AddressItem> postCodeItems = UsAddressValidation.GetUniquePostCodeItems(
+            HashSet<AddressItem> postCodeItems = this.GetUniquePostCodeItems(
                 invalidValidationResults, PostalCode.Type.Standard);
             AddressItem postCodeItem = null;
             if (postCodeItems.Count == 1)
@@ -528,7 +528,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
             if (tokenResult != null && invalidPostCodes != null && invalidPostCodes.Count > 0)
             {
                 HashSet<AddressItem> postCodeItems =
-                    UsAddressValidation.GetUniquePostCodeItems(
+                    this.GetUniquePostCodeItems(
                     invalidPostCodes, PostalCode.Type.Standard);
 
                 // Zero or several distinct ZIP code items give a message with a count. Exactly one
@@ -538,14 +538,14 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
                     switch (errors)
                     {
                         case AddressValidationResult.Results.InvalidPostCode:
-                            tokenResult.Severity = TokenResultSeverity.Med;
+                            tokenResult.Severity = TokenResultSeverity.Warning;
                             tokenResult.Message = string.Format(
                                 Symenex.DocumentAnalysis.Core.Properties.Resources.AddressUsInvalidZipCodes,
                                 postCodeItems.Count);
 
                             break;
                         case AddressValidationResult.Results.InvalidPostCodePoBox:
-                            tokenResult.Severity = TokenResultSeverity.Med;
+                            tokenResult.Severity = TokenResultSeverity.Warning;
                             tokenResult.Message = string.Format(
                                 Symenex.DocumentAnalysis.Core.Properties.Resources.
                                     AddressUsInvalidZipCodesPoBox,
@@ -553,7 +553,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
 
                             break;
                         case AddressValidationResult.Results.InvalidPostCodePoBoxNot:
-                            tokenResult.Severity = TokenResultSeverity.Med;
+                            tokenResult.Severity = TokenResultSeverity.Warning;
                             tokenResult.Message = string.Format(
                                 Symenex.DocumentAnalysis.Core.Properties.Resources.
                                     AddressUsInvalidZipCodesPoBoxNot,
@@ -570,14 +570,14 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
                         switch (errors)
                         {
                             case AddressValidationResult.Results.InvalidPostCode:
-                                tokenResult.Severity = TokenResultSeverity.Med;
+                                tokenResult.Severity = TokenResultSeverity.Warning;
                                 tokenResult.Message = string.Format(
                                     Symenex.DocumentAnalysis.Core.Properties.Resources.AddressUsInvalidZipCode,
                                     postCodeItem.Text);
 
                                 break;
                             case AddressValidationResult.Results.InvalidPostCodePoBox:
-                                tokenResult.Severity = TokenResultSeverity.Med;
+                                tokenResult.Severity = TokenResultSeverity.Warning;
                                 tokenResult.Message = string.Format(
                                     Symenex.DocumentAnalysis.Core.Properties.Resources.
                                         AddressUsInvalidZipCodePoBox,
@@ -585,7 +585,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
 
                                 break;
                             case AddressValidationResult.Results.InvalidPostCodePoBoxNot:
-                                tokenResult.Severity = TokenResultSeverity.Med;
+                                tokenResult.Severity = TokenResultSeverity.Warning;
                                 tokenResult.Message = string.Format(
                                     Symenex.DocumentAnalysis.Core.Properties.Resources.
                                         AddressUsInvalidZipCodePoBoxNot,
@@ -638,9 +638,9 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
                     resultGroup,
                     null,
                     null,
-                    TokenResultSeverity.NoSeverity)
+                    TokenResultSeverity.None)
                 {
-                    Severity = TokenResultSeverity.NoSeverity
+                    Severity = TokenResultSeverity.None
                 };
 
             if (!validAddressFound)
@@ -649,7 +649,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
 
                 // Make sure that we don't have recoverable errors first.
                 // First, determine if any postal codes are identified as having the incorrect checksum.
-                List<AddressValidationResult> invalidPostCodes = UsAddressValidation.GetItemResults(
+                List<AddressValidationResult> invalidPostCodes = this.GetItemResults(
                         addressBook, addresses, AddressValidationResult.Results.InvalidPostCode, null);
                 // Errors are checked in priority order: an unknown ZIP code, then a PO Box-only
                 // ZIP code without a PO Box, then a street ZIP code with a PO Box, and last a city
@@ -664,7 +664,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
                 // addresses (and there is no PO Box identified in the address).
                 if (!invalidItemProcessed)
                 {
-                    invalidPostCodes = UsAddressValidation.GetItemResults(
+                    invalidPostCodes = this.GetItemResults(
                         addressBook, addresses, AddressValidationResult.Results.InvalidPostCodePoBox, null);
                     invalidItemProcessed = this.ProcessPostCodeErrors(
                         tokenResult, invalidPostCodes, AddressValidationResult.Results.InvalidPostCodePoBox);
@@ -674,7 +674,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
                 // addresses (so a PO Box is identified in the address).
                 if (!invalidItemProcessed)
                 {
-                    invalidPostCodes = UsAddressValidation.GetItemResults(
+                    invalidPostCodes = this.GetItemResults(
                         addressBook, addresses, AddressValidationResult.Results.InvalidPostCodePoBoxNot, null);
                     invalidItemProcessed = this.ProcessPostCodeErrors(
                         tokenResult, invalidPostCodes, AddressValidationResult.Results.InvalidPostCodePoBoxNot);
@@ -689,10 +689,10 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
                     // matches.
                     HashSet<ISequentialToken> validTokens = this.GetValidTokens(addresses);
 
-                    List<AddressValidationResult> invalidCities = UsAddressValidation.GetItemResults(
+                    List<AddressValidationResult> invalidCities = this.GetItemResults(
                         addressBook, addresses,
                         AddressValidationResult.Results.InvalidCityForPostCode, validTokens);
-                    List<AddressValidationResult> invalidStates = UsAddressValidation.GetItemResults(
+                    List<AddressValidationResult> invalidStates = this.GetItemResults(
                         addressBook, addresses,
                         AddressValidationResult.Results.InvalidStateForPostCode, validTokens);
 
@@ -702,7 +702,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
 
                 // Finally, because we couldn't make an adjustment to this postal code token,
                 // we have to remove it.
-                UsAddressValidation.RemovePostCodeItemIfInvalid(searchResults, addresses, tokenResult);
+                this.RemovePostCodeItemIfInvalid(searchResults, addresses, tokenResult);
             }
 
             // The matched tokens are attached whether or not a problem was found.

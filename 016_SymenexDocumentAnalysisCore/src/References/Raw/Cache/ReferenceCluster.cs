@@ -1254,7 +1254,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                         // Directions from keyword elements build up across the cluster, so a
                         // directional word affects every later reference until the keyword
                         // handling resets the relationship.
-                        ReferenceNavigation tempNavigation = ReferenceCompass.GetDirections(element.Tokens);
+                        ReferenceNavigation tempNavigation = ReferenceCompass.GetDirections(element.Tokens, false);
                         if (navigationDirections == null)
                         {
                             navigationDirections = tempNavigation;

@@ -50,6 +50,11 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
     HashSet<Reference.ReferenceType> _referenceTypeSearchLimits;
 
     public int SearchDepthMaximum { get; set; }
+
+    /// <summary>
+    /// Marks criteria that search the parents of a context path reference.
+    /// </summary>
+    public bool SearchForContextPath { get; set; }
     #endregion
 
     #region Constructor

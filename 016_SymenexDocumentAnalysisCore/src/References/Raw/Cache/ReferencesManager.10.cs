@@ -320,7 +320,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 							tokenResult = CreateNumberingTokenResult(tupleReferenceInconsistency.Item1,
 									MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentFormatDoesNotStartWithOne].GroupNameId,
 									(int) GetReferenceTargetType(tupleReferenceInconsistency.Item1),
-									TokenResultSeverity.High);
+									TokenResultSeverity.Error);
 							result.NumberingInconsistentNonStartingValue.Add(tokenResult);
 							break;
 
@@ -328,7 +328,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 							tokenResult = CreateNumberingTokenResult(tupleReferenceInconsistency.Item1,
 									MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentOutOfOrder].GroupNameId,
 									(int) GetReferenceTargetType(tupleReferenceInconsistency.Item1),
-									TokenResultSeverity.High);
+									TokenResultSeverity.Error);
 							result.NumberingInconsistentOutOfOrder.Add(tokenResult);
 							break;
 
@@ -336,7 +336,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 							tokenResult = CreateNumberingTokenResult(tupleReferenceInconsistency.Item1,
 									MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentRepeated].GroupNameId,
 									(int) GetReferenceTargetType(tupleReferenceInconsistency.Item1),
-									TokenResultSeverity.High);
+									TokenResultSeverity.Error);
 							result.NumberingInconsistentRepeated.Add(tokenResult);
 							break;
 
@@ -344,7 +344,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 							tokenResult = CreateNumberingTokenResult(tupleReferenceInconsistency.Item1,
 									MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentValueIsSkipped].GroupNameId,
 									(int) GetReferenceTargetType(tupleReferenceInconsistency.Item1),
-									TokenResultSeverity.High);
+									TokenResultSeverity.Error);
 							result.NumberingInconsistentSkippedValue.Add(tokenResult);
 							break;
 

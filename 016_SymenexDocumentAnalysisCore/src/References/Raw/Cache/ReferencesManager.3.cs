@@ -148,7 +148,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 					textSources = new List<ITokenResultPhrase>() { new TokenResultPhrase() { Tokens = tokens } };
 				tokenResult = new TokenResult(textSources, groupName)
 				{
-					Severity = TokenResultSeverity.Information,
+					Severity = TokenResultSeverity.Info,
 					Text = referenceNode.Reference.Description,
 					Message = referenceNode.Reference.DescriptionText,
 					Type = (int)referenceNode.Reference.Type

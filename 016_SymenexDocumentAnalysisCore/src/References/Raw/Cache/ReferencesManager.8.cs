@@ -505,7 +505,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                     // that sits less than half a level deeper than the compare reference counts as
                     // a sibling; for example 1.0 against 1.3 gives 0.3 and passes, 1.0 against 1.5
                     // fails, and equal values fail because the difference must be above zero.
-                    double difference = referenceToFind.LevelCalculated - referenceToCompareTo.LevelCalculated;
+                    double difference = (double)(referenceToFind.LevelCalculated - referenceToCompareTo.LevelCalculated);
                     if (difference > 0 && difference < .5)
                     {
                         return true;

@@ -800,7 +800,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 						{
 							// Only whether any target carries the keyword matters here; 32767 sets
 							// the count requested.
-							References referenceTargets = GetReferenceTargetsWithKeyword(reference.Keyword, 32767);
+							ReferencesById referenceTargets = GetReferenceTargetsWithKeyword(reference.Keyword, 32767);
 							if (referenceTargets != null)
 							{
 								reference.AddCategoryIfCategoriesExist(ReferenceKeywordCategories, ReferenceSectionKeywordCategories);

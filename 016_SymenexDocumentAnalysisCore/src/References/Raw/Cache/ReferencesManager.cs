@@ -659,7 +659,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 						tokenResult.Message = requestSource == RequestSource.Web ? Resources.ReferenceAmbiguousWebMessage : Resources.ReferenceAmbiguousMessage;
 						referenceTypedResults.SectionReferencesAmbiguous.Add(tokenResult);
 					}
-					else if (searchResult.OverallResult == ReferenceSearchResult.Result.NotFound || searchResult.OverallResult == ReferenceSearchResult.Result.InsufficientDirections)
+					else if (searchResult.OverallResult == ReferenceSearchResult.Result.None || searchResult.OverallResult == ReferenceSearchResult.Result.InsufficientDirections)
 					{
 						anchorReference.Tokens.AddCategory(ReferenceNotFoundManualCategories);
 						var tokenResult = CreateTokenResult(anchorReference, null, MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceNotFound].GroupNameId, false, (int)anchorSourceTokenResultType, TokenResultSeverity.Error);

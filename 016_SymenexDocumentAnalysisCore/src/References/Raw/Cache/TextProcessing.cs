@@ -28,7 +28,8 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 			Following = 16,
 			Rollover = 32,
 			Overlapping = 64,
-			All = (Preceding | Equal | Following | Rollover)
+			All = (Preceding | Equal | Following | Rollover),
+			None = Incompatible
 		}
 
 		public enum CharacterType

@@ -372,7 +372,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
         }
 
         /// <summary>
-        /// Walks forwards like GetFirstTokenOrPreviousDelimiter, but only opening quotations extend
+        /// Walks forwards like GetFirstTokenOrPreviousDelimiter, but only opening punctuation extends
         /// the end, and the walk stops at the story line given by the caller.
         /// </summary>
         protected TToken GetLastTokenOrFollowingDelimiter(int currentParagraphNumber)

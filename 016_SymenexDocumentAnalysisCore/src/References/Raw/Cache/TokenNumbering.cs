@@ -1057,7 +1057,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 					{
 						foreach (IEnumerable<TokenNumber> tokenNumbers in cartesianProductTokenNumbers)
 						{
-							List<TokenNumber> tokenNumberList = tokenNumbers.ToList();
+							TokenNumbers tokenNumberList = new TokenNumbers(); tokenNumberList.AddRange(tokenNumbers);
 							// The format string holds one {n} placeholder per number group, so
 							// each product row fills them in order; e.g. "{0}.{1})" with a roman
 							// and a cardinal reading gives one key per combination.
