@@ -1,5 +1,4 @@
 namespace Minerex.Common.Utilities {
-    using from_CodeSharedObjects = BRALATRA.ZALSATIA.Shared.Contracts.Utilities;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -1,5 +1,4 @@
 using System;
-using from_CodeSharedObjects = BRALATRA.ZALSATIA.Shared.Contracts.Utilities;
 using System.Runtime.Serialization;
 using System.IO;
 using System.Text;

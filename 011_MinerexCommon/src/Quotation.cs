@@ -1,0 +1,46 @@
+using System;
+using Minerex.Common.Data;
+
+namespace Minerex.Common
+{
+    /// <summary>
+    /// A quotation found in the document: its text, the document range holding it (a Word range,
+    /// kept untyped so this library needs no Word reference), the user's cite and the alternate
+    /// cite, with the check's results.
+    /// </summary>
+    public class Quotation
+    {
+        public enum QuoteTypeEnum
+        {
+            IsFullQuote,
+            IsPartialxlink,
+            IsBlockQuote
+        }
+
+        public Quotation(string userQuote, dynamic quoteRange, dynamic cite, dynamic alternateCite)
+        {
+            this.userQuote = userQuote;
+            this.quoteRange = quoteRange;
+            this.cite = cite;
+            this.alternateCite = alternateCite;
+        }
+
+        public string userQuote;
+        public dynamic quoteRange;
+        public dynamic cite;
+        public dynamic alternateCite;
+        public QuoteTypeEnum quoteType;
+        /// <summary>The Levenshtein cost of the best match in the cited document.</summary>
+        public int levCost;
+        public string fullCaseText;
+        public string caseTextForQuote;
+        public bool ForwardSearchDuplicate;
+    }
+
+    /// <summary>The partial text result of abstracting a large Word document.</summary>
+    public class LargeDocumentWordAbstractResult
+    {
+        public string Text { get; set; }
+        public bool IsComplete { get; set; }
+    }
+}
