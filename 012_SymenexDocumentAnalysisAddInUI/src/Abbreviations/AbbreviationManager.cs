@@ -823,7 +823,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Abbreviations
                 spacesAfter = new List<WordCharacter> { new WordCharacter(Characters.Space, "") };
                 paragraphProperties = null;
                 abbreviationsLocation = AbbreviationsLocations.UnknownFirst; // no preference
-                location = (_tfLocation != TableFooterLocations.Unknown) ? _tfLocation : TableFooterLocations.AfterSource; // TA and Docs convention default
+                location = (_tfLocation != TableFooterLocations.Unknown) ? _tfLocation : TableFooterLocations.AfterTable; // TA and Docs convention default
             }
             else
             {

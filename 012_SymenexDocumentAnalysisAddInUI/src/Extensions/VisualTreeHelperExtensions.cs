@@ -3,13 +3,13 @@ using System.Windows.Media;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.Extensions
 {
-    class VisualTreeHelperExtensions
+    static class VisualTreeHelperExtensions
     {
         /// <summary>
         /// Starts from the parent, so the object itself is never returned even if it is a T;
         /// returns null at the root.
         /// </summary>
-        internal static T FindAncestor<T>(DependencyObject dependencyObject)
+        internal static T FindAncestor<T>(this DependencyObject dependencyObject)
     where T : DependencyObject
         {
             DependencyObject target = dependencyObject;
@@ -25,7 +25,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Extensions
         /// Depth-first search; returns the first T found, checking a child before that child's
         /// descendants.
         /// </summary>
-        internal static TChild FindVisualChild<TChild>(DependencyObject obj)
+        internal static TChild FindVisualChild<TChild>(this DependencyObject obj)
 where TChild : DependencyObject
         {
             for (int i = 0; i < VisualTreeHelper.GetChildrenCount(obj); i++)
@@ -50,7 +50,7 @@ where TChild : DependencyObject
         /// <summary>
         /// Depth-first search by Name; a null root returns null.
         /// </summary>
-        internal static TChild FindVisualChildByName<TChild>(DependencyObject obj, string name)
+        internal static TChild FindVisualChildByName<TChild>(this DependencyObject obj, string name)
         where TChild : FrameworkElement
         {
             if (obj == null)

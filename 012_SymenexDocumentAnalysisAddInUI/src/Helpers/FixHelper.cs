@@ -14,7 +14,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Helpers
         /// Only the four capitalization fix types listed below return false; every other value,
         /// including ones added later, returns true.
         /// </summary>
-        public static bool IsFixableSeparately(FixType fixType)
+        public static bool IsFixableSeparately(this FixType fixType)
         {
             var fixedSeparately = true;
             switch (fixType)

@@ -31,7 +31,13 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
         FixCitationCapitalization,
         FixPhraseCapitalization,
         InsertComma,
-        InsertTableOfAuthoritiesCode
+        InsertTableOfAuthoritiesCode,
+        UpdateReferenceBackLink,
+        FixStructureCitationCapitalization,
+        FixStructurePhraseCapitalization,
+        NotFixable = None,
+        Unknown = None,
+        DoNotFix = None
     }
 
     public interface IGenericFixService: IFixService

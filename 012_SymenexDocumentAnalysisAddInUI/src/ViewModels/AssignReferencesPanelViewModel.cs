@@ -254,7 +254,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
         {
             bool anyErrorsOccurred = false;
 
-            if (Item.FixType != EFixType.NoFix && Item.ChildrenFromCurrentDocument != null && Item.ChildrenFromCurrentDocumentCount > 0)
+            if (Item.FixType != FixType.None && Item.ChildrenFromCurrentDocument != null && Item.ChildrenFromCurrentDocumentCount > 0)
             {
                 var inconsistentDataDetector = new InconsistentDataDetector(_assignService.Bookmarker);
 

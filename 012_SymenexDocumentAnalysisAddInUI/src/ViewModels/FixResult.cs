@@ -1,11 +1,13 @@
 namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 {
     /// <summary>
-    /// Only two outcomes.
+    /// Fixed, left unchanged (NotFixed, Skipped) or failed.
     /// </summary>
     public enum FixResult
     {
         Fixed,
-        Error
+        Error,
+        NotFixed,
+        Skipped
     }
 }

@@ -74,7 +74,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
             bool anyFixFailed = false;
 
 
-            if (_item.FixType != EFixType.NoFix && _item.ChildrenFromCurrentDocument != null && _item.ChildrenFromCurrentDocument.Count > 0)
+            if (_item.FixType != FixType.None && _item.ChildrenFromCurrentDocument != null && _item.ChildrenFromCurrentDocument.Count > 0)
             {
                 var undoRecordName = _fixService.GetUndoRecordName(_item.FixType);
                 using (new CustomUndoRecord(_document, undoRecordName))

@@ -979,7 +979,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 
         if (dialogViewModel.Result != InsertLoaDialogResult.Cancel)
         {
-          if (dialogViewModel.Result == InsertLoaDialogResult.InsertLoa && !TableInserter.CursorIsValid(new WordCursor(Data.DocumentObject.Application)))
+          if (dialogViewModel.Result == InsertLoaDialogResult.Insert && !TableInserter.CursorIsValid(new WordCursor(Data.DocumentObject.Application)))
           {
             ShowWarningDialog(Resources.WarningMessageBadLoaLocation);
 

@@ -277,7 +277,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
             {
                 if (_allDocumentTokens.TryGetValue(tokenId.Id, out var token))
                 {
-                    if ((token.RevisionType & ERevisionType.RevisionOnText) != 0)
+                    if ((token.RevisionType & RevisionType.ChangeType) != 0)
                     {
                         isInRevision = true;
                     }

@@ -257,7 +257,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
                             // bordered footer; without it the footer is taken to sit in a
                             // borderless cell.
                             footerLocation = cell.Borders[WdBorderType.wdBorderLeft].Visible
-                                ? TableFooterLocations.InTable
+                                ? TableFooterLocations.InTableWithBorders
                                 : TableFooterLocations.InTableNoBorders;
                         }
                         else

@@ -40,9 +40,9 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.Settings
 
       // Both flags follow from one edit-actions value; Both enables the two buttons, each Only
       // value enables just its own.
-      CanIgnore = _termEditActions == SettingsTermEditActions.Both ||
+      CanIgnore = _termEditActions == SettingsTermEditActions.All ||
                   _termEditActions == SettingsTermEditActions.OnlyIgnore;
-      CanRecognize = _termEditActions == SettingsTermEditActions.Both ||
+      CanRecognize = _termEditActions == SettingsTermEditActions.All ||
                      _termEditActions == SettingsTermEditActions.OnlyRecognize;
 
       NewCommand = new DelegateCommand( New );

@@ -15,7 +15,8 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.Settings
         [StringValue("Parenthesis")]
         Parenthesis,
         [StringValue("Chevron")]
-        Chevrons
+        Chevrons,
+        DefaultNotUsed
     }
 
     /// <summary>
@@ -40,7 +41,8 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.Settings
         [StringValue("Double")]
         Double,
         [StringValue("Single")]
-        Singular
+        Singular,
+        DefaultNotUsed
     }
 
     public enum SettingsTermEditActions

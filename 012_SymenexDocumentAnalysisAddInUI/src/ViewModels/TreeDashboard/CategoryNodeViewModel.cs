@@ -392,15 +392,15 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TreeDashboard
             bool showWarningIcon = false;
             foreach (var result in _rawResults)
             {
-                if (Filter != TreeFilter.RiskOnly || result.IsRisk)
+                if (Filter != TreeFilter.RisksOnly || result.IsRisk)
                 {
-                    bool isReviewed = ((result.GuiState & GuiState.Reviewed) > 0);
+                    bool isReviewed = ((result.GuiState & (EGuiState.FirstReviewed | EGuiState.LaterReviewed)) > 0);
                     if (!isReviewed)
                     {
                         isFixed = false;
                     }
 
-                    if ((result.GuiState & GuiState.Flag) > 0 && !isReviewed)
+                    if ((result.GuiState & EGuiState.Flagged) > 0 && !isReviewed)
                     {
                         isFlag = true;
                     }
@@ -477,7 +477,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TreeDashboard
         private bool ItemsSourceOnFilter(object obj)
         {
             var itemNode = (ItemNodeViewModel) obj;
-            return (Filter != TreeFilter.RiskOnly || itemNode.IsRisk) &&
+            return (Filter != TreeFilter.RisksOnly || itemNode.IsRisk) &&
                 Dashboard.SearchBar.Accept(itemNode);
         }
         #endregion

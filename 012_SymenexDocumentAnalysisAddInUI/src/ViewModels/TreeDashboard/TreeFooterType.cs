@@ -3,6 +3,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TreeDashboard
     public enum TreeFooterType
     {
         Standard,
-        Loa
+        Loa,
+        Toa
     }
 }

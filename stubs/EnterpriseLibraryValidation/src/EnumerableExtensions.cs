@@ -1,0 +1,15 @@
+// A stand-in for Enterprise Library Common's EnumerableExtensions (ForEach over any sequence).
+using System;
+using System.Collections.Generic;
+
+namespace Microsoft.Practices.EnterpriseLibrary.Common.Utility
+{
+    public static class EnumerableExtensions
+    {
+        public static void ForEach<T>(this IEnumerable<T> sequence, Action<T> action)
+        {
+            foreach (T item in sequence)
+                action(item);
+        }
+    }
+}
