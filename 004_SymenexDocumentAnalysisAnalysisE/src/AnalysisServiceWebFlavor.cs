@@ -87,7 +87,7 @@ namespace Symenex.DocumentAnalysis.AnalysisEngine
                 SetReqestedCulture(operationContext);
 
                 EProductType productType = analysisRequest.Product;
-                if (productType == EProductType.Undefined && analysisRequest.ProductKey != null)
+                if (productType == EProductType.None && analysisRequest.ProductKey != null)
                 {
                     SymenexProductKey productKey = new SymenexProductKey(analysisRequest.ProductKey);
                     productType = SymenexProductToEProductType(productKey.Product);
@@ -96,14 +96,13 @@ namespace Symenex.DocumentAnalysis.AnalysisEngine
                 string tilesConfiguration;
                 switch (productType)
                 {
-                    case EProductType.AbbreviationsClient:
-                    case EProductType.Abbreviations:
+                    case EProductType.AbbrCompanion:
                         tilesConfiguration = "ABBREVIATIONS";
                         break;
-                    case EProductType.ContractsSimple:
+                    case EProductType.ContractCompanionSimple:
                         tilesConfiguration = "CONTRACTS_SIMPLE";
                         break;
-                    case EProductType.Litigation:
+                    case EProductType.LitigationCompanion:
                         tilesConfiguration = "LITIGATION";
                         break;
                     default:
@@ -114,7 +113,7 @@ namespace Symenex.DocumentAnalysis.AnalysisEngine
                 TileContext = new TilesConfig(DataContext, GraphicsPath, tilesConfiguration);
 
                 List<MicroEngineTile> tiles = TileContext.GetThinTiles();
-                if (analysisRequest.ResultSet == AnalysisResultSet.Visible)
+                if (analysisRequest.ResultSet == AnalysisResultSet.Dashboard)
                 {
                     tiles = tiles.Where(t => t.VisibleOnDashboard).ToList();
                 }
@@ -143,8 +142,8 @@ namespace Symenex.DocumentAnalysis.AnalysisEngine
                 TokenizeAndAnalyzeDocumentRequest tokenizeAndAnalyzeDocumentRequest = new TokenizeAndAnalyzeDocumentRequest
                 {
                     DocumentsXml = documentsXml,
-                    DocumentType = DocumentType.WordOpenXml,
-                    RequestSource = RequestSource.SymenexWord,
+                    DocumentType = DocumentType.Xml,
+                    RequestSource = RequestSource.Addin,
                     HiddenText = analysisRequest.HiddenText,
                     TrackChangesView = analysisRequest.TrackChangesView,
                     ShowFieldCodes = analysisRequest.ShowFieldCodes,
@@ -187,22 +186,22 @@ namespace Symenex.DocumentAnalysis.AnalysisEngine
         /// <returns>The corresponding EProductType.</returns>
         private EProductType SymenexProductToEProductType(SymenexProduct product)
         {
-            EProductType returnValue = EProductType.Undefined;
+            EProductType returnValue = EProductType.None;
             switch (product)
             {
                 case SymenexProduct.Abbreviations_Client:
                 case SymenexProduct.Abbreviations_Server:
                 case SymenexProduct.Abbreviations_Endpoint:
-                    returnValue = EProductType.Abbreviations;
+                    returnValue = EProductType.AbbrCompanion;
                     break;
                 case SymenexProduct.Contracts:
-                    returnValue = EProductType.Contracts;
+                    returnValue = EProductType.ContractCompanion;
                     break;
                 case SymenexProduct.ContractsSimple:
-                    returnValue = EProductType.ContractsSimple;
+                    returnValue = EProductType.ContractCompanionSimple;
                     break;
                 case SymenexProduct.Litigation:
-                    returnValue = EProductType.Litigation;
+                    returnValue = EProductType.LitigationCompanion;
                     break;
             }
 

@@ -12,8 +12,6 @@ using Symenex.DocumentAnalysis.Core;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.DataContracts;
 using Symenex.DocumentAnalysis.Core.Common.Reports;
-using Symenex.DocumentAnalysis.Core.Common.Settings;
-using Symenex.DocumentAnalysis.Core.Logger;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using JsonReader = Newtonsoft.Json.JsonReader;

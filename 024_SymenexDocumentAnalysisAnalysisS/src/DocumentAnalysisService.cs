@@ -88,7 +88,7 @@ namespace Symenex.DocumentAnalysis.AnalysisService
 
                         #region Docx-CSharp api
 
-                        case DocumentType.Docx:
+                        case DocumentType.Document:
 
                             var docxXml = Symenex.DocumentAnalysis.Core.Common.Docx.OpcToXml.ConvertOpcToXml(documentXml.DocumentTextBytes).ToString();
                             // Docx input always hides field codes and hidden text and uses the
@@ -105,7 +105,7 @@ namespace Symenex.DocumentAnalysis.AnalysisService
 
                         #region Microsoft api
 
-                        case DocumentType.Microsoft:
+                        case DocumentType.Xml:
                             // Graphics are stripped before parsing.
                             var noGraphicsXml = Symenex.DocumentAnalysis.Core.Common.Docx.OpcToXml.XmlToXmlNoGraphics(documentXml.Xml);
                             using (var x = new XmlParserData
@@ -170,7 +170,7 @@ namespace Symenex.DocumentAnalysis.AnalysisService
             catch (Exception fail)
             {
                 soft.IsSuccess = false;
-                soft.AddMessage("serviceLayer", Severity.Exception, fail.ToString());
+                soft.AddMessage("serviceLayer", Severity.Error, fail.ToString());
             }
             TokenizeAndAnalyzeResponse response;
 
@@ -178,7 +178,7 @@ namespace Symenex.DocumentAnalysis.AnalysisService
             {
                 // Add-in callers get tokens cut down to those the results refer to, before the
                 // general serialization trimming.
-                if (request.RequestSource == RequestSource.AddIn)
+                if (request.RequestSource == RequestSource.Addin)
                 {
                     swInternal.Restart();
                     soft.ReduceTokenContentToMatchTheResults();
@@ -190,8 +190,8 @@ namespace Symenex.DocumentAnalysis.AnalysisService
                 var hashContentSet = new HashSet<string>();
                 // Filtered tokens and empty table cell tokens are kept only for callers other than
                 // the add-in.
-                var serializine = (request.RequestSource != RequestSource.AddIn);
-                response.Response.ReduceTokenContentForSerialization(serializineTokens: false, tokensLoadContentHashSet: hashContentSet, includeFilteredTokens: serializine);
+                var serializine = (request.RequestSource != RequestSource.Addin);
+                response.Response.ReduceTokenContentForSerialization(gentle: false, nullifyCategoriesUnlessContains: hashContentSet, forWeb: serializine);
                 if (serializine)
                 {
                     response.Response.AddTableEmptyCellsTokens();
