@@ -206,7 +206,7 @@ namespace Symenex.DocumentAnalysis.Core
                 // differ, a peeked character would not be the one Create later takes.
                 if (TrackChangesView == ETrackChangesView.NoChanges && !_xmlParserDataChunk.TrackChanges.HasFlag(ETrackChanges.Insert) ||
                     TrackChangesView == ETrackChangesView.Original && !_xmlParserDataChunk.TrackChanges.HasFlag(ETrackChanges.Insert) ||
-                    TrackChangesView == ETrackChangesView.Final ||
+                    TrackChangesView == ETrackChangesView.Final || TrackChangesView == ETrackChangesView.None || TrackChangesView == ETrackChangesView.PreviewChanges ||
                     (TrackChangesView == ETrackChangesView.Simple &&
                     (_xmlParserDataChunk.TrackChanges == ETrackChanges.None || _xmlParserDataChunk.TrackChanges == ETrackChanges.Insert)))
                 {
@@ -549,7 +549,9 @@ namespace Symenex.DocumentAnalysis.Core
                             }
                             break;
 
-                        // Current shows everything, so no character is skipped or subtracted.
+                        // Final (and None, PreviewChanges) shows everything, so no character is skipped or subtracted.
+                        case ETrackChangesView.None:
+                        case ETrackChangesView.PreviewChanges:
                         case ETrackChangesView.Final:
                             if (position == null)
                             {

@@ -54,7 +54,7 @@ namespace Symenex.DocumentAnalysis.Core.Currency
 				// The combined list is stored on the document and registered under the currency
 				// group, without grouping.
 				document.Matches.CurrencyInstances = values;
-                response.Register(values, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.Currency].GroupNameId, Member.GetName(() => document.Matches.CurrencyInstances), EResultGroupingType.None, false);
+                response.Register(values, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.Currency].GroupNameId, Member.GetName(() => document.Matches.CurrencyInstances), EResultGroupingType.Text, false);
 			}
         }
     }

@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Symenex.DocumentAnalysis.AnalysisService;
+using Symenex.DocumentAnalysis.Core;
+using Symenex.DocumentAnalysis.Core.Common;
+using Symenex.DocumentAnalysis.Core.Common.DataContracts;
+using Symenex.DocumentAnalysis.Core.Common.Helpers;
+using Symenex.DocumentAnalysis.DataLayer.Implementations;
+using Xunit;
+
+namespace Program.Tests
+{
+    // The engine (016) through 024's service, Sample and the warm-up, over a store built by the DbUpgrade code path.
+    public class EngineTests
+    {
+        private static readonly string Data = Path.Combine(Path.GetDirectoryName(typeof(EngineTests).Assembly.Location), "Data", "Engine");
+        private static readonly string Store = MakeStore();
+
+        private static string MakeStore()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "engine-" + Guid.NewGuid().ToString("N") + ".sqlite");
+            File.WriteAllBytes(file, new byte[0]);
+            Assert.True(new Symenex.DocumentAnalysis.DbUtility.SQLiteUpgrade(file).Upgrade(""));
+            Environment.SetEnvironmentVariable("ENGINE_STORE", file); // App.config: SQLiteStore = %ENGINE_STORE%
+            return file;
+        }
+
+        // Each finding of a result group: its text and the (paragraph, offset) of its first token.
+        private static List<(string Text, int Line, int Offset)> Found(SoftResponse r, string group) =>
+            (r.Lists ?? new List<MicroEngineResult>()).Concat(r.Issues ?? new List<MicroEngineResult>()).Where(x => x.GroupName == group)
+                .SelectMany(x => (x.Sources ?? new List<MicroEnginePhrase>()).Select(s => (Symenex.DocumentAnalysis.Core.Common.Plus.SequentialTokenPlus)r.GetToken(s.TokenIds[0])).Select(t => (x.Title, t.StoryLineNumber, t.ParagraphCharacterOffset))).ToList();
+
+        [Theory]
+        [InlineData("contract.xml", DocumentType.Xml)]
+        [InlineData("contract.docx", DocumentType.Document)]
+        [InlineData("contract.txt", DocumentType.Openxml)]
+        public void TokenizeAndAnalyzeDocument_FindsDatesOfEachInputKind(string file, DocumentType type)
+        {
+            var path = Path.Combine(Data, file);
+            var store = new SQLite(Store);
+            var tiles = new TilesConfig(store, "Graphics", "CONTRACTS");
+            var user = new UserData { Id = "nobody|nowhere" };
+            var request = new TokenizeAndAnalyzeDocumentRequest
+            {
+                DocumentsXml = new List<DocumentXml> { type == DocumentType.Document ? new DocumentXml(file, File.ReadAllBytes(path)) : new DocumentXml(file, File.ReadAllText(path)) },
+                DocumentType = type, RequestSource = RequestSource.Web, Tiles = tiles.GetThinTiles(), ExeMap = tiles.ExeMap, LanguageRequested = "en-US",
+                AnalysisPreferences = DataShaperHelper.ShapeSettingsForRequest(new SettingsResponse { DefinedTermSettings = store.GetDefinedTermSettings(user),
+                    DictionaryEntries = store.GetAllAddendums(user), MasterLists = store.GetMasterList(user), PhraseGroupLists = store.GetPhraseSettings(user) })
+            };
+            var r = new DocumentAnalysisService().TokenizeAndAnalyzeDocument(request).Response;
+            Assert.True(r.IsSuccess, string.Join("\n", (r.Messages ?? new List<MicroEngineMessage>()).Select(m => m.Message)));
+            Assert.Equal(new[] { ("January 15, 2020", 1, 60), ("December 31, 2021", 11, 27) }, Found(r, "Dates"));
+        }
+
+        [Fact]
+        public void SampleProcessFiles_TokenizesEveryFileOfTheFolder()
+        {
+            var files = Directory.GetFiles(Data).OrderBy(f => f).ToArray();
+            var r = new Sample().ProcessFiles(false, false, ETrackChangesView.Final, RequestSource.Web, files);
+            Assert.Equal(files, r.Documents.Select(d => d.Name));
+            Assert.All(r.Documents, d => Assert.Equal(167, d.Tokens.Count));
+            Assert.Equal(2, Found(r, "Dates").Count); // the dates engine reads the first document only
+        }
+
+        [Fact]
+        public void WarmUp_RunsTheEmbeddedDocumentWithoutErrors()
+        {
+            var r = Symenex.DocumentAnalysis.Core.WarmUp.WithDocument.Go();
+            Assert.DoesNotContain(r.Messages ?? new List<MicroEngineMessage>(), m => m.Severity == Severity.Error || m.Severity == Severity.Fatal);
+            Assert.True(r.Documents.Single().Tokens.Count > 100);
+        }
+    }
+}
