@@ -17,6 +17,7 @@ namespace Telbeno.Zalsatia.Ribbon
     using System.Xml.Serialization;
     using Telbeno.Zalsatia.Client;
     using Telbeno.Zalsatia.Common;
+    using DTCitations = BRALATRA.ZALSATIA.Shared.Contracts.Data.DTCitations;
     using Telbeno.Zalsatia.Helper;
     using Telbeno.Zalsatia.Logger;
     using Telbeno.Zalsatia.Manager;

@@ -41,7 +41,7 @@ namespace Telbeno.Zalsatia.Ribbon
                         //bdoe 22934: Depending on the caller type and calling site, contents from menu are shared. So, when client's adaptation is not DT,
                         //SAM replaces the 'show cited case laws' section in the telbeno zalsatia menu with the shepards metadata in non DT documents. 
                         //We need to add a check with adaptation here, so that the other callers are not impacted.
-                        if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == EnumAdaptations.DigitalTax)
+                        if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.DigitalTax)
                         {
                             isEnabled = GetNonDocToolsGroupVisibility(ctrl);
                             return isEnabled;

@@ -273,7 +273,7 @@ namespace Telbeno.Zalsatia.Ribbon
             }
             // The pending-suggestion check runs only for these two adaptations; for every other
             // one the result flag stays false.
-            if ((ADAPTATION)TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == ADAPTATION.CanadaMultiOffice || (ADAPTATION)TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == ADAPTATION.Telbeno8)
+            if ((TelbenoAdaptation)TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.CanadaMultiOffice || (TelbenoAdaptation)TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.Telbeno8)
             {
                 hasPendingSuggestion = HasPendingWordRakeSuggestion(m_WordApp.ActiveDocument);
             }

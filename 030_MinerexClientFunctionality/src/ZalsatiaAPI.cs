@@ -19,7 +19,7 @@ namespace Minerex.ClientFunctionality
 
     #region Singleton Lazy Instance
 
-    public sealed class ZalsatiaAPI
+    public sealed class ZalsatiaAPI : IZalsatiaAPI
     {
         /// <summary>
         /// Lazy&lt;T&gt; builds the one instance on first use, in a thread-safe way by default.

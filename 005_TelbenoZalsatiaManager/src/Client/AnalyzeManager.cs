@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Telbeno.Zalsatia.Common;
+using Minerex.Common;
 using Telbeno.Zalsatia.Logger;
 using Telbeno.Zalsatia.Helper;
 using BRALATRA.ZALSATIA.Shared.Contracts.Data;

@@ -121,7 +121,7 @@ namespace Telbeno.ZALSATIA.Manager.Client
 		/// form is closed on every path except cancellation.
 		/// </summary>
 		public Collection<CitationRangeFont> AppendCitedCases(IOfficeWindow researcher, ProgressForm progressScreen
-			, List<Telbeno.Zalsatia.Common.DTCitations> citesList, Context zalsatiaContext, Microsoft.Office.Interop.Word.Document currentDocument, ProgressFormViewModel progressView)
+			, List<DTCitations> citesList, Context zalsatiaContext, Microsoft.Office.Interop.Word.Document currentDocument, ProgressFormViewModel progressView)
 
 		{
 			Dictionary<string, string> retrievalFailedCitations = new Dictionary<string, string>();
@@ -205,7 +205,7 @@ namespace Telbeno.ZALSATIA.Manager.Client
 		/// Builds one entry per distinct document id, retrieves those documents in parallel, and
 		/// records every citation without a document id as failed, with a reason.
 		/// </summary>
-		private void GetContentForAppendCitedDocs(Context zalsatiaContext, List<Telbeno.Zalsatia.Common.DTCitations> citeList, ProgressFormViewModel progressView, ref List<FullDocCiteListResult> fullDocCiteListResults, ref Dictionary<string, string> retrievalFailedCitations)
+		private void GetContentForAppendCitedDocs(Context zalsatiaContext, List<DTCitations> citeList, ProgressFormViewModel progressView, ref List<FullDocCiteListResult> fullDocCiteListResults, ref Dictionary<string, string> retrievalFailedCitations)
 		{
 			try
 			{

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using MSword = Microsoft.Office.Interop.Word;
 using Telbeno.Zalsatia.Common;
+using Minerex.Common;
 using Telbeno.Zalsatia.Logger;
 using System.Windows.Forms;
 

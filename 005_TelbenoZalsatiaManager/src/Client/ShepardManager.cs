@@ -41,7 +41,7 @@ namespace Telbeno.ZALSATIA.Manager.Client
                 };
 
                 //For Insight since we need Source only in case of Cites Tried Link, Get Doc Citations and Permalink
-                if ((TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == Adaptation.Insight || TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == Adaptation.MSWord2010)
+                if ((TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.Insight || TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.MSWord2010)
                     && (operation.Equals("GetCitedDocs") || operation.Equals("PermanentHyperlink")))
                 {
                     request.EntitySourceNames = "citation|legislationtitles.codelist";

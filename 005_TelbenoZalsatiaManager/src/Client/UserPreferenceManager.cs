@@ -34,7 +34,7 @@ namespace Telbeno.ZALSATIA.Manager.Client
                 // The banner is shown only for the InsightLit adaptation; the version save
                 // afterwards is what the server's ShowBanner depends on, so skipping it would
                 // repeat the prompt.
-                if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == Adaptation.InsightLit && response.ShowBanner)
+                if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.InsightLit && response.ShowBanner)
                 {
                     System.Windows.Forms.MessageBox.Show("You have recently installed or upgraded to a newer version of Telbeno® for Microsoft® Office. Please review your preferences in Options as there may be newer preferences in this version that you may want to use as default settings.", TelbenoConfiguration.TelbenoConfigurationInstance.BrandName, MessageBoxButtons.OK, MessageBoxIcon.Information);
                     svcProxy.SaveUserPreferenceVersionToDb();

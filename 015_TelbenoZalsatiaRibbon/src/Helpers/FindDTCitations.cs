@@ -2,6 +2,7 @@ using Minerex.AbstractDocLibrary;
 using Minerex.ClientFunctionality;
 using Telbeno.ZALSATIA.Manager.Client;
 using Telbeno.Zalsatia.Common;
+using DTCitations = BRALATRA.ZALSATIA.Shared.Contracts.Data.DTCitations;
 using Telbeno.Zalsatia.ExceptionHandler;
 using Telbeno.Zalsatia.Helper;
 using Telbeno.Zalsatia.Helper.ViewModels;

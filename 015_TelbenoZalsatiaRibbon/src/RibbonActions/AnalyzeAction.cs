@@ -1,6 +1,7 @@
 using Telbeno.Zalsatia.Client;
 using Telbeno.Zalsatia.ClientProxy;
 using Telbeno.Zalsatia.Common;
+using DTCitations = BRALATRA.ZALSATIA.Shared.Contracts.Data.DTCitations;
 using Telbeno.Zalsatia.ContractCompanion;
 using Telbeno.Zalsatia.Dialogs;
 using Telbeno.Zalsatia.Diagnostics.Service;

@@ -2,6 +2,7 @@ using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Word;
 using Telbeno.Zalsatia.Client;
 using Telbeno.Zalsatia.Common;
+using DTCitations = BRALATRA.ZALSATIA.Shared.Contracts.Data.DTCitations;
 using Telbeno.Zalsatia.Diagnostics.Service;
 using Telbeno.Zalsatia.ExceptionHandler;
 using Telbeno.Zalsatia.Helper;

@@ -1,6 +1,7 @@
 using Telbeno.Zalsatia.Helper;
 using Telbeno.Zalsatia.Client;
 using Telbeno.Zalsatia.Common;
+using DTCitations = BRALATRA.ZALSATIA.Shared.Contracts.Data.DTCitations;
 using Telbeno.Zalsatia.Dialogs;
 using Telbeno.Zalsatia.Logger;
 using Telbeno.Zalsatia.ClientProxy;

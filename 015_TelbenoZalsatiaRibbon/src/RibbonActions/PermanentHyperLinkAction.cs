@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Telbeno.Zalsatia.Client;
 using Telbeno.Zalsatia.Common;
+using DTCitations = BRALATRA.ZALSATIA.Shared.Contracts.Data.DTCitations;
 using Telbeno.Zalsatia.ClientProxy;
 using Telbeno.Zalsatia.ExceptionHandler;
 using Microsoft.Office.Core;

@@ -1,6 +1,7 @@
 using Telbeno.Zalsatia.Client;
 using Telbeno.Zalsatia.ClientProxy;
 using Telbeno.Zalsatia.Common;
+using DTCitations = BRALATRA.ZALSATIA.Shared.Contracts.Data.DTCitations;
 using Telbeno.Zalsatia.Diagnostics.Service;
 using Telbeno.Zalsatia.ExceptionHandler;
 using Telbeno.Zalsatia.Helper;

@@ -837,8 +837,8 @@ namespace Telbeno.Zalsatia.Preferences.ViewModel
         {
             get
             {
-                AppLocale currentLocale = TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation;
-                if (currentLocale == AppLocale.English_United_States)
+                TelbenoAdaptation currentLocale = TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation;
+                if (currentLocale == TelbenoAdaptation.English_United_States)
                     return System.Windows.Visibility.Visible;
                 else
                     return System.Windows.Visibility.Collapsed;
@@ -852,8 +852,8 @@ namespace Telbeno.Zalsatia.Preferences.ViewModel
         {
             get
             {
-                AppLocale currentLocale = TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation;
-                if (currentLocale == AppLocale.English_Canada)
+                TelbenoAdaptation currentLocale = TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation;
+                if (currentLocale == TelbenoAdaptation.English_Canada)
                     return System.Windows.Visibility.Visible;
                 else
                     return System.Windows.Visibility.Collapsed;

@@ -259,7 +259,7 @@ namespace Telbeno.Zalsatia.Word
                     return;
                 }
 
-                if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == ZALSATIAAdaption.CaseCheck)
+                if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.CaseCheck)
                 {
                     var documentWrapper = AddinContext.GetDocumentWrapper(doc);
                     if (documentWrapper != null)
@@ -325,8 +325,8 @@ namespace Telbeno.Zalsatia.Word
                     }
                 }
 
-                if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == ZALSATIAAdaption.ResearchCheck
-                    || TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == ZALSATIAAdaption.QualityCheckPro)
+                if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.ResearchCheck
+                    || TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.QualityCheckPro)
                 {
                     var officeWindow = Manager.HaveOfficeWindow(doc.ActiveWindow);
                     if (officeWindow != null)
@@ -419,7 +419,7 @@ namespace Telbeno.Zalsatia.Word
                 {
                     if (!officeWindow.IsShepardized && !officeWindow.IsAnalyzed)
                     {
-                        if (Preferences.Current.TelbenoUserEntitlement.DocTools && TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == ZALSATIAAdaption.CaseCheck)
+                        if (Preferences.Current.TelbenoUserEntitlement.DocTools && TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.CaseCheck)
                         {
                             // VbaMacros is built once, bound to whichever document is active at
                             // first use, and then reused for every later selection.
@@ -444,7 +444,7 @@ namespace Telbeno.Zalsatia.Word
                         }
                     }
 
-                    if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == ZALSATIAAdaption.QualityCheck && Preferences.Current.TelbenoUserEntitlement.TableOfAuthorities)
+                    if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.QualityCheck && Preferences.Current.TelbenoUserEntitlement.TableOfAuthorities)
                     {
                         //To make sure that button gets invalidated whenever user is doing document level analysis
                         Globals.WordAddIn.Ribbon.Invalidate("btnBacKToTOA");

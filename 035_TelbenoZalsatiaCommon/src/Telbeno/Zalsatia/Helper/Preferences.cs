@@ -95,7 +95,7 @@ namespace Telbeno.Zalsatia.Helper
 
         /// <summary>The version alert shows until the user suppressed it ("suppressalertversion").</summary>
         public bool ShowVersionAlert { get { return !Flag("suppressalertversion", UserPreferencesElement); } }
-        public string ShowNotificationMessageBox { get { return Value("shownotificationmessagebox") ?? bool.TrueString; } }
+        public string ShowNotificationMessageBox { get { return Value("shownotificationmessagebox") ?? bool.TrueString; } set { Ensure("shownotificationmessagebox").SetAttributeValue("value", value); Save(); } }
         public bool GetSuppressRemoveMetadataReminder { get { return GetPreferencePropertyFlg("suppressRemoveMetadataReminder", UserPreferencesElement, null); } }
 
         public CitationFormat DefaultCitationFormat

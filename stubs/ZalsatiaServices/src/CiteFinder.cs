@@ -1,0 +1,50 @@
+// Stand-in for the Zalsatia citation services' cite recognition: finds "123 U.S. 456"-style case
+// cites (with an optional "A v. B," name and "(court year)"), "42 U.S.C. § 1983" statutes and
+// "29 C.F.R. § 1910.1" regulations in the text it is sent.
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+
+namespace ZalsatiaServices
+{
+    public sealed class FoundCite
+    {
+        public string Kind;
+        public string Text;
+        public string Name;
+        public string Reporter;
+        public int Start;
+    }
+
+    public static class CiteFinder
+    {
+        private static readonly Regex CaseCite = new Regex(
+            @"(?:(?<name>(?!(?:See|In|Cf|But|Accord|Also|And|The|Compare|E\.g)\b)[A-Z][\w.'&-]*(?: [A-Z][\w.'&-]*)* v\. [A-Z][\w.'&-]*(?: [A-Z][\w.'&-]*)*),\s+)?" +
+            @"(?<vol>\d{1,4})\s+(?<rep>(?:[A-Z][a-z]{0,5}\.\s?){1,4}(?:\s?(?:2d|3d|4th))?)\s+(?<page>\d{1,5})(?:\s+\((?<paren>[^()]*\d{4})\))?");
+        private static readonly Regex StatuteCite = new Regex(@"\d{1,3}\s+(?<code>U\.S\.C\.|C\.F\.R\.)\s+§§?\s*[\w.-]*\w");
+
+        /// <summary>The cites in order of their place in the text.</summary>
+        public static List<FoundCite> Find(string text)
+        {
+            var found = new List<FoundCite>();
+            if (string.IsNullOrEmpty(text))
+            {
+                return found;
+            }
+            foreach (Match m in StatuteCite.Matches(text))
+            {
+                found.Add(new FoundCite { Kind = m.Groups["code"].Value == "U.S.C." ? "statute" : "regulation", Text = m.Value, Reporter = m.Groups["code"].Value, Start = m.Index });
+            }
+            foreach (Match m in CaseCite.Matches(text))
+            {
+                string rep = m.Groups["rep"].Value.Trim();
+                if (rep == "U.S.C." || rep == "C.F.R.")
+                {
+                    continue;
+                }
+                found.Add(new FoundCite { Kind = "case", Text = m.Value, Name = m.Groups["name"].Success ? m.Groups["name"].Value : null, Reporter = rep, Start = m.Index });
+            }
+            found.Sort((a, b) => a.Start.CompareTo(b.Start));
+            return found;
+        }
+    }
+}
