@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Microsoft.Office.Interop.Word;
-using Minerex.Common.Abstract;
 using Minerex.Common.Data;
 using System.Diagnostics;
 using Action=System.Action;
@@ -17,6 +16,7 @@ using System.Collections;
 using Telbeno.Zalsatia.Dialogs;
 using Telbeno.Zalsatia.Logger;
 using Minerex.AbstractDocLibrary;
+using Range = Microsoft.Office.Interop.Word.Range;
 
 namespace Telbeno.Zalsatia.Manager
 {
@@ -27,6 +27,7 @@ namespace Telbeno.Zalsatia.Manager
     {
         private Microsoft.Office.Interop.Word.Application wdApp;
         private Microsoft.Office.Interop.Word.Document activeDoc;
+        private IZalsatiaAPI _zalsatiaApi;
 
         private Range selRange;
 
@@ -566,6 +567,21 @@ namespace Telbeno.Zalsatia.Manager
             // change between events.
             activeDoc = wdApp.ActiveDocument;
             selRange = wdApp.Selection.Range;
+        }
+            /// <summary>
+        /// Plain paste of the text over the selection; a CITRUS_TEMP name found on the clipboard is
+        /// put back on the pasted text so its link survives.
+        /// </summary>
+        private void DoPaste(string text, string bookmarkName)
+        {
+            selRange.Text = text;
+            if (!string.IsNullOrEmpty(bookmarkName))
+            {
+                object rng = selRange;
+                activeDoc.Bookmarks.Add(bookmarkName, ref rng);
+            }
+            selRange.Start = selRange.End;
+            WordHelpers.SetSelection(selRange);
         }
     }
 }

@@ -3,16 +3,13 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
 using Minerex.AbstractDocLibrary;
-using Minerex.Common.pub.util.error;
 using Telbeno.Zalsatia.ClientProxy;
 using Telbeno.Zalsatia.Common;
-using Telbeno.Zalsatia.Helper.Util;
 using Telbeno.Zalsatia.Helper.ViewModels;
 using Telbeno.Zalsatia.Logger;
 using Telbeno.ZALSATIA.Manager.Client;
 using Telbeno.ZALSATIA.Manager.Doctools;
 using BRALATRA.ZALSATIA.Shared.Contracts.Data;
-using BRALATRA.ZALSATIA.Shared.Contracts.Service;
 using Telbeno.Zalsatia.Dialogs;
 using Telbeno.Zalsatia.ExceptionHandler;
 using System.Windows;
@@ -31,6 +28,7 @@ namespace Telbeno.Zalsatia.Manager
         private const string MinerexManagerCheckQuotes = "MinerexManager.CheckQuotes";
 
         protected MethodBase TheMethod;
+        private IZalsatiaAPI _zalsatiaAPI;
 
         public ClientMethodManager(MethodBase theMethod, IZalsatiaAPI zalsatiaApi)
         {

@@ -1,7 +1,7 @@
 using System;
 using Microsoft.Office.Interop.Word;
-using Telbeno.Zalsatia.Common.Util;
 using Telbeno.Zalsatia.Logger;
+using Telbeno.Zalsatia.Common;
 
 namespace Telbeno.Zalsatia.Manager
 {
@@ -39,5 +39,22 @@ namespace Telbeno.Zalsatia.Manager
             }
         }
         #endregion Word
+
+        /// <summary>"true"/"1"/"yes" in any case give true; anything else false.</summary>
+        public static bool ToBool(this string value)
+        {
+            value = (value ?? string.Empty).Trim();
+            return value.Equals("true", StringComparison.OrdinalIgnoreCase) || value == "1" || value.Equals("yes", StringComparison.OrdinalIgnoreCase);
+        }
+
+        public static bool Contains(this string source, string value, StringComparison comparison)
+        {
+            return source != null && source.IndexOf(value, comparison) >= 0;
+        }
+
+        public static void WaitWithPumping(this System.Threading.Tasks.Task task)
+        {
+            CommonFunctions.WaitWithPumping(task);
+        }
     }
 }

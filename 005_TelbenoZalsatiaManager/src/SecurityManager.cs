@@ -6,7 +6,6 @@ using BRALATRA.ZALSATIA.Shared.Contracts.Data;
 using Telbeno.Zalsatia.Diagnostics.Service;
 using Telbeno.Zalsatia.ExceptionHandler;
 using Telbeno.Zalsatia.Logger;
-using Telbeno.Zalsatia.Helper.FormHelper;
 using System.Runtime.CompilerServices;
 using System.Windows;
 

@@ -17,6 +17,8 @@ namespace Telbeno.Zalsatia.Manager
 
         public TelbenoLinkType LinkType { get; set; }
 
+        public StoryType WordStoryType { get; set; }
+
         ICitation _citation;
         Entity _entity;
 

@@ -1762,6 +1762,28 @@ namespace Telbeno.Zalsatia.Manager
         }
 
         /// <summary>
+        /// Removes a signal link: the signal picture was inserted after a space, so the link, its
+        /// picture and that space all go.
+        /// </summary>
+        public static void RemoveSignalLink(MSWord._Document document, MSWord.Hyperlink hl)
+        {
+            try
+            {
+                MSWord.Range r = document.CreateRange(hl.Range.StoryType, hl.Range.Start, hl.Range.End);
+                if (r.Start > 0 && document.CreateRange(r.StoryType, r.Start - 1, r.Start).Text == " ")
+                {
+                    r.Start = r.Start - 1;
+                }
+                hl.Delete();
+                r.Delete();
+            }
+            catch (Exception ex)
+            {
+                AddInTrace.WriteException(ex);
+            }
+        }
+
+        /// <summary>
         /// Removes the citation link.
         /// </summary>
         /// <param name="document">The document.</param>

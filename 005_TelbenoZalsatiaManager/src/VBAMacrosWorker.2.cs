@@ -1,8 +1,6 @@
 using Telbeno.Zalsatia.ClientProxy;
 using Telbeno.Zalsatia.Common;
-using Telbeno.Zalsatia.Diagnostics.Trace;
 using Telbeno.Zalsatia.Logger;
-using Telbeno.Zalsatia.WebServices.ZalsatiaService.ServiceContracts;
 using BRALATRA.ZALSATIA.Shared.Contracts;
 using System;
 using System.Collections.Generic;
@@ -22,6 +20,9 @@ namespace Telbeno.Zalsatia.Manager
 		public delegate void OnCiteListRefreshed(object sender, CiteEditedArgs e);
 		public event OnCiteListRefreshed citeListRefreshed;
 
+
+		/// <summary>The API of the first VBAMacros made; later ones reuse it.</summary>
+		public IZalsatiaAPI ZalsatiaApi { get; set; }
 
 		static readonly Lazy<VBAMacrosWorker> _instance = new Lazy<VBAMacrosWorker>(() => new VBAMacrosWorker());
 		private VBAMacrosWorker()
@@ -103,6 +104,30 @@ namespace Telbeno.Zalsatia.Manager
 			LastEnd = 0;
 			LastStart = 0;
 		}
+		/// <summary>
+		/// Runs on every selection change: regenerates the cites when a tracked one was deleted, and
+		/// makes the cite under the selection the current one (its name, text and bounds), or resets
+		/// the state when the selection holds no cite.
+		/// </summary>
+		internal virtual void processSelectionChange(Selection sel, ref long LastEnd, ref long LastStart, ref Range lastRange, ref string currentBMName,
+													Microsoft.Office.Interop.Word.Application wdApp, ref string currentText, ref WdColor lastBackgroundColor, List<string> selMarks)
+		{
+			checkForDeletedCites(wdApp, selMarks);
+			Bookmark bm = FirstKnownCite(sel);
+			if (bm == null)
+			{
+				ResetStateOfSelectionHandlerVariablesAndClearAnyHighlighting(sel.Range, ref LastEnd, ref LastStart, ref lastRange, ref currentBMName, wdApp, ref currentText, ref lastBackgroundColor);
+				return;
+			}
+			if (bm.Name == currentBMName)
+				return;
+			lastRange = bm.Range.Duplicate;
+			currentBMName = bm.Name;
+			currentText = lastRange.GetDLSTextFormattedStringFromWordRange();
+			LastStart = lastRange.Start;
+			LastEnd = lastRange.End;
+		}
+
 		public class CiteEditedArgs : EventArgs
 		{ //this arg object will contain the event content
 

@@ -10,7 +10,6 @@ using System.Collections;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Timers;
-using Minerex.Common.Citing;
 using System.Reflection;
 
 namespace Telbeno.Zalsatia.Manager
@@ -320,6 +319,7 @@ namespace Telbeno.Zalsatia.Manager
         private static readonly Minerex.Common.Utilities.ManagedCiteWorker ManagedCiteWorker = new Minerex.Common.Utilities.ManagedCiteWorker();
 
         private static bool _hooksPlaced = false;
+        private IZalsatiaAPI _zalsatiaApi;
 
         public static bool recordOn { get; set; }
         public static bool graphOn { get; set; }
@@ -528,7 +528,7 @@ namespace Telbeno.Zalsatia.Manager
             try
             {
                 WordAbstractDoc abstractDoc = new WordAbstractDoc(wdApp.ActiveDocument, _zalsatiaApi);
-                string localStr = abstractDoc.extractCompleteText(false, false, (Minerex.Common.LargeDocumentWordAbstractResult)null);
+                string localStr = abstractDoc.extractCompleteText(false, false, null);
                 if (!abstractDoc.hasManagedCites)
                     return null;
 
@@ -538,7 +538,7 @@ namespace Telbeno.Zalsatia.Manager
                 // once.
                 if (result.IndexOf("<NOT_CACHED>",StringComparison.Ordinal) != -1)
                 {
-                    localStr = abstractDoc.extractCompleteText(true, false, (Minerex.Common.LargeDocumentWordAbstractResult)null);
+                    localStr = abstractDoc.extractCompleteText(true, false, null);
                     result = methodManager.CallMinerexManagerProcessDoc(localStr);
                 }
 

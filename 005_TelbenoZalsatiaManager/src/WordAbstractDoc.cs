@@ -37,6 +37,7 @@ namespace Telbeno.Zalsatia.Manager
 		private static string MINEREX_ENDUNDERLINE_SPACE_START_UNDERLINE = "MINEREX_ENDUNDERLINE_SPACE_START_UNDERLINE";
 		public Word.Bookmark CreatedBm = null;
 		private readonly Word.Document _oDoc;
+		private readonly IZalsatiaAPI _zalsatiaApi;
 		public AbstractDoc ADoc;
 		public Dictionary<string, string> modifications { get; set; }
 
@@ -405,7 +406,7 @@ namespace Telbeno.Zalsatia.Manager
 		/// Serialises the whole document as one &lt;doc&gt; made of plain text runs interleaved
 		/// with &lt;cite&gt; elements, one per managed bookmark, in reading order.
 		/// </summary>
-		public string extractCompleteText(bool includeSerializedData, bool includeSuspected, List<DocToolsCite> cites = null)
+		public string extractCompleteText(bool includeSerializedData = false, bool includeSuspected = false, List<DocToolsCite> cites = null)
 		{
 			XmlDocument doc = new XmlDocument();
 			try
@@ -1845,6 +1846,64 @@ namespace Telbeno.Zalsatia.Manager
 				}
 				return 0;
 			}
+		}
+			/// <summary>Starts the request tags with the document's cite format.</summary>
+		private void initializeDocumentConstants()
+		{
+			modifications = new Dictionary<string, string>();
+			modifications["juris"] = new WordControl(_oDoc).documentJurisdiction;
+		}
+
+		/// <summary>
+		/// Spans of the range that are not sent as text: fields (when the story has any), and quoted
+		/// passages when cites inside quotes are ignored.
+		/// </summary>
+		private List<Tuple<int, int>> getBadRanges(Word.Range range, Word.Document document, bool fieldsCount, bool ignoreCiteWithInQuotes = false)
+		{
+			List<Tuple<int, int>> badRanges = new List<Tuple<int, int>>();
+			if (fieldsCount)
+			{
+				foreach (Word.Field field in range.Fields)
+					badRanges.Add(new Tuple<int, int>(Math.Max(range.Start, field.Code.Start), Math.Min(range.End, field.Result.End)));
+			}
+			if (ignoreCiteWithInQuotes && range.Text != null)
+			{
+				foreach (Match m in Regex.Matches(range.Text, "[\"\u201C][^\"\u201C\u201D]*[\"\u201D]"))
+					badRanges.Add(new Tuple<int, int>(range.Start + m.Index, range.Start + m.Index + m.Length));
+			}
+			return badRanges;
+		}
+
+		/// <summary>
+		/// Stores the serialized cite the service returned with its bookmark and, outside a check
+		/// quotes run, puts the cite's current wording into the document.
+		/// </summary>
+		private void changeSuggestedCiteinDoc(XmlNode cite, bool isCheckQuotesRun)
+		{
+			string handle = cite["handle"].InnerText;
+			XmlNode serialized = cite["serialized"];
+			if (serialized == null || !_oDoc.Bookmarks.Exists(handle))
+				return;
+			string data = serialized.FirstChild is XmlCDataSection ? serialized.InnerText : serialized.InnerXml;
+			Word.Variable old = _oDoc.Variables.Cast<Word.Variable>().FirstOrDefault(v => v.Name == handle + "[0]");
+			if (old != null) old.Value = data; else _oDoc.Variables.Add(handle + "[0]", data);
+			Match current = Regex.Match(data, "<citation\\._current_string>(.*?)</citation\\._current_string>", RegexOptions.Singleline);
+			if (!isCheckQuotesRun && current.Success)
+				changeSuggestedCiteinDoc(new DocToolsCite { name = handle, current_string = HttpUtility.HtmlDecode(current.Result("$1")) });
+		}
+
+		/// <summary>Replaces the text of the cite's bookmark with its current wording, keeping the bookmark.</summary>
+		public void changeSuggestedCiteinDoc(DocToolsCite cite)
+		{
+			if (string.IsNullOrEmpty(cite.current_string) || !_oDoc.Bookmarks.Exists(cite.name))
+				return;
+			Word.Range rng = _oDoc.Bookmarks[cite.name].Range;
+			string text = Regex.Replace(cite.current_string, "<.*?>", "");
+			if (rng.Text == text)
+				return;
+			rng.Text = text;
+			object range = rng;
+			_oDoc.Bookmarks.Add(cite.name, ref range);
 		}
 	}
 }

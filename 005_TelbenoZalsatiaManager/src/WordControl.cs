@@ -202,5 +202,21 @@ namespace Telbeno.Zalsatia.Manager
         {
             return WordHelpers.TOAExists(document);
         }
+            /// <summary>Drops the user's saved TOA layout, so the default layout is used again.</summary>
+        public void RemoveUserLayout()
+        {
+            foreach (Variable v in oDoc.Variables.Cast<Variable>().Where(v => v.Name == "CITRUS_USER_LAYOUT").ToList())
+                v.Delete();
+        }
+
+        /// <summary>Moves a document variable's value to a new name; nothing happens when the old one is absent.</summary>
+        public void renameVariable(string oldName, string newName)
+        {
+            Variable old = oDoc.Variables.Cast<Variable>().FirstOrDefault(v => v.Name == oldName);
+            if (old == null) return;
+            object value = old.Value;
+            oDoc.Variables.Add(newName, ref value);
+            old.Delete();
+        }
     }
 }

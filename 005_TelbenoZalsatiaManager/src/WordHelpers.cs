@@ -9,6 +9,7 @@ using System.Text.RegularExpressions;
 
 using Minerex.AbstractDocLibrary;
 using Telbeno.Zalsatia.Common;
+using Range = Microsoft.Office.Interop.Word.Range;
 
 namespace Telbeno.Zalsatia.Manager
 {
@@ -247,7 +248,7 @@ namespace Telbeno.Zalsatia.Manager
             return bookmarkName.StartsWith(WordHelpers.QUOTE_BOOKMARK_IS_CONFIRMED);
         }
 
-        public static bool IsWrongStoryType(Range rng)
+        public static bool IsWrongStoryType(this Range rng)
         {
             try
             {
@@ -606,7 +607,7 @@ namespace Telbeno.Zalsatia.Manager
             return sb.ToString();
         }
 
-        public static string GetDLSTextFormattedStringFromWordRange(Range theRange)
+        public static string GetDLSTextFormattedStringFromWordRange(this Range theRange)
         {
             // Null or empty text is returned as it is.
             if(string.IsNullOrEmpty(theRange.Text))
@@ -711,7 +712,7 @@ namespace Telbeno.Zalsatia.Manager
             ApplyDLSFormattingToWordRange(dlsFormatTaggedText, wordRange, currStyle);
         }
         
-        public static string RemoveAllDLSFormattingTags(string dlsFormattedText)
+        public static string RemoveAllDLSFormattingTags(this string dlsFormattedText)
         {
             // The named groups are not used here; every open and close DLS tag is simply removed.
             return Regex.Replace(dlsFormattedText, @"(?<Bold><(?<close>/)?DLSB>)|(?<Italic><(?<close>/)?DLSI>)|(?<Underline><(?<close>/)?DLSU>)", "");
@@ -823,5 +824,55 @@ namespace Telbeno.Zalsatia.Manager
             return string.Empty;
         }
 
+            /// <summary>Value of the document variable, or null when the document has none of that name.</summary>
+        public static string WordVariableExists(Document doc, string name)
+        {
+            Variable v = doc.Variables.Cast<Variable>().FirstOrDefault(x => x.Name == name);
+            return v == null ? null : v.Value;
+        }
+
+        public static void DeleteMarkIfExists(Document doc, string name)
+        {
+            if (doc.Bookmarks.Exists(name))
+                doc.Bookmarks[name].Delete();
+        }
+
+        /// <summary>Deletes the bookmark and returns a copy of the range it covered (null when there is none).</summary>
+        public static Range CopyAndDeleteMarkIfExists(Document doc, string name)
+        {
+            if (!doc.Bookmarks.Exists(name))
+                return null;
+            Range rng = doc.Bookmarks[name].Range.Duplicate;
+            DeleteMarkIfExists(doc, name);
+            return rng;
+        }
+
+        /// <summary>
+        /// Adds a bookmark named after the prefix and the next free number (managed cites count from 1,
+        /// unmanaged ones from 1000000001) and keeps the serialized cite in the variable name + "[0]".
+        /// </summary>
+        public static Bookmark CreateCitrusBookmark(Document doc, string prefix, Range rng, string serializedData, bool isManaged = true)
+        {
+            string name = (IsPsychBookmark(prefix) ? "Psych_Cite_" : prefix)
+                + ((isManaged ? Utility.Instance.getMaxBMNum(doc) : Utility.Instance.getMaxCitrusBMNum(doc, false)) + 1);
+            object range = rng;
+            Bookmark bm = doc.Bookmarks.Add(name, ref range);
+            if (serializedData != null)
+            {
+                object value = serializedData;
+                doc.Variables.Add(name + "[0]", ref value);
+            }
+            return bm;
+        }
+
+        /// <summary>Removes the variables the add-in keeps in the document, except the cite format.</summary>
+        public static void clear_document_metadata(Document oDoc)
+        {
+            foreach (Variable v in oDoc.Variables.Cast<Variable>().ToList())
+            {
+                if (v.Name != "_CITRUS_JURISDICTION" && (v.Name.Contains("CITRUS") || IsPsychBookmark(v.Name) || IsQuoteUserConfirmedBookmark(v.Name) || v.Name.EndsWith("[0]") || v.Name.EndsWith("_NODE_DATA")))
+                    v.Delete();
+            }
+        }
     }
 }

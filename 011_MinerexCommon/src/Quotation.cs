@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 using Minerex.Common.Data;
 
 namespace Minerex.Common
@@ -8,6 +9,7 @@ namespace Minerex.Common
     /// kept untyped so this library needs no Word reference), the user's cite and the alternate
     /// cite, with the check's results.
     /// </summary>
+    [DataContract]
     public class Quotation
     {
         public enum QuoteTypeEnum
@@ -25,16 +27,16 @@ namespace Minerex.Common
             this.alternateCite = alternateCite;
         }
 
-        public string userQuote;
+        [DataMember] public string userQuote;
         public dynamic quoteRange;
         public dynamic cite;
         public dynamic alternateCite;
-        public QuoteTypeEnum quoteType;
+        [DataMember] public QuoteTypeEnum quoteType;
         /// <summary>The Levenshtein cost of the best match in the cited document.</summary>
-        public int levCost;
-        public string fullCaseText;
-        public string caseTextForQuote;
-        public bool ForwardSearchDuplicate;
+        [DataMember] public int levCost;
+        [DataMember] public string fullCaseText;
+        [DataMember] public string caseTextForQuote;
+        [DataMember] public bool ForwardSearchDuplicate;
     }
 
     /// <summary>The partial text result of abstracting a large Word document.</summary>

@@ -7,6 +7,8 @@ using BRALATRA.ZALSATIA.Shared.Contracts.Data;
 using Telbeno.Zalsatia.ClientProxy;
 using Telbeno.Zalsatia.Logger;
 using System;
+using System.Web;
+using Telbeno.Zalsatia.Manager;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
@@ -474,6 +476,34 @@ namespace Telbeno.ZALSATIA.Manager.Client
 			}
 
 		}
+		/// <summary>
+		/// Appends each retrieved document to the end of the current document, one per page, headed
+		/// by its citation; a citation whose document came back empty is added to the failures.
+		/// </summary>
+		private void AppendFullDocContents(IOfficeWindow researcher, List<FullDocCiteListResult> fullDocCiteList, Microsoft.Office.Interop.Word.Document currentDocument,
+			ProgressFormViewModel progressView, ref Dictionary<string, string> retrievalFailedCitations)
+		{
+			Dictionary<string, string> contents = fullDocCiteList.Count > 0 && fullDocCiteList[0].fullDocContentList != null ? fullDocCiteList[0].fullDocContentList : new Dictionary<string, string>();
+			foreach (FullDocCiteListResult cite in fullDocCiteList)
+			{
+				string content;
+				if (cite.DocIDValue == null || !contents.TryGetValue(cite.DocIDValue, out content) || string.IsNullOrEmpty(content))
+				{
+					if (!string.IsNullOrEmpty(cite.CitedTextValue) && !retrievalFailedCitations.ContainsKey(cite.CitedTextValue))
+						retrievalFailedCitations.Add(cite.CitedTextValue, CommonFunctions.GetFromResource("RetrievalFailed"));
+					continue;
+				}
+				Microsoft.Office.Interop.Word.Range end = currentDocument.Content;
+				end.Collapse(Microsoft.Office.Interop.Word.WdCollapseDirection.wdCollapseEnd);
+				object pageBreak = Microsoft.Office.Interop.Word.WdBreakType.wdPageBreak;
+				end.InsertBreak(ref pageBreak);
+				end = currentDocument.Content;
+				end.Collapse(Microsoft.Office.Interop.Word.WdCollapseDirection.wdCollapseEnd);
+				end.InsertAfter(cite.CitedTextValue + "\r" + HttpUtility.HtmlDecode(Regex.Replace(content, "<[^>]+>", string.Empty)));
+				System.Windows.Forms.Application.DoEvents();
+			}
+		}
+
 		private string RetrieveFullDocContent(string citationName, string lniTerm, string documentURL, Dictionary<string, string> fullDocContentDictonary)
 		{
 			string result = string.Empty;

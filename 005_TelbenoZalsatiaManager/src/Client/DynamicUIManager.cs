@@ -1,4 +1,5 @@
 using System;
+using Telbeno.Zalsatia.Manager;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
