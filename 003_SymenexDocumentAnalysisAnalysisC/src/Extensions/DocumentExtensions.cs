@@ -12,6 +12,8 @@ using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.AnalysisClient.Word.Mappers;
 using Symenex.DocumentAnalysis.Core.Common.Helpers;
 using Characters = Symenex.DocumentAnalysis.Core.Common.Characters;
+using Field = Microsoft.Office.Interop.Word.Field;
+using Bookmark = Microsoft.Office.Interop.Word.Bookmark;
 
 namespace Symenex.DocumentAnalysis.AnalysisClient.Word.Extensions
 {
@@ -338,7 +340,7 @@ namespace Symenex.DocumentAnalysis.AnalysisClient.Word.Extensions
             }
         }
 
-        public static void Highlight(Document document, Range range, bool splitScreen, bool isSelectInTopScreen, int sectionIndex, EStoryType story)
+        public static void Highlight(this Document document, Range range, bool splitScreen, bool isSelectInTopScreen, int sectionIndex, EStoryType story)
         {
             if (range != null)
             {
@@ -379,7 +381,7 @@ namespace Symenex.DocumentAnalysis.AnalysisClient.Word.Extensions
             }
         }
 
-        public static void DoubleHighlight(Document document, Range range, bool splitScreen,
+        public static void DoubleHighlight(this Document document, Range range, bool splitScreen,
             bool isSelectInTopScreen, int sectionIndex, EStoryType story)
         {
             if (range != null)

@@ -7,10 +7,10 @@ namespace Symenex.DocumentAnalysis.AnalysisClient.Word.Mappers
     public static class EnumsMapper
     {
         /// <summary>
-        /// Returns null for main text, notes and Undefined, which have no seek view for a header or
+        /// Returns null for main text, notes and Unknown, which have no seek view for a header or
         /// footer.
         /// </summary>
-        public static WdSeekView? EStoryTypeToWdSeekView(StoryType storyType)
+        public static WdSeekView? EStoryTypeToWdSeekView(this StoryType storyType)
         {
             switch (storyType)
             {
@@ -32,9 +32,9 @@ namespace Symenex.DocumentAnalysis.AnalysisClient.Word.Mappers
         }
 
         /// <summary>
-        /// Story types with no case here map to Undefined.
+        /// Story types with no case here map to Unknown.
         /// </summary>
-        public static StoryType WdStoryTypeToEStoryType(WdStoryType wdStoryType)
+        public static StoryType WdStoryTypeToEStoryType(this WdStoryType wdStoryType)
         {
             switch (wdStoryType)
             {
@@ -57,7 +57,7 @@ namespace Symenex.DocumentAnalysis.AnalysisClient.Word.Mappers
                 case WdStoryType.wdFirstPageFooterStory:
                     return StoryType.FooterFirst;
                 default:
-                    return StoryType.Undefined;
+                    return StoryType.Unknown;
             }   
         }
     }

@@ -16,7 +16,7 @@ namespace Symenex.DocumentAnalysis.AnalysisClient.Word.Navigation
         /// <summary>
         /// Word collections are 1-based, so paragraphIndex is passed through as is, while
         /// sectionIndex is 0-based and shifted by one. Throws ArgumentException for any story type
-        /// without a case here, including Undefined.
+        /// without a case here, including Unknown.
         /// </summary>
         public static Paragraph GetParagraph(Document document, int paragraphIndex, EStoryType storyType, int sectionIndex)
         {

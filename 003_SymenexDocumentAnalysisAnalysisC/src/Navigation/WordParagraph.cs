@@ -12,6 +12,8 @@ namespace Symenex.DocumentAnalysis.AnalysisClient.Word.Navigation
     using Symenex.DocumentAnalysis.Core.Common;
 
     using Range = Microsoft.Office.Interop.Word.Range;
+    using Field = Microsoft.Office.Interop.Word.Field;
+    using Characters = Symenex.DocumentAnalysis.Core.Common.Characters;
 
     public partial class WordParagraph
     {

@@ -9,7 +9,7 @@ namespace Symenex.DocumentAnalysis.AnalysisClient.Word.WordUtilities
 {
     public static class DocumentNameProcessing
     {
-        public static string GetDocumentNameAdjusted(Document document)
+        public static string GetDocumentNameAdjusted(this Document document)
         {
             try
             {

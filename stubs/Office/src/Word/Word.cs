@@ -83,6 +83,7 @@ namespace Microsoft.Office.Interop.Word
         bool TrackRevisions { get; set; }
         Variables Variables { get; }
         string WordOpenXML { get; }
+        int DocID { get; }
         void Activate();
         void Close([Optional] ref object SaveChanges, [Optional] ref object OriginalFormat, [Optional] ref object RouteDocument);
         Range Range([Optional] ref object Start, [Optional] ref object End);
@@ -283,6 +284,7 @@ namespace Microsoft.Office.Interop.Word
         Range Code { get; set; }
         WdFieldKind Kind { get; }
         Range Result { get; set; }
+        bool ShowCodes { get; set; }
         WdFieldType Type { get; }
         void Delete();
         void Unlink();
@@ -385,6 +387,7 @@ namespace Microsoft.Office.Interop.Word
         bool Split { get; set; }
         View View { get; }
         bool Visible { get; set; }
+        void ScrollIntoView(object obj, [Optional] ref object Start);
         void SetFocus();
     }
 

@@ -4,7 +4,7 @@ namespace Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Response
 {
     /// <summary>
     /// The track-changes flags of a token, as the server sends them ("TrackChanges");
-    /// ChangeType covers the revisions that change the text.
+    /// ChangeType (also named InARevision) covers the revisions that change the text.
     /// </summary>
     [Flags]
     public enum RevisionType
@@ -13,6 +13,7 @@ namespace Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Response
         Delete = 1,
         Insert = 2,
         Comment = 4,
-        ChangeType = Delete | Insert
+        ChangeType = Delete | Insert,
+        InARevision = ChangeType
     }
 }

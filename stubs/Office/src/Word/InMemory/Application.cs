@@ -185,6 +185,8 @@ namespace Microsoft.Office.Interop.Word.InMemory
         public View View => ViewState;
         public bool Visible { get; set; } = true;
         public void SetFocus() => _doc.Activate();
+        /// <summary>The stand-in draws nothing, so there is nothing to scroll.</summary>
+        public void ScrollIntoView(object obj, ref object Start) { }
 
         internal PaneImpl NextPane(PaneImpl pane) => _panes.Count > pane.Index ? _panes[pane.Index] : null;
 

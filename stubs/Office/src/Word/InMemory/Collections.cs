@@ -228,6 +228,8 @@ namespace Microsoft.Office.Interop.Word.InMemory
         public Range Result { get => M.Separator + 1 <= M.End - 1 ? new RangeImpl(_s, M.Separator + 1, M.End - 1) : new RangeImpl(_s, M.End, M.End); set { } }
         public WdFieldType Type => FieldsImpl.TypeOf(M.Code);
         public WdFieldKind Kind => M.Separator >= M.End - 1 ? WdFieldKind.wdFieldKindNone : WdFieldKind.wdFieldKindCold;
+        /// <summary>Shown as code or as result; the stand-in keeps the choice but always holds both.</summary>
+        public bool ShowCodes { get; set; }
 
         public void Delete()
         {

@@ -13,6 +13,9 @@ namespace Microsoft.Office.Interop.Word
     {
         private static readonly XNamespace W = Package.W;
         private static int _untitled;
+        private static int _lastDocId;
+        /// <summary>A number unique to each document opened in this process, as Word gives.</summary>
+        public int DocID { get; } = ++_lastDocId;
         private readonly Dictionary<string, Story> _stories = new Dictionary<string, Story>();
         private string _fullName;
         internal readonly ApplicationClass App;
