@@ -345,7 +345,7 @@ namespace Symenex.DocumentAnalysis.Core
             if (tokenize)
             {
                 var sequentialTokens = TokenizerPlus.GetSequentialTokens(
-                    new XmlParserData(0, textToTokenize, false, ETrackChangesView.ShowMarkup, EStoryType.Main)
+                    new XmlParserData(0, textToTokenize, false, ETrackChangesView.Final, EStoryType.Main)
                     , true);
                 var sequentialTokensPlus = new List<List<string>>();
                 var noTextMatchesSubstitutes = true;

@@ -98,8 +98,8 @@ namespace Symenex.DocumentAnalysis.Core
                 }
             }
             List<ISequentialTokenPlus> tokensToProcess = new List<ISequentialTokenPlus>();
-            TokenSequenceMatcherPlus.PopulateTokens(sortedTokensByText, Triggers, categories, tokensToProcess);
-            TokenSequenceMatcherPlus.MarkTriggersAndPopulateTokens(tokensToProcess, Triggers, tokens, false, ref categoryId, categories, ApplyGroupSequenceCategories, GroupSequenceExcludedPunctuations, CanNotContainsCategories);
+            var triggerTokens = TokenSequenceMatcherPlus.PopulateTokens(sortedTokensByText, Triggers, categories, tokensToProcess);
+            TokenSequenceMatcherPlus.MarkTriggersAndPopulateTokens(triggerTokens, Triggers, tokens, false, ref categoryId, categories, ApplyGroupSequenceCategories, GroupSequenceExcludedPunctuations, CanNotContainsCategories);
         }
 
         /// <summary>

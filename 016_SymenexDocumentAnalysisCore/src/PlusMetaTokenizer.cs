@@ -643,7 +643,7 @@ namespace Symenex.DocumentAnalysis.Core
                 }
 
                 if (sequentialToken.FontUnderlineStyle != EFontUnderlineStyle.None &&
-                    sequentialToken.FontUnderlineStyle != EFontUnderlineStyle.Hidden)
+                    sequentialToken.FontUnderlineStyle != EFontUnderlineStyle.Undefined)
                 {
                     sequentialToken.AddCategories("Underlined");
                 }
@@ -1158,7 +1158,7 @@ namespace Symenex.DocumentAnalysis.Core
                                 {
                                     countTab++;
                                     if (tokenPlus.FontUnderlineStyle != EFontUnderlineStyle.None &&
-                                        tokenPlus.FontUnderlineStyle != EFontUnderlineStyle.Hidden)
+                                        tokenPlus.FontUnderlineStyle != EFontUnderlineStyle.Undefined)
                                     {
                                         lastToken.AddCategories("TabUnderlineAfter");
                                     }

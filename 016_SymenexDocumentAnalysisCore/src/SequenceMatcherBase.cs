@@ -90,7 +90,7 @@ namespace Symenex.DocumentAnalysis.Core
 
         protected virtual ITokenComparerPlus GetEnforcedTextComparer(ISequentialToken token)
         {
-            ITokenComparerPlus comparer = new TokenComparerPlus(token.Text);
+            ITokenComparerPlus comparer = new TokenComparerPlus(true, token.Text);
             return comparer;
         }
 

@@ -18,7 +18,7 @@ namespace Symenex.DocumentAnalysis.Core
             // Lists may be null on a fresh response, and every Populate method appends to it.
             response.Lists = response.Lists ?? new List<MicroEngineResult>();
             HashSet<string> groupsOfInterest = RequiredGroupsFromTileList(response);
-            // Table-entry sets are only built when a tile with abbreviation "TR" exists. Every
+            // Hierarchy sets are only built when a tile with abbreviation "TR" exists. Every
             // other set needs at least one of its group names, from the set or from any nested
             // token result, to appear on a data tile.
             bool hasTableTiles = response.Tiles.Any(t => t.TileAbbreviation.Equals("TR"));
@@ -31,7 +31,7 @@ namespace Symenex.DocumentAnalysis.Core
                     HashSet<string> groups = new HashSet<string>();
                     if (!string.IsNullOrEmpty(lazyPopulationSet.GroupName)) { groups.Add(lazyPopulationSet.GroupName); }
                     GroupsFromTokenResults(lazyPopulationSet.TokenResults, groups);
-                    if (lazyPopulationSet.GroupingType == EResultGroupingType.TableEntry)
+                    if (lazyPopulationSet.GroupingType == EResultGroupingType.Hierarchy)
                     {
                         if (!hasTableTiles)
                         {
@@ -56,7 +56,7 @@ namespace Symenex.DocumentAnalysis.Core
                         case EResultGroupingType.Instance:
                             PopulateResultInstanceGuiStateGrouping(response, lazyPopulationSet.TokenResults, lazyPopulationSet.EngineType, lazyPopulationSet.GroupNameId, lazyPopulationSet.GroupName, lazyPopulationSet.TokenCategories, true);
                             break;
-                        case EResultGroupingType.InstanceTextSemanticTrim:
+                        case EResultGroupingType.InstanceWithUniqueParentsText:
                             {
                                 // Token results that share the same text collapse into the first
                                 // one by position. Only the children common to every duplicate
@@ -65,16 +65,16 @@ namespace Symenex.DocumentAnalysis.Core
                                 PopulateResultInstanceGuiStateGrouping(response, lazyPopulationSet.TokenResults, lazyPopulationSet.EngineType, lazyPopulationSet.GroupNameId, lazyPopulationSet.GroupName, lazyPopulationSet.TokenCategories, true);
                             }
                             break;
-                        case EResultGroupingType.InstanceSoft:
+                        case EResultGroupingType.InstanceChildrenNotNecessary:
                             PopulateResultInstanceGuiStateGrouping(response, lazyPopulationSet.TokenResults, lazyPopulationSet.EngineType, lazyPopulationSet.GroupNameId, lazyPopulationSet.GroupName, lazyPopulationSet.TokenCategories, false);
                             break;
-                        case EResultGroupingType.InstanceGuiOnParent:
+                        case EResultGroupingType.InstanceChildrenNotNecessaryParentGuiState:
                             PopulateResultInstanceGuiStateGroupingParentGuiState(response, lazyPopulationSet.TokenResults, lazyPopulationSet.EngineType, lazyPopulationSet.GroupNameId, lazyPopulationSet.GroupName, lazyPopulationSet.TokenCategories, false);
                             break;
-                        case EResultGroupingType.TextEditMaker:
+                        case EResultGroupingType.EditingMistakes:
                             PopulateResultTextGrouping(response, lazyPopulationSet.TokenResults, lazyPopulationSet.EngineType, lazyPopulationSet.GroupNameId, lazyPopulationSet.GroupName, lazyPopulationSet.TokenCategories, false, NaturalLanguageProcessor.EditingMistakes.GetTrimmedTokenText);
                             break;
-                        case EResultGroupingType.TableEntry:
+                        case EResultGroupingType.Hierarchy:
                             PopulateResultHierarchy(response, lazyPopulationSet.TokenResults, lazyPopulationSet.EngineType, lazyPopulationSet.GroupNameId, lazyPopulationSet.GroupName, lazyPopulationSet.TokenCategories);
                             break;
                         default:
@@ -145,9 +145,8 @@ namespace Symenex.DocumentAnalysis.Core
         }
 
         /// <summary>
-        /// Scans from the end and removes only the most recent matching set, then stops. The group
-        /// argument is not part of the match, so sets of any group for that document, engine and
-        /// grouping type qualify.
+        /// Scans from the end and removes only the most recent set of that document, engine,
+        /// grouping type and group, then stops.
         /// </summary>
         public static bool RemoveExistingSet(this SoftResponse response, int documentId, string microEngineType, string group, EResultGroupingType groupingType = EResultGroupingType.Text)
         {
@@ -155,7 +154,7 @@ namespace Symenex.DocumentAnalysis.Core
             {
                 LazyPopulationSet lazyPopulationSet = response.LazyPopulationSets[i];
                 if (lazyPopulationSet != null && lazyPopulationSet.GroupingType == groupingType && lazyPopulationSet.EngineType == microEngineType &&
-                     lazyPopulationSet.DocumentId == documentId)
+                     lazyPopulationSet.DocumentId == documentId && lazyPopulationSet.GroupNameId == group)
                 {
                     response.LazyPopulationSets.RemoveAt(i);
 
@@ -196,8 +195,6 @@ namespace Symenex.DocumentAnalysis.Core
             var suppressionRule = MicroDictionaries.GovernorRules.SuppressionTokenRules.FirstOrDefault(r => r.Targets == targets);
             if (removeIfAlreadyExists)
             {
-                // The group name id is passed where RemoveExistingSet takes a group, which that
-                // method does not use in its match.
                 RemoveExistingSet(response, documentId, microEngineType, groupNameId, groupingType);
             }
             var categoriesList = suppressionRule == null ? new List<string>() : suppressionRule.TokenCategories;
@@ -515,7 +512,7 @@ namespace Symenex.DocumentAnalysis.Core
             foreach (var result in guiStatesByTitle.Values)
             {
                 // With enforceChildren, an anchor with nothing attached (one source) is dropped.
-                // InstanceSoft passes false, so lone anchors are kept.
+                // InstanceChildrenNotNecessary passes false, so lone anchors are kept.
                 if(!enforceChildren || result.Sources.Count > 1)
                 {
                     response.Lists.Add(result);

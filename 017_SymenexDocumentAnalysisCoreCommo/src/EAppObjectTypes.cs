@@ -886,7 +886,21 @@ namespace Symenex.DocumentAnalysis.Core.Common
 		[EnumMember]
 		Ignore,
 		[EnumMember]
-		AbbreviationCollision
+		AbbreviationCollision,
+		[EnumMember]
+		UndefinedQuickCheck,
+		[EnumMember]
+		Unbounded,
+		[EnumMember]
+		StartSpecific,
+		[EnumMember]
+		NotDefinedQuickCheck,
+		[EnumMember]
+		Exclude,
+		[EnumMember]
+		Definition,
+		[EnumMember]
+		AbbreviationDocument
 	}
 
 	/// <summary>

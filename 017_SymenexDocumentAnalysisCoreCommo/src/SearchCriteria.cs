@@ -125,8 +125,8 @@ namespace Symenex.DocumentAnalysis.Core.Common
                 HashSet<string> punctuationIgnoredExceptions = null, HashSet<string> categoriesIgnored = null)
         {
             var next = token.Next;
-            // With a non-empty ignored-category set the loop continues for any token, and leaves
-            // only through a break or a return.
+            // With a non-empty ignored-category set the loop also looks at word tokens: it skips
+            // those in an ignored category and stops at any other.
             while ((next != null && next.Text.Length == 1 && char.IsLetterOrDigit(next.Text[0]) == false) ||
                 (categoriesIgnored != null && categoriesIgnored.Count > 0))
             {
@@ -146,7 +146,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
                     }
                     next = next.Next;
                 }
-                else if (ignorePunctuation)
+                else if (ignorePunctuation && next.Text.Length == 1 && char.IsLetterOrDigit(next.Text[0]) == false)
                 {
                     next = next.Next;
                 }

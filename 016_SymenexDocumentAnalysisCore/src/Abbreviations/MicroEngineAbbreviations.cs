@@ -101,7 +101,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
             }
 
             response.Register(resultsWithChildren, document.Id, GetMicroEngineType(), string.Empty,
-                Member.GetName(() => document.Matches.Abbreviations), EResultGroupingType.BySubcategory);
+                Member.GetName(() => document.Matches.Abbreviations), EResultGroupingType.Instance);
 
             // Remove attribute 'Anchor' for single text sources in all matches.
             foreach (var result in resultsWithoutChildren)
@@ -114,7 +114,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
             }
 
             response.Register(resultsWithoutChildren, document.Id, GetMicroEngineType(), string.Empty,
-                Member.GetName(() => document.Matches.Abbreviations), EResultGroupingType.None);
+                Member.GetName(() => document.Matches.Abbreviations), EResultGroupingType.Text);
         }
     }
 }

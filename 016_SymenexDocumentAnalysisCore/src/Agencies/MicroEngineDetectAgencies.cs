@@ -75,7 +75,7 @@ namespace Symenex.DocumentAnalysis.Core.Agencies
                 // Results are registered under the Td34Agencies group. The member name of
                 // DepartmentsAndAgencies is used as the result key.
                 response.Register(tokenResults, document.Id, GetMicroEngineType(),
-                   MicroEngineGroupNames.GroupsByGroup[EGroupName.Td34Agencies].GroupNameId, Member.GetName(() => document.Matches.DepartmentsAndAgencies), EResultGroupingType.MacroGroup);
+                   MicroEngineGroupNames.GroupsByGroup[EGroupName.Td34Agencies].GroupNameId, Member.GetName(() => document.Matches.DepartmentsAndAgencies), EResultGroupingType.Text);
             }
         }
     }

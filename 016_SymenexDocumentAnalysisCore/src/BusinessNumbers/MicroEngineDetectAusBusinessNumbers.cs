@@ -102,7 +102,7 @@ namespace Symenex.DocumentAnalysis.Core.BusinessNumbers
                                     MicroEngineGroupNames.GroupsByGroup[EGroupName.BusinessNumbersAus].EngineName,
                                     MicroEngineGroupNames.GroupsByGroup[EGroupName.BusinessNumbersAus].GroupNameId,
                                     Member.GetName(() => document.Matches.AustralianBusinessNumbers),
-                                    EResultGroupingType.None,
+                                    EResultGroupingType.Text,
                                     false
                                 );
                             

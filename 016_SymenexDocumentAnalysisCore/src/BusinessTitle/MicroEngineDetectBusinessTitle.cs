@@ -51,9 +51,9 @@ namespace Symenex.DocumentAnalysis.Core.BusinessTitle
                             .ProcessTokens(seeds, fieldNames, ref totalTextLengthAnalyzed,
                                 SpecializedTokenCategories.ExcludedFromResultsEmpty);
                         document.Matches.BusinessTitles = allMatches;
-                        // SameStart grouping joins results that start at the same token, so
+                        // Instance grouping joins results that start at the same token, so
                         // overlapping titles are reported once.
-                        response.Register(allMatches, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.GrpDetectBusinessTitles].GroupNameId, Member.GetName(() => document.Matches.BusinessTitles), EResultGroupingType.SameStart);
+                        response.Register(allMatches, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.GrpDetectBusinessTitles].GroupNameId, Member.GetName(() => document.Matches.BusinessTitles), EResultGroupingType.InstanceChildrenNotNecessary);
                     }
                 }
             }

@@ -19,8 +19,8 @@ namespace Symenex.DocumentAnalysis.Core.CompanyName
 
                 document.Matches.CompanyNames = results;
                 
-                // The company results are registered with DontIndex grouping.
-                response.Register(results, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.CompanyName].GroupNameId, Member.GetName(() => document.Matches.CompanyNames), EResultGroupingType.DontIndex);
+                // The company results are registered with text grouping.
+                response.Register(results, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.CompanyName].GroupNameId, Member.GetName(() => document.Matches.CompanyNames), EResultGroupingType.Text);
             }
         }
     }

@@ -64,8 +64,8 @@ namespace Symenex.DocumentAnalysis.Core.Currency
         "CurrencySymbol",
       };      
 
-      MergeTriggers(CacheVersion, "CurrencyCode", TextTriggers, MicroDictionaries.Shared.Currencies, categoriesExceptions, keyOrValue: EValueToList.Key, singularizeText: false);
-      MergeTriggers(CacheVersion, "CurrencyName", TextTriggers, MicroDictionaries.Shared.Currencies, categoriesExceptionsLong, true, true, true, true, true, false, EValueToList.Value, false);
+      MergeTriggers(CacheVersion, "CurrencyCode", TextTriggers, MicroDictionaries.Shared.Currencies, categoriesExceptions, keyOrValue: EValueToList.Code, singularizeText: false);
+      MergeTriggers(CacheVersion, "CurrencyName", TextTriggers, MicroDictionaries.Shared.Currencies, categoriesExceptionsLong, true, true, true, true, true, false, EValueToList.Name, false);
       MergeTriggers(CacheVersion, "CurrencySymbol", TextTriggers, MicroDictionaries.Shared.Currencies, categoriesExceptionsSymbol, keyOrValue: EValueToList.Symbol, singularizeText: false);
 
       categoriesExceptions = new HashSet<string>

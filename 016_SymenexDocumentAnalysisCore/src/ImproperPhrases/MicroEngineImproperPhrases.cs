@@ -87,7 +87,7 @@ namespace Symenex.DocumentAnalysis.Core.ImproperPhrases
                 }
             }
 
-            response.Register(removedChildren, document.Id, GetMicroEngineType(), string.Empty, Member.GetName(() => document.Matches.ImproperPhrases), EResultGroupingType.TextSource);
+            response.Register(removedChildren, document.Id, GetMicroEngineType(), string.Empty, Member.GetName(() => document.Matches.ImproperPhrases), EResultGroupingType.Text);
         }
     }
 }

@@ -24,9 +24,9 @@ namespace Symenex.DocumentAnalysis.Core.InconsistentPhrases
                     new Symenex.NaturalLanguageProcessor.InconsistentPhrases(document.TokenLinkedList, false);
 
                 document.Matches.InconsistentPhrases = inconsistentPhrases.GetResults();
-                // Registered with an empty group name and the inconsistent-usage grouping type.
+                // Registered with an empty group name, grouped under the most popular form of each phrase.
                 response.Register(document.Matches.InconsistentPhrases, document.Id, GetMicroEngineType(),
-                    string.Empty, Member.GetName(() => document.Matches.InconsistentPhrases), EResultGroupingType.InconsistentUsage);
+                    string.Empty, Member.GetName(() => document.Matches.InconsistentPhrases), EResultGroupingType.TextInMostPopularForm);
             }
         }
     }

@@ -411,10 +411,9 @@ namespace Symenex.DocumentAnalysis.Core.PersonsName
             {
                 if (doc.Id == 0)
                 {
-                    // Reads the hierarchical and terminal seeds, although the seed type reported
-                    // for this engine is ByCategory.
+                    // Reads the seeds by text and by category, the two the matchers take.
                     var entityDictAll = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.TokenText);
-                    var excludedDictAll = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.TokenText);
+                    var excludedDictAll = doc.Seeds.GetMicroEngineSeedDictionary(doc.Id, EMicroEngineSeedType.TokenCategoryType);
 
                     if (entityDictAll == null)
                     {

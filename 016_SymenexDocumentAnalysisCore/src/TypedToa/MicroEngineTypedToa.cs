@@ -221,7 +221,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
                     }
 
                     // register the result
-                    response.Register(document.Matches.ToaTyped, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.ToaTyped].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.ToaTyped].GroupNameId, Member.GetName(() => document.Matches.ToaTyped), EResultGroupingType.TypedToa);
+                    response.Register(document.Matches.ToaTyped, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.ToaTyped].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.ToaTyped].GroupNameId, Member.GetName(() => document.Matches.ToaTyped), EResultGroupingType.Text);
                 }
             }
         }
@@ -808,64 +808,64 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
             if (document.Matches.CitationsReferencesUsFederal != null && document.Matches.CitationsReferencesUsFederal.Count > 0)
             {
                 // Each list is registered only when it is non-empty.
-                response.Register(document.Matches.CitationsReferencesUsFederal, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUsFederal].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUsFederal].GroupNameId, Member.GetName(() => document.Matches.CitationsReferencesUsFederal), EResultGroupingType.Regular);
+                response.Register(document.Matches.CitationsReferencesUsFederal, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUsFederal].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUsFederal].GroupNameId, Member.GetName(() => document.Matches.CitationsReferencesUsFederal), EResultGroupingType.Text);
             }
             if (document.Matches.CitationsReferencesUsState != null && document.Matches.CitationsReferencesUsState.Count > 0)
             {
-                response.Register(document.Matches.CitationsReferencesUsState, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUsState].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUsState].GroupNameId, Member.GetName(() => document.Matches.CitationsReferencesUsState), EResultGroupingType.Regular);
+                response.Register(document.Matches.CitationsReferencesUsState, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUsState].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUsState].GroupNameId, Member.GetName(() => document.Matches.CitationsReferencesUsState), EResultGroupingType.Text);
             }
 
             if (document.Matches.CitationsUs != null && document.Matches.CitationsUs.Count > 0)
             {
-                response.Register(document.Matches.CitationsUs, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUs].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUs].GroupNameId, Member.GetName(() => document.Matches.CitationsUs), EResultGroupingType.Regular);
+                response.Register(document.Matches.CitationsUs, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUs].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUs].GroupNameId, Member.GetName(() => document.Matches.CitationsUs), EResultGroupingType.Text);
             }
             if (document.Matches.CitationsAus != null && document.Matches.CitationsAus.Count > 0)
             {
                 // The Australia, Canada, New Zealand and UK case lists are registered with an
                 // empty group name id, unlike the legislation lists.
-                response.Register(document.Matches.CitationsAus, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesAustralia].EngineName, "", Member.GetName(() => document.Matches.CitationsAus), EResultGroupingType.Regular);
+                response.Register(document.Matches.CitationsAus, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesAustralia].EngineName, "", Member.GetName(() => document.Matches.CitationsAus), EResultGroupingType.Text);
             }
             if (document.Matches.CitationsCa != null && document.Matches.CitationsCa.Count > 0)
             {
-                response.Register(document.Matches.CitationsCa, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesCanada].EngineName, "", Member.GetName(() => document.Matches.CitationsCa), EResultGroupingType.Regular);
+                response.Register(document.Matches.CitationsCa, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesCanada].EngineName, "", Member.GetName(() => document.Matches.CitationsCa), EResultGroupingType.Text);
             }
             if (document.Matches.CitationsNz != null && document.Matches.CitationsNz.Count > 0)
             {
-                response.Register(document.Matches.CitationsNz, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesNewZealand].EngineName, "", Member.GetName(() => document.Matches.CitationsNz), EResultGroupingType.Regular);
+                response.Register(document.Matches.CitationsNz, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesNewZealand].EngineName, "", Member.GetName(() => document.Matches.CitationsNz), EResultGroupingType.Text);
             }
             if (document.Matches.CitationsUk != null && document.Matches.CitationsUk.Count > 0)
             {
-                response.Register(document.Matches.CitationsUk, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesUnitedKingdom].EngineName, "", Member.GetName(() => document.Matches.CitationsUk), EResultGroupingType.Regular);
+                response.Register(document.Matches.CitationsUk, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesUnitedKingdom].EngineName, "", Member.GetName(() => document.Matches.CitationsUk), EResultGroupingType.Text);
             }
 
             // legislation
             if (document.Matches.LegislationsAus != null && document.Matches.LegislationsAus.Count > 0)
             {
-                response.Register(document.Matches.LegislationsAus, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalAus].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalAus].GroupNameId, Member.GetName(() => document.Matches.LegislationsAus), EResultGroupingType.Regular);
+                response.Register(document.Matches.LegislationsAus, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalAus].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalAus].GroupNameId, Member.GetName(() => document.Matches.LegislationsAus), EResultGroupingType.Text);
             }
             if (document.Matches.LegislationsCa != null && document.Matches.LegislationsCa.Count > 0)
             {
-                response.Register(document.Matches.LegislationsCa, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalCa].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalCa].GroupNameId, Member.GetName(() => document.Matches.LegislationsCa), EResultGroupingType.Regular);
+                response.Register(document.Matches.LegislationsCa, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalCa].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalCa].GroupNameId, Member.GetName(() => document.Matches.LegislationsCa), EResultGroupingType.Text);
             }
             if (document.Matches.LegislationsNz != null && document.Matches.LegislationsNz.Count > 0)
             {
-                response.Register(document.Matches.LegislationsNz, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalNz].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalNz].GroupNameId, Member.GetName(() => document.Matches.LegislationsNz), EResultGroupingType.Regular);
+                response.Register(document.Matches.LegislationsNz, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalNz].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalNz].GroupNameId, Member.GetName(() => document.Matches.LegislationsNz), EResultGroupingType.Text);
             }
             if (document.Matches.LegislationsUk != null && document.Matches.LegislationsUk.Count > 0)
             {
-                response.Register(document.Matches.LegislationsUk, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUk].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUk].GroupNameId, Member.GetName(() => document.Matches.LegislationsUk), EResultGroupingType.Regular);
+                response.Register(document.Matches.LegislationsUk, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUk].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUk].GroupNameId, Member.GetName(() => document.Matches.LegislationsUk), EResultGroupingType.Text);
             }
             if (document.Matches.LegislationsUs != null && document.Matches.LegislationsUs.Count > 0)
             {
-                response.Register(document.Matches.LegislationsUs, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUs].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUs].GroupNameId, Member.GetName(() => document.Matches.LegislationsUs), EResultGroupingType.Regular);
+                response.Register(document.Matches.LegislationsUs, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUs].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUs].GroupNameId, Member.GetName(() => document.Matches.LegislationsUs), EResultGroupingType.Text);
             }
             if (document.Matches.LegislationsUsFederal != null && document.Matches.LegislationsUsFederal.Count > 0)
             {
-                response.Register(document.Matches.LegislationsUsFederal, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUsFederal].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUsFederal].GroupNameId, Member.GetName(() => document.Matches.LegislationsUsFederal), EResultGroupingType.Regular);
+                response.Register(document.Matches.LegislationsUsFederal, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUsFederal].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUsFederal].GroupNameId, Member.GetName(() => document.Matches.LegislationsUsFederal), EResultGroupingType.Text);
             }
             if (document.Matches.LegislationsUsState != null && document.Matches.LegislationsUsState.Count > 0)
             {
-                response.Register(document.Matches.LegislationsUsState, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUsState].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUsState].GroupNameId, Member.GetName(() => document.Matches.LegislationsUsState), EResultGroupingType.Regular);
+                response.Register(document.Matches.LegislationsUsState, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUsState].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUsState].GroupNameId, Member.GetName(() => document.Matches.LegislationsUsState), EResultGroupingType.Text);
             }
 
             // rules
@@ -874,21 +874,21 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
                 // Rule lists are registered only when the preferences map some category to Rule.
                 if (document.Matches.RulesUs != null && document.Matches.RulesUs.Count > 0)
                 {
-                    response.Register(document.Matches.RulesUs, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUs].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUs].GroupNameId, Member.GetName(() => document.Matches.RulesUs), EResultGroupingType.Regular);
+                    response.Register(document.Matches.RulesUs, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUs].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUs].GroupNameId, Member.GetName(() => document.Matches.RulesUs), EResultGroupingType.Text);
                 }
                 if (document.Matches.RulesUsFederal != null && document.Matches.RulesUsFederal.Count > 0)
                 {
-                    response.Register(document.Matches.RulesUsFederal, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUsFederal].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUsFederal].GroupNameId, Member.GetName(() => document.Matches.RulesUsFederal), EResultGroupingType.Regular);
+                    response.Register(document.Matches.RulesUsFederal, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUsFederal].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUsFederal].GroupNameId, Member.GetName(() => document.Matches.RulesUsFederal), EResultGroupingType.Text);
                 }
                 if (document.Matches.RulesUsState != null && document.Matches.RulesUsState.Count > 0)
                 {
-                    response.Register(document.Matches.RulesUsState, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUsState].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUsState].GroupNameId, Member.GetName(() => document.Matches.RulesUsState), EResultGroupingType.Regular);
+                    response.Register(document.Matches.RulesUsState, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUsState].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUsState].GroupNameId, Member.GetName(() => document.Matches.RulesUsState), EResultGroupingType.Text);
                 }
             }
 
             if (document.Matches.TaCodeCustom != null && document.Matches.TaCodeCustom.Count > 0)
             {
-                response.Register(document.Matches.TaCodeCustom, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CustomInternational].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.CustomInternational].GroupNameId, Member.GetName(() => document.Matches.TaCodeCustom), EResultGroupingType.Regular);
+                response.Register(document.Matches.TaCodeCustom, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CustomInternational].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.CustomInternational].GroupNameId, Member.GetName(() => document.Matches.TaCodeCustom), EResultGroupingType.Text);
             }
         }
 

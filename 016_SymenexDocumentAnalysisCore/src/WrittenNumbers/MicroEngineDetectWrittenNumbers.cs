@@ -58,7 +58,7 @@ namespace Symenex.DocumentAnalysis.Core.WrittenNumbers
                     // The result is stored on the document and also registered under the
                     // WrittenNumber group, named after the WrittenNumbers property.
                     response.Register(tokenList1, microEngineDocument.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.WrittenNumber].GroupNameId,
-                                    Member.GetName(() => microEngineDocument.Matches.WrittenNumbers), EResultGroupingType.Undefined);
+                                    Member.GetName(() => microEngineDocument.Matches.WrittenNumbers), EResultGroupingType.Text);
                 }
             }
         }

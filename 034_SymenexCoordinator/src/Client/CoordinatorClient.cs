@@ -109,7 +109,8 @@ namespace Symenex.Coordinator.Client
         public static Binding CreateBinding()
         {
             // Document XML is sent whole, so the message and string limits are lifted.
-            var binding = new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = int.MaxValue };
+            // A peer that does not open the session in a few seconds is gone (its port may serve another program now).
+            var binding = new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = int.MaxValue, OpenTimeout = TimeSpan.FromSeconds(5) };
             binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
             binding.ReaderQuotas.MaxArrayLength = int.MaxValue;
             // No transactions flow; under Mono that element leaves an ambient transaction on the thread

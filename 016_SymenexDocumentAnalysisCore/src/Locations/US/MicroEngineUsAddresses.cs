@@ -42,7 +42,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.US
                 if (document.Id == 0)
                 {
                     var setOfTokens = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
-                    var setOfTokensSeed = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+                    var setOfTokensSeed = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
 
                     // Only missing Matched seeds stop processing; setOfTokensSeed may be null when
                     // it is passed on.

@@ -34,7 +34,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.Uk
 			document.Matches.AddressesUk = tokenResults;
 
 			// set response
-			response.Register( tokenResults, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[ GroupName ].GroupNameId, Member.GetName( () => document.Matches.AddressesUk ), EResultGroupingType.TaggedMatch );
+			response.Register( tokenResults, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[ GroupName ].GroupNameId, Member.GetName( () => document.Matches.AddressesUk ), EResultGroupingType.Text );
 		}
 
 		/// <summary>

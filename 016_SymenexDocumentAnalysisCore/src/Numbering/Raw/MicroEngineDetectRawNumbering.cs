@@ -26,7 +26,7 @@ namespace Symenex.DocumentAnalysis.Core.Numbering.Raw
                     var resultTypeDictionary = document.Seeds.GetMicroEngineSeedDictionary(
                         document.Id, EMicroEngineSeedType.TokenText);
                     var tokenTypeDictionary = document.Seeds.GetMicroEngineSeedDictionary(
-                        document.Id, EMicroEngineSeedType.TokenText);
+                        document.Id, EMicroEngineSeedType.TokenCategoryType);
 
                     // If either seed stream is missing, a critical message is logged and nothing
                     // is set for this document.
@@ -65,9 +65,9 @@ namespace Symenex.DocumentAnalysis.Core.Numbering.Raw
 						
 
 						// No single group name is passed, because each result carries its own
-						// group. They are grouped as numbering instances instead.
+						// group. They are listed one result per instance instead.
 						response.Register(matches, document.Id, GetMicroEngineType(),
-                            null, Member.GetName(() => document.Matches.NumberingInstances),EResultGroupingType.NumberingInstances);
+                            null, Member.GetName(() => document.Matches.NumberingInstances),EResultGroupingType.InstanceChildrenNotNecessary);
                     }
                 }
             }

@@ -87,7 +87,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
                         document.Matches.SectionReferencesNotFound.AddRange(results.SectionReferencesNotFound);
 
                     // soft response
-                    response.Register(results.SectionReferencesNotFound, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.AutoSectionReferencesNotFound].EngineName, null, MicroEngineGroupNames.GroupsByGroup[EGroupName.AutoSectionReferencesNotFound].GroupNameId, EResultGroupingType.BySequenceNumber, false);
+                    response.Register(results.SectionReferencesNotFound, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.AutoSectionReferencesNotFound].EngineName, null, MicroEngineGroupNames.GroupsByGroup[EGroupName.AutoSectionReferencesNotFound].GroupNameId, EResultGroupingType.InstanceChildrenNotNecessary, false);
                 }
                 // Out-of-date references take their engine name and group id from the
                 // AutoSectionReferencesOutOfDate entry and use the default grouping, the same as

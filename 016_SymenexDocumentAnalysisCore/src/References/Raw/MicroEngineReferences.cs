@@ -158,7 +158,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceAuto].EngineName
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceAuto].GroupNameId
                     , Member.GetName(() => document.Matches.SectionReferences)
-                    , EResultGroupingType.ReferenceAuto, mergedSubset);
+                    , EResultGroupingType.Instance, mergedSubset);
             }
         }
         protected void ProcessSectionReferenceTypedResults(MicroEngineDocument<SequentialTokenPlus> document, ReferenceTypedResults typedReferenceResults, SoftResponse response)
@@ -180,7 +180,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceTyped].EngineName
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceTyped].GroupNameId
                     , Member.GetName(() => document.Matches.SectionReferencesTyped)
-                    , EResultGroupingType.ReferenceAuto, mergedSubset);
+                    , EResultGroupingType.Instance, mergedSubset);
             }
         }
         protected void ProcessSectionReferencesNotFoundResults(MicroEngineDocument<SequentialTokenPlus> document, ReferenceTypedResults typedReferenceResults, SoftResponse response)
@@ -202,7 +202,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceCommon].EngineName
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceCommon].GroupNameId
                     , Member.GetName(() => document.Matches.SectionReferencesNotFound)
-                    , EResultGroupingType.SectionReference, mergedSubset);
+                    , EResultGroupingType.InstanceChildrenNotNecessary, mergedSubset);
             }
         }
         protected void ProcessAmbiguousSectionReferenceResults(MicroEngineDocument<SequentialTokenPlus> document, ReferenceTypedResults typedReferenceResults, SoftResponse response)
@@ -222,7 +222,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceAmbiguous].EngineName
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceAmbiguous].GroupNameId
                     , Member.GetName(() => document.Matches.SectionReferencesAmbiguous)
-                    , EResultGroupingType.SectionReference, mergedSubset);
+                    , EResultGroupingType.InstanceChildrenNotNecessary, mergedSubset);
             }
         }
         protected void ProcessDefinitionReferenceResults(MicroEngineDocument<SequentialTokenPlus> document, ReferenceTypedResults typedReferenceResults, SoftResponse response)
@@ -244,7 +244,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceAutoDefinition].EngineName
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceAutoDefinition].GroupNameId
                     , Member.GetName(() => document.Matches.SectionReferencesDefinitions)
-                    , EResultGroupingType.ReferenceAuto, mergedSubset);
+                    , EResultGroupingType.Instance, mergedSubset);
             }
         }
         protected void ProcessDefinitionReferenceTypedResults(MicroEngineDocument<SequentialTokenPlus> document, ReferenceTypedResults typedReferenceResults, SoftResponse response)
@@ -264,7 +264,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceTypedDefinition].EngineName
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceTypedDefinition].GroupNameId
                     , Member.GetName(() => document.Matches.SectionReferencesDefinitionsTyped)
-                    , EResultGroupingType.ReferenceAuto, mergedSubset);
+                    , EResultGroupingType.Instance, mergedSubset);
             }
         }
 
@@ -286,7 +286,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceClause].EngineName
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceClause].GroupNameId
                     , Member.GetName(() => document.Matches.ReferenceClauses)
-                    , EResultGroupingType.SectionReference, mergedSubset);
+                    , EResultGroupingType.InstanceChildrenNotNecessary, mergedSubset);
             }
         }
 
@@ -315,7 +315,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceCommon].EngineName
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceCommon].GroupNameId
                     , Member.GetName(() => document.Matches.SectionReferencesNotFound)
-                    , EResultGroupingType.SectionReference, mergedSubset);
+                    , EResultGroupingType.InstanceChildrenNotNecessary, mergedSubset);
             }
         }
         protected void ProcessExternalReferenceResults(MicroEngineDocument<SequentialTokenPlus> document, ReferenceTypedResults typedReferenceResults, SoftResponse response)
@@ -335,7 +335,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceExternalDocument].EngineName
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceExternalDocument].GroupNameId
                     , Member.GetName(() => document.Matches.SectionReferencesExternalDocuments)
-                    , EResultGroupingType.SectionReference, mergedSubset);
+                    , EResultGroupingType.InstanceChildrenNotNecessary, mergedSubset);
             }
         }
 
@@ -358,7 +358,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentIncompatibleFormat].EngineName
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentIncompatibleFormat].GroupNameId
                     , Member.GetName(() => document.Matches.NumberingInconsistentIncompatibleFormat)
-                    , EResultGroupingType.SectionReference, mergedSubset);
+                    , EResultGroupingType.InstanceChildrenNotNecessary, mergedSubset);
             }
         }
         protected void ProcessInconsistentNumberingNonStartingValueResults(MicroEngineDocument<SequentialTokenPlus> document, ReferenceTypedResults typedReferenceResults, SoftResponse response)
@@ -378,7 +378,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentNonStartingValue].EngineName
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentNonStartingValue].GroupNameId
                     , Member.GetName(() => document.Matches.NumberingInconsistentNonStartingValue)
-                    , EResultGroupingType.SectionReference, mergedSubset);
+                    , EResultGroupingType.InstanceChildrenNotNecessary, mergedSubset);
             }
         }
         protected void ProcessInconsistentNumberingOutOfOrderResults(MicroEngineDocument<SequentialTokenPlus> document, ReferenceTypedResults typedReferenceResults, SoftResponse response)
@@ -398,7 +398,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentOutOfOrder].EngineName
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentOutOfOrder].GroupNameId
                     , Member.GetName(() => document.Matches.NumberingInconsistentOutOfOrder)
-                    , EResultGroupingType.SectionReference, mergedSubset);
+                    , EResultGroupingType.InstanceChildrenNotNecessary, mergedSubset);
             }
         }
         protected void ProcessInconsistentNumberingRepeatedResults(MicroEngineDocument<SequentialTokenPlus> document, ReferenceTypedResults typedReferenceResults, SoftResponse response)
@@ -418,7 +418,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentRepeated].EngineName
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentRepeated].GroupNameId
                     , Member.GetName(() => document.Matches.NumberingInconsistentRepeated)
-                    , EResultGroupingType.SectionReference, mergedSubset);
+                    , EResultGroupingType.InstanceChildrenNotNecessary, mergedSubset);
             }
         }
         protected void ProcessInconsistentNumberingSkippedValueResults(MicroEngineDocument<SequentialTokenPlus> document, ReferenceTypedResults typedReferenceResults, SoftResponse response)
@@ -438,7 +438,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentSkippedValue].EngineName
                     , MicroEngineGroupNames.GroupsByGroup[EGroupName.NumberingInconsistentSkippedValue].GroupNameId
                     , Member.GetName(() => document.Matches.NumberingInconsistentSkippedValue)
-                    , EResultGroupingType.SectionReference, mergedSubset);
+                    , EResultGroupingType.InstanceChildrenNotNecessary, mergedSubset);
             }
         }
 
@@ -510,7 +510,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                     });
                 else
                 {
-                    var secondPassSeeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+                    var secondPassSeeds = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
                     if (secondPassSeeds == null)
                         ((MicroEngineResponse<SequentialTokenPlus>)response).Messages.Add(new MethodResult()
                         {

@@ -20,7 +20,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.DefinedNotUsed
                 {
                     // Term definitions are read from the set stored by the term-definition engine,
                     // so that engine must run before this one.
-                    var definitionsTemp = response.GetExistingSet(document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinition].EngineName, string.Empty, EResultGroupingType.SingleForGroup);
+                    var definitionsTemp = response.GetExistingSet(document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinition].EngineName, string.Empty, EResultGroupingType.InstanceWithUniqueParentsText);
 
                     // This returns from Think rather than skipping to the next document, so no
                     // later document is examined once the definition set is empty.
@@ -35,9 +35,9 @@ namespace Symenex.DocumentAnalysis.Core.Terms.DefinedNotUsed
                         .ToList().Where(x => x.TextSources[0].Tokens[0].DocumentId == document.Id).ToList();
 
                     document.Matches.DefinedNotUsedTerms = DefinedNotUsedMatcher.ProcessTokens(definitionsAll);
-                    // The findings are registered ungrouped under the defined-not-used group, so
+                    // The findings are registered by text under the defined-not-used group, so
                     // later engines can read them back by that group id.
-                    response.Register(document.Matches.DefinedNotUsedTerms, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionDefinedNotUsed].GroupNameId, Member.GetName(() => document.Matches.DefinedNotUsedTerms), EResultGroupingType.Ungrouped, false);
+                    response.Register(document.Matches.DefinedNotUsedTerms, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionDefinedNotUsed].GroupNameId, Member.GetName(() => document.Matches.DefinedNotUsedTerms), EResultGroupingType.Text, false);
                 }
             }
         }

@@ -66,7 +66,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
             foreach (var document in response.Documents)
             {
                 var tokens = document.Seeds
-                    .GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
+                    .GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
                 var tableHeadingTokens = document.Seeds
                     .GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
 
@@ -103,7 +103,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
                     document0.Id,
                     MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionInconsistentCapitalization].EngineName,
                     string.Empty,
-                    Member.GetName(() => document0.Matches.InconsistentCapitalizedTermDefinitions), EResultGroupingType.None, false);
+                    Member.GetName(() => document0.Matches.InconsistentCapitalizedTermDefinitions), EResultGroupingType.Text, false);
 
             response
                 .Register(
@@ -111,7 +111,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
                     document0.Id,
                     GetMicroEngineType(),
                     string.Empty,
-                    Member.GetName(() => document0.Matches.TermDefinitions), EResultGroupingType.VariantsNoMismatch, false);
+                    Member.GetName(() => document0.Matches.TermDefinitions), EResultGroupingType.InstanceWithUniqueParentsText, false);
         }
 
         /// <param name="analysisLanguage">analysisLanguage</param>

@@ -30,7 +30,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.FalseDefinitionDetection
                 if (document.Id == 0) //THIS IS THE USER DOC
                 {
                     //1. Identify Duplicated Terms
-                    var duplicatedTermsResult = response.GetExistingSet(document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionDuplicatedTerms].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionDuplicatedTerms].GroupNameId, EResultGroupingType.Ungrouped);
+                    var duplicatedTermsResult = response.GetExistingSet(document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionDuplicatedTerms].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionDuplicatedTerms].GroupNameId, EResultGroupingType.Text);
                     // Without duplicates there is nothing to reclassify. As in the other checks
                     // below, this returns from Think entirely.
                     if (duplicatedTermsResult == null || duplicatedTermsResult.TokenResults == null || duplicatedTermsResult.TokenResults.Count == 0) return;
@@ -38,12 +38,12 @@ namespace Symenex.DocumentAnalysis.Core.Terms.FalseDefinitionDetection
                     List<TokenResult> duplicatedTermsToRemove = new List<TokenResult>();
 
                     //2. Identify Term Definitions
-                    var definitionsTemp = response.GetExistingSet(document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinition].EngineName, string.Empty, EResultGroupingType.SingleForGroup);
+                    var definitionsTemp = response.GetExistingSet(document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinition].EngineName, string.Empty, EResultGroupingType.InstanceWithUniqueParentsText);
                     if (definitionsTemp == null || definitionsTemp.TokenResults == null || definitionsTemp.TokenResults.Count == 0) return;
                     var definitions = definitionsTemp.TokenResults;
 
                     //2.1 Identify Term References
-                    var referencesTemp = response.GetExistingSet(document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.TermReference].EngineName, string.Empty, EResultGroupingType.Grouped);
+                    var referencesTemp = response.GetExistingSet(document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.TermReference].EngineName, string.Empty, EResultGroupingType.Text);
                     List<TokenResult> references = null;
                     // References are optional. A missing set only disables reference pruning.
                     if (referencesTemp != null && referencesTemp.TokenResults != null) references = referencesTemp.TokenResults;

@@ -48,7 +48,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Instances
                 response.Register(document.Matches.InconsistentCapitalizedInstances, document.Id,
                     MicroEngineGroupNames.GroupsByGroup[EGroupName.TermNameInconsistentCapitalization].EngineName,
                     MicroEngineGroupNames.GroupsByGroup[EGroupName.TermNameInconsistentCapitalization].GroupNameId,
-                    Member.GetName(() => document.Matches.InconsistentCapitalizedInstances), EResultGroupingType.ParentChildDocument);
+                    Member.GetName(() => document.Matches.InconsistentCapitalizedInstances), EResultGroupingType.InstanceChildrenNotNecessaryParentGuiState);
             }
         }
     }

@@ -39,7 +39,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.UsedBeforeDefined
 
                 response.Register(document.Matches.UsedBeforeDefinedTerms, document.Id, this.GetMicroEngineType(),
                     MicroEngineGroupNames.GroupsByGroup[EGroupName.TermsUsedBeforeBeingDefinedTermsUsedInSentenceWithLowercase].GroupNameId,
-                    Member.GetName(() => document.Matches.UsedBeforeDefinedTerms), EResultGroupingType.ParentChildDocument);
+                    Member.GetName(() => document.Matches.UsedBeforeDefinedTerms), EResultGroupingType.InstanceChildrenNotNecessaryParentGuiState);
 
             }
         }

@@ -22,8 +22,8 @@ namespace Symenex.DocumentAnalysis.Core.Terms.UsedBeforeDefined
                 return returnList;
             }
 
-            // Nothing to report without candidates in the used-before-defined group.
-            var listUsedBeforeDefinedTerms = listTermsDefinitions.Where(x => x.GroupNameId == MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinitionUsedBeforeDefined]
+            // Nothing to report without candidates among the in-line definitions.
+            var listUsedBeforeDefinedTerms = listTermsDefinitions.Where(x => x.GroupNameId == MicroEngineGroupNames.GroupsByGroup[EGroupName.TermDefinition]
                 .GroupNameId).ToList();
             if (listUsedBeforeDefinedTerms.Count == 0)
             {

@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Symenex.DocumentAnalysis.AnalysisService;
+using Symenex.DocumentAnalysis.Core;
+using Symenex.DocumentAnalysis.Core.Common;
+using Symenex.DocumentAnalysis.Core.Common.DataContracts;
+using Symenex.DocumentAnalysis.Core.Common.Helpers;
+using Symenex.DocumentAnalysis.Core.Common.Plus;
+using Symenex.DocumentAnalysis.DataLayer.Implementations;
+using Xunit;
+
+namespace Program.Tests
+{
+    // Cross references and numbering (016 MicroEngineReferences) through 024's service on a Word XML document with
+    // typed section numbers "1." "2." "3." "5." and references to them ("Section 2", "Sections 2 and 3", "Section 9").
+    public class EngineReferencesTests
+    {
+        private static readonly SoftResponse Result = Analyze();
+
+        private static SoftResponse Analyze()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "engine-refs-" + Guid.NewGuid().ToString("N") + ".sqlite");
+            File.WriteAllBytes(file, new byte[0]);
+            Assert.True(new Symenex.DocumentAnalysis.DbUtility.SQLiteUpgrade(file).Upgrade(""));
+            var store = new SQLite(file);
+            var tiles = new TilesConfig(store, "Graphics", "CONTRACTS");
+            var user = new UserData { Id = "nobody|nowhere" };
+            var path = Path.Combine(Path.GetDirectoryName(typeof(EngineReferencesTests).Assembly.Location), "Data", "Engine", "References", "refs.xml");
+            var request = new TokenizeAndAnalyzeDocumentRequest
+            {
+                DocumentsXml = new List<DocumentXml> { new DocumentXml("refs.xml", File.ReadAllText(path)) },
+                DocumentType = DocumentType.Xml, RequestSource = RequestSource.Web, Tiles = tiles.GetThinTiles(), ExeMap = tiles.ExeMap, LanguageRequested = "en-US",
+                AnalysisPreferences = DataShaperHelper.ShapeSettingsForRequest(new SettingsResponse { DefinedTermSettings = store.GetDefinedTermSettings(user),
+                    DictionaryEntries = store.GetAllAddendums(user), MasterLists = store.GetMasterList(user), PhraseGroupLists = store.GetPhraseSettings(user) })
+            };
+            var r = new DocumentAnalysisService().TokenizeAndAnalyzeDocument(request).Response;
+            Assert.True(r.IsSuccess, string.Join("\n", (r.Messages ?? new List<MicroEngineMessage>()).Select(m => m.Message)));
+            return r;
+        }
+
+        // (paragraph, offset) of the first token of each source phrase of a result.
+        private static List<(int, int)> Places(MicroEngineResult x) =>
+            (x.Sources ?? new List<MicroEnginePhrase>()).Select(s => (SequentialTokenPlus)Result.GetToken(s.TokenIds[0])).Select(t => (t.StoryLineNumber, t.ParagraphCharacterOffset)).ToList();
+
+        private static List<MicroEngineResult> Group(string group) =>
+            (Result.Lists ?? new List<MicroEngineResult>()).Concat(Result.Issues ?? new List<MicroEngineResult>()).Where(x => x.GroupName == group).ToList();
+
+        [Fact]
+        public void CrossReferences_AreJoinedToTheirSection_AndAMissingSectionIsFlagged()
+        {
+            // Each found target (its heading first) with the references that point to it, in document order.
+            var found = Group("Typed references").Select(Places).ToList();
+            Assert.Contains(new List<(int, int)> { (3, 0), (2, 14), (4, 46), (6, 26) }, found); // "2. Services" <- Section 2, Sections 2, Section 2
+            Assert.Contains(new List<(int, int)> { (1, 0), (2, 56) }, found);                    // "1. Definitions" <- Section 1
+            Assert.Contains(new List<(int, int)> { (5, 0), (4, 61) }, found);                    // "3. Term" <- "and 3"
+            var missing = Group("Cross references not found").Single();
+            Assert.Equal("Section 9", missing.Title);
+            Assert.Equal(new List<(int, int)> { (4, 79) }, Places(missing));
+        }
+
+        [Fact]
+        public void Numbering_GapInTheSectionNumbersIsReported()
+        {
+            var gap = Group("Numbering out of order").Single(); // 1. 2. 3. then 5.
+            Assert.Equal("5", gap.Title);
+            Assert.Equal(new List<(int, int)> { (7, 0) }, Places(gap));
+        }
+    }
+}

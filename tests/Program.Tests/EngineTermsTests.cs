@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Symenex.DocumentAnalysis.AnalysisService;
+using Symenex.DocumentAnalysis.Core;
+using Symenex.DocumentAnalysis.Core.Common;
+using Symenex.DocumentAnalysis.Core.Common.DataContracts;
+using Symenex.DocumentAnalysis.Core.Common.Helpers;
+using Symenex.DocumentAnalysis.DataLayer.Implementations;
+using Xunit;
+
+namespace Program.Tests
+{
+    // Defined terms, abbreviations and improper phrases through 024's TokenizeAndAnalyzeDocument with the DEFAULT profile.
+    public class EngineTermsTests
+    {
+        private static readonly string Data = Path.Combine(Path.GetDirectoryName(typeof(EngineTermsTests).Assembly.Location), "Data", "Engine", "Terms");
+        private static readonly string Store = MakeStore();
+
+        private static string MakeStore()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "terms-" + Guid.NewGuid().ToString("N") + ".sqlite");
+            File.WriteAllBytes(file, new byte[0]);
+            Assert.True(new Symenex.DocumentAnalysis.DbUtility.SQLiteUpgrade(file).Upgrade(""));
+            Environment.SetEnvironmentVariable("ENGINE_STORE", file);
+            return file;
+        }
+
+        // Each source of a result group: the result's title and the (paragraph, offset) of the source's first token.
+        private static List<(string Text, int Line, int Offset)> Found(SoftResponse r, string group) =>
+            (r.Lists ?? new List<MicroEngineResult>()).Where(x => x.GroupName == group)
+                .SelectMany(x => x.Sources.Select(s => (Symenex.DocumentAnalysis.Core.Common.Plus.SequentialTokenPlus)r.GetToken(s.TokenIds[0])).Select(t => (x.Title, t.StoryLineNumber, t.ParagraphCharacterOffset))).ToList();
+
+        [Theory]
+        [InlineData("contract.xml", DocumentType.Xml)]
+        [InlineData("contract.docx", DocumentType.Document)]
+        [InlineData("contract.txt", DocumentType.Openxml)]
+        public void TokenizeAndAnalyzeDocument_FindsTermsAbbreviationsAndImproperPhrases(string file, DocumentType type)
+        {
+            var path = Path.Combine(Data, file);
+            var store = new SQLite(Store);
+            var tiles = new TilesConfig(store, "Graphics", "CONTRACTS");
+            var user = new UserData { Id = "nobody|nowhere" };
+            var request = new TokenizeAndAnalyzeDocumentRequest
+            {
+                DocumentsXml = new List<DocumentXml> { type == DocumentType.Document ? new DocumentXml(file, File.ReadAllBytes(path)) : new DocumentXml(file, File.ReadAllText(path)) },
+                DocumentType = type, RequestSource = RequestSource.Web, Tiles = tiles.GetThinTiles(), ExeMap = tiles.ExeMap, LanguageRequested = "en-US",
+                AnalysisPreferences = DataShaperHelper.ShapeSettingsForRequest(new SettingsResponse { DefinedTermSettings = store.GetDefinedTermSettings(user),
+                    DictionaryEntries = store.GetAllAddendums(user), MasterLists = store.GetMasterList(user), PhraseGroupLists = store.GetPhraseSettings(user) })
+            };
+            var r = new DocumentAnalysisService().TokenizeAndAnalyzeDocument(request).Response;
+            Assert.True(r.IsSuccess);
+
+            // "Fee" means ... (paragraph 8) is defined; its use in paragraph 7 comes first.
+            Assert.Contains(("Fee", 8, 5), Found(r, "Defined in the text"));
+            Assert.Contains(("Services", 3, 5), Found(r, "Defined in the text"));
+            Assert.Equal(new[] { ("Fee", 8, 5), ("Fee", 7, 23) }, Found(r, "Used before defined").Where(f => f.Text == "Fee"));
+            Assert.Equal(new[] { ("Confidential Information", 4, 5) }, Found(r, "Defined but not used"));
+            Assert.DoesNotContain(Found(r, "Used but not defined"), f => f.Text == "Fee" || f.Text == "Confidential Information");
+
+            // Federal Trade Commission (FTC), then FTC used again.
+            Assert.Equal(new[] { ("(FTC) Federal Trade Commission", 9, 72), ("(FTC) Federal Trade Commission", 9, 112) }, Found(r, "Abbreviations in the body"));
+
+            // "best efforts" is flagged with the group's proper phrase as the suggestion.
+            var improper = Found(r, "Phrases to replace");
+            Assert.Equal(new[] { (9, 27) }, improper.Select(f => (f.Line, f.Offset)));
+            Assert.Contains("reasonable efforts", improper[0].Text);
+        }
+    }
+}
