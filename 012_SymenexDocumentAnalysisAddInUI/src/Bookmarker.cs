@@ -9,6 +9,8 @@ using Microsoft.Office.Interop.Word;
 using Symenex.DocumentAnalysis.AnalysisClient.Word.WordUtilities;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Helpers;
+using Bookmark = Microsoft.Office.Interop.Word.Bookmark;
+using BookmarkName = Symenex.DocumentAnalysis.AnalysisClient.Word.WordUtilities.BookmarkName;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI {
 	/// <summary>
@@ -83,7 +85,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI {
 					continue;
 				}
 
-				if (bookmarkName == BookmarkName.FromWordBookmarkName(decryptedBookmark)) {
+				if (bookmarkName.Equals(BookmarkName.FromWordBookmarkName(decryptedBookmark))) {
 					// Remove Bookmark
 					_document.Bookmarks[encryptedBookmark].Delete();
 					// Only the first matching bookmark is deleted.

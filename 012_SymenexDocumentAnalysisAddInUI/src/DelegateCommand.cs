@@ -9,10 +9,15 @@ namespace Symenex.DocumentAnalysis.AddIn.UI
     /// </summary>
     public class DelegateCommand : ICommand
     {
-        private readonly Action _execute;
+        private readonly Action<object> _execute;
         private readonly Func<bool> _canExecute;
 
         public DelegateCommand(Action execute, Func<bool> canExecute = null)
+            : this(execute == null ? null : new Action<object>(p => execute()), canExecute)
+        {
+        }
+
+        public DelegateCommand(Action<object> execute, Func<bool> canExecute = null)
         {
             _execute = execute ?? throw new ArgumentNullException(nameof(execute));
             _canExecute = canExecute;
@@ -26,7 +31,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI
 
         public bool CanExecute(object parameter) => _canExecute == null || _canExecute();
 
-        public void Execute(object parameter) => _execute();
+        public void Execute(object parameter) => _execute(parameter);
     }
 
     /// <summary>

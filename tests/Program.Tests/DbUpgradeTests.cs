@@ -59,7 +59,7 @@ namespace Program.Tests
             Assert.Contains("Resources", objects);
             Assert.Contains("EXE_MAPS", objects);
             Assert.Contains("CONTRACTS", objects);
-            Assert.Equal(new[] { "1.1" }, Column(store, "SELECT VersionNumber FROM VersionHistory"));
+            Assert.Equal(new[] { "1.2" }, Column(store, "SELECT VersionNumber FROM VersionHistory"));
 
             var second = RunDbUpgrade(store);
             Assert.Equal(0, second.Code);

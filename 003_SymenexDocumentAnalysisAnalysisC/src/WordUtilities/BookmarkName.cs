@@ -122,6 +122,22 @@ namespace Symenex.DocumentAnalysis.AnalysisClient.Word.WordUtilities
         }
 
         /// <summary>
+        /// The range of the Word bookmark that carries this name (Word names are a prefix plus the
+        /// encrypted name, as the bookmarker writes them); null when the document has none.
+        /// </summary>
+        public Microsoft.Office.Interop.Word.Range GetWordRange(Microsoft.Office.Interop.Word.Document document)
+        {
+            var helper = new Symenex.DocumentAnalysis.Core.Common.Helpers.BookmarksHelper();
+            foreach (Microsoft.Office.Interop.Word.Bookmark bookmark in document.Bookmarks)
+            {
+                string name = helper.Decrypt(bookmark.Name);
+                if (!string.IsNullOrEmpty(name) && Equals(FromWordBookmarkName(name)))
+                    return bookmark.Range;
+            }
+            return null;
+        }
+
+        /// <summary>
         /// True when either stripped name is a prefix of the other, so a name truncated at 40
         /// characters still matches its longer source.
         /// </summary>

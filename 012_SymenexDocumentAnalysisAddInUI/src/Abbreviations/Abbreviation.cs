@@ -21,7 +21,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Abbreviations
 		/// Both forms are trimmed, and either one may be left null. Bracket delimiters only affect
 		/// DefinitionForm.
 		/// </summary>
-		public Abbreviation(WordText abbreviationForm, WordText descriptionForm, bool useBracketDelimiters = false)
+		public Abbreviation(WordText abbreviationForm, WordText descriptionForm = null, bool useBracketDelimiters = false)
 		{
 			if (abbreviationForm != null)
 			{

@@ -630,6 +630,11 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Abbreviations
             WordApplication.Selection.Bookmarks.Add(Bookmark);
         }
 
+        private void DeleteBookMarkFromSelection()
+        {
+            WordApplication.Selection.Bookmarks[Bookmark].Delete();
+        }
+
         private bool FirstCharacterExcludingSpacesToLeftOfSelectionALeftDelimeter(List<string> runsInParagraph, int startingIndexOfSelectedRun)
         {
             for (int i = startingIndexOfSelectedRun - 1; i >= 0; i--)

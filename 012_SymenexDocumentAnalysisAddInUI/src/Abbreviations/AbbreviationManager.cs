@@ -13,8 +13,10 @@ using System.Xml;
 using Symenex.DocumentAnalysis.AddIn.UI.Helpers;
 using Symenex.DocumentAnalysis.AnalysisClient.Word.WordUtilities;
 using Symenex.DocumentAnalysis.AddIn.UI.IncompleteItems;
-using Symenex.DocumentAnalysis.AddIn.UI.Enums;
 using Characters = Symenex.DocumentAnalysis.Core.Common.Characters;
+using Cell = Microsoft.Office.Interop.Word.Cell;
+using Row = Microsoft.Office.Interop.Word.Row;
+using Table = Microsoft.Office.Interop.Word.Table;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.Abbreviations
 {

@@ -9,6 +9,8 @@ using Symenex.DocumentAnalysis.AddIn.UI.Helpers;
 using Symenex.DocumentAnalysis.AddIn.UI.Properties;
 using Symenex.DocumentAnalysis.AddIn.UI.WordUtilities;
 using Symenex.DocumentAnalysis.Core.Common;
+using Row = Microsoft.Office.Interop.Word.Row;
+using Table = Microsoft.Office.Interop.Word.Table;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.Abbreviations
 {

@@ -4,8 +4,8 @@ using System.Threading.Tasks;
 using System.Windows.Threading;
 using Microsoft.Office.Interop.Word;
 using Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Request;
-using Symenex.DocumentAnalysis.AnalysisClient.Response;
 using Symenex.DocumentAnalysis.AnalysisClient.Word.Interfaces;
+using Symenex.DocumentAnalysis.AnalysisClient.Word.Navigation;
 using Symenex.DocumentAnalysis.Core.Common;
 using Document = Microsoft.Office.Interop.Word.Document;
 using Symenex.DocumentAnalysis.AnalysisClient;
@@ -53,6 +53,8 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Api
         IEnumerable<MicroEngineTile> Features { get; }
 
         HashSet<string> MultiFixGroups { get; }
+
+        DocumentNavigation Navigation { get; }
 
         /// <summary>
         /// Builds the view model for one API result, placed in the given container, dashboard and

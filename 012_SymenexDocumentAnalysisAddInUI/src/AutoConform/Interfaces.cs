@@ -5,7 +5,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.AutoConform
     /// <summary>
     /// Find-and-replace within range that also passes a font name.
     /// </summary>
-    public delegate void FindExecute(Microsoft.Office.Interop.Word.Range range, string toFind, string replaceWith, string fontName);
+    public delegate void FindExecute(Microsoft.Office.Interop.Word.Range range, string toFind, string replaceWith, string fontName = null);
 
     /// <summary>
     /// A conformer is set up with a range through Init and then processes a single character or a

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Microsoft.Office.Interop.Word;
 using Symenex.DocumentAnalysis.Core.Common;
+using Bookmark = Microsoft.Office.Interop.Word.Bookmark;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.Extensions
 {

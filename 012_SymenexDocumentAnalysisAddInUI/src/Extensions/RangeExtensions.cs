@@ -6,6 +6,7 @@ using Symenex.DocumentAnalysis.AddIn.UI.WordUtilities;
 using Symenex.DocumentAnalysis.AnalysisClient.Word.Extensions;
 using Symenex.DocumentAnalysis.Core.Common;
 using Range = Microsoft.Office.Interop.Word.Range;
+using Field = Microsoft.Office.Interop.Word.Field;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.Extensions
 {

@@ -5,11 +5,18 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using Symenex.DocumentAnalysis.Core.Common;
+using Symenex.DocumentAnalysis.Core.Common.Helpers;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.Extensions
 {
     public static class StringExtensions
     {
+        /// <summary>
+        /// The switches of a field code by their letter, as FieldCodeHelper reads them.
+        /// </summary>
+        public static Dictionary<char, string> GetCodesFromFieldString(this string fieldText) =>
+            FieldCodeHelper.GetCodesFromFieldString(fieldText);
+
         /// <summary>
         /// Writes with StreamWriter's default UTF-8 encoding and rewinds to 0. The caller owns and
         /// disposes the returned stream.

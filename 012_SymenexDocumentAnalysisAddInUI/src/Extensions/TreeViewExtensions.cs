@@ -227,7 +227,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Extensions
         /// Finds the direct child container of the given item, expanding the container and bringing
         /// each index into view so virtualized children are generated.
         /// </summary>
-        public static TreeViewItem GetDirectTreeDescendant(ItemsControl container, object item)
+        public static TreeViewItem GetDirectTreeDescendant(this ItemsControl container, object item)
         {
             if (container != null)
             {

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml;
 using Microsoft.Office.Interop.Word;
 using Symenex.DocumentAnalysis.Core.Common;
+using Characters = Symenex.DocumentAnalysis.Core.Common.Characters;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.IncompleteItems
 {

@@ -1,7 +1,6 @@
 using System.Linq;
 
 using Symenex.DocumentAnalysis.AnalysisClient.Data.Settings;
-using Symenex.DocumentAnalysis.AnalysisClient.Mappers;
 using Symenex.DocumentAnalysis.AddIn.UI.ViewModels.Settings;
 
 using System.Collections.ObjectModel;

@@ -1,6 +1,5 @@
 using System.Linq;
 using Symenex.DocumentAnalysis.AnalysisClient.Data.Settings;
-using Symenex.DocumentAnalysis.AnalysisClient.Mappers;
 using Symenex.DocumentAnalysis.AddIn.UI.ViewModels.Settings;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.Mappers

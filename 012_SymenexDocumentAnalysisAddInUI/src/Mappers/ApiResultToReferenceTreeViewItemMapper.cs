@@ -1,5 +1,4 @@
 using System.Linq;
-using Symenex.DocumentAnalysis.AnalysisClient.Mappers;
 using ApiResult = Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Response.Result;
 using Symenex.DocumentAnalysis.AddIn.UI.ViewModels;
 using Symenex.DocumentAnalysis.AddIn.UI.Properties;

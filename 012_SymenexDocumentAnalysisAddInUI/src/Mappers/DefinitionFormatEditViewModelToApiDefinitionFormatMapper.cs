@@ -5,7 +5,6 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Mappers
 
     using Symenex.DocumentAnalysis.AddIn.UI.ViewModels.Settings;
     using Symenex.DocumentAnalysis.AnalysisClient.Data.Settings;
-    using Symenex.DocumentAnalysis.AnalysisClient.Mappers;
 
     using Symenex.Common;
 

@@ -84,7 +84,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Repositories
         /// Returns null both when the file is missing and when it fails to deserialize, so callers
         /// must handle null.
         /// </summary>
-        public List<RequestTileIconInfo> GetIconsInfo()
+        public List<TileIconInfo> GetIconsInfo()
         {
             var filePath = GetTileIconsInfoFilePath();
             if (!File.Exists(filePath))
@@ -92,12 +92,12 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Repositories
                 return null;
             }
 
-            List<RequestTileIconInfo> list;
+            List<TileIconInfo> list;
             using (var stream = File.Open(filePath, FileMode.OpenOrCreate))
             {
                 try
                 {
-                    list = (List<RequestTileIconInfo>)_xmlSerializer.Deserialize(stream);
+                    list = (List<TileIconInfo>)_xmlSerializer.Deserialize(stream);
                 }
                 catch (Exception)
                 {

@@ -5,14 +5,13 @@ using Microsoft.Office.Interop.Word;
 using Symenex.DocumentAnalysis.AddIn.UI.Abbreviations;
 using Symenex.DocumentAnalysis.AddIn.UI.Helpers;
 using Symenex.DocumentAnalysis.AddIn.UI.Loggers;
-using Symenex.DocumentAnalysis.AddIn.UI.Messages;
-using Symenex.DocumentAnalysis.AddIn.UI.Monitoring.Telemetry;
 using Symenex.DocumentAnalysis.AddIn.UI.Properties;
 using Symenex.DocumentAnalysis.AddIn.UI.ViewModels;
 using Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TileDashboard;
 using Symenex.DocumentAnalysis.AddIn.UI.WordUtilities;
 using Symenex.DocumentAnalysis.Core.Common;
 using Extensions = Symenex.DocumentAnalysis.AnalysisClient.Word.Extensions.DocumentExtensions;
+using Table = Microsoft.Office.Interop.Word.Table;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.Services
 {
@@ -59,7 +58,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
                 EnsureRangesForParagraphsAffectedByFix(sourceToFix, fixType.Value);
 
                 // Whole-document fixes on a split window run against the first pane.
-                if (!FixHelper.IsFixableSeparately(fixType.Value) && Extensions.IsSplitted(_document))
+                if (!FixHelper.IsFixableSeparately(fixType.Value) && AnalysisClient.Word.Extensions.DocumentExtensions.IsSplitted(_document))
                 {
                     _document.ActiveWindow.Panes[1].Activate();
                 }

@@ -6,7 +6,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Microsoft.Office.Interop.Word;
-using Symenex.DocumentAnalysis.AddIn.UI.Builders;
 using Symenex.DocumentAnalysis.AddIn.UI.Dialogs;
 using Symenex.DocumentAnalysis.AddIn.UI.Extensions;
 using Symenex.DocumentAnalysis.AddIn.UI.Helpers;
@@ -19,6 +18,7 @@ using Symenex.DocumentAnalysis.AnalysisClient.Word.Extensions;
 using Symenex.DocumentAnalysis.AnalysisClient.Word.WordUtilities;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.Helpers;
+using Field = Microsoft.Office.Interop.Word.Field;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.Services
 {
@@ -91,11 +91,11 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
                     Marshal.ReleaseComObject(item);
                 }
                 AllTocRanges.Clear();
-                foreach (Field field in Document.Fields)
+                foreach (Field @field in Document.Fields)
                 {
-                    if (field.Type == WdFieldType.wdFieldTOC)
+                    if (@field.Type == WdFieldType.wdFieldTOC)
                     {
-                        AllTocRanges.Add(field.GetRange());
+                        AllTocRanges.Add(@field.GetRange());
                     }
                 }
             }
@@ -783,7 +783,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
                     // does not pick up the style of the text around it.
                     if (!cursor.InAnEmptyParagraph())
                     {
-                        cursor.InsertParagraphAndMoveToParagraph(moveup: false);
+                        cursor.InsertParagraphAndMoveToParagraph(insertAfter: true);
                     }
                     insertionPoint = Document.Application.Selection.Range;
                     Range temp = insertionPoint;
@@ -1413,6 +1413,25 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
             }
             var result = _authorityTypeToCategoryIndex[authorityType];
             return result;
+        }
+
+        /// <summary>
+        /// Maps each authority type to the document's TOA category that already carries its
+        /// default name (Word's own Cases, Statutes, Other Authorities and Rules, or one named by
+        /// an earlier CreateCategory), so CreateCategories only names the missing ones.
+        /// </summary>
+        private void LoadCategories()
+        {
+            foreach (TableOfAuthoritiesCategory category in Document.TablesOfAuthoritiesCategories)
+            {
+                foreach (var pair in _authorityTypeToDefaultCategoryName)
+                {
+                    if (string.Equals(category.Name, pair.Value, StringComparison.CurrentCultureIgnoreCase))
+                    {
+                        _authorityTypeToCategoryIndex[pair.Key] = category.Index;
+                    }
+                }
+            }
         }
 
         private void CreateCategories(bool divideFederalState)

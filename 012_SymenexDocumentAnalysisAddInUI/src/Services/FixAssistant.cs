@@ -153,9 +153,9 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
 		private void ShowWarningDialog(string message)
 		{
 			var viewModel = new YesNoDialogViewModel(
-				dialogMessage: message, 
-				yesButtonText: Properties.Resources.DialogRefreshButtonText, 
-				noButtonText: Properties.Resources.WarningDialogCloseButtonText);
+				message: message, 
+				yesButtonLabelOverride: Properties.Resources.DialogRefreshButtonText, 
+				noButtonLabelOverride: Properties.Resources.WarningDialogCloseButtonText);
 
 			DialogService.Instance.ShowDialog(viewModel);
 

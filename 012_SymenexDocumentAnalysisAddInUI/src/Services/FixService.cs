@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Microsoft.Office.Interop.Word;
 using Symenex.DocumentAnalysis.AddIn.UI.Helpers;
-using Symenex.DocumentAnalysis.AddIn.UI.Models.Entities;
 using Symenex.DocumentAnalysis.AddIn.UI.Properties;
 using Symenex.DocumentAnalysis.AddIn.UI.ViewModels;
 using Symenex.DocumentAnalysis.AnalysisClient;

@@ -9,7 +9,6 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
 	using System.Runtime.InteropServices;
 	using System.Text;
 	using AnalysisClient.Word;
-	using Clear5.Plugin;
 	using Common;
 	using Extensions;
 	using ViewModels;
@@ -49,7 +48,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
 		public FixResult Fix(ItemViewModel item, SourceViewModel sourceToFix, bool shouldSelectFix)
 		{
 			// Items with no fix count as fixed so batch processing continues past them.
-			if (item.FixType == Plugin.FixType.NoFix)
+			if (item.FixType == FixType.None)
 			{
 				// Hyphenation item does not have a fix.
 				return FixResult.Fixed;
@@ -82,7 +81,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
 				var wasFixed = false;
 				// The edit runs with screen updating paused so the user does not see each chunk
 				// being replaced.
-				WordUtilities.ScreenUpdating.Stop(_document, () =>
+				AnalysisClient.Word.WordUtilities.ScreenUpdating.Stop(_document, () =>
 				{
 					wasFixed = ReplaceText(fixRange, replacementText);
 				}, true);

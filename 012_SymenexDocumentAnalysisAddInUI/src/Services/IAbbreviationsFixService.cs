@@ -9,7 +9,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
         /// fixType is optional and defaults to null, so the caller can leave the fix kind
         /// unspecified.
         /// </summary>
-        FixResult Fix(ItemViewModel item, SourceViewModel sourceToFix, bool shouldSelectFix,
+        FixResult Fix(ItemViewModel item, SourceViewModel sourceToFix = null, bool shouldSelectFix = false,
                       FixType? fixType = null);
     }
 }

@@ -1,6 +1,5 @@
 using Microsoft.Office.Interop.Word;
 using Symenex.DocumentAnalysis.AddIn.UI.Helpers;
-using Symenex.DocumentAnalysis.AddIn.UI.View;
 using Symenex.DocumentAnalysis.AddIn.UI.ViewModels;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.Services

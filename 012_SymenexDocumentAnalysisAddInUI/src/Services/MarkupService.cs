@@ -119,7 +119,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
         {
             var docSaved = Document.Saved;
 
-            WordUtilities.ScreenUpdating.Stop(Document, () =>
+            AnalysisClient.Word.WordUtilities.ScreenUpdating.Stop(Document, () =>
             {
                 using (new CustomUndoRecord(Document, Resources.UndoMarkupCustomUndoMessage))
                 using (new DisableTrackRevisions(Document))
@@ -444,7 +444,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
 
             var bDocSaved = Document.Saved;
 
-            WordUtilities.ScreenUpdating.Stop(Document, () =>
+            AnalysisClient.Word.WordUtilities.ScreenUpdating.Stop(Document, () =>
             {
                 using (new CustomUndoRecord(Document, Resources.MarkupCustomUndoMessage))
                 using (new DisableTrackRevisions(Document))
@@ -612,7 +612,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
         {
             var bDocSaved = Document.Saved;
 
-            WordUtilities.ScreenUpdating.Stop(Document, () =>
+            AnalysisClient.Word.WordUtilities.ScreenUpdating.Stop(Document, () =>
             {
                 using (new CustomUndoRecord(Document, Resources.MarkupCustomUndoMessage))
                 using (new DisableTrackRevisions(Document))

@@ -10,8 +10,10 @@ using Symenex.DocumentAnalysis.AnalysisClient.Word.Extensions;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.AddIn.UI.Extensions;
 using Symenex.DocumentAnalysis.AnalysisClient.Extensions;
-using Symenex.DocumentAnalysis.CommonServices.Enumerations;
 using Symenex.XmlParser;
+using Bookmark = Microsoft.Office.Interop.Word.Bookmark;
+using Characters = Symenex.DocumentAnalysis.Core.Common.Characters;
+using Field = Microsoft.Office.Interop.Word.Field;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.Services
 {
@@ -117,7 +119,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
                     var referenceCodeTextWithT = GetReferenceCodeTextAsIs(bookmarkName, referenceElementFull, matchedElementLinkTo, oldRangeLinkTo, decodedReferenceDefinition);
                     var referenceCodeTextWithoutT = GetReferenceCodeTextExcludeTSwitch(bookmarkName, referenceElementFull, matchedElementLinkTo, oldRangeLinkTo, decodedReferenceDefinition);
 
-                    WordUtilities.ScreenUpdating.Stop(rangeToAssignFull, () =>
+                    AnalysisClient.Word.WordUtilities.ScreenUpdating.Stop(rangeToAssignFull, () =>
                     {
                         Field fieldNew;
                         if (!string.IsNullOrEmpty(referenceElementFull.NumberingKeyWord))

@@ -58,7 +58,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
 
                 // Screen updating is paused while the range is edited; wasFixed is set inside the
                 // callback and read after it returns.
-                WordUtilities.ScreenUpdating.Stop(_document, () =>
+                AnalysisClient.Word.WordUtilities.ScreenUpdating.Stop(_document, () =>
                 {
                     var range = fixRange.Duplicate;
 

@@ -4,11 +4,9 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using Microsoft.Office.Interop.Word;
-using Symenex.DocumentAnalysis.Core.Logging;
 using Symenex.DocumentAnalysis.AddIn.UI.Properties;
 using Symenex.DocumentAnalysis.AddIn.UI.ViewModels;
 using Symenex.DocumentAnalysis.AddIn.UI.ViewModels.Settings;
-using Symenex.DocumentAnalysis.AnalysisClient.Utilities;
 using Symenex.DocumentAnalysis.AnalysisClient.Word.Extensions;
 using Symenex.DocumentAnalysis.AddIn.UI.Loggers;
 
@@ -20,9 +18,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
 
     using Symenex.DocumentAnalysis.AddIn.UI.ViewModels;
     using Symenex.DocumentAnalysis.AnalysisClient.Word.Extensions;
-    using Symenex.DocumentAnalysis.AnalysisClient.Utilities;
     using Symenex.DocumentAnalysis.AddIn.UI.Loggers;
-    using Symenex.DocumentAnalysis.Core.Logging;
 
     using Word = Microsoft.Office.Interop.Word;
 

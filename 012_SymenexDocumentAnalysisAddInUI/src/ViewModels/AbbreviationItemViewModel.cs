@@ -11,7 +11,6 @@ using Symenex.DocumentAnalysis.AddIn.UI.Extensions;
 using Symenex.DocumentAnalysis.AddIn.UI.Helpers;
 using Symenex.DocumentAnalysis.AddIn.UI.LiveLink;
 using Symenex.DocumentAnalysis.AddIn.UI.Loggers;
-using Symenex.DocumentAnalysis.AddIn.UI.Pickers;
 using Symenex.DocumentAnalysis.AddIn.UI.Properties;
 using Symenex.DocumentAnalysis.AddIn.UI.Services;
 using Symenex.DocumentAnalysis.AddIn.UI.WordUtilities;

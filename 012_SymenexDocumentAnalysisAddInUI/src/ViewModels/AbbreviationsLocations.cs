@@ -6,8 +6,6 @@ using Symenex.DocumentAnalysis.AddIn.UI.Helpers;
 using Symenex.DocumentAnalysis.AddIn.UI.Services;
 using Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Response;
 using Symenex.DocumentAnalysis.AnalysisClient.Interfaces;
-using Symenex.DocumentAnalysis.AnalysisClient.PointerPositioning;
-using Symenex.DocumentAnalysis.AnalysisClient.Response;
 using Symenex.DocumentAnalysis.AnalysisClient.Word.WordUtilities;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.Licensing;

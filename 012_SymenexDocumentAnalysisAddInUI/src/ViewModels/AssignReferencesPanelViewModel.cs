@@ -20,6 +20,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
     public partial class AssignReferencesPanelViewModel : ValidatedViewModel
     {
         private readonly Dictionary<int, Token> _allDocumentTokens;
+        private readonly DocumentNavigation _navigation;
         private readonly IReferencesAssignService _assignService;
         protected readonly Document Document;
         private readonly IReferencesFixService _fixService;

@@ -3,6 +3,7 @@ using Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Response;
 using Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TileDashboard;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.AddIn.UI.Api;
+using Symenex.DocumentAnalysis.AddIn.UI.Dialogs;
 using Symenex.DocumentAnalysis.AddIn.UI.Properties;
 using System.Windows;
 using System.Threading;

@@ -3,6 +3,7 @@ using Symenex.DocumentAnalysis.AddIn.UI.Dialogs;
 using Symenex.DocumentAnalysis.AddIn.UI.Properties;
 using System;
 using System.ComponentModel;
+using System.Linq.Expressions;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 {
@@ -31,6 +32,14 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
             {
                 handler(this, new PropertyChangedEventArgs(propertyName));
             }
+        }
+
+        /// <summary>
+        /// Raises PropertyChanged for the property the expression names, e.g. () => Title.
+        /// </summary>
+        protected void OnPropertyChanged<T>(Expression<Func<T>> property)
+        {
+            OnPropertyChanged(((MemberExpression)property.Body).Member.Name);
         }
 
         protected void FireEvent(EventHandler handler)

@@ -6,7 +6,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using Microsoft.Office.Interop.Word;
 using Symenex.Common;
-using Symenex.DocumentAnalysis.AddIn.UI.API;
 using Symenex.DocumentAnalysis.AddIn.UI.AutoConform;
 using Symenex.DocumentAnalysis.AddIn.UI.Properties;
 

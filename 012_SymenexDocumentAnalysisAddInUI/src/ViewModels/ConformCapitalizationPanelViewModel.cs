@@ -1,5 +1,4 @@
 using Microsoft.Office.Interop.Word;
-using Symenex.DocumentAnalysis.AddIn.UI.API;
 using Symenex.DocumentAnalysis.AddIn.UI.AutoConform;
 using Symenex.DocumentAnalysis.AddIn.UI.Properties;
 using System;

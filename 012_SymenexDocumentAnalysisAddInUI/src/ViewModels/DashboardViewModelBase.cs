@@ -10,6 +10,7 @@ using Symenex.DocumentAnalysis.AddIn.UI.Services;
 using Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TreeDashboard;
 using Symenex.DocumentAnalysis.AnalysisClient.Interfaces;
 using Symenex.DocumentAnalysis.AnalysisClient.Word.Extensions;
+using Symenex.DocumentAnalysis.AnalysisClient.Word.Navigation;
 using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.Licensing;
 using System;
@@ -57,6 +58,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 		public TaskPaneViewModel TaskPane;
 
 		public IAnalysisContextWordUi AnalysisContext;
+		public DocumentNavigation DocumentNavigation { get; private set; }
 
 		private bool _reviewTrackedChangesOnly;
 
@@ -323,7 +325,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 
 		public virtual void Show()
 		{
-			TaskPane.ShowDashboard(enableSelectedPath: true);
+			TaskPane.ShowDashboard(true);
 		}
 
 		/// <summary>

@@ -1,11 +1,9 @@
 using Microsoft.Office.Interop.Word;
-using Symenex.DocumentAnalysis.AddIn.UI.API;
 using Symenex.DocumentAnalysis.AddIn.UI.Extensions;
 using Symenex.DocumentAnalysis.AddIn.UI.Helpers;
 using Symenex.DocumentAnalysis.AddIn.UI.LiveLink;
 using Symenex.DocumentAnalysis.AddIn.UI.Loggers;
 using Symenex.DocumentAnalysis.AddIn.UI.Services;
-using Symenex.DocumentAnalysis.AddIn.UI.Services.Fix;
 using Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Response;
 using System;
 using System.Linq;

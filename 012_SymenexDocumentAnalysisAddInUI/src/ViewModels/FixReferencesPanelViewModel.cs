@@ -48,7 +48,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
                                 forceAutoNumbering, 
                                 bookmarker,
                                 container,
-                                forFix: true)
+                                updateComboTextOnSelection: true)
         {
             _fixService = new ReferencesFixService(document, dashboard);
             // Each command's can-execute predicate decides whether its button is enabled; the
@@ -171,7 +171,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
                         {
                             if (!source.IsFixed)
                             {
-                                var response = _fixService.Fix(Item, source, forFixAll: false);
+                                var response = _fixService.Fix(Item, source, shouldSelectFix: true);
                                 added &= response == FixResult.Fixed;
                                 hasFixErrors |= response == FixResult.Error;
                             }
@@ -267,7 +267,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 
                         // forFixAll is true here even for a single source, unlike the per-source
                         // call in FixInstances.
-                        var response = _fixService.Fix(Item, source, forFixAll: true);
+                        var response = _fixService.Fix(Item, source, shouldSelectFix: false);
                         fixAssistant.AnyFixErrors = response == FixResult.Error;
                     }
                 }

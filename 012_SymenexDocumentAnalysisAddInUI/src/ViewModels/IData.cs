@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Microsoft.Office.Interop.Word;
 using Symenex.DocumentAnalysis.AddIn.UI.Api;
 using Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Response;
-using Symenex.DocumentAnalysis.AnalysisClient.Response;
 using Document = Microsoft.Office.Interop.Word.Document;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels

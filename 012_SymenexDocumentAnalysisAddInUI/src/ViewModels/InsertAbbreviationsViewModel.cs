@@ -17,13 +17,14 @@ using Symenex.DocumentAnalysis.AddIn.UI.Helpers;
 using Symenex.DocumentAnalysis.AddIn.UI.LiveLink;
 using Symenex.DocumentAnalysis.AddIn.UI.Loggers;
 using Symenex.DocumentAnalysis.AddIn.UI.Properties;
-using Symenex.DocumentAnalysis.AddIn.UI.ViewModels.ResultsTiles;
 using Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TileDashboard;
 using Symenex.DocumentAnalysis.AddIn.UI.WordUtilities;
 using Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Response;
 using Symenex.DocumentAnalysis.AnalysisClient.Word;
 using Symenex.DocumentAnalysis.Core.Common;
 using ParagraphHelper = Symenex.DocumentAnalysis.AddIn.UI.WordUtilities.ParagraphHelper;
+using Characters = Symenex.DocumentAnalysis.Core.Common.Characters;
+using Table = Microsoft.Office.Interop.Word.Table;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 {
@@ -241,8 +242,8 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
       if (footerParagraph == null)
       {
         abbreviationManager.GetTableFooterDefaults(
-          hasSourceParagraph: tableFooter?.FirstSourceParagraph != null,
-          hasNotesParagraph: tableFooter?.FirstNotesParagraph != null,
+          needSourceRelativeLocation: tableFooter?.FirstSourceParagraph != null,
+          needNotesRelativeLocation: tableFooter?.FirstNotesParagraph != null,
           prefix: out prefix,
           separator: out separator,
           delimiter: out delimiter,
@@ -286,7 +287,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 
         // An existing paragraph may lack a recognised delimiter or location; only those two values
         // are taken from the defaults, and everything else parsed from the paragraph is kept.
-        if (abbreviationsLocation == AbbreviationsLocations.Defaults || delimiter == null)
+        if (abbreviationsLocation == AbbreviationsLocations.Unknown || delimiter == null)
         {
           List<WordCharacter> defaultPrefix;
           char defaultSeparator;
@@ -299,8 +300,8 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 
 
           abbreviationManager.GetTableFooterDefaults(
-            hasSourceParagraph: tableFooter.FirstSourceParagraph != null,
-            hasNotesParagraph: tableFooter.FirstNotesParagraph != null,
+            needSourceRelativeLocation: tableFooter.FirstSourceParagraph != null,
+            needNotesRelativeLocation: tableFooter.FirstNotesParagraph != null,
             prefix: out defaultPrefix,
             separator: out defaultSeparator,
             delimiter: out defaultDelimiter,
@@ -310,7 +311,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
             location: out defaultlocation,
             abbreviationsLocation: out defaultAbbreviationsLocation);
 
-          if (abbreviationsLocation == AbbreviationsLocations.Defaults)
+          if (abbreviationsLocation == AbbreviationsLocations.Unknown)
           {
             abbreviationsLocation = defaultAbbreviationsLocation;
           }

@@ -252,7 +252,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
         /// With removeAnchor false, anchors are kept and everything else is cleared from every
         /// built list.
         /// </summary>
-        public void RemoveAll(bool removeAnchor)
+        public void RemoveAll(bool removeAnchor = false)
         {
             AllSourcesInternal.RemoveAll(s => removeAnchor || !s.Anchor);
             _allSourcesFiltered?.RemoveAll(s => removeAnchor || !s.Anchor);

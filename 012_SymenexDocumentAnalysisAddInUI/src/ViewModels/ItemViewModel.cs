@@ -12,7 +12,6 @@ using Microsoft.Office.Interop.Word;
 using Symenex.Coordinator.Client.Tracking;
 using Symenex.Coordinator.Client.Tracking.TrackingContexts;
 using Symenex.DocumentAnalysis.AddIn.UI.Api;
-using Symenex.DocumentAnalysis.AddIn.UI.Enums;
 using Symenex.DocumentAnalysis.AddIn.UI.Extensions;
 using Symenex.DocumentAnalysis.AddIn.UI.Helpers;
 using Symenex.DocumentAnalysis.AddIn.UI.LiveLink;
@@ -67,6 +66,8 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
         public Dictionary<EGroupName, string> GroupNameLookup => AnalysisContext.EGroupNameToGroupName;
 
         public DashboardViewModelBase Dashboard { get; }
+
+        public DocumentNavigation Navigation { get; }
 
         /// <summary>
         /// Specialized constructor for creating item from analysis API result.
@@ -433,7 +434,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
                     {
                         if (IsAnchor)
                         {
-                            _document.SplitScreen();
+                            _document.SplitScreen(true);
                         }
                         _document.SelectRange(selection);
                     }

@@ -7,6 +7,7 @@ using Symenex.DocumentAnalysis.AnalysisClient.Extensions;
 using Symenex.DocumentAnalysis.AnalysisClient.Word.Navigation;
 using Symenex.DocumentAnalysis.AnalysisClient.Word.Extensions;
 using Symenex.DocumentAnalysis.Core.Common;
+using Characters = Symenex.DocumentAnalysis.Core.Common.Characters;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 {
@@ -16,6 +17,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
         private readonly int _startTokenId;
         private readonly int _endTokenId;
         private readonly Dictionary<int, Token> _allDocumentTokens;
+        private readonly DocumentNavigation _navigation;
         private Range _range;
         private DocumentPoint _startPoint;
         private DocumentPoint _endPoint;

@@ -8,16 +8,16 @@ using System.Windows.Input;
 using Microsoft.Office.Interop.Word;
 using Symenex.Common;
 using Symenex.DocumentAnalysis.AddIn.UI.Api;
-using Symenex.DocumentAnalysis.AddIn.UI.Enumerations;
 using Symenex.DocumentAnalysis.AddIn.UI.Extensions;
 using Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TileDashboard;
 using Symenex.DocumentAnalysis.AnalysisClient;
 using Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Response;
-using Symenex.DocumentAnalysis.AnalysisClient.Data.Meta;
 using Symenex.DocumentAnalysis.AnalysisClient.Extensions;
 using Symenex.DocumentAnalysis.AnalysisClient.Interfaces;
 using Symenex.DocumentAnalysis.AnalysisClient.Word;
+using Symenex.DocumentAnalysis.AnalysisClient.Word.Navigation;
 using Symenex.DocumentAnalysis.Core.Common;
+using Bookmark = Microsoft.Office.Interop.Word.Bookmark;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 {
@@ -29,6 +29,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
         private readonly IBookmarker _bookmarker;
         private readonly TileDashboardViewModel _dashboard;
         private readonly HashSet<int> _bookmarkValidator;
+        private readonly DocumentNavigation _documentNavigation;
 
         public static ETitleType TileTypeInfo { get { return ETitleType.ETitleMarkDocument; } }
         public ObservableCollection<MarkingChoice> MarkingAllChoices { get; private set; }
@@ -385,6 +386,11 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
             ResetBookmarks(bookmarkType.ToString());
         }
 
+        public MarkDocumentViewModel(IAnalysisContextWordUi analysisContext, IBookmarker bookmarker, TileDashboardViewModel dashboard)
+            : this(analysisContext, analysisContext.Response, bookmarker, dashboard)
+        {
+        }
+
         private MarkDocumentViewModel(
             IAnalysisContextWordUi analysisContext,
             Response results,
@@ -395,6 +401,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
             _response = results;
             _bookmarker = bookmarker;
             _dashboard = dashboard;
+            _documentNavigation = analysisContext.Navigation;
             MarkingAllChoices = new ObservableCollection<MarkingChoice>
                 {
                     new MarkingChoice("[EXCLUDE USER]", SelectkMarkDocumentCommand, DeleteBookmarkCommand, null),

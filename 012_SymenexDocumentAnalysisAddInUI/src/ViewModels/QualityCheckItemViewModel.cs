@@ -1,5 +1,4 @@
 using Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Response;
-using Symenex.DocumentAnalysis.AnalysisClient.Word.AutoCorrect;
 using Symenex.DocumentAnalysis.AnalysisClient.Word.Navigation;
 using Symenex.DocumentAnalysis.AddIn.UI.Api;
 using Symenex.DocumentAnalysis.Core.Common;

@@ -10,6 +10,7 @@ using Symenex.DocumentAnalysis.AnalysisClient.Word.WordUtilities;
 using Symenex.DocumentAnalysis.AddIn.UI.Api;
 using Symenex.XmlParser;
 using Symenex.DocumentAnalysis.Core.Common;
+using BookmarkName = Symenex.DocumentAnalysis.AnalysisClient.Word.WordUtilities.BookmarkName;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 {
@@ -30,6 +31,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 
         private readonly string _categoryId;
         private readonly bool _isDoubleHighlight;
+        private readonly DocumentNavigation _navigation;
         private readonly EGuiState _guiState;
 
         #endregion
@@ -116,7 +118,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
         /// After a fix has been applied, the fixed range is highlighted, but its section and story
         /// still come from the original range.
         /// </summary>
-        public void Highlight(bool splitScreen, bool isSelectInTopScreen)
+        public void Highlight(bool splitScreen, bool isSelectInTopScreen = false)
         {
             if (IsFixed && FixedRange != null)
             {

@@ -8,6 +8,9 @@ using Symenex.DocumentAnalysis.AddIn.UI.Abbreviations;
 using Symenex.DocumentAnalysis.AddIn.UI.Helpers;
 using Symenex.DocumentAnalysis.AddIn.UI.WordUtilities;
 using Symenex.DocumentAnalysis.Core.Common;
+using Cell = Microsoft.Office.Interop.Word.Cell;
+using Characters = Symenex.DocumentAnalysis.Core.Common.Characters;
+using Table = Microsoft.Office.Interop.Word.Table;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 {
@@ -972,9 +975,9 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
                     var symbolIsLetter = Char.IsLetter(symbol.Character);
                     if (symbolIsDigit || symbolIsLetter)
                     {
-                        var symbolIsSuperscript = (symbol.FontEffect & WordCharacter.EFontEffect.Superscript) != 0;
+                        var symbolIsSuperscript = (symbol.FontEffect & EFontEffect.Superscript) != 0;
                         var next = characters[index];
-                        var nextIsSuperscript = (next.FontEffect & WordCharacter.EFontEffect.Superscript) != 0;
+                        var nextIsSuperscript = (next.FontEffect & EFontEffect.Superscript) != 0;
                         if (symbolIsSuperscript && nextIsSuperscript)
                         {
                             // Two superscript characters count when both are digits, when the

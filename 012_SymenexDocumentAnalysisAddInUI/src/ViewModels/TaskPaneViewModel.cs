@@ -14,7 +14,6 @@ using Microsoft.Office.Interop.Word;
 using Microsoft.Practices.EnterpriseLibrary.Validation;
 using Microsoft.Win32;
 using Symenex.DocumentAnalysis.AddIn.UI.Api;
-using Symenex.DocumentAnalysis.AddIn.UI.Commands;
 using Symenex.DocumentAnalysis.AddIn.UI.Dialogs;
 using Symenex.DocumentAnalysis.AddIn.UI.Extensions;
 using Symenex.DocumentAnalysis.AddIn.UI.Helpers;
@@ -22,15 +21,12 @@ using Symenex.DocumentAnalysis.AddIn.UI.LiveLink;
 using Symenex.DocumentAnalysis.AddIn.UI.Loggers;
 using Symenex.DocumentAnalysis.AddIn.UI.Properties;
 using Symenex.DocumentAnalysis.AddIn.UI.Services;
-using Symenex.DocumentAnalysis.AddIn.UI.ViewModels.Dialogs;
 using Symenex.DocumentAnalysis.AddIn.UI.ViewModels.Settings;
 using Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TileDashboard;
 using Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TreeDashboard;
 using Symenex.DocumentAnalysis.AnalysisClient;
 using Symenex.DocumentAnalysis.AnalysisClient.Authorization;
-using Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Model;
 using Symenex.DocumentAnalysis.AnalysisClient.Word;
-using EagleEyeDetail = Symenex.DocumentAnalysis.AnalysisClient.Word.Ioc.Detail;
 using Symenex.DocumentAnalysis.AnalysisClient.Word.WordUtilities;
 using Symenex.DocumentAnalysis.AnalysisClient.Word.Interfaces;
 using Symenex.DocumentAnalysis.AnalysisClient.Word.Extensions;
@@ -89,6 +85,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
         public bool MarkedUp;
         public bool PartialProofingEnabled = true;
         private AuthoritiesService _authoritiesService;
+        private IAnalysisClientWordUi _client;
         private Range _markupPageRange;
 
         public TaskPaneViewModel(Microsoft.Office.Interop.Word.Document document, IUserAssistant userAssistant, IAuthorizationService authorizationService, ILiveLinkService liveLink, bool enableMultipleDocuments)

@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Xml.Linq;
-using Symenex.DocumentAnalysis.AddIn.UI.Parsing;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 {

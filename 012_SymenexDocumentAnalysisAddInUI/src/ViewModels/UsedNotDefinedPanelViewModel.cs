@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using Symenex.DocumentAnalysis.AddIn.UI.API;
 using Symenex.DocumentAnalysis.AddIn.UI.Dialogs;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Symenex.DocumentAnalysis.AddIn.UI.Resources;
 using Symenex.DocumentAnalysis.AddIn.UI.Views.TileDashboard;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.Views

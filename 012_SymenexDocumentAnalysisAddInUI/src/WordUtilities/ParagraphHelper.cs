@@ -6,7 +6,7 @@ using Word = Microsoft.Office.Interop.Word;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
 {
-    public class ParagraphHelper
+    public static class ParagraphHelper
     {
         private static readonly XNamespace w = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
         private static readonly XName w_p = w + "p";
@@ -19,7 +19,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
         /// A paragraph holding only its paragraph mark has a range length of one, so a length of
         /// one or less counts as empty.
         /// </summary>
-        public static bool IsParagraphEmpty(Word.Paragraph paragraph)
+        public static bool IsParagraphEmpty(this Word.Paragraph paragraph)
         {
             const int MarkCharacterLength = 1;
             var range = paragraph.Range;
@@ -29,7 +29,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
         /// <summary>
         /// Inserts a new empty paragraph before the boundaries of <paramref name="paragraph"/>
         /// </summary>
-        public static Word.Paragraph InsertParagraphBefore(Word.Paragraph paragraph, bool clearStyle = true)
+        public static Word.Paragraph InsertParagraphBefore(this Word.Paragraph paragraph, bool clearStyle = true)
         {
             var range = paragraph.Range;
             var insertedParagraph = range.Paragraphs.Add(range);
@@ -48,7 +48,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
         /// <param name="paragraph"> </param>
         /// <param name="clearStyle">If true, the inserted paragraph will be given the Normal style, otherwise it will copy the style of the source paragraph</param>
         /// <returns>The newly created paragraph</returns>
-        public static Word.Paragraph InsertParagraphAfter(Word.Paragraph paragraph, bool clearStyle = true)
+        public static Word.Paragraph InsertParagraphAfter(this Word.Paragraph paragraph, bool clearStyle = true)
         {
             // The range is duplicated because RemoveEndOfCellMarkIfPresent shrinks it, and the
             // paragraph's own range should not change.
@@ -80,7 +80,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
             }
         }
 
-        public static Word.Paragraph ParagraphFollowingTable(Word.Table table)
+        public static Word.Paragraph ParagraphFollowingTable(this Word.Table table)
         {
             var tableParagraph = table.Range.Paragraphs.Last;
             // Next() returns null when the table ends the document.

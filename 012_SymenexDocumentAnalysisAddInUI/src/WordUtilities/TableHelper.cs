@@ -3,14 +3,14 @@ using Word = Microsoft.Office.Interop.Word;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
 {
-    public class TableHelper
+    public static class TableHelper
     {
         /// <summary>
         /// Adds a new empty row and merges its cells
         /// </summary>
         /// <param name="table">The table onto which to operate</param>
         /// <returns>The range easily allowing to target the newly created row</returns>
-        public static Word.Range AppendRow(Word.Table table)
+        public static Word.Range AppendRow(this Word.Table table)
         {
             // Stays null if no row was added and the cell count did not grow.
             Word.Range rangeToReturn = null;
@@ -45,7 +45,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
         /// </summary>
         /// <param name="doc"></param>
         /// <returns></returns>
-        public static List<Word.Table> GetDocumentTables(Word.Document doc)
+        public static List<Word.Table> GetDocumentTables(this Word.Document doc)
         {
             var tableList = new List<Word.Table>();
             // Tables are listed depth-first, each parent before its nested tables.

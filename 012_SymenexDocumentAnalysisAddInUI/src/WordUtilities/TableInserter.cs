@@ -5,6 +5,7 @@ using System.Xml.Xsl;
 using Symenex.DocumentAnalysis.AddIn.UI.Abbreviations;
 using Symenex.DocumentAnalysis.Core.Common;
 using Microsoft.Office.Interop.Word;
+using Table = Microsoft.Office.Interop.Word.Table;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
 {

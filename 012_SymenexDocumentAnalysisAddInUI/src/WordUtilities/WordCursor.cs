@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Xml.Linq;
 using Symenex.DocumentAnalysis.Core.Common;
 using Microsoft.Office.Interop.Word;
+using Characters = Symenex.DocumentAnalysis.Core.Common.Characters;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
 {

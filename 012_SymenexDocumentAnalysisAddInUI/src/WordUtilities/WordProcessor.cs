@@ -14,6 +14,7 @@ using Symenex.DocumentAnalysis.AddIn.UI.ValueConverters;
 using Symenex.DocumentAnalysis.AnalysisClient.Word.WordUtilities;
 using Symenex.DocumentAnalysis.Core.Common;
 using XmlHelper = Symenex.DocumentAnalysis.AnalysisClient.Word.WordUtilities.XmlHelper;
+using Style = System.Windows.Style;
 
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities

@@ -1,6 +1,7 @@
 using Microsoft.Office.Interop.Word;
 using Symenex.DocumentAnalysis.AddIn.UI.WordUtilities;
 using Symenex.DocumentAnalysis.Core.Common;
+using Characters = Symenex.DocumentAnalysis.Core.Common.Characters;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.IncompleteItems.Helpers
 {

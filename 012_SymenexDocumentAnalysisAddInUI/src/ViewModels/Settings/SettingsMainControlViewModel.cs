@@ -1,7 +1,6 @@
 using Symenex.DocumentAnalysis.AddIn.UI.Api;
 using Symenex.DocumentAnalysis.AddIn.UI.Loggers;
 using Symenex.DocumentAnalysis.AddIn.UI.Properties;
-using Symenex.DocumentAnalysis.API.Data.Settings;
 using Symenex.DocumentAnalysis.AnalysisClient.Authorization;
 using Symenex.DocumentAnalysis.AnalysisClient.Exceptions;
 using Symenex.Telemetry;

@@ -4,7 +4,6 @@ using Symenex.DocumentAnalysis.AddIn.UI.Properties;
 using Symenex.Telemetry;
 using System;
 using Symenex.DocumentAnalysis.AnalysisClient.Exceptions;
-using Symenex.DocumentAnalysis.API.Data.Settings;
 using Microsoft.Practices.EnterpriseLibrary.Validation;
 using Microsoft.Practices.EnterpriseLibrary.Validation.Validators;
 using System.Windows.Input;

@@ -390,7 +390,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TileDashboard
         /// </summary>
         public void Expand(ItemViewModel item, int indexToExpand = 0)
         {
-            WordUtilities.ScreenUpdating.Stop(Document, () =>
+            AnalysisClient.Word.WordUtilities.ScreenUpdating.Stop(Document, () =>
             {
                 if (_previousExpandedItem != null)
                 {
@@ -439,7 +439,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TileDashboard
                 {
                     int newSelectedChildIndex = ItemViewModel.GetNewSourceIndex(item, itemWasBefore);
                     needResetDocument = needResetDocument && !item.IsScreenSplitted(newSelectedChildIndex);
-                    item.Expand(newSelectedChildIndex, doNothingToDocument: true);
+                    item.Expand(newSelectedChildIndex, doNotTouchCurrentSelection: true);
                     itemToExpand = item;
                     _previousExpandedItem = item;
                 }

@@ -20,10 +20,8 @@ using Symenex.DocumentAnalysis.AddIn.UI.Api;
 using Symenex.DocumentAnalysis.AddIn.UI.Helpers;
 using Symenex.DocumentAnalysis.AddIn.UI.LiveLink;
 using Symenex.DocumentAnalysis.AddIn.UI.Properties;
-using Symenex.DocumentAnalysis.AddIn.UI.Settings;
 using Symenex.DocumentAnalysis.AnalysisClient;
 using Symenex.DocumentAnalysis.Core.Common;
-using Symenex.DocumentAnalysis.Core.Common.ControllerInteraction;
 using Symenex.Licensing;
 
 namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TileDashboard

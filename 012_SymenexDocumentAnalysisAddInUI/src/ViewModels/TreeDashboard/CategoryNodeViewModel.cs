@@ -7,7 +7,6 @@ using System.Linq;
 using System.Windows.Data;
 
 using Microsoft.Office.Interop.Word;
-using Symenex.DocumentAnalysis.AddIn.UI.ViewModels.Operations;
 using Symenex.DocumentAnalysis.AnalysisClient;
 using Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Response;
 using Symenex.DocumentAnalysis.AnalysisClient.Extensions;

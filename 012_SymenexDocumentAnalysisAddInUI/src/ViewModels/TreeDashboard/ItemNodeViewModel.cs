@@ -20,7 +20,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TreeDashboard
     public class ItemNodeViewModel : TreeNodeViewModel, ISearchableItem, IResultItemContainer
     {
         /// <inheritdoc />
-        public ItemNodeViewModel(Result result, CategoryNodeViewModel category, Api.IAnalysisContextWordUi context, TreeDashboardViewModel dashboard, bool trackedChangesOnly)
+        public ItemNodeViewModel(Result result, CategoryNodeViewModel category, Api.IAnalysisContextWordUi context, TreeDashboardViewModel dashboard, bool trackedChangesOnly = false)
             : base(category, context, dashboard)
         {
             Result = result;

@@ -323,7 +323,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TreeDashboard
             }
         
             var customDimensions = new Dictionary<string, double> {{"Item Count", items.Count}};
-            Logger.RecordEvent("Ignore Item(s)", customDimensions: customDimensions);
+            Logger.RecordEvent("Ignore Item(s)", metrics: customDimensions);
             foreach (ItemNodeViewModel item in items)
             {
                 if (item != null)
@@ -363,7 +363,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TreeDashboard
             using (new WaitCursor())
             {
                 var customDimensions = new Dictionary<string, double> {{"Item Count", items.Count}};
-                Logger.RecordEvent("Show Item(s)", customDimensions: customDimensions);
+                Logger.RecordEvent("Show Item(s)", metrics: customDimensions);
                 foreach (ItemNodeViewModel item in items)
                 {
                     // Need to check if the document is open for items here due to views that aren't scoped to the current document (ex: global documents)
@@ -536,7 +536,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TreeDashboard
                     var nodesToFlag = ItemsForMassAction(true, false);
 
                     var customDimensions = new Dictionary<string, double> {{"Item Count", nodesToFlag.Count}};
-                    Logger.RecordEvent("Flag Item(s)", customDimensions: customDimensions);
+                    Logger.RecordEvent("Flag Item(s)", metrics: customDimensions);
                     // The direction is decided once for the whole batch. If any eligible item is
                     // unflagged, all of them get flagged; otherwise all of them get unflagged.
                     var weAreFlagging = nodesToFlag.Any(i => !i.ItemViewModel.IsFlagged && i.ItemViewModel.IsFromCurrentDocument);
@@ -1511,7 +1511,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TreeDashboard
                             {"Preserve Formatting", createVm.SettingsViewModel.PreserveFormatting.ToString()}
                         };
                         Logger.RecordEvent("Insert a Table of Authorities into the Document",
-                            customDimensions: customDimensions);
+                            properties: customDimensions);
                     }
                 }
             }

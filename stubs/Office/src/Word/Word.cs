@@ -266,6 +266,7 @@ namespace Microsoft.Office.Interop.Word
         Range Range { get; }
         int Start { get; set; }
         WdStoryType StoryType { get; }
+        bool Empty { get; }
         void Delete();
         void Select();
     }
@@ -354,6 +355,7 @@ namespace Microsoft.Office.Interop.Word
         Range Range { get; }
         Row Row { get; }
         void Merge(Cell MergeTo);
+        void Select();
     }
 
     [ComImport, Guid("8e806c0e-31ad-5144-9b86-230adc393bc7")]

@@ -7,6 +7,8 @@ namespace Symenex.DocumentAnalysis.AnalysisClient.Data.Analysis.Response
     {
         Unknown,
         Reporter,
-        DatabaseIdentifier
+        DatabaseIdentifier,
+        TelbenoAdvanceSearch,
+        GoogleScholarSearch
     }
 }

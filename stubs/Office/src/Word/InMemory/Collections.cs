@@ -147,6 +147,7 @@ namespace Microsoft.Office.Interop.Word.InMemory
         public string Name => (string)_start.Attribute(X.W + "name");
         public Range Range => new RangeImpl(_s, M.Start, Math.Max(M.Start, M.End));
         public WdStoryType StoryType => _s.Type;
+        public bool Empty => Start == End;
         public int Start { get => M.Start; set => Move(value, Math.Max(value, End)); }
         public int End { get => M.End; set => Move(Math.Min(Start, value), value); }
 
@@ -372,6 +373,7 @@ namespace Microsoft.Office.Interop.Word.InMemory
         public Borders Borders => new BordersImpl(null, El);
         public Range Range => _s.Span(El);
         public Row Row => new RowImpl(_s, El.Parent);
+        public void Select() => Range.Select();
 
         /// <summary>Merges another cell of the same row into this one: its paragraphs follow this cell's and the cell spans both columns.</summary>
         public void Merge(Cell MergeTo)
