@@ -15,29 +15,8 @@ namespace Program.Tests
     // Currency, US addresses, names, written-number mismatches and editing mistakes through 024's TokenizeAndAnalyzeDocument on Word XML.
     public class EngineEntitiesTests
     {
-        private static readonly Lazy<SoftResponse> Response = new Lazy<SoftResponse>(Analyze);
-
-        private static SoftResponse Analyze()
-        {
-            var file = Path.Combine(Path.GetTempPath(), "entities-" + Guid.NewGuid().ToString("N") + ".sqlite");
-            File.WriteAllBytes(file, new byte[0]);
-            Assert.True(new Symenex.DocumentAnalysis.DbUtility.SQLiteUpgrade(file).Upgrade(""));
-            Environment.SetEnvironmentVariable("ENGINE_STORE", file);
-            var path = Path.Combine(Path.GetDirectoryName(typeof(EngineEntitiesTests).Assembly.Location), "Data", "Engine", "Entities", "entities.xml");
-            var store = new SQLite(file);
-            var tiles = new TilesConfig(store, "Graphics", "CONTRACTS");
-            var user = new UserData { Id = "nobody|nowhere" };
-            var request = new TokenizeAndAnalyzeDocumentRequest
-            {
-                DocumentsXml = new List<DocumentXml> { new DocumentXml("entities.xml", File.ReadAllText(path)) },
-                DocumentType = DocumentType.Xml, RequestSource = RequestSource.Web, Tiles = tiles.GetThinTiles(), ExeMap = tiles.ExeMap, LanguageRequested = "en-US",
-                AnalysisPreferences = DataShaperHelper.ShapeSettingsForRequest(new SettingsResponse { DefinedTermSettings = store.GetDefinedTermSettings(user),
-                    DictionaryEntries = store.GetAllAddendums(user), MasterLists = store.GetMasterList(user), PhraseGroupLists = store.GetPhraseSettings(user) })
-            };
-            var r = new DocumentAnalysisService().TokenizeAndAnalyzeDocument(request).Response;
-            Assert.True(r.IsSuccess);
-            return r;
-        }
+        private static readonly Lazy<SoftResponse> Response = new Lazy<SoftResponse>(() => EngineTests.Analyze(
+            Path.Combine(Path.GetDirectoryName(typeof(EngineEntitiesTests).Assembly.Location), "Data", "Engine", "Entities", "entities.xml"), DocumentType.Xml));
 
         // Paragraphs (0-based): 1 "...between Acme Widgets, Inc. and John Smith.", 2 "...pay five thousand dollars ($5,000.00)...",
         // 3 "The deposit is USD 1,000 ... supply ten (11) copies.", 4 "Notices go to 123 Main Street, Springfield, IL 62701.",

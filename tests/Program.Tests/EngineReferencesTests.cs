@@ -17,28 +17,8 @@ namespace Program.Tests
     // typed section numbers "1." "2." "3." "5." and references to them ("Section 2", "Sections 2 and 3", "Section 9").
     public class EngineReferencesTests
     {
-        private static readonly SoftResponse Result = Analyze();
-
-        private static SoftResponse Analyze()
-        {
-            var file = Path.Combine(Path.GetTempPath(), "engine-refs-" + Guid.NewGuid().ToString("N") + ".sqlite");
-            File.WriteAllBytes(file, new byte[0]);
-            Assert.True(new Symenex.DocumentAnalysis.DbUtility.SQLiteUpgrade(file).Upgrade(""));
-            var store = new SQLite(file);
-            var tiles = new TilesConfig(store, "Graphics", "CONTRACTS");
-            var user = new UserData { Id = "nobody|nowhere" };
-            var path = Path.Combine(Path.GetDirectoryName(typeof(EngineReferencesTests).Assembly.Location), "Data", "Engine", "References", "refs.xml");
-            var request = new TokenizeAndAnalyzeDocumentRequest
-            {
-                DocumentsXml = new List<DocumentXml> { new DocumentXml("refs.xml", File.ReadAllText(path)) },
-                DocumentType = DocumentType.Xml, RequestSource = RequestSource.Web, Tiles = tiles.GetThinTiles(), ExeMap = tiles.ExeMap, LanguageRequested = "en-US",
-                AnalysisPreferences = DataShaperHelper.ShapeSettingsForRequest(new SettingsResponse { DefinedTermSettings = store.GetDefinedTermSettings(user),
-                    DictionaryEntries = store.GetAllAddendums(user), MasterLists = store.GetMasterList(user), PhraseGroupLists = store.GetPhraseSettings(user) })
-            };
-            var r = new DocumentAnalysisService().TokenizeAndAnalyzeDocument(request).Response;
-            Assert.True(r.IsSuccess, string.Join("\n", (r.Messages ?? new List<MicroEngineMessage>()).Select(m => m.Message)));
-            return r;
-        }
+        private static readonly SoftResponse Result = EngineTests.Analyze(
+            Path.Combine(Path.GetDirectoryName(typeof(EngineReferencesTests).Assembly.Location), "Data", "Engine", "References", "refs.xml"), DocumentType.Xml);
 
         // (paragraph, offset) of the first token of each source phrase of a result.
         private static List<(int, int)> Places(MicroEngineResult x) =>

@@ -16,21 +16,7 @@ namespace Program.Tests
     public class EngineTermsTests
     {
         private static readonly string Data = Path.Combine(Path.GetDirectoryName(typeof(EngineTermsTests).Assembly.Location), "Data", "Engine", "Terms");
-        private static readonly string Store = MakeStore();
-
-        private static string MakeStore()
-        {
-            var file = Path.Combine(Path.GetTempPath(), "terms-" + Guid.NewGuid().ToString("N") + ".sqlite");
-            File.WriteAllBytes(file, new byte[0]);
-            Assert.True(new Symenex.DocumentAnalysis.DbUtility.SQLiteUpgrade(file).Upgrade(""));
-            Environment.SetEnvironmentVariable("ENGINE_STORE", file);
-            return file;
-        }
-
-        // Each source of a result group: the result's title and the (paragraph, offset) of the source's first token.
-        private static List<(string Text, int Line, int Offset)> Found(SoftResponse r, string group) =>
-            (r.Lists ?? new List<MicroEngineResult>()).Where(x => x.GroupName == group)
-                .SelectMany(x => x.Sources.Select(s => (Symenex.DocumentAnalysis.Core.Common.Plus.SequentialTokenPlus)r.GetToken(s.TokenIds[0])).Select(t => (x.Title, t.StoryLineNumber, t.ParagraphCharacterOffset))).ToList();
+        private static List<(string Text, int Line, int Offset)> Found(SoftResponse r, string group) => EngineTests.Found(r, group);
 
         [Theory]
         [InlineData("contract.xml", DocumentType.Xml)]
@@ -38,19 +24,7 @@ namespace Program.Tests
         [InlineData("contract.txt", DocumentType.Openxml)]
         public void TokenizeAndAnalyzeDocument_FindsTermsAbbreviationsAndImproperPhrases(string file, DocumentType type)
         {
-            var path = Path.Combine(Data, file);
-            var store = new SQLite(Store);
-            var tiles = new TilesConfig(store, "Graphics", "CONTRACTS");
-            var user = new UserData { Id = "nobody|nowhere" };
-            var request = new TokenizeAndAnalyzeDocumentRequest
-            {
-                DocumentsXml = new List<DocumentXml> { type == DocumentType.Document ? new DocumentXml(file, File.ReadAllBytes(path)) : new DocumentXml(file, File.ReadAllText(path)) },
-                DocumentType = type, RequestSource = RequestSource.Web, Tiles = tiles.GetThinTiles(), ExeMap = tiles.ExeMap, LanguageRequested = "en-US",
-                AnalysisPreferences = DataShaperHelper.ShapeSettingsForRequest(new SettingsResponse { DefinedTermSettings = store.GetDefinedTermSettings(user),
-                    DictionaryEntries = store.GetAllAddendums(user), MasterLists = store.GetMasterList(user), PhraseGroupLists = store.GetPhraseSettings(user) })
-            };
-            var r = new DocumentAnalysisService().TokenizeAndAnalyzeDocument(request).Response;
-            Assert.True(r.IsSuccess);
+            var r = EngineTests.Analyze(Path.Combine(Data, file), type);
 
             // "Fee" means ... (paragraph 8) is defined; its use in paragraph 7 comes first.
             Assert.Contains(("Fee", 8, 5), Found(r, "Defined in the text"));

@@ -16,7 +16,7 @@ namespace Program.Tests
     public class EngineTests
     {
         private static readonly string Data = Path.Combine(Path.GetDirectoryName(typeof(EngineTests).Assembly.Location), "Data", "Engine");
-        private static readonly string Store = MakeStore();
+        internal static readonly string Store = MakeStore();
 
         private static string MakeStore()
         {
@@ -28,9 +28,28 @@ namespace Program.Tests
         }
 
         // Each finding of a result group: its text and the (paragraph, offset) of its first token.
-        private static List<(string Text, int Line, int Offset)> Found(SoftResponse r, string group) =>
+        internal static List<(string Text, int Line, int Offset)> Found(SoftResponse r, string group) =>
             (r.Lists ?? new List<MicroEngineResult>()).Concat(r.Issues ?? new List<MicroEngineResult>()).Where(x => x.GroupName == group)
                 .SelectMany(x => (x.Sources ?? new List<MicroEnginePhrase>()).Select(s => (Symenex.DocumentAnalysis.Core.Common.Plus.SequentialTokenPlus)r.GetToken(s.TokenIds[0])).Select(t => (x.Title, t.StoryLineNumber, t.ParagraphCharacterOffset))).ToList();
+
+        // 024's TokenizeAndAnalyzeDocument on a file, with the CONTRACTS tiles and the DEFAULT profile's settings of the test store.
+        internal static SoftResponse Analyze(string path, DocumentType type)
+        {
+            var store = new SQLite(Store);
+            var tiles = new TilesConfig(store, "Graphics", "CONTRACTS");
+            var user = new UserData { Id = "nobody|nowhere" };
+            var name = Path.GetFileName(path);
+            var request = new TokenizeAndAnalyzeDocumentRequest
+            {
+                DocumentsXml = new List<DocumentXml> { type == DocumentType.Document ? new DocumentXml(name, File.ReadAllBytes(path)) : new DocumentXml(name, File.ReadAllText(path)) },
+                DocumentType = type, RequestSource = RequestSource.Web, Tiles = tiles.GetThinTiles(), ExeMap = tiles.ExeMap, LanguageRequested = "en-US",
+                AnalysisPreferences = DataShaperHelper.ShapeSettingsForRequest(new SettingsResponse { DefinedTermSettings = store.GetDefinedTermSettings(user),
+                    DictionaryEntries = store.GetAllAddendums(user), MasterLists = store.GetMasterList(user), PhraseGroupLists = store.GetPhraseSettings(user) })
+            };
+            var r = new DocumentAnalysisService().TokenizeAndAnalyzeDocument(request).Response;
+            Assert.True(r.IsSuccess, string.Join("\n", (r.Messages ?? new List<MicroEngineMessage>()).Select(m => m.Message)));
+            return r;
+        }
 
         [Theory]
         [InlineData("contract.xml", DocumentType.Xml)]
@@ -38,19 +57,7 @@ namespace Program.Tests
         [InlineData("contract.txt", DocumentType.Openxml)]
         public void TokenizeAndAnalyzeDocument_FindsDatesOfEachInputKind(string file, DocumentType type)
         {
-            var path = Path.Combine(Data, file);
-            var store = new SQLite(Store);
-            var tiles = new TilesConfig(store, "Graphics", "CONTRACTS");
-            var user = new UserData { Id = "nobody|nowhere" };
-            var request = new TokenizeAndAnalyzeDocumentRequest
-            {
-                DocumentsXml = new List<DocumentXml> { type == DocumentType.Document ? new DocumentXml(file, File.ReadAllBytes(path)) : new DocumentXml(file, File.ReadAllText(path)) },
-                DocumentType = type, RequestSource = RequestSource.Web, Tiles = tiles.GetThinTiles(), ExeMap = tiles.ExeMap, LanguageRequested = "en-US",
-                AnalysisPreferences = DataShaperHelper.ShapeSettingsForRequest(new SettingsResponse { DefinedTermSettings = store.GetDefinedTermSettings(user),
-                    DictionaryEntries = store.GetAllAddendums(user), MasterLists = store.GetMasterList(user), PhraseGroupLists = store.GetPhraseSettings(user) })
-            };
-            var r = new DocumentAnalysisService().TokenizeAndAnalyzeDocument(request).Response;
-            Assert.True(r.IsSuccess, string.Join("\n", (r.Messages ?? new List<MicroEngineMessage>()).Select(m => m.Message)));
+            var r = Analyze(Path.Combine(Data, file), type);
             Assert.Equal(new[] { ("January 15, 2020", 1, 60), ("December 31, 2021", 11, 27) }, Found(r, "Dates"));
         }
 
