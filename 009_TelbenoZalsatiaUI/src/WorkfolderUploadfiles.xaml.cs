@@ -44,7 +44,7 @@ namespace Telbeno.Zalsatia.UI
 				waitUploadScreen.DoWork += WorkfolderUpload_DoWork;
 				waitUploadScreen.WorkCompleted += WorkfolderUpload_WorkCompleted;
 				waitUploadScreen.ShowDialog();
-				waitUploadScreen.ScreenResult.GetValueOrDefault();
+				_ = waitUploadScreen.ScreenResult;
 				trvFolders.Focus();
 				// The second column heading depends on the adaptation.
 				tbMatterHeader.Text = TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.LNUSPatent ? "Client" : "Matter";

@@ -6,7 +6,6 @@ namespace Telbeno.Zalsatia.Preferences
     using Telbeno.Zalsatia.Logger;
     using Telbeno.Zalsatia.Preferences.UserControls;
     using Telbeno.Zalsatia.Preferences.ViewModel;
-    using Telbeno.Zalsatia.Services.ServiceManager;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;

@@ -5,8 +5,7 @@ using System.Xml.Linq;
 using Telbeno.Zalsatia.Logger;
 using Telbeno.Zalsatia.Common;
 using Telbeno.Zalsatia.Helper;
-using Telbeno.Zalsatia.Preferences.Resources.String;
-using Telbeno.Zalsatia.Preferences.Helper;
+using Telbeno.Zalsatia.Manager;
 using System.Data;
 using Telbeno.Zalsatia.Diagnostics.Service;
 

@@ -810,7 +810,7 @@ namespace Telbeno.Zalsatia.Preferences.ViewModel
             {
                 // Preference mode shows the paragraph with id "1" and every other mode shows id
                 // "0". Every p element needs an id, or the lookup throws.
-                if (PreferenceType == TOAPreferenceType.Preferences)
+                if (PreferenceType == TOAPreferenceType.Global)
                     return ToaUIElement.Elements("p").Where(a => a.Attribute("id").Value == "1").FirstOrDefault();
                 else return ToaUIElement.Elements("p").Where(a => a.Attribute("id").Value == "0").FirstOrDefault();
             }
@@ -823,7 +823,7 @@ namespace Telbeno.Zalsatia.Preferences.ViewModel
         {
             get
             {
-                if (PreferenceType == TOAPreferenceType.Preferences)
+                if (PreferenceType == TOAPreferenceType.Global)
                     return System.Windows.Visibility.Visible;
                 else
                     return System.Windows.Visibility.Collapsed;

@@ -138,8 +138,8 @@ namespace Telbeno.Zalsatia.Helper
         public bool CreateLinksonCaseCitations { get { return GetPreferencePropertyFlg("createlinksoncasecites", LinkToCitesElement, "linktocites"); } }
         public bool DoNotHyperlinkCitationsWithoutFullDoc { get { return GetPreferencePropertyFlg("donotlinkcitewithoutfulldoc", LinkToCitesElement, "linktocites"); } }
         public bool SeparateParentheticalCiteinAnalysis { get { return Flag("separateparentheticalciteinanalysis"); } }
-        public bool UseIdInShortFormCitation { get { return GetPreferencePropertyFlg("useidinshortformcitation", CitationFormatElement, "citationformat"); } }
-        public bool MakePartyNameBold { get { return GetPreferencePropertyFlg("makepartynamebold", CitationFormatElement, "citationformat"); } }
+        public XElement UseIdInShortFormCitation { get { return Section("citationformat", "useIdInShortFormatCitation"); } }
+        public XElement MakePartyNameBold { get { return Section("citationformat", "PartyNameInBold"); } }
         public bool DoNotSuggestSpacinginBBReporter { get { return GetPreferencePropertyFlg("donotsuggestspacinginbbreporter", CitationFormatElement, "citationformat"); } }
         public bool IsCcfShepSignal { get { return Flag("isccfshepsignal"); } }
         public bool CCFShepSignalFlag { get { return Flag("ccfshepsignalflag"); } }
@@ -207,12 +207,11 @@ namespace Telbeno.Zalsatia.Helper
             }
         }
 
-        /// <summary>Back to the default preferences (the user id stays).</summary>
+        /// <summary>Reloads the user preferences as last saved (the defaults when none are saved), dropping unsaved changes; the user id stays.</summary>
         public void ResetPreferences()
         {
-            UserPreferencesElement = new XElement(DefaultPreferencesElement);
+            UserPreferencesElement = Load() ?? new XElement(DefaultPreferencesElement);
             UserPreferencesElement.SetAttributeValue("userid", CurrentTelbenoUserId);
-            Save();
         }
 
         /// <summary>Records the signed-in user ("None" when signed out); OnUserIDChanged when it changes.</summary>

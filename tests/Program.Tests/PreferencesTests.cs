@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using BRALATRA.ZALSATIA.Shared.Contracts.Data;
+using Telbeno.Zalsatia.Common;
+using Telbeno.Zalsatia.Manager;
+using Telbeno.Zalsatia.Preferences.ViewModel;
+using Telbeno.ZALSATIA.Manager.Client;
+using Xunit;
+using ZalsatiaServices;
+using Preferences = Telbeno.Zalsatia.Helper.Preferences;
+
+namespace Program.Tests
+{
+    // User preferences load/save: a preferences page writes its values, the manager posts them to
+    // the (stand-in) Zalsatia service and keeps them locally; a later load gets them back.
+    public class PreferencesTests : IDisposable
+    {
+        private const string Defaults = "<preferences><getciteddocs><defaultformat value=\"Bluebook\" />"
+            + "<onlyshownegativesignalsGCD value=\"False\" /><donotshowsignalsGCD value=\"False\" /></getciteddocs>"
+            + "<citationformat><useIdInShortFormatCitation value=\"True\" /><PartyNameInBold value=\"False\" /></citationformat>"
+            + "<tableofauthorities /></preferences>";
+
+        private readonly ZalsatiaServicesServer _server;
+
+        public PreferencesTests()
+        {
+            // The add-in's roaming folder (user preferences, tokens) under Mono, if not set up yet.
+            if (Environment.GetEnvironmentVariable("XDG_CONFIG_HOME") == null)
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N")));
+            _server = new ZalsatiaServicesServer();
+            XElement store = TelbenoConfiguration.TelbenoConfigurationInstance.ConfigDocument.Root.Element("DataStore");
+            store.Elements("SingleValueItem").Where(e => (string)e.Attribute("Name") == "ServiceUrl").Remove();
+            store.Add(new XElement("SingleValueItem", new XAttribute("Name", "ServiceUrl"), new XAttribute("Value", _server.BaseUrl)));
+            new SecurityManager().AuthenticateUser("jane", null);
+            // The defaults as the service sends them; the user starts from them.
+            Preferences.Current.SavePreferences(new UserPreferenceDataResponse { DefaultPreferenceXml = Defaults, UserPreferenceXml = Defaults }, false, false);
+        }
+
+        public void Dispose() => _server.Dispose();
+
+        private static GetCitedViewModel Page() => new GetCitedViewModel(new XElement("configuration", Preferences.Current.UserPreferencesElement));
+
+        [Fact]
+        public void SavedPreference_IsReloadedLocally_AndFromTheService()
+        {
+            GetCitedViewModel page = Page();
+            Assert.False(page.ShowNegativeSignalsOnly);
+            Assert.True(page.GCDShowSignals);
+            page.ShowNegativeSignalsOnly = true;
+            page.GCDShowSignals = false;
+            Assert.True(page.SaveSettings(Preferences.Current.UserPreferencesElement));
+            Assert.True(new UserPreferenceManager().SaveUserPreferenceToDb(Preferences.Current.UserPreferencesElement.ToString()));
+
+            // Reopening the dialog reloads what was saved, not the defaults.
+            Preferences.Current.ResetPreferences();
+            Assert.True(Preferences.Current.OnlyShowNegativeSignalsGCD);
+
+            // A machine without the local file gets the defaults, then the service's copy.
+            File.Delete(TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoUserFolderPath + Preferences.UserPreferencesFileName);
+            Preferences.Current.ResetPreferences();
+            Assert.False(Preferences.Current.OnlyShowNegativeSignalsGCD);
+            Assert.NotNull(new UserPreferenceManager().GetUserPreferenceFromDb());
+            Assert.True(Preferences.Current.OnlyShowNegativeSignalsGCD);
+            Assert.True(Preferences.Current.DoNotShowSignalsGCD);
+            page = Page();
+            Assert.True(page.ShowNegativeSignalsOnly);
+            Assert.False(page.GCDShowSignals);
+        }
+
+        // "Use Id." is kept inverted: a stored True means the page shows it off, and saving inverts it back.
+        [Fact]
+        public void CitationFormat_UseIdIsStoredInverted_PartyNameBoldAsIs()
+        {
+            var page = new CitationFormatViewModel(new XElement("configuration", Preferences.Current.UserPreferencesElement));
+            Assert.False(page.UseIdInShortFormCitation);
+            Assert.False(page.MakePartyNameBold);
+            page.UseIdInShortFormCitation = true;
+            page.MakePartyNameBold = true;
+            Assert.True(page.SaveSettings(Preferences.Current.UserPreferencesElement));
+            Assert.Equal("False", (string)Preferences.Current.UseIdInShortFormCitation.Attribute("value"));
+
+            page = new CitationFormatViewModel(new XElement("configuration", Preferences.Current.UserPreferencesElement));
+            Assert.True(page.UseIdInShortFormCitation);
+            Assert.True(page.MakePartyNameBold);
+        }
+    }
+}
