@@ -232,6 +232,20 @@ namespace Telbeno.Zalsatia.Manager
             return;
         }
 
+        /// <summary>Word's own copy always runs; the handlers' view of Word is brought up to date first.</summary>
+        public void HandleCopy(ref bool cancelDefault)
+        {
+            UpdateWordState();
+            cancelDefault = false;
+        }
+
+        /// <summary>Word's own cut always runs; the handlers' view of Word is brought up to date first.</summary>
+        public void HandleCut(ref bool cancelDefault)
+        {
+            UpdateWordState();
+            cancelDefault = false;
+        }
+
         public void HandlePaste(ref bool cancelDefault)
         {
             var methodLogger = new MinerexClientMethodLogger(MethodBase.GetCurrentMethod());

@@ -973,6 +973,20 @@ namespace Telbeno.Zalsatia.Manager
 			return extractSegments(oDoc, range, cancelToken, false, operation, appType)[0];
 		}
 
+		/// <summary>
+		/// Fills ADoc with the segments and variables of the range (null: the whole document). With
+		/// removeCorruptMarks, cite marks whose text no longer matches their stored data go first.
+		/// </summary>
+		public void extractSegmentedText(Word.Range range, bool removeCorruptMarks, CancellationToken cancelToken, string operation, OfficeAppType appType, List<string> parentList = null)
+		{
+			if (removeCorruptMarks)
+			{
+				RemoveCorruptBookmarks(_oDoc);
+			}
+			ADoc.segments = extractSegments(_oDoc, range, cancelToken, false, operation, appType, parentList != null && parentList.Count > 0);
+			ADoc.variables = extractVariables(_oDoc, cancelToken, operation);
+		}
+
 		public bool IsBookmarkPresentInParagraph(Word.Range range, string bookmarkName)
 		{
 			bool bookmarkPresent = false;

@@ -209,6 +209,66 @@ namespace Telbeno.Zalsatia.Manager
                 v.Delete();
         }
 
+        /// <summary>
+        /// Keeps the cite kernel's node for the cite in the document: its serialized cite in
+        /// name + "[0]" and the whole node in name + "_NODE_DATA"; the cite takes its mark's reading order.
+        /// </summary>
+        public static void loadNodeData(Document doc, DocToolsCite cite, System.Xml.XmlNode node)
+        {
+            if (node["serialized"] != null)
+                SetVariable(doc, cite.name + "[0]", node["serialized"].InnerXml);
+            SetVariable(doc, cite.name + "_NODE_DATA", node.OuterXml);
+            if (doc.Bookmarks.Exists(cite.name))
+            {
+                Bookmark bm = doc.Bookmarks[cite.name];
+                cite.start = bm.Start;
+                cite.end = bm.End;
+                cite.readOrderIndex = WordHelpers.getReadOrderIndex(bm);
+            }
+        }
+
+        /// <summary>
+        /// Marks a citation the service found: a Psych_Cite bookmark over its place (in its story),
+        /// holding its text as the cite's original and current string. The range keeps the bookmark.
+        /// </summary>
+        public static void LoadCiteData(Document doc, StoryRange storyRange)
+        {
+            Microsoft.Office.Interop.Word.Range rng = doc.StoryRanges[storyRange.WordStoryType.WordStoryType].Duplicate;
+            rng.SetRange(storyRange.Start, storyRange.End);
+            string text = rng.Text;
+            string serialized = "<citation><citation._original_string>" + text + "</citation._original_string><citation._current_string>" + text + "</citation._current_string></citation>";
+            storyRange.bookmark = WordHelpers.CreateCitrusBookmark(doc, "Psych_Cite_", rng, serialized);
+        }
+
+        /// <summary>A cite for a mark that has none yet (e.g. text marked not a cite), of the given kind.</summary>
+        public static DocToolsCite promoteBmToCite(Document doc, string bookmarkName, DTCiteType citeType)
+        {
+            Bookmark bm = doc.Bookmarks[bookmarkName];
+            string text = bm.Range.Text;
+            return new DocToolsCite(citeType)
+            {
+                name = bookmarkName,
+                fullText = text,
+                current_string = text,
+                original_string = text,
+                start = bm.Start,
+                end = bm.End,
+                readOrderIndex = WordHelpers.getReadOrderIndex(bm)
+            };
+        }
+
+        private static void SetVariable(Document doc, string name, string value)
+        {
+            Variable existing = doc.Variables.Cast<Variable>().FirstOrDefault(v => v.Name == name);
+            if (existing != null)
+            {
+                existing.Value = value;
+                return;
+            }
+            object newValue = value;
+            doc.Variables.Add(name, ref newValue);
+        }
+
         /// <summary>Moves a document variable's value to a new name; nothing happens when the old one is absent.</summary>
         public void renameVariable(string oldName, string newName)
         {

@@ -37,6 +37,11 @@ namespace Minerex.Common
         [DataMember] public string fullCaseText;
         [DataMember] public string caseTextForQuote;
         [DataMember] public bool ForwardSearchDuplicate;
+        /// <summary>The cite the quote is checked against, as written in the document.</summary>
+        [DataMember] public string citation;
+        /// <summary>The source text the quote should read, as the check found it.</summary>
+        [DataMember] public string suggestedQuote;
+        public bool isManaged;
     }
 
     /// <summary>The partial text result of abstracting a large Word document.</summary>

@@ -7,6 +7,7 @@ using Telbeno.Zalsatia.ExceptionHandler;
 using Telbeno.Zalsatia.Helper.ViewModels;
 using Telbeno.Zalsatia.Manager;
 using System.Reflection;
+using Range = Microsoft.Office.Interop.Word.Range;
 
 namespace Minerex.ClientFunctionality
 {
@@ -88,7 +89,7 @@ namespace Minerex.ClientFunctionality
                 var analyzeAction = new FocusedAnalyzeAction(ccf);
                 // Analysis runs only after the bookmark exists and the selection handler is
                 // enabled again.
-                analyzeAction.FocusedAnalyze(oRange, false, null, progressScreen, true, null, isRevertToCite);
+                analyzeAction.FocusedAnalyze(oRange, false, progressScreen, true, null, isRevertToCite);
 
                 // mark-up/update the found DtCite
                 var refreshAction = new RefreshDocumentCites();

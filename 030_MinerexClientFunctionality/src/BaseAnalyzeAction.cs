@@ -7,8 +7,6 @@ using Microsoft.Office.Interop.Word;
 using Telbeno.Zalsatia.Manager;
 using Telbeno.Zalsatia.Helper;
 
-using Event=BRALATRA.ZALSATIA.Shared.Contracts.Data.Event;
-using Entity=BRALATRA.ZALSATIA.Shared.Contracts.Data.Entity;
 using Telbeno.Zalsatia.Helper.ViewModels;
 using System;
 using Range_=Microsoft.Office.Interop.Word.Range;

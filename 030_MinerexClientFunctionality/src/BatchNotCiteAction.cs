@@ -46,7 +46,7 @@ namespace Minerex.ClientFunctionality
                 {
                     foreach (object o in selection.Footnotes)
                     {
-                        if (((Microsoft.Office.Interop.Word.Footnote)o).Range.Bookmarks.Cast<Microsoft.Office.Interop.Word.Bookmark>().Any(WordHelpers.IsAnyDocToolsBookmark))
+                        if (((Microsoft.Office.Interop.Word.Footnote)o).Range.Bookmarks.Cast<Microsoft.Office.Interop.Word.Bookmark>().Any(bm => WordHelpers.IsAnyDocToolsBookmark(bm.Name)))
                         {
                             bFootnotesExist = true;
                             break;
@@ -57,7 +57,7 @@ namespace Minerex.ClientFunctionality
                 // Check that there is selected text and bookmarks to work with
                 if (selection.Type == Microsoft.Office.Interop.Word.WdSelectionType.wdSelectionIP || selection.Range.Text.Length < 3)
                     throw new CheckCiteFormatException("Selection too short to contain a valid citation.");
-                if (!selection.Bookmarks.Cast<Microsoft.Office.Interop.Word.Bookmark>().Any(WordHelpers.IsAnyDocToolsBookmark) && !bFootnotesExist)
+                if (!selection.Bookmarks.Cast<Microsoft.Office.Interop.Word.Bookmark>().Any(bm => WordHelpers.IsAnyDocToolsBookmark(bm.Name)) && !bFootnotesExist)
                     throw new CheckCiteFormatException("No citations were found in the selected text.");
 
                 int runCount = 0;

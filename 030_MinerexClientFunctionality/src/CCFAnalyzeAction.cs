@@ -7,8 +7,6 @@ using Telbeno.Zalsatia.ExceptionHandler;
 using Telbeno.Zalsatia.Helper.ViewModels;
 using Telbeno.Zalsatia.Manager;
 
-using Event=BRALATRA.ZALSATIA.Shared.Contracts.Data.Event;
-using Entity=BRALATRA.ZALSATIA.Shared.Contracts.Data.Entity;
 using Telbeno.Zalsatia.Common;
 using Minerex.AbstractDocLibrary;
 using Telbeno.Zalsatia.Client;
@@ -16,6 +14,7 @@ using Telbeno.ZALSATIA.Manager;
 using Telbeno.ZALSATIA.Manager.Doctools;
 using System.Reflection;
 using Telbeno.Zalsatia.Logger;
+using Range = Microsoft.Office.Interop.Word.Range;
 
 namespace Minerex.ClientFunctionality
 {

@@ -1,6 +1,5 @@
 using Minerex.AbstractDocLibrary;
 using Minerex.Common.Utilities;
-using BRALATRA.ZALSATIA.Shared.Contracts.Data.InputDto;
 using Telbeno.Zalsatia.ClientFacade;
 using Telbeno.Zalsatia.ClientProxy;
 using Telbeno.Zalsatia.Common;
@@ -243,7 +242,7 @@ namespace Minerex.ClientFunctionality
                     if (!string.IsNullOrEmpty(curCite.master)
                         && curCite.master.Equals(master))
                     {
-                        int newDifference = Math.Abs(childCite.readOrderIndex - curCite.readOrderIndex);
+                        int newDifference = (int)Math.Abs(childCite.readOrderIndex - curCite.readOrderIndex);
                         if (difference == -1 || difference > newDifference)
                         {
                             difference = newDifference;
@@ -616,7 +615,7 @@ namespace Minerex.ClientFunctionality
                     DocToolsCite dtCite = Cites.Find(x => x.name == bm.Name);
                     if (dtCite == null)
                     {
-                        dtCite = WordControl.promoteBmToCite(oDoc, bm.Name, DTCiteType.dtcNOTACITE);
+                        dtCite = WordControl.promoteBmToCite(oDoc, bm.Name, DTCiteType.ignored);
                         Cites.Add(dtCite);
                     }
                 }

@@ -11,8 +11,8 @@ using Microsoft.Office.Interop.Word;
 using Minerex.AbstractDocLibrary;
 using Minerex.Common;
 using Minerex.Common.Data;
-using Minerex.Common.Data.CheckQuotesStructs;
-using Minerex.Common.Data.LevStructs;
+using static Minerex.Common.Data.CheckQuotesStructs;
+using static Minerex.Common.Data.LevStructs;
 using Minerex.Common.Utilities;
 
 using Telbeno.Zalsatia.Client;
@@ -25,6 +25,7 @@ using BRALATRA.ZALSATIA.Shared.Contracts.Data;
 
 using Application = System.Windows.Forms.Application;
 using Preferences = Telbeno.Zalsatia.Helper.Preferences;
+using Range = Microsoft.Office.Interop.Word.Range;
 
 namespace Minerex.ClientFunctionality
 {

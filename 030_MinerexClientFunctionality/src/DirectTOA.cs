@@ -21,11 +21,10 @@ using Telbeno.Zalsatia.Logger;
 using Telbeno.Zalsatia.Manager;
 using Microsoft.Office.Interop.Word;
 using Application = System.Windows.Forms.Application;
+using Range = Microsoft.Office.Interop.Word.Range;
 
 namespace Minerex.ClientFunctionality
 {
-    public delegate void TOAListUpdate(object sender, EventArgs e);
-
     public partial class DirectTOA
     {
         private readonly Document _oDoc;
@@ -405,7 +404,7 @@ namespace Minerex.ClientFunctionality
 
             // A selection that already overlaps a known citation bookmark is refused so that the
             // same text is not marked twice.
-            if (selection.Bookmarks.Cast<Bookmark>().Any(WordHelpers.IsAnyDocToolsBookmark))
+            if (selection.Bookmarks.Cast<Bookmark>().Any(bm => WordHelpers.IsAnyDocToolsBookmark(bm.Name)))
             {
                 throw new TableOfAuthorityException("Selection contains known citation.");
             }
@@ -2017,7 +2016,7 @@ namespace Minerex.ClientFunctionality
             {
                 // The end page is read before the range is changed, because the steps below move
                 // and collapse it.
-                endPage = rng.Information[WdInformation.wdActiveEndAdjustedPageNumber];
+                endPage = Convert.ToInt32(rng.Information[WdInformation.wdActiveEndAdjustedPageNumber]);
 
                 //Calculate End Page and numbering style
                 WdPageNumberStyle pageNumberStyle = GetPageNumberStyle(rng);
@@ -2042,7 +2041,7 @@ namespace Minerex.ClientFunctionality
                 rng.End = rng.Start;
 
                 //Calculate Start Page and numbering style
-                startPage = rng.Information[WdInformation.wdActiveEndAdjustedPageNumber];
+                startPage = Convert.ToInt32(rng.Information[WdInformation.wdActiveEndAdjustedPageNumber]);
                 pageNumberStyle = GetPageNumberStyle(rng);
                 startPageNumber = SetPageNumnber(pageNumberStyle, startPage);
             }

@@ -4,6 +4,7 @@ using Minerex.AbstractDocLibrary;
 using Telbeno.Zalsatia.Common;
 using Telbeno.Zalsatia.Helper;
 using Microsoft.Office.Interop.Word;
+using Range = Microsoft.Office.Interop.Word.Range;
 
 namespace Minerex.ClientFunctionality
 {

@@ -17,12 +17,10 @@ using Telbeno.Zalsatia.Client.Instrumentation;
 using Telbeno.Zalsatia.ClientProxy;
 using Telbeno.Zalsatia.Helper.ViewModels;
 using Telbeno.Zalsatia.Manager;
-using Telbeno.Zalsatia.Shared.Contracts;
-using Telbeno.Zalsatia.Shared.Contracts.Data;
 using BRALATRA.ZALSATIA.Shared.Contracts;
 using BRALATRA.ZALSATIA.Shared.Contracts.Data;
-using Telbeno.Zalsatia.Helper.ExceptionHandler;
 using System.Threading;
+using Range = Microsoft.Office.Interop.Word.Range;
 
 namespace Minerex.ClientFunctionality
 {

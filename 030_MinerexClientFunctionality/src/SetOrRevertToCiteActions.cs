@@ -11,7 +11,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using static Minerex.ClientFunctionality.ClssRelatedPublic;
 
 namespace Minerex.ClientFunctionality
 {

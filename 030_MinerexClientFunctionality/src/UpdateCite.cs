@@ -6,7 +6,6 @@ using Telbeno.Zalsatia.Logger;
 using System;
 using System.Windows.Forms;
 using System.Xml;
-using static Minerex.ClientFunctionality.ClssRelatedPublic;
 
 namespace Minerex.ClientFunctionality
 {
@@ -51,5 +50,26 @@ namespace Minerex.ClientFunctionality
             return result;
         }
         #endregion
+
+        /// <summary>
+        /// Takes the cite kernel's answer for the cite (its current text) onto the cite, which is
+        /// marked changed when that text differs from the text of its mark.
+        /// </summary>
+        public void Update(CheckCiteFormat ccf, Minerex.AbstractDocLibrary.DocToolsCite cite, Telbeno.Zalsatia.Manager.ClientMethodManager methodManager)
+        {
+            if (string.IsNullOrEmpty(cite.kernel_data)) return;
+            XmlDocument kernel = new XmlDocument();
+            kernel.LoadXml(cite.kernel_data);
+            XmlNode node = kernel.DocumentElement;
+            if (node["serialized"] == null) return;
+            var data = new ManagedCiteWorker().decomposeCitrusCite(node["serialized"].InnerXml, false);
+            if (!data.ContainsKey("current_string")) return;
+            cite.current_string = getFromSerialData("current_string", node);
+            var document = ccf.ODoc;
+            if (document.Bookmarks.Exists(cite.name))
+            {
+                cite.changed = document.Bookmarks[cite.name].Range.Text != cite.current_string;
+            }
+        }
     }
 }

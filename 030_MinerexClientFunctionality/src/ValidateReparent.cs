@@ -1,5 +1,4 @@
 using Telbeno.Zalsatia.ClientProxy;
-using Telbeno.Zalsatia.CommonService.Contracts.Enums;
 
 using Telbeno.Zalsatia.ExceptionHandler;
 using Telbeno.Zalsatia.Logger;

@@ -9,7 +9,6 @@ using Office = Microsoft.Office.Interop.Word.Application;
 using Minerex.AbstractDocLibrary;
 using Telbeno.Zalsatia.Common;
 using Telbeno.Zalsatia.ClientProxy;
-using Telbeno.Zalsatia.CommonService.Contracts.Enums;
 using Telbeno.Zalsatia.Manager;
 using Telbeno.Zalsatia.Logger;
 using Minerex.Common.Utilities;
@@ -99,7 +98,7 @@ namespace Minerex.ClientFunctionality
                             ManagedCiteWorker mcw = new ManagedCiteWorker();
                             Dictionary<string, string> serialMap = mcw.decomposeCitrusCite(serialNode.InnerXml);
                             string display_text ="";string textPath="";
-                            mcw.extractXLink(serialNode.InnerXml, ref display_text, ref textPath);
+                            mcw.extractXLink(serialNode.InnerXml, ref display_text, out textPath);
                             result.short_text = display_text;
                         }
 

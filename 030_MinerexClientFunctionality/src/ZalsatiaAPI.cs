@@ -7,10 +7,6 @@ using Telbeno.Zalsatia.Helper;
 
 using System.Linq;
 using Telbeno.Zalsatia.ClientProxy;
-using Telbeno.Zalsatia.Shared.Contracts;
-using Telbeno.Zalsatia.Helper.Responses;
-using Telbeno.Zalsatia.Shared.Contracts.Data;
-using Telbeno.Zalsatia.Helper.Contracts;
 using System.Windows.Forms;
 
 namespace Minerex.ClientFunctionality 

@@ -6,12 +6,8 @@ using Telbeno.ZALSATIA.Manager.Doctools;
 using Telbeno.Zalsatia.Helper;
 using Telbeno.Zalsatia.Common;
 using System.Reflection;
-using Telbeno.Zalsatia.Manager.Doctools.RichCites;
-using Telbeno.ZALSATIA.Shared.Log.Helper;
-using WordVariables = Minerex.AbstractDocLibrary.WordVariables;
 using System.Diagnostics;
 using Telbeno.Zalsatia.Client;
-using Minerex.ExceptionHandler;
 using BRALATRA.ZALSATIA.Shared.Contracts.Data;
 
 namespace Minerex.ClientFunctionality

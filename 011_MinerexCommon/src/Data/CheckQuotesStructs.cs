@@ -21,7 +21,8 @@ namespace Minerex.Common.Data
       NoMatchInEither,
       NoSuggestionThisCite,
       MultipleDocsFoundThisCite,
-      NoDocFoundThisCite
+      NoDocFoundThisCite,
+      COULD_NOT_FIND_BOOKMARK
     }
 
     /// <summary>

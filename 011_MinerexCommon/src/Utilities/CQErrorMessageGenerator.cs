@@ -54,6 +54,7 @@ namespace Minerex.Common.Utilities
             DOC_ERRORS_AND_MESSAGES.Add(DocumentFindingErrors.MultipleDocsFoundThisCite, "Multiple documents found for this citation: " + Constants.CITE);
             DOC_ERRORS_AND_MESSAGES.Add(DocumentFindingErrors.NoSuggestionThisCite, "No matching quote found in this citation: " + Constants.CITE);
             DOC_ERRORS_AND_MESSAGES.Add(DocumentFindingErrors.NoMatchInEither, "Unable to find this quote in either of the adjacent citations.");
+            DOC_ERRORS_AND_MESSAGES.Add(DocumentFindingErrors.COULD_NOT_FIND_BOOKMARK, "No citation data could be found for this citation: " + Constants.CITE);
         }
 
         public DocumentFindingErrors GetDocumentFindingErrorEnum(String theText)

@@ -82,6 +82,7 @@ namespace Microsoft.Office.Interop.Word
         TablesOfFigures TablesOfFigures { get; }
         bool TrackRevisions { get; set; }
         Variables Variables { get; }
+        Windows Windows { get; }
         string WordOpenXML { get; }
         int DocID { get; }
         void Activate();

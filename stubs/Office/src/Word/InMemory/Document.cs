@@ -109,6 +109,7 @@ namespace Microsoft.Office.Interop.Word
         // ---- _Document -----------------------------------------------------------------------------
 
         public Window ActiveWindow => Window;
+        public Windows Windows => new WindowsImpl(new Window[] { Window });
         public Application Application => App;
         public Shape Background { get => new ShapeImpl(this); set { } }
         public Bookmarks Bookmarks => new BookmarksImpl(Whole);
