@@ -159,12 +159,11 @@ namespace Symenex.DocumentAnalysis.Core.Common
 		Simple,
 		[EnumMember]
 		PreviewChanges,
-		[EnumMember]
-		MarkIn,
-		[EnumMember]
-		MarkOut,
-		[EnumMember]
-		NoMarkups
+		// Word 2013+ review views as the Word client names them: markup of the final or the
+		// original text, and no markup (the final text).
+		MarkIn = Final,
+		MarkOut = Original,
+		NoMarkups = Final
 	}
 
 	[DataContract]

@@ -225,10 +225,10 @@ namespace Symenex.DocumentAnalysis.AddIn
         /// <returns>The installation type.</returns>
         private InstallationType GetInstallationType()
         {
-            // OAuth wins over the address: with OAuth on, the type is CloudServices even if the
+            // OAuth wins over the address: with OAuth on, the type is Cloud even if the
             // address contains localhost. A null ServerBaseAddress with OAuth off throws here.
-            return this.OAuth ? InstallationType.CloudServices :
-                    this.ServerBaseAddress.Contains("localhost") ? InstallationType.LocalServices : InstallationType.RemoteServices;
+            return this.OAuth ? InstallationType.Cloud :
+                    this.ServerBaseAddress.Contains("localhost") ? InstallationType.Offline : InstallationType.OnPremise;
         }
 
         private void Initialize()
@@ -605,7 +605,7 @@ namespace Symenex.DocumentAnalysis.AddIn
                     {
                         // defaultValue is only the out slot for the lookup; its result is not
                         // used.
-                        if (!this._tileSettings.FilterDefaults.DefaultValue(filter, ref defaultValue))
+                        if (!this._tileSettings.FilterDefaults.DefaultValue(filter, out defaultValue))
                         {
                             // This notnullable one was not found. So add it with value of false.
                             this._tileSettings.FilterDefaults.SetDefaultValue(filter, false);
@@ -683,11 +683,11 @@ namespace Symenex.DocumentAnalysis.AddIn
             get
             {
                 DashboardType result;
-                // A missing or unknown stored name falls back to horizontal with maximised tabs;
+                // A missing or unknown stored name falls back to the tile dashboard;
                 // case is ignored.
                 if (!Enum.TryParse(this._appSettings.DashboardType, true, out result))
                 {
-                    result = DashboardType.HorizontalWithMaximizedTabs;
+                    result = DashboardType.Tile;
                 }
 
                 return result;

@@ -16,7 +16,7 @@ namespace Symenex.DocumentAnalysis.AddIn
             var viewModel = taskPane.GetViewModel();
 
             viewModel?.RunAnalysis(
-                UI.AnalysisDocumentScope.Full,
+                AnalysisDocumentScope.Full,
                 tileId,
                 actionAfterAnalysis);
         }
@@ -37,7 +37,7 @@ namespace Symenex.DocumentAnalysis.AddIn
             var viewModel = taskPane.GetViewModel();
 
             viewModel?.RunAnalysis(
-                UI.AnalysisDocumentScope.Partial,
+                AnalysisDocumentScope.Partial,
                 tileId,
                 actionAfterAnalysis);
         }
@@ -53,7 +53,7 @@ namespace Symenex.DocumentAnalysis.AddIn
         {
             var viewModel = taskPane.GetViewModel();
 
-            viewModel?.RefreshResults(UI.AnalysisInitiatingAction.Refresh, actionAfterAnalysis);
+            viewModel?.RefreshResults(AnalysisInitiatingAction.Refresh, actionAfterAnalysis);
         }
 
         internal static void ShowDashboard(this CustomTaskPane taskPane)

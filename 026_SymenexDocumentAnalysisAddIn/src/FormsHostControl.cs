@@ -11,8 +11,15 @@ namespace Symenex.DocumentAnalysis.AddIn
     /// <summary>
     /// Implementation of the User Control defined by Word.
     /// </summary>
+    /// <summary>
+    /// Builds the task pane's view model when the control is created.
+    /// </summary>
+    public delegate TaskPaneViewModel CreateTaskPaneViewModelDelegate();
+
     public partial class FormsHostControl : UserControl, IDisposable
     {
+        public TaskPaneViewModel ViewModel { get; }
+
         private static readonly ILog Logger = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         private System.ComponentModel.IContainer components;

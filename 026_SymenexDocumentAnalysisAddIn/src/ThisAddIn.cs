@@ -35,17 +35,14 @@ namespace Symenex.DocumentAnalysis.AddIn
     using UI.Loggers;
     using UI.Repositories;
     using UI.Services;
-    using UI.UserHelper;
     using UI.ViewModels;
-    using UI.ViewModels.About;
-    using UI.ViewModels.Citation;
     using UI.ViewModels.Settings;
     using UI.ViewModels.TileDashboard;
     using UI.Views;
     using UI.WordUtilities;
     using Application = Microsoft.Office.Interop.Word.Application;
-    using CheckForSampleDocument = UI.WordUtilities.CheckForSampleDocument;
     using CoordinatorService = Coordinator.Client.CoordinatorService;
+    using SymenexContext = UI.Loggers.IExtendedLogger;
     using Task = System.Threading.Tasks.Task;
     using Window = Microsoft.Office.Interop.Word.Window;
 
@@ -74,7 +71,7 @@ namespace Symenex.DocumentAnalysis.AddIn
         /// completed check that failed gives false.
         /// </summary>
         public bool ProductKeyValidated => (!_productKeyValid.HasValue) || _productKeyValid.Value;
-        private double _customTaskPaneWidth = 504;
+        private int _customTaskPaneWidth = 504;
         private object missing = Type.Missing;
         CoordinatorClient _coordinatorClient;
         private RibbonXml _ribbonXml;
@@ -167,6 +164,44 @@ namespace Symenex.DocumentAnalysis.AddIn
                 }
                 return result;
             }
+        }
+
+        // Word's COM errors (HRESULT 0x800A0000 + Word error number) and E_FAIL, as the handlers below expect them.
+        private const int FindOrReplaceDialogErrorCode = -2147467259;
+        private const int CannotChangeFunctionOfKeyErrorCode = -2146823683;
+        private const int ObjectHasBeenDeletedErrorCode = -2146822463;
+        private const int NoDocumentIsOpenErrorCode = -2146824040;
+        private const int CustomTaskPaneWidth2013 = 560;
+
+        private void AttachApplicationEvents()
+        {
+            Application.WindowSelectionChange += Application_WindowSelectionChange;
+            Application.DocumentChange += Application_DocumentChange;
+            Application.DocumentOpen += Application_DocumentOpen;
+            Application.DocumentBeforeClose += Application_DocumentBeforeClose;
+            Application.DocumentBeforeSave += Application_BeforeSave;
+        }
+
+        private void DetachApplicationEvents()
+        {
+            Application.WindowSelectionChange -= Application_WindowSelectionChange;
+            Application.DocumentChange -= Application_DocumentChange;
+            Application.DocumentOpen -= Application_DocumentOpen;
+            Application.DocumentBeforeClose -= Application_DocumentBeforeClose;
+            Application.DocumentBeforeSave -= Application_BeforeSave;
+        }
+
+        /// <summary>
+        /// One live-link service per document, made on first use and removed when its pane is cleaned.
+        /// </summary>
+        private ILiveLinkService GetLiveLinkService(Document document)
+        {
+            if (!_liveLinkServices.TryGetValue(document, out var service))
+            {
+                service = new LiveLinkService(document);
+                _liveLinkServices.Add(document, service);
+            }
+            return service;
         }
 
         private void ThisAddIn_Startup(object sender, EventArgs e)
@@ -1506,7 +1541,7 @@ namespace Symenex.DocumentAnalysis.AddIn
         internal void RemoveTableOfAuthorities(bool includeTaCodes)
         {
             var document = ActiveDocument;
-            if (document != null && document.CheckForProtectedDocument())
+            if (document != null && DocumentHelper.CheckForProtectedDocument(document))
             {
                 var taskPaneVm = CurrentTaskPaneViewModel(document);
                 AnalyzeAndRunAction(() => RemoveTableOfAuthoritiesInternal(taskPaneVm, includeTaCodes));
@@ -1556,14 +1591,14 @@ namespace Symenex.DocumentAnalysis.AddIn
 
             if (modified )
             {
-                taskPaneVm.RefreshResults(AnalysisInitiatingAction.Changed);
+                taskPaneVm.RefreshResults(AnalysisInitiatingAction.Refresh);
             }
         }
 
         internal void FlattenTableOfAuthorities()
         {
             var document = ActiveDocument;
-            if (document != null && document.CheckForProtectedDocument())
+            if (document != null && DocumentHelper.CheckForProtectedDocument(document))
             {
                 // The flatten is grouped into one undo entry so a single Undo reverses it.
                 using (var undoRecord = new CustomUndoRecord(document, "Flatten Table of Authorities"))
@@ -1585,7 +1620,7 @@ namespace Symenex.DocumentAnalysis.AddIn
         internal void MarkCitation()
         {
             var document = ActiveDocument;
-            if (document != null && document.CheckForProtectedDocument())
+            if (document != null && DocumentHelper.CheckForProtectedDocument(document))
             {
                 if(ActiveDashboard != null)
                 {
@@ -1628,13 +1663,13 @@ namespace Symenex.DocumentAnalysis.AddIn
 
         internal void HighlightCitations(bool enableMarkup)
         {
-            SetDocumentMarkup(enableMarkup, MarkupFeature.CitationList);
+            SetDocumentMarkup(enableMarkup, MarkupFeature.TableOfAuthorities);
         }
 
         private void SetDocumentMarkup(bool enableMarkup, MarkupFeature markupFeature)
         {
             var document = ActiveDocument;
-            if (document != null && document.CheckForProtectedDocument())
+            if (document != null && DocumentHelper.CheckForProtectedDocument(document))
             {
                 if (SynchronizationContext.Current == null)
                 {
@@ -1687,7 +1722,7 @@ namespace Symenex.DocumentAnalysis.AddIn
         internal void UpdateToa()
         {
             var document = ActiveDocument;
-            if (document != null && document.CheckForProtectedDocument())
+            if (document != null && DocumentHelper.CheckForProtectedDocument(document))
             {
                 var updated = AuthoritiesService.UpdateTableOfAuthorities(document);
 

@@ -81,6 +81,22 @@ namespace Symenex.DocumentAnalysis.AddIn
             GC.SuppressFinalize(this);
         }
 
+        protected virtual void Dispose(bool disposing)
+        {
+            // The subclass put on Word's window before a save must go, or the window calls into a freed delegate.
+            if (_injectedWindowProc && RemoveWindowSubclass(_wordAppHwnd, _tempWindowProc, _subclassId))
+            {
+                _injectedWindowProc = false;
+            }
+
+            if (disposing && _wordApp != null)
+            {
+                _wordApp.DocumentBeforeSave -= _wordApp_DocumentBeforeSave;
+                _wordApp.DocumentBeforeClose -= _wordApp_DocumentBeforeClose;
+                _wordApp = null;
+            }
+        }
+
         /// <summary>
         /// Word titles its main window either "document - application" or "application - document",
         /// so both orders are tried; IntPtr.Zero means neither matched or the lookup threw.

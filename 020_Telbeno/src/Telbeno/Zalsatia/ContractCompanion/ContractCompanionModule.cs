@@ -4,6 +4,7 @@ using System.Linq;
 using Telbeno.Zalsatia.Common;
 using Telbeno.Zalsatia.Helper;
 using Telbeno.Zalsatia.Logger;
+using Telbeno.Zalsatia.Manager;
 using Microsoft.Office.Core;
 using Microsoft.Office.Tools;
 using Microsoft.Office.Tools.Word;
@@ -32,6 +33,10 @@ namespace Telbeno.Zalsatia.ContractCompanion
         private AddInBase _addIn;
         private CustomTaskPaneCollection _customTaskPanes;
         private WordApp _wordApp;
+        private ISymenexApi _subwayApi;
+
+        /// <summary>The document-analysis add-in embedded in this one, made by CC_SetComponents.</summary>
+        public ThisAddIn MicrosystemAddIn { get; private set; }
 
         #region Constructor
         /// <summary>
