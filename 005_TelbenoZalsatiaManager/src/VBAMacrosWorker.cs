@@ -424,6 +424,22 @@ namespace Telbeno.Zalsatia.Manager
         }
 
 
+        /// <summary>Makes the format the active document's cite format: kept in the document, applied, and the cite lists told.</summary>
+        public void SetCiteFormat(string format)
+        {
+            Utility.Instance.setJurisdictionOfOpenDocument(wdApp.ActiveDocument, format);
+            new CitrusHandlers(wdApp, _zalsatiaApi).SetDocumentCiteFormat(format);
+            OnCiteFormatChanged handler = citeFormatChanged;
+            if (handler != null)
+                handler(this, new SetCiteFormatArgs(format));
+        }
+
+        /// <summary>Pastes the copied text with its cite by paste type (see CitrusHandlers.PasteVariant); handled is true when the add-in did the paste.</summary>
+        public void PasteTextAndCite(int whichType, string text, string cite, ref bool handled)
+        {
+            new CitrusHandlers(wdApp, _zalsatiaApi).HandlePasteZALSATIA(whichType, text, cite, ref handled);
+        }
+
         #region misc
 
         #region startup

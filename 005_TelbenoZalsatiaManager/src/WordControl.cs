@@ -202,6 +202,15 @@ namespace Telbeno.Zalsatia.Manager
         {
             return WordHelpers.TOAExists(document);
         }
+
+        /// <summary>Puts the cursor at the start of the document's table of authorities (its CITRUS_TOA mark) and scrolls it into view.</summary>
+        public void ScrollToTOA(Document document)
+        {
+            Microsoft.Office.Interop.Word.Range toa = document.Bookmarks["CITRUS_TOA"].Range.Duplicate;
+            toa.Collapse(WdCollapseDirection.wdCollapseStart);
+            toa.Select();
+            document.ActiveWindow.ScrollIntoView(toa, true);
+        }
             /// <summary>Drops the user's saved TOA layout, so the default layout is used again.</summary>
         public void RemoveUserLayout()
         {

@@ -1,5 +1,3 @@
-using BRALATRA.ZALSATIA.Shared.Contracts.Interface;
-using BRALATRA.ZALSATIA.Shared.Contracts.Model;
 using System;
 using System.Windows.Forms;
 using Office = Microsoft.Office.Core;

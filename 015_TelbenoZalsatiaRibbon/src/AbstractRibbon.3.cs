@@ -1,3 +1,4 @@
+using Telbeno.Zalsatia.Manager;
 using Telbeno.Zalsatia.ClientFacade;
 using Telbeno.Zalsatia.Common;
 using Telbeno.ZALSATIA.Manager;

@@ -269,6 +269,19 @@ namespace Telbeno.Zalsatia.Ribbon
         }
 
         /// <summary>
+        /// The tab manager's part of a tab selection: the window the tab was selected in is
+        /// tracked from then on, with its task pane.
+        /// </summary>
+        private void TabManagerTabSelected(object sender, EventArgs e)
+        {
+            IRibbonControl ctrl = sender as IRibbonControl;
+            if (ctrl != null && ctrl.Context != null)
+            {
+                Manager.GetOfficeWindow(ctrl.Context, true);
+            }
+        }
+
+        /// <summary>
         /// Trigger the doctool and taskpane server
         /// </summary>
         /// <param name="ctrl"></param>

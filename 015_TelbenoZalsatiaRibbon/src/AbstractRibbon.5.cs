@@ -13,11 +13,8 @@ using Telbeno.Zalsatia.Diagnostics.Service;
 using Telbeno.Zalsatia.Helper;
 using Telbeno.Zalsatia.Manager;
 using Telbeno.Zalsatia.Ribbon.Helpers;
-using Telbeno.Zalsatia.Ribbon.XmlData;
-using Telbeno.Zalsatia.Shared.Contracts;
 using Telbeno.Zalsatia.WordRake;
 using Telbeno.Zalsatia.Logger;
-using Telbeno.Zalsatia.Common.Interops;
 using Telbeno.Zalsatia.Gadgets;
 
 namespace Telbeno.Zalsatia.Ribbon

@@ -1,3 +1,4 @@
+using Telbeno.Zalsatia.Manager;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;

@@ -62,7 +62,6 @@ namespace Telbeno.Zalsatia.Ribbon
 
 #region Properties
 
-        public static Microsoft.Office.Interop.Word.Application Application { get; set; }
         public OfficeAppType CurAppType
         {
             get
@@ -150,11 +149,6 @@ namespace Telbeno.Zalsatia.Ribbon
         #endregion
 
         #region Backnavigation
-        /// <summary>
-        /// Shared by all ribbons and never created in this class; it must be assigned before
-        /// RemoveDocumentFromDocList is called.
-        /// </summary>
-        public static List<Document> DocumentHistory;
 
         public static void RemoveDocumentFromDocList(Document doc)
         {

@@ -26,6 +26,8 @@ namespace Telbeno.Zalsatia.Ribbon
     using DataFormats = System.Windows.DataFormats;
     using Document = Microsoft.Office.Interop.Word.Document;
     using Citation = Telbeno.Zalsatia.Common.ICitation;
+    using AnalyzedRangeFont = Telbeno.ZALSATIA.Manager.Client.CitationRangeFont;
+    using CitationEventArgs = Telbeno.Zalsatia.Common.AnalyzeEventArgs;
 
     #endregion
 
@@ -39,6 +41,11 @@ namespace Telbeno.Zalsatia.Ribbon
         private Document m_CurrentDocument;
 
         private Dictionary<int, string> m_ShepardsSignalImages;
+
+        /// <summary>The underline runs of the ranges rendered in the last pass, handed to the window for undo.</summary>
+        public Collection<AnalyzedRangeFont> m_analyzedRangeFonts;
+
+        private List<StoryRange> _citedCasesRanges;
 
         #endregion
 
@@ -662,7 +669,7 @@ namespace Telbeno.Zalsatia.Ribbon
                 }
                 // This replaces the whole citation collection with the sorted sequence. Citations
                 // without a case range are not carried over.
-                this.Context.Citations = caseResources;
+                this.Context.SetCitationCollection(caseResources);
             }
             catch (Exception ex)
             {

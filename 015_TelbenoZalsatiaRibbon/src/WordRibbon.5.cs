@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Forms;
-using BRALATRA.ZALSATIA.Shared.Contracts.Models;
 using Telbeno.ZALSATIA.Manager;
 using Telbeno.Zalsatia.Client;
 using Telbeno.Zalsatia.Common;

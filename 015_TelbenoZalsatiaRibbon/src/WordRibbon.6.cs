@@ -7,7 +7,6 @@ using Telbeno.Zalsatia.Helper;
 using Telbeno.Zalsatia.Logger;
 using Telbeno.Zalsatia.Manager;
 using Telbeno.Zalsatia.TaskPaneManager;
-using BRALATRA.ZALSATIA.Shared.Contracts.DTO;
 using Microsoft.Office.Core;
 using System;
 using System.Diagnostics.CodeAnalysis;

@@ -18,18 +18,11 @@ using Telbeno.Zalsatia.ClientProxy.Helpers;
 using Telbeno.Zalsatia.Common;
 using Telbeno.Zalsatia.Dialogs;
 using Telbeno.Zalsatia.ExceptionHandler;
-using Telbeno.Zalsatia.Gadgets.Helpers;
-using Telbeno.Zalsatia.Helpers;
 using Telbeno.Zalsatia.Ribbon.Helpers;
-using Telbeno.Zalsatia.Ribbon.ProductValidation;
 using Telbeno.Zalsatia.Ribbon.RibbonActions;
-using Telbeno.Zalsatia.Ribbon.SandTablePlugin;
-using Telbeno.Zalsatia.Ribbon.Transcend;
 using Telbeno.Zalsatia.TaskPane;
 using Telbeno.Zalsatia.Logger;
-using Telbeno.Zalsatia.Helper.Common;
 using Telbeno.Zalsatia.Manager;
-using Telbeno.Zalsatia.Proxy;
 using Telbeno.Zalsatia.WordRake.Integration;
 using Telbeno.Zalsatia.ContractCompanion;
 using Microsoft.Win32;
@@ -39,7 +32,6 @@ using Microsoft.Office.Core;
 using Telbeno.Zalsatia.TaskPaneManager;
 using Telbeno.Zalsatia.Diagnostics.Service;
 using Command = Microsoft.Office.Interop.Word.Command;
-using RibbonManager = Telbeno.Zalsatia.TaskPaneManager.RibbonManager;
 using Window = Microsoft.Office.Interop.Word.Window;
 
 namespace Telbeno.Zalsatia.Ribbon

@@ -132,6 +132,7 @@ namespace Telbeno.Zalsatia.Ribbon
             {
                 AddInTrace.WriteInfo("Ribbon is Loaded");
                 m_ribbon = ribbonUI;                
+                Manager.Ribbon = ribbonUI;
             }
             catch (Exception ex)
             {                

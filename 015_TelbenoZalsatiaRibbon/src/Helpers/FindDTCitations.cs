@@ -11,6 +11,7 @@ using Microsoft.Office.Interop.Word;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using Range = Microsoft.Office.Interop.Word.Range;
 
 namespace Telbeno.Zalsatia.Ribbon.Helpers
 {

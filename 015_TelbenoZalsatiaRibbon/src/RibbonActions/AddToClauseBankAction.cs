@@ -1,3 +1,4 @@
+using Telbeno.Zalsatia.Manager;
 using Telbeno.Zalsatia.Client;
 using Telbeno.Zalsatia.Common;
 using Telbeno.Zalsatia.Diagnostics.Service;

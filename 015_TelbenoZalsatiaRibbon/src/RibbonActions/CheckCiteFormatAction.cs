@@ -1,3 +1,4 @@
+using ExtensionFunctions = Telbeno.Zalsatia.Manager.ExtensionMethods;
 using Telbeno.Zalsatia.Client;
 using Telbeno.Zalsatia.Common;
 using Telbeno.Zalsatia.Dialogs;

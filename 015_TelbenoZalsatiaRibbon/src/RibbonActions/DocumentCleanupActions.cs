@@ -6,7 +6,6 @@ using Telbeno.Zalsatia.Common;
 using Telbeno.Zalsatia.Logger;
 using System.Linq;
 using Microsoft.Office.Interop.Word;
-using Telbeno.Zalsatia.Ribbon.ScreenResolution;
 using Telbeno.Zalsatia.Ribbon.Helpers;
 using Telbeno.Zalsatia.Helper;
 
@@ -34,6 +33,16 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
 			this.Manager = Telbeno.Zalsatia.Client.OfficeWindowManager.Current;
 			_application = Application;
 		}
+		/// <summary>
+		/// Removes the cited links when Document Tools are on: the metadata is the same field codes and
+		/// analysis marks, so this is the removal used without Document Tools.
+		/// </summary>
+		public void OnRemoveCitationMetadataClick(IRibbonControl ctrl, bool WordCtrlClickHyperlinkToOpen,
+			ref bool _permanentLinkPressed, ref bool _permanentShepLinkPressed, ref bool _isWordCtrlClickHyperlinkToOpenChanged)
+		{
+			OnRemoveCitationMetadataForNonDTClick(ctrl, WordCtrlClickHyperlinkToOpen, ref _permanentLinkPressed, ref _permanentShepLinkPressed, ref _isWordCtrlClickHyperlinkToOpenChanged);
+		}
+
 		#region Remove All Citation Metadata_For_Non_DT
 		/// <summary>
 		/// This function removes the Cited links from existing documents when the non DT mode is on.

@@ -5,7 +5,7 @@ using Telbeno.Zalsatia.Client;
 using Telbeno.Zalsatia.Logger;
 using Office = Microsoft.Office.Interop.Word;
 using System.Windows.Forms;
-using Telbeno.Zalsatia.TaskPane.ViewModels;
+using Telbeno.Zalsatia.WordRake;
 
 namespace Telbeno.Zalsatia.Ribbon.RibbonActions
 {

@@ -7,7 +7,6 @@ using Microsoft.Office.Core;
 using Telbeno.Zalsatia.Client;
 using Telbeno.Zalsatia.Ribbon.Helpers;
 using Office = Microsoft.Office.Interop.Word;
-using Telbeno.Zalsatia.TaskPane.ViewModels;
 using Telbeno.Zalsatia.TaskPane;
 using Telbeno.Zalsatia.Dialogs;
 using Telbeno.Zalsatia.TaskPaneManager;

@@ -11,7 +11,6 @@ using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Word;
 using Telbeno.Zalsatia.Diagnostics.Service;
 using Telbeno.Zalsatia.Helper;
-using BRALATRA.ZALSATIA.Shared.Contracts.Messages.Validation.Messages.ExceptionMessages.JobExceptionMessages;
 using Telbeno.Zalsatia.Logger;
 using System.Windows.Threading;
 using Telbeno.Zalsatia.TaskPane;

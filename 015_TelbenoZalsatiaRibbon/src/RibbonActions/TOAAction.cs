@@ -16,7 +16,6 @@ using Telbeno.Zalsatia.ContractCompanion;
 using Telbeno.Zalsatia.Dialogs;
 using Telbeno.Zalsatia.ExceptionHandler;
 using Telbeno.Zalsatia.Helper;
-using Telbeno.Zalsatia.Helper.ExtentionMethods;
 using Telbeno.Zalsatia.Helper.ViewModels;
 using Telbeno.Zalsatia.Logger;
 using Telbeno.Zalsatia.Ribbon.Helpers;

@@ -6,7 +6,6 @@ using Telbeno.Zalsatia.Helper;
 using Telbeno.Zalsatia.Logger;
 using Telbeno.Zalsatia.Ribbon.Helpers;
 
-using Telbeno.Zalsatia.TaskPane.ViewModels;
 using Telbeno.Zalsatia.TaskPaneManager;
 using Telbeno.Zalsatia.WordRake;
 using Microsoft.Office.Core;

@@ -45,6 +45,13 @@ namespace Microsoft.Office.Core
         void Delete();
     }
 
+    /// <summary>A document's rights-management (IRM) settings.</summary>
+    [ComImport, Guid("000C0376-0000-0000-C000-000000000046")]
+    public interface Permission
+    {
+        bool Enabled { get; set; }
+    }
+
     [ComImport, Guid("000C0302-0000-0000-C000-000000000046")]
     public interface CommandBars
     {

@@ -64,7 +64,7 @@ namespace Microsoft.Office.Interop.Outlook
     [ComImport, Guid("00063042-0000-0000-C000-000000000046")]
     public interface UserProperty
     {
-        object Value { get; set; }
+        dynamic Value { get; set; }
     }
 }
 

@@ -69,7 +69,7 @@ namespace Microsoft.Office.Interop.Word
         string Name { get; }
         Paragraphs Paragraphs { get; }
         string Path { get; }
-        object Permission { get; }
+        Microsoft.Office.Core.Permission Permission { get; }
         WdProtectionType ProtectionType { get; }
         bool ReadOnly { get; }
         Revisions Revisions { get; }
@@ -371,6 +371,9 @@ namespace Microsoft.Office.Interop.Word
     {
         WdRevisionType Type { get; }
         Range Range { get; }
+        string Author { get; }
+        void Accept();
+        void Reject();
     }
 
     [ComImport, Guid("bbfbf983-346f-582a-a9f7-c580b1f7be26")]

@@ -11,6 +11,10 @@ namespace Telbeno.Zalsatia.Word
     [PermissionSet(SecurityAction.Demand, Name = "FullTrust")]
     public sealed partial class WordAddIn : Microsoft.Office.Tools.AddInBase
     {
+        internal Microsoft.Office.Tools.CustomTaskPaneCollection CustomTaskPanes;
+        internal Microsoft.Office.Tools.SmartTagCollection VstoSmartTags;
+        internal Microsoft.Office.Interop.Word.Application Application;
+
         [DebuggerNonUserCode]
         [EditorBrowsable(EditorBrowsableState.Never)]
         public WordAddIn(Microsoft.Office.Tools.Word.ApplicationFactory factory, IServiceProvider serviceProvider)
@@ -154,6 +158,22 @@ namespace Telbeno.Zalsatia.Word
             this.VstoSmartTags.Dispose();
             this.CustomTaskPanes.Dispose();
             base.OnShutdown();
+        }
+    }
+
+    internal sealed partial class Globals
+    {
+        private static WordAddIn _WordAddIn;
+        private static Microsoft.Office.Tools.Word.ApplicationFactory _factory;
+        private static ThisRibbonCollection _ThisRibbonCollection;
+    }
+
+    [DebuggerNonUserCode]
+    [GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "16.0.0.0")]
+    internal sealed partial class ThisRibbonCollection : Microsoft.Office.Tools.Ribbon.RibbonCollectionBase
+    {
+        internal ThisRibbonCollection(Microsoft.Office.Tools.Ribbon.RibbonFactory factory) : base(factory)
+        {
         }
     }
 }

@@ -13,7 +13,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
-using Telbeno.Zalsatia.TaskPane.ViewModels;
+using Telbeno.Zalsatia.WordRake;
 using System.Windows.Forms;
 using Microsoft.Office.Core;
 using Telbeno.Zalsatia.Enumerations;
@@ -25,6 +25,20 @@ namespace Telbeno.Zalsatia.Word
 {
     public sealed partial class WordAddIn : IClient
     {
+        private WordRibbon _wordRibbon;
+        private FileStream _objStream;
+        private Stopwatch _sWatch;
+        private VBAMacros VbaMacros;
+        private readonly string m_myId = Guid.NewGuid().ToString();
+        private readonly List<Document> m_wordDocuments = new List<Document>();
+
+        internal AbstractRibbon Ribbon { get; private set; }
+
+        private OfficeWindowManager Manager
+        {
+            get { return OfficeWindowManager.Current; }
+        }
+
         public WordRibbon WordRibbonProperty
         {
             get { return _wordRibbon; }

@@ -10,6 +10,8 @@ namespace Telbeno.Zalsatia.Word
 {
     public partial class WordAddIn
     {
+        private TaskPaneAddinImpl _tpAddImpl;
+
         /// <summary>
         /// Called when [startup].
         /// </summary>
@@ -17,6 +19,8 @@ namespace Telbeno.Zalsatia.Word
         /// <param name="e">The System.EventArgs instance containing the event data.</param>
         private void ThisAddInStartup(object sender, System.EventArgs e)
         {
+            SetupLogging();
+
             // The task pane implementation has to start before the custom task panes are
             // initialised.
             _tpAddImpl = new TaskPaneAddinImpl();
@@ -24,6 +28,18 @@ namespace Telbeno.Zalsatia.Word
             _tpAddImpl.Startup(sender, e);
   
             InitialiseCustomTaskPanes();
+            if (TelbenoConfiguration.TelbenoConfigurationInstance.IsContractCompanionInstalled)
+            {
+                ContractCompanion.ContractCompanionModule.Instance.SetWordComponents(Globals.Factory, this, CustomTaskPanes, Application);
+                ContractCompanion.ContractCompanionModule.Instance.CC_SetComponents();
+            }
+
+            Application.WindowActivate += ApplicationWindowActivate;
+            Application.DocumentBeforeClose += ApplicationDocumentBeforeClose;
+            Application.WindowSelectionChange += ApplicationWindowSelectionChange;
+            Application.MailMergeBeforeMerge += MailMergeBeforeEvent;
+            Application.ProtectedViewWindowDeactivate += App_ProtectedWindowDeactivate;
+            EnableSingleClickOnDocumentHyperlinks();
 
             //Logic to initiate pdf cleanup process
             InitiatePdfCleanUp();

@@ -86,6 +86,7 @@ namespace Telbeno.Zalsatia.Common
         string LinktoCiteLabel { get; set; }
         string PermaLinkButtonLabel { get; set; }
         string CurrentCitationFormat { get; set; }
+        string RetrieveTOAPreferencesFromDocument();
         string PreviousCitationFormat { get; set; }
         string SearchText { get; set; }
         string SelectedItem { get; set; }

@@ -68,6 +68,7 @@ namespace Telbeno.Zalsatia.Common
         TOA_SORT_INSTRUMENTATION,
         TOA_LAYOUT_INSTRUMENTATION,
         TOA_CITES_INSTRUMENTATION,
-        TOA_FORMAT_INSTRUMENTATION
+        TOA_FORMAT_INSTRUMENTATION,
+        LPAForms
     }
 }

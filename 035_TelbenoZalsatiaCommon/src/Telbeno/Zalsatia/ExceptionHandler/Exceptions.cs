@@ -31,6 +31,7 @@ namespace Telbeno.Zalsatia.ExceptionHandler
         public JobSubmissionServerException(string operation) : base(operation) { }
         public JobSubmissionServerException(string operation, Exception innerException) : base(operation, innerException) { }
         protected JobSubmissionServerException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+        public string JobSubmissionServerExceptionMessage { get { return Message; } }
     }
 
     /// <summary>The selection cannot be checked for cite format.</summary>

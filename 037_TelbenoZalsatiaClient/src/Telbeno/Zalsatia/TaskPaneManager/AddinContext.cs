@@ -4,6 +4,8 @@ using System.Windows.Forms;
 using Microsoft.Office.Interop.Word;
 using Microsoft.Office.Tools;
 using Telbeno.Zalsatia.Client;
+using Telbeno.Zalsatia.Common;
+using Telbeno.Zalsatia.WordRake;
 
 namespace Telbeno.Zalsatia.TaskPaneManager
 {
@@ -59,6 +61,7 @@ namespace Telbeno.Zalsatia.TaskPaneManager
     {
         private readonly Document document;
         private TaskPaneType paneType;
+        private IOfficeWindow officeWindow;
 
         internal DocumentWrapper(Document document)
         {
@@ -71,9 +74,10 @@ namespace Telbeno.Zalsatia.TaskPaneManager
         public CustomTaskPane AddInTaskPane { get; private set; }
 
         /// <summary>The document's tracked window.</summary>
-        public OfficeWindow OfficeWindow
+        public IOfficeWindow OfficeWindow
         {
-            get { return OfficeWindowManager.Current.GetOfficeWindow(document, true) as OfficeWindow; }
+            get { return officeWindow ?? OfficeWindowManager.Current.GetOfficeWindow(document, true) as OfficeWindow; }
+            set { officeWindow = value; }
         }
 
         public bool IsBackStageClicked { get; set; }
@@ -92,6 +96,12 @@ namespace Telbeno.Zalsatia.TaskPaneManager
             }
             paneType = type;
             AddInTaskPane = AddinContext.TaskPanes.Add(new UserControl(), type.ToString(), document.ActiveWindow);
+        }
+
+        /// <summary>Runs the rake on the document: its needless words become suggestions to accept or reject.</summary>
+        public void PerformRake()
+        {
+            WordRakeManager.Current.PerformRake(document);
         }
 
         /// <summary>Drops the document's pane.</summary>

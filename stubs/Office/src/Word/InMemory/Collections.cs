@@ -397,7 +397,7 @@ namespace Microsoft.Office.Interop.Word.InMemory
             { { "ins", WdRevisionType.wdRevisionInsert }, { "del", WdRevisionType.wdRevisionDelete }, { "moveFrom", WdRevisionType.wdRevisionMovedFrom }, { "moveTo", WdRevisionType.wdRevisionMovedTo } };
 
         internal RevisionsImpl(RangeImpl owner) : base(owner.Within(owner.S.Marks.Where(m => Kinds.ContainsKey(m.El.Name.LocalName) && m.El.Name.Namespace == X.W && m.End > m.Start))
-            .OrderBy(m => m.Start).Select(m => new RevisionImpl(Kinds[m.El.Name.LocalName], new RangeImpl(owner.S, m.Start, m.End)))
+            .OrderBy(m => m.Start).Select(m => new RevisionImpl(Kinds[m.El.Name.LocalName], new RangeImpl(owner.S, m.Start, m.End), m.El))
             .Concat(owner.S.Marks.Where(m => m.El.Name == X.W + "tc" && m.El.Element(X.W + "tcPr")?.Element(X.W + "cellDel") != null).Select(m => new RevisionImpl(WdRevisionType.wdRevisionCellDeletion, new RangeImpl(owner.S, m.Start, m.End))))) { }
 
         public Revision this[int Index] => At(Index);
@@ -405,9 +405,25 @@ namespace Microsoft.Office.Interop.Word.InMemory
 
     public sealed class RevisionImpl : Revision
     {
-        internal RevisionImpl(WdRevisionType type, Range range) { Type = type; Range = range; }
+        private readonly XElement _el;
+        internal RevisionImpl(WdRevisionType type, Range range, XElement el = null) { Type = type; Range = range; _el = el; }
         public WdRevisionType Type { get; }
         public Range Range { get; }
+        public string Author => (string)_el?.Attribute(X.W + "author") ?? "";
+
+        /// <summary>An insertion keeps its text and loses its mark; a deletion takes its text out.</summary>
+        public void Accept() => Settle(Type == WdRevisionType.wdRevisionInsert || Type == WdRevisionType.wdRevisionMovedTo);
+
+        /// <summary>The reverse of Accept: an insertion's text goes, a deletion's text comes back as plain text.</summary>
+        public void Reject() => Settle(Type == WdRevisionType.wdRevisionDelete || Type == WdRevisionType.wdRevisionMovedFrom);
+
+        private void Settle(bool keepText)
+        {
+            if (_el == null) throw new NotSupportedException("Only text insertions and deletions are accepted or rejected here.");
+            if (_el.Parent == null) return;
+            if (keepText) foreach (var t in _el.Descendants(X.W + "delText").ToList()) t.Name = X.W + "t";
+            ((RangeImpl)Range).S.RemoveElement(_el, keepText);
+        }
     }
 
     public sealed class CommentsImpl : ItemList<Comment>, Comments

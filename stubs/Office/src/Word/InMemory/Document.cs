@@ -134,7 +134,7 @@ namespace Microsoft.Office.Interop.Word
         public string Name => System.IO.Path.GetFileName(_fullName);
         public Paragraphs Paragraphs => new ParagraphsImpl(Whole);
         public string Path => System.IO.Path.IsPathRooted(_fullName) ? System.IO.Path.GetDirectoryName(_fullName) : "";
-        public object Permission => null;
+        public Microsoft.Office.Core.Permission Permission { get; } = new PermissionImpl();
 
         public WdProtectionType ProtectionType
         {

@@ -9,6 +9,12 @@ using Microsoft.Office.Core;
 
 namespace Microsoft.Office.Interop.Word.InMemory
 {
+    /// <summary>A document held in memory carries no rights management: Enabled is false until set.</summary>
+    public sealed class PermissionImpl : Permission
+    {
+        public bool Enabled { get; set; }
+    }
+
     public sealed class DocumentPropertiesImpl : DocumentProperties
     {
         private static readonly XNamespace Cp = "http://schemas.openxmlformats.org/officeDocument/2006/custom-properties";

@@ -238,6 +238,7 @@ namespace Microsoft.Office.Interop.Word.InMemory
 
         public int Delete(ref object Unit, ref object Count)
         {
+            if (StartPos != EndPos && Doc.TrackRevisions) { S.MarkDeleted(StartPos, EndPos, Doc.App.UserName); return 1; }
             if (StartPos != EndPos) { Text = ""; return 1; }
             var count = Int(Count, 1);
             var other = Step(StartPos, (WdUnits)Int(Unit, (int)WdUnits.wdCharacter), count, out var moved);

@@ -534,6 +534,15 @@ namespace Microsoft.Office.Interop.Word.InMemory
             Doc.Changed();
         }
 
+        /// <summary>Tracks the deletion of a span (within one paragraph): its runs go into a w:del revision and their text becomes w:delText.</summary>
+        public void MarkDeleted(int start, int end, string author)
+        {
+            var id = Root.Descendants().Where(e => e.Name == W + "ins" || e.Name == W + "del").Select(e => (int?)e.Attribute(W + "id") ?? 0).DefaultIfEmpty(0).Max() + 1;
+            var del = Wrap(start, end, new XElement(W + "del", new XAttribute(W + "id", id), new XAttribute(W + "author", author ?? ""), new XAttribute(W + "date", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ"))));
+            foreach (var t in del.Descendants(W + "t").ToList()) t.Name = W + "delText";
+            Build();
+        }
+
         /// <summary>Wraps the runs of a span (within one paragraph) in a new element, e.g. a hyperlink.</summary>
         public XElement Wrap(int start, int end, XElement wrapper)
         {
