@@ -5,9 +5,8 @@ namespace Symenex.NaturalLanguageProcessor
 {
     /// <summary>
     /// Matches a number: digits, with thousands separators ("1,000") and one decimal point
-    /// ("3.5"), or digits followed by letters and digits ("3M12", "1st"). A number that goes on
-    /// with a second dot, as in "1.2.3" or "555.123.4567", keeps only its first part, and a number
-    /// right after such a dot takes no decimal point, so every part stays a whole number for
+    /// ("1,234.50", "$3.5"), or digits followed by letters and digits ("3M12", "1st"). Other
+    /// dotted numbers, as in "1.1", "1.2.3" or "555.123.4567", stay in whole-number parts for
     /// CheckForDotNumbers and the phone matchers.
     /// </summary>
     public class TokenMatcherNumber : TokenMatcher
@@ -90,8 +89,11 @@ namespace Symenex.NaturalLanguageProcessor
                     _secondDot = true;
                     return TokenMatch.Partial;
                 }
+                // Otherwise a decimal point is taken only after thousands groups ("1,234.50") or right
+                // after a currency symbol ("$3.50"): "1.1" stays 1 . 1, which CheckForDotNumbers
+                // joins into the DotNumber the numbering and reference matchers read.
                 IToken previousToken = Context?.PreviousToken;
-                if (previousToken != null && previousToken.Text == ".")
+                if (_commaIndex < 0 && !(previousToken != null && previousToken.Text.Length == 1 && char.GetUnicodeCategory(previousToken.Text[0]) == UnicodeCategory.CurrencySymbol))
                 {
                     return TokenMatch.None;
                 }

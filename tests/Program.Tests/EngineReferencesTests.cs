@@ -31,7 +31,7 @@ namespace Program.Tests
         public void CrossReferences_AreJoinedToTheirSection_AndAMissingSectionIsFlagged()
         {
             // Each found target (its heading first) with the references that point to it, in document order.
-            var found = Group("Typed references").Select(Places).ToList();
+            var found = Group("Cross references").Select(Places).ToList();
             Assert.Contains(new List<(int, int)> { (3, 0), (2, 14), (4, 46), (6, 26) }, found); // "2. Services" <- Section 2, Sections 2, Section 2
             Assert.Contains(new List<(int, int)> { (1, 0), (2, 56) }, found);                    // "1. Definitions" <- Section 1
             Assert.Contains(new List<(int, int)> { (5, 0), (4, 61) }, found);                    // "3. Term" <- "and 3"
@@ -43,7 +43,7 @@ namespace Program.Tests
         [Fact]
         public void Numbering_GapInTheSectionNumbersIsReported()
         {
-            var gap = Group("Numbering out of order").Single(); // 1. 2. 3. then 5.
+            var gap = Group("Skipped numbers").Single(); // 1. 2. 3. then 5.
             Assert.Equal("5", gap.Title);
             Assert.Equal(new List<(int, int)> { (7, 0) }, Places(gap));
         }

@@ -37,10 +37,12 @@ namespace Program.Tests
         }
 
         [Theory]
-        // Dotted numbers and phone numbers stay in whole-number parts for CheckForDotNumbers.
+        // Dotted numbers ("1.1" too: the engine reads section numbers as DotNumber) and phone numbers
+        // stay in whole-number parts for CheckForDotNumbers; a decimal point follows thousands or a currency symbol.
         [InlineData("1.2.3", "1|.|2|.|3", "2", "WholeNumber")]
         [InlineData("555.123.4567", "555|.|123|.|4567", "4567", "Integer")]
-        [InlineData("It is 3.5.", "It|is|3.5|.", "3.5", "Decimal")]
+        [InlineData("It is 1.1.", "It|is|1|.|1|.", "It", "Word")]
+        [InlineData("It is $3.5.", "It|is|$|3.5|.", "3.5", "Decimal")]
         [InlineData("1,000,000", "1,000,000", "1,000,000", "IntegerWithCommas")]
         [InlineData("1,0000", "1|,|0000", "0000", "LeadingZero")]
         [InlineData("3M12Feb", "3M12Feb", "3M12Feb", "DigitFollowedByLettersAndDigits")]

@@ -40,7 +40,8 @@ namespace Symenex.DocumentAnalysis.AnalysisClient.Word.Navigation
             {
                 try
                 {
-                    paragraph = new WordParagraph(RangeCalculator.GetParagraph(Document, point.ParagraphIndex, point.ParagraphStory, point.SectionIndex));
+                    // The service numbers the paragraphs of a story from 0, Word from 1.
+                    paragraph = new WordParagraph(RangeCalculator.GetParagraph(Document, point.ParagraphIndex + 1, point.ParagraphStory, point.SectionIndex));
                 }
                 catch (Exception)
                 {

@@ -390,7 +390,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
                 {
                     foreach (Token token in response.Response.Documents[0].Tokens)
                     {
-                        // The service numbers paragraphs from 1 inside the scanned range, so
+                        // The service numbers paragraphs from 0 inside the scanned range, so
                         // tokens are shifted to whole-story numbers. For example, if the range
                         // starts at paragraph 12, a token on paragraph 3 becomes paragraph 14.
                         token.StoryParagraphNumber += insertFromParagraph - 1;

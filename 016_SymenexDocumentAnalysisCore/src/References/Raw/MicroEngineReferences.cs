@@ -177,8 +177,8 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw
                 }
 
                 response.Register(document.Matches.SectionReferencesTyped, document.Id
-                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceTyped].EngineName
-                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.ReferenceTyped].GroupNameId
+                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.SectionReferenceTypedResult].EngineName
+                    , MicroEngineGroupNames.GroupsByGroup[EGroupName.SectionReferenceTypedResult].GroupNameId
                     , Member.GetName(() => document.Matches.SectionReferencesTyped)
                     , EResultGroupingType.Instance, mergedSubset);
             }

@@ -2771,8 +2771,8 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 
 						var placement = Reference.GetPlacement(precedingReference, children[indexOfCurrentChild].Reference, true, false, false, StringComparison.OrdinalIgnoreCase);
 						// Placement flags are tested in order: preceding is out of order unless it
-						// is a starting value, equal is repeated, and following must be sequential
-						// and have matching keywords.
+						// is a starting value, equal is repeated, following but not sequential is a
+						// skipped value, and following must have matching keywords.
 						if ((placement & TextComparison.ComparisonResult.Preceding)
 							!= TextComparison.ComparisonResult.None)
 						{
@@ -2789,7 +2789,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 						{
 							if ((placement & TextComparison.ComparisonResult.Sequential) == TextComparison.ComparisonResult.None)
 							{
-								inconsistencies.Add(new Tuple<Reference, Reference.Inconsistency>(currentChild.Reference, Reference.Inconsistency.OutOfOrder));
+								inconsistencies.Add(new Tuple<Reference, Reference.Inconsistency>(currentChild.Reference, Reference.Inconsistency.SkippedValue));
 							}
 							else if (precedingReference.HasMatchingKeywords(children[indexOfCurrentChild].Reference, false, StringComparison.OrdinalIgnoreCase) == false)
 							{
