@@ -2370,9 +2370,8 @@ namespace Minerex.ClientFunctionality
 
                     foreach (var key in citationNames.OrderBy(x => x.Value))
                     {
-                        // Keys are rebuilt from a 1-based index, so this assumes the citation
-                        // bookmarks are named Psych_Cite_1..n in the same order as citations.
-                        sortedCitations.Add("Psych_Cite_" + (key.Key + 1), allCitations["Psych_Cite_" + (key.Key + 1)]);
+                        // Each entry keeps the mark of its own citation, whatever its number.
+                        sortedCitations.Add(allCitations.Keys.ElementAt(key.Key), allCitations.Values.ElementAt(key.Key));
                     }
                     reversedCitations = sortedCitations;
                 }

@@ -175,7 +175,7 @@ namespace ZalsatiaServices
                 case "/CCFService/Process":
                 {
                     AbstractDoc doc = Read<AbstractDoc>(body);
-                    return Write(CiteFinder.Find(DocText(doc)).Select(c => Format(new DocToolsCite { original_string = c.Text }, c.Name, doc.variables)).ToList());
+                    return Write(DocCites(doc, DocText(doc), doc.variables));
                 }
                 case "/CCFService/ParentTree":
                 {
@@ -187,7 +187,11 @@ namespace ZalsatiaServices
                     var quotes = Read<List<Quotation>>(body) ?? new List<Quotation>();
                     foreach (var quote in quotes)
                     {
-                        quote.levCost = QuoteCost(quote.userQuote ?? string.Empty, quote.caseTextForQuote ?? quote.fullCaseText ?? string.Empty);
+                        // The cited document: registered under the citation, or under a cite the citation holds.
+                        string source = documents.Where(d => d.Key == quote.citation || (quote.citation ?? string.Empty).Contains(d.Key)).Select(d => d.Value).FirstOrDefault();
+                        if (source == null) { quote.fullCaseText = "Cited document not found"; quote.suggestedQuote = quote.fullCaseText; continue; }
+                        quote.fullCaseText = "Success";
+                        quote.suggestedQuote = quote.caseTextForQuote = ClosestStretch(quote.userQuote ?? string.Empty, source, out quote.levCost);
                     }
                     return Write(quotes);
                 }
@@ -251,8 +255,7 @@ namespace ZalsatiaServices
             {
                 var request = Read<ErrdDtRequest>(body);
                 string text = RequestText(request);
-                List<DocToolsCite> cites = CiteFinder.Find(text).Select(c => new DocToolsCite { original_string = c.Text, current_string = c.Text, fullText = c.Text, CaseName = c.Name }).ToList();
-                return Write(new ErrdDtResponse { DtCite = Write(cites), LsaData = Write(Citations(text, false)) });
+                return Write(new ErrdDtResponse { DtCite = Write(DocCites(request.Document, text, null)), LsaData = Write(Citations(text, false)) });
             }
             throw new InvalidOperationException("Unknown service path " + path);
         }
@@ -267,6 +270,30 @@ namespace ZalsatiaServices
                 CitationList = ordered.Select((c, i) => new CitationData { Id = i.ToString(), Display = c.Text, Name = c.Name ?? c.Text, CaseName = c.Name, Reporter = c.Reporter, EntityType = c.Kind, Offsets = c.Start + ":" + c.Text.Length, FullText = c.Text }).ToList(),
                 EntityList = new List<EntityData>()
             };
+        }
+
+        /// <summary>
+        /// The cites of the document, each named after the client's mark over it (a fresh Psych_Cite
+        /// name where it has none), placed in the document, in the format the variables ask for (when
+        /// given) and with its kernel data: the cite node with its serialized strings.
+        /// </summary>
+        private static List<DocToolsCite> DocCites(AbstractDoc doc, string text, IDictionary<string, string> variables)
+        {
+            var cites = new List<DocToolsCite>();
+            var segments = doc == null || doc.segments == null ? new List<TextSegment> { new TextSegment(0, text ?? string.Empty) } : doc.segments;
+            foreach (TextSegment segment in segments.Where(s => s.Range != null))
+            {
+                foreach (FoundCite c in CiteFinder.Find(segment.Range.Text))
+                {
+                    NamedRange mark = (segment.namedRanges ?? new List<NamedRange>()).FirstOrDefault(n => n.Range != null && n.Range.Start < c.Start + c.Text.Length && n.Range.End > c.Start);
+                    string name = mark != null ? mark.Name : "Psych_Cite_" + (9000 + cites.Count);
+                    var cite = Format(new DocToolsCite { name = name, original_string = c.Text, start = segment.Offset + c.Start, end = segment.Offset + c.Start + c.Text.Length, story = segment.story }, c.Name, variables);
+                    cite.kernel_data = new XElement("cite", new XElement("handle", name),
+                        new XElement("serialized", new XElement("citation._original_string", c.Text), new XElement("citation._current_string", cite.current_string))).ToString(SaveOptions.DisableFormatting);
+                    cites.Add(cite);
+                }
+            }
+            return cites;
         }
 
         private static string RequestText(ErrdDtRequest request)
@@ -298,36 +325,43 @@ namespace ZalsatiaServices
             return cite;
         }
 
-        /// <summary>The fewest character edits that turn the quote into some stretch of the source (0: quoted exactly).</summary>
-        private static int QuoteCost(string quote, string source)
+        /// <summary>The stretch of the source the quote is closest to, and the fewest character edits between them (0: quoted exactly).</summary>
+        private static string ClosestStretch(string quote, string source, out int cost)
         {
             var previous = new int[quote.Length + 1];
             var current = new int[quote.Length + 1];
+            var previousStart = new int[quote.Length + 1];
+            var currentStart = new int[quote.Length + 1];
             for (int i = 0; i <= quote.Length; i++) previous[i] = i;
-            int best = quote.Length;
+            int best = quote.Length, bestStart = 0, bestEnd = 0;
             for (int j = 1; j <= source.Length; j++)
             {
                 current[0] = 0;
+                currentStart[0] = j;
                 for (int i = 1; i <= quote.Length; i++)
                 {
-                    int substitute = previous[i - 1] + (quote[i - 1] == source[j - 1] ? 0 : 1);
-                    current[i] = Math.Min(substitute, Math.Min(previous[i] + 1, current[i - 1] + 1));
+                    int substitute = previous[i - 1] + (quote[i - 1] == source[j - 1] ? 0 : 1), delete = previous[i] + 1, insert = current[i - 1] + 1;
+                    current[i] = Math.Min(substitute, Math.Min(delete, insert));
+                    currentStart[i] = current[i] == substitute ? previousStart[i - 1] : current[i] == delete ? previousStart[i] : currentStart[i - 1];
                 }
-                best = Math.Min(best, current[quote.Length]);
+                if (current[quote.Length] < best) { best = current[quote.Length]; bestStart = currentStart[quote.Length]; bestEnd = j; }
                 var swap = previous; previous = current; current = swap;
+                swap = previousStart; previousStart = currentStart; currentStart = swap;
             }
-            return best;
+            cost = best;
+            return source.Substring(bestStart, bestEnd - bestStart);
         }
 
-        /// <summary>The cite kernel: each cite of the posted document as a cite node with its serialized strings.</summary>
+        /// <summary>
+        /// The cite kernel: each cite of the posted document as a cite node with its serialized strings,
+        /// under the handle (the client's mark) it was posted with.
+        /// </summary>
         private static string ProcessDoc(string body)
         {
-            string text;
-            try { text = string.Join(" ", XDocument.Parse(body).Descendants().Where(e => !e.HasElements).Select(e => e.Value)); }
-            catch (System.Xml.XmlException) { text = body; }
-            var doc = new XElement("doc", CiteFinder.Find(text).Select((c, i) => new XElement("cite",
-                new XElement("handle", "cite" + i),
-                new XElement("serialized", new XElement("citation._original_string", c.Text), new XElement("citation._current_string", c.Text)))));
+            var posted = XDocument.Parse(body).Root;
+            var doc = new XElement("doc", posted.Elements("cite").Select(c => new { Handle = (string)c.Element("handle"), Text = string.Concat(c.Nodes().OfType<XText>().Select(t => t.Value)) })
+                .Select(c => new XElement("cite", new XElement("handle", c.Handle),
+                    new XElement("serialized", new XElement("citation._original_string", c.Text), new XElement("citation._current_string", c.Text)))));
             return doc.ToString(SaveOptions.DisableFormatting);
         }
 

@@ -1,0 +1,141 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
+using Microsoft.Office.Interop.Word;
+using Minerex.AbstractDocLibrary;
+using Minerex.ClientFunctionality;
+using Minerex.Common;
+using BRALATRA.ZALSATIA.Shared.Contracts.Data;
+using Telbeno.Zalsatia.Client;
+using Telbeno.Zalsatia.ClientProxy;
+using Telbeno.Zalsatia.Common;
+using Telbeno.Zalsatia.Helper.ViewModels;
+using Telbeno.Zalsatia.Manager;
+using Telbeno.ZALSATIA.Manager.Doctools;
+using Xunit;
+using ZalsatiaServices;
+using Preferences = Telbeno.Zalsatia.Helper.Preferences;
+
+namespace Program.Tests
+{
+    // Document tools jobs on a brief in the stand-in Word, against the Zalsatia services stand-in.
+    public class ZalsatiaJobsTests : IDisposable
+    {
+        private const string Roe = "Roe v. Wade, 410 U.S. 113 (1973)";
+        private readonly ZalsatiaServicesServer _server;
+
+        public ZalsatiaJobsTests()
+        {
+            if (Environment.GetEnvironmentVariable("XDG_CONFIG_HOME") == null)
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "jobs-" + Guid.NewGuid().ToString("N")));
+            _server = new ZalsatiaServicesServer();
+            XElement store = TelbenoConfiguration.TelbenoConfigurationInstance.ConfigDocument.Root.Element("DataStore");
+            store.Elements("SingleValueItem").Where(e => (string)e.Attribute("Name") == "ServiceUrl").Remove();
+            store.Add(new XElement("SingleValueItem", new XAttribute("Name", "ServiceUrl"), new XAttribute("Value", _server.BaseUrl)));
+            new SecurityManager().AuthenticateUser("jane", null);
+            string prefs = File.ReadAllText("Data/ZalsatiaJobs/preferences.xml");
+            Preferences.Current.SavePreferences(new UserPreferenceDataResponse { DefaultPreferenceXml = prefs, UserPreferenceXml = prefs }, false, false);
+        }
+
+        public void Dispose() => _server.Dispose();
+
+        // A brief written with Paste with Citation: a quotation from the cited case with its cite, and a statute cite.
+        private static Document Brief(string quote)
+        {
+            Document doc = new DocumentClass();
+            doc.Content.Text = "The Court held that . Claims arise under .";
+            var paste = new CitrusHandlers(doc.Application, ZalsatiaAPI.Instance);
+            doc.Application.Selection.SetRange(41, 41);
+            paste.HandlePasteZALSATIA((int)CitrusHandlers.PasteVariant.citeOnly, null, "42 U.S.C. § 1983");
+            doc.Application.Selection.SetRange(20, 20);
+            paste.HandlePasteZALSATIA((int)CitrusHandlers.PasteVariant.quoteAndCite, quote, Roe);
+            return doc;
+        }
+
+        private const string Source = "We therefore conclude that the right of personal privacy includes the abortion decision, but that this right is not unqualified.";
+
+        // Check Quotes: the quote before the cite is compared with the cited case.
+        [Theory]
+        [InlineData("the right of personal privacy includes the abortion decision", "Success", 0)]
+        [InlineData("the right of privacy includes the abortion decision", "Success", 9)]
+        [InlineData("no such words", "Cited document not found", 0)]
+        public void CheckQuotes_ComparesTheQuoteWithTheCitedCase(string quote, string found, int cost)
+        {
+            if (found == "Success") _server.AddDocument("410 U.S. 113", Source);
+            var cq = new CheckQuotes(Brief(quote));
+            cq.Initialize(new ProgressFormViewModel());
+            Quotation result = cq.getQuoteList().Single();
+            Assert.Equal(quote + ",", result.userQuote);
+            Assert.Equal(Roe, result.citation);
+            Assert.Equal(found, result.fullCaseText);
+            Assert.Equal(cost, result.levCost);
+            if (found == "Success") Assert.Contains(result.suggestedQuote.TrimEnd(','), Source);
+        }
+
+        // Check Cite Format: the case name is italicized, the statute is already right.
+        [Fact]
+        public void CheckCiteFormat_ProposesTheFormattedCase()
+        {
+            var ccf = new CheckCiteFormat(Brief("the right of personal privacy includes the abortion decision"));
+            new CCFAnalyzeAction(ccf).Analyze(new ProgressFormViewModel(), true);
+            DocToolsCite roe = ccf.Cites.Single(c => c.original_string == Roe), statute = ccf.Cites.Single(c => c.original_string != Roe);
+            Assert.Equal("<i>Roe v. Wade</i>, 410 U.S. 113 (1973)", System.Net.WebUtility.HtmlDecode(roe.current_string));
+            Assert.True(roe.changed);
+            Assert.False(statute.changed);
+        }
+
+        // Table of authorities: written at the cursor, entries in alphabetical order.
+        [Fact]
+        public void TableOfAuthorities_IsWrittenIntoTheDocument()
+        {
+            Document doc = Brief("the right of personal privacy includes the abortion decision");
+            doc.Application.Selection.SetRange(0, 0);
+            var window = new WordWindow(doc, doc.ActiveWindow, null) { Context = new Context() };
+            int n = doc.Content.End; // the window's text maps onto the main story
+            window.TelbenoDocument.RangeOffsets.Add(new RangeOffsetBinder { OffsetEnd = n, RangeEnd = n, WordStoryType = WdStoryType.wdMainTextStory });
+            var toa = new DirectTOA(doc);
+            toa.GetTOACiteList(window, doc.Content.Text, new ProgressFormViewModel(), CancellationToken.None, null);
+            Assert.Equal(2, toa.TOACACitationsCount);
+            string[] lines = doc.Content.Text.Split('\r');
+            Assert.Equal("TABLE OF AUTHORITIES", lines[0]);
+            Assert.StartsWith("42 U.S.C. § 1983\t", lines[1]);
+            Assert.StartsWith("Roe v. Wade\t", lines[2]);
+            Assert.True(doc.Bookmarks.Exists("CITRUS_TOA"));
+        }
+
+        // Work folders and clause bank: a folder made, the brief put in it, a new version, a stale one refused.
+        [Fact]
+        public void WorkFoldersAndClauseBank_KeepTheBrief()
+        {
+            var proxy = new WorkFolderServiceClient();
+            string inputXml = "<workfolderitemlist><title>Roe brief</title></workfolderitemlist>";
+            WorkFolderData folder = proxy.CreateWorkFolderItem(new WorkFolderRequest { InputXml = inputXml }).WorkFolderList.Single();
+            var upload = new WorkFoldersUpload { DocFullName = "/tmp/brief.docx", DocContent = "v1", FolderId = folder.FolderId };
+            Func<WorkFoldersUploadResponse> put = () => (WorkFoldersUploadResponse)CommonFunctions.DataContractDeserializeObject(Facade.OpenWorkFolder(upload), typeof(WorkFoldersUploadResponse));
+            WorkFoldersUploadResponse made = put();
+            Assert.Equal("True", made.IsSuccess);
+            upload.FileID = made.FileID; upload.ETag = made.ETag; upload.DocContent = "v2";
+            Assert.Equal("True", put().IsSuccess);
+            Assert.Equal("False", put().IsSuccess); // the ETag sent is now stale
+            Assert.NotEmpty(new WorkFolderManager().GetCourierJobId(made.FileID, made.FileID));
+            Assert.Contains("brief.docx", proxy.RetrieveFolderItemList());
+
+            ClauseBankFolderData bank = proxy.CreateClauseBankItem(new ClauseBankFolderRequest { InputXml = inputXml }).ClauseBankFolderList.Single();
+            Assert.Contains("<IsSuccess>True<", Facade.OpenClauseBankFolder(new ClauseBankUpload { DocFullName = "clause.docx", DocContent = "c", FolderId = bank.FolderId }));
+            Assert.Contains("Roe brief", proxy.RetrieveClauseBankFolderList());
+        }
+
+        // Entitlement: a signed-in user has no document tools until the service grants them.
+        [Fact]
+        public void Entitlement_IsRefusedUntilGranted()
+        {
+            UserEntitlement none = new SecurityManager().UserEntitlement;
+            Assert.False(none.CheckQuotes || none.TableOfAuthorities || none.WorkFolders || none.ClauseBank);
+            _server.SetEntitlement("1500636,1500637,1000150,1517143");
+            UserEntitlement granted = new SecurityManager().UserEntitlement;
+            Assert.True(granted.CheckQuotes && granted.TableOfAuthorities && granted.WorkFolders && granted.ClauseBank);
+        }
+    }
+}
