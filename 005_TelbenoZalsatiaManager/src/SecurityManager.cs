@@ -30,8 +30,11 @@ namespace Telbeno.Zalsatia.Manager
         {
             get
             {
-                // Calls the service on every read; the result is not cached here.
-                return wam.RetrieveEntitlement();
+                // Calls the service on every read; the answer becomes the signed-in user's entitlement
+                // (the ribbon reads it from Preferences).
+                var entitlement = wam.RetrieveEntitlement();
+                Telbeno.Zalsatia.Helper.Preferences.Current.UpdateEntitlement(entitlement);
+                return entitlement;
             }
         }
 

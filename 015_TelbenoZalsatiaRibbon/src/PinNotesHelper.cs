@@ -1,4 +1,5 @@
 using System;
+using Microsoft.Win32;
 
 namespace Telbeno.Zalsatia.Ribbon
 {
@@ -20,8 +21,8 @@ namespace Telbeno.Zalsatia.Ribbon
         /// <summary>Outlook: its COM class is registered; the add-in's Outlook part: the "Telbeno.Zalsatia.Outlook" COM class is registered.</summary>
         public static OutlookTelbenoStatus CheckIfOutlookAndZalsatiaExist()
         {
-            bool outlook = Type.GetTypeFromProgID("Outlook.Application") != null;
-            bool telbeno = Type.GetTypeFromProgID("Telbeno.Zalsatia.Outlook") != null;
+            bool outlook = Registry.ClassesRoot.OpenSubKey("Outlook.Application") != null;
+            bool telbeno = Registry.ClassesRoot.OpenSubKey("Telbeno.Zalsatia.Outlook") != null;
             if (outlook && telbeno)
             {
                 return OutlookTelbenoStatus.OutlookAndTelbenoPresent;
