@@ -86,23 +86,34 @@ namespace Program.Tests
             Assert.False(statute.changed);
         }
 
-        // Table of authorities: written at the cursor, entries in alphabetical order.
+        // Table of authorities: written at the cursor, full cites, alphabetical, no headings.
         [Fact]
         public void TableOfAuthorities_IsWrittenIntoTheDocument()
         {
             Document doc = Brief("the right of personal privacy includes the abortion decision");
             doc.Application.Selection.SetRange(0, 0);
             var window = new WordWindow(doc, doc.ActiveWindow, null) { Context = new Context() };
-            int n = doc.Content.End; // the window's text maps onto the main story
+            int n = doc.Content.End; // as the ribbon's FindToa fills it: text onto the main story
             window.TelbenoDocument.RangeOffsets.Add(new RangeOffsetBinder { OffsetEnd = n, RangeEnd = n, WordStoryType = WdStoryType.wdMainTextStory });
-            var toa = new DirectTOA(doc);
-            toa.GetTOACiteList(window, doc.Content.Text, new ProgressFormViewModel(), CancellationToken.None, null);
-            Assert.Equal(2, toa.TOACACitationsCount);
+            new DirectTOA(doc).GetTOACiteList(window, doc.Content.Text, new ProgressFormViewModel(), CancellationToken.None, null);
             string[] lines = doc.Content.Text.Split('\r');
             Assert.Equal("TABLE OF AUTHORITIES", lines[0]);
             Assert.StartsWith("42 U.S.C. § 1983\t", lines[1]);
-            Assert.StartsWith("Roe v. Wade\t", lines[2]);
+            Assert.StartsWith(Roe + "\t", lines[2]);
             Assert.True(doc.Bookmarks.Exists("CITRUS_TOA"));
+        }
+
+        // Task pane table: the layout groups cases before statutes, each alphabetical.
+        [Fact]
+        public void TableOfAuthorities_GroupsCasesBeforeStatutes()
+        {
+            Document doc = Brief("the right of personal privacy includes the abortion decision");
+            doc.Content.InsertAfter(" See Bowers v. Hardwick, 478 U.S. 186 (1986); 28 U.S.C. § 1331.");
+            var toa = new DirectTOA(doc);
+            toa.Analyze(null, false, new ProgressFormViewModel());
+            Assert.Equal(new[] { "Cases", "Statutes" }, toa.get_toa_heading_list());
+            Assert.Equal(new[] { "<i>Bowers v. Hardwick</i>, 478 U.S. 186 (1986)", "<i>Roe v. Wade</i>, 410 U.S. 113 (1973)" }, toa.get_toa_entry_by_heading("Cases"));
+            Assert.Equal(new[] { "28 U.S.C. § 1331", "42 U.S.C. § 1983" }, toa.get_toa_entry_by_heading("Statutes"));
         }
 
         // Work folders and clause bank: a folder made, the brief put in it, a new version, a stale one refused.

@@ -255,7 +255,10 @@ namespace ZalsatiaServices
             {
                 var request = Read<ErrdDtRequest>(body);
                 string text = RequestText(request);
-                return Write(new ErrdDtResponse { DtCite = Write(DocCites(request.Document, text, null)), LsaData = Write(Citations(text, false)) });
+                List<DocToolsCite> cites = DocCites(request.Document, text, null);
+                if (string.Equals(request.Operation, "OneTouchTOA", StringComparison.OrdinalIgnoreCase))
+                    cites.ForEach(c => c.parallel = TableOfAuthorities(cites, request.Document.variables));
+                return Write(new ErrdDtResponse { DtCite = Write(cites), LsaData = Write(Citations(text, false)) });
             }
             throw new InvalidOperationException("Unknown service path " + path);
         }
@@ -267,7 +270,7 @@ namespace ZalsatiaServices
             IEnumerable<FoundCite> ordered = groupByKind ? found.OrderBy(c => c.Kind == "case" ? 0 : c.Kind == "statute" ? 1 : 2).ThenBy(c => c.Text, StringComparer.Ordinal) : found;
             return new ErrdResponse
             {
-                CitationList = ordered.Select((c, i) => new CitationData { Id = i.ToString(), Display = c.Text, Name = c.Name ?? c.Text, CaseName = c.Name, Reporter = c.Reporter, EntityType = c.Kind, Offsets = c.Start + ":" + c.Text.Length, FullText = c.Text }).ToList(),
+                CitationList = ordered.Select((c, i) => new CitationData { Id = i.ToString(), Display = c.Text, Name = c.Name == null ? c.Text : c.Text.Substring(c.Name.Length).TrimStart(',', ' '), CaseName = c.Name, CaseNameForDelivery = c.Name, Reporter = c.Reporter, EntityType = c.Kind, Offsets = c.Start + ":" + c.Text.Length, FullText = c.Text }).ToList(),
                 EntityList = new List<EntityData>()
             };
         }
@@ -294,6 +297,31 @@ namespace ZalsatiaServices
                 }
             }
             return cites;
+        }
+
+        /// <summary>
+        /// The kernel's table of authorities in the layout the client asks for (modification_TOA): a
+        /// CASES_STATUTES_OTHER layout gives one heading per kind of authority in that order (federal
+        /// and state apart in the FED_STATE_SPLIT layouts), any other layout the entries alone. Each
+        /// entry is a cite's text, its case name in italics, with the handles of the cites that read so.
+        /// </summary>
+        private static string TableOfAuthorities(List<DocToolsCite> cites, IDictionary<string, string> variables)
+        {
+            string layout;
+            if (variables == null || !variables.TryGetValue("modification_TOA", out layout)) layout = string.Empty;
+            bool grouped = layout.Contains("CASES_STATUTES_OTHER"), split = layout.Contains("FED_STATE_SPLIT");
+            var entries = cites.GroupBy(c => c.original_string).Select(g =>
+            {
+                FoundCite f = CiteFinder.Find(g.Key).First();
+                string kind = f.Kind == "case" ? "Cases" : f.Kind == "statute" ? "Statutes" : "Other Authorities";
+                if (split && kind != "Other Authorities") kind = (Regex.IsMatch(f.Reporter, @"^(U\.S\.|S\. ?Ct\.|L\. ?Ed\.|F\.|C\.F\.R\.)") ? "Federal " : "State ") + kind;
+                var entry = new XElement("entry", f.Name == null ? (object)g.Key : new object[] { new XElement("i", f.Name), g.Key.Substring(f.Name.Length) }, g.Select(c => new XElement("handle", c.name)));
+                return new { Heading = kind, Entry = entry };
+            }).ToList();
+            if (!grouped) return new XElement("toa", entries.Select(e => e.Entry)).ToString(SaveOptions.DisableFormatting);
+            string[] order = { "Cases", "Federal Cases", "State Cases", "Statutes", "Federal Statutes", "State Statutes", "Other Authorities" };
+            return new XElement("toa", order.Where(h => entries.Any(e => e.Heading == h)).Select(h => new XElement("heading", h,
+                new XElement("category", h.ToUpperInvariant().Replace(' ', '_')), entries.Where(e => e.Heading == h).Select(e => e.Entry)))).ToString(SaveOptions.DisableFormatting);
         }
 
         private static string RequestText(ErrdDtRequest request)
