@@ -385,6 +385,8 @@ namespace Microsoft.Office.Interop.Word
     [ComImport, Guid("e4746ff1-d5c8-5cd4-8ba4-6f2fe2d48355")]
     public interface Window
     {
+        Application Application { get; }
+        Document Document { get; }
         string Caption { get; set; }
         bool Active { get; }
         Pane ActivePane { get; }

@@ -175,6 +175,8 @@ namespace Microsoft.Office.Interop.Word.InMemory
             _panes.Add(new PaneImpl(this, 1));
         }
 
+        public Application Application => _doc.App;
+        public Document Document => _doc;
         public string Caption { get => _caption ?? _doc.Name; set => _caption = value; }
         private string _caption;
         public bool Active => _doc.App.Active == _doc;
