@@ -39,7 +39,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
                 }
 
                 var seedsUsLegislation = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
-                var seedsMixedNumber = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+                var seedsMixedNumber = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
                 // Both the UsLegislation and MixedNumber seed dictionaries are needed by
                 // ProcessTokens; if either is missing the document gets a warning and is skipped,
                 // and any other documents are still processed.
@@ -61,6 +61,8 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
                 // here.
                 int bestMatchPatternIndex = 0;
                 var tokenResults = matcher.ProcessTokens(seedsUsLegislation, seedsMixedNumber, ref bestMatchPatternIndex, SpecializedTokenCategories.ExcludedFromResultsEmpty);
+                // The categories the matcher added are indexed again, so the extended engine that runs next finds them.
+                document.Seeds.AddDocumentsSeed(document.Tokens, EMicroEngineSeedType.TokenCategoryType);
 
                 if (!registerResults || tokenResults == null)
                 {

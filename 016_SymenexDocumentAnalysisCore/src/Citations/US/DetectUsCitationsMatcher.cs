@@ -85,7 +85,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.US
 
             var firstMatchedSequence = searchResults.MatchedSequences.First();
 
-            var matchedSequence = firstMatchedSequence.Value.FirstOrDefault();
+            var matchedSequence = firstMatchedSequence.Value?.FirstOrDefault();
             var first = false;
 
             if(matchedSequence == null) { return; }

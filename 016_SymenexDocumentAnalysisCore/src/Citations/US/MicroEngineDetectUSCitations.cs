@@ -41,6 +41,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.US
         {
             // Replaces any earlier US citation results on the document; they are not merged.
             document.Matches.CitationsUs = tokenResults;
+            response.Register(tokenResults, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[GroupName].GroupNameId, Member.GetName(() => document.Matches.CitationsUs));
         }
 
         private void CategorizeCourtNameAndDate(Dictionary<string, List<ISequentialTokenPlus>> seedDataSortByText, Dictionary<string, List<ISequentialTokenPlus>> seedDataSortByCategory)

@@ -18,6 +18,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US.ExtendedLegislations
 		{
 			// The results replace any US legislation list already on the document.
 			document.Matches.LegislationsUs = tokenResults;
+			response.Register(tokenResults, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[GroupName].GroupNameId, Member.GetName(() => document.Matches.LegislationsUs));
 		}
 
 		public override void Think(SoftResponse response, PreferencesPlus preferences)
