@@ -150,6 +150,13 @@ namespace ZalsatiaServices
                 case "/AuthenticationService/SaveUserPreferenceVersion":
                     preferences.AddOrUpdate(user, u => new UserPreferenceDataResponse(), (u, old) => { old.ShowBanner = false; return old; });
                     return true.ToString();
+                case "/VersionMgmtService/RetrieveConfig":
+                {
+                    // Every version is accepted; the kept configuration is the data folder's Config.xml.
+                    var request = Read<VcmRequestData>(body);
+                    string file = dataFolder == null ? null : Path.Combine(dataFolder, "Config.xml");
+                    return Write(new VcmResponse { ApplicationMajorVersion = request.ApplicationMajorVersion, ApplicationMinorVersion = request.ApplicationMinorVersion, Status = "Accepted", VcmConfig = file != null && File.Exists(file) ? File.ReadAllText(file) : null });
+                }
                 case "/VersionMgmtService/GetLsaFappDetails":
                 {
                     string file = dataFolder == null ? null : Path.Combine(dataFolder, "VersionConfig.xml");

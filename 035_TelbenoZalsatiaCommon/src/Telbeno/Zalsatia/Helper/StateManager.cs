@@ -2,7 +2,7 @@ using Telbeno.Zalsatia.Common;
 
 namespace Telbeno.Zalsatia.Helper
 {
-    /// <summary>Where the add-in stands: sign-in needed, client ID needed, or on.</summary>
+    /// <summary>Where the add-in stands: sign-in needed, client ID needed, or ready.</summary>
     public static class StateManager
     {
         public static TelbenoApplicationState Validate()
@@ -15,7 +15,7 @@ namespace Telbeno.Zalsatia.Helper
             {
                 return TelbenoApplicationState.ClientIdCheckRequired;
             }
-            return TelbenoApplicationState.On;
+            return TelbenoApplicationState.Ready;
         }
     }
 }
