@@ -21,11 +21,12 @@ namespace Symenex.DocumentAnalysis.Core.Common
         List,
         No,
         NoList,
-        None,
         Second,
         SingleValue,
         Split,
         Values,
-        Yes
+        Yes,
+        // MatcherBase's default: triggers are built from the entries' keys, as with Key.
+        None = Key
     }
 }
