@@ -170,8 +170,8 @@
                      sw.Restart();
                      // Plain text uses a shorter parser constructor that takes no showFieldCodes,
                      // showHiddenText or requested trackChangesView; tracked changes are always
-                     // None.
-                     xmlParserData = new XmlParserData(i, xmlRawText, true, ETrackChangesView.None, default(EStoryType));
+                     // None. Line ends become the paragraph end '\r' the tokenizer counts by.
+                     xmlParserData = new XmlParserData(i, xmlRawText.Replace("\r\n", "\r").Replace('\n', '\r'), true, ETrackChangesView.None, default(EStoryType));
                  }
                  else
                  {

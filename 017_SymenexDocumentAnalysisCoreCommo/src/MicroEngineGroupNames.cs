@@ -333,6 +333,11 @@ namespace Symenex.DocumentAnalysis.Core.Common
             GroupsByGroup[EGroupName.Abbreviations_ExecutiveSummaryDocumentSectionAbbreviation] = new MicroEngineGroupName("X_AESS", "MicroEngineAbbreviations", EGroupName.Abbreviations_ExecutiveSummaryDocumentSectionAbbreviation, "AbbreviationDocumentSectionExecutiveSummary", 778, "wdColorSkyBlue", EGroup.None);
             GroupsByGroup[EGroupName.Abbreviations_BodyDocumentSectionAbbreviation] = new MicroEngineGroupName("X_ABDS", "MicroEngineAbbreviations", EGroupName.Abbreviations_BodyDocumentSectionAbbreviation, "AbbreviationDocumentSectionBody", 779, "wdColorSkyBlue", EGroup.None);
             GroupsByGroup[EGroupName.Abbreviations_DocumentDefinitionsTable] = new MicroEngineGroupName("X_ADDT", "MicroEngineAbbreviations", EGroupName.Abbreviations_DocumentDefinitionsTable, "AbbreviationQcDocumentTableDefinitionIssue", 780, "wdColorSkyBlue", EGroup.None);
+            GroupsByGroup[EGroupName.GrpDetectAusCitations] = new MicroEngineGroupName("GRCAUS", "MicroEngineDetectAusCitations", EGroupName.GrpDetectAusCitations, "CitationReferencesAus", 781, "wdColorSkyBlue", EGroup.References);
+            GroupsByGroup[EGroupName.CcoreNZ] = new MicroEngineGroupName("GRCNZ", "MicroEngineDetectNzCitations", EGroupName.CcoreNZ, "CitationReferencesNz", 782, "wdColorSkyBlue", EGroup.References);
+            GroupsByGroup[EGroupName.microengine_citationnz] = new MicroEngineGroupName("GRCNZM", "MicroEngineDetectNzCitations", EGroupName.microengine_citationnz, "CitationReferencesNz", 783, "wdColorSkyBlue", EGroup.References);
+            GroupsByGroup[EGroupName.AusLegislationTreeTriggers] = new MicroEngineGroupName("GRLAUS", "MicroEngineDetectAusExtendedLegislations", EGroupName.AusLegislationTreeTriggers, "LegislationReferencesAus", 784, "wdColorSkyBlue", EGroup.Legislation);
+            GroupsByGroup[EGroupName.DetectCaLegislations] = new MicroEngineGroupName("GRLCA", "MicroEngineDetectCaExtendedLegislations", EGroupName.DetectCaLegislations, "LegislationReferencesCa", 785, "wdColorSkyBlue", EGroup.Legislation);
 
             // The secondary indexes are derived only after every entry above has been added. Any
             // category added after this loop, outside the constructor, would be missing from them.

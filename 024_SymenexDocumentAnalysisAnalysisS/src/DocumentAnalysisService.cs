@@ -74,8 +74,8 @@ namespace Symenex.DocumentAnalysis.AnalysisService
                         case DocumentType.Openxml:
                             // Openxml input is parsed with the parser's default options; the
                             // caller's field code, hidden text and track changes settings are
-                            // applied only to the Microsoft type.
-                            using (var x = new XmlParserData(i, documentXml.Xml))
+                            // applied only to the Microsoft type. Line ends become the paragraph end '\r' the tokenizer counts by.
+                            using (var x = new XmlParserData(i, documentXml.Xml.Replace("\r\n", "\r").Replace('\n', '\r')))
                             {
                                 list = TokenizerPlus.GetSequentialTokens(x);
                                 customMap = x.MapCustomXml;

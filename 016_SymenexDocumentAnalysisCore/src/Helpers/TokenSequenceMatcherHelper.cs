@@ -18,16 +18,16 @@ namespace Symenex.DocumentAnalysis.Core.Helpers
       {
         var key = kvp.Key;
 
-        if (!triggers.Children.TryGetValue(key, out _))
+        if (!triggers.Children.TryGetValue(key, out var trigger))
         {
           key = NaturalWordHelper.RemovePluralAndPossessive(key);
 
-          if (!triggers.Children.TryGetValue(key, out _)) continue;
+          if (!triggers.Children.TryGetValue(key, out trigger)) continue;
         }
 
         foreach (var token in kvp.Value)
         {
-          if (TextTreeNode.MarkMatches(triggers, token, ignorePunctuation, ref categoryId, null, 0, true, addGroupSequenceForTheseCategories, excludedPunctuationFromGroupSequence))
+          if (TextTreeNode.MarkMatches(trigger, token, ignorePunctuation, ref categoryId, null, 0, true, addGroupSequenceForTheseCategories, excludedPunctuationFromGroupSequence))
           {
             if (addTokensWithTheseCategoriesOnly == null || token.HasCategory(addTokensWithTheseCategoriesOnly))
               tokens.Add(token);

@@ -47,6 +47,10 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
 
         protected override TokenResult OnPatternMatch(SearchResults searchResults, SearchContext searchContext)
         {
+            // Every jurisdiction's extended pass shares these patterns: a span an earlier pass
+            // already tagged stays with that jurisdiction.
+            if (searchResults.Match.TrueForAll(t => t.HasCategory(MatcherCategories)))
+                return null;
             Token.AddCategory(searchResults.Match, MatcherCategories);
 
             return new TokenResult(new List<IToken>(searchResults.Match), GroupNameId);

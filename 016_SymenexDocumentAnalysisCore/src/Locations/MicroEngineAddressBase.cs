@@ -55,7 +55,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations
                 if (document.Id == 0)
                 {
                     Dictionary<string, List<ISequentialTokenPlus>> setOfTokens = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
-                    Dictionary<string, List<ISequentialTokenPlus>> setOfTokensSeed = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
+                    Dictionary<string, List<ISequentialTokenPlus>> setOfTokensSeed = document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenCategoryType);
                     // Only missing Matched seeds raise the warning; a null MatchedGlobal seed is
                     // passed on to the matcher as it is.
                     if (setOfTokens == null)

@@ -40,6 +40,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.AUS
         public override void Register(SoftResponse response, MicroEngineDocument<SequentialTokenPlus> document, List<TokenResult> tokenResults)
         {
             document.Matches.CitationsAus = tokenResults;
+            response.Register(tokenResults, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[GroupName].GroupNameId, Member.GetName(() => document.Matches.CitationsAus));
         }
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)

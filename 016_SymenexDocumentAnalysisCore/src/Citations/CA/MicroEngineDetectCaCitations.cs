@@ -36,6 +36,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.CA
     {
       // Replaces any earlier Canadian results on the document rather than appending to them.
       document.Matches.CitationsCa = tokenResults;
+      response.Register(tokenResults, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[GroupName].GroupNameId, Member.GetName(() => document.Matches.CitationsCa));
     }
 
     public override void Think(SoftResponse response, PreferencesPlus preferences)

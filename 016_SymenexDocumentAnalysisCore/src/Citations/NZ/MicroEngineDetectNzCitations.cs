@@ -33,6 +33,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.NZ
         {
             // Overwrites any earlier NZ citation list on the document instead of appending to it.
             document.Matches.CitationsNz = tokenResults;
+            response.Register(tokenResults, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[GroupName].GroupNameId, Member.GetName(() => document.Matches.CitationsNz));
         }
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)

@@ -269,6 +269,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.UK
         public override void Register(SoftResponse response, MicroEngineDocument<Common.Plus.SequentialTokenPlus> document, List<TokenResult> tokenResults)
         {
             document.Matches.CitationsUk = tokenResults;
+            response.Register(tokenResults, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[GroupName].GroupNameId, Member.GetName(() => document.Matches.CitationsUk));
         }
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)

@@ -99,13 +99,17 @@ INSERT INTO Groups (Id, GroupName, EngineName, AllowForget, DoubleHighlight) VAL
     (54, 'SectionReferencesNotFound', 'MicroEngineRisk', 0, 0),
     (55, 'EditingMistakesTypo', 'MicroEngineRisk', 0, 0),
     (56, 'ImproperPhraseQCReplace', 'MicroEngineRisk', 0, 0),
-    (57, 'IncompleteItemBracketed', 'MicroEngineRisk', 0, 0);
+    (57, 'IncompleteItemBracketed', 'MicroEngineRisk', 0, 0),
+    (58, 'CitationReferencesAus', 'MicroEngineDetectAusCitations', 0, 0), (59, 'CitationReferencesCa', 'MicroEngineDetectCaCitations', 0, 0),
+    (60, 'CitationReferencesNz', 'MicroEngineDetectNzCitations', 0, 0), (61, 'LegislationReferencesAus', 'MicroEngineDetectAusExtendedLegislations', 0, 0),
+    (62, 'LegislationReferencesCa', 'MicroEngineDetectCaExtendedLegislations', 0, 0), (63, 'LegislationReferencesNz', 'MicroEngineDetectNzExtendedLegislations', 0, 0);
 INSERT INTO Tile_Group (TileId, GroupId) VALUES
     (1, 1), (1, 2), (2, 3), (2, 4), (2, 5), (2, 6), (2, 7), (3, 8), (3, 9), (3, 10), (4, 11), (4, 12), (4, 13), (4, 14),
     (5, 15), (5, 16), (5, 17), (5, 18), (6, 19), (6, 20), (6, 21), (6, 22), (7, 23), (7, 24), (7, 25), (7, 26),
     (8, 27), (8, 28), (8, 29), (8, 30), (8, 31), (9, 32), (9, 33), (9, 34), (9, 35), (9, 36), (9, 37), (9, 38),
     (10, 39), (10, 40), (10, 41), (10, 42), (10, 43), (10, 44), (11, 45), (11, 46), (12, 47), (12, 48), (13, 49), (13, 50), (13, 51),
-    (14, 52), (14, 53), (14, 54), (14, 55), (14, 56), (14, 57);
+    (14, 52), (14, 53), (14, 54), (14, 55), (14, 56), (14, 57),
+    (7, 58), (7, 59), (7, 60), (7, 61), (7, 62), (7, 63);
 -- Risk rule of the issue groups (groups without a row count every occurrence as critical, in the total)
 INSERT INTO GroupRisks (GroupId, RiskObjectToCount, RiskType, RiskCorrection, InTotal) VALUES
     (3, 1, 2, 0, 1), (4, 1, 3, 0, 1), (5, 1, 3, 0, 1), (6, 1, 4, 0, 1), (7, 1, 2, 0, 1), (11, 1, 3, 0, 1), (12, 1, 3, 0, 1), (13, 1, 2, 0, 1),
@@ -124,7 +128,11 @@ INSERT INTO EXE_MAPS (TileSetId, Dep_EngineName, "Order") VALUES
     ('CONTRACTS', 'MicroEngineTermsInstances', 16), ('CONTRACTS', 'MicroEngineSectionReferences', 17), ('CONTRACTS', 'MicroEngineDetectNameOfTheCase', 18),
     ('CONTRACTS', 'MicroEngineDetectUsLegislations', 19), ('CONTRACTS', 'MicroEngineDetectUsExtendedLegislations', 20),
     ('CONTRACTS', 'MicroEngineDetectUkLegislations', 21), ('CONTRACTS', 'MicroEngineDetectUkExtendedLegislations', 22),
-    ('CONTRACTS', 'MicroEngineDetectUsCitations', 23), ('CONTRACTS', 'MicroEngineDetectUkCitations', 24),
+    ('CONTRACTS', 'MicroEngineDetectAusLegislations', 22), ('CONTRACTS', 'MicroEngineDetectAusExtendedLegislations', 22),
+    ('CONTRACTS', 'MicroEngineDetectCaLegislations', 22), ('CONTRACTS', 'MicroEngineDetectCaExtendedLegislations', 22), ('CONTRACTS', 'MicroEngineDetectNzLegislations', 22),
+    ('CONTRACTS', 'MicroEngineDetectNzExtendedLegislations', 22), ('CONTRACTS', 'MicroEngineDetectAusCitations', 22), ('CONTRACTS', 'MicroEngineDetectCaCitations', 22),
+    ('CONTRACTS', 'MicroEngineDetectNzCitations', 22),
+    ('CONTRACTS', 'MicroEngineDetectReporter', 23), ('CONTRACTS', 'MicroEngineDetectUsCitations', 23), ('CONTRACTS', 'MicroEngineDetectUkCitations', 24),
     ('CONTRACTS', 'MicroEngineDetectWrittenNumbers', 25), ('CONTRACTS', 'MicroEngineDuplicatedTerms', 26), ('CONTRACTS', 'MicroEngineEnforceRecognize', 27),
     ('CONTRACTS', 'MicroEngineOutOfAlphabeticalOrder', 28), ('CONTRACTS', 'MicroEnginePhoneNumber', 29), ('CONTRACTS', 'MicroEngineSocialEmailUkHealth', 30),
     ('CONTRACTS', 'MicroEngineImproperPhrases', 31), ('CONTRACTS', 'MicroEngineEditingMistakes', 32), ('CONTRACTS', 'MicroEngineReferences', 33),
@@ -154,7 +162,11 @@ INSERT INTO EXE_MAPS (TileSetId, Dep_EngineName, "Order") VALUES
     ('LITIGATION', 'MicroEngineTermsDefinitions', 10), ('LITIGATION', 'MicroEngineTermsInstances', 11), ('LITIGATION', 'MicroEngineSectionReferences', 12),
     ('LITIGATION', 'MicroEngineDetectNameOfTheCase', 13), ('LITIGATION', 'MicroEngineDetectUsLegislations', 14),
     ('LITIGATION', 'MicroEngineDetectUsExtendedLegislations', 15), ('LITIGATION', 'MicroEngineDetectUkLegislations', 16),
-    ('LITIGATION', 'MicroEngineDetectUkExtendedLegislations', 17), ('LITIGATION', 'MicroEngineDetectUsCitations', 18),
+    ('LITIGATION', 'MicroEngineDetectUkExtendedLegislations', 17), ('LITIGATION', 'MicroEngineDetectAusLegislations', 17), ('LITIGATION', 'MicroEngineDetectAusExtendedLegislations', 17),
+    ('LITIGATION', 'MicroEngineDetectCaLegislations', 17), ('LITIGATION', 'MicroEngineDetectCaExtendedLegislations', 17), ('LITIGATION', 'MicroEngineDetectNzLegislations', 17),
+    ('LITIGATION', 'MicroEngineDetectNzExtendedLegislations', 17), ('LITIGATION', 'MicroEngineDetectAusCitations', 17), ('LITIGATION', 'MicroEngineDetectCaCitations', 17),
+    ('LITIGATION', 'MicroEngineDetectNzCitations', 17),
+    ('LITIGATION', 'MicroEngineDetectReporter', 18), ('LITIGATION', 'MicroEngineDetectUsCitations', 18),
     ('LITIGATION', 'MicroEngineDetectUkCitations', 19), ('LITIGATION', 'MicroEngineTypedToa', 20), ('LITIGATION', 'MicroEngineDetectWrittenNumbers', 21),
     ('LITIGATION', 'MicroEngineDuplicatedTerms', 22), ('LITIGATION', 'MicroEngineEnforceRecognize', 23), ('LITIGATION', 'MicroEngineOutOfAlphabeticalOrder', 24),
     ('LITIGATION', 'MicroEngineImproperPhrases', 25), ('LITIGATION', 'MicroEngineEditingMistakes', 26), ('LITIGATION', 'MicroEngineReferences', 27),

@@ -23,6 +23,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.AUS.ExtendedLegislations
             // Each call replaces any earlier Australian legislation results on the document rather
             // than appending to them.
             document.Matches.LegislationsAus = tokenResults;
+            response.Register(tokenResults, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[GroupName].GroupNameId, Member.GetName(() => document.Matches.LegislationsAus));
         }
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)

@@ -18,6 +18,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.CA.ExtendedLegislations
         {
             // Replaces any earlier Canadian results on the document rather than appending to them.
             document.Matches.LegislationsCa = tokenResults;
+            response.Register(tokenResults, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[GroupName].GroupNameId, Member.GetName(() => document.Matches.LegislationsCa));
         }
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)

@@ -22,6 +22,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.NZ.ExtendedLegislations
         public override void Register(SoftResponse response, MicroEngineDocument<SequentialTokenPlus> document, List<TokenResult> tokenResults)
         {
             document.Matches.LegislationsNz = tokenResults;
+            response.Register(tokenResults, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[GroupName].GroupNameId, Member.GetName(() => document.Matches.LegislationsNz));
         }
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)

@@ -23,6 +23,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.UK.ExtendedLegislations
         {
             // Assigns the list itself, replacing any earlier value of LegislationsUk.
             document.Matches.LegislationsUk = tokenResults;
+            response.Register(tokenResults, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[GroupName].GroupNameId, Member.GetName(() => document.Matches.LegislationsUk));
         }
 
         public override void Think(SoftResponse response, PreferencesPlus preferences)

@@ -1,0 +1,29 @@
+using System.IO;
+using System.Linq;
+using Microsoft.Office.Interop.Word;
+using Symenex.DocumentAnalysis.AddIn.UI.Services;
+using Xunit;
+
+namespace Program.Tests
+{
+    // Jobs of the document-analysis add-in (026, 012) that run without WPF, on the stand-in Word.
+    public class AddInJobsTests
+    {
+        private static Document Open(string name)
+        {
+            object path = Path.Combine(Path.GetDirectoryName(typeof(AddInJobsTests).Assembly.Location), "Data", "AddInJobs", name);
+            return new ApplicationClass().Documents.Open(ref path);
+        }
+
+        // The ribbon's "Flatten TOA" (ThisAddIn.FlattenTableOfAuthorities): the TA code goes, the TOA keeps its text as plain
+        // text, and a table of contents that is no table of authorities stays a field.
+        [Fact]
+        public void FlattenToa_RemovesTheTaCodeAndLeavesTheTableAsText()
+        {
+            var document = Open("brief.xml");
+            Assert.True(AuthoritiesService.FlattenToaAndRemoveTaCodes(document));
+            Assert.Equal(WdFieldType.wdFieldTOC, Assert.Single(document.Fields.Cast<Field>()).Type);
+            Assert.Equal("Contents\rSee Smith v. Jones, 1 U.S. 1 (1990).\rTable of Authorities\rSmith v. Jones, 1 U.S. 1 (1990)\t1\r", document.Content.Text);
+        }
+    }
+}
