@@ -1,6 +1,8 @@
 using System.IO;
 using System.Linq;
 using Microsoft.Office.Interop.Word;
+using Symenex.DocumentAnalysis.AddIn.UI.IncompleteItems;
+using Symenex.DocumentAnalysis.AddIn.UI.Repositories;
 using Symenex.DocumentAnalysis.AddIn.UI.Services;
 using Xunit;
 
@@ -24,6 +26,16 @@ namespace Program.Tests
             Assert.True(AuthoritiesService.FlattenToaAndRemoveTaCodes(document));
             Assert.Equal(WdFieldType.wdFieldTOC, Assert.Single(document.Fields.Cast<Field>()).Type);
             Assert.Equal("Contents\rSee Smith v. Jones, 1 U.S. 1 (1990).\rTable of Authorities\rSmith v. Jones, 1 U.S. 1 (1990)\t1\r", document.Content.Text);
+        }
+
+        // "Mark incomplete" reads its menu from the shipped markers file; each marker's runs parse into the
+        // bracketed, bold, highlighted text the insertion writes.
+        [Fact]
+        public void MarkIncompleteMarkers_ParseIntoBracketedHighlightedRuns()
+        {
+            var marker = new IncompleteItemsRepository().GetMarkers().First();
+            var run = Assert.Single(ParsedRuns.GetParsedRuns(marker.Body, marker.Prefix, marker.Postfix, marker.Style));
+            Assert.Equal(("TBD", "[", "]", 1, WdColorIndex.wdYellow), (marker.Title, run.Prefix, run.Postfix, run.Bold, run.Background));
         }
     }
 }
