@@ -33,10 +33,10 @@ namespace Program.Tests
                 .SelectMany(x => (x.Sources ?? new List<MicroEnginePhrase>()).Select(s => (Symenex.DocumentAnalysis.Core.Common.Plus.SequentialTokenPlus)r.GetToken(s.TokenIds[0])).Select(t => (x.Title, t.StoryLineNumber, t.ParagraphCharacterOffset))).ToList();
 
         // 024's TokenizeAndAnalyzeDocument on a file, with the CONTRACTS tiles and the DEFAULT profile's settings of the test store.
-        internal static SoftResponse Analyze(string path, DocumentType type)
+        internal static SoftResponse Analyze(string path, DocumentType type, string tileSet = "CONTRACTS")
         {
             var store = new SQLite(Store);
-            var tiles = new TilesConfig(store, "Graphics", "CONTRACTS");
+            var tiles = new TilesConfig(store, "Graphics", tileSet);
             var user = new UserData { Id = "nobody|nowhere" };
             var name = Path.GetFileName(path);
             var request = new TokenizeAndAnalyzeDocumentRequest

@@ -726,7 +726,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
             // The loop runs backward so that RemoveAt does not shift the results that are still to
             // be visited. Moved results are added to the target lists, so later lookups can match
             // against them.
-            for (var resultIdx = results.Count - 1; resultIdx >= 0; resultIdx--)
+            for (var resultIdx = (results?.Count ?? 0) - 1; resultIdx >= 0; resultIdx--)
             {
                 var tokenResult = results[resultIdx];
                 var text = tokenResult.Text;

@@ -495,8 +495,8 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
             List<TokenResult> customMatchCollection = document.Matches.TaCodeCustom;
 
             // Iterates over a snapshot because the loop removes items from the collection it
-            // walks.
-            foreach (TokenResult tokenResult in tokenResultsMatchCollection.ToList())
+            // walks; a list no engine filled (null) has nothing to move.
+            foreach (TokenResult tokenResult in tokenResultsMatchCollection?.ToList() ?? new List<TokenResult>())
             {
                 if (tokenResult.TableOfAuthoritiesCategory != 0)  // 0 -> DocumentMatchCollectionInformation().DefaultIssuesTableOfAuthoritiesCategory
                 {
@@ -798,7 +798,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
         }
 
         /// <summary>
-        /// -- Register each result by authority type
+        /// -- Register each result by authority type, in place of the set the finding engine registered under the same group
         /// </summary>
         /// <param name="document"></param>
         /// <param name="response"></param>
@@ -808,16 +808,16 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
             if (document.Matches.CitationsReferencesUsFederal != null && document.Matches.CitationsReferencesUsFederal.Count > 0)
             {
                 // Each list is registered only when it is non-empty.
-                response.Register(document.Matches.CitationsReferencesUsFederal, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUsFederal].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUsFederal].GroupNameId, Member.GetName(() => document.Matches.CitationsReferencesUsFederal), EResultGroupingType.Text);
+                response.Register(document.Matches.CitationsReferencesUsFederal, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUsFederal].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUsFederal].GroupNameId, Member.GetName(() => document.Matches.CitationsReferencesUsFederal), EResultGroupingType.Text, true);
             }
             if (document.Matches.CitationsReferencesUsState != null && document.Matches.CitationsReferencesUsState.Count > 0)
             {
-                response.Register(document.Matches.CitationsReferencesUsState, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUsState].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUsState].GroupNameId, Member.GetName(() => document.Matches.CitationsReferencesUsState), EResultGroupingType.Text);
+                response.Register(document.Matches.CitationsReferencesUsState, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUsState].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUsState].GroupNameId, Member.GetName(() => document.Matches.CitationsReferencesUsState), EResultGroupingType.Text, true);
             }
 
             if (document.Matches.CitationsUs != null && document.Matches.CitationsUs.Count > 0)
             {
-                response.Register(document.Matches.CitationsUs, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUs].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUs].GroupNameId, Member.GetName(() => document.Matches.CitationsUs), EResultGroupingType.Text);
+                response.Register(document.Matches.CitationsUs, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUs].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.CasesInternationalUs].GroupNameId, Member.GetName(() => document.Matches.CitationsUs), EResultGroupingType.Text, true);
             }
             if (document.Matches.CitationsAus != null && document.Matches.CitationsAus.Count > 0)
             {
@@ -841,31 +841,31 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
             // legislation
             if (document.Matches.LegislationsAus != null && document.Matches.LegislationsAus.Count > 0)
             {
-                response.Register(document.Matches.LegislationsAus, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalAus].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalAus].GroupNameId, Member.GetName(() => document.Matches.LegislationsAus), EResultGroupingType.Text);
+                response.Register(document.Matches.LegislationsAus, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalAus].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalAus].GroupNameId, Member.GetName(() => document.Matches.LegislationsAus), EResultGroupingType.Text, true);
             }
             if (document.Matches.LegislationsCa != null && document.Matches.LegislationsCa.Count > 0)
             {
-                response.Register(document.Matches.LegislationsCa, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalCa].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalCa].GroupNameId, Member.GetName(() => document.Matches.LegislationsCa), EResultGroupingType.Text);
+                response.Register(document.Matches.LegislationsCa, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalCa].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalCa].GroupNameId, Member.GetName(() => document.Matches.LegislationsCa), EResultGroupingType.Text, true);
             }
             if (document.Matches.LegislationsNz != null && document.Matches.LegislationsNz.Count > 0)
             {
-                response.Register(document.Matches.LegislationsNz, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalNz].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalNz].GroupNameId, Member.GetName(() => document.Matches.LegislationsNz), EResultGroupingType.Text);
+                response.Register(document.Matches.LegislationsNz, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalNz].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalNz].GroupNameId, Member.GetName(() => document.Matches.LegislationsNz), EResultGroupingType.Text, true);
             }
             if (document.Matches.LegislationsUk != null && document.Matches.LegislationsUk.Count > 0)
             {
-                response.Register(document.Matches.LegislationsUk, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUk].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUk].GroupNameId, Member.GetName(() => document.Matches.LegislationsUk), EResultGroupingType.Text);
+                response.Register(document.Matches.LegislationsUk, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUk].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUk].GroupNameId, Member.GetName(() => document.Matches.LegislationsUk), EResultGroupingType.Text, true);
             }
             if (document.Matches.LegislationsUs != null && document.Matches.LegislationsUs.Count > 0)
             {
-                response.Register(document.Matches.LegislationsUs, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUs].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUs].GroupNameId, Member.GetName(() => document.Matches.LegislationsUs), EResultGroupingType.Text);
+                response.Register(document.Matches.LegislationsUs, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUs].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUs].GroupNameId, Member.GetName(() => document.Matches.LegislationsUs), EResultGroupingType.Text, true);
             }
             if (document.Matches.LegislationsUsFederal != null && document.Matches.LegislationsUsFederal.Count > 0)
             {
-                response.Register(document.Matches.LegislationsUsFederal, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUsFederal].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUsFederal].GroupNameId, Member.GetName(() => document.Matches.LegislationsUsFederal), EResultGroupingType.Text);
+                response.Register(document.Matches.LegislationsUsFederal, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUsFederal].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUsFederal].GroupNameId, Member.GetName(() => document.Matches.LegislationsUsFederal), EResultGroupingType.Text, true);
             }
             if (document.Matches.LegislationsUsState != null && document.Matches.LegislationsUsState.Count > 0)
             {
-                response.Register(document.Matches.LegislationsUsState, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUsState].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUsState].GroupNameId, Member.GetName(() => document.Matches.LegislationsUsState), EResultGroupingType.Text);
+                response.Register(document.Matches.LegislationsUsState, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUsState].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.LegislationsInternationalUsState].GroupNameId, Member.GetName(() => document.Matches.LegislationsUsState), EResultGroupingType.Text, true);
             }
 
             // rules
@@ -874,21 +874,21 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
                 // Rule lists are registered only when the preferences map some category to Rule.
                 if (document.Matches.RulesUs != null && document.Matches.RulesUs.Count > 0)
                 {
-                    response.Register(document.Matches.RulesUs, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUs].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUs].GroupNameId, Member.GetName(() => document.Matches.RulesUs), EResultGroupingType.Text);
+                    response.Register(document.Matches.RulesUs, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUs].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUs].GroupNameId, Member.GetName(() => document.Matches.RulesUs), EResultGroupingType.Text, true);
                 }
                 if (document.Matches.RulesUsFederal != null && document.Matches.RulesUsFederal.Count > 0)
                 {
-                    response.Register(document.Matches.RulesUsFederal, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUsFederal].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUsFederal].GroupNameId, Member.GetName(() => document.Matches.RulesUsFederal), EResultGroupingType.Text);
+                    response.Register(document.Matches.RulesUsFederal, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUsFederal].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUsFederal].GroupNameId, Member.GetName(() => document.Matches.RulesUsFederal), EResultGroupingType.Text, true);
                 }
                 if (document.Matches.RulesUsState != null && document.Matches.RulesUsState.Count > 0)
                 {
-                    response.Register(document.Matches.RulesUsState, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUsState].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUsState].GroupNameId, Member.GetName(() => document.Matches.RulesUsState), EResultGroupingType.Text);
+                    response.Register(document.Matches.RulesUsState, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUsState].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.RulesInternationalUsState].GroupNameId, Member.GetName(() => document.Matches.RulesUsState), EResultGroupingType.Text, true);
                 }
             }
 
             if (document.Matches.TaCodeCustom != null && document.Matches.TaCodeCustom.Count > 0)
             {
-                response.Register(document.Matches.TaCodeCustom, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CustomInternational].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.CustomInternational].GroupNameId, Member.GetName(() => document.Matches.TaCodeCustom), EResultGroupingType.Text);
+                response.Register(document.Matches.TaCodeCustom, document.Id, MicroEngineGroupNames.GroupsByGroup[EGroupName.CustomInternational].EngineName, MicroEngineGroupNames.GroupsByGroup[EGroupName.CustomInternational].GroupNameId, Member.GetName(() => document.Matches.TaCodeCustom), EResultGroupingType.Text, true);
             }
         }
 
@@ -1612,7 +1612,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
         /// </summary>
         private void ReclassifyUsAuthorityByTokenCategory(List<TokenResult> tokenResults, EAuthorityType federalAuthorityType, string[] federalTokenCategories, EGroupName federalGroupName, EAuthorityType stateAuthorityType, string[] stateTokenCategories, EGroupName stateGroupName, EAuthorityType genericAuthorityType, List<TokenResult> tokenResultsFederal, List<TokenResult> tokenResultsState)
         {
-            for (int iResult = tokenResults.Count - 1; iResult >= 0; iResult--)
+            for (int iResult = (tokenResults?.Count ?? 0) - 1; iResult >= 0; iResult--)
             {
                 TokenResult tokenResult = tokenResults[iResult];
                 EAuthorityType checkAuthorityType;

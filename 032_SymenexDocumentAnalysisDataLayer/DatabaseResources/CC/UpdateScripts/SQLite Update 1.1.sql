@@ -135,7 +135,7 @@ INSERT INTO EXE_MAPS (TileSetId, Dep_EngineName, "Order") VALUES
     ('CONTRACTS', 'MicroEngineDetectReporter', 23), ('CONTRACTS', 'MicroEngineDetectUsCitations', 23), ('CONTRACTS', 'MicroEngineDetectUkCitations', 24),
     ('CONTRACTS', 'MicroEngineDetectWrittenNumbers', 25), ('CONTRACTS', 'MicroEngineDuplicatedTerms', 26), ('CONTRACTS', 'MicroEngineEnforceRecognize', 27),
     ('CONTRACTS', 'MicroEngineOutOfAlphabeticalOrder', 28), ('CONTRACTS', 'MicroEnginePhoneNumber', 29), ('CONTRACTS', 'MicroEngineSocialEmailUkHealth', 30),
-    ('CONTRACTS', 'MicroEngineImproperPhrases', 31), ('CONTRACTS', 'MicroEngineEditingMistakes', 32), ('CONTRACTS', 'MicroEngineReferences', 33),
+    ('CONTRACTS', 'MicroEngineImproperPhrases', 31), ('CONTRACTS', 'MicroEngineEditingMistakes', 32), ('CONTRACTS', 'MicroEngineOxfordComma', 32), ('CONTRACTS', 'MicroEngineReferences', 33),
     ('CONTRACTS', 'MicroEngineAbbreviations', 34), ('CONTRACTS', 'MicroEngineTermsUsedButNotDefined', 35), ('CONTRACTS', 'MicroEngineIncompleteItems', 36),
     ('CONTRACTS', 'MicroEngineInconsistentPhrases', 37), ('CONTRACTS', 'MicroEngineSemanticGovernor', 38), ('CONTRACTS', 'MicroEngineTermsUsedBeforeDefined', 39),
     ('CONTRACTS', 'MicroEngineFalseDefinitionDetection', 40), ('CONTRACTS', 'MicroEngineTermsDefinedNotUsed', 41), ('CONTRACTS', 'MicroEngineLocalizeResults', 42),
@@ -160,14 +160,15 @@ INSERT INTO EXE_MAPS (TileSetId, Dep_EngineName, "Order") VALUES
     ('LITIGATION', 'MicroEngineCurrency', 4), ('LITIGATION', 'MicroEnginePersonsName', 5), ('LITIGATION', 'MicroEngineDetectRawNumbering', 6),
     ('LITIGATION', 'MicroEngineSectionHeadings', 7), ('LITIGATION', 'MicroEngineTypedToc', 8), ('LITIGATION', 'MicroEngineTypedList', 9),
     ('LITIGATION', 'MicroEngineTermsDefinitions', 10), ('LITIGATION', 'MicroEngineTermsInstances', 11), ('LITIGATION', 'MicroEngineSectionReferences', 12),
-    ('LITIGATION', 'MicroEngineDetectNameOfTheCase', 13), ('LITIGATION', 'MicroEngineDetectUsLegislations', 14),
+    ('LITIGATION', 'MicroEngineTaCodeReferences', 13), ('LITIGATION', 'MicroEngineDetectNameOfTheCase', 13), ('LITIGATION', 'MicroEngineDetectUsLegislations', 14),
     ('LITIGATION', 'MicroEngineDetectUsExtendedLegislations', 15), ('LITIGATION', 'MicroEngineDetectUkLegislations', 16),
     ('LITIGATION', 'MicroEngineDetectUkExtendedLegislations', 17), ('LITIGATION', 'MicroEngineDetectAusLegislations', 17), ('LITIGATION', 'MicroEngineDetectAusExtendedLegislations', 17),
     ('LITIGATION', 'MicroEngineDetectCaLegislations', 17), ('LITIGATION', 'MicroEngineDetectCaExtendedLegislations', 17), ('LITIGATION', 'MicroEngineDetectNzLegislations', 17),
     ('LITIGATION', 'MicroEngineDetectNzExtendedLegislations', 17), ('LITIGATION', 'MicroEngineDetectAusCitations', 17), ('LITIGATION', 'MicroEngineDetectCaCitations', 17),
     ('LITIGATION', 'MicroEngineDetectNzCitations', 17),
     ('LITIGATION', 'MicroEngineDetectReporter', 18), ('LITIGATION', 'MicroEngineDetectUsCitations', 18),
-    ('LITIGATION', 'MicroEngineDetectUkCitations', 19), ('LITIGATION', 'MicroEngineTypedToa', 20), ('LITIGATION', 'MicroEngineDetectWrittenNumbers', 21),
+    ('LITIGATION', 'MicroEngineDetectUkCitations', 19), ('LITIGATION', 'MicroEngineDetectUsLegislationsState', 20),
+    ('LITIGATION', 'MicroEngineDetectUsRuleState', 20), ('LITIGATION', 'MicroEngineTypedToa', 20), ('LITIGATION', 'MicroEngineDetectWrittenNumbers', 21),
     ('LITIGATION', 'MicroEngineDuplicatedTerms', 22), ('LITIGATION', 'MicroEngineEnforceRecognize', 23), ('LITIGATION', 'MicroEngineOutOfAlphabeticalOrder', 24),
     ('LITIGATION', 'MicroEngineImproperPhrases', 25), ('LITIGATION', 'MicroEngineEditingMistakes', 26), ('LITIGATION', 'MicroEngineReferences', 27),
     ('LITIGATION', 'MicroEngineAbbreviations', 28), ('LITIGATION', 'MicroEngineTermsUsedButNotDefined', 29), ('LITIGATION', 'MicroEngineSemanticGovernor', 30),
@@ -214,3 +215,12 @@ INSERT INTO MasterListValues (MasterListId, AbbreviatedForm, ExpandedForm, LoaRu
     (1, 'USD', 'United States dollars', 'QualityCheckRuleDependent', 'QualityCheckRuleDependent', datetime('now'), datetime('now')),
     (1, 'VAT', 'value added tax', 'QualityCheckRuleDependent', 'QualityCheckRuleDependent', datetime('now'), datetime('now')),
     (1, 'IP', 'intellectual property', 'QualityCheckRuleDependent', 'QualityCheckRuleDependent', datetime('now'), datetime('now'));
+-- Lists without a serial comma (the Oxford comma check) on the editing mistakes tile; the typed table of authorities and
+-- the US state statutes and rules on the table of authorities tile.
+INSERT INTO Groups (GroupName, EngineName, AllowForget, DoubleHighlight) VALUES ('OxfordComma', 'MicroEngineOxfordComma', 1, 0),
+    ('ToaTyped', 'MicroEngineToaTyped', 0, 0), ('LegislationReferencesUsState', 'MicroEngineDetectUsLegislationsState', 0, 0),
+    ('RuleReferencesUsState', 'MicroEngineDetectUsRuleState', 0, 0);
+INSERT INTO Tile_Group (TileId, GroupId) SELECT t.Id, g.Id FROM Tiles t, Groups g
+    WHERE (t.TileAbbreviation = 'TEM' AND g.GroupName = 'OxfordComma')
+    OR (t.TileAbbreviation = 'TTOA' AND g.GroupName IN ('ToaTyped', 'LegislationReferencesUsState', 'RuleReferencesUsState'));
+INSERT INTO GroupRisks (GroupId, RiskObjectToCount, RiskType, RiskCorrection, InTotal) SELECT Id, 1, 4, 0, 1 FROM Groups WHERE GroupName = 'OxfordComma';
