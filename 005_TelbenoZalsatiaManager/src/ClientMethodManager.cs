@@ -143,6 +143,7 @@ namespace Telbeno.Zalsatia.Manager
                             var appendCitedDocManager = new AppendCitedDocManager();
                             citeList = appendCitedDocManager.FindCitations(aDoc, operation, progressViewModel, serviceClient);
                             break;
+                        case "findcitations":
                         case "shepardize":
                             var shepardManager = new ShepardManager();
                             citeList = shepardManager.FindCitations(aDoc, operation, progressViewModel, serviceClient);

@@ -300,10 +300,8 @@ namespace Telbeno.Zalsatia.Ribbon
                     return string.Empty;
                 }
 
-                // The file name is the text after the last backslash. A path with no backslash is
-                // used whole, so "a.pdf" gives "a.pdf".
-                string[] arr = oldPath.Split('\\');
-                string fileName = arr[arr.Length - 1];
+                // The file name is the last part of the path, so "a.pdf" gives "a.pdf".
+                string fileName = Path.GetFileName(oldPath);
                 string newPath = Path.Combine(activeDir, fileName);
                 if (!Directory.Exists(activeDir)) ////Create directory if not exist.
                 {

@@ -54,7 +54,9 @@ namespace Program.Tests
             while (addIn.ProductKeyValidated && wait.Elapsed < TimeSpan.FromSeconds(30)) Thread.Sleep(100);
             Assert.False(addIn.ProductKeyValidated); // no key: the ribbon's getEnabled reads this and disables every button
 
-            addIn.Stop();
+            var wordThread = new Thread(addIn.Stop); // Word's own thread: the add-in shuts that thread's dispatcher down
+            wordThread.Start();
+            wordThread.Join();
             Assert.All(WordEvents, e => Assert.False(Handles(word, e, addIn), e));
         }
 

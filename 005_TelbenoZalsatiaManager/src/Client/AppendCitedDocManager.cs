@@ -443,13 +443,13 @@ namespace Telbeno.ZALSATIA.Manager.Client
 								// The counter and percentage are changed only inside this
 								// dispatched action, so they are updated on the UI thread and not
 								// concurrently.
-								UIThreadSynchronization.Dispatcher.BeginInvoke(new Action(() =>
+								UIThreadSynchronization.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Render, new Action(() =>
 								{
 									retrivalCounter++;
 									progressPercentage += progressValue;
 									progressView.UpdateProgress(Convert.ToInt32(progressPercentage), String.Format("{0} ({1} of {2})", "RetrievingDoc", retrivalCounter, citeList.Count));
 
-								}), System.Windows.Threading.DispatcherPriority.Render);
+								}));
 
 							}
 							System.Windows.Forms.Application.DoEvents();

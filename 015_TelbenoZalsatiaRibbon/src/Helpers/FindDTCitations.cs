@@ -46,7 +46,7 @@ namespace Telbeno.Zalsatia.Ribbon.Helpers
                 if (telbenoDocument != null)
                     MinerexManager.DocumentText = telbenoDocument.CustomXml;
 
-                var docToolsCites = findDocumentCites.GetCiteList(operation.ToString(), progressScreen, selectedRange);
+                var docToolsCites = findDocumentCites.GetCiteList(operation.ToOperationName(), progressScreen, selectedRange);
                 PerformanceTimer.DTProcessEnd = DateTime.Now;
 
                 dtCitations = new List<DTCitations>();

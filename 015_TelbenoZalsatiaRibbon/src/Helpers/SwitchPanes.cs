@@ -101,6 +101,7 @@ namespace Telbeno.Zalsatia.Ribbon.Helpers
                         case "btnClauses":
                         case "btnShowCitedCasesForNonDT":
                         case "btnShowCitedCases":
+                        case "btnShepardize":
                         case "btnCaseMode":
                         case "btnMenuCaseMode":
                         case "btnBMP":
@@ -112,6 +113,7 @@ namespace Telbeno.Zalsatia.Ribbon.Helpers
                         case "btnSuggest":
                         case "btnMenuSuggest":                        
                         case "btnSearch":
+                        case "togglbtnSearch":
                         case "btnShowPane":
                         case "btnSubMenuSearchAllText":
                         case "btnSubMenuSearchlexisText":

@@ -476,7 +476,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                         // opens, so it runs inside the dialog's message loop. The form stays
                         // responsive while ExecuteBackground drives it and closes it when the job
                         // ends.
-                        UIThreadSynchronization.Dispatcher.BeginInvoke((Action)(() => ExecuteBackground(researcher, docOperation, docWindow, progressScreen, selectedRange)), System.Windows.Threading.DispatcherPriority.Render);
+                        UIThreadSynchronization.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Render, (Action)(() => ExecuteBackground(researcher, docOperation, docWindow, progressScreen, selectedRange)));
                         // This blocks until ExecuteBackground or a cancel closes the form.
                         // ScreenResult then decides whether the ribbon shows the analysed state or
                         // is reset.

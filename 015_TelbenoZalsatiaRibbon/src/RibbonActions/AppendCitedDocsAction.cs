@@ -220,7 +220,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                     // The fetch and append run as a queued dispatcher callback at Render priority,
                     // so they start only once ShowDialog below has begun pumping messages; the
                     // modal progress form stays responsive while the work updates it.
-                    UIThreadSynchronization.Dispatcher.BeginInvoke(new Action(() =>
+                    UIThreadSynchronization.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Render, new Action(() =>
                     {
                         // The selection range captured earlier is discarded, so GetCitedCases
                         // receives null and works on the whole document rather than the selection.
@@ -239,7 +239,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                         ((OfficeWindow)researcher).CitationRangeFonts = ACDAction.AppendCitedCases(researcher, progressScreen, citesList, zalsatiaContext, backgroundAction.CurrentDocument,
                                                                    progressView);
                         System.Windows.Forms.Application.DoEvents();
-                    }), System.Windows.Threading.DispatcherPriority.Render);
+                    }));
 
                     // ShowDialog blocks here until the queued work closes the form; exceptions
                     // thrown inside the callback surface through the dispatcher, not through the

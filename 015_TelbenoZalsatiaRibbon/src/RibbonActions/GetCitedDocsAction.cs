@@ -398,10 +398,10 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                     // first. The modal loop of the progress form pumps that queue, so
                     // ShowCitedCases runs while the dialog is on screen. Render priority lets the
                     // dialog paint before the job starts.
-                    UIThreadSynchronization.Dispatcher.BeginInvoke((Action)(() =>
+                    UIThreadSynchronization.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Render, (Action)(() =>
                     {
                         ShowCitedCases(researcher, docOperation, docWindow, progressScreen, selectedRange);
-                    }), System.Windows.Threading.DispatcherPriority.Render);
+                    }));
 
                     progressScreen.ShowDialog();//Show Custom Progress Bar
                     

@@ -933,12 +933,9 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
             try
             {
                 PerformanceTimer.DTProcessStart = DateTime.Now;
-                // A placeholder document is created first and then replaced by the researcher's
-                // document when there is one. With a null researcher, the scan runs against this
-                // new document.
-                Word.Document document = new Word.Document();
-                if (researcher != null)
-                    document = researcher.Document;
+                // The researcher's document is scanned; a new document is made only when there is
+                // none (making one opens and activates it in Word).
+                Word.Document document = researcher != null ? researcher.Document : new Word.Document();
 
                 MinerexCF.DirectTOA de = new MinerexCF.DirectTOA(document);
                 Telbeno.ZALSATIA.Manager.Client.MinerexManager.BackgroundFeatures = Preferences.Current.BackgroundFeatures;
@@ -965,7 +962,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                         progressScreenMain.ScreenResult = false;
                         progressScreenMain.Close();
                     }
-                    System.Windows.MessageBox.Show(TaskPaneResources.NoCitationsFound, TaskPaneResources.TelbenoForMicrosoftOfficeText, MessageBoxButton.OK, MessageBoxImage.Information);
+                    MessageBox.Show(TaskPaneResources.NoCitationsFound, TaskPaneResources.TelbenoForMicrosoftOfficeText, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
             }
             catch (TelbenoAuthenticationException)

@@ -39,6 +39,9 @@ namespace ZalsatiaServices
 
         public string BaseUrl { get; }
 
+        /// <summary>Every request received, as its path and body, in order.</summary>
+        public ConcurrentQueue<string> Requests { get; } = new ConcurrentQueue<string>();
+
         public ZalsatiaServicesServer(string dataFolder = null, int port = 0)
         {
             this.dataFolder = dataFolder;
@@ -84,6 +87,7 @@ namespace ZalsatiaServices
             string body;
             using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) { body = reader.ReadToEnd(); }
             string path = context.Request.Url.AbsolutePath;
+            Requests.Enqueue(path + " " + body);
             string session = context.Request.Headers["SessionToken"] ?? string.Empty;
             string user;
             sessions.TryGetValue(session, out user);
@@ -174,8 +178,10 @@ namespace ZalsatiaServices
                     return Write(Citations(Read<CitationRequest>(body).HtmlText, false));
                 case "/ERRDService/GetCSRFullDocument":
                 {
-                    string text;
-                    return documents.TryGetValue(Read<DocumentRequest>(body).Citation ?? string.Empty, out text) ? text : string.Empty;
+                    // By the document id the cite was given, else by a cite the citation holds.
+                    var request = Read<DocumentRequest>(body);
+                    string text, id = request.LniTerm ?? documents.Keys.FirstOrDefault(k => (request.Citation ?? string.Empty).Contains(k));
+                    return id != null && documents.TryGetValue(id, out text) ? text : string.Empty;
                 }
                 case "/MinerexService/ProcessDoc":
                     return ProcessDoc(body);
@@ -270,14 +276,14 @@ namespace ZalsatiaServices
             throw new InvalidOperationException("Unknown service path " + path);
         }
 
-        /// <summary>The citations of the text, numbered in order; for the TOA grouped by kind.</summary>
-        private static ErrdResponse Citations(string text, bool groupByKind)
+        /// <summary>The citations of the text, numbered in order, with the id of the document held for each; for the TOA grouped by kind.</summary>
+        private ErrdResponse Citations(string text, bool groupByKind)
         {
             var found = CiteFinder.Find(text);
             IEnumerable<FoundCite> ordered = groupByKind ? found.OrderBy(c => c.Kind == "case" ? 0 : c.Kind == "statute" ? 1 : 2).ThenBy(c => c.Text, StringComparer.Ordinal) : found;
             return new ErrdResponse
             {
-                CitationList = ordered.Select((c, i) => new CitationData { Id = i.ToString(), Display = c.Text, Name = c.Name == null ? c.Text : c.Text.Substring(c.Name.Length).TrimStart(',', ' '), CaseName = c.Name, CaseNameForDelivery = c.Name, Reporter = c.Reporter, EntityType = c.Kind, Offsets = c.Start + ":" + c.Text.Length, FullText = c.Text }).ToList(),
+                CitationList = ordered.Select((c, i) => new CitationData { Id = i.ToString(), Display = c.Text, Name = c.Name == null ? c.Text : c.Text.Substring(c.Name.Length).TrimStart(',', ' '), CaseName = c.Name, CaseNameForDelivery = c.Name, Reporter = c.Reporter, EntityType = c.Kind, Offsets = c.Start + ":" + c.Text.Length, FullText = c.Text, DocumentId = documents.Keys.FirstOrDefault(k => c.Text.Contains(k)) }).ToList(),
                 EntityList = new List<EntityData>()
             };
         }

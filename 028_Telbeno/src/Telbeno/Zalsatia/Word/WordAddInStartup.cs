@@ -20,6 +20,7 @@ namespace Telbeno.Zalsatia.Word
         private void ThisAddInStartup(object sender, System.EventArgs e)
         {
             SetupLogging();
+            Telbeno.Zalsatia.Ribbon.AbstractRibbon.Application = Application;
 
             // The task pane implementation has to start before the custom task panes are
             // initialised.

@@ -9,9 +9,11 @@ namespace Telbeno.Zalsatia.Common
         CitationOrSignal,
         Entity,
         Signal,
-        Citation,
         TelbenoLinkInvalid,
-        CaseLink,
-        TelbenoCitedDoc
+        TelbenoCitedDoc,
+        /// <summary>A cited case's link: a citation link.</summary>
+        CaseLink = CitationOrSignal,
+        /// <summary>A citation link: written as CIT and read back as Citation, found as CitationOrSignal.</summary>
+        Citation = CitationOrSignal
     }
 }

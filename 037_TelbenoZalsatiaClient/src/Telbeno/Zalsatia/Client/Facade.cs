@@ -107,8 +107,8 @@ namespace Telbeno.Zalsatia.Client
             return CommonFunctions.DataContractSerialize(typeof(ClauseBankUploadResponse), response);
         }
 
-        /// <summary>Calls the named method on the helper (its Current instance, else a new one); null when the helper is not there.</summary>
-        private static object Execute(string helperType, string methodName, params object[] arguments)
+        /// <summary>Calls the named method on the helper (its Current or Instance, else a new one); null when the helper is not there.</summary>
+        internal static object Execute(string helperType, string methodName, params object[] arguments)
         {
             try
             {
@@ -126,7 +126,7 @@ namespace Telbeno.Zalsatia.Client
                 object target = null;
                 if (!method.IsStatic)
                 {
-                    PropertyInfo current = type.GetProperty("Current", BindingFlags.Public | BindingFlags.Static);
+                    PropertyInfo current = type.GetProperty("Current", BindingFlags.Public | BindingFlags.Static) ?? type.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static);
                     target = current != null ? current.GetValue(null, null) : Activator.CreateInstance(type);
                 }
                 return method.Invoke(target, arguments.Length == 0 ? null : arguments);

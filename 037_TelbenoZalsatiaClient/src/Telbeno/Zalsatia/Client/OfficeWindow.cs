@@ -22,6 +22,7 @@ namespace Telbeno.Zalsatia.Client
             Window = window;
             Pane = pane;
             TelbenoDocument = new TelbenoDocument();
+            Context = new Context();
         }
 
         /// <summary>The Office window (the manager's key).</summary>
@@ -57,9 +58,9 @@ namespace Telbeno.Zalsatia.Client
 
         public abstract int CharactersCount { get; }
         public int CitationCountForLog { get { return CitationCount(); } }
-        public int EntityCountForLog { get { return Context == null ? 0 : Context.Entities.Count; } }
+        public int EntityCountForLog { get { return Context == null || Context.Entities == null ? 0 : Context.Entities.Count; } }
         public int SignalCount { get; set; }
-        public int CitationCount() { return Context == null ? 0 : Context.Citations.Count; }
+        public int CitationCount() { return Context == null ? 0 : Context.CitationCount; }
 
         public abstract bool DoesTOAExist { get; }
         public bool IsAnalyzed { get; set; }
@@ -101,7 +102,7 @@ namespace Telbeno.Zalsatia.Client
                 return;
             }
             ShowCustomTaskPane();
-            for (int index = 0; index < context.Citations.Count; index++)
+            for (int index = 0; index < context.CitationCount; index++)
             {
                 if (context.Citations[index].ToString() == selection)
                 {

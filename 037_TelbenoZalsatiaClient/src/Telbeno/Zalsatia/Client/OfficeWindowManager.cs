@@ -55,6 +55,16 @@ namespace Telbeno.Zalsatia.Client
         /// <summary>The tracked window for the context (a Window, a Document or null for the active one), made when missing.</summary>
         public IOfficeWindow GetOfficeWindow(object context, bool matchDocument = false)
         {
+            // The tab's start-up work ends on a worker thread when the host gives no UI
+            // synchronization context, while a click asks for the same window on the UI thread.
+            lock (Windows)
+            {
+                return GetOrAddOfficeWindow(context, matchDocument);
+            }
+        }
+
+        private IOfficeWindow GetOrAddOfficeWindow(object context, bool matchDocument)
+        {
             var officeWindow = matchDocument ? HaveOfficeWindowUsingDocument(context, true) : HaveOfficeWindow(context);
             if (officeWindow != null)
             {
@@ -66,7 +76,7 @@ namespace Telbeno.Zalsatia.Client
             {
                 return null;
             }
-            CustomTaskPane pane = taskPanes == null ? null : taskPanes.FirstOrDefault(p => p.Window == window) ?? taskPanes.Add(new UserControl(), TelbenoConfiguration.TelbenoConfigurationInstance.BrandName ?? string.Empty, window);
+            CustomTaskPane pane = taskPanes == null ? null : taskPanes.FirstOrDefault(p => p.Window == window && p.Control is RightHandPane) ?? taskPanes.Add(new RightHandPane(), TelbenoConfiguration.TelbenoConfigurationInstance.BrandName ?? string.Empty, window);
             if (!closeHooked)
             {
                 // One handler for the application: a closing document's windows are dropped.
@@ -74,6 +84,10 @@ namespace Telbeno.Zalsatia.Client
                 closeHooked = true;
             }
             officeWindow = new WordWindow(document, window, pane);
+            if (pane != null)
+            {
+                ((RightHandPane)pane.Control).OfficeWindow = officeWindow;
+            }
             Windows[window] = officeWindow;
             ActiveWindow = window;
             AddInTrace.WriteInfo("OfficeWindowManager: window added for " + document.Name);
@@ -113,14 +127,17 @@ namespace Telbeno.Zalsatia.Client
         /// <summary>Drops the windows of a closing document and their panes.</summary>
         public void RemoveOfficeWindows(Document document)
         {
-            foreach (var entry in Windows.Where(w => w.Value.Document == document).ToList())
+            lock (Windows)
             {
-                entry.Value.IsClosed = true;
-                if (entry.Value.Pane != null && taskPanes != null)
+                foreach (var entry in Windows.Where(w => w.Value.Document == document).ToList())
                 {
-                    taskPanes.Remove(entry.Value.Pane);
+                    entry.Value.IsClosed = true;
+                    if (entry.Value.Pane != null && taskPanes != null)
+                    {
+                        taskPanes.Remove(entry.Value.Pane);
+                    }
+                    Windows.Remove(entry.Key);
                 }
-                Windows.Remove(entry.Key);
             }
         }
 

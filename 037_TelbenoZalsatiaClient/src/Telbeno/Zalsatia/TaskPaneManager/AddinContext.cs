@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Forms;
 using Microsoft.Office.Interop.Word;
 using Microsoft.Office.Tools;
 using Telbeno.Zalsatia.Client;
@@ -87,7 +86,7 @@ namespace Telbeno.Zalsatia.TaskPaneManager
         public bool CQVisible { get { return IsVisible(TaskPaneType.CheckQuotes); } set { SetVisible(TaskPaneType.CheckQuotes, value); } }
         public bool TOAVisible { get { return IsVisible(TaskPaneType.TOA); } set { SetVisible(TaskPaneType.TOA, value); } }
 
-        /// <summary>Makes the document's pane of this type (hidden until shown).</summary>
+        /// <summary>Makes and shows the document's pane of this type, which runs its tool on the document.</summary>
         public void CreateTaskPane(TaskPaneType type)
         {
             if (AddinContext.TaskPanes == null)
@@ -95,7 +94,8 @@ namespace Telbeno.Zalsatia.TaskPaneManager
                 return;
             }
             paneType = type;
-            AddInTaskPane = AddinContext.TaskPanes.Add(new UserControl(), type.ToString(), document.ActiveWindow);
+            AddInTaskPane = AddinContext.TaskPanes.Add(new DocumentToolsPane(type, document), type.ToString(), document.ActiveWindow);
+            AddInTaskPane.Visible = true;
         }
 
         /// <summary>Runs the rake on the document: its needless words become suggestions to accept or reject.</summary>

@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using BRALATRA.ZALSATIA.Shared.Contracts.Data;
+using Microsoft.Office.Core;
+using Microsoft.Office.Interop.Word;
+using Minerex.ClientFunctionality;
+using Telbeno.Zalsatia.Client;
+using Telbeno.Zalsatia.Common;
+using Telbeno.Zalsatia.Helper;
+using Telbeno.Zalsatia.Manager;
+using Telbeno.Zalsatia.Ribbon;
+using Telbeno.Zalsatia.TaskPaneManager;
+using Xunit;
+using ZalsatiaServices;
+
+namespace Program.Tests
+{
+    // The ribbon's table of authorities, check quotes, check cite format and analyze clicks on a brief in the
+    // add-in's Word, through their panes and managers to the Zalsatia services stand-in.
+    public class ZalsatiaPaneJobsTests : IDisposable
+    {
+        private const string Caption = "Telbeno® for Microsoft® Office";
+        private const string Roe = "Roe v. Wade, 410 U.S. 113 (1973)";
+        private static readonly ApplicationClass Word = (ApplicationClass)Field("Word");
+        private readonly ZalsatiaServicesServer _server;
+        private readonly Document _brief;
+        private readonly List<string> _dialogs = new List<string>();
+
+        public ZalsatiaPaneJobsTests()
+        {
+            new ZalsatiaAddInTests().Dispose(); // the add-in, started once on its Word
+            _server = new ZalsatiaServicesServer();
+            XElement config = TelbenoConfiguration.TelbenoConfigurationInstance.ConfigDocument.Root, store = config.Element("DataStore");
+            store.Elements("SingleValueItem").Where(e => (string)e.Attribute("Name") == "ServiceUrl").Remove();
+            store.Add(new XElement("SingleValueItem", new XAttribute("Name", "ServiceUrl"), new XAttribute("Value", _server.BaseUrl)));
+            if (config.Element("citationformat") == null) // the style guides an installation's configuration lists
+                config.Add(XElement.Parse("<citationformat><defaultformats><defaultformat value='bluebook' title='The Bluebook' textstyle='Italic'/></defaultformats></citationformat>"));
+            new SecurityManager().AuthenticateUser("jane", null);
+            string prefs = File.ReadAllText("Data/ZalsatiaJobs/preferences.xml");
+            Preferences.Current.SavePreferences(new UserPreferenceDataResponse { DefaultPreferenceXml = prefs, UserPreferenceXml = prefs }, false, false);
+            // The user is entitled to the document tools.
+            _server.SetEntitlement("1000529");
+            Telbeno.Zalsatia.Preferences.PreferencesDialogHelper.Current.ExecuteUpdateEntitlement("jane");
+            string copy = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+            File.Copy(Path.Combine("Data", "ZalsatiaAddIn", "brief.xml"), copy);
+            object file = copy;
+            _brief = Word.Documents.Open(ref file);
+        }
+
+        public void Dispose()
+        {
+            object no = false, missing = Type.Missing;
+            _brief.Close(ref no, ref missing, ref missing);
+            _server.Dispose();
+        }
+
+        private static object Field(string name) => typeof(ZalsatiaAddInTests).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
+        private static WordRibbon Ribbon => (WordRibbon)Field("ribbon");
+
+        private static RibbonControlClass Control(string id) => new RibbonControlClass(id, Word.ActiveWindow);
+
+        // A click, with the user answering OK to each message box, while Word's message loop runs what the
+        // add-in queued on its dispatcher (the jobs behind the progress forms).
+        private void Click(Action click)
+        {
+            var answer = new System.Windows.Forms.Timer { Interval = 200 };
+            answer.Tick += (s, e) =>
+            {
+                foreach (Form box in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => !(f is ProgressForm)).ToList())
+                {
+                    _dialogs.Add(box.Text);
+                    box.Controls.OfType<Button>().First(b => b.Text == "OK" || b.Text == "Yes").PerformClick();
+                }
+            };
+            bool pumping = false;
+            var pump = new System.Windows.Forms.Timer { Interval = 200 };
+            pump.Tick += (s, e) => { if (!pumping) { pumping = true; PumpDispatcher(); pumping = false; } };
+            var dispatcher = typeof(UIThreadSynchronization).GetProperty("Dispatcher");
+            dispatcher.SetValue(null, dispatcher.PropertyType.GetProperty("CurrentDispatcher").GetValue(null)); // Word's thread is the test's
+            answer.Start();
+            pump.Start();
+            try { click(); }
+            finally { answer.Dispose(); pump.Dispose(); }
+        }
+
+        private static void PumpDispatcher()
+        {
+            Assembly windowsBase = typeof(UIThreadSynchronization).GetProperty("Dispatcher").PropertyType.Assembly;
+            Type dispatcher = windowsBase.GetType("System.Windows.Threading.Dispatcher");
+            dynamic frame = Activator.CreateInstance(windowsBase.GetType("System.Windows.Threading.DispatcherFrame"));
+            dynamic current = dispatcher.GetProperty("CurrentDispatcher").GetValue(null);
+            current.BeginInvoke((dynamic)Enum.Parse(windowsBase.GetType("System.Windows.Threading.DispatcherPriority"), "Background"), new Action(() => frame.Continue = false));
+            dispatcher.GetMethod("PushFrame").Invoke(null, new object[] { frame });
+        }
+
+        private string[] DocumentToolsPane() => ((DocumentToolsPane)AddinContext.GetDocumentWrapper(_brief).AddInTaskPane.Control).Lines;
+
+        private RightHandPane RightHandPane() => (RightHandPane)OfficeWindowManager.Current.GetOfficeWindow(_brief).Pane.Control;
+
+        // A quotation with its cite, written into the brief with Paste with Citation.
+        private void PasteQuoteAndCite()
+        {
+            _brief.Application.Selection.SetRange(0, 0);
+            new CitrusHandlers(_brief.Application, ZalsatiaAPI.Instance).HandlePasteZALSATIA((int)CitrusHandlers.PasteVariant.quoteAndCite, "the right of privacy includes the abortion decision", Roe);
+        }
+
+        [Fact]
+        public void TableOfAuthorities_OpensItsPaneWithTheBriefsAuthorities()
+        {
+            Assert.True(Ribbon.GetShepardsToolsGroupEnabled(Control("btnDTPaneTOA")));
+            Click(() => Ribbon.InsertTOA_Click(Control("btnDTPaneTOA"), true));
+            Assert.True(AddinContext.GetDocumentWrapper(_brief).TOAVisible);
+            Assert.Equal(new[] { "Cases", "    <i>Roe v. Wade</i>, 410 U.S. 113 (1973)" }, DocumentToolsPane());
+            Assert.Equal(new[] { Caption }, _dialogs); // the settings, confirmed once; no error
+        }
+
+        [Fact]
+        public void PrepareTableOfAuthorities_WritesTheTableAtTheCursorOfTheBrief()
+        {
+            _brief.Application.Selection.SetRange(0, 0);
+            Click(() => Ribbon.OnInsertTOAClick(Control("btnPrepareTOA"), true));
+            Assert.Same(_brief, Word.ActiveDocument);
+            string[] lines = _brief.Content.Text.Split('\r');
+            Assert.Equal("TABLE OF AUTHORITIES", lines[0]);
+            Assert.StartsWith(Roe + "\t", lines[1]);
+            Assert.All(_dialogs, d => Assert.Equal(Caption, d));
+        }
+
+        [Fact]
+        public void CheckQuotes_ListsTheQuoteAgainstTheCitedCase()
+        {
+            _server.AddDocument("410 U.S. 113", "We therefore conclude that the right of personal privacy includes the abortion decision, but that this right is not unqualified.");
+            PasteQuoteAndCite();
+            Click(() => Ribbon.CheckQuotes_Click(Control("btnDTPaneCQ"), true));
+            Assert.True(AddinContext.GetDocumentWrapper(_brief).CQVisible);
+            Assert.Equal(new[] { "the right of privacy includes the abortion decision, | Success | the right of personal privacy includes the abortion decision," }, DocumentToolsPane());
+        }
+
+        [Fact]
+        public void CheckCiteFormat_ListsTheCiteInTheStyleGuidesFormat()
+        {
+            PasteQuoteAndCite();
+            Click(() => Ribbon.CheckCiteFormat_Click(Control("btnDTPaneCCF"), true));
+            Assert.True(AddinContext.GetDocumentWrapper(_brief).CCFVisible);
+            Assert.Contains(Roe + " -> <i>Roe v. Wade</i>, 410 U.S. 113 (1973)", DocumentToolsPane());
+            Assert.Equal(new[] { Caption }, _dialogs);
+        }
+
+        // Analyze after the tab was selected: the cite linked and listed in the right-hand pane; the second
+        // click undoes it.
+        [Fact]
+        public void Analyze_LinksTheCitesAndListsThemInThePane_ThenUndoes()
+        {
+            Ribbon.TabSelected(Control("btnTabSelectedControl")); // Office asks the tab's hidden control whether it shows
+            Click(() => Ribbon.OnBackgroundJobClick(Control("btnAnalyze"), true));
+            Assert.Equal("Analysis", RightHandPane().Title);
+            Assert.Equal(new[] { Roe }, RightHandPane().Lines);
+            Assert.True(OfficeWindowManager.Current.GetOfficeWindow(_brief).Pane.Visible);
+            Assert.Equal(Roe, _brief.Hyperlinks.Cast<Hyperlink>().Single().Range.Text);
+
+            Assert.Empty(_dialogs);
+
+            Click(() => Ribbon.OnBackgroundJobClick(Control("btnAnalyze"), false)); // asks to close the pane first
+            Assert.Single(_dialogs);
+            Assert.Empty(_brief.Hyperlinks);
+            Assert.Empty(RightHandPane().Lines);
+        }
+    }
+}
