@@ -49,7 +49,8 @@ namespace Program.Tests
             server = new UpdateServer(Path.Combine(dir, "products.xml"));
             string config = Path.Combine(dir, "updater.config");
             File.WriteAllText(config, string.Format(@"<configuration><appSettings><add key='VCMUrl' value='{0}'/><add key='baseUrl' value='{0}'/>
-<add key='Regpath64' value='Software{1}'/><add key='DirPath' value='{1}'/><add key='LogFile' value='\updater.log'/><add key='DownloadPath' value='{1}\Downloads'/></appSettings></configuration>", server.BaseUrl, rel));
+<add key='Regpath64' value='Software{1}'/><add key='DirPath' value='{1}'/><add key='LogFile' value='\updater.log'/><add key='DownloadPath' value='{1}\Downloads'/><add key='MaxSize' value='{2}'/></appSettings></configuration>",
+                server.BaseUrl, rel, ConfigurationManager.OpenExeConfiguration(typeof(ViewUpdateViewModel).Assembly.Location).AppSettings.Settings["MaxSize"].Value)); // as shipped
             AppDomain domain = AppDomain.CreateDomain("updater", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
             domain.SetData("dir", dir);
             domain.DoCallBack(Install);
@@ -147,6 +148,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void Checks_KeepEveryLogEntry()
+        {
+            AppDomain domain = Start();
+            server.Dispose();
+            Run<object>(domain, () =>
+            {
+                ViewUpdateViewModel vm = ViewModel();
+                for (int i = 0; i < 2; i++) try { vm.CheckForUpdateAvailable(); } catch (WebException) { } // as two timer ticks do
+            });
+            Assert.Equal(2, File.ReadLines(Path.Combine(dir, "updater.log")).Count(l => l.StartsWith("EventName")));
+        }
+
+        [Fact]
         public void MenuClick_ReachesInstrumentationLogger()
         {
             // As the tray menu's click handler does for this header.
@@ -165,6 +179,14 @@ namespace Program.Tests
         {
             ResourceManager resources = new ResourceManager("BRALATRA.ZALSATIA.AutoUpdater.Client.UI.Properties.Resources", typeof(ViewUpdateViewModel).Assembly);
             Assert.Equal(header, resources.GetString(resource));
+        }
+
+        [Fact]
+        public void BalloonTexts_AreShownAsTheyStand()
+        {
+            // TaskDetails.SetUpdateDetails passes them to ShowBalloonTip unformatted.
+            ResourceManager resources = new ResourceManager("BRALATRA.ZALSATIA.AutoUpdater.Client.UI.Properties.Resources", typeof(ViewUpdateViewModel).Assembly);
+            Assert.All(new[] { "ToolTipMsgProd", "ToolTipMsgNoProd" }, n => Assert.DoesNotContain("{", resources.GetString(n)));
         }
     }
 }

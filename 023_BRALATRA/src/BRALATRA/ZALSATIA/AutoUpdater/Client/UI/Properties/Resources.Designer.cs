@@ -48,7 +48,7 @@ namespace BRALATRA.ZALSATIA.AutoUpdater.Client.UI.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Selected applications will be immediately paused..
+        ///   Looks up a localized string similar to Only the selected applications will be checked for updates..
         /// </summary>
         internal static string ApplyOptionsMsg {
             get {
@@ -167,7 +167,7 @@ namespace BRALATRA.ZALSATIA.AutoUpdater.Client.UI.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to View Updates for {0}.
+        ///   Looks up a localized string similar to Your applications are up to date..
         /// </summary>
         internal static string ToolTipMsgNoProd {
             get {
@@ -176,7 +176,7 @@ namespace BRALATRA.ZALSATIA.AutoUpdater.Client.UI.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to View Updates for {0}, {1}.
+        ///   Looks up a localized string similar to Updates are available. Click here to view them..
         /// </summary>
         internal static string ToolTipMsgProd {
             get {
