@@ -581,7 +581,8 @@ namespace Symenex.DocumentAnalysis.AnalysisEngine
 
             OutgoingWebResponseContext outgoingResponse = webOperationContext.OutgoingResponse;
             outgoingResponse.StatusCode = httpStatusCode;
-            outgoingResponse.StatusDescription = httpStatusDescription;
+            // The reason phrase is one line of the HTTP answer; an exception's message may have several.
+            outgoingResponse.StatusDescription = string.Join(" ", httpStatusDescription.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries));
         }
 
         public byte[] GenerateReport(ReportData reportData)

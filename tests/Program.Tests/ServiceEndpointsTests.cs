@@ -4,7 +4,9 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
+using System.Text;
 using System.Threading;
 using Symenex.DocumentAnalysis.AnalysisClient;
 using Symenex.DocumentAnalysis.AnalysisClient.Data.Settings;
@@ -88,6 +90,18 @@ namespace Program.Tests
             Assert.True(client.UpgradeSettings(file).Result);
             Assert.Equal(new[] { "Acme Gadgets" }, Addendums(client));
             Assert.NotEmpty(client.GetSettings<SettingsResponse>().Result.PhraseGroupLists);
+        }
+
+        // A bad request is answered with an error status, and mono-service goes on serving.
+        [Fact]
+        public void ABadRequestIsAnsweredWithAnErrorAndTheServiceGoesOn()
+        {
+            var http = new HttpClient { BaseAddress = new Uri("http://localhost:8738/api/") };
+            var empty = http.PostAsync("Tokenize/PostXml", new StringContent("", Encoding.UTF8, "application/json")).Result;
+            Assert.Equal(HttpStatusCode.InternalServerError, empty.StatusCode);
+            var json = http.PostAsync("Settings/ImportSettings", new StringContent("{}", Encoding.UTF8, "application/json")).Result;
+            Assert.Equal(HttpStatusCode.BadRequest, json.StatusCode);
+            Assert.Contains("\"TimeStump\"", http.GetStringAsync("Settings/GetPulse").Result);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Runtime.Serialization.Json;
+using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
@@ -19,6 +20,22 @@ namespace Symenex.DocumentAnalysis.AnalysisEngine.NewtonsoftJson
     /// </summary>
     public class JsonBehavior : WebHttpBehavior
     {
+        public override void AddBindingParameters(ServiceEndpoint endpoint, BindingParameterCollection bindingParameters)
+        {
+            // Every body reaches the formatters unparsed: Mono's encoder parses a JSON or XML body as it
+            // receives it, where an empty or malformed one throws outside any handler and ends the process.
+            var binding = endpoint.Binding as WebHttpBinding;
+            if (binding != null) binding.ContentTypeMapper = new RawContentTypeMapper();
+            base.AddBindingParameters(endpoint, bindingParameters);
+        }
+
+        protected override void AddServerErrorHandlers(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher)
+        {
+            // Ahead of the base handler, which still answers an unknown address with 404.
+            endpointDispatcher.ChannelDispatcher.ErrorHandlers.Add(new JsonErrorHandler());
+            base.AddServerErrorHandlers(endpoint, endpointDispatcher);
+        }
+
         protected override IDispatchMessageFormatter GetRequestDispatchFormatter(OperationDescription operationDescription, ServiceEndpoint endpoint)
         {
             var parts = operationDescription.Messages[0].Body.Parts;
@@ -40,6 +57,30 @@ namespace Symenex.DocumentAnalysis.AnalysisEngine.NewtonsoftJson
                 }
             }
             return base.GetReplyDispatchFormatter(operationDescription, endpoint);
+        }
+    }
+
+    public class RawContentTypeMapper : WebContentTypeMapper
+    {
+        public override WebContentFormat GetMessageFormatForContentType(string contentType) => WebContentFormat.Raw;
+    }
+
+    /// <summary>
+    /// Answers an error of a request or an operation as JSON with an error status. Mono's own fault
+    /// message cannot be written on a web endpoint, and the failed write ends the process.
+    /// </summary>
+    public class JsonErrorHandler : IErrorHandler
+    {
+        public bool HandleError(Exception error) => false;
+
+        public void ProvideFault(Exception error, MessageVersion version, ref Message fault)
+        {
+            var body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { error.Message }));
+            fault = Message.CreateMessage(version, null, JsonReaderWriterFactory.CreateJsonReader(body, XmlDictionaryReaderQuotas.Max));
+            fault.Properties.Add(WebBodyFormatMessageProperty.Name, new WebBodyFormatMessageProperty(WebContentFormat.Json));
+            var http = new HttpResponseMessageProperty { StatusCode = error is JsonException ? HttpStatusCode.BadRequest : HttpStatusCode.InternalServerError };
+            http.Headers[HttpResponseHeader.ContentType] = "application/json; charset=utf-8";
+            fault.Properties[HttpResponseMessageProperty.Name] = http;
         }
     }
 
@@ -65,8 +106,20 @@ namespace Symenex.DocumentAnalysis.AnalysisEngine.NewtonsoftJson
             {
                 if ((bodyFormat as WebBodyFormatMessageProperty)?.Format == WebContentFormat.Raw)
                 {
-                    reader.ReadStartElement("Binary");
-                    json = Encoding.UTF8.GetString(reader.ReadContentAsBase64());
+                    if (reader.IsStartElement("Binary"))
+                    {
+                        reader.ReadStartElement("Binary");
+                        json = Encoding.UTF8.GetString(reader.ReadContentAsBase64());
+                    }
+                    else
+                    {
+                        // Mono's raw message hands its body bytes only to the encoder it came through.
+                        using (var stream = new MemoryStream())
+                        {
+                            message.Properties.Encoder.WriteMessage(message, stream);
+                            json = Encoding.UTF8.GetString(stream.ToArray());
+                        }
+                    }
                 }
                 else
                 {
