@@ -11,6 +11,9 @@ using Microsoft.Office.Interop.Word;
 using ApplicationFactory = Microsoft.Office.Tools.Word.ApplicationFactory;
 using Newtonsoft.Json;
 using Symenex.DocumentAnalysis.AddIn;
+using Symenex.DocumentAnalysis.AddIn.UI;
+using Symenex.DocumentAnalysis.AddIn.UI.Helpers;
+using Symenex.DocumentAnalysis.AddIn.UI.ViewModels;
 using Symenex.DocumentAnalysis.AnalysisClient;
 using Symenex.DocumentAnalysis.AnalysisClient.Authorization;
 using Symenex.DocumentAnalysis.AnalysisClient.Word;
@@ -58,6 +61,33 @@ namespace Program.Tests
             wordThread.Start();
             wordThread.Join();
             Assert.All(WordEvents, e => Assert.False(Handles(word, e, addIn), e));
+        }
+
+        // Word runs the add-in in a domain of its own whose configuration is the add-in's .dll.config; the About
+        // dialog's contact lines come from there.
+        [Fact]
+        public void About_ShowsTheEmailAndPhoneOfTheAddInsConfig()
+        {
+            var config = typeof(ThisAddIn).Assembly.Location + ".config";
+            var domain = AppDomain.CreateDomain("Word", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            try
+            {
+                domain.DoCallBack(() =>
+                {
+                    var addIn = new ThisAddIn(new ApplicationFactory(new ApplicationClass()), null);
+                    addIn.Start();
+                    var about = (AboutDialogViewModel)DialogHelper.GetAboutDialogViewModel(ConfigurationProvider.Configuration);
+                    AppDomain.CurrentDomain.SetData("about", about.Email + " " + about.Phone);
+                    var wordThread = new Thread(addIn.Stop);
+                    wordThread.Start();
+                    wordThread.Join();
+                });
+                Assert.Equal("support@example.com +1 555 0100", domain.GetData("about"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
         }
 
         // 004's PostXml after its key check, in-process: the request the client built goes to 024's engine.

@@ -87,11 +87,15 @@ namespace StartDocumentAnalysisAddIn
                 }
             }
 
-            // The add-in follows Word's events: a newly opened document makes it refresh the ribbon.
+            // The add-in follows Word's events: a newly opened document makes it refresh the ribbon. Word only
+            // activates a path it has open already, so the second document is a copy.
             var before = ribbonUi.Invalidations;
-            object second = path;
+            var copy = Path.Combine(Path.GetTempPath(), "Second " + Path.GetFileName(path));
+            File.Copy(path, copy, true);
+            object second = copy;
             word.Documents.Open(ref second);
             Console.WriteLine($"Word: opened a second document, the add-in invalidated the ribbon {ribbonUi.Invalidations - before} more time(s)");
+            File.Delete(copy);
         }
     }
 }
