@@ -1,5 +1,6 @@
 // Stand-in for the Zalsatia citation services' cite recognition: finds "123 U.S. 456"-style case
-// cites (with an optional "A v. B," name and "(court year)"), "42 U.S.C. § 1983" statutes and
+// cites (with an optional "A v. B," name, whose parties may hold "of", "the", "and", "for" or "ex rel."
+// between their capitalized words, and "(court year)"), "42 U.S.C. § 1983" statutes and
 // "29 C.F.R. § 1910.1" regulations in the text it is sent.
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -18,7 +19,7 @@ namespace ZalsatiaServices
     public static class CiteFinder
     {
         private static readonly Regex CaseCite = new Regex(
-            @"(?:(?<name>(?!(?:See|In|Cf|But|Accord|Also|And|The|Compare|E\.g)\b)[A-Z][\w.'&-]*(?: [A-Z][\w.'&-]*)* v\. [A-Z][\w.'&-]*(?: [A-Z][\w.'&-]*)*),\s+)?" +
+            @"(?:(?<name>(?!(?:See|In|Cf|But|Accord|Also|And|The|Compare|E\.g)\b)[A-Z][\w.'&-]*(?: (?:(?:of|the|and|for|ex rel\.) )*[A-Z][\w.'&-]*)* v\. [A-Z][\w.'&-]*(?: (?:(?:of|the|and|for|ex rel\.) )*[A-Z][\w.'&-]*)*),\s+)?" +
             @"(?<vol>\d{1,4})\s+(?<rep>(?:[A-Z][a-z]{0,5}\.\s?){1,4}(?:\s?(?:2d|3d|4th))?)\s+(?<page>\d{1,5})(?:\s+\((?<paren>[^()]*\d{4})\))?");
         private static readonly Regex StatuteCite = new Regex(@"\d{1,3}\s+(?<code>U\.S\.C\.|C\.F\.R\.)\s+§§?\s*[\w.-]*\w");
 

@@ -156,10 +156,12 @@ namespace ZalsatiaServices
                     return true.ToString();
                 case "/VersionMgmtService/RetrieveConfig":
                 {
-                    // Every version is accepted; the kept configuration is the data folder's Config.xml.
+                    // A version below the data folder's MinimumVersion.txt ("major.minor") is rejected, any other
+                    // accepted; the kept configuration is the data folder's Config.xml.
                     var request = Read<VcmRequestData>(body);
-                    string file = dataFolder == null ? null : Path.Combine(dataFolder, "Config.xml");
-                    return Write(new VcmResponse { ApplicationMajorVersion = request.ApplicationMajorVersion, ApplicationMinorVersion = request.ApplicationMinorVersion, Status = "Accepted", VcmConfig = file != null && File.Exists(file) ? File.ReadAllText(file) : null });
+                    string file = dataFolder == null ? null : Path.Combine(dataFolder, "Config.xml"), minimum = dataFolder == null ? null : Path.Combine(dataFolder, "MinimumVersion.txt");
+                    bool rejected = minimum != null && File.Exists(minimum) && new Version(request.ApplicationMajorVersion + "." + request.ApplicationMinorVersion) < new Version(File.ReadAllText(minimum).Trim());
+                    return Write(new VcmResponse { ApplicationMajorVersion = request.ApplicationMajorVersion, ApplicationMinorVersion = request.ApplicationMinorVersion, Status = rejected ? "Rejected" : "Accepted", MandatoryUpgrade = rejected, VcmConfig = file != null && File.Exists(file) ? File.ReadAllText(file) : null });
                 }
                 case "/VersionMgmtService/GetLsaFappDetails":
                 {
@@ -173,9 +175,15 @@ namespace ZalsatiaServices
                     return file != null && File.Exists(file) ? File.ReadAllText(file) : string.Empty;
                 }
                 case "/ERRDService/GetCitations":
-                    return Write(Citations(Read<BackgroundRequest>(body).HtmlText, false));
+                {
+                    var request = Read<BackgroundRequest>(body);
+                    return Write(Citations(request.HtmlText, false, EntityFinder.Find(null, request.HtmlText, request.EntitySourceNames)));
+                }
                 case "/ERRDService/GetCitationData":
-                    return Write(Citations(Read<CitationRequest>(body).HtmlText, false));
+                {
+                    var request = Read<CitationRequest>(body);
+                    return Write(Citations(request.HtmlText, false, EntityFinder.Find(null, request.HtmlText, request.EntitySourceNames)));
+                }
                 case "/ERRDService/GetCSRFullDocument":
                 {
                     // By the document id the cite was given, else by a cite the citation holds.
@@ -209,7 +217,10 @@ namespace ZalsatiaServices
                     return Write(quotes);
                 }
                 case "/TOAService/Process":
-                    return Write(Citations(RequestText(Read<ErrdDtRequest>(body)), true));
+                {
+                    var request = Read<ErrdDtRequest>(body);
+                    return Write(Citations(RequestText(request), true, EntityFinder.Find(string.IsNullOrEmpty(request.HtmlText) ? request.Document : null, RequestText(request), request.EntitySourceNames)));
+                }
                 case "/WorkFolderService/RetrieveFolderList":
                     lock (folderLock) return Write(new WorkFolderResponse { WorkFolderList = folders["work"].ToList() });
                 case "/WorkFolderService/RetrieveFolderItemList":
@@ -271,20 +282,20 @@ namespace ZalsatiaServices
                 List<DocToolsCite> cites = DocCites(request.Document, text, null);
                 if (string.Equals(request.Operation, "OneTouchTOA", StringComparison.OrdinalIgnoreCase))
                     cites.ForEach(c => c.parallel = TableOfAuthorities(cites, request.Document.variables));
-                return Write(new ErrdDtResponse { DtCite = Write(cites), LsaData = Write(Citations(text, false)) });
+                return Write(new ErrdDtResponse { DtCite = Write(cites), LsaData = Write(Citations(text, false, EntityFinder.Find(string.IsNullOrEmpty(request.HtmlText) ? request.Document : null, text, request.EntitySourceNames))) });
             }
             throw new InvalidOperationException("Unknown service path " + path);
         }
 
-        /// <summary>The citations of the text, numbered in order, with the id of the document held for each; for the TOA grouped by kind.</summary>
-        private ErrdResponse Citations(string text, bool groupByKind)
+        /// <summary>The citations of the text, numbered in order, with the id of the document held for each (for the TOA grouped by kind), and the entities found.</summary>
+        private ErrdResponse Citations(string text, bool groupByKind, List<EntityData> entities)
         {
             var found = CiteFinder.Find(text);
             IEnumerable<FoundCite> ordered = groupByKind ? found.OrderBy(c => c.Kind == "case" ? 0 : c.Kind == "statute" ? 1 : 2).ThenBy(c => c.Text, StringComparer.Ordinal) : found;
             return new ErrdResponse
             {
                 CitationList = ordered.Select((c, i) => new CitationData { Id = i.ToString(), Display = c.Text, Name = c.Name == null ? c.Text : c.Text.Substring(c.Name.Length).TrimStart(',', ' '), CaseName = c.Name, CaseNameForDelivery = c.Name, Reporter = c.Reporter, EntityType = c.Kind, Offsets = c.Start + ":" + c.Text.Length, FullText = c.Text, DocumentId = documents.Keys.FirstOrDefault(k => c.Text.Contains(k)) }).ToList(),
-                EntityList = new List<EntityData>()
+                EntityList = entities
             };
         }
 
@@ -315,24 +326,31 @@ namespace ZalsatiaServices
         /// <summary>
         /// The kernel's table of authorities in the layout the client asks for (modification_TOA): a
         /// CASES_STATUTES_OTHER layout gives one heading per kind of authority in that order (federal
-        /// and state apart in the FED_STATE_SPLIT layouts), any other layout the entries alone. Each
-        /// entry is a cite's text, its case name in italics, with the handles of the cites that read so.
+        /// and state apart in the FED_STATE_SPLIT layouts), any other layout the entries alone. A user
+        /// layout (the user's headings in their order, each with the entries put under it, and the
+        /// catch-all OTHER) gives its headings: each entry under the heading that holds it, else under
+        /// its kind's heading where the user kept one, else under Other. Each entry is a cite's text,
+        /// its case name in italics, with the handles of the cites that read so.
         /// </summary>
         private static string TableOfAuthorities(List<DocToolsCite> cites, IDictionary<string, string> variables)
         {
             string layout;
             if (variables == null || !variables.TryGetValue("modification_TOA", out layout)) layout = string.Empty;
             bool grouped = layout.Contains("CASES_STATUTES_OTHER"), split = layout.Contains("FED_STATE_SPLIT");
+            List<XElement> user = layout.Contains("<user_layout>") ? XElement.Parse("<TOA>" + layout + "</TOA>").Descendants("user_category").ToList() : null;
             var entries = cites.GroupBy(c => c.original_string).Select(g =>
             {
                 FoundCite f = CiteFinder.Find(g.Key).First();
                 string kind = f.Kind == "case" ? "Cases" : f.Kind == "statute" ? "Statutes" : "Other Authorities";
                 if (split && kind != "Other Authorities") kind = (Regex.IsMatch(f.Reporter, @"^(U\.S\.|S\. ?Ct\.|L\. ?Ed\.|F\.|C\.F\.R\.)") ? "Federal " : "State ") + kind;
+                XElement mine = user == null ? null : user.FirstOrDefault(c => c.Descendants("master").Any(m => m.Value == g.Key));
+                if (user != null) kind = mine != null ? (string)mine.Element("heading") : user.Any(c => (string)c.Element("heading") == kind) ? kind : "Other";
                 var entry = new XElement("entry", f.Name == null ? (object)g.Key : new object[] { new XElement("i", f.Name), g.Key.Substring(f.Name.Length) }, g.Select(c => new XElement("handle", c.name)));
                 return new { Heading = kind, Entry = entry };
             }).ToList();
-            if (!grouped) return new XElement("toa", entries.Select(e => e.Entry)).ToString(SaveOptions.DisableFormatting);
-            string[] order = { "Cases", "Federal Cases", "State Cases", "Statutes", "Federal Statutes", "State Statutes", "Other Authorities" };
+            if (!grouped && user == null) return new XElement("toa", entries.Select(e => e.Entry)).ToString(SaveOptions.DisableFormatting);
+            string[] order = user != null ? user.Select(c => (string)c.Element("heading")).Concat(new[] { "Other" }).Distinct().ToArray()
+                : new[] { "Cases", "Federal Cases", "State Cases", "Statutes", "Federal Statutes", "State Statutes", "Other Authorities" };
             return new XElement("toa", order.Where(h => entries.Any(e => e.Heading == h)).Select(h => new XElement("heading", h,
                 new XElement("category", h.ToUpperInvariant().Replace(' ', '_')), entries.Where(e => e.Heading == h).Select(e => e.Entry)))).ToString(SaveOptions.DisableFormatting);
         }
