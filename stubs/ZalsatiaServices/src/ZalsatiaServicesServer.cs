@@ -1,8 +1,9 @@
 // Stand-in for the Zalsatia web services behind Telbeno.Zalsatia.ClientProxy, on 127.0.0.1.
 // Requests and answers are DataContract XML; every answer is a ServiceResponse whose Output holds
-// the result. It answers only from what it was sent: cites found in the posted text, folders and
-// files it was asked to create (kept in memory), preferences it was given, the version config in
-// its data folder. Sign-in signs in whoever asks; entitlement is "not entitled" until SetEntitlement.
+// the result. It answers only from what it was sent: cites and the asked kinds of entity found in
+// the posted text, the TOA in the layout asked for, folders and files it was asked to create (kept
+// in memory), preferences it was given, the version config and the minimum version in its data
+// folder. Sign-in signs in whoever asks; entitlement is "not entitled" until SetEntitlement.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
