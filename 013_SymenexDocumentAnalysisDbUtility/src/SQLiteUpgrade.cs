@@ -58,7 +58,9 @@ namespace Symenex.DocumentAnalysis.DbUtility
                 {
                     scriptName = ScriptsHelper.GetScriptName(script);
                     var scriptVersion = Path.GetFileNameWithoutExtension(scriptName).Split(' ')[2];
-                    if (double.Parse(scriptVersion, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture) > targetVersion)
+                    // The scripts start at the store's own version, whose script already ran.
+                    var parsedVersion = double.Parse(scriptVersion, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
+                    if (parsedVersion == startingVersion || parsedVersion > targetVersion)
                         continue;
 
                     store.RunScript(File.ReadAllText(script));

@@ -69,6 +69,21 @@ namespace Program.Tests
             Assert.Equal(0, RunDbUpgrade().Code);
         }
 
+        // A store at 1.1 gets 1.2 only: ScriptsHelper lists the scripts from the store's version on, SQLiteUpgrade skips 1.1's.
+        [Fact]
+        public void StoreAtAVersionDoesNotRerunThatVersionsScript()
+        {
+            var store = Path.Combine(_root, "at11.sqlite");
+            File.WriteAllBytes(store, new byte[0]);
+            Assert.Equal(0, RunDbUpgrade(store, "1.1").Code);
+
+            var result = RunDbUpgrade(store);
+
+            Assert.Equal(0, result.Code);
+            Assert.Equal("Ran SQLite Update 1.2.sql", Assert.Single(result.Output.Split('\n'), l => l.StartsWith("Ran")).Trim());
+            Assert.Equal(new[] { "1.1", "1.2" }, Column(store, "SELECT VersionNumber FROM VersionHistory"));
+        }
+
         [Fact]
         public void FailingScriptReportsFailedWithReasonAndExitCode1()
         {
@@ -83,7 +98,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void ScriptsNewerThanStoreVersionRunInVersionThenPartOrder()
+        public void ScriptsFromTheStoreVersionOnComeInVersionThenPartOrder()
         {
             var abbreviation = "T" + Guid.NewGuid().ToString("N");
             var folder = Path.Combine(Path.GetDirectoryName(typeof(ScriptsHelper).Assembly.Location), "DatabaseResources", abbreviation, "UpdateScripts");
@@ -96,7 +111,7 @@ namespace Program.Tests
 
                 var scripts = ScriptsHelper.GetScriptsBasedOnVersion("SQLite", 1.0, abbreviation).Select(ScriptsHelper.GetScriptName);
 
-                Assert.Equal(new[] { "SQLite Update 1.1 Part 1.sql", "SQLite Update 1.1 Part 2.sql", "SQLite Update 1.1 Part 10.sql", "SQLite Update 2.0.sql" }, scripts);
+                Assert.Equal(new[] { "SQLite Update 1.0.sql", "SQLite Update 1.1 Part 1.sql", "SQLite Update 1.1 Part 2.sql", "SQLite Update 1.1 Part 10.sql", "SQLite Update 2.0.sql" }, scripts);
             }
             finally
             {

@@ -59,7 +59,7 @@ namespace Symenex.DocumentAnalysis.DataLayer.Helpers
                 // Without a "Part N.ext" pair the version field still carries the extension ("1.0.sql").
                 if (string.CompareOrdinal(scriptLanguage, scriptName[0]) == 0
                     && double.TryParse(string.CompareOrdinal(scriptName[scriptName.Length - 2], "Part") == 0 ? scriptName[2] : Path.GetFileNameWithoutExtension(scriptName[2]), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var scriptVersion)
-                    && scriptVersion > startingVersion)
+                    && scriptVersion >= startingVersion)
                 {
                     int scriptPartNumber = 1;
                     var length = scriptName.Length;
