@@ -7,6 +7,7 @@ using System.Net.Http;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using Microsoft.Office.Interop.Word;
 using ApplicationFactory = Microsoft.Office.Tools.Word.ApplicationFactory;
 using Newtonsoft.Json;
@@ -88,6 +89,18 @@ namespace Program.Tests
             public HttpMessageHandler GetAuthorization() => new EngineHandler();
             public void LogIn(string user, string password, bool rememberMe = false) { }
             public void LogOut() { }
+        }
+
+        // A ribbon tile button runs RunTileAnalysis(tag), and the task pane opens the tile whose Id is that tag: 004 gives the engine's tiles
+        // their TileAbbreviation as Id (TilesConfig.AddTileDisplayInfo). Every tag of Ribbon.xml but TFC (no engine runs final checks) is one.
+        [Fact]
+        public void RibbonTileButtonTags_AreTileIdsOfTheContractsTileSet()
+        {
+            var tags = XDocument.Load(Path.Combine(Path.GetDirectoryName(typeof(AddInTests).Assembly.Location), "Ribbon.xml")).Descendants()
+                .Where(e => ((string)e.Attribute("id") ?? "").StartsWith("buttonT_")).Select(e => (string)e.Attribute("tag"));
+            var r = EngineTests.Analyze(Agreement, DocumentType.Xml);
+            var ids = new TilesConfig(new SQLite(EngineTests.Store), "Graphics", "CONTRACTS").AddTileDisplayInfo(r.Tiles).Select(t => t.Id);
+            Assert.Equal(new[] { "TFC" }, tags.Except(ids));
         }
 
         [Fact]

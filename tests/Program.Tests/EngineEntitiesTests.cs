@@ -37,5 +37,13 @@ namespace Program.Tests
                 .Select(t => x.Title + "@" + t.StoryLineNumber + ":" + t.ParagraphCharacterOffset));
             Assert.Equal(expected.Split('|').OrderBy(s => s), found.OrderBy(s => s));
         }
+
+        // "ten (11)" is on the editing mistakes tile: a group of the TEM tile has its group and engine (what the add-in's results view matches).
+        [Fact]
+        public void WrittenNumberMismatch_IsOnTheEditingMistakesTile()
+        {
+            var mismatch = Response.Value.Lists.Single(x => x.GroupName == "Written numbers");
+            Assert.Contains(Response.Value.Tiles.Single(t => t.TileAbbreviation == "TEM").Groups, g => g.GroupName == mismatch.GroupName && g.EngineName == mismatch.EngineName);
+        }
     }
 }

@@ -32,6 +32,10 @@ namespace Program.Tests
             Assert.Equal(new[] { ("Fee", 8, 5), ("Fee", 7, 23) }, Found(r, "Used before defined").Where(f => f.Text == "Fee"));
             Assert.Equal(new[] { ("Confidential Information", 4, 5) }, Found(r, "Defined but not used"));
             Assert.DoesNotContain(Found(r, "Used but not defined"), f => f.Text == "Fee" || f.Text == "Confidential Information");
+            // (the "Supplier") and a plain ("Acme") in paragraph 1 define their terms (the DEFAULT profile's formats).
+            Assert.Contains(("Supplier", 1, 167), Found(r, "Defined in the text"));
+            Assert.Contains(("Acme", 1, 130), Found(r, "Defined in the text"));
+            Assert.DoesNotContain(Found(r, "Used but not defined"), f => f.Text == "Supplier");
 
             // Federal Trade Commission (FTC), then FTC used again.
             Assert.Equal(new[] { ("(FTC) Federal Trade Commission", 9, 72), ("(FTC) Federal Trade Commission", 9, 112) }, Found(r, "Abbreviations in the body"));

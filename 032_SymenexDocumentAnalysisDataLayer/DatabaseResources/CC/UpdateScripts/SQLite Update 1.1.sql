@@ -12,34 +12,41 @@ INSERT INTO Sorts (Id, SortName) VALUES (1, 'Document'), (2, 'Text'), (3, 'ByRis
 INSERT INTO RiskObjectToCounts (Id, ObjectToCount) VALUES (1, 'OCCURRENCE'), (2, 'Parent'), (3, 'Child');
 INSERT INTO RiskTypes (Id, Type) VALUES (1, 'Critical'), (2, 'Error'), (3, 'Warning'), (4, 'Info');
 
--- Tiles (TileName is the ETileName resource key the engine localizes; a missing graphic file gives an empty image)
+-- Tiles (TileName is the ETileName resource key the engine localizes; a missing graphic file gives an empty image). TileAbbreviation is
+-- the tile id the add-ins open: the tags of the add-in's ribbon (026 RibbonXml) and of ContractCompanionModule.GetTileID (020).
 INSERT INTO Graphics (Id, FileName, FileId) VALUES (1, 'tDefinitions', 1), (2, 'tDefinedTermChecker', 2), (3, 'tAbbreviations', 3),
-    (4, 'tEditingMistakesAbbr', 4), (5, 'tCrossReferenceChecker', 5), (6, 'tNumberingIssues', 6), (7, 'tTableOfAuth', 7), (8, 'tAddresses', 8),
-    (9, 'tSpecifics', 9), (10, 'tEditingMistakes', 10), (11, 'tImproperPhrases', 11), (12, 'tPhraseIssues', 12), (13, 'tIncompleteItems', 13),
-    (14, 'tRiskAssessment', 14);
+    (4, 'tQualityCheck', 4), (5, 'tCrossReferenceChecker', 5), (6, 'tNumberingIssues', 6), (7, 'tTableOfAuth', 7), (8, 'tRelatedDocs', 8),
+    (9, 'tSpecifics', 9), (10, 'tEditingMistakes', 10), (11, 'tTermRisks', 11), (12, 'tPhraseIssues', 12), (13, 'tIncompleteItems', 13),
+    (14, 'tRiskAssessment', 14), (15, 'tReferences', 15), (16, 'tCommonTerms', 16), (17, 'tAllAbbreviations', 17), (18, 'tEditingMistakesAbbr', 18);
 INSERT INTO Tiles (Id, TileName, SortId, GraphicsId, Type, SortOrder, TileIndex, ShowSeverity, TileAbbreviation, SortWarningsFirst, VisibleOnDashboard, ShowBackButton) VALUES
     (1, 'tDefinitions', 2, 1, 'Info', 'Asc', '1', 0, 'TD', 0, 1, 1),
-    (2, 'tDefinedTermChecker', 3, 2, 'Percentage', 'Asc', '2', 1, 'TDT', 1, 1, 1),
+    (2, 'tDefinedTermChecker', 3, 2, 'Percentage', 'Asc', '2', 1, 'TDTC', 1, 1, 1),
     (3, 'tAbbreviations', 2, 3, 'Abbreviations', 'Asc', '3', 0, 'TAB', 0, 1, 1),
-    (4, 'tEditingMistakesAbbr', 3, 4, 'Percentage', 'Asc', '4', 1, 'TQC', 1, 1, 1),
-    (5, 'tCrossReferenceChecker', 3, 5, 'Percentage', 'Asc', '5', 1, 'TR', 1, 1, 1),
-    (6, 'tNumberingIssues', 1, 6, 'Percentage', 'Asc', '6', 1, 'TNI', 1, 1, 1),
+    (4, 'tQualityCheck', 3, 4, 'Percentage', 'Asc', '4', 1, 'TQC', 1, 1, 1),
+    (5, 'tCrossReferenceChecker', 3, 5, 'Percentage', 'Asc', '5', 1, 'TCRC', 1, 1, 1),
+    (6, 'tNumberingIssues', 1, 6, 'Percentage', 'Asc', '6', 1, 'TN', 1, 1, 1),
     (7, 'tTableOfAuth', 1, 7, 'Info', 'Asc', '7', 0, 'TTOA', 0, 1, 1),
-    (8, 'tAddresses', 1, 8, 'Info', 'Asc', '8', 0, 'TADR', 0, 1, 1),
+    (8, 'tRelatedDocs', 1, 8, 'Info', 'Asc', '8', 0, 'TRD', 0, 1, 1),
     (9, 'tSpecifics', 2, 9, 'Info', 'Asc', '9', 0, 'TS', 0, 1, 1),
     (10, 'tEditingMistakes', 3, 10, 'Percentage', 'Asc', '10', 1, 'TEM', 1, 1, 1),
-    (11, 'tImproperPhrases', 3, 11, 'Percentage', 'Asc', '11', 1, 'TIP', 1, 1, 1),
-    (12, 'tPhraseIssues', 3, 12, 'Percentage', 'Asc', '12', 1, 'TPI', 1, 1, 1),
+    (11, 'tTermRisks', 3, 11, 'Percentage', 'Asc', '11', 1, 'TDT', 1, 1, 1),
+    (12, 'tPhraseIssues', 3, 12, 'Percentage', 'Asc', '12', 1, 'TP', 1, 1, 1),
     (13, 'tIncompleteItems', 1, 13, 'Percentage', 'Asc', '13', 1, 'TII', 1, 1, 1),
-    (14, 'tRiskAssessment', 3, 14, 'Risk', 'Asc', '0', 1, 'TRA', 1, 1, 0);
+    (14, 'tRiskAssessment', 3, 14, 'Risk', 'Asc', '0', 1, 'TRA', 1, 1, 0),
+    (15, 'tReferences', 1, 15, 'Info', 'Asc', '15', 0, 'TR', 0, 1, 1),
+    (16, 'tCommonTerms', 2, 16, 'Info', 'Asc', '16', 0, 'TCT', 0, 1, 1),
+    (17, 'tAllAbbreviations', 2, 17, 'Abbreviations', 'Asc', '17', 0, 'TABB', 0, 1, 1),
+    (18, 'tEditingMistakesAbbr', 3, 18, 'Percentage', 'Asc', '18', 1, 'TEMA', 1, 1, 1),
+    (19, 'tIncompleteItems', 1, 13, 'Percentage', 'Asc', '19', 1, 'TIIA', 1, 1, 1);
 
 INSERT INTO TileCollections (Id, TileSetId, Description) VALUES (1, 'CONTRACTS', 'Contracts'), (2, 'CONTRACTS_SIMPLE', 'Contracts (simple)'),
     (3, 'LITIGATION', 'Litigation'), (4, 'ABBREVIATIONS', 'Abbreviations');
+-- No engine runs final checks: no tile has the ribbon's TFC.
 INSERT INTO TileCollection_Tile (TileCollectionId, TileId) VALUES
-    (1, 1), (1, 2), (1, 3), (1, 4), (1, 5), (1, 6), (1, 7), (1, 8), (1, 9), (1, 10), (1, 11), (1, 12), (1, 13), (1, 14),
-    (2, 1), (2, 2), (2, 5), (2, 6), (2, 9), (2, 14),
-    (3, 1), (3, 2), (3, 3), (3, 5), (3, 7), (3, 9), (3, 10), (3, 11), (3, 14),
-    (4, 3), (4, 4);
+    (1, 1), (1, 2), (1, 3), (1, 4), (1, 5), (1, 6), (1, 7), (1, 8), (1, 9), (1, 10), (1, 11), (1, 12), (1, 13), (1, 14), (1, 15), (1, 16), (1, 17),
+    (2, 1), (2, 2), (2, 5), (2, 6), (2, 9), (2, 11), (2, 14), (2, 15),
+    (3, 1), (3, 2), (3, 3), (3, 5), (3, 7), (3, 9), (3, 10), (3, 11), (3, 12), (3, 14), (3, 15),
+    (4, 3), (4, 4), (4, 17), (4, 18), (4, 19);
 
 -- Groups: the result groups a tile shows (AllowForget on the issue groups)
 INSERT INTO Groups (Id, GroupName, EngineName, AllowForget, DoubleHighlight) VALUES
@@ -102,26 +109,46 @@ INSERT INTO Groups (Id, GroupName, EngineName, AllowForget, DoubleHighlight) VAL
     (57, 'IncompleteItemBracketed', 'MicroEngineRisk', 0, 0),
     (58, 'CitationReferencesAus', 'MicroEngineDetectAusCitations', 0, 0), (59, 'CitationReferencesCa', 'MicroEngineDetectCaCitations', 0, 0),
     (60, 'CitationReferencesNz', 'MicroEngineDetectNzCitations', 0, 0), (61, 'LegislationReferencesAus', 'MicroEngineDetectAusExtendedLegislations', 0, 0),
-    (62, 'LegislationReferencesCa', 'MicroEngineDetectCaExtendedLegislations', 0, 0), (63, 'LegislationReferencesNz', 'MicroEngineDetectNzExtendedLegislations', 0, 0);
+    (62, 'LegislationReferencesCa', 'MicroEngineDetectCaExtendedLegislations', 0, 0), (63, 'LegislationReferencesNz', 'MicroEngineDetectNzExtendedLegislations', 0, 0),
+    (64, 'SectionReferences', 'MicroEngineReferences', 0, 0), (65, 'AmbiguousSectionReferences', 'MicroEngineReferences', 1, 0),
+    (66, 'SectionReferencesNotFound', 'MicroEngineReferences', 1, 0), (67, 'ReferenceExternalDocument', 'MicroEngineReferences', 0, 0),
+    (68, 'TermDefinitionInconsistentCapitalization', 'MicroEngineInconsistentCapitalization', 1, 0),
+    (69, 'EditingMistakesWrittenNumber', 'MicroEngineEditingMistakes', 1, 0),
+    (70, 'Holiday', 'MicroEngineDetectHolidays', 0, 0), (71, 'Culture', 'MicroEngineDetectCultures', 0, 0),
+    (72, 'PolicyStandard', 'MicroEngineDetectPoliciesAndStandards', 0, 0), (73, 'Miscellaneous', 'MicroEngineMiscellaneous', 0, 0),
+    (74, 'WorldLanguage', 'MicroEngineDetectWorldLanguages', 0, 0);
+-- Defined terms (TD), the defined term checker (TDTC), the terms used but not defined, defined but not used or inconsistently
+-- capitalized (TDT, "indefinite terms": the add-in's active drafting reads them there), cross references with citations and
+-- legislation (TR), the cross reference checker (TCRC), references to other documents (TRD), specifics with addresses (TS), common
+-- terms (TCT), editing mistakes with written numbers that disagree with their figures (TEM, and TEMA of the abbreviations tile set),
+-- improper and inconsistent phrases (TP), incomplete items (TII, TIIA) and the abbreviation tiles (TAB, TABB, TQC).
 INSERT INTO Tile_Group (TileId, GroupId) VALUES
-    (1, 1), (1, 2), (2, 3), (2, 4), (2, 5), (2, 6), (2, 7), (3, 8), (3, 9), (3, 10), (4, 11), (4, 12), (4, 13), (4, 14),
-    (5, 15), (5, 16), (5, 17), (5, 18), (6, 19), (6, 20), (6, 21), (6, 22), (7, 23), (7, 24), (7, 25), (7, 26),
-    (8, 27), (8, 28), (8, 29), (8, 30), (8, 31), (9, 32), (9, 33), (9, 34), (9, 35), (9, 36), (9, 37), (9, 38),
-    (10, 39), (10, 40), (10, 41), (10, 42), (10, 43), (10, 44), (11, 45), (11, 46), (12, 47), (12, 48), (13, 49), (13, 50), (13, 51),
+    (1, 1), (1, 2), (2, 3), (2, 4), (2, 5), (2, 6), (2, 7), (2, 68), (3, 8), (3, 9), (3, 10), (4, 11), (4, 12), (4, 13), (4, 14),
+    (5, 16), (5, 17), (5, 65), (5, 66), (6, 19), (6, 20), (6, 21), (6, 22), (7, 23), (7, 24), (7, 25), (7, 26),
+    (8, 18), (8, 67), (9, 27), (9, 28), (9, 29), (9, 30), (9, 31), (9, 32), (9, 33), (9, 34), (9, 35), (9, 36), (9, 37), (9, 38),
+    (10, 39), (10, 40), (10, 41), (10, 42), (10, 43), (10, 44), (10, 69), (11, 7), (11, 4), (11, 68),
+    (12, 45), (12, 46), (12, 47), (12, 48), (13, 49), (13, 50), (13, 51),
     (14, 52), (14, 53), (14, 54), (14, 55), (14, 56), (14, 57),
-    (7, 58), (7, 59), (7, 60), (7, 61), (7, 62), (7, 63);
+    (7, 58), (7, 59), (7, 60), (7, 61), (7, 62), (7, 63),
+    (15, 15), (15, 16), (15, 17), (15, 18), (15, 64), (15, 65), (15, 66), (15, 67), (15, 23), (15, 24), (15, 25), (15, 26),
+    (15, 58), (15, 59), (15, 60), (15, 61), (15, 62), (15, 63),
+    (16, 38), (16, 70), (16, 71), (16, 72), (16, 73), (16, 74), (17, 8), (17, 9), (17, 10),
+    (18, 39), (18, 40), (18, 41), (18, 42), (18, 43), (18, 44), (18, 69), (19, 49), (19, 50), (19, 51);
 -- Risk rule of the issue groups (groups without a row count every occurrence as critical, in the total)
 INSERT INTO GroupRisks (GroupId, RiskObjectToCount, RiskType, RiskCorrection, InTotal) VALUES
     (3, 1, 2, 0, 1), (4, 1, 3, 0, 1), (5, 1, 3, 0, 1), (6, 1, 4, 0, 1), (7, 1, 2, 0, 1), (11, 1, 3, 0, 1), (12, 1, 3, 0, 1), (13, 1, 2, 0, 1),
     (14, 1, 2, 0, 1), (16, 1, 3, 0, 1), (17, 1, 2, 0, 1), (19, 1, 3, 0, 1), (20, 1, 2, 0, 1), (21, 1, 2, 0, 1), (22, 1, 3, 0, 1),
     (39, 1, 2, 0, 1), (40, 1, 3, 0, 1), (41, 1, 4, 0, 1), (42, 1, 2, 0, 1), (43, 1, 4, 0, 1), (44, 1, 3, 0, 1), (45, 1, 3, 0, 1),
-    (46, 1, 4, 0, 1), (47, 1, 3, 0, 1), (48, 1, 4, 0, 1), (49, 1, 2, 0, 1), (50, 1, 2, 0, 1), (51, 1, 2, 0, 1);
+    (46, 1, 4, 0, 1), (47, 1, 3, 0, 1), (48, 1, 4, 0, 1), (49, 1, 2, 0, 1), (50, 1, 2, 0, 1), (51, 1, 2, 0, 1),
+    (65, 1, 3, 0, 1), (66, 1, 2, 0, 1), (68, 1, 3, 0, 1), (69, 1, 3, 0, 1);
 
 -- Engines each tile set runs, in order: detectors, then checks over their results, then localization, the final result
 -- set, ignore rules, risk and post processing.
 INSERT INTO EXE_MAPS (TileSetId, Dep_EngineName, "Order") VALUES
     ('CONTRACTS', 'MicroEngineCategoryMarker', 1), ('CONTRACTS', 'MicroEngineDates', 2), ('CONTRACTS', 'MicroEngineCompanyName', 3),
     ('CONTRACTS', 'MicroEngineCurrency', 4), ('CONTRACTS', 'MicroEnginePersonsName', 5), ('CONTRACTS', 'MicroEngineUsAddresses', 6),
+    ('CONTRACTS', 'MicroEngineDetectHolidays', 6), ('CONTRACTS', 'MicroEngineDetectCultures', 6), ('CONTRACTS', 'MicroEngineDetectPoliciesAndStandards', 6),
+    ('CONTRACTS', 'MicroEngineMiscellaneous', 6), ('CONTRACTS', 'MicroEngineDetectWorldLanguages', 6),
     ('CONTRACTS', 'MicroEngineDetectRawNumbering', 7), ('CONTRACTS', 'MicroEngineSectionHeadings', 8), ('CONTRACTS', 'MicroEngineTypedToc', 9),
     ('CONTRACTS', 'MicroEngineTypedList', 10), ('CONTRACTS', 'MicroEngineUkAddress', 11), ('CONTRACTS', 'MicroEngineAusAddress', 12),
     ('CONTRACTS', 'MicroEngineCaAddress', 13), ('CONTRACTS', 'MicroEngineNzAddress', 14), ('CONTRACTS', 'MicroEngineTermsDefinitions', 15),
@@ -179,8 +206,9 @@ INSERT INTO EXE_MAPS (TileSetId, Dep_EngineName, "Order") VALUES
 
     ('ABBREVIATIONS', 'MicroEngineCategoryMarker', 1), ('ABBREVIATIONS', 'MicroEngineDetectRawNumbering', 2), ('ABBREVIATIONS', 'MicroEngineSectionHeadings', 3),
     ('ABBREVIATIONS', 'MicroEngineTypedToc', 4), ('ABBREVIATIONS', 'MicroEngineTypedList', 5), ('ABBREVIATIONS', 'MicroEngineTermsDefinitions', 6),
-    ('ABBREVIATIONS', 'MicroEngineTermsInstances', 7), ('ABBREVIATIONS', 'MicroEngineEnforceRecognize', 8), ('ABBREVIATIONS', 'MicroEngineReferences', 9),
-    ('ABBREVIATIONS', 'MicroEngineAbbreviations', 10), ('ABBREVIATIONS', 'MicroEngineLocalizeResults', 11), ('ABBREVIATIONS', 'MicroEngineLocalizeTiles', 12),
+    ('ABBREVIATIONS', 'MicroEngineTermsInstances', 7), ('ABBREVIATIONS', 'MicroEngineEnforceRecognize', 8), ('ABBREVIATIONS', 'MicroEngineEditingMistakes', 8),
+    ('ABBREVIATIONS', 'MicroEngineReferences', 9), ('ABBREVIATIONS', 'MicroEngineAbbreviations', 10), ('ABBREVIATIONS', 'MicroEngineIncompleteItems', 10),
+    ('ABBREVIATIONS', 'MicroEngineLocalizeResults', 11), ('ABBREVIATIONS', 'MicroEngineLocalizeTiles', 12),
     ('ABBREVIATIONS', 'MicroEngineGenerateFinalResultsSet', 13), ('ABBREVIATIONS', 'MicroEngineEnforceIgnore', 14), ('ABBREVIATIONS', 'MicroEngineRisk', 15),
     ('ABBREVIATIONS', 'MicroEnginePostProcessing', 16);
 
@@ -190,11 +218,14 @@ INSERT INTO Profiles (Guid, UserId, FirmId, CreatedDateTime, ModifiedDateTime) V
 INSERT INTO Resources (ProfileId, CategoryId, ResourceTypeId, Value, CreatedDateTime, ModifiedDateTime) VALUES
     ('DEFAULT', 2, 2, 'Buyer', datetime('now'), datetime('now')), ('DEFAULT', 2, 2, 'Seller', datetime('now'), datetime('now')),
     ('DEFAULT', 1, 2, 'Company', datetime('now'), datetime('now'));
--- Defined term formats: ("Term") in bold, and "Term" means
-INSERT INTO DefinedTermFormats (Id, ProfileId, CreatedDate) VALUES (1, 'DEFAULT', datetime('now')), (2, 'DEFAULT', datetime('now'));
+-- Defined term formats: ("Term") in bold, "Term" means, ("Term") and (the "Term")
+INSERT INTO DefinedTermFormats (Id, ProfileId, CreatedDate) VALUES (1, 'DEFAULT', datetime('now')), (2, 'DEFAULT', datetime('now')),
+    (3, 'DEFAULT', datetime('now')), (4, 'DEFAULT', datetime('now'));
 INSERT INTO DefinedTermFormatValues (DefinedTermId, GroupId, Value, CreatedDateTime) VALUES
     (1, 1, 'Double', datetime('now')), (1, 2, 'Parenthesis', datetime('now')), (1, 3, 'Bold', datetime('now')), (1, 4, 'Capitalized', datetime('now')),
-    (2, 1, 'Double', datetime('now')), (2, 4, 'Capitalized', datetime('now')), (2, 6, 'means', datetime('now'));
+    (2, 1, 'Double', datetime('now')), (2, 4, 'Capitalized', datetime('now')), (2, 6, 'means', datetime('now')),
+    (3, 1, 'Double', datetime('now')), (3, 2, 'Parenthesis', datetime('now')), (3, 4, 'Capitalized', datetime('now')),
+    (4, 1, 'Double', datetime('now')), (4, 2, 'Parenthesis', datetime('now')), (4, 4, 'Capitalized', datetime('now')), (4, 5, 'the', datetime('now'));
 -- Phrase groups: a group with a proper phrase suggests it for the others; a group without one flags its phrases for review
 INSERT INTO PhraseGroupLists (Id, ProfileId, Name, CreatedDateTime, ModifiedDateTime) VALUES (1, 'DEFAULT', 'Legal drafting', datetime('now'), datetime('now'));
 INSERT INTO PhraseGroups (Id, PhraseGroupListId, Settings, CreatedDateTime, ModifiedDateTime) VALUES
@@ -221,6 +252,6 @@ INSERT INTO Groups (GroupName, EngineName, AllowForget, DoubleHighlight) VALUES 
     ('ToaTyped', 'MicroEngineToaTyped', 0, 0), ('LegislationReferencesUsState', 'MicroEngineDetectUsLegislationsState', 0, 0),
     ('RuleReferencesUsState', 'MicroEngineDetectUsRuleState', 0, 0);
 INSERT INTO Tile_Group (TileId, GroupId) SELECT t.Id, g.Id FROM Tiles t, Groups g
-    WHERE (t.TileAbbreviation = 'TEM' AND g.GroupName = 'OxfordComma')
+    WHERE (t.TileAbbreviation IN ('TEM', 'TEMA') AND g.GroupName = 'OxfordComma')
     OR (t.TileAbbreviation = 'TTOA' AND g.GroupName IN ('ToaTyped', 'LegislationReferencesUsState', 'RuleReferencesUsState'));
 INSERT INTO GroupRisks (GroupId, RiskObjectToCount, RiskType, RiskCorrection, InTotal) SELECT Id, 1, 4, 0, 1 FROM Groups WHERE GroupName = 'OxfordComma';

@@ -8,5 +8,5 @@ WHERE Phrase NOT LIKE '<w:p %';
 INSERT INTO Groups (GroupName, EngineName, AllowForget, DoubleHighlight) VALUES
     ('AbbreviationDocumentSectionBody', 'MicroEngineAbbreviations', 0, 0), ('AbbreviationQCShouldBeInLoaTable', 'MicroEngineAbbreviations', 1, 0);
 INSERT INTO Tile_Group (TileId, GroupId) SELECT t.Id, g.Id FROM Tiles t, Groups g
-    WHERE (t.TileAbbreviation = 'TAB' AND g.GroupName = 'AbbreviationDocumentSectionBody') OR (t.TileAbbreviation = 'TQC' AND g.GroupName = 'AbbreviationQCShouldBeInLoaTable');
+    WHERE (t.TileAbbreviation IN ('TAB', 'TABB') AND g.GroupName = 'AbbreviationDocumentSectionBody') OR (t.TileAbbreviation = 'TQC' AND g.GroupName = 'AbbreviationQCShouldBeInLoaTable');
 INSERT INTO GroupRisks (GroupId, RiskObjectToCount, RiskType, RiskCorrection, InTotal) SELECT Id, 1, 4, 0, 1 FROM Groups WHERE GroupName = 'AbbreviationQCShouldBeInLoaTable';
