@@ -6,8 +6,10 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Xml.Linq;
 using Symenex.DocumentAnalysis.AnalysisClient;
 using Symenex.DocumentAnalysis.AnalysisClient.Data.Settings;
 using Symenex.DocumentAnalysis.Core.Common;
@@ -20,31 +22,54 @@ using Store = Symenex.DocumentAnalysis.DataLayer.Implementations.SQLite;
 
 namespace Program.Tests
 {
-    // The standalone service (README's start) in a folder holding copies of the store and report its build ships.
+    // The standalone service started as the README says: mono-service runs its ServiceBase, whose OnStart warms up
+    // the engine and opens the REST API and the Coordinator. It runs from a folder of its own holding a copy of its
+    // binaries, with the store and report its build ships, and a config that gives the REST API and the Coordinator
+    // free ports, so that two runs on one machine do not clash.
     public sealed class RunningAnalysisService : IDisposable
     {
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "AnalysisEndpoints" + Guid.NewGuid().ToString("N"));
+        public readonly string BaseAddress;
         private readonly Process _service;
+
+        private static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
 
         public RunningAnalysisService()
         {
             var exe = typeof(Symenex.DocumentAnalysis.StandAloneService.AnalysisEngineService).Assembly.Location;
             var shipped = Path.Combine(Path.GetDirectoryName(exe), "../../../../025_SymenexDocumentAnalysisStandAlon/bin/Debug");
-            foreach (var file in new[] { "Store/DocumentAnalysis.sqlite", "Reports/default.xslt" })
+            var binaries = Path.GetDirectoryName(exe);
+            foreach (var file in Directory.GetFiles(binaries, "*", SearchOption.AllDirectories).Select(f => f.Substring(binaries.Length + 1))
+                .Select(f => (from: Path.Combine(binaries, f), to: f)).Concat(new[] { "Store/DocumentAnalysis.sqlite", "Reports/default.xslt" }.Select(f => (from: Path.Combine(shipped, f), to: f))))
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(Dir, file)));
-                File.Copy(Path.Combine(shipped, file), Path.Combine(Dir, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(Dir, file.to)));
+                File.Copy(file.from, Path.Combine(Dir, file.to), true);
             }
-            _service = Process.Start(new ProcessStartInfo("mono-service", $"--no-daemon -d:\"{Dir}\" -l:\"{Dir}/lock\" \"{exe}\"") { UseShellExecute = false });
+            exe = Path.Combine(Dir, Path.GetFileName(exe));
+            var config = XDocument.Load(exe + ".config");
+            var addresses = config.Descendants("baseAddresses").Elements("add").Select(a => a.Attribute("baseAddress")).ToList();
+            addresses.ForEach(a => a.Value = new UriBuilder(a.Value) { Port = FreePort() }.ToString());
+            config.Root.Element("appSettings").Add(new XElement("add", new XAttribute("key", "CoordinatorAddress"), new XAttribute("value", addresses[1].Value)));
+            config.Save(exe + ".config");
+            BaseAddress = addresses[0].Value;
+            var start = new ProcessStartInfo("mono-service", $"--no-daemon -d:\"{Dir}\" -l:\"{Dir}/lock\" \"{exe}\"") { UseShellExecute = false };
+            _service = Process.Start(start);
             for (var i = 0; i < 180 && !_service.HasExited; i++)
             {
-                try { new HttpClient().GetStringAsync("http://localhost:8738/api/Settings/GetPulse").Wait(); return; }
+                try { new HttpClient().GetStringAsync(BaseAddress + "api/Settings/GetPulse").Wait(); return; }
                 catch (AggregateException) { Thread.Sleep(1000); }
             }
         }
 
         // The 007 client, called as the add-in calls it.
-        public Analysis Client() => new Analysis(new ApiConfiguration { ServerBaseAddress = "http://localhost:8738", ProductKey = "NO-KEY", CustomerId = "C1" }, () => new HttpClientHandler(), "en-US");
+        public Analysis Client() => new Analysis(new ApiConfiguration { ServerBaseAddress = BaseAddress.TrimEnd('/'), ProductKey = "NO-KEY", CustomerId = "C1" }, () => new HttpClientHandler(), "en-US");
 
         public void Dispose()
         {
@@ -58,6 +83,18 @@ namespace Program.Tests
     {
         private readonly RunningAnalysisService _service;
         public ServiceEndpointsTests(RunningAnalysisService service) => _service = service;
+
+        // The README's start: the service answers its pulse and refuses an invalid product key.
+        [Fact]
+        public void ServiceStartsAnswersPulseAndRefusesAnInvalidProductKey()
+        {
+            var http = new HttpClient { BaseAddress = new Uri(_service.BaseAddress + "api/") };
+            Assert.Contains("\"TimeStump\"", http.GetStringAsync("Settings/GetPulse").Result);
+            var request = new StringContent("{\"ProductKey\":\"NOT-A-VALID-KEY\",\"DocumentText\":\"<w:document/>\"}", Encoding.UTF8, "application/json");
+            var answer = http.PostAsync("Tokenize/PostXml", request).Result.Content.ReadAsStringAsync().Result;
+            Assert.Contains("\"IsSuccess\":false", answer);
+            Assert.Contains("Invalid productKey", answer);
+        }
 
         private List<string> Addendums(Analysis client) => client.GetAddendums<SettingsResponse>().Result.DictionaryEntries.Select(e => e.ResourceName).ToList();
 
@@ -96,7 +133,7 @@ namespace Program.Tests
         [Fact]
         public void ABadRequestIsAnsweredWithAnErrorAndTheServiceGoesOn()
         {
-            var http = new HttpClient { BaseAddress = new Uri("http://localhost:8738/api/") };
+            var http = new HttpClient { BaseAddress = new Uri(_service.BaseAddress + "api/") };
             var empty = http.PostAsync("Tokenize/PostXml", new StringContent("", Encoding.UTF8, "application/json")).Result;
             Assert.Equal(HttpStatusCode.InternalServerError, empty.StatusCode);
             var json = http.PostAsync("Settings/ImportSettings", new StringContent("{}", Encoding.UTF8, "application/json")).Result;
