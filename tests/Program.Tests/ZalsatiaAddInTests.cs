@@ -78,9 +78,7 @@ namespace Program.Tests
         {
             // What the sign-in form does once the service took the user: keep the user id and entitlement.
             Telbeno.Zalsatia.Preferences.PreferencesDialogHelper.Current.ExecuteUpdateEntitlement("jane");
-            string page = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "about.html");
-            TelbenoConfiguration.TelbenoConfigurationInstance.ConfigDocument.Root.Element("DataStore").Add(new XElement("SingleValueItem", new XAttribute("Name", "HelpAboutUrl"), new XAttribute("Value", page)));
-            // The page is opened through the shell (Process.Start); this one does not exist, so the start fails.
+            // The page ConfigManager.xml names is opened through the shell (Process.Start), which has no browser here.
             var ex = Assert.Throws<System.ComponentModel.Win32Exception>(() => ribbon.OnAboutClick(Control("btnAbout")));
             Assert.Contains("Process.Start", ex.StackTrace);
         }

@@ -116,25 +116,28 @@ namespace Program.Tests
             Assert.Equal(new[] { "28 U.S.C. § 1331", "42 U.S.C. § 1983" }, toa.get_toa_entry_by_heading("Statutes"));
         }
 
-        // Work folders and clause bank: a folder made, the brief put in it, a new version, a stale one refused.
+        // Work folders and clause bank, as the upload windows' view models call the services (the windows and their view
+        // models are WPF): a folder made, the brief put in the folder picked (its URL), a new version, a stale one refused.
         [Fact]
         public void WorkFoldersAndClauseBank_KeepTheBrief()
         {
             var proxy = new WorkFolderServiceClient();
             string inputXml = "<workfolderitemlist><title>Roe brief</title></workfolderitemlist>";
             WorkFolderData folder = proxy.CreateWorkFolderItem(new WorkFolderRequest { InputXml = inputXml }).WorkFolderList.Single();
-            var upload = new WorkFoldersUpload { DocFullName = "/tmp/brief.docx", DocContent = "v1", FolderId = folder.FolderId };
-            Func<WorkFoldersUploadResponse> put = () => (WorkFoldersUploadResponse)CommonFunctions.DataContractDeserializeObject(Facade.OpenWorkFolder(upload), typeof(WorkFoldersUploadResponse));
-            WorkFoldersUploadResponse made = put();
-            Assert.Equal("True", made.IsSuccess);
-            upload.FileID = made.FileID; upload.ETag = made.ETag; upload.DocContent = "v2";
-            Assert.Equal("True", put().IsSuccess);
-            Assert.Equal("False", put().IsSuccess); // the ETag sent is now stale
-            Assert.NotEmpty(new WorkFolderManager().GetCourierJobId(made.FileID, made.FileID));
-            Assert.Contains("brief.docx", proxy.RetrieveFolderItemList());
+            var upload = new WorkFoldersUpload { DocFullName = "/tmp/brief.docx", DocContent = "v1" };
+            bool isSuccess;
+            WorkFolderMetaData made = proxy.UploadWorkFolderFile(folder.FolderPath, string.Empty, upload, out isSuccess);
+            Assert.True(isSuccess);
+            upload.FileID = made.FolderId; upload.ETag = made.ETAG; upload.DocContent = "v2";
+            Assert.NotEqual(made.ETAG, proxy.UpdateWorkFolderFile(upload, out isSuccess));
+            Assert.True(isSuccess);
+            Assert.Equal("Older Version", proxy.UpdateWorkFolderFile(upload, out isSuccess)); // the ETag sent is now stale
+            Assert.NotEmpty(new WorkFolderManager().GetCourierJobId(made.FolderId, made.FolderId));
+            Assert.Contains("<ParentFolderPath>" + folder.FolderPath + "<", proxy.RetrieveFolderItemList());
 
             ClauseBankFolderData bank = proxy.CreateClauseBankItem(new ClauseBankFolderRequest { InputXml = inputXml }).ClauseBankFolderList.Single();
-            Assert.Contains("<IsSuccess>True<", Facade.OpenClauseBankFolder(new ClauseBankUpload { DocFullName = "clause.docx", DocContent = "c", FolderId = bank.FolderId }));
+            proxy.UploadClauseBankFolderItem(bank.FolderPath, string.Empty, new ClauseBankUpload { DocFullName = "clause", DocContent = "c" }, out isSuccess);
+            Assert.True(isSuccess);
             Assert.Contains("Roe brief", proxy.RetrieveClauseBankFolderList());
         }
 

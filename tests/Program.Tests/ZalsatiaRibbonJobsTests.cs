@@ -169,29 +169,11 @@ namespace Program.Tests
             Assert.Equal(Roe, _brief.Hyperlinks.Cast<Hyperlink>().Single().Range.Text);
         }
 
-        // Add to Clause Bank puts the selected clause in the clause bank and keeps its item id on the brief.
+        // Open Work Folders lists the work folders in the pane, and closing the document hides the pane. (Upload and Add to
+        // Clause Bank open their windows, which are WPF: ZalsatiaJobsTests calls the services as their view models do.)
         [Fact]
-        public void AddToClauseBank_UploadsTheSelectedClause()
+        public void WorkFolders_OpenTheFolders_AndFileCloseHidesThePane()
         {
-            const string clause = "The motion should therefore be granted.";
-            int at = _brief.Content.Text.IndexOf(clause, StringComparison.Ordinal);
-            _brief.Application.Selection.SetRange(at, at + clause.Length);
-            Click(() => ribbon.OnMenuAddToClauseBankClick(Control("btnMenuAddToClauseBankList")));
-            Assert.True(Received("/WorkFolderService/UploadClauseBankFolderItem", "<FileContent>" + clause));
-            Assert.NotEmpty((string)((dynamic)_brief.CustomDocumentProperties)["LN Folder Item ID"].Value);
-        }
-
-        // Upload puts the brief in the work folders; the second upload is a new version of the same file. Open Work Folders
-        // lists them in the pane, and closing the document hides the pane.
-        [Fact]
-        public void WorkFolders_UploadTheBrief_OpenTheFolders_AndFileCloseHidesThePane()
-        {
-            Click(() => ribbon.OnUploadClick(Control("menuUploadfile")));
-            Assert.True(Received("/WorkFolderService/UploadWorkFolderFile", "pkg:package"));
-            string fileId = (string)((dynamic)_brief.CustomDocumentProperties)["LN Folder Item ID"].Value;
-            Click(() => ribbon.OnUploadClick(Control("menuUploadfile")));
-            Assert.True(Received("/WorkFolderService/UpdateWorkFolderFile", "<FileID>" + fileId + "</FileID>"));
-
             Click(() => ribbon.OnOpenWorkFoldersClick(Control("menuUopenWorkFolders")));
             Assert.True(Received("/WorkFolderService/RetrieveFolderList"));
             IOfficeWindow window = OfficeWindowManager.Current.GetOfficeWindow(Word.ActiveWindow, false);
@@ -251,7 +233,7 @@ namespace Program.Tests
             using (var restarted = new ZalsatiaServicesServer())
             {
                 Setting("ServiceUrl", restarted.BaseUrl);
-                Click(() => ribbon.OnUploadClick(Control("menuUploadfile")));
+                Click(() => ribbon.OnOpenWorkFoldersClick(Control("menuUopenWorkFolders")));
                 Assert.Equal("None", Preferences.Current.CurrentTelbenoUserId);
             }
         }

@@ -26,14 +26,17 @@ namespace StartZalsatiaAddIn
         static int Main(string[] args)
         {
             var path = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "brief.xml"));
-            var config = TelbenoConfiguration.TelbenoConfigurationInstance;
 
-            // The services the add-in calls, pointed at by ServiceUrl; the user is not entitled to any feature.
+            // The services the add-in calls, on a free port, written as ServiceUrl into the add-in's ConfigManager.xml (the
+            // copy in the install folder, here this program's folder) before the add-in reads it; the user is not entitled
+            // to any feature.
             var server = new ZalsatiaServicesServer(null, 0);
-            var store = config.ConfigDocument.Root.Element("DataStore");
-            store.Elements("SingleValueItem").Where(e => (string)e.Attribute("Name") == "ServiceUrl").Remove();
-            store.Add(new XElement("SingleValueItem", new XAttribute("Name", "ServiceUrl"), new XAttribute("Value", server.BaseUrl)));
-            Console.WriteLine($"Services: {server.BaseUrl}, adaptation {config.Adaptation}");
+            var configFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, TelbenoConfiguration.ConfigFileName);
+            var configXml = XDocument.Load(configFile);
+            configXml.Root.Element("DataStore").Elements("SingleValueItem").Single(e => (string)e.Attribute("Name") == "ServiceUrl").SetAttributeValue("Value", server.BaseUrl);
+            configXml.Save(configFile);
+            var config = TelbenoConfiguration.TelbenoConfigurationInstance;
+            Console.WriteLine($"Services: {config.GetSingleValue("ServiceUrl")} (ServiceUrl in {configFile}), adaptation {config.Adaptation}");
 
             // The installer puts the context menu into the roaming folder (033 copies the bundled files there).
             if (!File.Exists(config.TelbenoCommonUserFolderPath + "ContextMenu.xml"))
@@ -58,6 +61,8 @@ namespace StartZalsatiaAddIn
 
             var security = new SecurityManager();
             security.AuthenticateUser("jane", null);
+            // What the sign-in window (WPF) does once the service took the user: keep the user id and the entitlement.
+            Telbeno.Zalsatia.Preferences.PreferencesDialogHelper.Current.ExecuteUpdateEntitlement("jane");
             Console.WriteLine($"Sign-in: jane, entitled to document tools {security.UserEntitlement.DocTools}, WordRake {security.UserEntitlement.WordRakeWord}");
 
             // Word draws each control from its callbacks; a click reaches onAction only when the control is visible and enabled.
@@ -69,21 +74,23 @@ namespace StartZalsatiaAddIn
                 Console.WriteLine($"  {control.Id,-36} visible {visible,-5} enabled {enabled}");
             }
 
-            // About opens its page only after the sign-in check of the Preferences dialogs (WPF), which this console does not load.
-            foreach (var id in new[] { "btnPermanentHyperlink", "btnDTPaneTOA", "btnWordRake", "btnAbout" })
+            // Search and About run after the sign-in check of the Preferences assembly shipped with the add-in.
+            foreach (var id in new[] { "btnPermanentHyperlink", "btnDTPaneTOA", "btnWordRake", "togglbtnSearch", "btnAbout" })
             {
                 var c = controls.First(e => (string)e.Attribute("id") == id);
                 var control = new RibbonControlClass(id, word.ActiveWindow, (string)c.Attribute("tag"));
+                var received = server.Requests.Count;
                 if (c.Attribute("getEnabled") != null && !(bool)Call(ribbon, (string)c.Attribute("getEnabled"), control))
                 {
                     Console.WriteLine($"Click {id}: the button is disabled, Word delivers no click");
                     continue;
                 }
-                if (c.Name.LocalName == "toggleButton")
+                // A toggle button's pressed state goes to the callbacks that take it.
+                if (c.Name.LocalName == "toggleButton" && ribbon.GetType().GetMethod((string)c.Attribute("onAction"), new[] { typeof(IRibbonControl), typeof(bool) }) != null)
                     Call(ribbon, (string)c.Attribute("onAction"), control, true);
                 else
                     Call(ribbon, (string)c.Attribute("onAction"), control);
-                Console.WriteLine($"Click {id}: {(string)c.Attribute("onAction")} ran");
+                Console.WriteLine($"Click {id}: {(string)c.Attribute("onAction")} ran, the services received {string.Join(", ", server.Requests.Skip(received).Select(r => r.Split(' ')[0]).DefaultIfEmpty("nothing"))}");
             }
 
             addIn.Stop();
@@ -107,6 +114,12 @@ namespace StartZalsatiaAddIn
                 // Mono has no WPF (PresentationCore, PresentationFramework, WindowsBase): this callback and what it
                 // would show run on Windows only.
                 Console.WriteLine($"  {callback}: needs WPF, which Mono lacks ({ex.InnerException.Message.Split(',')[0]})");
+                return false;
+            }
+            catch (TargetInvocationException ex) when (ex.InnerException is System.ComponentModel.Win32Exception && ex.InnerException.StackTrace.Contains("Process.Start"))
+            {
+                // The callback handed a page to the shell (Process.Start), which has no browser here.
+                Console.WriteLine($"  {callback}: handed its page to the shell, which has no browser here ({ex.InnerException.Message})");
                 return false;
             }
             catch (TargetInvocationException ex)

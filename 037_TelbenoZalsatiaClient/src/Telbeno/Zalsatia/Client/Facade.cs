@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Reflection;
 using Telbeno.Zalsatia.ClientProxy;
 using Telbeno.Zalsatia.Common;
@@ -12,12 +11,15 @@ namespace Telbeno.Zalsatia.Client
     /// The ribbon's way in to sign-in, preferences, client ID and the folder uploads. The sign-in,
     /// preference and client ID dialogs belong to the Preferences assembly, which is built on this
     /// one, so its helpers' Execute* methods are called by name, as the communication model calls
-    /// the panes'.
+    /// the panes'; the upload windows belong to the UI assembly, built on this one too, and are
+    /// created by name.
     /// </summary>
     public static class Facade
     {
         private const string PreferencesHelper = "Telbeno.Zalsatia.Preferences.PreferencesDialogHelper, Telbeno.Zalsatia.Preferences";
         private const string ClientIdHelper = "Telbeno.Zalsatia.Preferences.ClientIdHelpers, Telbeno.Zalsatia.Preferences";
+        private const string WorkFolderWindow = "Telbeno.Zalsatia.UI.WorkfolderUploadfiles, Telbeno.Zalsatia.UI";
+        private const string ClauseBankWindow = "Telbeno.Zalsatia.UI.AddToClauseBank, Telbeno.Zalsatia.UI";
 
         /// <summary>True when the user is signed in, entitled and has a client ID where one is needed; otherwise the dialogs that fix it are shown and the answer is false.</summary>
         public static bool ValidateAndOpenForms(bool checkOnlySignIn = false)
@@ -67,44 +69,32 @@ namespace Telbeno.Zalsatia.Client
             }
         }
 
-        /// <summary>Puts the document in its work folder (a new file, or a new version of the file it came from); the answer as WorkFoldersUploadResponse XML.</summary>
+        /// <summary>Opens the work folder upload window, where the user picks the folder and the document is put in it (a new file, or a new version of the file it came from); the answer, from the window's view model, as WorkFoldersUploadResponse XML.</summary>
         public static string OpenWorkFolder(WorkFoldersUpload upload)
         {
-            var proxy = new WorkFolderServiceClient();
-            var response = new WorkFoldersUploadResponse { FileID = upload.FileID, FolderId = upload.FolderId, DocumentName = string.IsNullOrEmpty(upload.FileTitle) ? Path.GetFileName(upload.DocFullName) : upload.FileTitle };
-            bool isSuccess;
-            if (string.IsNullOrEmpty(upload.FileID))
-            {
-                var metaData = proxy.UploadWorkFolderFile(upload.FolderId, ClientIdManager.RetrieveClientIdValue(), upload, out isSuccess);
-                response.FileID = metaData.FolderId;
-                response.ETag = metaData.ETAG;
-            }
-            else
-            {
-                response.ETag = proxy.UpdateWorkFolderFile(upload, out isSuccess);
-            }
-            response.IsSuccess = isSuccess.ToString();
-            return CommonFunctions.DataContractSerialize(typeof(WorkFoldersUploadResponse), response);
+            dynamic viewModel = ShowUploadWindow(WorkFolderWindow, upload);
+            return viewModel == null ? null : CommonFunctions.DataContractSerialize(typeof(WorkFoldersUploadResponse), new WorkFoldersUploadResponse { FileID = viewModel.FileID, ETag = viewModel.ETag, FolderId = viewModel.FolderID, DocumentName = viewModel.Title, IsSuccess = viewModel.IsSuccess.ToString() });
         }
 
-        /// <summary>Puts the document in the clause bank; the answer as ClauseBankUploadResponse XML.</summary>
+        /// <summary>Opens the add to clause bank window, where the user picks the folder and the clause is put in it; the answer, from the window's view model, as ClauseBankUploadResponse XML.</summary>
         public static string OpenClauseBankFolder(ClauseBankUpload upload)
         {
-            var proxy = new WorkFolderServiceClient();
-            var response = new ClauseBankUploadResponse { FileID = upload.FileID, FolderId = upload.FolderId, DocumentName = string.IsNullOrEmpty(upload.FileTitle) ? Path.GetFileName(upload.DocFullName) : upload.FileTitle };
-            bool isSuccess;
-            if (string.IsNullOrEmpty(upload.FileID))
+            dynamic viewModel = ShowUploadWindow(ClauseBankWindow, upload);
+            return viewModel == null ? null : CommonFunctions.DataContractSerialize(typeof(ClauseBankUploadResponse), new ClauseBankUploadResponse { FileID = viewModel.FileID, ETag = viewModel.ETag, FolderId = viewModel.FolderID, DocumentName = viewModel.Title, IsSuccess = viewModel.IsSuccess.ToString() });
+        }
+
+        /// <summary>Shows the named upload window with the upload until the user closes it; its view model then, or null when the window is not there.</summary>
+        private static object ShowUploadWindow(string windowType, ClauseBankUpload upload)
+        {
+            Type type = Type.GetType(windowType, false);
+            if (type == null)
             {
-                var metaData = proxy.UploadClauseBankFolderItem(upload.FolderId, ClientIdManager.RetrieveClientIdValue(), upload, out isSuccess);
-                response.FileID = metaData.FolderId;
-                response.ETag = metaData.ETAG;
+                AddInTrace.WriteError("Facade: " + windowType + " is not available.");
+                return null;
             }
-            else
-            {
-                response.ETag = proxy.UpdateClauseBankFile(upload, out isSuccess);
-            }
-            response.IsSuccess = isSuccess.ToString();
-            return CommonFunctions.DataContractSerialize(typeof(ClauseBankUploadResponse), response);
+            dynamic window = Activator.CreateInstance(type, upload);
+            window.ShowDialog();
+            return window._viewModel;
         }
 
         /// <summary>Calls the named method on the helper (its Current or Instance, else a new one); null when the helper is not there.</summary>
