@@ -221,9 +221,16 @@ namespace Telbeno.Zalsatia.Manager
         /// <summary>
         /// Keeps the cite kernel's node for the cite in the document: its serialized cite in
         /// name + "[0]" and the whole node in name + "_NODE_DATA"; the cite takes its mark's reading order.
+        /// A cite with no mark yet (typed by the user) is marked over its place in its story, under its name.
         /// </summary>
         public static void loadNodeData(Document doc, DocToolsCite cite, System.Xml.XmlNode node)
         {
+            if (!doc.Bookmarks.Exists(cite.name))
+            {
+                object place = doc.StoryRanges[(WdStoryType)Enum.Parse(typeof(WdStoryType), cite.story)].Duplicate;
+                ((Microsoft.Office.Interop.Word.Range)place).SetRange((int)cite.start, (int)cite.end);
+                doc.Bookmarks.Add(cite.name, ref place);
+            }
             if (node["serialized"] != null)
                 SetVariable(doc, cite.name + "[0]", node["serialized"].InnerXml);
             SetVariable(doc, cite.name + "_NODE_DATA", node.OuterXml);

@@ -86,6 +86,25 @@ namespace Program.Tests
             Assert.False(statute.changed);
         }
 
+        // A brief whose cite the user typed: the cite the service found is marked, so both jobs read it.
+        private static Document TypedBrief() => new DocumentClass { Content = { Text = "The Court held that \"the right of personal privacy includes the abortion decision,\" " + Roe + "." } };
+
+        [Fact]
+        public void CheckCiteFormat_ProposesTheTypedCite()
+        {
+            var ccf = new CheckCiteFormat(TypedBrief());
+            new CCFAnalyzeAction(ccf).Analyze(new ProgressFormViewModel(), true);
+            Assert.True(ccf.Cites.Single(c => c.original_string == Roe).changed);
+        }
+
+        [Fact]
+        public void CheckQuotes_ListsTheQuoteBeforeTheTypedCite()
+        {
+            var cq = new CheckQuotes(TypedBrief());
+            cq.Initialize(new ProgressFormViewModel());
+            Assert.Equal(Roe, cq.getQuoteList().Single().citation);
+        }
+
         // Table of authorities: written at the cursor, full cites, alphabetical, no headings.
         [Fact]
         public void TableOfAuthorities_IsWrittenIntoTheDocument()
