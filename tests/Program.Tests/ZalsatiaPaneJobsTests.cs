@@ -129,6 +129,7 @@ namespace Program.Tests
             string[] lines = _brief.Content.Text.Split('\r');
             Assert.Equal("TABLE OF AUTHORITIES", lines[0]);
             Assert.StartsWith(Roe + "\t", lines[1]);
+            Assert.Equal("Brief in Support of the Motion", lines[2]); // the table ends its last line
             Assert.All(_dialogs, d => Assert.Equal(Caption, d));
         }
 
