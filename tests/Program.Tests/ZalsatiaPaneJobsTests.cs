@@ -153,6 +153,17 @@ namespace Program.Tests
             Assert.Equal(new[] { Caption }, _dialogs);
         }
 
+        // Remove Citation Metadata with Document Tools: the cite data check cite format kept in the brief's variables goes too.
+        [Fact]
+        public void RemoveCitationMetadata_ClearsTheDocumentToolsVariables()
+        {
+            PasteQuoteAndCite();
+            Click(() => Ribbon.CheckCiteFormat_Click(Control("btnDTPaneCCF"), true));
+            Assert.Contains(_brief.Variables.Cast<Variable>(), v => v.Name.EndsWith("_NODE_DATA"));
+            Click(() => Ribbon.OnRemoveCitationMetadataClick(Control("btnRemoveCitationMetadata")));
+            Assert.Empty(_brief.Variables);
+        }
+
         // Analyze after the tab was selected: the cite linked and listed in the right-hand pane; the second
         // click undoes it.
         [Fact]

@@ -34,13 +34,13 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
 			_application = Application;
 		}
 		/// <summary>
-		/// Removes the cited links when Document Tools are on: the metadata is the same field codes and
-		/// analysis marks, so this is the removal used without Document Tools.
+		/// Removes the cited links when Document Tools are on: the removal used without Document Tools,
+		/// and the Document Tools marks and variables that hold the citation metadata as well.
 		/// </summary>
 		public void OnRemoveCitationMetadataClick(IRibbonControl ctrl, bool WordCtrlClickHyperlinkToOpen,
 			ref bool _permanentLinkPressed, ref bool _permanentShepLinkPressed, ref bool _isWordCtrlClickHyperlinkToOpenChanged)
 		{
-			OnRemoveCitationMetadataForNonDTClick(ctrl, WordCtrlClickHyperlinkToOpen, ref _permanentLinkPressed, ref _permanentShepLinkPressed, ref _isWordCtrlClickHyperlinkToOpenChanged);
+			OnRemoveCitationMetadataForNonDTClick(ctrl, WordCtrlClickHyperlinkToOpen, ref _permanentLinkPressed, ref _permanentShepLinkPressed, ref _isWordCtrlClickHyperlinkToOpenChanged, true);
 		}
 
 		#region Remove All Citation Metadata_For_Non_DT
@@ -48,8 +48,9 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
 		/// This function removes the Cited links from existing documents when the non DT mode is on.
 		/// </summary>
 		/// <param name="ctrl">Object of IRibbonControl.</param>
+		/// <param name="docTools">Document Tools are on: their marks and variables go too, once the user confirms.</param>
 		public void OnRemoveCitationMetadataForNonDTClick(IRibbonControl ctrl, bool WordCtrlClickHyperlinkToOpen,
-			ref bool _permanentLinkPressed, ref bool _permanentShepLinkPressed, ref bool _isWordCtrlClickHyperlinkToOpenChanged)
+			ref bool _permanentLinkPressed, ref bool _permanentShepLinkPressed, ref bool _isWordCtrlClickHyperlinkToOpenChanged, bool docTools = false)
 		{
 			dynamic exCtrl = ctrl.Context;
 			IOfficeWindow zalsaTiaDoc = null;
@@ -87,6 +88,11 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
 						// Field removal runs first, and the analysis is undone afterwards on the
 						// same document.
 						UndoAnalysis.Execute(zalsaTiaDoc.Document, m_ribbon, true, true, true);
+						if (docTools)
+						{
+							Telbeno.Zalsatia.Manager.WordHelpers.clear_doctools_bookmarks(zalsaTiaDoc.Document);
+							Telbeno.Zalsatia.Manager.WordHelpers.clear_document_metadata(zalsaTiaDoc.Document);
+						}
 					}
 					zalsaTiaDoc.IsProcessing = false;
 				}
