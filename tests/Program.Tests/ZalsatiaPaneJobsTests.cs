@@ -29,7 +29,7 @@ namespace Program.Tests
         private static readonly ApplicationClass Word = (ApplicationClass)Field("Word");
         private readonly ZalsatiaServicesServer _server;
         private readonly Document _brief;
-        private readonly List<string> _dialogs = new List<string>();
+        private readonly List<string> _dialogs = new List<string>(), _messages = new List<string>();
 
         public ZalsatiaPaneJobsTests()
         {
@@ -75,6 +75,7 @@ namespace Program.Tests
                 foreach (Form box in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => !(f is ProgressForm)).ToList())
                 {
                     _dialogs.Add(box.Text);
+                    _messages.AddRange(box.Controls.OfType<Label>().Select(l => l.Text));
                     box.Controls.OfType<Button>().First(b => b.Text == "OK" || b.Text == "Yes").PerformClick();
                 }
             };
@@ -118,6 +119,17 @@ namespace Program.Tests
             Assert.True(AddinContext.GetDocumentWrapper(_brief).TOAVisible);
             Assert.Equal(new[] { "Cases", "    <i>Roe v. Wade</i>, 410 U.S. 113 (1973)" }, DocumentToolsPane());
             Assert.Equal(new[] { Caption }, _dialogs); // the settings, confirmed once; no error
+        }
+
+        // Opening the table of authorities pane while the check cite format pane is open asks to close that one.
+        [Fact]
+        public void TableOfAuthorities_AsksToCloseTheOpenPane()
+        {
+            Click(() => Ribbon.CheckCiteFormat_Click(Control("btnDTPaneCCF"), true));
+            Click(() => Ribbon.InsertTOA_Click(Control("btnDTPaneTOA"), true));
+            Assert.Contains("This closes the Check Cite Format pane. Continue?", _messages);
+            Assert.True(AddinContext.GetDocumentWrapper(_brief).TOAVisible);
+            Assert.False(AddinContext.GetDocumentWrapper(_brief).CCFVisible);
         }
 
         [Fact]
