@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Xml.Linq;
 
 using Microsoft.Office.Interop.Word;
 using Minerex.AbstractDocLibrary;
@@ -220,7 +221,8 @@ namespace Telbeno.Zalsatia.Manager
 
         /// <summary>
         /// Keeps the cite kernel's node for the cite in the document: its serialized cite in
-        /// name + "[0]" and the whole node in name + "_NODE_DATA"; the cite takes its mark's reading order.
+        /// name + "[0]" and, in name + "_NODE_DATA", the Node_Data (found by, pattern, tab name) the
+        /// text extraction reads back for the mark; the cite takes its mark's reading order.
         /// A cite with no mark yet (typed by the user) is marked over its place in its story, under its name.
         /// </summary>
         public static void loadNodeData(Document doc, DocToolsCite cite, System.Xml.XmlNode node)
@@ -233,7 +235,8 @@ namespace Telbeno.Zalsatia.Manager
             }
             if (node["serialized"] != null)
                 SetVariable(doc, cite.name + "[0]", node["serialized"].InnerXml);
-            SetVariable(doc, cite.name + "_NODE_DATA", node.OuterXml);
+            SetVariable(doc, cite.name + "_NODE_DATA", new XElement("Node_Data", new XElement("foundBy", cite.foundBy),
+                new XElement("pattern", cite.pattern), new XElement("tabName", cite.shortText)).ToString());
             if (doc.Bookmarks.Exists(cite.name))
             {
                 Bookmark bm = doc.Bookmarks[cite.name];

@@ -86,23 +86,21 @@ namespace Program.Tests
             Assert.False(statute.changed);
         }
 
-        // A brief whose cite the user typed: the cite the service found is marked, so both jobs read it.
-        private static Document TypedBrief() => new DocumentClass { Content = { Text = "The Court held that \"the right of personal privacy includes the abortion decision,\" " + Roe + "." } };
-
+        // A brief whose cite the user typed: check quotes lists the quote before the cite the service found, check
+        // cite format proposes it (marking it), and the table of authorities, run next on the marked brief, lists it.
         [Fact]
-        public void CheckCiteFormat_ProposesTheTypedCite()
+        public void TypedCite_IsReadByCheckQuotesCheckCiteFormatAndTheTable()
         {
-            var ccf = new CheckCiteFormat(TypedBrief());
-            new CCFAnalyzeAction(ccf).Analyze(new ProgressFormViewModel(), true);
-            Assert.True(ccf.Cites.Single(c => c.original_string == Roe).changed);
-        }
-
-        [Fact]
-        public void CheckQuotes_ListsTheQuoteBeforeTheTypedCite()
-        {
-            var cq = new CheckQuotes(TypedBrief());
+            Document doc = new DocumentClass { Content = { Text = "The Court held that \"the right of personal privacy includes the abortion decision,\" " + Roe + "." } };
+            var cq = new CheckQuotes(doc);
             cq.Initialize(new ProgressFormViewModel());
             Assert.Equal(Roe, cq.getQuoteList().Single().citation);
+            var ccf = new CheckCiteFormat(doc);
+            new CCFAnalyzeAction(ccf).Analyze(new ProgressFormViewModel(), true);
+            Assert.True(ccf.Cites.Single(c => c.original_string == Roe).changed);
+            var toa = new DirectTOA(doc);
+            toa.Analyze(null, false, new ProgressFormViewModel());
+            Assert.Equal(new[] { "<i>Roe v. Wade</i>, 410 U.S. 113 (1973)" }, toa.get_toa_entry_by_heading("Cases"));
         }
 
         // Table of authorities: written at the cursor, full cites, alphabetical, no headings.
