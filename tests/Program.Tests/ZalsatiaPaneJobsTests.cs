@@ -29,7 +29,7 @@ namespace Program.Tests
         private static readonly ApplicationClass Word = (ApplicationClass)Field("Word");
         private readonly ZalsatiaServicesServer _server;
         private readonly Document _brief;
-        private readonly List<string> _dialogs = new List<string>();
+        private readonly List<string> _dialogs = new List<string>(), _messages = new List<string>();
 
         public ZalsatiaPaneJobsTests()
         {
@@ -75,6 +75,7 @@ namespace Program.Tests
                 foreach (Form box in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => !(f is ProgressForm)).ToList())
                 {
                     _dialogs.Add(box.Text);
+                    _messages.AddRange(box.Controls.OfType<Label>().Select(l => l.Text));
                     box.Controls.OfType<Button>().First(b => b.Text == "OK" || b.Text == "Yes").PerformClick();
                 }
             };
@@ -120,6 +121,17 @@ namespace Program.Tests
             Assert.Equal(new[] { Caption }, _dialogs); // the settings, confirmed once; no error
         }
 
+        // Opening the table of authorities pane while the check cite format pane is open asks to close that one.
+        [Fact]
+        public void TableOfAuthorities_AsksToCloseTheOpenPane()
+        {
+            Click(() => Ribbon.CheckCiteFormat_Click(Control("btnDTPaneCCF"), true));
+            Click(() => Ribbon.InsertTOA_Click(Control("btnDTPaneTOA"), true));
+            Assert.Contains("This closes the Check Cite Format pane. Continue?", _messages);
+            Assert.True(AddinContext.GetDocumentWrapper(_brief).TOAVisible);
+            Assert.False(AddinContext.GetDocumentWrapper(_brief).CCFVisible);
+        }
+
         [Fact]
         public void PrepareTableOfAuthorities_WritesTheTableAtTheCursorOfTheBrief()
         {
@@ -129,6 +141,7 @@ namespace Program.Tests
             string[] lines = _brief.Content.Text.Split('\r');
             Assert.Equal("TABLE OF AUTHORITIES", lines[0]);
             Assert.StartsWith(Roe + "\t", lines[1]);
+            Assert.Equal("Brief in Support of the Motion", lines[2]); // the table ends its last line
             Assert.All(_dialogs, d => Assert.Equal(Caption, d));
         }
 
@@ -150,6 +163,17 @@ namespace Program.Tests
             Assert.True(AddinContext.GetDocumentWrapper(_brief).CCFVisible);
             Assert.Contains(Roe + " -> <i>Roe v. Wade</i>, 410 U.S. 113 (1973)", DocumentToolsPane());
             Assert.Equal(new[] { Caption }, _dialogs);
+        }
+
+        // Remove Citation Metadata with Document Tools: the cite data check cite format kept in the brief's variables goes too.
+        [Fact]
+        public void RemoveCitationMetadata_ClearsTheDocumentToolsVariables()
+        {
+            PasteQuoteAndCite();
+            Click(() => Ribbon.CheckCiteFormat_Click(Control("btnDTPaneCCF"), true));
+            Assert.Contains(_brief.Variables.Cast<Variable>(), v => v.Name.EndsWith("_NODE_DATA"));
+            Click(() => Ribbon.OnRemoveCitationMetadataClick(Control("btnRemoveCitationMetadata")));
+            Assert.Empty(_brief.Variables);
         }
 
         // Analyze after the tab was selected: the cite linked and listed in the right-hand pane; the second
