@@ -14,7 +14,8 @@ namespace Symenex.DocumentAnalysis.Core.Common
         Abbreviation = AbbreviationInstance,
         Description = AbbreviationDescriptionInstance,
         AbbreviationDefinition = 4,
-        Definition = 5
+        UsageInstance = 5,
+        Definition = UsageInstance
     }
 
 }

@@ -41,5 +41,17 @@ namespace Program.Tests
             Assert.Equal(new[] { (9, 27) }, improper.Select(f => (f.Line, f.Offset)));
             Assert.Contains("reasonable efforts", improper[0].Text);
         }
+
+        // "Federal Trade Commission (FTC)" written out again: its usage instance carries a fix markup for each form the add-in asks for.
+        [Fact]
+        public void TokenizeAndAnalyzeDocument_RepeatedDefinitionHasAMarkupPerForm()
+        {
+            var r = EngineTests.Analyze(Path.Combine(Data, "usage.txt"), DocumentType.Openxml);
+            var usage = r.Lists.Concat(r.Issues).Where(x => x.GroupName == "Abbreviations in the body").SelectMany(x => x.Sources)
+                .Single(s => s.Type == (int)AbbreviationResultType.UsageInstance);
+            var forms = new[] { AbbreviationResultType.Abbreviation, AbbreviationResultType.Description, AbbreviationResultType.Definition };
+            Assert.Equal(forms.Select(f => (int)f).OrderBy(k => k), usage.FixMarkups.Keys.OrderBy(k => k));
+            Assert.Equal(3, usage.FixMarkups.Values.Distinct().Count());
+        }
     }
 }

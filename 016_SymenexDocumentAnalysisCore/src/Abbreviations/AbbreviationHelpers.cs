@@ -262,7 +262,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
                         }
 
                         tokenResultPhrase.FixMarkups.Add(
-                            (int)AbbreviationResultType.AbbreviationInstance,
+                            (int)AbbreviationResultType.UsageInstance,
                             new Paragraph(replacementTokens).ToXml());
                     }
                 }

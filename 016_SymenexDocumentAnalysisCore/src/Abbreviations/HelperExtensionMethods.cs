@@ -144,7 +144,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
                 }
                 else if (instance is DefinitionUsageInstance)
                 {
-                    instanceTextSearchResult.Type = (int)AbbreviationResultType.AbbreviationInstance;
+                    instanceTextSearchResult.Type = (int)AbbreviationResultType.UsageInstance;
                 }
 
                 tokenResult.Children?.Add(instanceTextSearchResult);
@@ -246,7 +246,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
                 }
                 if (source is DefinitionUsageInstance)
                 {
-                    return AbbreviationResultType.AbbreviationInstance;
+                    return AbbreviationResultType.UsageInstance;
                 }
             }
 
