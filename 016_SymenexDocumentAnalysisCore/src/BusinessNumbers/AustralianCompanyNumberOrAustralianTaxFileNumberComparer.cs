@@ -26,10 +26,10 @@ namespace Symenex.DocumentAnalysis.Core.BusinessNumbers
       if (result == CompareResult.FullMatch)
       {
         state.PreviousThreeDigitNumbers++;
-        // The first two groups are held back as excluded; the third completes the match.
+        // The first two groups are held back as partial; the third completes the match.
         if (state.PreviousThreeDigitNumbers < 3)
         {
-          result = CompareResult.FullMatch;
+          result = CompareResult.PartialMatch;
         }
         else if (token != null && token.Next?.HasCategory("MathNumber") == true && token.Next?.LineNumber == token.LineNumber)
         {
@@ -37,7 +37,7 @@ namespace Symenex.DocumentAnalysis.Core.BusinessNumbers
         }
       }
 
-      if (result != CompareResult.FullMatch)
+      if (result != CompareResult.PartialMatch)
       {
         // The counter resets on completion or failure, so a later group cannot build on a sequence
         // that has already ended.

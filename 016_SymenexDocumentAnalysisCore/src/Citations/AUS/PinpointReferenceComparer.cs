@@ -62,7 +62,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.AUS
             {
                 if (state.IsAllowedComma)
                 {
-                    result = CompareResult.NoMatch;
+                    result = CompareResult.PartialMatch;
 
                     // After a comma the next reference starts fresh, so results held by the page
                     // and paragraph comparers from the previous reference are dropped.
@@ -90,28 +90,28 @@ namespace Symenex.DocumentAnalysis.Core.Citations.AUS
             CompareResult pinpointPageResult = PinpointPagesComparer.EqualsPlus(searchContext, token);
             CompareResult pinpointParagraphsResult = PinpointParagraphsComparer.EqualsPlus(searchContext, token);
 
-            if ((pinpointPageResult == CompareResult.FullMatch) || (pinpointPageResult == CompareResult.FullMatch))
+            if ((pinpointPageResult == CompareResult.FullMatch) || (pinpointPageResult == (CompareResult.FullMatch | CompareResult.PartialMatch)))
             {
-                result = CompareResult.FullMatch;
+                result = (CompareResult.FullMatch | CompareResult.PartialMatch);
                 state.IsAllowedComma = true;
             }
 
-            if (pinpointParagraphsResult == CompareResult.FullMatch)
+            if (pinpointParagraphsResult == (CompareResult.FullMatch | CompareResult.PartialMatch))
             {
-                result = CompareResult.FullMatch;
+                result = (CompareResult.FullMatch | CompareResult.PartialMatch);
                 state.IsAllowedComma = true;
             }
 
-            // A full paragraph match takes priority; a not-matched-excluded answer from either
-            // comparer counts only when no paragraph matched, and it forbids a comma.
+            // A full paragraph match takes priority; a PartialMatch alone (inside an item) from
+            // either comparer counts only when no paragraph matched, and it forbids a comma.
             if (pinpointParagraphsResult == CompareResult.FullMatch)
             {
-                result = CompareResult.FullMatch;
+                result = (CompareResult.FullMatch | CompareResult.PartialMatch);
                 state.IsAllowedComma = true;
             }
-            else if ((pinpointPageResult == CompareResult.NoMatch) || (pinpointParagraphsResult == CompareResult.NoMatch))
+            else if ((pinpointPageResult == CompareResult.PartialMatch) || (pinpointParagraphsResult == CompareResult.PartialMatch))
             {
-                result = CompareResult.NoMatch;
+                result = CompareResult.PartialMatch;
                 state.IsAllowedComma = false;
             }
 

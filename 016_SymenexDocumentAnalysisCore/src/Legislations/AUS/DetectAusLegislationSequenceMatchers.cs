@@ -154,10 +154,10 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.AUS
             switch (GetResultsCount(searchContext))
             {
                 case 0:
-                    if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch) compareResult = CompareResult.PartialMatch;
+                    if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch) compareResult = (CompareResult.FullMatch | CompareResult.PartialMatch);
                     break;
                 case 1:
-                    // A hyphen gives Continue, because the range cannot end on it.
+                    // A hyphen gives PartialMatch alone, because the range cannot end on it.
                     if (HyphenComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch) compareResult = CompareResult.PartialMatch;
                     break;
                 case 2:
@@ -201,8 +201,8 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.AUS
                     if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch) compareResult = CompareResult.PartialMatch;
                     break;
                 case 2:
-                    // State 3 is reached only after this NotComplete has been pushed.
-                    if (CloseBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch) compareResult = CompareResult.PartialMatch;
+                    // State 3 is reached only after this FullMatch | PartialMatch has been pushed.
+                    if (CloseBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch) compareResult = (CompareResult.FullMatch | CompareResult.PartialMatch);
                     break;
                 case 3:
                     if (HyphenComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch) compareResult = CompareResult.PartialMatch;
@@ -286,21 +286,21 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.AUS
             // Both sub-comparers see every token; whichever fits sets the result.
             CompareResult pinpointPagesResult = PinpointPagesComparer.EqualsPlus(searchContext, token);
             CompareResult pinpointParagraphsResult = PinpointParagraphsComparer.EqualsPlus(searchContext, token);
-            if (pinpointPagesResult == CompareResult.FullMatch || pinpointPagesResult == CompareResult.PartialMatch)
+            if (pinpointPagesResult == CompareResult.FullMatch || pinpointPagesResult == (CompareResult.FullMatch | CompareResult.PartialMatch))
             {
-                result = CompareResult.PartialMatch;
+                result = (CompareResult.FullMatch | CompareResult.PartialMatch);
                 state.IsAllowedComma = true;
             }
-            if (pinpointParagraphsResult == CompareResult.PartialMatch)
+            if (pinpointParagraphsResult == (CompareResult.FullMatch | CompareResult.PartialMatch))
             {
-                result = CompareResult.PartialMatch;
+                result = (CompareResult.FullMatch | CompareResult.PartialMatch);
                 state.IsAllowedComma = true;
             }
             // A finished paragraph range takes precedence; in every case the list stays
-            // NotComplete so that more items may follow.
+            // FullMatch | PartialMatch so that more items may follow.
             if (pinpointParagraphsResult == CompareResult.FullMatch)
             {
-                result = CompareResult.PartialMatch;
+                result = (CompareResult.FullMatch | CompareResult.PartialMatch);
                 state.IsAllowedComma = true;
             }
             else if (pinpointPagesResult == CompareResult.PartialMatch || pinpointParagraphsResult == CompareResult.PartialMatch)
