@@ -73,8 +73,8 @@ namespace Symenex.DocumentAnalysis.Core.Citations
 					}
 					break;
 				case 6:
-					// Only the final page integer returns Matched; every earlier step returns
-					// MatchedToNext.
+					// Only the final page integer returns FullMatch; every earlier step returns
+					// PartialMatch.
 					if (PageComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
 						result = CompareResult.FullMatch;

@@ -95,9 +95,8 @@ namespace Symenex.DocumentAnalysis.Core.Citations
 						//seq
 						if (SeqTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 						{
-							// "seq" is returned as InsensitiveMatched, which is neither
-							// MatchedToNext nor Matched; how the caller continues from it depends
-							// on the base search.
+							// "seq" is returned as FullMatch | PartialMatch: the match may end here
+							// or go on to take the dot.
 							result = (CompareResult.FullMatch | CompareResult.PartialMatch);
 						}
 

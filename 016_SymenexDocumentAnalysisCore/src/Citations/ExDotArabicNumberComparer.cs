@@ -61,15 +61,15 @@ namespace Symenex.DocumentAnalysis.Core.Citations
 				case 4:
 					if (ArabicNumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
-						// Steps before the last return MatchedToNext so the search keeps going;
-						// only the closing parenthesis yields Matched.
+						// Steps before the last return PartialMatch so the search keeps going;
+						// only the closing parenthesis yields FullMatch.
 						result = CompareResult.PartialMatch;
 					}
 
 					break;
 				case 5:
 					// A count beyond five falls through every case and leaves the result
-					// NotPassed.
+					// NoMatch.
 					if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
 					{
 						result = CompareResult.FullMatch;

@@ -54,13 +54,13 @@ namespace Symenex.DocumentAnalysis.Core.Citations
         {
             CompareResult res = WordsComparer.EqualsPlus(searchContext, token);
 
-            // Word, hyphen and period tokens keep Equal so the run can end on them, and are
-            // flagged removable while analysing.
+            // Word, hyphen and period tokens keep FullMatch so the run can end on them, and add
+            // PartialMatch so the run goes on.
             if (res == CompareResult.FullMatch) res |= CompareResult.PartialMatch;
             else
             {
                 // A comma or ampersand only links parts of the name, so a hit becomes
-                // RemovableWhileAnalyzing without Equal and the run cannot end on a separator.
+                // PartialMatch without FullMatch and the run cannot end on a separator.
                 res = SeparatorTextComparer.EqualsPlus(searchContext, token);
 
                 if (res == CompareResult.FullMatch)

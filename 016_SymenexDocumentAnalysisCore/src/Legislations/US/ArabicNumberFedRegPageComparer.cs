@@ -34,8 +34,8 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US
 
         public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
         {
-            // Steps 0 to 5 return EqualButNoMore to keep consuming tokens. Only the page at step 6
-            // returns Equal, so a partial tail such as ", 12 Fed." never completes.
+            // Steps 0 to 5 return PartialMatch to keep consuming tokens. Only the page at step 6
+            // returns FullMatch, so a partial tail such as ", 12 Fed." never completes.
             var compareResult = CompareResult.NoMatch;
             var resultsCount = GetResultsCount(searchContext);
             switch (resultsCount)
@@ -43,38 +43,38 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US
                 case 0:
                     if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.FullMatch;
+                        compareResult = CompareResult.PartialMatch;
                     }
                     break;
                 case 1:
                     if (ArabicNumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.FullMatch;
+                        compareResult = CompareResult.PartialMatch;
                     }
                     break;
                 case 2:
                     if (FedTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.FullMatch; ;
+                        compareResult = CompareResult.PartialMatch; ;
                     }
                     break;
                 case 3:
                     if (DotTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.FullMatch; ;
+                        compareResult = CompareResult.PartialMatch; ;
                     }
                     break;
 
                 case 4:
                     if (RegTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.FullMatch;
+                        compareResult = CompareResult.PartialMatch;
                     }
                     break;
                 case 5:
                     if (DotTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.FullMatch; ;
+                        compareResult = CompareResult.PartialMatch; ;
                     }
                     break;
                 case 6:

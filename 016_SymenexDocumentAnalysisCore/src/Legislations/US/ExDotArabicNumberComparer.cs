@@ -30,8 +30,8 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US
 
         public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
         {
-            // A token that does not fit the expected position leaves NotEqual and ends the match;
-            // only the closing ")" at step 5 returns Equal to complete it.
+            // A token that does not fit the expected position leaves NoMatch and ends the match;
+            // steps 0 to 4 return PartialMatch and only the closing ")" at step 5 returns FullMatch.
             var compareResult = CompareResult.NoMatch;
             var resultsCount = GetResultsCount(searchContext);
             switch (resultsCount)
@@ -39,31 +39,31 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US
                 case 0:
                     if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.FullMatch;
+                        compareResult = CompareResult.PartialMatch;
                     }
                     break;
                 case 1:
                     if (ExTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.FullMatch;
+                        compareResult = CompareResult.PartialMatch;
                     }
                     break;
                 case 2:
                     if (DotTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.FullMatch; ;
+                        compareResult = CompareResult.PartialMatch; ;
                     }
                     break;
                 case 3:
                     if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.FullMatch;
+                        compareResult = CompareResult.PartialMatch;
                     }
                     break;
                 case 4:
                     if (ArabicNumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        compareResult = CompareResult.FullMatch;
+                        compareResult = CompareResult.PartialMatch;
                     }
                     break;
                 case 5:
