@@ -183,7 +183,7 @@ namespace Symenex.DocumentAnalysis.Core.Agencies
                     if (CapitalizedComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
                         state.RepeatsCount++;
-                        result = state.RepeatsCount > MaxCapitalizedWords ? CompareResult.NoMatch : CompareResult.PartialMatch;
+                        result = state.RepeatsCount > MaxCapitalizedWords ? CompareResult.NoMatch : (CompareResult.FullMatch | CompareResult.PartialMatch);
                     }
                     else if (PrepositionComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
@@ -200,7 +200,7 @@ namespace Symenex.DocumentAnalysis.Core.Agencies
                 else if (CapitalizedComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                 {
                     state.RepeatsCount++;
-                    result = CompareResult.PartialMatch;
+                    result = (CompareResult.FullMatch | CompareResult.PartialMatch);
                 }
 
                 PushResultIfMatch(searchContext, result);

@@ -53,7 +53,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
                     break;
                 default:
                     // Have already matched the word "at" and "[", looking for last part "section 21" + "]"
-                    if (LikeReferenceNumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                    if (LikeReferenceNumberComparer.EqualsPlus(searchContext, token) == (CompareResult.FullMatch | CompareResult.PartialMatch))
                     {
                         //// "at" + "[" + "section 123"
                         result = CompareResult.PartialMatch;

@@ -72,7 +72,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
         private static readonly TokenComparerPlus ReferenceTypedComparer = new TokenComparerPlus(false, false, true, true, "ReferenceTyped", "ReferenceList", "NumberingTyped");
 
         /// <summary>
-        /// Number-like categories; a match here ends the sequence with EndMatch.
+        /// Number-like categories; a match here may end the sequence (FullMatch | PartialMatch).
         /// </summary>
         private static readonly ITokenComparerPlus LikeNumberComparer = new TokenComparerPlus(false, false, false, true, "Integer", "DotNumber", "HyphenatedNumber", "MixedLettersAndDigits", "MixedLettersAndDigitsHyphenated");
 
@@ -114,9 +114,9 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
                     // Have already matched the comma and first reference, looking for more references 
                     if (LikeNumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        // EndMatch lets the sequence finish on the number while still allowing
-                        // further tokens, such as more numbers after another comma.
-                        result = CompareResult.FullMatch;
+                        // FullMatch | PartialMatch lets the sequence finish on the number while still
+                        // allowing further tokens, such as more numbers after another comma.
+                        result = (CompareResult.FullMatch | CompareResult.PartialMatch);
                     }
                     else
                     {

@@ -35,14 +35,14 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
             if (GetResultsCount(searchContext) == 0)
             {
                 if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
-                    compareResult = CompareResult.FullMatch;
+                    compareResult = CompareResult.PartialMatch;
             }
             else
             {
                 // Once "(" has been seen, date tokens keep the match open. The first ")" closes
                 // it, even if no date came before it.
-                if (DateComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
-                    compareResult = CompareResult.FullMatch;
+                if (DateComparer.EqualsPlus(searchContext, token) == (CompareResult.FullMatch | CompareResult.PartialMatch))
+                    compareResult = CompareResult.PartialMatch;
                 else if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     compareResult = CompareResult.FullMatch;
             }

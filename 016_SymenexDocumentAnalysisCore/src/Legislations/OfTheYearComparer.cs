@@ -37,11 +37,11 @@ namespace Symenex.DocumentAnalysis.Core.Legislations
                     // "of" as the first token reports a partial match so the year can follow. A
                     // year alone completes the match at once.
                     if (TextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
-                        compareResult = CompareResult.FullMatch;
+                        compareResult = CompareResult.PartialMatch;
                     else if (token.HasCategory("Year"))
                         compareResult = CompareResult.FullMatch;
                     break;
-                // After "of" only a year is accepted; any other token ends the match with None.
+                // After "of" only a year is accepted; any other token ends the match with NoMatch.
                 case 1:
                     if (token.HasCategory("Year"))
                         compareResult = CompareResult.FullMatch;

@@ -60,12 +60,12 @@ namespace Symenex.DocumentAnalysis.Core.Citations.AUS
             {
                 if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                 {
-                    result = CompareResult.NoMatch;
+                    result = CompareResult.PartialMatch;
                 }
             }
-            else if (CourtNameComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+            else if (CourtNameComparer.EqualsPlus(searchContext, token) == (CompareResult.FullMatch | CompareResult.PartialMatch))
             {
-                result = CompareResult.NoMatch;
+                result = CompareResult.PartialMatch;
             }
             else if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
             {

@@ -27,17 +27,17 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.AUS
             var compareResult = CompareResult.NoMatch;
             var resultsCount = GetResultsCount(searchContext);
             // With no result pushed yet, only "(" can start the match; anything else leaves the
-            // result NotEqual.
+            // result NoMatch.
             if (resultsCount == 0)
             {
                 if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                 {
-                    compareResult = CompareResult.FullMatch;
+                    compareResult = CompareResult.PartialMatch;
                 }
             }
-            else if (CourtNameComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+            else if (CourtNameComparer.EqualsPlus(searchContext, token) == (CompareResult.FullMatch | CompareResult.PartialMatch))
             {
-                compareResult = CompareResult.FullMatch;
+                compareResult = CompareResult.PartialMatch;
             }
             else if (CloseParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
             {

@@ -142,7 +142,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.NZ
                     {
                         state.RepeatsCount++;
                         // Words only keep the match open. A number after them is what gives
-                        // CompareSuccess.
+                        // FullMatch.
                         compareResult = state.RepeatsCount > MaxCapitalizedWords ? CompareResult.NoMatch : CompareResult.PartialMatch;
                     }
                     else if (MixedNumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
@@ -224,10 +224,10 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.NZ
                             compareResult = CompareResult.PartialMatch;
                         break;
                     default:
-                        // The reporter abbreviation is tested for CompareFinished, not
-                        // CompareSuccess. It completes this step only once the whole abbreviation
-                        // has been read.
-                        if (NzReporterAbbreviationComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                        // The reporter abbreviation, a sequence comparer, is tested for
+                        // FullMatch | PartialMatch, not FullMatch alone. It completes this step only
+                        // once the whole abbreviation has been read.
+                        if (NzReporterAbbreviationComparer.EqualsPlus(searchContext, token) == (CompareResult.FullMatch | CompareResult.PartialMatch))
                             compareResult = CompareResult.PartialMatch;
                         else if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                             compareResult = CompareResult.FullMatch;
