@@ -23,9 +23,9 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
             {
                 if (token.Text.IsPunctuation() && !token.HasCategory(TokenCategory.InlineAbbreviationDelimiter))
                 {
-                    // Unknown lets the punctuation be taken without counting as a real match, and
-                    // the result is pushed so the sequence keeps going.
-                    compareResult = CompareResult.NoMatch;
+                    // PartialMatch lets the punctuation be taken without counting as a real match,
+                    // and the result is pushed so the sequence keeps going.
+                    compareResult = CompareResult.PartialMatch;
                 }
 
                 base.PushResultIfMatch(searchContext, compareResult);

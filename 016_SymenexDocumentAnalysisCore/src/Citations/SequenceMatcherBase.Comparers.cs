@@ -291,7 +291,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
         public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
         {
             CompareResult result = CompareResult.NoMatch;
-            // With two or more results the switch has no case, so the result stays Unknown.
+            // With two or more results the switch has no case, so the result stays NoMatch.
             switch (GetResultsCount(searchContext))
             {
                 case 0:
@@ -307,7 +307,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                     }
                     break;
                 // Once "of" has been pushed, only a year is accepted; any other token leaves the
-                // result Unknown.
+                // result NoMatch.
                 case 1:
                     if (token.HasCategory("Year"))
                     {
@@ -339,15 +339,15 @@ namespace Symenex.DocumentAnalysis.Core.Citations
         }
 
         /// <summary>
-        /// Accepts "(" and then continues on every token the date comparer calls Incompatible,
-        /// until ")" closes the instance.
+        /// Accepts "(" and then continues on every token the date comparer matches (a sequence
+        /// comparer: FullMatch | PartialMatch), until ")" closes the instance.
         /// </summary>
         public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
         {
             CompareResult result = CompareResult.NoMatch;
             int count = GetResultsCount(searchContext);
             // With no results yet, only "(" can start the match; any other first token leaves the
-            // result Unknown.
+            // result NoMatch.
             if (count == 0)
             {
                 if (OpenParenthesisTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
@@ -355,7 +355,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                     result = CompareResult.PartialMatch;
                 }
             }
-            else if (DateComparer.EqualsPlus(searchContext, token) == CompareResult.NoMatch)
+            else if (DateComparer.EqualsPlus(searchContext, token) == (CompareResult.FullMatch | CompareResult.PartialMatch))
             {
                 result = CompareResult.PartialMatch;
             }

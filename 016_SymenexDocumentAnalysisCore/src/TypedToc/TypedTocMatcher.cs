@@ -401,8 +401,8 @@ namespace Symenex.DocumentAnalysis.Core.TypedToc
 							// If we are Roman Numeral discard any numbers that are greater than roman numeral 49.
 							if (!token.HasCategory("RomanNumeral") || token.NumericValue <= MaxRomanNumeral)
 							{
-								compareResult = isLast ? CompareResult.FullMatch : CompareResult.FullMatch;
-								if (compareResult == CompareResult.FullMatch)
+								compareResult = isLast ? CompareResult.FullMatch : CompareResult.PartialMatch;
+								if (compareResult == CompareResult.PartialMatch)
 								{
 									SetLastResult(searchContext, compareResult);
 									state.MatchCount++;
@@ -459,8 +459,8 @@ namespace Symenex.DocumentAnalysis.Core.TypedToc
 			/// Counts consecutive matching tokens. Below the minimum, it keeps collecting. From the
 			/// minimum up to the maximum, it passes only at the end of the line. Reaching the
 			/// maximum before the line ends fails. For example, with 3 to 5 and a line that ends
-			/// after the fourth token, the result is Pass; if a sixth token follows the fifth, the
-			/// result is Fail.
+			/// after the fourth token, the result is FullMatch; if a sixth token follows the fifth, the
+			/// result is NoMatch.
 			/// </summary>
 			public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
 			{
@@ -470,7 +470,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToc
 					int count = GetResultsCount(searchContext);
 					if (count < MinSequenceLength)
 					{
-						result = CompareResult.FullMatch;
+						result = CompareResult.PartialMatch;
 					}
 					else if (count <= MaxSequenceLength)
 					{
@@ -484,7 +484,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToc
 						}
 						else
 						{
-							result = CompareResult.FullMatch;
+							result = CompareResult.PartialMatch;
 						}
 					}
 					else

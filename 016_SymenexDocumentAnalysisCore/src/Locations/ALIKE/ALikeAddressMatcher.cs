@@ -569,18 +569,18 @@ namespace Symenex.DocumentAnalysis.Core.Locations.ALIKE
                             res = CompareResult.PartialMatch;
                         else
                             if (token.HasCategory(SecondPartCategories) && token.Previous != null && Separators.Contains(token.Previous.Text))
-                                res = CompareResult.PartialMatch;
+                                res = CompareResult.FullMatch;
                         res = PartsAdditionalProcessing(searchContext, token, res);
                         // Completing a match clears the pushed results, so the next token starts
                         // again from state 0.
-                        if (res == CompareResult.PartialMatch)
+                        if (res == CompareResult.FullMatch)
                             ChangeAllResults(searchContext, CompareResult.NoMatch);
                         break;
                     case 2:
                         if (token.HasCategory(SecondPartCategories))
-                            res = CompareResult.PartialMatch;
+                            res = CompareResult.FullMatch;
                         res = PartsAdditionalProcessing(searchContext, token, res);
-                        if (res == CompareResult.PartialMatch)
+                        if (res == CompareResult.FullMatch)
                             ChangeAllResults(searchContext, CompareResult.NoMatch);
                         break;
                 }
@@ -645,16 +645,16 @@ namespace Symenex.DocumentAnalysis.Core.Locations.ALIKE
                             res = CompareResult.PartialMatch;
                         else
                             if (token.HasCategory(SecondPartCategories) && !token.HasCategory(SecondPartNotCategories) && token.Previous != null && Separators.Contains(token.Previous.Text))
-                            res = CompareResult.PartialMatch;
+                            res = CompareResult.FullMatch;
                         res = PartsAdditionalProcessing(searchContext, token, res);
-                        if (res == CompareResult.PartialMatch)
+                        if (res == CompareResult.FullMatch)
                             ChangeAllResults(searchContext, CompareResult.NoMatch);
                         break;
                     case 2:
                         if (token.HasCategory(SecondPartCategories) && !token.HasCategory(SecondPartNotCategories))
-                            res = CompareResult.PartialMatch;
+                            res = CompareResult.FullMatch;
                         res = PartsAdditionalProcessing(searchContext, token, res);
-                        if (res == CompareResult.PartialMatch)
+                        if (res == CompareResult.FullMatch)
                             ChangeAllResults(searchContext, CompareResult.NoMatch);
                         break;
                 }

@@ -998,14 +998,14 @@ namespace Symenex.DocumentAnalysis.Core.Locations.IN
                     case 0:
                         if (token.HasCategory(FirstPartCategories))
                         {
-                            returnValue = CompareResult.FullMatch;
+                            returnValue = CompareResult.PartialMatch;
                         }
                         returnValue = PartsAdditionalProcessing(searchContext, token, returnValue);
                         break;
                     case 1:
                         if (Separators.Contains(token.Text))
                         {
-                            returnValue = CompareResult.FullMatch;
+                            returnValue = CompareResult.PartialMatch;
                         }
                         else if (token.HasCategory(SecondPartCategories) && token.Previous != null && Separators.Contains(token.Previous.Text))
                         {
@@ -1014,7 +1014,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.IN
                         returnValue = PartsAdditionalProcessing(searchContext, token, returnValue);
                         if (returnValue == CompareResult.FullMatch)
                         {
-                            // On the final part, the earlier Pass results are rewritten to NotEql.
+                            // On the final part, the earlier PartialMatch results are rewritten to NoMatch.
                             // This follows the base class's convention for closing a multi-token
                             // match.
                             ChangeAllResults(searchContext, CompareResult.NoMatch);

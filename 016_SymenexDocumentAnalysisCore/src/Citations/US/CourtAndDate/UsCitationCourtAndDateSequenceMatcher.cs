@@ -100,10 +100,10 @@ namespace Symenex.DocumentAnalysis.Core.Citations.US.CourtAndDate
             public override CompareResult EqualsPlus(Common.SearchContext searchContext,
                                                      Common.Plus.ISequentialTokenPlus token)
             {
-                // A ContainsMatch from the base comparer is accepted as well as Equals, but either
-                // way the result is upgraded to Equals once the length check passes.
+                // A FullMatch | PartialMatch from the base comparer is accepted as well as FullMatch,
+                // but either way the result is upgraded to FullMatch once the length check passes.
                 if (base.EqualsPlus(searchContext, token) != CompareResult.FullMatch &&
-                    base.EqualsPlus(searchContext, token) != CompareResult.FullMatch)
+                    base.EqualsPlus(searchContext, token) != (CompareResult.FullMatch | CompareResult.PartialMatch))
                 {
                     return CompareResult.NoMatch;
                 }
