@@ -131,7 +131,7 @@ namespace Symenex.DocumentAnalysis.Core.References
                         retValue = DottedNumberComparers[state.ComparerIndex].EqualsPlus(searchContext, token);
                         if (retValue == CompareResult.FullMatch)
                         {
-                            retValue = CompareResult.FullMatch;
+                            retValue = CompareResult.FullMatch | CompareResult.PartialMatch;
                         }
                     }
                 }
@@ -142,7 +142,7 @@ namespace Symenex.DocumentAnalysis.Core.References
                     retValue = DottedNumberComparers[state.ComparerIndex].EqualsPlus(searchContext, token);
                     if (retValue == CompareResult.FullMatch)
                     {
-                        retValue |= CompareResult.FullMatch;
+                        retValue |= CompareResult.PartialMatch;
                         // Every further match becomes the new full-match end, so a trailing "."
                         // can extend the match without ending it.
                         ResetLastFullMatch(searchContext);

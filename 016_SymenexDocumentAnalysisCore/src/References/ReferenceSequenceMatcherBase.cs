@@ -142,10 +142,10 @@ namespace Symenex.DocumentAnalysis.Core.References
                     ret = OnMatch(token, ret);
                     if (ret == CompareResult.FullMatch)
                     {
-                        // The last full match is reset before MatchComplete is added, so the
+                        // The last full match is reset before PartialMatch is added, so the
                         // completed token becomes the new point of reference.
                         ResetLastFullMatch(searchContext);
-                        ret |= CompareResult.FullMatch;
+                        ret |= CompareResult.PartialMatch;
                     }
                 }
 
@@ -232,10 +232,10 @@ namespace Symenex.DocumentAnalysis.Core.References
                 if (state.CanStartClauseMode)
                 {
                     ret = CheckClause(searchContext, token);
-                    // Only a MatchComplete opens clause mode. A bare Match from the clause
+                    // Only a PartialMatch opens clause mode. A bare FullMatch from the clause
                     // comparer means its closing mark was reached, and CheckClause has already
                     // turned that into a completed, reset clause.
-                    if (ret == CompareResult.FullMatch)
+                    if (ret == CompareResult.PartialMatch)
                         state.ClauseMode = true;
                 }
 
@@ -248,7 +248,7 @@ namespace Symenex.DocumentAnalysis.Core.References
                     // and lets a bracketed clause start.
                     if (ret == CompareResult.NoMatch && (token.HasCategory("SingleLetter") || token.HasCategory("Integer")) && IsAcceptableAppendedToken(token))
                     {
-                        ret = CompareResult.FullMatch | CompareResult.FullMatch;
+                        ret = CompareResult.FullMatch | CompareResult.PartialMatch;
                         state.CanAcceptAppendedToken = false;
                         state.CanStartClauseMode = true;
                     }
@@ -260,7 +260,7 @@ namespace Symenex.DocumentAnalysis.Core.References
                     // closes off both appending and clause starts.
                     if (token.Next == null || token.Next.HasCategory("ReferenceNumbering"))
                     {
-                        ret = CompareResult.FullMatch | CompareResult.FullMatch;
+                        ret = CompareResult.FullMatch | CompareResult.PartialMatch;
                         state.CanAcceptAppendedToken = false;
                         state.CanStartClauseMode = false;
                     }
@@ -281,14 +281,14 @@ namespace Symenex.DocumentAnalysis.Core.References
                 // The shared clause comparer keeps its progress in the search context, so
                 // consecutive calls continue the same bracketed title.
                 CompareResult ret = ClauseComparer.EqualsPlus(searchContext, token);
-                // Match without MatchComplete comes back only when the closing mark is seen. The
+                // FullMatch without PartialMatch comes back only when the closing mark is seen. The
                 // clause is then whole, so the result is completed and all cluster and clause
                 // state is cleared for the next reference.
                 if (ret == CompareResult.FullMatch)
                 {
                     ResetLastFullMatch(searchContext);
 
-                    ret |= CompareResult.FullMatch;
+                    ret |= CompareResult.PartialMatch;
                     Reset(searchContext);
                 }
 
@@ -353,7 +353,7 @@ namespace Symenex.DocumentAnalysis.Core.References
                     if (StringHelper.EnclosingPunctuationStrings.TryGetValue(token.Text, out closingPunctuationType) && 
                        (closingPunctuationType == StringHelper.EnclosingPunctuationType.Opening || closingPunctuationType == StringHelper.EnclosingPunctuationType.Both) &&
                        StringHelper.EnclosingPunctuationPairStrings.TryGetValue(token.Text, out state.ClosingPunctuation))
-                       found = CompareResult.FullMatch;
+                       found = CompareResult.PartialMatch;
                 }
                 else if (!state.FirstCapitalized)
                 {
@@ -363,18 +363,18 @@ namespace Symenex.DocumentAnalysis.Core.References
                     if (token.Text != state.ClosingPunctuation)
                     {
                         if (StringHelper.IsPunctuation(token.Text))
-                            found = CompareResult.FullMatch;
+                            found = CompareResult.PartialMatch;
                         else if (token.HasCategory(ReferenceCapitalizedCategories))
                         {
                             state.FirstCapitalized = true;
-                            found = CompareResult.FullMatch;
+                            found = CompareResult.PartialMatch;
                         } 
                     }
                 }
                 else
                 {
-                    // Reaching the stored closing mark yields a plain Match, without
-                    // MatchComplete, to signal the end of the title.
+                    // Reaching the stored closing mark yields a plain FullMatch, without
+                    // PartialMatch, to signal the end of the title.
                     if (token.Text == state.ClosingPunctuation)
                         found = CompareResult.FullMatch;
                     else
@@ -383,7 +383,7 @@ namespace Symenex.DocumentAnalysis.Core.References
                         // keep the clause going.
                         if (ClauseTextPartComparer.EqualsPlus(searchContext, token) != CompareResult.NoMatch ||
                             StringHelper.IsPunctuation(token.Text))
-                            found = CompareResult.FullMatch;
+                            found = CompareResult.PartialMatch;
                     }
                 }
 
