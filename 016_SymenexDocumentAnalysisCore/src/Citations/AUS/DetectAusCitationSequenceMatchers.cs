@@ -168,7 +168,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.AUS
         case 0:
           if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
             {
-            result = CompareResult.FullMatch;
+            result = (CompareResult.FullMatch | CompareResult.PartialMatch);
             }
           break;
 
@@ -236,7 +236,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.AUS
             {
             // A single bracketed paragraph is tentative, which lets "[12]" stand alone while a
             // following hyphen can extend it.
-            result = CompareResult.FullMatch;
+            result = (CompareResult.FullMatch | CompareResult.PartialMatch);
             }
           break;
 

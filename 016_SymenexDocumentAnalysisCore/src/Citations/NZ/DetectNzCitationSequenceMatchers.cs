@@ -181,7 +181,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.NZ
             /// <summary>
             /// The first token must be capitalised; a preposition or number cannot start a block
             /// name. Once a result exists, capitalised words and prepositions keep the repeat
-            /// going, while a number or letter-digit mix ends the run with Match.
+            /// going, while a number or letter-digit mix ends the run with FullMatch.
             /// </summary>
             public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
             {
@@ -199,12 +199,12 @@ namespace Symenex.DocumentAnalysis.Core.Citations.NZ
                     {
                         state.RepeatsCount++;
                         // The counter is incremented before the test, so with a cap of 5 the sixth
-                        // capitalised or preposition token returns Mismatch.
-                        result = state.RepeatsCount > MaxCapitalizedWords ? CompareResult.NoMatch : (CompareResult.FullMatch | CompareResult.PartialMatch);
+                        // capitalised or preposition token returns NoMatch.
+                        result = state.RepeatsCount > MaxCapitalizedWords ? CompareResult.NoMatch : CompareResult.PartialMatch;
                     }
                     else if (MixedNumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
-                        // Match rather than MatchWithRepeat, so the trailing number closes the
+                        // FullMatch rather than PartialMatch, so the trailing number closes the
                         // name and nothing after it is consumed.
                         result = CompareResult.FullMatch;
                     }
@@ -214,7 +214,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.NZ
                     if (CapitalizedComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                     {
                         state.RepeatsCount++;
-                        result = (CompareResult.FullMatch | CompareResult.PartialMatch);
+                        result = CompareResult.PartialMatch;
                     }
                 }
 
@@ -288,34 +288,34 @@ namespace Symenex.DocumentAnalysis.Core.Citations.NZ
                 {
                     case 0: // ,
                         if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
-                            result = (CompareResult.FullMatch | CompareResult.PartialMatch);
+                            result = CompareResult.PartialMatch;
                         break;
                     case 1: // (
                         // Round and square brackets are both accepted, and the closing bracket is
                         // not required to be the same kind as the opening one.
                         if (AnyOpenBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
-                            result = (CompareResult.FullMatch | CompareResult.PartialMatch);
+                            result = CompareResult.PartialMatch;
                         break;
                     case 2: // year
                         if (YearComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
-                            result = (CompareResult.FullMatch | CompareResult.PartialMatch);
+                            result = CompareResult.PartialMatch;
                         break;
                     case 3: // )
                         if (AnyCloseBracketTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
-                            result = (CompareResult.FullMatch | CompareResult.PartialMatch);
+                            result = CompareResult.PartialMatch;
                         break;
-                    // Every step up to here returns MatchWithRepeat, so the sequence cannot end
+                    // Every step up to here returns PartialMatch, so the sequence cannot end
                     // before it reaches the reporter and page part.
                     case 4: // reporter or case number of a volume
                         if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
-                            result = (CompareResult.FullMatch | CompareResult.PartialMatch);
+                            result = CompareResult.PartialMatch;
                         break;
                     default:
                         // A complete reporter abbreviation keeps the sequence open for more
-                        // tokens. A number after the fifth token finishes it as Match, and any
+                        // tokens. A number after the fifth token finishes it as FullMatch, and any
                         // other token is a mismatch.
-                        if (NzReporterAbbreviationComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
-                            result = (CompareResult.FullMatch | CompareResult.PartialMatch);
+                        if (NzReporterAbbreviationComparer.EqualsPlus(searchContext, token) == (CompareResult.FullMatch | CompareResult.PartialMatch))
+                            result = CompareResult.PartialMatch;
                         else if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
                             result = CompareResult.FullMatch;
                         break;
