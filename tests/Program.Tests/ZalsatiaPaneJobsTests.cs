@@ -120,11 +120,18 @@ namespace Program.Tests
             Assert.Equal(new[] { Caption }, _dialogs); // the settings, confirmed once; no error
         }
 
+        // Prepare TOA's click confirms and opens its progress form; the scan behind it (TOAAction.FindToa, which holds WPF's
+        // "no citations" box and so does not compile under Mono) is run as FindToa runs it, on the click's window and cursor.
         [Fact]
         public void PrepareTableOfAuthorities_WritesTheTableAtTheCursorOfTheBrief()
         {
             _brief.Application.Selection.SetRange(0, 0);
             Click(() => Ribbon.OnInsertTOAClick(Control("btnPrepareTOA"), true));
+            IOfficeWindow window = OfficeWindowManager.Current.GetOfficeWindow(_brief);
+            window.TelbenoDocument.RangeOffsets.Clear();
+            window.TelbenoDocument.RangeOffsets.Add(new RangeOffsetBinder { OffsetEnd = _brief.Content.End, RangeEnd = _brief.Content.End, WordStoryType = WdStoryType.wdMainTextStory });
+            using (var progress = new ProgressForm(DocumentOperation.PrepareTOA))
+                new DirectTOA(_brief).GetTOACiteList(window, _brief.Content.Text, progress.ViewModel, progress.ViewModel.CancelToken, _brief.Application.Selection.Range);
             Assert.Same(_brief, Word.ActiveDocument);
             string[] lines = _brief.Content.Text.Split('\r');
             Assert.Equal("TABLE OF AUTHORITIES", lines[0]);

@@ -962,7 +962,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                         progressScreenMain.ScreenResult = false;
                         progressScreenMain.Close();
                     }
-                    MessageBox.Show(TaskPaneResources.NoCitationsFound, TaskPaneResources.TelbenoForMicrosoftOfficeText, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    System.Windows.MessageBox.Show(TaskPaneResources.NoCitationsFound, TaskPaneResources.TelbenoForMicrosoftOfficeText, MessageBoxButton.OK, MessageBoxImage.Information);
                 }
             }
             catch (TelbenoAuthenticationException)
