@@ -201,19 +201,36 @@ namespace Program.Tests
             Assert.False(window.Pane.Visible);
         }
 
-        // The search, forms, practical guidance, precedents and active matters panes show the page the services serve for them.
+        // The search, forms, practical guidance, precedents and active matters panes, clicked on the ribbon as Word calls
+        // their callbacks, show the page the services serve for them.
         [Theory]
-        [InlineData("OnFormsClick", "togglbtnForms", "LpaFormsBrowse")]
-        [InlineData("OnPracticeAdviceClick", "togglbtnPracticeAdvice", "LPABrowse")]
-        [InlineData("OnPrecedentsModeClick", "btnCaseMode", "CaseMode")]
-        [InlineData("OnRhpSearchClick", "togglbtnSearch", "Search")]
-        [InlineData("OnMenuSearchClick", "btnSubMenuSearchAll", "Search")]
-        [InlineData("OnSharePointButtonClick", "btnActiveMatters", "ActiveMatters")]
-        public void Panes_ShowTheServedPage(string callback, string id, string page)
+        [InlineData("togglbtnForms", "LpaFormsBrowse")]
+        [InlineData("togglbtnPracticeAdvice", "LPABrowse")]
+        [InlineData("btnCaseMode", "CaseMode")]
+        [InlineData("togglbtnSearch", "Search")]
+        [InlineData("btnSubMenuSearchAll", "Search")]
+        [InlineData("btnActiveMatters", "ActiveMatters")]
+        public void Panes_ShowTheServedPage(string id, string page)
         {
-            MethodInfo method = typeof(WordRibbon).GetMethods().Single(m => m.Name == callback && m.GetParameters()[0].ParameterType == typeof(IRibbonControl));
-            Click(() => method.Invoke(ribbon, method.GetParameters().Length == 1 ? new object[] { Control(id) } : new object[] { Control(id), true }));
+            Click(() => new RibbonHost(ribbon, "Microsoft.Word.Document").OnAction(id, Word.ActiveWindow));
             Assert.True(Received("/DynamicUIService/GetDUIforPageId", "<PageId>" + page + "</PageId>"));
+        }
+
+        // Every onAction of the ribbon and of its right-click menus (which this adaptation carries) reaches a callback that
+        // takes what Word passes for the control's kind; Send Feedback reaches the feedback mail.
+        [Fact]
+        public void RibbonXml_EachOnActionReachesACallbackOfItsKind()
+        {
+            var config = TelbenoConfiguration.TelbenoConfigurationInstance;
+            File.Copy(Path.Combine("ZalsaRen", "LMOLA", "ContextMenu.xml"), config.TelbenoCommonUserFolderPath + "ContextMenu.xml", true); // as installed
+            TelbenoAdaptation adaptation = config.Adaptation;
+            config.Adaptation = TelbenoAdaptation.LFBen;
+            RibbonHost word;
+            try { word = new RibbonHost(ribbon, "Microsoft.Word.Document"); }
+            finally { config.Adaptation = adaptation; }
+            Assert.All(word.ActionControls, id => word.OnActionCallback(id));
+            Assert.Equal("OnMenuFeedbackClick", word.OnActionCallback("btnMenuFeedback").Name);
+            Assert.Equal("OnInsertTOAClick", word.OnActionCallback("btnPrepareTOA").Name);
         }
 
         // WordRake's suggestions (its click stops on WPF's SaveFileDialog, so the pass is run as the click runs it): one

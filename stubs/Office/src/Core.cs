@@ -1,9 +1,13 @@
 // A stand-in for Microsoft Office's shared library (Microsoft.Office.Core, "office.dll"): the ribbon
-// callback interfaces and the document-property and custom-XML types the add-ins use.
+// callback interfaces and the document-property and custom-XML types the add-ins use, and Office's
+// late-bound calls into an add-in's ribbon callbacks (RibbonHost).
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Xml.Linq;
 
 namespace Microsoft.Office.Core
 {
@@ -107,5 +111,75 @@ namespace Microsoft.Office.Core
         public string Id { get; }
         public dynamic Context { get; }
         public string Tag { get; }
+    }
+
+    /// <summary>
+    /// Office's side of an add-in's ribbon: the custom UI the add-in gave (GetCustomUI) and the call Office makes when a
+    /// control of it is used. Office calls the callback its onAction names late-bound (IDispatch, by name) on the ribbon
+    /// object, with the arguments of the control's kind: a button (control), a toggle button or check box (control,
+    /// pressed), a drop-down or gallery (control, selected item id, index), a repurposed command (control, ref cancel).
+    /// The control goes as the object it is, so a callback that takes an object gets the control.
+    /// </summary>
+    public class RibbonHost
+    {
+        private const BindingFlags LateBound = BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod | BindingFlags.OptionalParamBinding;
+        private readonly IRibbonExtensibility _ribbon;
+
+        public RibbonHost(IRibbonExtensibility ribbon, string ribbonId)
+        {
+            _ribbon = ribbon;
+            CustomUI = XDocument.Parse(ribbon.GetCustomUI(ribbonId));
+        }
+
+        public XDocument CustomUI { get; }
+
+        /// <summary>The ids (a command's idMso) of the controls with an onAction.</summary>
+        public IEnumerable<string> ActionControls => CustomUI.Descendants().Where(e => e.Attribute("onAction") != null).Select(e => (string)e.Attribute("id") ?? (string)e.Attribute("idMso"));
+
+        private XElement Control(string id) => CustomUI.Descendants().Single(e => (string)e.Attribute("id") == id || (string)e.Attribute("idMso") == id);
+
+        private static object[] Arguments(XElement control, object context, bool pressed)
+        {
+            var ribbonControl = new RibbonControlClass((string)control.Attribute("id") ?? (string)control.Attribute("idMso"), context, (string)control.Attribute("tag"));
+            switch (control.Name.LocalName)
+            {
+                case "toggleButton":
+                case "checkBox":
+                    return new object[] { ribbonControl, pressed };
+                case "dropDown":
+                case "gallery":
+                    return new object[] { ribbonControl, control.Elements().Select(i => (string)i.Attribute("id")).FirstOrDefault() ?? "", 0 };
+                case "command":
+                    return new object[] { ribbonControl, false };
+                default:
+                    return new object[] { ribbonControl };
+            }
+        }
+
+        private MethodBase Bind(XElement control, ref object[] args)
+        {
+            string name = (string)control.Attribute("onAction");
+            MethodBase[] callbacks = _ribbon.GetType().GetMethods(LateBound).Where(m => m.Name == name).ToArray<MethodBase>();
+            if (callbacks.Length == 0)
+                throw new MissingMethodException(_ribbon.GetType().FullName, name);
+            return Type.DefaultBinder.BindToMethod(LateBound, callbacks, ref args, null, null, null, out _);
+        }
+
+        /// <summary>The callback Office's call reaches for the control's onAction (MissingMethodException when it reaches none).</summary>
+        public MethodBase OnActionCallback(string id)
+        {
+            XElement control = Control(id);
+            object[] args = Arguments(control, null, true);
+            return Bind(control, ref args);
+        }
+
+        /// <summary>A click on the control in the window (context): its onAction called as Office calls it. Returns the arguments after the call (a command's cancel last).</summary>
+        public object[] OnAction(string id, object context, bool pressed = true)
+        {
+            XElement control = Control(id);
+            object[] args = Arguments(control, context, pressed);
+            Bind(control, ref args).Invoke(_ribbon, args);
+            return args;
+        }
     }
 }
