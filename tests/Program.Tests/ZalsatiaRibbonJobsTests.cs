@@ -50,6 +50,9 @@ namespace Program.Tests
             File.Copy(Path.Combine(Path.GetDirectoryName(typeof(ZalsatiaRibbonJobsTests).Assembly.Location), "Data", "ZalsatiaAddIn", "brief.xml"), (string)brief);
             _brief = Word.Documents.Open(ref brief);
             ribbon.TabSelected(Control("btnTabSelectedControl"));
+            // The tab's start-up work ends on a worker (this host gives no UI context) by tracking the brief's window, which
+            // the save and close hooks look up: wait for it.
+            Assert.True(SpinWait.SpinUntil(() => { lock (OfficeWindowManager.Current.Windows) return OfficeWindowManager.Current.HaveOfficeWindow(Word.ActiveWindow) != null; }, 30000));
         }
 
         public void Dispose()
