@@ -50,9 +50,9 @@ namespace Program.Tests
             File.Copy(Path.Combine(Path.GetDirectoryName(typeof(ZalsatiaRibbonJobsTests).Assembly.Location), "Data", "ZalsatiaAddIn", "brief.xml"), (string)brief);
             _brief = Word.Documents.Open(ref brief);
             ribbon.TabSelected(Control("btnTabSelectedControl"));
-            // The tab's start-up work ends on a worker (this host gives no UI context) by tracking the brief's window, which
-            // the save and close hooks look up: wait for it.
-            Assert.True(SpinWait.SpinUntil(() => { lock (OfficeWindowManager.Current.Windows) return OfficeWindowManager.Current.HaveOfficeWindow(Word.ActiveWindow) != null; }, 30000));
+            // The tab's start-up work ends on a worker (this host gives no UI context): it tracks the brief's window, which the
+            // save and close hooks look up, and last marks the brief's tab clicked. Wait for it.
+            Assert.True(SpinWait.SpinUntil(() => RibbonHelper.IsLNTabClicked(_brief), 30000));
         }
 
         public void Dispose()
@@ -220,7 +220,7 @@ namespace Program.Tests
         }
 
         // Every onAction of the ribbon and of its right-click menus (which this adaptation carries) reaches a callback that
-        // takes what Word passes for the control's kind; Send Feedback reaches the feedback mail.
+        // takes what Word passes for the control's kind; Send Feedback reaches the feedback callback, Prepare TOA the TOA one.
         [Fact]
         public void RibbonXml_EachOnActionReachesACallbackOfItsKind()
         {
