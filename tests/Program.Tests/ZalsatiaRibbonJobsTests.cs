@@ -50,6 +50,9 @@ namespace Program.Tests
             File.Copy(Path.Combine(Path.GetDirectoryName(typeof(ZalsatiaRibbonJobsTests).Assembly.Location), "Data", "ZalsatiaAddIn", "brief.xml"), (string)brief);
             _brief = Word.Documents.Open(ref brief);
             ribbon.TabSelected(Control("btnTabSelectedControl"));
+            // The tab's start-up work ends on a worker (this host gives no UI context): it tracks the brief's window, which the
+            // save and close hooks look up, and last marks the brief's tab clicked. Wait for it.
+            Assert.True(SpinWait.SpinUntil(() => RibbonHelper.IsLNTabClicked(_brief), 30000));
         }
 
         public void Dispose()
@@ -183,19 +186,44 @@ namespace Program.Tests
             Assert.False(window.Pane.Visible);
         }
 
-        // The search, forms, practical guidance, precedents and active matters panes show the page the services serve for them.
+        // The search, forms, practical guidance, precedents and active matters panes, clicked on the ribbon as Word calls
+        // their callbacks, show the page the services serve for them.
         [Theory]
-        [InlineData("OnFormsClick", "togglbtnForms", "LpaFormsBrowse")]
-        [InlineData("OnPracticeAdviceClick", "togglbtnPracticeAdvice", "LPABrowse")]
-        [InlineData("OnPrecedentsModeClick", "btnCaseMode", "CaseMode")]
-        [InlineData("OnRhpSearchClick", "togglbtnSearch", "Search")]
-        [InlineData("OnMenuSearchClick", "btnSubMenuSearchAll", "Search")]
-        [InlineData("OnSharePointButtonClick", "btnActiveMatters", "ActiveMatters")]
-        public void Panes_ShowTheServedPage(string callback, string id, string page)
+        [InlineData("togglbtnForms", "LpaFormsBrowse")]
+        [InlineData("togglbtnPracticeAdvice", "LPABrowse")]
+        [InlineData("btnCaseMode", "CaseMode")]
+        [InlineData("togglbtnSearch", "Search")]
+        [InlineData("btnSubMenuSearchAll", "Search")]
+        [InlineData("btnActiveMatters", "ActiveMatters")]
+        public void Panes_ShowTheServedPage(string id, string page)
         {
-            MethodInfo method = typeof(WordRibbon).GetMethods().Single(m => m.Name == callback && m.GetParameters()[0].ParameterType == typeof(IRibbonControl));
-            Click(() => method.Invoke(ribbon, method.GetParameters().Length == 1 ? new object[] { Control(id) } : new object[] { Control(id), true }));
+            Click(() => new RibbonHost(ribbon, "Microsoft.Word.Document").OnAction(id, Word.ActiveWindow));
             Assert.True(Received("/DynamicUIService/GetDUIforPageId", "<PageId>" + page + "</PageId>"));
+        }
+
+        // Every onAction of the ribbon and of its right-click menus (which this adaptation carries) reaches a callback that
+        // takes what Word passes for the control's kind; Send Feedback reaches the feedback callback, Prepare TOA the TOA one.
+        [Fact]
+        public void RibbonXml_EachOnActionReachesACallbackOfItsKind()
+        {
+            var config = TelbenoConfiguration.TelbenoConfigurationInstance;
+            File.Copy(Path.Combine("ZalsaRen", "LMOLA", "ContextMenu.xml"), config.TelbenoCommonUserFolderPath + "ContextMenu.xml", true); // as installed
+            TelbenoAdaptation adaptation = config.Adaptation;
+            config.Adaptation = TelbenoAdaptation.LFBen;
+            RibbonHost word;
+            try { word = new RibbonHost(ribbon, "Microsoft.Word.Document"); }
+            finally { config.Adaptation = adaptation; }
+            Assert.All(word.ActionControls, id => word.OnActionCallback(id));
+            Assert.Equal("OnMenuFeedbackClick", word.OnActionCallback("btnMenuFeedback").Name);
+            Assert.Equal("OnInsertTOAClick", word.OnActionCallback("btnPrepareTOA").Name);
+        }
+
+        // Send Feedback with nothing selected, given the control as Word's late-bound call passes it: a warning, no mail.
+        [Fact]
+        public void SendFeedback_WithNoSelection_Warns()
+        {
+            _brief.Application.Selection.SetRange(0, 0);
+            Assert.Contains("MessageBoxForm", Click(() => ribbon.OnMenuFeedbackClick(Control("btnMenuFeedback"))));
         }
 
         // WordRake's suggestions (its click stops on WPF's SaveFileDialog, so the pass is run as the click runs it): one
@@ -268,7 +296,7 @@ namespace Program.Tests
             File.WriteAllText(pdf, "%PDF-1.4");
             Setting("PdfConverterInstallLocation", _folder);
             Click(() => ribbon.OnPdfConvertClick(Control("btnPDF")), pdf);
-            Thread.Sleep(1000);
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(Path.Combine(_folder, "converted.txt")), 30000));
             string list = CommonFunctions.GetTempPdfLocation() + "\\filelist.txt";
             Assert.Contains("-o1 " + list, File.ReadAllText(Path.Combine(_folder, "converted.txt")));
             Assert.Contains("1=\"" + Path.Combine(CommonFunctions.GetTempPdfLocation(), "ruling.pdf") + "\"", File.ReadAllText(list));

@@ -144,6 +144,7 @@ namespace Telbeno.Zalsatia.Client
         private static object WindowOf(object context)
         {
             if (context is Window) return context;
+            if (context is IRibbonControl) return WindowOf(((IRibbonControl)context).Context);
             var document = context as _Document;
             if (document != null) return document.ActiveWindow;
             return null;
