@@ -30,9 +30,7 @@ namespace Program.Tests
             if (Environment.GetEnvironmentVariable("XDG_CONFIG_HOME") == null)
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N")));
             _server = new ZalsatiaServicesServer();
-            XElement store = TelbenoConfiguration.TelbenoConfigurationInstance.ConfigDocument.Root.Element("DataStore");
-            store.Elements("SingleValueItem").Where(e => (string)e.Attribute("Name") == "ServiceUrl").Remove();
-            store.Add(new XElement("SingleValueItem", new XAttribute("Name", "ServiceUrl"), new XAttribute("Value", _server.BaseUrl)));
+            ZalsatiaRibbonJobsTests.Setting("ServiceUrl", _server.BaseUrl);
             new SecurityManager().AuthenticateUser("jane", null);
             // The defaults as the service sends them; the user starts from them.
             Preferences.Current.SavePreferences(new UserPreferenceDataResponse { DefaultPreferenceXml = Defaults, UserPreferenceXml = Defaults }, false, false);

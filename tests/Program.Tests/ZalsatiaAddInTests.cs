@@ -28,9 +28,7 @@ namespace Program.Tests
         {
             if (Environment.GetEnvironmentVariable("XDG_CONFIG_HOME") == null)
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "addin-" + Guid.NewGuid().ToString("N")));
-            XElement store = TelbenoConfiguration.TelbenoConfigurationInstance.ConfigDocument.Root.Element("DataStore");
-            store.Elements("SingleValueItem").Where(e => (string)e.Attribute("Name") == "ServiceUrl").Remove();
-            store.Add(new XElement("SingleValueItem", new XAttribute("Name", "ServiceUrl"), new XAttribute("Value", _server.BaseUrl)));
+            ZalsatiaRibbonJobsTests.Setting("ServiceUrl", _server.BaseUrl);
             // Globals take one add-in per domain: the first test starts it, on a brief with a case cite.
             if (addIn == null)
             {

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Xml.Linq;
 using Microsoft.Office.Interop.Word;
 using Minerex.AbstractDocLibrary;
 using Minerex.ClientFunctionality;
@@ -31,9 +30,7 @@ namespace Program.Tests
             if (Environment.GetEnvironmentVariable("XDG_CONFIG_HOME") == null)
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "jobs-" + Guid.NewGuid().ToString("N")));
             _server = new ZalsatiaServicesServer();
-            XElement store = TelbenoConfiguration.TelbenoConfigurationInstance.ConfigDocument.Root.Element("DataStore");
-            store.Elements("SingleValueItem").Where(e => (string)e.Attribute("Name") == "ServiceUrl").Remove();
-            store.Add(new XElement("SingleValueItem", new XAttribute("Name", "ServiceUrl"), new XAttribute("Value", _server.BaseUrl)));
+            ZalsatiaRibbonJobsTests.Setting("ServiceUrl", _server.BaseUrl);
             new SecurityManager().AuthenticateUser("jane", null);
             string prefs = File.ReadAllText("Data/ZalsatiaJobs/preferences.xml");
             Preferences.Current.SavePreferences(new UserPreferenceDataResponse { DefaultPreferenceXml = prefs, UserPreferenceXml = prefs }, false, false);

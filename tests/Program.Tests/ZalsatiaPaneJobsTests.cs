@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using System.Xml.Linq;
 using BRALATRA.ZALSATIA.Shared.Contracts.Data;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Word;
@@ -35,11 +34,7 @@ namespace Program.Tests
         {
             new ZalsatiaAddInTests().Dispose(); // the add-in, started once on its Word
             _server = new ZalsatiaServicesServer();
-            XElement config = TelbenoConfiguration.TelbenoConfigurationInstance.ConfigDocument.Root, store = config.Element("DataStore");
-            store.Elements("SingleValueItem").Where(e => (string)e.Attribute("Name") == "ServiceUrl").Remove();
-            store.Add(new XElement("SingleValueItem", new XAttribute("Name", "ServiceUrl"), new XAttribute("Value", _server.BaseUrl)));
-            if (config.Element("citationformat") == null) // the style guides an installation's configuration lists
-                config.Add(XElement.Parse("<citationformat><defaultformats><defaultformat value='bluebook' title='The Bluebook' textstyle='Italic'/></defaultformats></citationformat>"));
+            ZalsatiaRibbonJobsTests.Setting("ServiceUrl", _server.BaseUrl);
             new SecurityManager().AuthenticateUser("jane", null);
             string prefs = File.ReadAllText("Data/ZalsatiaJobs/preferences.xml");
             Preferences.Current.SavePreferences(new UserPreferenceDataResponse { DefaultPreferenceXml = prefs, UserPreferenceXml = prefs }, false, false);

@@ -62,7 +62,8 @@ namespace Program.Tests
             _server.Dispose();
         }
 
-        private static void Setting(string name, string value)
+        // Sets an item of the add-in's configuration (ConfigManager.xml's DataStore) as read in memory.
+        internal static void Setting(string name, string value)
         {
             XElement store = TelbenoConfiguration.TelbenoConfigurationInstance.ConfigDocument.Root.Element("DataStore");
             store.Elements("SingleValueItem").Where(e => (string)e.Attribute("Name") == name).Remove();

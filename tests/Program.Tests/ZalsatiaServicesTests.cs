@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Xml.Linq;
 using BRALATRA.ZALSATIA.Shared.Contracts.Data;
 using Microsoft.Office.Interop.Word;
 using Minerex.ClientFunctionality;
@@ -31,9 +30,7 @@ namespace Program.Tests
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "jobs-" + Guid.NewGuid().ToString("N")));
             Directory.CreateDirectory(_folder);
             _server = new ZalsatiaServicesServer(_folder);
-            XElement store = TelbenoConfiguration.TelbenoConfigurationInstance.ConfigDocument.Root.Element("DataStore");
-            store.Elements("SingleValueItem").Where(e => (string)e.Attribute("Name") == "ServiceUrl").Remove();
-            store.Add(new XElement("SingleValueItem", new XAttribute("Name", "ServiceUrl"), new XAttribute("Value", _server.BaseUrl)));
+            ZalsatiaRibbonJobsTests.Setting("ServiceUrl", _server.BaseUrl);
             new SecurityManager().AuthenticateUser("jane", null);
             string prefs = File.ReadAllText("Data/ZalsatiaJobs/preferences.xml").Replace("<preferences>",
                 "<preferences><backgroundfeatures><checkbox value=\"citation\"/><checkbox value=\"company\"/><checkbox value=\"judge\"/></backgroundfeatures>");
