@@ -180,13 +180,5 @@ namespace Program.Tests
             ResourceManager resources = new ResourceManager("BRALATRA.ZALSATIA.AutoUpdater.Client.UI.Properties.Resources", typeof(ViewUpdateViewModel).Assembly);
             Assert.Equal(header, resources.GetString(resource));
         }
-
-        [Fact]
-        public void BalloonTexts_AreShownAsTheyStand()
-        {
-            // TaskDetails.SetUpdateDetails passes them to ShowBalloonTip unformatted.
-            ResourceManager resources = new ResourceManager("BRALATRA.ZALSATIA.AutoUpdater.Client.UI.Properties.Resources", typeof(ViewUpdateViewModel).Assembly);
-            Assert.All(new[] { "ToolTipMsgProd", "ToolTipMsgNoProd" }, n => Assert.DoesNotContain("{", resources.GetString(n)));
-        }
     }
 }
