@@ -24,7 +24,7 @@ namespace Symenex.DocumentAnalysis.Core.BusinessNumbers
       var result = ThirteenDigitNumberComparer.EqualsPlus(searchContext, token);
       if (result == CompareResult.FullMatch)
       {
-        // A null token text fails the check, so the result falls back to None.
+        // A null token text fails the check, so the result falls back to NoMatch.
         if (_validator.Validate(token?.Text) == false)
         {
           result = CompareResult.NoMatch;

@@ -135,7 +135,7 @@ namespace Symenex.DocumentAnalysis.Core.References
             public override CompareResult EqualsPlus(SearchContext searchContext, ISequentialTokenPlus token)
             {
                 CompareResult ret = _comparer.EqualsPlus(searchContext, token);
-                // Only a full Match is passed to OnMatch and then completed. Other results are
+                // Only a FullMatch is passed to OnMatch and then completed. Other results are
                 // pushed as they are.
                 if (ret == CompareResult.FullMatch)
                 {
@@ -448,7 +448,7 @@ namespace Symenex.DocumentAnalysis.Core.References
             }
 
             /// <summary>
-            /// Clearing the Match bit keeps any other flags, such as MatchComplete, so a plural
+            /// Clearing the FullMatch bit keeps any other flags, such as PartialMatch, so a plural
             /// word still in progress is not cut off early. If nothing is left, EqualsPlus releases
             /// the inner comparer's state.
             /// </summary>
@@ -465,7 +465,7 @@ namespace Symenex.DocumentAnalysis.Core.References
             {}
 
             /// <summary>
-            /// The reverse of the base rule: the word keeps Match only when removing endings
+            /// The reverse of the base rule: the word keeps FullMatch only when removing endings
             /// changes it, so the word was plural or possessive.
             /// </summary>
             protected override CompareResult OnSingularMatch(bool singular, CompareResult result)

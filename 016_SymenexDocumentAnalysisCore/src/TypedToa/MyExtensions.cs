@@ -15,8 +15,8 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
 		internal static CompareResult Match(this TokenComparerPlus tokenComparer, ISequentialTokenPlus token )
 		{
 			// Runs a comparer over the rest of the token's line without touching the caller's
-			// search context. Stops at the first False or at any result with the True bit set;
-			// reaching line end returns the last result, which may be HalfTrue.
+			// search context. Stops at the first NoMatch or at any result with the FullMatch bit set;
+			// reaching line end returns the last result, which may be PartialMatch.
 			CompareResult rval = CompareResult.NoMatch;
 			SearchContext searchContext = new SearchContext();
 			ISequentialTokenPlus wrk = token;

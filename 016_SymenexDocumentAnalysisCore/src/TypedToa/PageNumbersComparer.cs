@@ -77,7 +77,7 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
 				rval = this._pagesComparer.EqualsPlus(searchContext, token);
 				if (rval != CompareResult.NoMatch)
 				{
-					// More tokens on the same line keep the match open (HalfTrue); the last token
+					// More tokens on the same line keep the match open (PartialMatch); the last token
 					// on the line completes it.
 					if( token.Next != null && token.LineNumber == token.Next.LineNumber)
 					{

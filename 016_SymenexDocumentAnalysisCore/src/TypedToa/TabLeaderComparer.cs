@@ -61,11 +61,11 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
 			}
 			// At least four columns of leader are needed: ". . ." scores 1+1+1+1+1 = 5 and
 			// completes on its third dot, while a single "." with one trailing space scores 2 and
-			// stays HalfTrue.
+			// stays PartialMatch.
 			if (state.LeaderCount >= 4)
 			{
 				// Only dot tokens can complete; a non-dot token past the threshold still returns
-				// False.
+				// NoMatch.
 				if (token.Text == "." || token.Text == "…")
 				{//"…" is specific to the test file for Table 5 of the test data file.
 					rval |= CompareResult.FullMatch;

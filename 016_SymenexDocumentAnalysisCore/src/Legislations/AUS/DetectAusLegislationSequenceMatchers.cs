@@ -134,7 +134,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.AUS
     }
 
     /// <summary>
-    /// Page range "12 - 15": a single number already reports NotComplete, so a lone page is a valid
+    /// Page range "12 - 15": a single number already reports FullMatch | PartialMatch, so a lone page is a valid
     /// stopping point.
     /// </summary>
     class PinpointPagesComparer : CustomComparerBase
@@ -164,14 +164,14 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.AUS
                     if (NumberComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch) compareResult = CompareResult.FullMatch;
                     break;
             }
-            // Only a match is pushed, so a False leaves the position unchanged.
+            // Only a match is pushed, so a NoMatch leaves the position unchanged.
             PushResultIfMatch(searchContext, compareResult);
             return compareResult;
         }
     }
 
     /// <summary>
-    /// Paragraph pinpoint "[12]" or a range "[12]-[15]"; NotComplete after the first closing
+    /// Paragraph pinpoint "[12]" or a range "[12]-[15]"; FullMatch | PartialMatch after the first closing
     /// bracket lets a single paragraph end the match.
     /// </summary>
     class PinpointParagraphsComparer : CustomComparerBase
@@ -260,7 +260,7 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.AUS
             if (CommaTextComparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)               
             {
                 // A comma is taken only after a complete page or paragraph item; two commas in a
-                // row, or a comma inside an open range, give False.
+                // row, or a comma inside an open range, give NoMatch.
                 if (state.IsAllowedComma)
                 {
                     compareResult = CompareResult.PartialMatch;

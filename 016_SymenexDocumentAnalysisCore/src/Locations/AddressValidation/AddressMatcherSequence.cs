@@ -61,7 +61,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation
         /// <summary>
         /// A punctuation token counts as covered by the comparer when that comparer ignores
         /// punctuation but lists this text as an exception, or when the comparison did not return
-        /// NotMatch.
+        /// NoMatch.
         /// </summary>
         private static bool PunctuationTokenHasComparer(CompareResult comparerResult, ITokenComparerPlus matchedComparer, IToken token, SearchContext searchContextFromPriorSearch)
         {
