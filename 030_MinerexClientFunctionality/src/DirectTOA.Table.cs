@@ -196,12 +196,17 @@ namespace Minerex.ClientFunctionality
         /// <summary>
         /// Writes one authority at the cursor: its text (a case name in &lt;cni&gt; tags is italic, or
         /// underlined when the document uses underline, and the comma after it is not), a tab and a
-        /// link to the cite's mark whose text is later set to the cite's page; a paragraph mark ends the
-        /// line, so the text after the table stays on a line of its own.
+        /// link to the cite's mark whose text is later set to the cite's page. Each entry but the first
+        /// starts with the paragraph mark that ends the line before it.
         /// </summary>
         private void writeToaElementAtCursorForCA(string text, string style, StoryRange element, bool useUnderline, string bookmarkName, bool isHeading, bool first)
         {
             Selection selection = _oDoc.Application.Selection;
+            if (!first)
+            {
+                selection.TypeText("\r");
+            }
+
             int lineStart = selection.Start;
             Match caseName = Regex.Match(text, "<cni>(.*?)</cni>");
             string plain = Regex.Replace(text, "</?cni>", string.Empty);
@@ -216,10 +221,7 @@ namespace Minerex.ClientFunctionality
             }
 
             if (isHeading)
-            {
-                selection.TypeText("\r");
                 return;
-            }
 
             selection.TypeText("\t");
             Range anchor = _oDoc.Range(selection.Start, selection.Start);
@@ -230,7 +232,6 @@ namespace Minerex.ClientFunctionality
             object target = PageNumberLinkTarget;
             Hyperlink link = _oDoc.Hyperlinks.Add(anchor, ref address, ref subAddress, ref screenTip, ref textToDisplay, ref target);
             selection.SetRange(link.Range.End, link.Range.End);
-            selection.TypeText("\r");
         }
 
         private void WriteAtCursor(string text, string style)

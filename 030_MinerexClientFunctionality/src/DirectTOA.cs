@@ -2411,6 +2411,10 @@ namespace Minerex.ClientFunctionality
                     count++;
                 }
 
+                // The table's one paragraph mark, after its last entry and inside its mark, keeps the
+                // text after the table on a line of its own.
+                _oDoc.Application.Selection.TypeText("\r");
+
                 // Page links are filled in after all entries are written, because writing the
                 // table can move text to other pages.
                 foreach (Hyperlink hyperlink in _oDoc.Hyperlinks)

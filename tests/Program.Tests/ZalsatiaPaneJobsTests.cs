@@ -132,6 +132,7 @@ namespace Program.Tests
         [Fact]
         public void PrepareTableOfAuthorities_WritesTheTableAtTheCursorOfTheBrief()
         {
+            _brief.Content.InsertAfter(" See Bowers v. Hardwick, 478 U.S. 186 (1986).");
             _brief.Application.Selection.SetRange(0, 0);
             Click(() => Ribbon.OnInsertTOAClick(Control("btnPrepareTOA"), true));
             IOfficeWindow window = OfficeWindowManager.Current.GetOfficeWindow(_brief);
@@ -142,8 +143,9 @@ namespace Program.Tests
             Assert.Same(_brief, Word.ActiveDocument);
             string[] lines = _brief.Content.Text.Split('\r');
             Assert.Equal("TABLE OF AUTHORITIES", lines[0]);
-            Assert.StartsWith(Roe + "\t", lines[1]);
-            Assert.Equal("Brief in Support of the Motion", lines[2]); // the table ends its last line
+            Assert.StartsWith("Bowers v. Hardwick, 478 U.S. 186 (1986)\t", lines[1]);
+            Assert.StartsWith(Roe + "\t", lines[2]);
+            Assert.Equal("Brief in Support of the Motion", lines[3]); // each entry on a line of its own, then the brief's text
             Assert.All(_dialogs, d => Assert.Equal(Caption, d));
         }
 
