@@ -100,11 +100,12 @@ namespace Program.Tests
             Assert.Equal(new[] { "<i>Roe v. Wade</i>, 410 U.S. 113 (1973)" }, toa.get_toa_entry_by_heading("Cases"));
         }
 
-        // Table of authorities: written at the cursor, full cites, alphabetical, no headings.
+        // Table of authorities: written at the cursor, full cites (a pinpoint cite as its case's), alphabetical, no headings.
         [Fact]
         public void TableOfAuthorities_IsWrittenIntoTheDocument()
         {
             Document doc = Brief("the right of personal privacy includes the abortion decision");
+            doc.Content.InsertAfter(" Its limits: Roe v. Wade, 410 U.S. 113, 154 (1973).");
             doc.Application.Selection.SetRange(0, 0);
             var window = new WordWindow(doc, doc.ActiveWindow, null) { Context = new Context() };
             int n = doc.Content.End; // as the ribbon's FindToa fills it: text onto the main story

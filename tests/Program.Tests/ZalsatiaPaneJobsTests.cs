@@ -106,9 +106,11 @@ namespace Program.Tests
             new CitrusHandlers(_brief.Application, ZalsatiaAPI.Instance).HandlePasteZALSATIA((int)CitrusHandlers.PasteVariant.quoteAndCite, "the right of privacy includes the abortion decision", Roe);
         }
 
+        // Each authority once: Roe cited again with a pinpoint is still Roe.
         [Fact]
         public void TableOfAuthorities_OpensItsPaneWithTheBriefsAuthorities()
         {
+            _brief.Content.InsertAfter(" Its limits: Roe v. Wade, 410 U.S. 113, 154 (1973).");
             Assert.True(Ribbon.GetShepardsToolsGroupEnabled(Control("btnDTPaneTOA")));
             Click(() => Ribbon.InsertTOA_Click(Control("btnDTPaneTOA"), true));
             Assert.True(AddinContext.GetDocumentWrapper(_brief).TOAVisible);

@@ -288,14 +288,19 @@ namespace ZalsatiaServices
             throw new InvalidOperationException("Unknown service path " + path);
         }
 
-        /// <summary>The citations of the text, numbered in order, with the id of the document held for each (for the TOA grouped by kind), and the entities found.</summary>
+        /// <summary>The citations of the text, numbered in order, with the id of the document held for each (for the TOA its authorities grouped by kind, each its cite without the pinpoint at the places of its cites), and the entities found.</summary>
         private ErrdResponse Citations(string text, bool groupByKind, List<EntityData> entities)
         {
             var found = CiteFinder.Find(text);
-            IEnumerable<FoundCite> ordered = groupByKind ? found.OrderBy(c => c.Kind == "case" ? 0 : c.Kind == "statute" ? 1 : 2).ThenBy(c => c.Text, StringComparer.Ordinal) : found;
+            IEnumerable<List<FoundCite>> ordered = groupByKind ? found.GroupBy(c => c.Authority).Select(g => g.ToList()).OrderBy(g => g[0].Kind == "case" ? 0 : g[0].Kind == "statute" ? 1 : 2).ThenBy(g => g[0].Authority, StringComparer.Ordinal) : found.Select(c => new List<FoundCite> { c });
             return new ErrdResponse
             {
-                CitationList = ordered.Select((c, i) => new CitationData { Id = i.ToString(), Display = c.Text, Name = c.Name == null ? c.Text : c.Text.Substring(c.Name.Length).TrimStart(',', ' '), CaseName = c.Name, CaseNameForDelivery = c.Name, Reporter = c.Reporter, EntityType = c.Kind, Offsets = c.Start + ":" + c.Text.Length, FullText = c.Text, DocumentId = documents.Keys.FirstOrDefault(k => c.Text.Contains(k)) }).ToList(),
+                CitationList = ordered.Select((g, i) =>
+                {
+                    FoundCite c = g[0];
+                    string cite = groupByKind ? g.Max(f => f.Unpinned) : c.Text;
+                    return new CitationData { Id = i.ToString(), Display = cite, Name = c.Name == null ? cite : cite.Substring(c.Name.Length).TrimStart(',', ' '), CaseName = c.Name, CaseNameForDelivery = c.Name, Reporter = c.Reporter, EntityType = c.Kind, Offsets = string.Join(",", g.Select(f => f.Start + ":" + f.Text.Length)), FullText = cite, DocumentId = documents.Keys.FirstOrDefault(k => cite.Contains(k)) };
+                }).ToList(),
                 EntityList = entities
             };
         }
@@ -330,8 +335,8 @@ namespace ZalsatiaServices
         /// and state apart in the FED_STATE_SPLIT layouts), any other layout the entries alone. A user
         /// layout (the user's headings in their order, each with the entries put under it, and the
         /// catch-all OTHER) gives its headings: each entry under the heading that holds it, else under
-        /// its kind's heading where the user kept one, else under Other. Each entry is a cite's text,
-        /// its case name in italics, with the handles of the cites that read so.
+        /// its kind's heading where the user kept one, else under Other. Each entry is an authority's
+        /// cite without the pinpoint, its case name in italics, with the handles of its cites.
         /// </summary>
         private static string TableOfAuthorities(List<DocToolsCite> cites, IDictionary<string, string> variables)
         {
@@ -339,14 +344,15 @@ namespace ZalsatiaServices
             if (variables == null || !variables.TryGetValue("modification_TOA", out layout)) layout = string.Empty;
             bool grouped = layout.Contains("CASES_STATUTES_OTHER"), split = layout.Contains("FED_STATE_SPLIT");
             List<XElement> user = layout.Contains("<user_layout>") ? XElement.Parse("<TOA>" + layout + "</TOA>").Descendants("user_category").ToList() : null;
-            var entries = cites.GroupBy(c => c.original_string).Select(g =>
+            var entries = cites.GroupBy(c => CiteFinder.Find(c.original_string).First().Authority).Select(g =>
             {
-                FoundCite f = CiteFinder.Find(g.Key).First();
+                string text = g.Max(c => CiteFinder.Find(c.original_string).First().Unpinned);
+                FoundCite f = CiteFinder.Find(text).First();
                 string kind = f.Kind == "case" ? "Cases" : f.Kind == "statute" ? "Statutes" : "Other Authorities";
                 if (split && kind != "Other Authorities") kind = (Regex.IsMatch(f.Reporter, @"^(U\.S\.|S\. ?Ct\.|L\. ?Ed\.|F\.|C\.F\.R\.)") ? "Federal " : "State ") + kind;
-                XElement mine = user == null ? null : user.FirstOrDefault(c => c.Descendants("master").Any(m => m.Value == g.Key));
+                XElement mine = user == null ? null : user.FirstOrDefault(c => c.Descendants("master").Any(m => m.Value == text));
                 if (user != null) kind = mine != null ? (string)mine.Element("heading") : user.Any(c => (string)c.Element("heading") == kind) ? kind : "Other";
-                var entry = new XElement("entry", f.Name == null ? (object)g.Key : new object[] { new XElement("i", f.Name), g.Key.Substring(f.Name.Length) }, g.Select(c => new XElement("handle", c.name)));
+                var entry = new XElement("entry", f.Name == null ? (object)text : new object[] { new XElement("i", f.Name), text.Substring(f.Name.Length) }, g.Select(c => new XElement("handle", c.name)));
                 return new { Heading = kind, Entry = entry };
             }).ToList();
             if (!grouped && user == null) return new XElement("toa", entries.Select(e => e.Entry)).ToString(SaveOptions.DisableFormatting);
