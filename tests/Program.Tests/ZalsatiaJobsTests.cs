@@ -115,6 +115,7 @@ namespace Program.Tests
             Assert.Equal("TABLE OF AUTHORITIES", lines[0]);
             Assert.StartsWith("42 U.S.C. § 1983\t", lines[1]);
             Assert.StartsWith(Roe + "\t", lines[2]);
+            Assert.StartsWith("The Court held", lines[3]);
             Assert.True(doc.Bookmarks.Exists("CITRUS_TOA"));
         }
 

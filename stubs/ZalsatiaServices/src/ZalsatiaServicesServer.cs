@@ -288,7 +288,7 @@ namespace ZalsatiaServices
             throw new InvalidOperationException("Unknown service path " + path);
         }
 
-        /// <summary>The citations of the text, numbered in order, with the id of the document held for each (for the TOA its authorities grouped by kind, each its cite without the pinpoint at the places of its cites), and the entities found.</summary>
+        /// <summary>The citations of the text, numbered in order, with the id of the document held for each (for the TOA its authorities grouped by kind, each its cite without the pinpoint at the place of its first cite), and the entities found.</summary>
         private ErrdResponse Citations(string text, bool groupByKind, List<EntityData> entities)
         {
             var found = CiteFinder.Find(text);
@@ -299,7 +299,7 @@ namespace ZalsatiaServices
                 {
                     FoundCite c = g[0];
                     string cite = groupByKind ? g.Max(f => f.Unpinned) : c.Text;
-                    return new CitationData { Id = i.ToString(), Display = cite, Name = c.Name == null ? cite : cite.Substring(c.Name.Length).TrimStart(',', ' '), CaseName = c.Name, CaseNameForDelivery = c.Name, Reporter = c.Reporter, EntityType = c.Kind, Offsets = string.Join(",", g.Select(f => f.Start + ":" + f.Text.Length)), FullText = cite, DocumentId = documents.Keys.FirstOrDefault(k => cite.Contains(k)) };
+                    return new CitationData { Id = i.ToString(), Display = cite, Name = c.Name == null ? cite : cite.Substring(c.Name.Length).TrimStart(',', ' '), CaseName = c.Name, CaseNameForDelivery = c.Name, Reporter = c.Reporter, EntityType = c.Kind, Offsets = c.Start + ":" + c.Text.Length, FullText = cite, DocumentId = documents.Keys.FirstOrDefault(k => cite.Contains(k)) };
                 }).ToList(),
                 EntityList = entities
             };
@@ -307,8 +307,9 @@ namespace ZalsatiaServices
 
         /// <summary>
         /// The cites of the document, each named after the client's mark over it (a fresh Psych_Cite
-        /// name where it has none), placed in the document, in the format the variables ask for (when
-        /// given) and with its kernel data: the cite node with its serialized strings.
+        /// name where it has none), placed in the document, its tab name its case name (else its text),
+        /// in the format the variables ask for (when given) and with its kernel data: the cite node
+        /// with its serialized strings.
         /// </summary>
         private static List<DocToolsCite> DocCites(AbstractDoc doc, string text, IDictionary<string, string> variables)
         {
@@ -320,7 +321,7 @@ namespace ZalsatiaServices
                 {
                     NamedRange mark = (segment.namedRanges ?? new List<NamedRange>()).FirstOrDefault(n => n.Range != null && n.Range.Start < c.Start + c.Text.Length && n.Range.End > c.Start);
                     string name = mark != null ? mark.Name : "Psych_Cite_" + (9000 + cites.Count);
-                    var cite = Format(new DocToolsCite { name = name, original_string = c.Text, start = segment.Offset + c.Start, end = segment.Offset + c.Start + c.Text.Length, story = segment.story }, c.Name, variables);
+                    var cite = Format(new DocToolsCite { name = name, original_string = c.Text, shortText = c.Name ?? c.Text, start = segment.Offset + c.Start, end = segment.Offset + c.Start + c.Text.Length, story = segment.story }, c.Name, variables);
                     cite.kernel_data = new XElement("cite", new XElement("handle", name),
                         new XElement("serialized", new XElement("citation._original_string", c.Text), new XElement("citation._current_string", cite.current_string))).ToString(SaveOptions.DisableFormatting);
                     cites.Add(cite);
