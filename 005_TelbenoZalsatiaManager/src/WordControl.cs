@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Xml.Linq;
 
 using Microsoft.Office.Interop.Word;
 using Minerex.AbstractDocLibrary;
@@ -235,8 +234,7 @@ namespace Telbeno.Zalsatia.Manager
             }
             if (node["serialized"] != null)
                 SetVariable(doc, cite.name + "[0]", node["serialized"].InnerXml);
-            SetVariable(doc, cite.name + "_NODE_DATA", new XElement("Node_Data", new XElement("foundBy", cite.foundBy),
-                new XElement("pattern", cite.pattern), new XElement("tabName", cite.shortText)).ToString());
+            SetVariable(doc, cite.name + "_NODE_DATA", new Node_Data(cite).ToString());
             if (doc.Bookmarks.Exists(cite.name))
             {
                 Bookmark bm = doc.Bookmarks[cite.name];

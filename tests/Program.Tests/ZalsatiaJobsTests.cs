@@ -95,6 +95,7 @@ namespace Program.Tests
             var ccf = new CheckCiteFormat(doc);
             new CCFAnalyzeAction(ccf).Analyze(new ProgressFormViewModel(), true);
             Assert.True(ccf.Cites.Single(c => c.original_string == Roe).changed);
+            Assert.Equal("Roe v. Wade", new Node_Data(WordHelpers.WordVariableExists(doc, ccf.Cites.Single(c => c.original_string == Roe).name + "_NODE_DATA")).getTabName);
             var toa = new DirectTOA(doc);
             toa.Analyze(null, false, new ProgressFormViewModel());
             Assert.Equal(new[] { "<i>Roe v. Wade</i>, 410 U.S. 113 (1973)" }, toa.get_toa_entry_by_heading("Cases"));
