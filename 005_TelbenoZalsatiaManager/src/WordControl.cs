@@ -274,7 +274,7 @@ namespace Telbeno.Zalsatia.Manager
             };
         }
 
-        private static void SetVariable(Document doc, string name, string value)
+        internal static void SetVariable(Document doc, string name, string value)
         {
             Variable existing = doc.Variables.Cast<Variable>().FirstOrDefault(v => v.Name == name);
             if (existing != null)

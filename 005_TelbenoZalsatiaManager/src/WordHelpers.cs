@@ -858,10 +858,7 @@ namespace Telbeno.Zalsatia.Manager
             object range = rng;
             Bookmark bm = doc.Bookmarks.Add(name, ref range);
             if (serializedData != null)
-            {
-                object value = serializedData;
-                doc.Variables.Add(name + "[0]", ref value);
-            }
+                WordControl.SetVariable(doc, name + "[0]", serializedData); // a mark cleared before may have left its variable
             return bm;
         }
 

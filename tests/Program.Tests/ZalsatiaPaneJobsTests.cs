@@ -138,10 +138,14 @@ namespace Program.Tests
             _brief.Application.Selection.SetRange(0, 0);
             Click(() => Ribbon.OnInsertTOAClick(Control("btnPrepareTOA"), true));
             IOfficeWindow window = OfficeWindowManager.Current.GetOfficeWindow(_brief);
-            window.TelbenoDocument.RangeOffsets.Clear();
-            window.TelbenoDocument.RangeOffsets.Add(new RangeOffsetBinder { OffsetEnd = _brief.Content.End, RangeEnd = _brief.Content.End, WordStoryType = WdStoryType.wdMainTextStory });
-            using (var progress = new ProgressForm(DocumentOperation.PrepareTOA))
-                new DirectTOA(_brief).GetTOACiteList(window, _brief.Content.Text, progress.ViewModel, progress.ViewModel.CancelToken, _brief.Application.Selection.Range);
+            Action findToa = () =>
+            {
+                window.TelbenoDocument.RangeOffsets.Clear();
+                window.TelbenoDocument.RangeOffsets.Add(new RangeOffsetBinder { OffsetEnd = _brief.Content.End, RangeEnd = _brief.Content.End, WordStoryType = WdStoryType.wdMainTextStory });
+                using (var progress = new ProgressForm(DocumentOperation.PrepareTOA))
+                    new DirectTOA(_brief).GetTOACiteList(window, _brief.Content.Text, progress.ViewModel, progress.ViewModel.CancelToken, _brief.Application.Selection.Range);
+            };
+            findToa();
             Assert.Same(_brief, Word.ActiveDocument);
             string[] lines = _brief.Content.Text.Split('\r');
             Assert.Equal("TABLE OF AUTHORITIES", lines[0]);
@@ -149,6 +153,9 @@ namespace Program.Tests
             Assert.StartsWith(Roe + "\t", lines[2]);
             Assert.Equal("Brief in Support of the Motion", lines[3]); // each entry on a line of its own, then the brief's text
             Assert.All(_dialogs, d => Assert.Equal(Caption, d));
+            string written = _brief.Content.Text;
+            findToa(); // again, on the brief holding its table: the same table in its place
+            Assert.Equal(written, _brief.Content.Text);
         }
 
         [Fact]
