@@ -117,7 +117,7 @@ namespace Microsoft.Office.Interop.Word.InMemory
         [IndexerName("_Default")]
         public Bookmark this[object Index] => Index is string name ? Find(name) ?? throw Missing() : At(Convert.ToInt32(Index));
         public Bookmark Item(ref object Index) => this[Index];
-        public bool Exists(string Name) => Find(Name) != null;
+        public bool Exists(string Name) => _owner.StartPos == 0 && _owner.EndPos == _owner.S.Length ? Find(Name) != null : Items.Any(b => string.Equals(b.Name, Name, StringComparison.OrdinalIgnoreCase)); // a part's: the marks in or over it
         private Bookmark Find(string name) => _owner.S.Doc.AllStories().SelectMany(s => s.Bookmarks).Where(m => string.Equals(m.Name, name, StringComparison.OrdinalIgnoreCase)).Select(m => new BookmarkImpl(_owner.S.Doc.AllStories().First(s => s.Marks.Contains(m)), m.El)).FirstOrDefault();
 
         public Bookmark Add(string Name, ref object Range)
