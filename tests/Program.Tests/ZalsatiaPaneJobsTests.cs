@@ -156,6 +156,8 @@ namespace Program.Tests
             string written = _brief.Content.Text;
             findToa(); // again, on the brief holding its table: the same table in its place
             Assert.Equal(written, _brief.Content.Text);
+            Click(() => Ribbon.InsertTOA_Click(Control("btnDTPaneTOA"), true));
+            Assert.Equal(new[] { "Cases", "    <i>Bowers v. Hardwick</i>, 478 U.S. 186 (1986)", "    <i>Roe v. Wade</i>, 410 U.S. 113 (1973)" }, DocumentToolsPane()); // the pane reads the brief around its table
         }
 
         [Fact]
