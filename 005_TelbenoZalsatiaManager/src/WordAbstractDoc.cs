@@ -1899,8 +1899,7 @@ namespace Telbeno.Zalsatia.Manager
 			if (serialized == null || !_oDoc.Bookmarks.Exists(handle))
 				return;
 			string data = serialized.FirstChild is XmlCDataSection ? serialized.InnerText : serialized.InnerXml;
-			Word.Variable old = _oDoc.Variables.Cast<Word.Variable>().FirstOrDefault(v => v.Name == handle + "[0]");
-			if (old != null) old.Value = data; else _oDoc.Variables.Add(handle + "[0]", data);
+			WordControl.SetVariable(_oDoc, handle + "[0]", data);
 			Match current = Regex.Match(data, "<citation\\._current_string>(.*?)</citation\\._current_string>", RegexOptions.Singleline);
 			if (!isCheckQuotesRun && current.Success)
 				changeSuggestedCiteinDoc(new DocToolsCite { name = handle, current_string = HttpUtility.HtmlDecode(current.Result("$1")) });

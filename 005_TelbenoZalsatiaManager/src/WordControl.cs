@@ -274,7 +274,8 @@ namespace Telbeno.Zalsatia.Manager
             };
         }
 
-        internal static void SetVariable(Document doc, string name, string value)
+        /// <summary>Sets the document variable, adding it when the document has none of that name.</summary>
+        public static void SetVariable(Document doc, string name, string value)
         {
             Variable existing = doc.Variables.Cast<Variable>().FirstOrDefault(v => v.Name == name);
             if (existing != null)

@@ -103,17 +103,7 @@ namespace Minerex.ClientFunctionality
         private void AddOriginalTextToWordVariable(string bookmarkName, string originalText)
         {
             if (originalText == null) return;
-            string name = "UNDO_" + bookmarkName;
-            Variable existing = null;
-            foreach (Variable v in oDoc.Variables)
-                if (v.Name == name) existing = v;
-            if (existing != null)
-            {
-                existing.Value = originalText;
-                return;
-            }
-            object value = originalText;
-            oDoc.Variables.Add(name, ref value);
+            WordControl.SetVariable(oDoc, "UNDO_" + bookmarkName, originalText);
         }
 
         /// <summary>Puts the text from before the suggestion back into the cite's bookmark.</summary>

@@ -75,13 +75,13 @@ namespace Minerex.ClientFunctionality
         /// <summary>Keeps the layout (base layout and user categories) in the document for the next analysis.</summary>
         private void Save_SnapShot(XmlElement toaElement)
         {
-            SetDocumentVariable(UserLayoutVariable, toaElement.InnerXml);
+            WordControl.SetVariable(_oDoc, UserLayoutVariable, toaElement.InnerXml);
         }
 
         /// <summary>Keeps the headings with their entries in the user's order.</summary>
         private void Save_Custom_SnapShot(XmlElement toaElement)
         {
-            SetDocumentVariable(CustomLayoutVariable, toaElement.OuterXml);
+            WordControl.SetVariable(_oDoc, CustomLayoutVariable, toaElement.OuterXml);
         }
 
         /// <summary>
@@ -112,18 +112,6 @@ namespace Minerex.ClientFunctionality
                 .Select(e => e.entry).ToList();
             entries.Clear();
             entries.AddRange(ordered);
-        }
-
-        private void SetDocumentVariable(string name, string value)
-        {
-            Variable existing = _oDoc.Variables.Cast<Variable>().FirstOrDefault(v => v.Name == name);
-            if (existing != null)
-            {
-                existing.Value = value;
-                return;
-            }
-            object newValue = value;
-            _oDoc.Variables.Add(name, ref newValue);
         }
 
         #endregion

@@ -345,15 +345,15 @@ namespace ZalsatiaServices
             if (variables == null || !variables.TryGetValue("modification_TOA", out layout)) layout = string.Empty;
             bool grouped = layout.Contains("CASES_STATUTES_OTHER"), split = layout.Contains("FED_STATE_SPLIT");
             List<XElement> user = layout.Contains("<user_layout>") ? XElement.Parse("<TOA>" + layout + "</TOA>").Descendants("user_category").ToList() : null;
-            var entries = cites.GroupBy(c => CiteFinder.Find(c.original_string).First().Authority).Select(g =>
+            var entries = cites.Select(c => new { Cite = c, Found = CiteFinder.Find(c.original_string).First() }).GroupBy(c => c.Found.Authority).Select(g =>
             {
-                string text = g.Max(c => CiteFinder.Find(c.original_string).First().Unpinned);
-                FoundCite f = CiteFinder.Find(text).First();
+                FoundCite f = g.Select(c => c.Found).OrderByDescending(c => c.Unpinned).First();
+                string text = f.Unpinned;
                 string kind = f.Kind == "case" ? "Cases" : f.Kind == "statute" ? "Statutes" : "Other Authorities";
                 if (split && kind != "Other Authorities") kind = (Regex.IsMatch(f.Reporter, @"^(U\.S\.|S\. ?Ct\.|L\. ?Ed\.|F\.|C\.F\.R\.)") ? "Federal " : "State ") + kind;
                 XElement mine = user == null ? null : user.FirstOrDefault(c => c.Descendants("master").Any(m => m.Value == text));
                 if (user != null) kind = mine != null ? (string)mine.Element("heading") : user.Any(c => (string)c.Element("heading") == kind) ? kind : "Other";
-                var entry = new XElement("entry", f.Name == null ? (object)text : new object[] { new XElement("i", f.Name), text.Substring(f.Name.Length) }, g.Select(c => new XElement("handle", c.name)));
+                var entry = new XElement("entry", f.Name == null ? (object)text : new object[] { new XElement("i", f.Name), text.Substring(f.Name.Length) }, g.Select(c => new XElement("handle", c.Cite.name)));
                 return new { Heading = kind, Entry = entry };
             }).ToList();
             if (!grouped && user == null) return new XElement("toa", entries.Select(e => e.Entry)).ToString(SaveOptions.DisableFormatting);
