@@ -150,6 +150,26 @@ namespace Minerex.ClientFunctionality
         }
 
         /// <summary>
+        /// Fills the text the TOA scan sends: the main story without the table written before (its
+        /// CITRUS_TOA mark), with one binder for the text before the table and one for the text after it.
+        /// </summary>
+        public string ReadMainStory(TelbenoDocument telbenoDocument)
+        {
+            Range story = _oDoc.Content;
+            Range toa = WordHelpers.TOAExists(_oDoc) ? _oDoc.Bookmarks["CITRUS_TOA"].Range : _oDoc.Range(story.End, story.End);
+            telbenoDocument.CustomXml = string.Empty;
+            telbenoDocument.RangeOffsets.Clear();
+            foreach (Range part in new[] { _oDoc.Range(story.Start, toa.Start), _oDoc.Range(toa.End, story.End) })
+            {
+                if (part.Start == part.End) continue;
+                int offset = telbenoDocument.CustomXml.Length;
+                telbenoDocument.CustomXml += part.Text;
+                telbenoDocument.RangeOffsets.Add(new RangeOffsetBinder { OffsetStart = offset, OffsetEnd = telbenoDocument.CustomXml.Length, RangeStart = part.Start, RangeEnd = part.End, WordStoryType = WdStoryType.wdMainTextStory });
+            }
+            return telbenoDocument.CustomXml;
+        }
+
+        /// <summary>
         /// Takes out the table written before (its CITRUS_TOA mark) and puts the cursor where it
         /// stood; returns where the new table starts.
         /// </summary>

@@ -109,9 +109,8 @@ namespace Program.Tests
             doc.Content.InsertAfter(" Its limits: Roe v. Wade, 410 U.S. 113, 154 (1973).");
             doc.Application.Selection.SetRange(0, 0);
             var window = new WordWindow(doc, doc.ActiveWindow, null) { Context = new Context() };
-            int n = doc.Content.End; // as the ribbon's FindToa fills it: text onto the main story
-            window.TelbenoDocument.RangeOffsets.Add(new RangeOffsetBinder { OffsetEnd = n, RangeEnd = n, WordStoryType = WdStoryType.wdMainTextStory });
-            new DirectTOA(doc).GetTOACiteList(window, doc.Content.Text, new ProgressFormViewModel(), CancellationToken.None, null);
+            var toa = new DirectTOA(doc);
+            toa.GetTOACiteList(window, toa.ReadMainStory(window.TelbenoDocument), new ProgressFormViewModel(), CancellationToken.None, null);
             string[] lines = doc.Content.Text.Split('\r');
             Assert.Equal("TABLE OF AUTHORITIES", lines[0]);
             Assert.StartsWith("42 U.S.C. § 1983\t", lines[1]);

@@ -140,10 +140,9 @@ namespace Program.Tests
             IOfficeWindow window = OfficeWindowManager.Current.GetOfficeWindow(_brief);
             Action findToa = () =>
             {
-                window.TelbenoDocument.RangeOffsets.Clear();
-                window.TelbenoDocument.RangeOffsets.Add(new RangeOffsetBinder { OffsetEnd = _brief.Content.End, RangeEnd = _brief.Content.End, WordStoryType = WdStoryType.wdMainTextStory });
+                var toa = new DirectTOA(_brief);
                 using (var progress = new ProgressForm(DocumentOperation.PrepareTOA))
-                    new DirectTOA(_brief).GetTOACiteList(window, _brief.Content.Text, progress.ViewModel, progress.ViewModel.CancelToken, _brief.Application.Selection.Range);
+                    toa.GetTOACiteList(window, toa.ReadMainStory(window.TelbenoDocument), progress.ViewModel, progress.ViewModel.CancelToken, _brief.Application.Selection.Range);
             };
             findToa();
             Assert.Same(_brief, Word.ActiveDocument);
@@ -154,8 +153,13 @@ namespace Program.Tests
             Assert.Equal("Brief in Support of the Motion", lines[3]); // each entry on a line of its own, then the brief's text
             Assert.All(_dialogs, d => Assert.Equal(Caption, d));
             string written = _brief.Content.Text;
-            findToa(); // again, on the brief holding its table: the same table in its place
+            findToa(); // again, on the brief holding its table: the same table in its place, its page links on the brief's cites
             Assert.Equal(written, _brief.Content.Text);
+            var pageLinks = _brief.Hyperlinks.Cast<Hyperlink>().Where(h => h.Target == "toapagenumberlink").ToList();
+            Assert.Equal(2, pageLinks.Count);
+            Range roeMark = _brief.Bookmarks[pageLinks[1].SubAddress].Range;
+            Assert.Equal(Roe, roeMark.Text);
+            Assert.True(roeMark.Start >= _brief.Bookmarks["CITRUS_TOA"].Range.End);
             Click(() => Ribbon.InsertTOA_Click(Control("btnDTPaneTOA"), true));
             Assert.Equal(new[] { "Cases", "    <i>Bowers v. Hardwick</i>, 478 U.S. 186 (1986)", "    <i>Roe v. Wade</i>, 410 U.S. 113 (1973)" }, DocumentToolsPane()); // the pane reads the brief around its table
         }

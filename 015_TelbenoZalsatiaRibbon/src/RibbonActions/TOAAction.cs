@@ -942,11 +942,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                 string customXml = string.Empty;
                 if (researcher != null && researcher.TelbenoDocument != null)
                 {
-                    // The text sent is the document's main story; its offsets are the story's positions.
-                    researcher.TelbenoDocument.CustomXml = document.Content.Text;
-                    researcher.TelbenoDocument.RangeOffsets.Clear();
-                    researcher.TelbenoDocument.RangeOffsets.Add(new RangeOffsetBinder { OffsetEnd = document.Content.End, RangeEnd = document.Content.End, WordStoryType = Word.WdStoryType.wdMainTextStory });
-                    customXml = researcher.TelbenoDocument.CustomXml;
+                    customXml = de.ReadMainStory(researcher.TelbenoDocument);
                 }
                 de.GetTOACiteList(researcher, customXml, progressScreen, cancelToken, selectedRange);
 

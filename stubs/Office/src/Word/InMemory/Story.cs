@@ -379,6 +379,8 @@ namespace Microsoft.Office.Interop.Word.InMemory
             SplitAt(end);
             SplitAt(start);
             var inside = Segs.Where(s => s.Start >= start && s.End <= end).ToList();
+            // a hyperlink goes with the text it stands on; one whose own text alone is replaced stays, as Word keeps the field around its result
+            foreach (var link in MarksOf("hyperlink").Where(m => m.Start >= start && m.Start < end && m.End <= end && !(m.Start == start && m.End == end)).ToList()) link.El.Remove();
             foreach (var s in inside.Where(s => s.Kind == SegKind.Text || s.Kind == SegKind.Atom))
             {
                 if (s.Kind == SegKind.Text) s.El.Remove();
