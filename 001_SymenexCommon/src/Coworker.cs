@@ -210,12 +210,12 @@ namespace Symenex.Common {
           }
         }
         catch (Exception) {
-          // Cancel out completely
-          cont = false;
+          // A failed work item is skipped and the worker keeps going; other failures stop it
+          cont = ev == 1;
         }
 
         // Also reached after an exception from the work delegate, because the catch swallows it
-        // and only sets cont to false, so the flag and the stopwatch still get reset.
+        // and only sets cont, so the flag and the stopwatch still get reset.
         IsBusy = false;
 
         // Stop the watch
