@@ -107,7 +107,7 @@ namespace Symenex.Common {
             File.AppendAllText(pathAndFilename, builder.ToString(), encoding ?? Encoding.UTF8);
         }
       } catch (Exception) {
-        // ignored
+        throw;
       }
     }
 
