@@ -56,7 +56,9 @@ namespace Symenex.Common {
 
     public static void SerializeToFile<T>(string pathAndFileName, T source, bool json = false, bool pretty = false) where T : class { // must have the DataContractAttribute
       string contents = Serialize(source, json, pretty);
-      // Write errors are not caught here, and a failed serialization writes an empty file.
+      // Write errors are not caught here, and a failed serialization leaves the file untouched.
+      if (source != null && contents.Length == 0)
+        throw new SerializationException("The object could not be serialized.");
       File.WriteAllText(pathAndFileName, contents, Encoding.UTF8);
     }
 
