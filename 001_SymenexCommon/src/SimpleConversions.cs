@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -123,9 +124,10 @@ namespace Symenex.Common {
     public static decimal RoughToDecimal(string source, decimal defaultValue = 0M, char numberDecimalSeparator = '.') {
       if (!(string.IsNullOrEmpty(source))) {
         decimal value;
-        // A full parse is tried first; decimal.TryParse uses the current culture, not
-        // numberDecimalSeparator.
-        if (decimal.TryParse(source, out value))
+        NumberFormatInfo format = (NumberFormatInfo) NumberFormatInfo.InvariantInfo.Clone();
+        format.NumberDecimalSeparator = numberDecimalSeparator.ToString();
+        // A full parse is tried first; it uses the invariant culture with numberDecimalSeparator.
+        if (decimal.TryParse(source, NumberStyles.Number, format, out value))
           return value;
         StringBuilder builder = new StringBuilder(source.Length);
         int i = 0;
@@ -157,7 +159,7 @@ namespace Symenex.Common {
           }
           ++i;
         }
-        if (decimal.TryParse(builder.ToString(), out value))
+        if (decimal.TryParse(builder.ToString(), NumberStyles.Number, format, out value))
           return value;
       }
       return defaultValue;
