@@ -1885,9 +1885,9 @@ namespace Symenex.Common
 		{
 			if (!string.IsNullOrEmpty(addThis))
 			{
-				// When addThis is non-empty and either existingOrEmpty or middle is empty, only
+				// When addThis is non-empty and existingOrEmpty is empty, only
 				// addThis is returned.
-				if (string.IsNullOrEmpty(existingOrEmpty) || string.IsNullOrEmpty(middle))
+				if (string.IsNullOrEmpty(existingOrEmpty))
 				{
 					return addThis;
 				}
