@@ -94,6 +94,7 @@ namespace Symenex.Common {
             if (ShouldReturnErrorMessage && !string.IsNullOrWhiteSpace(response.StatusDescription)) {
               ret = response.StatusDescription;
             }
+            response.Close();
           }
         }
       }
