@@ -213,7 +213,7 @@ namespace Symenex.DocumentAnalysis.AnalysisClient.Word.Extensions
             {
                 if (range != null)
                 {
-                    foreach (Field field in range.Fields)
+                    foreach (Field field in range.Fields.Cast<Field>().ToList())
                     {
                         if (field.Type == fieldType)
                         {
@@ -733,12 +733,12 @@ namespace Symenex.DocumentAnalysis.AnalysisClient.Word.Extensions
             var show = document.Bookmarks.ShowHidden;
             document.Bookmarks.ShowHidden = true;
 
-            foreach (Bookmark bookmark in document.Bookmarks)
+            foreach (Bookmark bookmark in document.Bookmarks.Cast<Bookmark>().ToList())
             {
                 if (bookmark.Name.StartsWith("_9k"))
                 {
-                    // Deleting while iterating the COM collection; the loop relies on the
-                    // enumerator tolerating removal.
+                    // The loop walks a snapshot of the collection, so deleting does not skip
+                    // items.
                     bookmark.Delete();
                 }
             }
