@@ -160,10 +160,10 @@ namespace Telbeno.Zalsatia.Manager
             }
             else if (seenQuoteChar)
             {
-                // Puts a comma before the trailing quote run and drops its last character, e.g.
-                // Hello world' becomes "Hello world,' which keeps any other trailing quote
-                // characters.
-                text = "\"" + text.Substring(0, ptr) + "," + text.Substring(ptr, text.Length - ptr - 1);
+                // Puts a comma before the trailing quote run and replaces its last character with
+                // a closing quote, e.g. Hello world' becomes "Hello world," which keeps any other
+                // trailing quote characters.
+                text = "\"" + text.Substring(0, ptr + 1) + "," + text.Substring(ptr + 1, text.Length - ptr - 2) + "\" ";  //Put a space at the end
             }
             else
             {
