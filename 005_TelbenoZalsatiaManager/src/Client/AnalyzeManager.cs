@@ -65,9 +65,12 @@ namespace Telbeno.ZALSATIA.Manager.Client
                         context.Citations[ndx - 1].Start = ndx;
                     }
 
-                    // EntityList is not null-checked on this branch; BuildEntities iterates it
-                    // directly.
-                    context.SetEntityCollection(BuildEntities(response.EntityList, telbenoDoc));
+                    // Entities are set only when EntityList is present, since BuildEntities
+                    // iterates it directly.
+                    if (response.EntityList != null)
+                    {
+                        context.SetEntityCollection(BuildEntities(response.EntityList, telbenoDoc));
+                    }
                     if (response.CiteContexts != null)
                     {
                         context.InitCiteContexts(BuildCiteContext(response.CiteContexts));
@@ -232,9 +235,13 @@ namespace Telbeno.ZALSATIA.Manager.Client
                         }
                         else
                         {
-                            // The story is looked up from the document position; here the result
-                            // is used without a null check, unlike in CreateCitation.
+                            // The story is looked up from the document position; positions that
+                            // map to no story are dropped, as in CreateCitation.
                             storyType = telbenoDoc.GetStoryType(startRange);
+                            if (storyType == null)
+                            {
+                                continue;
+                            }
                             storyType.IsDTEntity = false; 
                         }
                         telbenoEntity.Offsets.Add(new Offset
@@ -462,10 +469,11 @@ namespace Telbeno.ZALSATIA.Manager.Client
                     {
                         throw exc;
                     }
-                    // Returning false leaves other inner exceptions unhandled, so Handle rethrows
-                    // them as a new AggregateException.
-                    return false;
+                    // Other inner exceptions are logged and marked handled, so null is returned.
+                    AddInTrace.WriteException(exc);
+                    return true;
                 });
+                return null;
             }
             catch (System.Net.WebException webEx)
             {

@@ -88,8 +88,8 @@ namespace Telbeno.ZALSATIA.Manager.Client
 			catch (AggregateException aggrException)
 			{
 				// Authentication and job-submission failures inside the aggregate are rethrown to
-				// the caller. Any other inner exception returns false, so Handle throws a new
-				// AggregateException that escapes this method rather than yielding null.
+				// the caller. Any other inner exception is logged and marked handled, so null is
+				// returned.
 				aggrException.Handle(exc =>
 				{
 					if (exc is TelbenoAuthenticationException)
@@ -100,8 +100,10 @@ namespace Telbeno.ZALSATIA.Manager.Client
 					{
 						throw exc;
 					}
-					return false;
+					AddInTrace.WriteException(exc);
+					return true;
 				});
+				return null;
 			}
 			catch (WebException exWeb)
 			{

@@ -60,7 +60,7 @@ namespace Telbeno.ZALSATIA.Manager.Client
             catch (AggregateException ag)
             {
                 // Authentication and job submission failures escape to the caller; any other inner
-                // exception makes Handle rethrow the aggregate, which is not caught here.
+                // exception is logged and marked handled, so null is returned.
                 ag.Handle(exc =>
                 {
                     if (exc is TelbenoAuthenticationException)
@@ -68,8 +68,10 @@ namespace Telbeno.ZALSATIA.Manager.Client
                     if (exc is JobSubmissionServerException)
                         throw exc;
 
-                    return false;
+                    AddInTrace.WriteException(exc);
+                    return true;
                 });
+                return null;
             }
             catch (WebException webex)
             {
