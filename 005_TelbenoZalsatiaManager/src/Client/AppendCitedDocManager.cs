@@ -619,7 +619,7 @@ namespace Telbeno.ZALSATIA.Manager.Client
 		}
 
 		/// <summary>
-		/// Builds the Windows "HTML Format" clipboard text, whose header gives character offsets of
+		/// Builds the Windows "HTML Format" clipboard text, whose header gives UTF-8 byte offsets of
 		/// the HTML and fragment. A document title h1 becomes a bold 24px div.
 		/// </summary>
 		private string HtmlClipboardData(StringBuilder input)
@@ -645,7 +645,7 @@ namespace Telbeno.ZALSATIA.Manager.Client
 
 			// The fragment end is measured after the SPAN wrapper is added, so the wrapper lies
 			// inside the fragment.
-			var endFragment = startFragment + input.Length;
+			var endFragment = startFragment + Encoding.UTF8.GetByteCount(input.ToString());
 
 			var endHtml = endFragment + @"
 <!--EndFragment-->
