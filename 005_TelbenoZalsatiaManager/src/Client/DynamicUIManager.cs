@@ -158,6 +158,7 @@ namespace Telbeno.ZALSATIA.Manager.Client
                         else
                         {
                             //Mixed case: pick the template from the HrefMulti of the citation.
+                            hrefMulti = hrefMulti ?? string.Empty;
                             if (hrefMulti.Contains("cases"))
                             {
                                 duiTemplateForPage.PageId = "case_tablecase";
@@ -418,7 +419,7 @@ namespace Telbeno.ZALSATIA.Manager.Client
 
                     responseData = responseData
                                     .Replace("%JURISDICTION_ID%", jurisdictionId != null ? jurisdictionId : string.Empty)
-                                    .Replace("%MY_FIRM%", Preferences.Current.CategoryName != null ? Preferences.Current.CategoryName : string.Empty);
+                                    .Replace("%MY_FIRM%", Preferences.Current.CategoryName != null ? System.Security.SecurityElement.Escape(Preferences.Current.CategoryName) : string.Empty);
 
                     // A pin point link and a report link are exclusive: the unused parameter pair
                     // is removed from the template so no raw placeholder goes out.
