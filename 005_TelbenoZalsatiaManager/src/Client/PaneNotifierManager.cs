@@ -212,9 +212,8 @@ namespace Telbeno.ZALSATIA.Manager.Client
                     entitySourceNames = string.Empty;
                     foreach (XElement bkgFeatureElement in bkgFeatures)
                     {
-                        // Judge sources are selected here, but the cleanup pass below strips any
-                        // value containing "marhub" or "judge", so this operation always ends with
-                        // an empty source list.
+                        // Judge sources are selected here, and the cleanup pass below keeps values
+                        // containing "marhub" or "judge" for this operation.
                         if ((bkgFeatureElement.Attribute("value").Value.ToLower().Contains("marhub") 
                             || bkgFeatureElement.Attribute("value").Value.ToLower().Contains("judge")))
                             entitySourceNames = entitySourceNames + bkgFeatureElement.Attribute("value").Value + "|";
@@ -275,10 +274,11 @@ namespace Telbeno.ZALSATIA.Manager.Client
                     foreach (string entitySourceType in entitySourceTypes)
                     {
                         // The marhub and judge exclusion is case-sensitive, unlike the filters
-                        // above, and applies to every operation.
+                        // above, and applies to every operation except InsertJudgeProfile.
                         if (!string.IsNullOrEmpty(entitySourceType.Trim()) &&
-                            !entitySourceType.Contains("marhub") &&
-                            !entitySourceType.Contains("judge"))
+                            (operation.Equals(DocumentOperation.InsertJudgeProfile) ||
+                            (!entitySourceType.Contains("marhub") &&
+                            !entitySourceType.Contains("judge"))))
                         {
                             entitySourceNames = entitySourceNames + entitySourceType + "|";
                         }
