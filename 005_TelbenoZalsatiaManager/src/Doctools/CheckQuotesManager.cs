@@ -52,11 +52,28 @@ namespace Telbeno.ZALSATIA.Manager.Doctools
                     System.Windows.Forms.Application.DoEvents();                    
                 }
                 CommonFunctions.WaitWithPumping(executeExecuteEDRNValidationTask);
-                if (executeExecuteEDRNValidationTask.IsCompleted)
+                if (executeExecuteEDRNValidationTask.Status == TaskStatus.RanToCompletion)
                 {
 
                     retQuotationList = executeExecuteEDRNValidationTask.Result;
 
+                }
+                else if (executeExecuteEDRNValidationTask.IsFaulted)
+                {
+                    executeExecuteEDRNValidationTask.Exception.Handle(exc =>
+                    {
+                        if (exc is TelbenoAuthenticationException)
+                        {
+                            throw new TelbenoAuthenticationException();
+                        }
+                        if (exc is JobSubmissionServerException)
+                        {
+                            throw exc;
+                        }
+                        AddInTrace.WriteException(exc);
+                        return true;
+                    });
+                    return null;
                 }
 			
 				// Only the end time is set here; nothing in this class sets the start time.
