@@ -77,8 +77,10 @@ namespace Telbeno.ZALSATIA.Manager.Doctools
                     {
                         throw exc;
                     }
-                    return false;
+                    AddInTrace.WriteException(exc);
+                    return true;
                 });
+                return null;
             }
             catch (WebException exWeb)
             {
