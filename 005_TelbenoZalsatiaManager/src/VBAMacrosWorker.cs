@@ -33,8 +33,8 @@ namespace Telbeno.Zalsatia.Manager
                                Minerex.Common.Data.PsychConstants.SINGLE_QUOTES +
                                Minerex.Common.Data.PsychConstants.DOUBLE_QUOTES;
 
-            // Throws if the range collapses to empty text, because Text[0] is then out of bounds.
-            while (range.Text != null && trimMarks.IndexOf(range.Text[0]) != -1)
+            // Stops once the range collapses to empty text.
+            while (!string.IsNullOrEmpty(range.Text) && trimMarks.IndexOf(range.Text[0]) != -1)
             {
                 range.Start++;
             }
@@ -42,15 +42,15 @@ namespace Telbeno.Zalsatia.Manager
             // Records End after the leading trim. For example, End 120 trimmed to 115 returns 5.
             retPos = (range.End);
 
-            while (range.Text != null && trimMarks.IndexOf(range.Text[range.Text.Length - 1]) != -1)
+            while (!string.IsNullOrEmpty(range.Text) && trimMarks.IndexOf(range.Text[range.Text.Length - 1]) != -1)
             {
                 range.End--;
             }
 
             // A trailing "..." is always trimmed; a single final period is kept only when the text
             // ends in "Id." in any case.
-            while ((range.Text.EndsWith("..")) || //unsure why, but it was in the original code and takes care of some aras where Ids are../..
-                         (!range.Text.EndsWith("Id.",StringComparison.InvariantCultureIgnoreCase) && range.Text.EndsWith(".")))
+            while (!string.IsNullOrEmpty(range.Text) && ((range.Text.EndsWith("..")) || //unsure why, but it was in the original code and takes care of some aras where Ids are../..
+                         (!range.Text.EndsWith("Id.",StringComparison.InvariantCultureIgnoreCase) && range.Text.EndsWith("."))))
             {
                 range.End--;
             }
