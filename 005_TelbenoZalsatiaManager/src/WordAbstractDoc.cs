@@ -294,8 +294,8 @@ namespace Telbeno.Zalsatia.Manager
 
 		/// <summary>
 		/// Parses the service's response and applies each cite back into the document. Tracking and
-		/// the selection handler stay off while cites change, and are turned back on only when the
-		/// loop finishes without throwing.
+		/// the selection handler stay off while cites change, and are turned back on when the
+		/// loop finishes or throws.
 		/// </summary>
 		public void applyAbstractDoc(string xmlRepresentation, bool isCheckQuotesRun = false)
 		{
@@ -364,9 +364,11 @@ namespace Telbeno.Zalsatia.Manager
 			catch (Exception exc)
 			{
 				MinerexClientLoggingManager.Instance.LogException(MethodInfo.GetCurrentMethod(), exc);
-				// Rethrows after logging, so callers see the failure, but tracking stays off on
-				// this path.
-				throw exc;
+				// Rethrows after logging, so callers see the failure. Tracking is turned back on
+				// first.
+				VBAMacros.TrackingOn = true;
+				VBAMacros.EnableSelectionHandler();
+				throw;
 			}
 		}
 
@@ -519,8 +521,8 @@ namespace Telbeno.Zalsatia.Manager
 			}
 			catch (Exception exc)
 			{
-				// Errors are written to a file only when C:\Temp exists. Otherwise they are
-				// dropped, and whatever XML was built so far is returned.
+				// Errors are written to a file only when C:\Temp exists. The error is then
+				// rethrown to the caller.
 				if (Directory.Exists("C:\\Temp"))
 				{
 					using (TextWriter tw = new StreamWriter("C:\\Temp\\MYDEBUGFILE.txt", true))
@@ -528,6 +530,7 @@ namespace Telbeno.Zalsatia.Manager
 						tw.WriteLine(exc.Message);
 					}
 				}
+				throw;
 			}
 			return doc.OuterXml;
 		}
@@ -650,6 +653,7 @@ namespace Telbeno.Zalsatia.Manager
 						tw.WriteLine(exc.Message);
 					}
 				}
+				throw;
 			}
 			return doc.OuterXml;
 		}
@@ -803,14 +807,14 @@ namespace Telbeno.Zalsatia.Manager
 					{Word.WdStoryType.wdFootnotesStory, 0},
 					{Word.WdStoryType.wdEndnotesStory, 0}
 				};
-				Word.Range story = _oDoc.Range(0, 1);
+				Word.Range story = docRng.Duplicate;
+				story.End = story.Start;
 				foreach (Word.Bookmark bm in bms)
 				{
 					story = _oDoc.StoryRanges[bm.StoryType].Duplicate;
 					story.Start = storyIndexes[bm.StoryType];
-					// The slice ends one character before the bookmark, so the character just
-					// before each cite is not sent.
-					story.End = bm.Range.Start - 1;
+					// The slice ends where the bookmark starts.
+					story.End = bm.Range.Start;
 					if (!String.IsNullOrEmpty(story.Text))
 					{
 						while (story.Text != null && story.Text[0] == 2)
@@ -835,7 +839,7 @@ namespace Telbeno.Zalsatia.Manager
 					}
 					storyIndexes[bm.StoryType] = bm.End;
 					// The range is collapsed to the bookmark's end, so after the loop it marks
-					// where the trailing text starts. Without bookmarks it stays at position 0–1.
+					// where the trailing text starts. Without bookmarks it stays at the start of docRng.
 					story.Start = bm.End;
 					story.End = story.Start;
 				}
@@ -1117,7 +1121,7 @@ namespace Telbeno.Zalsatia.Manager
 
 		/// <summary>
 		/// Collects text segments from paragraphs, footnotes and endnotes, in that order. Hidden
-		/// text is shown during the run and restored at the end, but only when no exception occurs.
+		/// text is shown during the run and restored at the end.
 		/// </summary>
 		private List<TextSegment> extractSegments(Word.Document document, Word.Range range, CancellationToken cancelToken, bool ignoreCiteWithInQuotes, string operation, OfficeAppType appType, bool isParentRange = false)
 		{
@@ -1128,10 +1132,10 @@ namespace Telbeno.Zalsatia.Manager
 			{
 				return retSegments;
 			}
+			bool tobackup = false;
 			try
 			{
 				document.Application.ScreenUpdating = false;
-				bool tobackup = false;
 				if (appType.Equals(OfficeAppType.Word))
 				{
 					tobackup = document.ActiveWindow.View.ShowHiddenText;
@@ -1187,6 +1191,12 @@ namespace Telbeno.Zalsatia.Manager
 			catch (Exception exc)
 			{
 				MinerexClientLoggingManager.Instance.LogException(MethodInfo.GetCurrentMethod(), exc);
+				if (appType.Equals(OfficeAppType.Word))
+				{
+					document.ActiveWindow.View.ShowHiddenText = tobackup;
+				}
+				document.Application.ScreenUpdating = true;
+				throw;
 			}
 			finally
 			{
