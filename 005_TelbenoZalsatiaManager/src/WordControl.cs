@@ -131,26 +131,26 @@ namespace Telbeno.Zalsatia.Manager
         /// <returns></returns>
         internal static string buildSerializedForUnmanaged(DocToolsCite cite)
         {
-            // Field values are joined in as they are, with no XML escaping, so a cite text
-            // containing < or & makes the markup malformed.
+            // Field values are XML-escaped before being joined in, so a cite text containing < or
+            // & keeps the markup well formed.
             string serializedStr = "<citation>";
             // Current and original strings fall back to fullText when blank, so all three elements
             // are always written.
             if (!string.IsNullOrWhiteSpace(cite.current_string))
-                serializedStr += "<citation._current_string>" + cite.current_string + "</citation._current_string>";
+                serializedStr += "<citation._current_string>" + System.Security.SecurityElement.Escape(cite.current_string) + "</citation._current_string>";
             else
-                serializedStr += "<citation._current_string>" + cite.fullText + "</citation._current_string>";
+                serializedStr += "<citation._current_string>" + System.Security.SecurityElement.Escape(cite.fullText) + "</citation._current_string>";
 
 
             if (!string.IsNullOrWhiteSpace(cite.original_string))
-                serializedStr += "<citation._original_string>" + cite.original_string + "</citation._original_string>";
+                serializedStr += "<citation._original_string>" + System.Security.SecurityElement.Escape(cite.original_string) + "</citation._original_string>";
             else
-                serializedStr += "<citation._original_string>" + cite.fullText + "</citation._original_string>";
+                serializedStr += "<citation._original_string>" + System.Security.SecurityElement.Escape(cite.fullText) + "</citation._original_string>";
 
             if (!string.IsNullOrWhiteSpace(cite.fullText))
-                serializedStr += "<citation._full_string>" + cite.fullText + "</citation._full_string>";
+                serializedStr += "<citation._full_string>" + System.Security.SecurityElement.Escape(cite.fullText) + "</citation._full_string>";
             else
-                serializedStr += "<citation._full_string>" + cite.fullText + "</citation._full_string>";
+                serializedStr += "<citation._full_string>" + System.Security.SecurityElement.Escape(cite.fullText) + "</citation._full_string>";
 
             serializedStr += "</citation>";
             return serializedStr;
@@ -165,7 +165,7 @@ namespace Telbeno.Zalsatia.Manager
         {
             // Strips leading signal words, spaces and commas, plus any trailing parenthetical
             // groups; for example "see also Smith v. Jones (1990)" gives "Smith v. Jones ".
-            Regex r = new Regex(@"^(?:see|e\.g\.|but|generally|also|contra|compare|c\.f\.| |,)*(.+?)(?:\(.+?\))*$", RegexOptions.IgnoreCase);
+            Regex r = new Regex(@"^(?:(?:see|but|generally|also|contra|compare)\b|e\.g\.|c\.f\.| |,)*(.+?)(?:\(.+?\))*$", RegexOptions.IgnoreCase);
 
             Match m = r.Match(p);
             // With no match the input is returned unchanged.
