@@ -202,7 +202,7 @@ namespace Telbeno.Zalsatia.Manager
                 try
                 {
                     // Remove citrus_bookmark variables that don't have a corresponding bookmark in the document
-                    foreach (Microsoft.Office.Interop.Word.Variable v in doc.Variables)
+                    foreach (Microsoft.Office.Interop.Word.Variable v in doc.Variables.Cast<Microsoft.Office.Interop.Word.Variable>().ToList())
                     {
                         string vName = v.Name;
                         // Cite variables are named after their bookmark plus a three-character

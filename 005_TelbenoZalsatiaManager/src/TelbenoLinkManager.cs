@@ -4,6 +4,7 @@ namespace Telbeno.Zalsatia.Manager
     using System.Collections.ObjectModel;
     using System.Collections.Generic;
     using System.Globalization;
+    using System.Linq;
     using Telbeno.Zalsatia.Common;
     using Telbeno.Zalsatia.ExceptionHandler;
     using Telbeno.Zalsatia.Logger;
@@ -1960,8 +1961,8 @@ namespace Telbeno.Zalsatia.Manager
                 }
 
                 // Only fields of type hyperlink are unlinked, so other fields inside the link
-                // range keep their field codes.
-                foreach (MSWord.Field field in hl.Range.Fields)
+                // range keep their field codes. A copy is walked, as unlinking takes the field out.
+                foreach (MSWord.Field field in hl.Range.Fields.Cast<MSWord.Field>().ToList())
                 {
                     if (field.Type == MSWord.WdFieldType.wdFieldHyperlink)
                     {

@@ -404,8 +404,8 @@ namespace Telbeno.Zalsatia.Manager
 
         public static void ClearContentControls(Document oDoc)
         {
-            // Walks the active document's controls, not necessarily the oDoc that was passed in.
-            foreach (ContentControl contentControl in oDoc.Application.ActiveDocument.ContentControls)
+            // Walks a copy of the passed document's controls.
+            foreach (ContentControl contentControl in oDoc.ContentControls.Cast<ContentControl>().ToList())
             {
                 if (contentControl.Tag != null && contentControl.Tag.StartsWith("LN"))
                 {
@@ -443,8 +443,8 @@ namespace Telbeno.Zalsatia.Manager
 
         public static void clear_confirmed_variables(Document oDoc)
         {
-            // Deletes while enumerating the live Variables collection.
-            foreach (Variable variable in oDoc.Variables)
+            // Deletes while enumerating a copy of the Variables collection.
+            foreach (Variable variable in oDoc.Variables.Cast<Variable>().ToList())
             {
                 if (variable.Name.EndsWith("_IS_CONFIRMED"))
                 {
@@ -455,7 +455,7 @@ namespace Telbeno.Zalsatia.Manager
 
         private static void ClearUndoVariables(Document doc)
         {
-            foreach (Variable variable in doc.Variables)
+            foreach (Variable variable in doc.Variables.Cast<Variable>().ToList())
             {
                 if (variable.Name.Contains("UNDO_"))
                 {
@@ -466,9 +466,9 @@ namespace Telbeno.Zalsatia.Manager
         
         private static void Clear_Ignore_Quote_Bookmarks(Document doc)
         {
-            // Deletes while enumerating the live Bookmarks collection, not from a copied list of
-            // names.
-            foreach (Bookmark bookmark in doc.Bookmarks)
+            // Deletes while enumerating a copied list of the bookmarks, not the live Bookmarks
+            // collection.
+            foreach (Bookmark bookmark in doc.Bookmarks.Cast<Bookmark>().ToList())
             {
                 if (bookmark.Name.StartsWith("IGNORE_QUOTE_BOOKMARK"))
                 {
