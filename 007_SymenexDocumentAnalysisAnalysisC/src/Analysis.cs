@@ -315,6 +315,8 @@ namespace Symenex.DocumentAnalysis.AnalysisClient
                     throw new NotAuthorizedException();
                 }
 
+                await ProcessResponseMessageExceptions(response);
+
                 // The report arrives as a JSON string, which Json.NET decodes from base64 into the
                 // byte array.
                 return JsonConvert.DeserializeObject<byte[]>(await response.Content.ReadAsStringAsync());
