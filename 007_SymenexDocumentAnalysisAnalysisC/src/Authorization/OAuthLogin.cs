@@ -134,6 +134,7 @@ namespace Symenex.DocumentAnalysis.AnalysisClient.Authorization
             _accessToken = string.Empty;
             _refreshToken = string.Empty;
             UserName = string.Empty;
+            _currentState = null;
 
             _tokenManagement.RemoveAllTokens();
         }
