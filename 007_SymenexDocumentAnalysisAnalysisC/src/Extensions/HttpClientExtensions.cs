@@ -16,6 +16,7 @@ namespace Symenex.DocumentAnalysis.AnalysisClient.Extensions
                 // oversized memory
                 await stream.CopyToAsync(streamCopy);
             }
+            streamCopy.Position = 0;
             return streamCopy;
         }
     }
