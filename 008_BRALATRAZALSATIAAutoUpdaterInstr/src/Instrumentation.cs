@@ -34,6 +34,11 @@ namespace BRALATRA.ZALSATIA.AutoUpdater.Instrumentation
         private Uri m_InstrumentErrorUri;
         private Collection<InstrumentationData> logEntrylist;
         private int logEntryLimit;
+        /// <summary>
+        /// Set while WriteLine reports its own failure on the current thread.
+        /// </summary>
+        [ThreadStatic]
+        private static bool writingFailure;
         #endregion Fields
 
         #region Properties
@@ -109,9 +114,20 @@ namespace BRALATRA.ZALSATIA.AutoUpdater.Instrumentation
             }
             catch (Exception ex)
             {
-                // If WriteLine itself fails, WriteException calls WriteLine again; each failure
-                // goes one level deeper.
-                Instrumentation.WriteException(ex);
+                // If WriteLine itself fails, WriteException calls WriteLine again; a failure while
+                // that report is being written is swallowed.
+                if (!writingFailure)
+                {
+                    writingFailure = true;
+                    try
+                    {
+                        Instrumentation.WriteException(ex);
+                    }
+                    finally
+                    {
+                        writingFailure = false;
+                    }
+                }
             }
         }
         /// <summary>
