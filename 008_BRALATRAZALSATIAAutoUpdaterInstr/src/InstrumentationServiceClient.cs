@@ -45,6 +45,7 @@ namespace BRALATRA.ZALSATIA.AutoUpdater.Instrumentation
         /// </summary>
         private int logEntryLimit;
         private Collection<InstrumentationData> logEntrylist;
+        private readonly object logEntryLock = new object();
 
         #endregion Fields
 
@@ -72,7 +73,7 @@ namespace BRALATRA.ZALSATIA.AutoUpdater.Instrumentation
             try
             {
                 // Runs on a thread-pool task, so the caller never waits and exceptions are only
-                // traced. Concurrent calls share logEntrylist without a lock.
+                // traced. Concurrent calls share logEntrylist under logEntryLock.
                 Task.Factory.StartNew(() =>
                 {
                     try
@@ -82,24 +83,27 @@ namespace BRALATRA.ZALSATIA.AutoUpdater.Instrumentation
                             Instrumentation.WriteError("InstrumentationServiceClient:: InstrumentLog - Log data is null.");
                             return;
                         }
-                        // A "shutdown" entry is not queued; it lowers the limit to the current
-                        // count, so the check below flushes whatever is pending.
-                        if (logData.Functionality != null && logData.Functionality.Equals("shutdown"))
+                        lock (logEntryLock)
                         {
-                            logEntryLimit = logEntrylist.Count;
-                        }
-                        else
-                        {
-                            logEntrylist.Add(logData);
-                        }
-                        // With logEntryLimit at 0, this is true after every add, so each entry is
-                        // sent as a one-item batch.
-                        if (logEntrylist.Count >= logEntryLimit)
-                        {
-                            InstrumentLog(logEntrylist);
-                            // A new list is made rather than cleared, because the batch just
-                            // handed off is still being read on another task.
-                            logEntrylist = new Collection<InstrumentationData>();
+                            // A "shutdown" entry is not queued; it lowers the limit to the current
+                            // count, so the check below flushes whatever is pending.
+                            if (logData.Functionality != null && logData.Functionality.Equals("shutdown"))
+                            {
+                                logEntryLimit = logEntrylist.Count;
+                            }
+                            else
+                            {
+                                logEntrylist.Add(logData);
+                            }
+                            // With logEntryLimit at 0, this is true after every add, so each entry is
+                            // sent as a one-item batch.
+                            if (logEntrylist.Count >= logEntryLimit)
+                            {
+                                InstrumentLog(logEntrylist);
+                                // A new list is made rather than cleared, because the batch just
+                                // handed off is still being read on another task.
+                                logEntrylist = new Collection<InstrumentationData>();
+                            }
                         }
                     }
                     catch (Exception ex)
