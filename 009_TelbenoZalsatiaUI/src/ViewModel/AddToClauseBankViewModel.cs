@@ -329,10 +329,10 @@ namespace Telbeno.Zalsatia.UI.ViewModel
         {
             // Both ids are needed: FileID confirms the item exists, and FolderID picks which tree
             // node to select.
-            if (!string.IsNullOrEmpty(this.FileID) && !string.IsNullOrEmpty(this.FolderID))
+            if (!string.IsNullOrEmpty(this.FileID) && !string.IsNullOrEmpty(this.FolderID) && this._folderItem != null)
             {
 
-                // This throws if the item list failed to load, because _folderItem is null then.
+                // Nothing is selected if the item list failed to load, because _folderItem is null then.
                 ClauseBankItemBe selectedFolderItem = this._folderItem.FolderItemList.FirstOrDefault(folderitem => folderitem.FolderId.Equals(this.FileID));
                 if (selectedFolderItem != null)
                 {

@@ -301,7 +301,7 @@ namespace Telbeno.Zalsatia.UI.ViewModel
         public void SetDefaultFolder()
         {
             //if the file is empty , close the autoopenfolder 
-            if (!string.IsNullOrEmpty(FileID) && !string.IsNullOrEmpty(FolderID))
+            if (!string.IsNullOrEmpty(FileID) && !string.IsNullOrEmpty(FolderID) && _folderItem != null)
             {
                 //Check if the file is available in API Server , If exists , go inside
                 var curWorkFolderItem = _folderItem.FolderItemList.FirstOrDefault(folderitem => folderitem.FolderId.Equals(FileID));
