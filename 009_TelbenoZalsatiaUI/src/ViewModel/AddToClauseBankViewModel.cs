@@ -709,7 +709,7 @@ namespace Telbeno.Zalsatia.UI.ViewModel
                     {
                         FolderItemName = "...",
                         FolderItemId = string.IsNullOrWhiteSpace(parentFolder) ? "/shared/folder/" : parentFolder,
-                        DateModified = Convert.ToDateTime(selectedFolderItem.ModifiedDate),
+                        DateModified = string.IsNullOrEmpty(selectedFolderItem.ModifiedDate) ? DateTime.Now : Convert.ToDateTime(selectedFolderItem.ModifiedDate),
                         ItemType = "backfolder",
                         CoreDataItem = selectedFolderItem.CoreDataItem,
                         Matter = selectedFolderItem.Matter,

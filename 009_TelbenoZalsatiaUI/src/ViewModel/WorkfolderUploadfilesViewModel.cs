@@ -362,9 +362,10 @@ namespace Telbeno.Zalsatia.UI.ViewModel
                     var curWorkFolderItem = _folderItem.FolderItemList.FirstOrDefault(folderitem => folderitem.FolderId.Equals(selectedFolderItem.FolderItemId));
                     if (curWorkFolderItem != null)
                     {
-                        // The tv field is not cleared before the search, so a folder found by an
-                        // earlier call can be returned when nothing matches now.
+                        // The tv field is cleared before the search, so only a folder found by
+                        // this call is returned.
                         selectedflag = false;
+                        tv = null;
                         foreach (var folderViewModel in FolderList)
                         {
                             tv = GetInnerFoldersfromRightPane(folderViewModel, curWorkFolderItem.FolderId);
@@ -546,9 +547,9 @@ namespace Telbeno.Zalsatia.UI.ViewModel
                         {
                             // Only "Shared Folders" is indexed here, so a folder arrives under it
                             // only if a sharedwithme or sharedclausebank entry came earlier in the
-                            // list; otherwise Children is empty and this throws, and the catch
-                            // makes GetFolderList return null.
-                            objShareFolder.Children[0].Children.Add(folder);
+                            // list; otherwise the folder is left out of the tree.
+                            if (objShareFolder.Children.Count > 0)
+                                objShareFolder.Children[0].Children.Add(folder);
                         }
                         else
                             CreateSubFolder(objShareFolder, list, folder);
@@ -605,7 +606,7 @@ namespace Telbeno.Zalsatia.UI.ViewModel
                        {
                            FolderItemName = "...",
                            FolderItemId = string.IsNullOrWhiteSpace(parentfolderId) ? "/shared/folder/" : parentfolderId,
-                           DateModified = Convert.ToDateTime(ForDate.ModifiedDate),
+                           DateModified = string.IsNullOrEmpty(ForDate.ModifiedDate) ? DateTime.Now : Convert.ToDateTime(ForDate.ModifiedDate),
                            ItemType = "backfolder",
                            CoreDataItem = ForDate.CoreDataItem,
                            Matter = ForDate.Matter,
