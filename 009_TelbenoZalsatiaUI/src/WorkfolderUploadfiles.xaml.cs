@@ -177,12 +177,12 @@ namespace Telbeno.Zalsatia.UI
 				return;
 			}
 			// The name part of the path is swapped for the typed text, and ".docx" is appended
-			// when no extension remains. For example, "C:\d\a.docx" with "b" typed becomes
+			// when the name does not end in ".docx". For example, "C:\d\a.docx" with "b" typed becomes
 			// "C:\d\b", then "C:\d\b.docx".
 			if (!Path.GetFileName(wfUploadData.DocFullName).Equals(txtFileUpload.Text))
 			{
 				wfUploadData.DocFullName = wfUploadData.DocFullName.Replace(Path.GetFileName(wfUploadData.DocFullName), txtFileUpload.Text);
-				if (!Path.HasExtension(wfUploadData.DocFullName))
+				if (!Path.GetExtension(wfUploadData.DocFullName).Equals(".docx", StringComparison.OrdinalIgnoreCase))
 				{
 					wfUploadData.DocFullName = wfUploadData.DocFullName + ".docx";
 				}
