@@ -32,7 +32,7 @@ namespace Symenex.NaturalLanguageProcessor
         /// Periods sort below this value and dates sort above it. A period of 365 days times 3
         /// gives 1095, well under 1000000000.
         /// </summary>
-        public const int SortableOrderIsDate = 1000000000;                         // if the date sortable order value is 0 - it is a day, month, or year; otherwise it is 1,0Y0MM0DD
+        public const int SortableOrderIsDate = 1000000000;                         // if the date sortable order value is 0 - it is a day, month, or year; otherwise it is 1YYYYMMDDW (W the day of week)
 
         private List<IToken> _tokens;
         private TokenDatePattern _pattern;
@@ -503,8 +503,8 @@ namespace Symenex.NaturalLanguageProcessor
         /// <summary>
         /// Gives a single integer key for sorting. A period gives unit in days times quantity, for
         /// example 7 times 2 is 14. A date gives 1000000000 + year with century * 100000 + month *
-        /// 10000 + day * 100 + day of week. For Friday, February 21, 2014 with day of week 6, that
-        /// is 1201422106. The result is 0 when nothing is set.
+        /// 1000 + day * 10 + day of week. For Friday, February 21, 2014 with day of week 6, that
+        /// is 1201402216. The result is 0 when nothing is set.
         /// </summary>
         public int GetSortableOrder()
         {
@@ -526,16 +526,16 @@ namespace Symenex.NaturalLanguageProcessor
 
                     if (this.HasDayOfMonth)
                     {
-                        orderValue += (this.DayOfMonthAbsolute * 100);
+                        orderValue += (this.DayOfMonthAbsolute * 10);
                     }
 
                     if (this.HasMonth)
                     {
-                        orderValue += (this.MonthAbsolute * 10000);
+                        orderValue += (this.MonthAbsolute * 1000);
                     }
                     else if (this.HasQuarterYear)
                     {
-                        orderValue += (this.QuarterYearToMonth * 10000);
+                        orderValue += (this.QuarterYearToMonth * 1000);
                     }
 
                     if (this.HasYear)
