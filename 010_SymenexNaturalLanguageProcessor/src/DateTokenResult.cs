@@ -79,8 +79,8 @@ namespace Symenex.NaturalLanguageProcessor
                     {
                         // Only unmerged results are registered, so a result that covers the same
                         // first token but other tokens is kept separately. A second such result
-                        // starting on that token would cause Add to throw.
-                        dictionaryByStartingToken.Add(textSourceTokens[0], result);
+                        // starting on that token becomes the merge target for that token.
+                        dictionaryByStartingToken[textSourceTokens[0]] = result;
                     }
                 }
                 if (!somethingWasMerged) { mergedResults.Add(result); }
