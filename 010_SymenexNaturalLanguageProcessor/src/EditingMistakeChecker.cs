@@ -94,6 +94,7 @@ namespace Symenex.NaturalLanguageProcessor
       Tokens = tokens;
       Results = results;
       Clear();
+      _closingResults.Clear();
     }
 
     public void Check(ISequentialToken token, string tokenText)
@@ -276,13 +277,15 @@ namespace Symenex.NaturalLanguageProcessor
             if (test == null)
               continue;
             if (killAway.Contains(test))
+            {
               Results.RemoveAt(i);
 
-            if (ShouldMark)
-            {
-              var mark = FirstResultToken(test);
-              if (mark != null)
-                mark.RemoveCategories("MissingClosing");
+              if (ShouldMark)
+              {
+                var mark = FirstResultToken(test);
+                if (mark != null)
+                  mark.RemoveCategories("MissingOpening");
+              }
             }
           }
       }
