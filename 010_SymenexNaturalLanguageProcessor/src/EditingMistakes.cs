@@ -582,7 +582,7 @@ namespace Symenex.NaturalLanguageProcessor
 			else
 			{
 				cardinalToken1 = nextToken;
-				mathToken = previousToken;
+				mathToken = mathToken ?? previousToken;
 			}
 			// now go
 			if (cardinalToken1 != null)
