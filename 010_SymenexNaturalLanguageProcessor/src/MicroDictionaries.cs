@@ -2097,13 +2097,16 @@ namespace Symenex.NaturalLanguageProcessor
             get
             {
                 // Emptiness, not null, marks the not-loaded state, so an empty file is read again
-                // on every access. This getter does not take _dictionaryLock.
-                if (_wordPhrases3.Count == 0)
+                // on every access. This getter takes _dictionaryLock while it checks and loads.
+                lock (_dictionaryLock)
                 {
-                    StringReaderMicro.ReadTabDelimitedFile(_wordPhrases3, _dictionariesFolderPath + WordPhrases3FileName, true, true, 1, true, true);
-                }
+                    if (_wordPhrases3.Count == 0)
+                    {
+                        StringReaderMicro.ReadTabDelimitedFile(_wordPhrases3, _dictionariesFolderPath + WordPhrases3FileName, true, true, 1, true, true);
+                    }
 
-                return _wordPhrases3;
+                    return _wordPhrases3;
+                }
             }
         }
 
@@ -2666,7 +2669,7 @@ namespace Symenex.NaturalLanguageProcessor
         /// <summary>
         /// Built with reverseLineOrder, which only the tree reader honours.
         /// </summary>
-        public DictionaryStringTreeNode ReferencesExternalConnectorsReverseOrder => GetDictionaryStringTreeNode(ref _referencesExternalConnectorsReverseOrder, ReferencesExternalConnectorModifiersFileName, storageComparer: StringComparer.OrdinalIgnoreCase, readerComparer: StringComparer.OrdinalIgnoreCase, reverseLineOrder: true);
+        public DictionaryStringTreeNode ReferencesExternalConnectorsReverseOrder => GetDictionaryStringTreeNode(ref _referencesExternalConnectorsReverseOrder, ReferencesExternalConnectorsFileName, storageComparer: StringComparer.OrdinalIgnoreCase, readerComparer: StringComparer.OrdinalIgnoreCase, reverseLineOrder: true);
 
         /// <summary>
         /// NormalizeApostrophe is set for this tree only among the tree properties.
