@@ -163,7 +163,6 @@ namespace Symenex.NaturalLanguageProcessor
 					{
 						MostPopularTextSample alpha = list[ outer ];
 						// This needs to entirely stop
-						if ( alpha.Text != alpha.NoCurly )
 						{
 							// Walks backwards so RemoveAt does not skip the next entry.
 							for ( int inner = list.Count - 1; inner > outer; inner-- )
