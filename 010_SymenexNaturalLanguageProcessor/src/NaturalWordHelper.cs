@@ -1065,7 +1065,7 @@ namespace Symenex.NaturalLanguageProcessor
                     else if (last == '\'')
                     {
                         char penultimate = text[length - 2];
-                        if ((penultimate == 's' || penultimate == 'S') && text[0] != penultimate)
+                        if ((penultimate == 's' || penultimate == 'S') && text[0] != last)
                             return 1;
                     }
                     else if (last == '’')
@@ -1074,7 +1074,7 @@ namespace Symenex.NaturalLanguageProcessor
                         if (penultimate == 's' || penultimate == 'S')
                         {
                             char first = text[0];
-                            if (first != penultimate && first != '‘')
+                            if (first != last && first != '‘')
                                 return 1;
                         }
                     }
@@ -1126,7 +1126,7 @@ namespace Symenex.NaturalLanguageProcessor
                     bigger = first;
                 }
 
-                char biggerPenultimate = char.ToLower(bigger[bigger.Length - 2]);
+                char biggerPenultimate = bigger.Length >= 2 ? char.ToLower(bigger[bigger.Length - 2]) : '\0';
                 char biggerLast = char.ToLower(bigger[bigger.Length - 1]);
                 char smallerLast = char.ToLower(smaller[smaller.Length - 1]);
 
