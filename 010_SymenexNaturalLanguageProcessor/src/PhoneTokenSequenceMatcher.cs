@@ -105,8 +105,9 @@ namespace Symenex.NaturalLanguageProcessor
         } // End of AdditionalExtensionsButThatShouldNotBeMerged method
 
         /// <summary>
-        /// Returns the extension's number token, or null when none follows. Indicators such as ",",
-        /// "ext", "ext.", "extension", "/", "x" and "#" may each be followed by "." or "#".
+        /// Returns the extension's number token, or null when none follows. Indicators such as "ext",
+        /// "ext.", "extension", "/", "x" and "#", each after an optional ",", may each be followed
+        /// by "." or "#".
         /// </summary>
         private static ISequentialToken CheckForExtension(ISequentialTokenCollection tokens, ISequentialToken token)
         {
@@ -119,8 +120,8 @@ namespace Symenex.NaturalLanguageProcessor
                     bool foundExtensionIndicator = false;
                     if (string.Equals(nextToken.Text, ",", StringComparison.OrdinalIgnoreCase))
                     {
-                        foundExtensionIndicator = true;
-
+                        // The comma alone is no indicator, so ", 12" or a second phone number
+                        // after the comma is not taken as an extension.
                         nextToken = tokens.Next(nextToken); // Optional comma before "ext"
                     }
                     if (nextToken != null)
