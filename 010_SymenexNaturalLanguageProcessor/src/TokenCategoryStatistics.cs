@@ -60,6 +60,7 @@ namespace Symenex.NaturalLanguageProcessor
                 sb.AppendFormat("{0}\t{1}\t{2}\t{3}\t{4}\t{5}", kvp.Key, stats.Activity, stats.Add, stats.Merge, stats.Remove, stats.Has);
                 sb.AppendLine();
             }
+            Console.Write(sb.ToString());
         }
 
         private static TokenCategoryStatistics GetOrCreate(string category) 
