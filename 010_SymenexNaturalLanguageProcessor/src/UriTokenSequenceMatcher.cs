@@ -37,8 +37,8 @@ namespace Symenex.NaturalLanguageProcessor
             {
                 int initialLineNumber = token.LineNumber;
                 ISequentialToken nextToken = tokens.Next(token);
-                // IsClaimed is tested on the first token again here, not on nextToken.
-                if (nextToken != null && !nextToken.HasWhiteSpaceAfter && !token.IsClaimed)
+                // The next token must also be unclaimed.
+                if (nextToken != null && !nextToken.HasWhiteSpaceAfter && !nextToken.IsClaimed)
                 {
                     if (!SameLineOnly || nextToken.LineNumber == initialLineNumber)
                     {
