@@ -68,8 +68,11 @@ namespace Minerex.Common.Utilities
             foreach (DocumentFindingErrors d in DOC_ERRORS_AND_MESSAGES.Keys)
             {
                 String theMessage = removeCitation.Replace(DOC_ERRORS_AND_MESSAGES[d], "");
-                // Templates built with Constants.CITE keep that text and must match it literally,
-                // so only the part up to it makes a reliable prefix.
+                // Templates built with Constants.CITE are cut at that text, since only the part
+                // up to it makes a reliable prefix.
+                int citeIndex = theMessage.IndexOf(Constants.CITE);
+                if (citeIndex >= 0)
+                    theMessage = theMessage.Substring(0, citeIndex);
                 if (theText.StartsWith(theMessage))
                     return d;
             }
