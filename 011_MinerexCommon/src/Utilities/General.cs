@@ -56,9 +56,8 @@ namespace Minerex.Common.Utilities {
                 {
                     if (d[base_str] == i) //accept multiple keys of the same length
                     {
-                        // Every alternative ends in "|", so the result has a trailing empty
-                        // alternative that matches the empty string.
-                        retVal += base_str + "|";
+                        // Alternatives are joined with "|", with no trailing empty alternative.
+                        retVal += (retVal.Length > 0 ? "|" : "") + base_str;
                     }
                 }
             }
@@ -154,8 +153,13 @@ namespace Minerex.Common.Utilities {
             for (int i = 0; i < inputxml.Length; i++)
             {
                 ch = inputxml[i];
-                // A char is 16-bit, so the 0x10000–0x10FFFF branch can never match and surrogate
-                // halves are dropped.
+                // A char is 16-bit, so the 0x10000–0x10FFFF branch can never match; valid surrogate
+                // pairs are kept and lone surrogate halves are dropped.
+                if (char.IsHighSurrogate(ch) && i + 1 < inputxml.Length && char.IsLowSurrogate(inputxml[i + 1]))
+                {
+                    sb.Append(ch).Append(inputxml[++i]);
+                    continue;
+                }
                 if ((ch == 0x9)//#x9 | 
                     || (ch == 0xA)   //#xA | 
                     || (ch == 0xD)  // #xD | 
