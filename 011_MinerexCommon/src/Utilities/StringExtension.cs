@@ -36,7 +36,7 @@ namespace Minerex.Common.Utilities {
             {
                 if (Char.IsLetterOrDigit(theString[indexOfCharToCheck + offset]) == false)
                 {
-                    // Once offset passes 3 or the string ends, the result is false, so a longer
+                    // Once offset passes 3, the result is false, so a longer
                     // tail such as "o'clock" is not treated as an apostrophe.
                     if ( offset - 1 <= 2 )
                     {
@@ -49,7 +49,8 @@ namespace Minerex.Common.Utilities {
                 }
             }
 
-            return false;
+            // The text ended after at most two letters, e.g. "don't" at the very end.
+            return indexOfCharToCheck + offset >= theString.Length && offset - 1 <= 2;
         }
 
         public static int getCountOfCharsInString(this String theString, Char[] charsToCount, IgnoreRulesForChars irc)
