@@ -431,7 +431,12 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Abbreviations
         private static string GetTextBetweenDelimeters(string text, int indexOfLeftDelimeter, int indexOfRightDelimeter)
         {
             // Example: "x(AB)" with left at 1 and right at 4 gives "AB". If the right delimiter
-            // comes before the left one in this run, the length is negative and Substring throws.
+            // comes before the left one in this run, the last left delimiter before it is used,
+            // or the start of the run when there is none.
+            if (indexOfRightDelimeter < indexOfLeftDelimeter)
+            {
+                indexOfLeftDelimeter = text.LastIndexOf(text[indexOfLeftDelimeter], indexOfRightDelimeter);
+            }
             text = text.Substring(indexOfLeftDelimeter + 1, indexOfRightDelimeter - (indexOfLeftDelimeter + 1));
             return text;
         }
