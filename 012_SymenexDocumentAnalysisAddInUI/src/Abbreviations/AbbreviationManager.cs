@@ -243,8 +243,8 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Abbreviations
                         // Only the first matching custom XML part is read;
                         // UpdateDocumentCustomAbbreviations keeps just one.
                         Microsoft.Office.Core.CustomXMLParts customXmls = _document.CustomXMLParts.SelectByNamespace(CustomAbbreviationList.Namespace.NamespaceName);
-                        // The list exists before Load, so if loading throws the getter still
-                        // returns an empty list rather than null.
+                        // If loading throws, the list is dropped and the error is passed on,
+                        // so a partly loaded list is never returned or written back.
                         _documentCustomAbbreviations = new CustomAbbreviationList();
                         if (customXmls.Count > 0)
                         {
@@ -253,6 +253,8 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Abbreviations
                     }
                     catch (Exception)
                     {
+                        _documentCustomAbbreviations = null;
+                        throw;
                 }
                 }
                 return _documentCustomAbbreviations;
