@@ -106,14 +106,15 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Controls
           accumulatedHeight += (currentLineSize.Height + Spacing);
           currentLineSize = currentSize;
 
-          // The pre-increment moves i past the oversized child, so the loop does not revisit it
-          // and firstInLine starts after it.
+          // The oversized child gets a row to itself, and firstInLine starts after it.
           if (currentSize.Width > arrangeBounds.Width) //Can this element fit on the next line?
           {
             //It doesn't fit
-            ArrangeLine(accumulatedHeight, currentSize, arrangeBounds.Width, i, ++i);
+            ArrangeLine(accumulatedHeight, currentSize, arrangeBounds.Width, i, i + 1);
             accumulatedHeight += (currentSize.Height + Spacing);
             currentLineSize = new Size();
+            firstInLine = i + 1;
+            continue;
           }
           firstInLine = i;
         }
@@ -124,12 +125,11 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Controls
         }
       }
 
-      // The last row is arranged with its own width as the bounds, so centering and right
-      // alignment produce no offset on that row.
+      // The last row is arranged against the full bound width, like every other row.
       if (firstInLine < children.Count)
       {
         //Arrange the last line, if any 
-        ArrangeLine(accumulatedHeight, currentLineSize, currentLineSize.Width, firstInLine, children.Count);
+        ArrangeLine(accumulatedHeight, currentLineSize, arrangeBounds.Width, firstInLine, children.Count);
       }
 
       // The panel always claims the full arrange size, whatever height the rows used.
@@ -155,16 +155,16 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Controls
         x = boundsWidth - lineSize.Width;
 
       UIElementCollection children = InternalChildren;
+      var lineStart = x;
       for (int i = start; i < end; i++)
       {
         UIElement element = children[i];
         var frameworkElement = children[i] as FrameworkElement;
         Size currentSize = children[i].DesiredSize;
-        // A stretching child takes at least the full bound width here, so it can run past the row
-        // width used for alignment.
+        // A stretching child takes at least the bound width left in the row here.
         if (frameworkElement != null && frameworkElement.HorizontalAlignment == HorizontalAlignment.Stretch)
           if (currentSize.Width > 0) //Only stretch elements with a width of more than 0
-            currentSize.Width = Math.Max(boundsWidth, currentSize.Width);
+            currentSize.Width = Math.Max(boundsWidth - (x - lineStart), currentSize.Width);
         var rc = new Rect(x, y, currentSize.Width, lineSize.Height);
         element.Arrange(rc);
         x += currentSize.Width;
