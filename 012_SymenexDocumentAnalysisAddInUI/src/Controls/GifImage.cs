@@ -51,12 +51,19 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Controls
         }
 
         /// <summary>
-        /// Source must hold an absolute URI in its string form, otherwise the Uri constructor
-        /// throws.
+        /// Source, or GifSource when Source is unset, must hold an absolute URI in its string form,
+        /// otherwise the Uri constructor throws.
         /// </summary>
         private void Initialize()
         {
-            var uriSource = new Uri(Source.ToString(), UriKind.Absolute);
+            var source = Source != null ? Source.ToString() : GifSource;
+            if (string.IsNullOrEmpty(source))
+                return;
+
+            var wasAnimating = HasAnimatedProperties;
+            StopAnimation();
+
+            var uriSource = new Uri(source, UriKind.Absolute);
 
             _gifDecoder = new GifBitmapDecoder(uriSource, BitmapCreateOptions.PreservePixelFormat,
                 BitmapCacheOption.Default);
@@ -73,6 +80,9 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Controls
             base.Source = _gifDecoder.Frames[0];
 
             _isInitialized = true;
+
+            if (wasAnimating || AutoStart)
+                BeginAnimation(FrameIndexProperty, _animation);
         }
 
         public double SpeedRation
