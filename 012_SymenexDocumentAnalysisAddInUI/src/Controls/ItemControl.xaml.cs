@@ -222,8 +222,8 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Controls
         }
 
         /// <summary>
-        /// The message is appended to MessageTextBlock rather than replaced in the WordML case, so
-        /// earlier inlines stay in place. For expanded items, each panel is removed and added again
+        /// In the WordML case the earlier inlines of MessageTextBlock are cleared before the new
+        /// message is added. For expanded items, each panel is removed and added again
         /// so it shows the new model's tools rather than the old ones.
         /// </summary>
         private void ItemControl_OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -234,6 +234,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Controls
                 // init message textualization
                 if (newModel.IsMessageWordML)
                 {
+                    MessageTextBlock.Inlines.Clear();
                     MessageTextBlock.Inlines.AddRange(newModel.MessageInlines);
                 }
                 else
