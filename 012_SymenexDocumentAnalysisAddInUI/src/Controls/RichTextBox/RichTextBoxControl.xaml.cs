@@ -462,7 +462,9 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Controls.RichTextBox
         {
             // The button states are recorded before the text is replaced, because replacing the
             // selection raises SelectionChanged, which resets the buttons from the new selection.
-            var checkedButtons = this._formattings.ToDictionary(x => x, x => this.FormattingPanel.GetValue(x.ButtonCheckedProperty));
+            var checkedButtons = this.FormattingPanel == null
+                ? new Dictionary<Formatting, object>()
+                : this._formattings.ToDictionary(x => x, x => this.FormattingPanel.GetValue(x.ButtonCheckedProperty));
             this.Selection.Text = str;
             // The non-breaking symbols font is not applied here; TextChanged applies it when it
             // detects those characters.
