@@ -231,7 +231,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Controls.RichTextBox
             set => SetValue(IsSuperscriptCheckedProperty, value);
         }
         /// <summary>
-        /// The default of Yellow is also pushed into the combo box when the template is applied.
+        /// The current value, Yellow by default, is also pushed into the combo box when the template is applied.
         /// </summary>
         public WordColors SelectedHighlight
         {
@@ -382,9 +382,9 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Controls.RichTextBox
             var button = GetTemplateChild(buttonPartName) as Button;
             if (comboBox != null)
             {
-                // Starts the combo box on the property's registered default, Yellow, and not on
-                // the current SelectedHighlight value.
-                comboBox.SelectedValue = selectedHighlightProperty.DefaultMetadata.DefaultValue;
+                // Starts the combo box on the current SelectedHighlight value, which is Yellow
+                // unless the host has set another colour.
+                comboBox.SelectedValue = GetValue(selectedHighlightProperty);
                 comboBox.SelectionChanged += (sender, args) =>
                 {
                     // The event is raised before the button Tag is updated, so a handler reading
