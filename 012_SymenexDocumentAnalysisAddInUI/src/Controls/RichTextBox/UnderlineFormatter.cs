@@ -18,10 +18,10 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Controls.RichTextBox
             // A mixed selection reports an unset value rather than Underline, so it is not applied
             // and the toggle underlines the whole selection.
             var formatValue = IsApplied(selection)
-                ? TextDecorations.Baseline
+                ? new TextDecorationCollection()
                 : TextDecorations.Underline;
 
-            // Baseline replaces the whole decoration collection, so removing underline also drops
+            // An empty collection replaces the whole decoration collection, so removing underline also drops
             // any strikethrough or overline on the selection.
             selection.ApplyPropertyValue(Inline.TextDecorationsProperty, formatValue);
         }
