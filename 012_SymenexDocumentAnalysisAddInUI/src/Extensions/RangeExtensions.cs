@@ -51,8 +51,9 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Extensions
         /// </summary>
         public static void RemoveAllFieldCodes(this Range range)
         {
-            foreach (Field field in range.Fields)
+            for (int i = range.Fields.Count; i >= 1; i--)
             {
+                Field field = range.Fields[i];
                 if (field.Type == WdFieldType.wdFieldRef)
                 {
                     field.Delete();
