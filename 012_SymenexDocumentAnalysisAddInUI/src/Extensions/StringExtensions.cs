@@ -83,7 +83,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Extensions
                 // Empty entries are dropped, so consecutive or edge breaks vanish. Text made only
                 // of breaks yields no parts.
                 var parts = text.Split(LineBreakCharacters, StringSplitOptions.RemoveEmptyEntries);
-                result = parts[0];
+                result = parts.Length > 0 ? parts[0] : string.Empty;
 
                 for (int i = 1; i < parts.Length; i++)
                 {
