@@ -54,13 +54,13 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Extensions
 
 
         /// <summary>
-        /// The result is cast to TreeViewItem, so a data item that is not itself a TreeViewItem
-        /// gives null at this level.
+        /// The top level is checked first, then realized descendants are searched for the data item
+        /// that owns the container.
         /// </summary>
         public static object ItemFromContainer(this TreeView treeView, TreeViewItem container)
         {
-            TreeViewItem item = treeView.ItemContainerGenerator.ItemFromContainer(container) as TreeViewItem;
-            if (item != null)
+            object item = treeView.ItemContainerGenerator.ItemFromContainer(container);
+            if (item != null && item != DependencyProperty.UnsetValue)
             {
                 return item;//Found the item
             }
@@ -82,13 +82,13 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Extensions
                     return null;
                 }
 
-                TreeViewItem childItem = parentContainer.ItemContainerGenerator.ItemFromContainer(container) as TreeViewItem;
-                if (childItem != null)
+                object childItem = parentContainer.ItemContainerGenerator.ItemFromContainer(container);
+                if (childItem != null && childItem != DependencyProperty.UnsetValue)
                 {
                     return childItem;//Found the item
                 }
 
-                TreeViewItem found = ItemFromContainer(parentContainer.ItemContainerGenerator, parentContainer.Items, container) as TreeViewItem;
+                object found = ItemFromContainer(parentContainer.ItemContainerGenerator, parentContainer.Items, container);
                 if (found != null)
                 {
                     return found;
