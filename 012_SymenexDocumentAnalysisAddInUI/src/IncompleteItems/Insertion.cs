@@ -208,6 +208,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.IncompleteItems
                 // The format is copied from the run's first character so the prefix looks like the
                 // text it opens.
                 _selectedRange.End = _selectedRange.Start + 1;
+                _selectedRange.Select();
                 CopyFormat(defaultFont);
                 _selectedRange.End = _selectedRange.Start;
                 _selectedRange.InsertTextBefore(prefix);
@@ -320,10 +321,15 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.IncompleteItems
                     int count = range.Fields.Count;
                     // Steps back until the range takes in one more field, so the start lands at
                     // the beginning of that field.
-                    while (range.Fields.Count == count)
+                    int previousStart = -1;
+                    while (range.Fields.Count == count && previousStart != range.Start)
                     {
+                        previousStart = range.Start;
                         range.Start--;
                     }
+
+                    if (range.Fields.Count == count)
+                        range.Start = start;
                 }
                 else
                 {
