@@ -86,8 +86,10 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.IncompleteItems
             using (XmlReader reader = XmlReader.Create(stream, XmlReaderSettings))
             {
                 ParsedRuns currentRun = null;
-                while (reader.Read())
+                bool positionedOnNextNode = false;
+                while (positionedOnNextNode || reader.Read())
                 {
+                    positionedOnNextNode = false;
                     if (reader.NodeType != XmlNodeType.Element)
                         continue;
 
@@ -106,6 +108,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.IncompleteItems
 
                         case "w:t":
                             currentRun.Body += reader.ReadElementContentAsString();
+                            positionedOnNextNode = true;
                             continue;
 
                         case "w:noBreakHyphen":
@@ -155,9 +158,15 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.IncompleteItems
                 switch (xmlReader.Name)
                 {
                     case "w:color":
-                        // The w:val is joined to "wdColor" and must match a WdColor member name
-                        // exactly, or Enum.Parse throws.
-                        Color = (WdColor)Enum.Parse(typeof(WdColor), $"wdColor{val}");
+                        // The w:val is an RGB hex code or auto; any other value is joined to
+                        // "wdColor" and must match a WdColor member name exactly, or Enum.Parse throws.
+                        int rgb;
+                        if (val == "auto")
+                            Color = WdColor.wdColorAutomatic;
+                        else if (int.TryParse(val, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out rgb))
+                            Color = (WdColor)(((rgb >> 16) & 0xFF) | (rgb & 0xFF00) | ((rgb & 0xFF) << 16));
+                        else
+                            Color = (WdColor)Enum.Parse(typeof(WdColor), $"wdColor{val}");
                         continue;
 
                     case "w:highlight":
@@ -166,11 +175,11 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.IncompleteItems
                         continue;
 
                     case "w:i":
-                        Italic = 1;
+                        Italic = val == "off" || val == "0" || val == "false" ? 0 : 1;
                         continue;
 
                     case "w:b":
-                        Bold = 1;
+                        Bold = val == "off" || val == "0" || val == "false" ? 0 : 1;
                         continue;
 
                     case "w:u":
@@ -209,9 +218,9 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.IncompleteItems
                         if (val == null)
                             continue;
 
-                        // float.Parse uses the current culture. The w:sz value is passed to Word
-                        // as given, without halving.
-                        FontSize = float.Parse(val);
+                        // float.Parse uses the current culture. The w:sz value is in half-points,
+                        // so it is halved before being passed to Word.
+                        FontSize = float.Parse(val) / 2;
                         continue;
 
                     case "w:smallCaps":
