@@ -23,7 +23,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.IncompleteItems
         /// </summary>
         public static string ApplyStyles(string styles, string source)
         {
-            string[] array = Regex.Split(source, StartTextIndicator);
+            string[] array = Regex.Split(source, StartTextIndicator + @"(?=[\s/>])");
 
             for (var i = 0; i < array.Length - 1; i++)
             {
