@@ -421,6 +421,9 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.LiveLink
                     _isControlBtn = true;
                     break;
                 case Keys.Alt:
+                case Keys.Menu:
+                case Keys.LMenu:
+                case Keys.RMenu:
                     _isAltBtn = true;
                     break;
                 case Keys.ShiftKey:
@@ -713,6 +716,9 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.LiveLink
                         _lastControlUp = DateTime.Now;
                         break;
                     case Keys.Alt:
+                    case Keys.Menu:
+                    case Keys.LMenu:
+                    case Keys.RMenu:
                         _isAltBtn = false;
                         break;
                     case Keys.ShiftKey:
@@ -784,6 +790,9 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.LiveLink
                     _lastControlUp = DateTime.Now;
                     break;
                 case Keys.Alt:
+                case Keys.Menu:
+                case Keys.LMenu:
+                case Keys.RMenu:
                     _isAltBtn = false;
                     break;
                 case Keys.ShiftKey:
