@@ -626,8 +626,9 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
             otherDocumentsModified |= document.DeleteFieldCodes(WdFieldType.wdFieldTOAEntry);
 
             // replace TA fields with plain text
-            foreach (Field field in document.Fields)
+            for (var i = document.Fields.Count; i >= 1; i--)
             {
+                Field field = document.Fields[i];
                 var delete = false;
                 if (field.Type == WdFieldType.wdFieldTOA)
                 {
