@@ -225,7 +225,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
 			// Compounds should be replaced with the length of their text.
 			// Spaces or hyphens should be replaced with respect of the positions in the replacement text.
 			if (IsCompound(chunkRange.Text)
-				|| (IsSpaceOrHyphen(chunkRange.Text) && IsSpaceOrHyphen(replacement[replacementPosition].ToString())))
+				|| (IsSpaceOrHyphen(chunkRange.Text) && replacementPosition < replacement.Length && IsSpaceOrHyphen(replacement[replacementPosition].ToString())))
 			{
 				// Replace an empty space, empty paragraph or a compound with itself.
 				var chunkTextLength = chunkRange.Text.Length;
@@ -233,7 +233,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
 				// end.
 				result = replacementPosition + chunkTextLength < replacement.Length
 					? replacement.Substring(replacementPosition, chunkTextLength)
-					: replacement.Substring(replacementPosition);
+					: replacement.Substring(Math.Min(replacementPosition, replacement.Length));
 				replacementPosition = replacementPosition + chunkTextLength;
 			}
 			return result;

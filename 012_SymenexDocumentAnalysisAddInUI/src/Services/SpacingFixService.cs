@@ -230,7 +230,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
 
             // Near the end of the replacement, the rest of the string is returned instead of
             // calling Substring past its end.
-            var replacementcharsToUse = replacementPosition + charsToConsume < replacement.Length ? replacement.Substring(replacementPosition, charsToConsume) : replacement.Substring(replacementPosition);
+            var replacementcharsToUse = replacementPosition + charsToConsume < replacement.Length ? replacement.Substring(replacementPosition, charsToConsume) : replacement.Substring(Math.Min(replacementPosition, replacement.Length));
             replacementPosition += charsToConsume;
             return replacementcharsToUse;
         }
