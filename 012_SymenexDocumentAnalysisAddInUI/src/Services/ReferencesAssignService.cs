@@ -324,7 +324,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
 
         private static bool IsRangeAutoNumbering(Range rangeLinkTo)
         {
-            return rangeLinkTo.Text == null;
+            return rangeLinkTo.Text == null || (rangeLinkTo.ListFormat != null && !string.IsNullOrEmpty(rangeLinkTo.ListFormat.ListString));
         }
 
         /// <summary>
