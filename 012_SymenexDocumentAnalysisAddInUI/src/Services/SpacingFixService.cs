@@ -83,10 +83,9 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
                         {
                             var outOfRangeCharStr = new StringBuilder();
                             var noSpaceReplacement = replacementText.Trim();
-                            // Except works on characters as a set, so this keeps each distinct
-                            // character of the replacement that is not in the trimmed text, once;
-                            // for example, "a  " gives a single space.
-                            var everythingOutOfRange = replacementText.Except(noSpaceReplacement).ToList();
+                            // This keeps the leading and trailing whitespace that trimming removed,
+                            // in order; for example, "a  " gives two spaces.
+                            var everythingOutOfRange = replacementText.Remove(replacementText.Length - replacementText.TrimStart().Length, noSpaceReplacement.Length).ToList();
                             foreach (var c in everythingOutOfRange)
                             {
                                 outOfRangeCharStr.Append(c);
