@@ -26,7 +26,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ValueConverters
       {
         id = SymenexProduct.NotSet;
       }
-      var generalStyle = new Style();
+      Style generalStyle = null;
 
       switch ( id )
       {
