@@ -458,7 +458,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 				var result = new ValidationResult(Resources.AbbreviationAddFormValidationAbbrUniqueness, this, null, null, null);
 				results.AddResult(result);
 			}
-			else if (_existingAbbreviations.Exists(x => x.Abbreviation.DescriptionForm.AsRuns.Equals(description) && !x.Abbreviation.AbbreviationForm.AsRuns.Equals(_abbreviationRuns)))
+			else if (_existingAbbreviations.Exists(x => x.Abbreviation.DescriptionForm.AsRuns.Equals(description) && !x.Abbreviation.AbbreviationForm.AsRuns.Equals(abbreviation)))
 			{
 				var result = new ValidationResult(Resources.AbbreviationAddFormValidationDescUniqueness, this, null, null, null);
 				results.AddResult(result);
