@@ -154,6 +154,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
         public override void SetResults(IAnalysisContextWordUi context, System.Action resetDocument = null)
         {
             AbbreviationManager.ClearCaches();
+            CompositesByAbbreviation.Clear();
             base.SetResults(context, resetDocument);
         }
 
