@@ -286,14 +286,15 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
                                 // call, so each source's result depends on the one before it.
                                 errorMessage = await _assignService.Assign(rangeToFix, lazyRangeToLink, errorMessage, false, item.Title);
 
-                                // A non-empty string returned by Assign counts as success here.
+                                // A non-empty string (the bookmark name) returned by Assign counts
+                                // as success here; null means the assignment failed.
                                 bool success = !string.IsNullOrEmpty(errorMessage);
                                 anyErrorsOccurred |= !success;
                                 if (success)
                                 {
-                                    // i advances only on success, so a skipped or failed source
-                                    // shifts the indices of later sources.
-                                    this._assignments[i++] = item;
+                                    // i advances for every non-anchor source, so each assignment
+                                    // is recorded under its own source index.
+                                    this._assignments[i] = item;
                                     this.UpdateForAssignment(item);
 
                                     if (Item.Severity == Severity.BlackList || Item.Severity == Severity.GrayList)
@@ -302,6 +303,8 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
                                     }
                                 }
                             }   
+
+                            i++;
                         }
 
                         // The whole item is marked fixed only when every source succeeded, while
