@@ -66,9 +66,9 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 
 		public void SwitchDashboardStyle()
 		{
-			// The setting saved is the type this instance already is, and is passed to the task
+			// The setting saved is the other dashboard type, and is passed to the task
 			// pane to switch to.
-			var newDashboardType = this is TreeDashboardViewModel ? DashboardType.Tree : DashboardType.Tile;
+			var newDashboardType = this is TreeDashboardViewModel ? DashboardType.Tile : DashboardType.Tree;
 			TaskPane.SwitchToDashboard(newDashboardType);
 
 			// Save the new setting
