@@ -71,9 +71,8 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
             {
                 var result = Resources.ReferencesAssignButtonTooltip;
 
-                // The hierarchy selection is dereferenced without a null check here, unlike in
-                // CanFix, so this getter assumes something is selected.
-                if (!ReferencesHierarchyPanel.SelectedItem.IsAssignable)
+                // The hierarchy selection may be empty, as in CanFix.
+                if (ReferencesHierarchyPanel.SelectedItem != null && !ReferencesHierarchyPanel.SelectedItem.IsAssignable)
                 {
                     result = ReferencesHierarchyPanel.SelectedItem.IsTyped ? 
                                 Resources.ReferenceCannotAssignTypedTooltip : Resources.ReferenceCannotAssignDefinitionTooltip;
@@ -101,7 +100,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
                 // Empty when bulk fixing is possible, so no tooltip is shown.
                 var result = string.Empty;
 
-                if (!ReferencesHierarchyPanel.SelectedItem.IsAssignable)
+                if (ReferencesHierarchyPanel.SelectedItem != null && !ReferencesHierarchyPanel.SelectedItem.IsAssignable)
                 {
                     result = ReferencesHierarchyPanel.SelectedItem.IsTyped ?
                                 Resources.ReferenceCannotAssignTypedTooltip : Resources.ReferenceCannotAssignDefinitionTooltip;
