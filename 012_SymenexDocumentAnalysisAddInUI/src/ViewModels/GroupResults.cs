@@ -115,9 +115,9 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 		private void NextBookmark(EResultType resultType)
 		{
 			var idx = ResultsNavigationIndexes[resultType];
-			// With an empty list Count - 1 is -1, which the stored 0 never equals, so idx becomes
-			// 1 and the Select below throws and is swallowed.
-			if (idx == Results[resultType].Count - 1)
+			// With an empty list Count - 1 is -1, so idx wraps to 0 and the Select below throws
+			// and is swallowed.
+			if (idx >= Results[resultType].Count - 1)
 			{
 				idx = 0;
 			}
