@@ -451,7 +451,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
             }
             else
             {
-              run.Add(sourceRpr);
+              run.AddFirst(sourceRpr);
             }
           }
         }
@@ -1051,10 +1051,15 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
           {
             var title = item.IsTitleWordML ? new WordText(item.TitleWordML) : WordText.FromStringWithNoFormatting(item.Title);
             var abbr = Abbreviation.FromDisplayForm(title);
+            if (abbr == null)
+            {
+              continue;
+            }
+
             if (!item.IsHidden && item.GroupNameId == EGroupName.NotDefinedQuickCheck.ToString())
             {
-              // A quick-check title that does not parse leaves abbr null, and this line then
-              // throws into the caller's catch.
+              // A quick-check title that does not parse leaves abbr null, and such items are
+              // skipped above.
               var match = abbreviations.FirstOrDefault(a => a.AbbreviationForm.Equals(abbr.AbbreviationForm));
               if (match == null)
               {
