@@ -44,9 +44,9 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
         /// </summary>
         public ItemSourceList Copy(ItemViewModel newItem)
         {
-            // If this list was never built, the copy starts empty, because a null source list
-            // throws in the List constructor.
-            return new ItemSourceList(newItem, _apiResult, _allSources);
+            // If this list was never built, the copy is left unbuilt too, so it is built from the
+            // same result when first read.
+            return _allSources != null ? new ItemSourceList(newItem, _apiResult, _allSources) : new ItemSourceList(newItem, _apiResult);
         }
 
         public bool TrackedChangesOnly => _item.Dashboard.ReviewTrackedChangesOnly;
@@ -100,8 +100,8 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
                 if (TrackedChangesOnly)
                 {
                     return _allSources != null ?
-                        AllSourcesInternal.Count(s => s.IsFromCurrentDocument && s.IsInRevision) :
-                        _apiResult.Sources.Count(s => s.TokenIds[0].DocumentId == 0 && IsAnyTokenInARevision(s));
+                        AllSourcesInternal.Count(s => s.IsFromCurrentDocument && (s.Anchor || s.IsInRevision)) :
+                        _apiResult.Sources.Count(s => s.TokenIds[0].DocumentId == 0 && (s.Anchor || IsAnyTokenInARevision(s)));
                 }
 
                 return _allSources != null ? SourcesFromCurrentDocument.Count : _apiResult.Sources.Count(s => s.TokenIds[0].DocumentId == 0);
@@ -189,22 +189,21 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
             AllSourcesInternal.Insert(existingSource != null ? AllSourcesInternal.IndexOf(existingSource) + 1 : 0,
                 sourceViewModel);
 
-            // The item is inserted into each existing cache without checking that cache's filter,
-            // so for example a source outside the current document still lands in the
-            // current-document list.
-            if (_sourcesFromCurrentDocument != null)
+            // The item is inserted only into the existing caches whose filter it passes.
+            if (_sourcesFromCurrentDocument != null && sourceViewModel.IsFromCurrentDocument)
             {
                 existingSource = _sourcesFromCurrentDocument.LastOrDefault(svm =>
                         svm.DocumentPoint.CompareTo(sourceViewModel.DocumentPoint) <= 0);
                 _sourcesFromCurrentDocument.Insert(existingSource != null ? _sourcesFromCurrentDocument.IndexOf(existingSource) + 1 : 0, sourceViewModel);
             }
-            if (_allSourcesFiltered != null)
+            if (_allSourcesFiltered != null && sourceViewModel.IsInRevision)
             {
                 existingSource = _allSourcesFiltered.LastOrDefault(svm =>
                         svm.DocumentPoint.CompareTo(sourceViewModel.DocumentPoint) <= 0);
                 _allSourcesFiltered.Insert(existingSource != null ? _allSourcesFiltered.IndexOf(existingSource) + 1 : 0, sourceViewModel);
             }
-            if (_sourcesFromCurrentDocumentFiltered != null)
+            if (_sourcesFromCurrentDocumentFiltered != null && sourceViewModel.IsFromCurrentDocument
+                && (sourceViewModel.Anchor || sourceViewModel.IsInRevision))
             {
                 existingSource = _sourcesFromCurrentDocumentFiltered.LastOrDefault(svm =>
                         svm.DocumentPoint.CompareTo(sourceViewModel.DocumentPoint) <= 0);
