@@ -2101,14 +2101,14 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
         }
 
         /// <summary>
-        /// The getter clamps the stored index to the count of non-anchor sources from the current
-        /// document, so a stale index left after sources move to another item never reads past that
-        /// count. The setter also updates the 1-based switcher index.
+        /// The getter clamps the stored index to the last valid index of the sources from the
+        /// current document, so a stale index left after sources move to another item never reads
+        /// past the end. The setter also updates the 1-based switcher index.
         /// </summary>
         public int SelectedChildIndex
         {
-            get => _selectedChildIndex > ChildrenFromCurrentDocumentCountExcludeAnchor
-                ? ChildrenFromCurrentDocumentCountExcludeAnchor
+            get => _selectedChildIndex >= ChildrenFromCurrentDocumentCount
+                ? Math.Max(0, ChildrenFromCurrentDocumentCount - 1)
                 : _selectedChildIndex;
 
             set
