@@ -309,8 +309,8 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 
                 if (newBookmarks.Count > 0 && bookmarks.Count > 0 && bookmarks.Intersect(newBookmarks, StringComparer.InvariantCulture).Count() != bookmarks.Count)
                 {
-                    SelectSmallestBookmark(range);
                     range.Select();
+                    SelectSmallestBookmark(range);
                     return;
                 }
 
@@ -320,8 +320,8 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
                 }
 
                 // If we are here it means that we started outside any bookmark and have reached one
-                SelectSmallestBookmark(range);
                 range.Select();
+                SelectSmallestBookmark(range);
                 return;
             }
         }
@@ -569,7 +569,8 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
         {
             var bookmarkId = 0;
 
-            while (!_bookmarkValidator.Add(bookmarkId))
+            while (!_bookmarkValidator.Add(bookmarkId) || _documentNavigation.Document.Bookmarks.Exists(string.Format("{0}{1}_{2}", startBookmarkString,
+                MicroEngineGroupNames.GroupsByGroupId[groupName].GroupId, bookmarkId)))
             {
                 bookmarkId++;
             }
