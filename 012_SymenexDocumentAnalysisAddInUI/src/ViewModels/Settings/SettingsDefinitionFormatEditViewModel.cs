@@ -436,7 +436,11 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.Settings
             {
                 var formatsApiEntities = _parentCategory.Formats.Select(x => x.ApiEntity).ToList();
                 SaveText = Resources.SettingsEditSavingText;
-                await _api.SettingsSaveDefinitionFormats(formatsApiEntities);
+                if (!await _api.SettingsSaveDefinitionFormats(formatsApiEntities))
+                {
+                    SaveText = string.Empty;
+                    return;
+                }
                 IsNew = false;
                 _parentCategory.SettingsHasChanged();
                 SaveText = Resources.SettingsEditSavedText;
