@@ -145,21 +145,37 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.Settings
         /// </summary>
         private async void Export()
         {
-            var settings = await _api.ExportSettings();
-            if (!string.IsNullOrEmpty(settings))
+            ValidationMessage = string.Empty;
+            try
             {
-                // The suggested name uses the pattern Mddyyyyhhmm. The month has no leading zero
-                // and the hour is on a 12-hour clock, so two names can collide across AM and PM.
-                var saveFileDialog = new SaveFileDialog
+                var settings = await _api.ExportSettings();
+                if (!string.IsNullOrEmpty(settings))
                 {
-                    Filter = "XML Files (*.xml)|*.xml",
-                    FileName = string.Format("ExportSettings_{0:Mddyyyyhhmm}", DateTime.Now),
-                    DefaultExt = ".xml"
-                };
-                if (saveFileDialog.ShowDialog() == true)
-                {
-                    File.WriteAllText(saveFileDialog.FileName, settings);
+                    // The suggested name uses the pattern Mddyyyyhhmm. The month has no leading zero
+                    // and the hour is on a 12-hour clock, so two names can collide across AM and PM.
+                    var saveFileDialog = new SaveFileDialog
+                    {
+                        Filter = "XML Files (*.xml)|*.xml",
+                        FileName = string.Format("ExportSettings_{0:Mddyyyyhhmm}", DateTime.Now),
+                        DefaultExt = ".xml"
+                    };
+                    if (saveFileDialog.ShowDialog() == true)
+                    {
+                        File.WriteAllText(saveFileDialog.FileName, settings);
+                    }
                 }
+            }
+            catch (ApiException ex)
+            {
+                ValidationMessage = ex.Message;
+            }
+            catch (IOException ex)
+            {
+                ValidationMessage = ex.Message;
+            }
+            catch (UnauthorizedAccessException ex)
+            {
+                ValidationMessage = ex.Message;
             }
         }
 
