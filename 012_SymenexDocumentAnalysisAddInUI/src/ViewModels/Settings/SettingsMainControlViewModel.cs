@@ -287,7 +287,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.Settings
                 // the old menu is dropped.
                 if (_menu != null)
                 {
-                    SettingsWereChanged = _menu.HasSavedChanges;
+                    SettingsWereChanged |= _menu.HasSavedChanges;
                 }
 
                 _menu = new SettingsMenuViewModel(settingsMenu, SetContent, _defaultInputValue);
