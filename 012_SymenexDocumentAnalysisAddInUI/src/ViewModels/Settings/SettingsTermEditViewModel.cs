@@ -27,7 +27,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.Settings
     private bool _isIgnored;
     private bool _isRemoving;
     private string _saveText;
-    private string _text;
+    private string _text = string.Empty;
 
     private SettingsTermEditViewModel( DictionarySetting apiEntity, SettingsDefaultCategoryViewModel parentCategory, IAnalysisClientWordUi api, string defaultInputValue = "" )
     {
