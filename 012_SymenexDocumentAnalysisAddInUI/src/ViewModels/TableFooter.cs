@@ -573,14 +573,15 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
                     {
                         int index = 0;
                         List<WordCharacter> sp;
-                        // The leading spaces are skipped only for the footnote symbol test. The
-                        // "note" test reads its word from the start of the text instead.
+                        // The leading spaces are skipped for both the footnote symbol test and
+                        // the "note" test, which reads its word from the first non-space character.
                         SkipSpace(characters, ref index, out sp);
 
-                        int firstWordIndex = 0;
+                        int firstWordIndex = index;
                         // The first word runs up to a colon, so "Notes:" yields "Notes" and
                         // matches the lower-cased "note" prefix.
-                        WordText notes = new WordText(GetWord(characters, new[] { Characters.Colon }, false, ref firstWordIndex));
+                        // A paragraph of spaces only has no first word.
+                        WordText notes = new WordText(GetWord(characters, new[] { Characters.Colon }, false, ref firstWordIndex) ?? new List<WordCharacter>());
                         if (notes.Text.ToLower().StartsWith("note"))
                         {
                             isNotes = true;
