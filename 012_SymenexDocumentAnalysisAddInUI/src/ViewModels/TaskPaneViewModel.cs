@@ -407,11 +407,11 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
                 }
             }
 
-            // A tile id read from the tree dashboard reopens that tile on the tile dashboard. With
+            // A tile id read from the tree dashboard reopens that tile on the current dashboard. With
             // no id, the dashboard is shown and its queued tile is cleared.
             if (id != null)
             {
-                _tileDashboard.OpenTile(id);
+                _currentDashboard.OpenTile(id);
             }
             else
             {
@@ -704,7 +704,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 
             if (IsLoggedIn)
             {
-                Analyze(AnalysisInitiatingAction.Refresh);
+                Analyze(initiatingAction);
             }
         }
 
