@@ -269,16 +269,16 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TileDashboard
             // Item needs to pass the group filter first in order to pass the hidden/flagged filters.
             bool hidden = groupFilter && ((_flaggedFilter == null || !_flaggedFilter.Accept(item)) && (_hiddenFilter == null || !_hiddenFilter.Accept(item)));
 
-            // An item passing an enabled flagged filter is shown even when no group filter accepts
+            // An item passing an enabled flagged filter is shown only when a group filter accepts
             // it.
-            bool flagged = _flaggedFilter?.IsEnabled == true && _flaggedFilter.Accept(item);
+            bool flagged = groupFilter && _flaggedFilter?.IsEnabled == true && _flaggedFilter.Accept(item);
 
-            // The same applies to an enabled hidden filter: it shows the item regardless of group
-            // filters.
-            bool hiddenEnabled = _hiddenFilter?.IsEnabled == true && _hiddenFilter.Accept(item);
+            // The same applies to an enabled hidden filter: it shows the item only when a group
+            // filter accepts it.
+            bool hiddenEnabled = groupFilter && _hiddenFilter?.IsEnabled == true && _hiddenFilter.Accept(item);
 
-            // Final result is the OR of three paths: a group-accepted plain item, an enabled
-            // flagged match, or an enabled hidden match.
+            // Final result is the OR of three paths: a group-accepted plain item, a group-accepted
+            // enabled flagged match, or a group-accepted enabled hidden match.
             return hidden || flagged || hiddenEnabled;
         }
 
