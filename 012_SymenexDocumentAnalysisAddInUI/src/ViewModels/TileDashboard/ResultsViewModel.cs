@@ -770,16 +770,16 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TileDashboard
                 var abbreviationsList = itemsToFix.Where(x => x.HasAbbreviationIssues).ToList();
                 if (abbreviationsList.Any())
                 {
-                    // The comparer returns -1 for an item whose FixType is an inconsistent-form
-                    // replacement and 0 for everything else. It never returns +1, so it is not a
-                    // consistent ordering. List.Sort is unstable, so the resulting order is only
-                    // loosely that replacement items come first.
+                    // The comparer puts items whose FixType is an inconsistent-form replacement
+                    // before everything else. List.Sort is unstable, so the order within each of
+                    // the two parts is not kept.
                     abbreviationsList.Sort(delegate (ItemViewModel issue1, ItemViewModel issue2)
                     {
-                        return issue1.FixType == FixType.ReplaceInconsistentAbbreviatedForm ||
-                               issue1.FixType == FixType.ReplaceInconsistentExpandedForm
-                            ? -1
-                            : 0;
+                        bool first1 = issue1.FixType == FixType.ReplaceInconsistentAbbreviatedForm ||
+                                      issue1.FixType == FixType.ReplaceInconsistentExpandedForm;
+                        bool first2 = issue2.FixType == FixType.ReplaceInconsistentAbbreviatedForm ||
+                                      issue2.FixType == FixType.ReplaceInconsistentExpandedForm;
+                        return first2.CompareTo(first1);
                     });
 
                     await Fix(abbreviationsList);
