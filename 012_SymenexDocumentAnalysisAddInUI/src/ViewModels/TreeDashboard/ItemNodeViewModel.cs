@@ -441,9 +441,18 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TreeDashboard
                 }
                 else if(ItemSortType == TreeItemSortType.Document)
                 {
-                    // DocumentPoint can be null when no source qualifies, in which case this
-                    // dereference throws.
-                    result = x.DocumentPoint.CompareTo(y.DocumentPoint);
+                    // DocumentPoint can be null when no source qualifies; such items sort after
+                    // those that have a position.
+                    var xPoint = x.DocumentPoint;
+                    var yPoint = y.DocumentPoint;
+                    if (xPoint == null || yPoint == null)
+                    {
+                        result = (xPoint == null) ? ((yPoint == null) ? 0 : 1) : -1;
+                    }
+                    else
+                    {
+                        result = xPoint.CompareTo(yPoint);
+                    }
                 }
             }
             return result;
