@@ -390,7 +390,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TreeDashboard
         {
             var items = ItemsForMassAction(true, false);
             CommentItems(items.Select(node => node.ItemViewModel).ToList(),
-                AllVisibleItems.Select(node => node.ItemViewModel).ToList(), _effectiveTile.Title.CleanForTelemetry());
+                AllVisibleItems.Select(node => node.ItemViewModel).ToList(), (_effectiveTile?.Title ?? string.Empty).CleanForTelemetry());
             SyncItemState(items);
         }
 
@@ -470,11 +470,12 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TreeDashboard
                         (issue1, issue2) =>
                         {
                             // not doing abbreviation replacement last because it has long form issues that don't need fixing
-                            if (issue1.ItemViewModel.FixType == FixType.ReplaceInconsistentAbbreviatedForm ||
-                                issue1.ItemViewModel.FixType == FixType.ReplaceInconsistentExpandedForm)
-                                return -1;
+                            var first1 = issue1.ItemViewModel.FixType == FixType.ReplaceInconsistentAbbreviatedForm ||
+                                         issue1.ItemViewModel.FixType == FixType.ReplaceInconsistentExpandedForm;
+                            var first2 = issue2.ItemViewModel.FixType == FixType.ReplaceInconsistentAbbreviatedForm ||
+                                         issue2.ItemViewModel.FixType == FixType.ReplaceInconsistentExpandedForm;
 
-                            return 0;
+                            return first2.CompareTo(first1);
                         });
 
                     await Fix(fixedAbbreviations);
@@ -490,7 +491,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TreeDashboard
 
             if (itemCount > 0)
             {
-                var category = _effectiveTile.Title.CleanForTelemetry();
+                var category = (_effectiveTile?.Title ?? string.Empty).CleanForTelemetry();
                 // The group name is taken from the first node only and is used for all of them.
                 var groupName = itemNodesToFix.First().ItemViewModel.GroupName;
                 using (var fixAssistant = new FixAssistant(Data.DocumentObject, LiveLink, Data,
@@ -834,7 +835,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TreeDashboard
             var newFeatures = newContext.Features.ToList();
 
             // The TAG tile, or null if it is absent, becomes the tile for reports, comments and
-            // fix telemetry. Those handlers read _effectiveTile.Title without a null check.
+            // fix telemetry. Those handlers use an empty title when it is null.
             _effectiveTile = newFeatures.FirstOrDefault(f => f.Id == "TAG");
             // ToDictionary throws if two groups share a GroupNameId.
             GroupLookup = newContext.Response.Groups.ToDictionary(g => g.GroupNameId);
