@@ -28,8 +28,8 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Views
         private void timer_Tick(object sender, EventArgs e)
         {
             // Each tick shortens the next interval by a fifth, so hover scrolling speeds up the
-            // longer the pointer rests: 250 ms, then 200, 160, 128 ms and so on.
-            _timer.Interval = TimeSpan.FromTicks((int)(0.8 * _timer.Interval.Ticks));
+            // longer the pointer rests: 250 ms, then 200, 160, 128 ms and so on, down to 50 ms.
+            _timer.Interval = TimeSpan.FromTicks(Math.Max((int)(0.8 * _timer.Interval.Ticks), 50 * TimeSpan.TicksPerMillisecond));
             // Moves 35 units per tick, downward when _moveDown is set and upward otherwise;
             // ScrollViewer clamps the offset at either end.
             ScrollViewer.ScrollToVerticalOffset(ScrollViewer.VerticalOffset + ((_moveDown ? 1 : -1) * 35));
