@@ -43,8 +43,10 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Views
                 // The title and its tooltip each get their own inlines at their own font size,
                 // since one inline cannot belong to two TextBlocks.
                 var inlines = RunsHelper.GetInlinesFromWordMlRuns(viewModel.TitleWordML, title.FontSize);
+                title.Inlines.Clear();
                 title.Inlines.AddRange(inlines);
                 var tooltipInlines = RunsHelper.GetInlinesFromWordMlRuns(viewModel.TitleWordML, tip.FontSize);
+                tip.Inlines.Clear();
                 tip.Inlines.AddRange(tooltipInlines);
             }
         }

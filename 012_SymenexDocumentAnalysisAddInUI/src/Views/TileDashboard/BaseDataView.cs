@@ -175,9 +175,11 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Views.TileDashboard
                     // Runs are built separately for the title and the tooltip because each uses
                     // its own font size, and an inline can belong to only one TextBlock.
                     var runs = RunsHelper.GetInlinesFromWordMlRuns(item.TitleWordML, resultItemTitle.FontSize);
+                    resultItemTitle.Inlines.Clear();
                     resultItemTitle.Inlines.AddRange(runs);
 
                     var runsForToolTip = RunsHelper.GetInlinesFromWordMlRuns(item.TitleWordML, toolTip.FontSize);
+                    toolTip.Inlines.Clear();
                     toolTip.Inlines.AddRange(runsForToolTip);
                 }
                 else
