@@ -253,7 +253,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
                     var propertyTag = paragraphTag?.Element(w_pPr);
                     // The last run's properties stand in for the paragraph mark's run properties:
                     // an existing w:rPr under w:pPr is removed and this one is added instead.
-                    XElement propertyRun = paragraphTag?.Elements(w_r)?.Last()?.Element(w_rPr);
+                    XElement propertyRun = paragraphTag?.Elements(w_r)?.LastOrDefault()?.Element(w_rPr);
                     if (propertyTag != null)
                     {
                         XElement propertyRunW = propertyTag.Element(w_rPr);
