@@ -50,11 +50,16 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
                     // left as it was; if CreateTable or insertion throws, the restore is skipped.
                     var confirmConversions = Document.Application.Options.ConfirmConversions;
 
-                    // Runs before the table is built so the table lands in its own empty paragraph
+                    string xmlFile = CreateTable();
+                    if (string.IsNullOrEmpty(xmlFile))
+                    {
+                        return false;
+                    }
+
+                    // Runs before the table is inserted so the table lands in its own empty paragraph
                     // rather than splitting the text that follows.
                     InsertParagraphIfNecessary();
 
-                    string xmlFile = CreateTable();
                     bool result = InsertTableAtCursor(xmlFile);
 
                     Document.Application.Options.ConfirmConversions = confirmConversions;
@@ -239,8 +244,8 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
             {
             }
 
-            // On any failure an empty path is returned and the caller still passes it on to
-            // insertion.
+            // On any failure an empty path is returned; callers check for it before changing
+            // the document.
             return "";
         }
 
@@ -258,6 +263,11 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
 
         private bool ReplaceExistingTable(WordLoaTable tableToReplace, string xmlFile)
         {
+            if (string.IsNullOrEmpty(xmlFile))
+            {
+                return false;
+            }
+
             try
             {
                 // Moving to just after the table guarantees a paragraph exists there to receive
@@ -276,8 +286,8 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
 
                 Document.Range(start, start).Select();
 
-                // The inner result is ignored; this returns true unless an exception escapes.
-                InsertTableAtCursor(xmlFile);
+                // The inner result is passed back so a failed insertion is reported.
+                return InsertTableAtCursor(xmlFile);
             }
             catch (Exception)
             {
