@@ -504,6 +504,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
                 .Descendants(Body)
                 .Descendants(P)
                 .Descendants(RPr)
+                .Where(x => x.Parent.Name != Namespace + "pPr")
                 .Select(x => x.ToString())
                 .ToList();
 
