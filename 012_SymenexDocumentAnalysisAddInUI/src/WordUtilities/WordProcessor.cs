@@ -234,7 +234,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
 											aStyle.Setters.Add(fontSetter);
 										}
 										if (charAttr == null)
-											break;
+											continue;
 										// w:char holds a hexadecimal code point; for example,
 										// "F041" becomes 61505.
 										strText = char.ConvertFromUtf32(int.Parse(charAttr.Value,
@@ -242,7 +242,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
 										rRun.Text = strText;
 										rRun.Style = aStyle;
 										para.Inlines.Add(rRun);
-										break;
+										continue;
 									}
 									else if (el.Name.LocalName == localName_noBreakHyphen)
 									{
