@@ -31,9 +31,9 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
         public const string TextWordXmlWrapper = @"<w:t>{0}</w:t>";
         public const string NoBreakHyphenXmlElement = @"<w:noBreakHyphen/>";
         /// <summary>
-        /// This element has no w prefix, unlike the other elements written here.
+        /// This element has the w prefix, like the other elements written here.
         /// </summary>
-        public const string TabXmlElement = @"<tab/>";
+        public const string TabXmlElement = @"<w:tab/>";
         public const string RunSymbolWrapper = @"<w:sym w:font=""{0}"" w:char=""{1}""/>";
         public const string RunRprPropertyWrapper = @"<{0}/>";
         public const string ParagraphWrapper = "<w:p xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\">{0}</w:p>";
@@ -335,7 +335,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
                 // it passes the character test, whatever its length.
                 if (wsWord.Length <= 3 || headingPartWordList.Contains(wsWord.ToLower()))
                 {
-                    titleCase = isFirstWord;
+                    titleCase = titleCase && isFirstWord;
                 }
             }
             return titleCase;
