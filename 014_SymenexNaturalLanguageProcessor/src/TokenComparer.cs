@@ -432,6 +432,10 @@ namespace Symenex.NaturalLanguageProcessor
                 {
                     return MustContainBothCategoryAndText ? token.HasCategory(Categories) : true;
                 }
+                if (MustContainBothCategoryAndText && Texts != null)
+                {
+                    return false;
+                }
                 return token.HasCategory(Categories);
             }
 
