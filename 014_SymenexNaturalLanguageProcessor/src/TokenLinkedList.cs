@@ -2160,6 +2160,10 @@ namespace Symenex.NaturalLanguageProcessor
               return true;
               }
             }
+          else
+            {
+            return true;
+            }
           }
         }
       return false;
