@@ -334,7 +334,7 @@ namespace Telbeno.Zalsatia.Ribbon
             int StartHTML_Value = string.Format(CultureInfo.InvariantCulture, "Version:1.0\r\nStartHTML:{0:00000000}\r\nEndHTML:{1:00000000}\r\nStartFragment:{2:00000000}\r\nEndFragment:{3:00000000}\r\n", 0, 0, 0, 0).Length;
             // The body prefix is 8+41+20 = 69 characters, so StartFragment = 97+69 = 166.
             int StartFragment_Value = StartHTML_Value + "<HTML>\r\n<BODY style=\"Margin:0px 15px 0px 15px\">\r\n<!--StartFragment-->".Length;
-            int EndFragment_Value = StartFragment_Value + input.Length;
+            int EndFragment_Value = StartFragment_Value + Encoding.UTF8.GetByteCount(input.ToString());
             // The trailing suffix is added once more to reach EndHTML. Its literal must match the
             // one appended below exactly.
             int EndHTML_Value = EndFragment_Value + "\r\n<!--EndFragment-->\r\n</BODY>\r\n</HTML>".Length;
@@ -489,11 +489,6 @@ namespace Telbeno.Zalsatia.Ribbon
                         {
                             
                         }
-                        finally
-                        {
-                            if (objDocCustomProperties != null)
-                                Marshal.ReleaseComObject(objDocCustomProperties);
-                        }
 
                     }
                 }
@@ -513,6 +508,11 @@ namespace Telbeno.Zalsatia.Ribbon
             {
                 AddInTrace.WriteException(ex);
                 return false;
+            }
+            finally
+            {
+                if (objDocCustomProperties != null)
+                    Marshal.ReleaseComObject(objDocCustomProperties);
             }
         }
         public bool GetWorkFoldersVisibility(IRibbonControl ctrl)
