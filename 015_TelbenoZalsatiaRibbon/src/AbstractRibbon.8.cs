@@ -119,9 +119,19 @@ namespace Telbeno.Zalsatia.Ribbon
                                 }
 
                                 // CopyFileToTempGetNewPath returns null if the copy fails.
-                                // CreateTxtFile then writes nothing, but ShowPdfDialog still
-                                // queues the list path, which may hold an older list.
+                                // The user is then told and nothing is queued.
                                 string filePath = this.CopyFileToTempGetNewPath(pdfFileDialog.FileName, tempFolderPath);
+                                if (filePath == null)
+                                {
+                                    MessageBox.Show("Error: Could not copy the selected file.", CommonFunctions.GetFromResource("ZalsaRenCaption"), MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1, 0);
+                                    if (inst != null)
+                                    {
+                                        inst.IsProcessing = false;
+                                    }
+
+                                    return;
+                                }
+
                                 this.CreateTxtFile(filePath, tempFolderPath);
                                 ////show pdf dialog
                                 this.ShowPdfDialog(tempFolderPath + "\\filelist.txt");
