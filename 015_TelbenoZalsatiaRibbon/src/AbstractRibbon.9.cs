@@ -89,13 +89,13 @@ namespace Telbeno.Zalsatia.Ribbon
                 else
                 {
                     // A btnHelp click with no context still passes this check while officeWindow
-                    // may be null. In that case setting IsProcessing throws and is handled by the
-                    // NullReferenceException catch below.
+                    // may be null. In that case IsProcessing is not touched.
                     if ((ctrl.Context == null && ctrl.Id == "btnHelp") || (officeWindow != null && !officeWindow.IsProcessing))
                     {
                         // IsProcessing marks the window busy while the modal help form is open,
                         // which blocks re-entrant clicks from the same window.
-                        officeWindow.IsProcessing = true;
+                        if (officeWindow != null)
+                            officeWindow.IsProcessing = true;
                         AddInTrace.WriteInfo("Help is clicked");
                         Telbeno.Zalsatia.Diagnostics.Service.Instrumentation.Current.InstrumentLog(Helper.InstrumentationHelper.PrepareInstrumentationData(Common.InstrumentationFunctionality.HelpIconClick.ToString(), null, CurAppType.ToString(), null, null, null, null));
                         if (m_helpForm != null)
@@ -113,7 +113,8 @@ namespace Telbeno.Zalsatia.Ribbon
                         }
                         // Reached only after ShowDialog returns, which happens when the user
                         // closes the help form.
-                        officeWindow.IsProcessing = false;
+                        if (officeWindow != null)
+                            officeWindow.IsProcessing = false;
                     }
                 }
             }
