@@ -209,9 +209,8 @@ namespace Telbeno.Zalsatia.Ribbon
                     "http://schemas.microsoft.com/mapi/string/{FFF40745-D92F-4C11-9E14-92701F001EB3}/ZalsaRenOutlookID",
                     myVal.ToString());
 
-                // Remove takes a 1-based index, so this deletes the first user property on the
-                // item.
-                mailItemProperties.Remove(1);
+                // Deletes the ID user property found above.
+                mailProperty.Delete();
 
                 if (mail != null)
                     mail.Save();
@@ -227,7 +226,7 @@ namespace Telbeno.Zalsatia.Ribbon
         {
             Microsoft.Office.Interop.Outlook.Inspector inspector = outlookApplication.ActiveInspector();
       
-            MailItem mail = (MailItem)inspector.CurrentItem;
+            MailItem mail = inspector == null ? null : inspector.CurrentItem as MailItem;
 
             if (mail != null)
             {

@@ -65,6 +65,7 @@ namespace Microsoft.Office.Interop.Outlook
     public interface UserProperty
     {
         dynamic Value { get; set; }
+        void Delete();
     }
 }
 
@@ -131,6 +132,7 @@ namespace Microsoft.Office.Interop.Outlook
     {
         private readonly List<UserPropertyClass> _items = new List<UserPropertyClass>();
         public UserProperty Find(string Name, object Custom) => _items.FirstOrDefault(p => p.Name == Name);
+        internal void Delete(UserPropertyClass item) => _items.Remove(item);
         public void Remove(int Index) => _items.RemoveAt(Index - 1);
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
@@ -139,6 +141,8 @@ namespace Microsoft.Office.Interop.Outlook
     {
         public string Name { get; set; }
         public object Value { get; set; }
+        internal UserPropertiesClass Owner { get; set; }
+        public void Delete() => Owner?.Delete(this);
     }
 }
 
