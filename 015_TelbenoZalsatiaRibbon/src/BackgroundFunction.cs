@@ -373,7 +373,10 @@ namespace Telbeno.Zalsatia.Ribbon
             }
             else
             {
-                progressScreen.UpdateProgress("PreparingResults");
+                if (progressScreen != null)
+                {
+                    progressScreen.UpdateProgress("PreparingResults");
+                }
                 Application.DoEvents();
             }
 
