@@ -66,7 +66,7 @@ namespace Telbeno.Zalsatia.Ribbon
                                 allSelectedPdf[i] = pdfName;
                                 // Conversion is started once per match as soon as it is found, not
                                 // after the loop finishes.
-                                ShowPdfDialog(folderName + allSelectedPdf[i].ToString());
+                                ShowPdfDialog(allSelectedPdf[i].ToString());
                                 i++;
                             }
                         }
