@@ -633,14 +633,22 @@ namespace Telbeno.Zalsatia.Ribbon.Helpers
             {
                 // The pane is hidden, but earlier analysis or links remain. They are undone
                 // without asking. Track changes is switched off first so the undo edits are not
-                // recorded as revisions, and it is not switched back on here.
+                // recorded as revisions, and its earlier setting is put back afterwards.
                 if (officeWindow != null && ((officeWindow.IsAnalyzed == true
                     || officeWindow.IsPermanentHyperlinkPressed == true
                     || officeWindow.IsPermanentShepLinkPressed == true
                     || officeWindow.IsShepardized == true) || permanentLinkPressed))
                 {
+                    bool trackRevisions = officeWindow.Document.TrackRevisions;
                     officeWindow.Document.TrackRevisions = false;
-                    UndoAnalysis.Execute(doc, m_ribbon);
+                    try
+                    {
+                        UndoAnalysis.Execute(doc, m_ribbon);
+                    }
+                    finally
+                    {
+                        officeWindow.Document.TrackRevisions = trackRevisions;
+                    }
                     permanentLinkPressed = false;
                     // Both link flags are cleared together, even though only permanentLinkPressed
                     // is part of the condition above.
