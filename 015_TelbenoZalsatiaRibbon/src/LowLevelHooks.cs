@@ -55,6 +55,10 @@ namespace Telbeno.Zalsatia.Ribbon
         [SuppressMessage("Microsoft.Design", "CA1060:MovePInvokesToNativeMethodsClass")]
         static extern nint GetModuleHandle(string lpModuleName);
 
+        [DllImport("kernel32.dll", EntryPoint = "GetCurrentThreadId")]
+        [SuppressMessage("Microsoft.Design", "CA1060:MovePInvokesToNativeMethodsClass")]
+        static extern int GetCurrentThreadId();
+
         /// <summary>
         /// Hooking constructor
         /// </summary>
@@ -91,7 +95,7 @@ namespace Telbeno.Zalsatia.Ribbon
             m_KeyProc = new HookProc(KeyProc);
             // Passes a zero module handle together with a thread id, which is the form used for a
             // thread-local hook.
-            m_hookID = SetWindowsHookEx(WhKeyboard, m_KeyProc, System.IntPtr.Zero, System.Threading.Thread.CurrentThread.ManagedThreadId);       
+            m_hookID = SetWindowsHookEx(WhKeyboard, m_KeyProc, System.IntPtr.Zero, GetCurrentThreadId());       
         }
 
         /// <summary>
