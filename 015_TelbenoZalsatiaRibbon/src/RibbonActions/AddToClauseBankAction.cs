@@ -73,8 +73,8 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                         null, null, null, null));
 
                     // Each link property is read and then deleted at once. If the success branch
-                    // below is not taken, the document is left with none of the four properties.
-                    // If an exception is thrown before they are re-added, they are also gone.
+                    // below is not taken, or an exception is thrown before they are re-added, the
+                    // values read here are written back.
                     string fileId = ReadDocumentProperty(activeDoc, "LN Folder Item ID");
                     this.DeleteDocumentProperty(activeDoc, "LN Folder Item ID");
                     string eTag = ReadDocumentProperty(activeDoc, "ETag");
@@ -84,53 +84,62 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                     string title = ReadDocumentProperty(activeDoc, "LN Folder Item Title");
                     this.DeleteDocumentProperty(activeDoc, "LN Folder Item Title");
 
-                    ClauseBankUpload clauseBankUpload = new ClauseBankUpload
+                    bool propertiesWritten = false;
+                    try
                     {
-                        DocFullName = activeDoc.Name,
-                        FileID = (fileId == null) ? string.Empty : fileId,
-                        ETag = (eTag == null) ? string.Empty : eTag,
-                        FolderId = (parentFolderId ?? string.Empty),
-                        FileTitle = (title ?? string.Empty),
-                        DocContent = editedContent
-                    };
-                    // Only the file name without its extension is sent. For example, "Lease.docx"
-                    // becomes "Lease".
-                    clauseBankUpload.DocFullName = Path.GetFileNameWithoutExtension(clauseBankUpload.DocFullName);
-
-                    // ScreenUpdating is turned back on only at the end of this block. An exception
-                    // thrown during the upload or the property writes leaves it off, because the
-                    // catch blocks do not restore it.
-                    _application.ScreenUpdating = false;
-                    var result = Facade.OpenClauseBankFolder(clauseBankUpload);
-
-                    ClauseBankUploadResponse response = (ClauseBankUploadResponse)CommonFunctions.DataContractDeserializeObject(result, typeof(ClauseBankUploadResponse));
-                    // Taken even when the upload response is null or unsuccessful, as long as the
-                    // document already held an item ID. In that case the four link properties are
-                    // written back from the values read before the upload, so a failed upload
-                    // keeps the document's existing link.
-                    if (response != null && response.IsSuccess.ToBool() || !string.IsNullOrEmpty(fileId))
-                    {
-                        // A value from the response is used only when it is non-empty; otherwise
-                        // the value read earlier is kept. For example, a response with a FileID
-                        // but an empty ETag stores the new ID next to the old ETag.
-                        this.AddDocumentProperty(activeDoc, "LN Folder Item ID", MsoDocProperties.msoPropertyTypeString, !string.IsNullOrEmpty(response?.FileID) ? response.FileID : fileId);
-                        this.AddDocumentProperty(activeDoc, "ETag", MsoDocProperties.msoPropertyTypeString, !string.IsNullOrEmpty(response?.ETag) ? response.ETag : eTag);
-                        this.AddDocumentProperty(activeDoc, "LN Parent Folder ID", MsoDocProperties.msoPropertyTypeString, !string.IsNullOrEmpty(response?.FolderId) ? response.FolderId : parentFolderId);
-                        this.AddDocumentProperty(activeDoc, "LN Folder Item Title", MsoDocProperties.msoPropertyTypeString, !string.IsNullOrEmpty(response?.DocumentName) ? response.DocumentName : title);
-                        // An empty Path means the document has never been saved to disk. Calling
-                        // Save on it would prompt for a location, so it stays unsaved with the
-                        // properties only in memory.
-                        if (!string.IsNullOrEmpty(activeDoc.Path))
+                        ClauseBankUpload clauseBankUpload = new ClauseBankUpload
                         {
-                            // Saved is forced to false so that Save writes the re-added properties
-                            // even when Word sees no content change. It is then set to true so the
-                            // document is not reported as dirty afterwards.
-                            activeDoc.Saved = false;
-                            activeDoc.Save();
-                            activeDoc.Saved = true;
+                            DocFullName = activeDoc.Name,
+                            FileID = (fileId == null) ? string.Empty : fileId,
+                            ETag = (eTag == null) ? string.Empty : eTag,
+                            FolderId = (parentFolderId ?? string.Empty),
+                            FileTitle = (title ?? string.Empty),
+                            DocContent = editedContent
+                        };
+                        // Only the file name without its extension is sent. For example, "Lease.docx"
+                        // becomes "Lease".
+                        clauseBankUpload.DocFullName = Path.GetFileNameWithoutExtension(clauseBankUpload.DocFullName);
+
+                        // ScreenUpdating is turned back on in the finally block below, also when an
+                        // exception is thrown during the upload or the property writes.
+                        _application.ScreenUpdating = false;
+                        var result = Facade.OpenClauseBankFolder(clauseBankUpload);
+
+                        ClauseBankUploadResponse response = (ClauseBankUploadResponse)CommonFunctions.DataContractDeserializeObject(result, typeof(ClauseBankUploadResponse));
+                        // Taken even when the upload response is null or unsuccessful, as long as the
+                        // document already held an item ID. In that case the four link properties are
+                        // written back from the values read before the upload, so a failed upload
+                        // keeps the document's existing link.
+                        if (response != null && response.IsSuccess.ToBool() || !string.IsNullOrEmpty(fileId))
+                        {
+                            // A value from the response is used only when it is non-empty; otherwise
+                            // the value read earlier is kept. For example, a response with a FileID
+                            // but an empty ETag stores the new ID next to the old ETag.
+                            this.AddDocumentProperty(activeDoc, "LN Folder Item ID", MsoDocProperties.msoPropertyTypeString, !string.IsNullOrEmpty(response?.FileID) ? response.FileID : fileId);
+                            this.AddDocumentProperty(activeDoc, "ETag", MsoDocProperties.msoPropertyTypeString, !string.IsNullOrEmpty(response?.ETag) ? response.ETag : eTag);
+                            this.AddDocumentProperty(activeDoc, "LN Parent Folder ID", MsoDocProperties.msoPropertyTypeString, !string.IsNullOrEmpty(response?.FolderId) ? response.FolderId : parentFolderId);
+                            this.AddDocumentProperty(activeDoc, "LN Folder Item Title", MsoDocProperties.msoPropertyTypeString, !string.IsNullOrEmpty(response?.DocumentName) ? response.DocumentName : title);
+                            propertiesWritten = true;
+                            // An empty Path means the document has never been saved to disk. Calling
+                            // Save on it would prompt for a location, so it stays unsaved with the
+                            // properties only in memory.
+                            if (!string.IsNullOrEmpty(activeDoc.Path))
+                            {
+                                // Saved is forced to false so that Save writes the re-added properties
+                                // even when Word sees no content change. It is then set to true so the
+                                // document is not reported as dirty afterwards.
+                                activeDoc.Saved = false;
+                                activeDoc.Save();
+                                activeDoc.Saved = true;
+                            }
                         }
                     }
-                    _application.ScreenUpdating = true;
+                    finally
+                    {
+                        _application.ScreenUpdating = true;
+                        if (!propertiesWritten)
+                            this.RestoreDocumentProperties(activeDoc, fileId, eTag, parentFolderId, title);
+                    }
                 }
             }
             catch (TelbenoAuthenticationException authenticationEx)
@@ -175,6 +184,18 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
         private void AddDocumentProperty(Microsoft.Office.Interop.Word.Document activeDocument, string propertyName, Microsoft.Office.Core.MsoDocProperties propType, object propValue)
         {
             ManageDocumentProperties.AddDocumentProperty(activeDocument, propertyName, propType, propValue);
+        }
+
+        private void RestoreDocumentProperties(Microsoft.Office.Interop.Word.Document activeDocument, string fileId, string eTag, string parentFolderId, string title)
+        {
+            if (fileId != null)
+                this.AddDocumentProperty(activeDocument, "LN Folder Item ID", MsoDocProperties.msoPropertyTypeString, fileId);
+            if (eTag != null)
+                this.AddDocumentProperty(activeDocument, "ETag", MsoDocProperties.msoPropertyTypeString, eTag);
+            if (parentFolderId != null)
+                this.AddDocumentProperty(activeDocument, "LN Parent Folder ID", MsoDocProperties.msoPropertyTypeString, parentFolderId);
+            if (title != null)
+                this.AddDocumentProperty(activeDocument, "LN Folder Item Title", MsoDocProperties.msoPropertyTypeString, title);
         }
     }
 }
