@@ -350,7 +350,8 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                     // Track Changes is switched off during analysis so inserted links are not
                     // recorded as revisions. Here it is set back to the value saved in
                     // revisionOption.
-                    researcher.Document.TrackRevisions = revisionOption;
+                    if (revisionOption)
+                        researcher.Document.TrackRevisions = revisionOption;
                 }
 
                 // The flag is reset before signing out so that a later click does not sign out
