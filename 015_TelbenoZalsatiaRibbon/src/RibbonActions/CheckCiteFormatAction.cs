@@ -121,6 +121,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                     if (IsCCFClicked)
                     {
                         officeWindow = Manager.GetOfficeWindow(_context, false);
+                        isTrackingRevisions = officeWindow != null && officeWindow.Document.TrackRevisions;
                         // The prompt is shown only when jump links from Append Cited Docs exist.
                         // Answering No marks the button as not clicked and redraws the whole
                         // ribbon before anything in the document changes. The check comes before
@@ -213,7 +214,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                                 // false, so it is shown once per document. After the user
                                 // confirms, the property is saved as true and later clicks skip
                                 // the prompt.
-                                if (!ExtensionFunctions.ToBool(ManageDocumentProperties.ReadDocumentProperty(doc, "IS_CCF_EXECUTED")))
+                                if (selectedCitationFormat != null && !ExtensionFunctions.ToBool(ManageDocumentProperties.ReadDocumentProperty(doc, "IS_CCF_EXECUTED")))
                                 {
                                     string styleGuide = selectedCitationFormat.Title;
                                     string textformat = CitationFormat.GetCitationFormatTextStyle(selectedCitationFormat.Value);
