@@ -67,6 +67,10 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                     if (switchOldandnew)
                     {
                         officeWindow = Manager.GetOfficeWindow(context, false);
+                        if (officeWindow != null)
+                        {
+                            trackRevisions = officeWindow.Document.TrackRevisions;
+                        }
                         if (AppendCitedDocHelper.IsAppendCitedDocLinkExist(app.ActiveDocument))
                         {
                             // Answering No leaves the document unchanged. The ribbon is refreshed
