@@ -224,8 +224,9 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
 			// Fields are visited in the main story collection only, so footnote and endnote fields
 			// are handled by the two loops below. Delete removes a TOA entry with its code, while
 			// Unlink keeps the displayed result as plain text.
-			foreach (Microsoft.Office.Interop.Word.Field field in fields)
+			for (int i = fields.Count; i >= 1; i--)
 			{
+				Microsoft.Office.Interop.Word.Field field = fields.Item(i);
 				switch (field.Type)
 				{
 					case WdFieldType.wdFieldTOAEntry:
@@ -248,8 +249,10 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
 			// scanned with the same three rules as the body.
 			foreach (Footnote note in document.Footnotes)
 			{
-				foreach (Field field in note.Range.Fields)
+				Fields noteFields = note.Range.Fields;
+				for (int i = noteFields.Count; i >= 1; i--)
 				{
+					Field field = noteFields.Item(i);
 					switch (field.Type)
 					{
 						case WdFieldType.wdFieldTOAEntry:
@@ -268,8 +271,10 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
 			}
 			foreach (Endnote note in document.Endnotes)
 			{
-				foreach (Field field in note.Range.Fields)
+				Fields noteFields = note.Range.Fields;
+				for (int i = noteFields.Count; i >= 1; i--)
 				{
+					Field field = noteFields.Item(i);
 					switch (field.Type)
 					{
 						case WdFieldType.wdFieldTOAEntry:

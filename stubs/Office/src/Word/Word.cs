@@ -277,6 +277,7 @@ namespace Microsoft.Office.Interop.Word
     {
         int Count { get; }
         [IndexerName("_Default")] Field this[int Index] { get; }
+        Field Item(int Index);
         Field Add(Range Range, [Optional] ref object Type, [Optional] ref object Text, [Optional] ref object PreserveFormatting);
     }
 

@@ -193,6 +193,7 @@ namespace Microsoft.Office.Interop.Word.InMemory
         private readonly RangeImpl _owner;
         internal FieldsImpl(RangeImpl owner) : base(owner.Within(owner.S.Fields).Select(m => new FieldImpl(owner.S, m.El))) { _owner = owner; }
         public Field this[int Index] => At(Index);
+        Field Fields.Item(int Index) => At(Index);
 
         /// <summary>Puts a field in place of a range: its code is the type's keyword followed by the text.</summary>
         public Field Add(Range Range, ref object Type, ref object Text, ref object PreserveFormatting)
