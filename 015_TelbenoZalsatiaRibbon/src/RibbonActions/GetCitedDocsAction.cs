@@ -298,6 +298,10 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
             }
             catch (Exception exp)
             {
+                InvalidateRibbon("btnShowCitedCases");
+                InvalidateRibbon("btnShowCitedCasesForNonDT");
+                if (researcher != null)
+                    researcher.IsProcessing = false;
                  AddInTrace.WriteException(exp);
                  Instrumentation.Current.InstrumentError(InstrumentationHelper.PrepareFunctionalityErrorData(ErrorCategory.Application.ToString(), exp.Message, exp.StackTrace, OfficeAppType.Word.ToString()));
                  Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.getCitedDocs.ToString(), InstrumentationCategory.getCitedDocs.ToString(), OfficeAppType.Word.ToString(), null, null, null, null, "wa_ErrorMessage:" + exp.Message.ToString() + "|" + Preferences.Current.LNSessionId.ToString() + "||"));
