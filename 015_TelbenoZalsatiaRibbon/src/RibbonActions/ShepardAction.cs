@@ -67,7 +67,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
         {
             AddInTrace.WriteInfo("Shepard is clicked");
             OfficeWindow.IsBackgroundClick = false;
-            bool documentTrackChanges = false;
+            bool? documentTrackChanges = null;
             IOfficeWindow researcher = null;
             DocumentWindow documentWindow = null;
             Microsoft.Office.Interop.Word.Range selectedRange = null;
@@ -261,9 +261,9 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                 }
                 if (isPanesSwitched)
                 {
-                    if (researcher != null)
+                    if (researcher != null && documentTrackChanges.HasValue)
                     {
-                        researcher.Document.TrackRevisions = documentTrackChanges;
+                        researcher.Document.TrackRevisions = documentTrackChanges.Value;
                     }
 
                     // A pending progress message is shown after the whole action whenever panes
