@@ -151,7 +151,8 @@ namespace Program.Tests
             Assert.StartsWith("Bowers v. Hardwick, 478 U.S. 186 (1986)\t", lines[1]);
             Assert.StartsWith(Roe + "\t", lines[2]);
             Assert.Equal("Brief in Support of the Motion", lines[3]); // each entry on a line of its own, then the brief's text
-            Assert.All(_dialogs, d => Assert.Equal(Caption, d));
+            // The settings, confirmed; then the click's own scan, which cannot load WPF here, fails and says so.
+            Assert.Equal(new[] { Caption, CommonFunctions.GetFromResource("ZalsaRenCaption") }, _dialogs);
             string written = _brief.Content.Text;
             findToa(); // again, on the brief holding its table: the same table in its place, its page links on the brief's cites
             Assert.Equal(written, _brief.Content.Text);

@@ -43,6 +43,8 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
 
         bool JobExceptionThrown { get; set; }
 
+        bool NoCitationsFound { get; set; }
+
         Word.Application m_WordApp;
 
         private TOAAction()
@@ -199,6 +201,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                         if (isJobPopupOn == true)
                         {
                             researcher = this.Manager.GetOfficeWindow(context, false);
+                            success = researcher.Document.TrackRevisions;
 
                             // Running the TOA removes the jump links made by Append Cited Docs, so
                             // the user must agree first. Answering No resets the button and
@@ -356,9 +359,9 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                                             }
 
                                             // cf stays null when the window has no current
-                                            // citation format, so this line needs
-                                            // CurrentCitationFormat to be set.
-                                            String cfPromptString = cf.Title;
+                                            // citation format, and the prompt then shows no
+                                            // format title.
+                                            String cfPromptString = cf != null ? cf.Title : String.Empty;
 
                                             if (System.Windows.Forms.MessageBox.Show(
                                                 "Telbeno® for Microsoft® Office is about to prepare the Table of Authorities." +
@@ -520,8 +523,8 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                     {
                         researcher.Notifier.HideProgressBaronRightPane();
                         researcher.ShowNormalCursor();
-                        // success is never set to true in this method, so this line always turns
-                        // revision tracking off for the researcher's document.
+                        // success holds the tracking state read when the window was found, so
+                        // this line restores it for the researcher's document.
                         researcher.Document.TrackRevisions = success;
                     }
                     // A progress message left by the run is shown once and then cleared, so it
@@ -570,6 +573,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                         if (isJobPopupOn == true)
                         {
                             researcher = this.Manager.GetOfficeWindow(context, false);
+                            success = researcher.Document.TrackRevisions;
                             researcher.IsProcessing = true;
                             Word.Document doc = m_WordApp.ActiveDocument;
                             dw = AddinContext.GetDocumentWrapper(doc);
@@ -686,8 +690,8 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                     {
                         researcher.Notifier.HideProgressBaronRightPane();
                         researcher.ShowNormalCursor();
-                        // success stays false throughout, so revision tracking is always switched
-                        // off here as well.
+                        // success holds the tracking state read when the window was found, so
+                        // it is restored here as well.
                         researcher.Document.TrackRevisions = success;
                     }
                     if ((!String.IsNullOrEmpty(ProgressBarStatus.ProgressMessageText) && ProgressBarStatus.ProgressMessageText.Trim().Length > 0))
@@ -823,12 +827,14 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                 // The shared citation string is cleared before each run so a new table never picks
                 // up entries left over from an earlier run.
                 MinerexServiceClient.CitationsAndEntites = string.Empty;
+                NoCitationsFound = false;
                 GetToaDTCitations(researcher, progressForm, progressForm.CancelToken, selectedRange, progressScreen);
 
-                SetRibbonButtonClicked.SetControlClicked(true, docOperation, researcher, false, false, false);
+                if (!NoCitationsFound)
+                    SetRibbonButtonClicked.SetControlClicked(true, docOperation, researcher, false, false, false);
                 InvalidateRibbonButtons.InvalidateBackgroundButtons(m_ribbon);
 
-                if (progressScreen != null)
+                if (progressScreen != null && !NoCitationsFound)
                 {
                     // ScreenResult is set to true before Close, so ShowTOAJob treats the run as
                     // successful when ShowDialog returns.
@@ -925,6 +931,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
             catch (Exception ex)
             {
                 AddInTrace.WriteException(ex);
+                throw;
             }
         }
 
@@ -949,10 +956,10 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                 PerformanceTimer.DTProcessEnd = DateTime.Now;
 
                 // A run that was not cancelled and found no citations closes the form with
-                // ScreenResult false. ShowTOA then closes the form a second time with ScreenResult
-                // true, which can overwrite this false result.
+                // ScreenResult false. ShowTOA then leaves this false result in place.
                 if (de.TOACACitationsCount < 1 && !cancelToken.IsCancellationRequested)
                 {
+                    NoCitationsFound = true;
                     if(progressScreenMain != null)
                     {
                         progressScreenMain.ScreenResult = false;
@@ -976,6 +983,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
             catch (Exception ex)
             {
                 AddInTrace.WriteException(ex);
+                throw;
             }
         }
         #endregion
