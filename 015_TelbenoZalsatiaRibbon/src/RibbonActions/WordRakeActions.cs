@@ -352,8 +352,11 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                 if (doc != null)
                 {
                     WRManager.Current.AcceptGotoNext(doc);
-                    // After accepting, the rake UI is always closed for this document.
-                    UndoWordRake(doc);
+                    // After accepting, the rake UI is closed only when no suggestions remain.
+                    if (!WRManager.Current.IsDocHasPendingSuggestion(doc))
+                    {
+                        UndoWordRake(doc);
+                    }
                     Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.btnAcceptGoToNext.ToString(),
                                                                           InstrumentationCategory.Ribbon.ToString(), OfficeAppType.Word.ToString()));
                 }
@@ -369,8 +372,8 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
         }
 
         /// <summary>
-        /// A null document is ignored. Unlike accept-and-next, the rake UI stays open after
-        /// accepting all.
+        /// A null document is ignored. As after accept-and-next, the rake UI is closed once no
+        /// suggestions remain.
         /// </summary>
         public void OnAcceptAllClick(Microsoft.Office.Interop.Word.Document doc)
         {
@@ -379,6 +382,10 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                 if (doc != null)
                 {
                     WRManager.Current.Accept(doc);
+                    if (!WRManager.Current.IsDocHasPendingSuggestion(doc))
+                    {
+                        UndoWordRake(doc);
+                    }
                     Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.btnAcceptAll.ToString(),
                                                                           InstrumentationCategory.Ribbon.ToString(), OfficeAppType.Word.ToString()));
                 }
