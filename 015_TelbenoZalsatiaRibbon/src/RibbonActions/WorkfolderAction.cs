@@ -94,6 +94,9 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                     // The old values are kept in locals so they can be written back when the
                     // response leaves a field empty. A missing property reads as null.
                     string docId = string.Empty; string docETag = string.Empty; string docParentFolderId = string.Empty; string docname = string.Empty;
+                    bool restoreProps = true;
+                    try
+                    {
                     // Need to delete the Document Properties on the Uploaded document so that when the doc is saved it has the new props from the upload
                     docId = ReadDocumentProperty(_document, "LN Folder Item ID"); DeleteDocumentProperty(_document, "LN Folder Item ID");
                     docETag = ReadDocumentProperty(_document, "ETag"); DeleteDocumentProperty(_document, "ETag");
@@ -124,6 +127,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                         // The title comes from the response's DocumentName, not from the FileTitle
                         // that was sent.
                         AddDocumentProperty(_document, "LN Folder Item Title", MsoDocProperties.msoPropertyTypeString, resp != null && !string.IsNullOrEmpty(resp.DocumentName) ? resp.DocumentName : docname);
+                        restoreProps = false;
 
                         // only save the document if it has a path(i.e. it has been saved once before). Otherwise it was a new doc that needs to be saved as
                         if (!string.IsNullOrEmpty(_document.Path))
@@ -133,8 +137,24 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                             _document.Saved = false; _document.Save(); _document.Saved = true;
                         }
                     }
-                    // This is reached only on the path that turned screen updating off.
-                    _application.ScreenUpdating = true;
+                    }
+                    catch
+                    {
+                        // Put the old values back when the upload did not complete.
+                        if (restoreProps)
+                        {
+                            RestoreDocumentProperty(_document, "LN Folder Item ID", docId);
+                            RestoreDocumentProperty(_document, "ETag", docETag);
+                            RestoreDocumentProperty(_document, "LN Parent Folder ID", docParentFolderId);
+                            RestoreDocumentProperty(_document, "LN Folder Item Title", docname);
+                        }
+                        throw;
+                    }
+                    finally
+                    {
+                        // Screen updating is turned back on whether or not the upload completed.
+                        _application.ScreenUpdating = true;
+                    }
                 }
             }
             catch (TelbenoAuthenticationException ex)
@@ -232,6 +252,14 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
         public  void AddDocumentProperty(Document activeDocument, string propertyName, MsoDocProperties propType, object propValue)
         {
             ManageDocumentProperties.AddDocumentProperty(activeDocument, propertyName, propType, propValue);
+        }
+
+        private void RestoreDocumentProperty(Document activeDocument, string propertyName, string propValue)
+        {
+            if (propValue == null)
+                return;
+            DeleteDocumentProperty(activeDocument, propertyName);
+            AddDocumentProperty(activeDocument, propertyName, MsoDocProperties.msoPropertyTypeString, propValue);
         }
     }
 
