@@ -27,6 +27,14 @@ namespace Telbeno.Zalsatia.Ribbon
     {
         private void IntiTabBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null || e.Cancelled)
+            {
+                if (e.Error != null)
+                    AddInTrace.WriteException(e.Error);
+                AsyncUtilities.ClearBackgroundWorker(ref _initTabWorker);
+                return;
+            }
+
             // e.Result is read dynamically, so a missing Ctrl or WordRakeHasSuggestions member
             // fails only at run time, not at compile time.
             dynamic result = e.Result;
@@ -200,8 +208,7 @@ namespace Telbeno.Zalsatia.Ribbon
                         Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.PreferencesSuggestionWindow.ToString(), InstrumentationCategory.Preferences.ToString(), OfficeAppType.Microsoft_Word.ToString()));
                         Facade.ShowPreferenceFormFromSuggestionDialog();
                     }
-                    // IsProcessing is cleared only on normal completion and in the two catches
-                    // below; any other exception type leaves the window marked as processing.
+                    // IsProcessing is cleared on normal completion and in the catches below.
                     window.IsProcessing = false;
                     // The buttons are invalidated so they re-read their enabled state once the
                     // form has closed.
@@ -227,6 +234,14 @@ namespace Telbeno.Zalsatia.Ribbon
                 MessageBox.Show(CommonFunctions.GetFromResource("PreferencesError"), CommonFunctions.GetFromResource("ZalsaRenCaption"),
                                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Logger.AddInTrace.WriteException(nrfex);
+            }
+            catch (Exception ex)
+            {
+                if (window != null)
+                {
+                    window.IsProcessing = false;
+                }
+                Logger.AddInTrace.WriteException(ex);
             }
         }
 
