@@ -194,13 +194,13 @@ namespace Telbeno.Zalsatia.Ribbon
             try
             {
                 // WdColor values are stored as 0x00BBGGRR, so the hex text reads blue first and
-                // red last, e.g. 0x00FF8000 gives red=FF, green=80, blue=00 here. The substrings
+                // red last, e.g. 0x00FF8000 gives blue=FF, green=80, red=00 here. The substrings
                 // assume the "X" format yields exactly eight digits; a value outside that length
                 // throws and falls through to the catch, which returns null.
                 string s = docColor.ToString("X");
-                string redValue = s.Substring(2, 2);
+                string redValue = s.Substring(6, 2);
                 string greenValue = s.Substring(4, 2);
-                string blueValue = s.Substring(6, 2);
+                string blueValue = s.Substring(2, 2);
 
                 int red = int.Parse(redValue, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.CurrentCulture);
                 int green = int.Parse(greenValue, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.CurrentCulture);
