@@ -223,7 +223,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.LOA
                     // The walk follows Next and may run past the cell's end while the line number
                     // stays the same.
                     currentToken = currentToken?.Next as ISequentialTokenPlus;
-                } while (currentToken != null && currentToken.LineNumber == lineNumber);
+                } while (currentToken != null && currentToken.LineNumber == lineNumber && Equals(currentToken.TableCell, cell));
             }
         }
     }
