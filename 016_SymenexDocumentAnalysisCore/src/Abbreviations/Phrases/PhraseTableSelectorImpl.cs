@@ -84,7 +84,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.Phrases
 		{
 			if (candidate != null)
 			{
-				if (MinPhrasesCount == 0)
+				if (MinPhraseValuesCount == 0)
 				{
 					return true;
 				}
