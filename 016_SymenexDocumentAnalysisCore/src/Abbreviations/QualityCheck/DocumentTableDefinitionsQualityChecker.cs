@@ -241,7 +241,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.QualityCheck
 
     /// <summary>
     /// Both sets start out full: every use counts as undefined and every definition as unused. A
-    /// match removes one use and its definition. Matching needs both sides to be non-null. If
+    /// match removes every matching use and its definition. Matching needs both sides to be non-null. If
     /// either is null, the other set comes back unreduced, so everything in it gets reported.
     /// </summary>
     private static void GetUnusedAndUndefinedAbbreviations(IReadOnlyDictionary<ISubject, IAbbreviationDefinition> subjectDefinitions, ICollection<ISubject> subjectInstances, ITokenEqualityComparer<ISequentialTokenPlus> equalityComparer, out ICollection<ISubject> undefinedAbbreviations, out ICollection<IAbbreviationDefinition> unusedAbbreviations)
@@ -267,15 +267,13 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.QualityCheck
               InconsistencyKind inconsistencies;
               // Matching starts at each use's first token and compares the definition tokens in
               // order. A use whose first token is not an ISequentialToken is passed as null.
-              found = SequentialTokenPlusEqualityComparer.TokenListMatchesFromStartingToken(definitionTokens, instance.FirstToken as ISequentialToken, equalityComparer, SkipTokenTextForDefaultNormalization, out lastMatched, out inconsistencies);
+              bool matched = SequentialTokenPlusEqualityComparer.TokenListMatchesFromStartingToken(definitionTokens, instance.FirstToken as ISequentialToken, equalityComparer, SkipTokenTextForDefaultNormalization, out lastMatched, out inconsistencies);
 
-              if (found)
+              if (matched)
               {
+                found = true;
                 undefinedAbbreviations.Remove(instance);
-                // Only the first matching use is removed for each definition. A second use that
-                // matches the same definition stays in the undefined set unless another definition
-                // matches it.
-                break;
+                // Every use that matches the definition is removed from the undefined set.
               }
             }
 
