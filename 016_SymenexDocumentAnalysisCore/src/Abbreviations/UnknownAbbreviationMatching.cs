@@ -259,7 +259,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations
 		{
 			var normalizedMatch = new List<IToken>();
 			normalizedMatch.AddRange(match);
-			var lastToken = normalizedMatch.Last();
+			var lastToken = normalizedMatch.Last(tok => tok != null);
 			
 			var originalText = lastToken.Text;
 			if (originalText != originalText.ToUpper()) {
