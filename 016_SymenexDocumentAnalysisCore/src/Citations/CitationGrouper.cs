@@ -362,10 +362,10 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                         {
                             capitalizationTypeRank = new ReplacementForm(compareCitation.ConformedText, new CitationSortingCriteria(0, compareCitation.BeginningIndex, compareCitation.FootnoteSubIndex));
                             capitalizationTypes.Add(capitalizationTypeRank);
-                            // The map is keyed by the anchor's text but holds the first differing
-                            // variant. This keeps capitalizedCitations[text] filled for whichever
-                            // text sorts first.
-                            capitalizedCitations[anchorCitation.ConformedText] = compareCitation;
+                            // The map holds the anchor under its own text, and each differing
+                            // variant is added below. This keeps capitalizedCitations[text] filled
+                            // for whichever text sorts first.
+                            capitalizedCitations[anchorCitation.ConformedText] = anchorCitation;
                         }
 
                         if (capitalizationTypeRank.SortingCriteria is CitationSortingCriteria kvp)
