@@ -278,7 +278,7 @@ namespace Symenex.DocumentAnalysis.Core.Citations.NameOfTheCase
 
                         // Moves the loop index past the accepted match so its tokens are not used
                         // again as starting points.
-                        SetIndexToTheNext(tokens, i, longestMatch);
+                        i = SetIndexToTheNext(tokens, i, longestMatch);
                     }
 
 
