@@ -71,6 +71,10 @@ namespace Symenex.DocumentAnalysis.Core.Citations.Signals
                             }
                             totalTrimmedSlots += thisResultTrimmedSlots;
                         }
+                        else
+                        {
+                            thisResultTrimmedSlots = 0;
+                        }
                     }
                 } while (runMultiplePasses == true && thisResultTrimmedSlots > 0 && tokens.Count > 0);
             }
