@@ -23,9 +23,9 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes.Hyphens
         HashSet<Hyphenation> DocumentHyphenations;
         HyphenationAggregator DocumentHyphenationAggregator;
         /// <summary>
-        /// Keyed by the document token a comparison starts from, so a token reached by several
-        /// hyphenations is only walked once. A token whose walk failed is not cached and is walked
-        /// again each time.
+        /// Keyed by the document token a comparison starts from, so a token is only walked once
+        /// per hyphenation; it is cleared for each hyphenation checked. A token whose walk failed
+        /// is not cached and is walked again each time.
         /// </summary>
         Dictionary<IToken, List<ISequentialToken>> ComparisonCandidateCache;
         /// <summary>
@@ -216,6 +216,7 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes.Hyphens
         /// </summary>
         void CheckHyphenation(Hyphenation hyphenation, HyphenationECResultBuilder resultBuilder)
         {
+            ComparisonCandidateCache.Clear();
             if (!string.IsNullOrEmpty(hyphenation.Compound))
             {
                 foreach (var text in new PluralPossessiveHelper(hyphenation.Compound, true, true, true, false))
