@@ -40,7 +40,7 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes
         // Since we ignored header/footer above we are going to get any additional
         // results within the header footer but remove any level 0 or 100 results since
         // we already created them above in the EditingMistakes above
-        var editingMistakesHeaderFooter = TokenResult.RemoveResultsWithTextSourcesContainingTheseCategories(editingMistakes, excludedFromResultsCategories);
+        var editingMistakesHeaderFooter = TokenResult.RemoveResultsWithTextSourcesContainingTheseCategories(editingMistakes, new HashSet<string>(excludedFromResultsCategories) { "HeaderFooter" });
 
         // quote bullet and footnote consistency
         editingMistakesSpacing.GetQuotesBulletAndFootnoteConsistencyResults(linkedList, editingMistakesHeaderFooter);
