@@ -14,7 +14,7 @@ namespace Symenex.DocumentAnalysis.Core.Helpers
     public class PluralPossessiveHelper : IEnumerable<string> 
     {
         /// <summary>
-        /// Keyed by the raw text only; which cache is used depends on SingularizeText, but the
+        /// Keyed by the raw text (SingularPluralCache also by SingularizeText); which possessive cache is used depends on SingularizeText, but the
         /// strip option is not part of the key, so the first call for a text fixes its forms.
         /// </summary>
         private static readonly Dictionary<string, HashSet<string>> SingularPluralPossesiveCache = new Dictionary<string, HashSet<string>>();
@@ -171,12 +171,13 @@ namespace Symenex.DocumentAnalysis.Core.Helpers
         private HashSet<string> GetSingularPlurals(string text)
         {
             HashSet<string> possesives;
-            if (!SingularPluralCache.TryGetValue(text, out possesives))
+            var key = (SingularizeText ? "S" : "P") + text;
+            if (!SingularPluralCache.TryGetValue(key, out possesives))
             {
                 possesives = CreateSingularPlurals(PreprocessedText);
                 if (null == possesives)
                     possesives = new HashSet<string>();
-                SingularPluralCache[text] = possesives;
+                SingularPluralCache[key] = possesives;
             }
             return possesives;
         }
