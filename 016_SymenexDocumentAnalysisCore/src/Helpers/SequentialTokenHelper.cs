@@ -78,7 +78,7 @@ namespace Symenex.DocumentAnalysis.Core.Helpers
                     break;
                 }
 
-                if (confineToParagraph && (nextToken.LineNumber != originalLineNumber || nextToken.LineBreakBefore))
+                if (confineToParagraph && nextToken != tokenToMatch && (nextToken.LineNumber != originalLineNumber || nextToken.LineBreakBefore))
                 {
                     nextToken = null;
                     break;
