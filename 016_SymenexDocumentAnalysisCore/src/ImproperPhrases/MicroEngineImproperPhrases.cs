@@ -75,7 +75,7 @@ namespace Symenex.DocumentAnalysis.Core.ImproperPhrases
                 remainingChildren.Sort(Comparisons.GetCompareITokenResultAndChildrenPositionAsc());
             }
 
-            response.Register(remainingChildren, document.Id, GetMicroEngineType(), string.Empty, Member.GetName(() => document.Matches.Abbreviations));
+            response.Register(remainingChildren, document.Id, GetMicroEngineType(), string.Empty, Member.GetName(() => document.Matches.ImproperPhrases));
             
             // A childless result with exactly one text source has its anchor cleared before
             // registration. Results with several sources keep theirs.
