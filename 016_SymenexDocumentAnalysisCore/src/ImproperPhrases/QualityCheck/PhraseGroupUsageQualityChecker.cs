@@ -166,9 +166,9 @@ namespace Symenex.DocumentAnalysis.Core.ImproperPhrases.QualityCheck
             }
 
             var result = QcResult.Pass;
-            // This is an equality test, not a flag test. An instance whose capitalisation issue is
-            // combined with another inconsistency flag passes.
-            if (instance.Inconsistencies == InconsistencyKind.Capitalization)
+            // This is a flag test. An instance whose capitalisation issue is combined with another
+            // inconsistency flag still fails.
+            if (instance.Inconsistencies.HasFlag(InconsistencyKind.Capitalization))
             {
                 result = QcResult.Fail;
             }
