@@ -370,8 +370,8 @@ namespace Symenex.DocumentAnalysis.Core.Locations.ALIKE
         }
 
         /// <summary>
-        /// Returns every token that carries at least one of anchorCategories, following the key
-        /// order of the text index. An empty list comes back for a null or empty index. In that
+        /// Returns every token that carries at least one of anchorCategories, in ascending Id
+        /// order. An empty list comes back for a null or empty index. In that
         /// case Process returns no results unless the post code is optional.
         /// </summary>
         protected List<ISequentialTokenPlus> PopulateAnchorTokens(Dictionary<string, List<ISequentialTokenPlus>> sortedTokensByText, string[] anchorCategories)
@@ -387,6 +387,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.ALIKE
                         res.Add(token);
                 }
             }
+            res = res.OrderBy(t => t.Id).ToList();
             return res;
         }
         protected List<TokenResult> Process(List<ISequentialTokenPlus> tokens, List<ISequentialTokenPlus> postCodeTokens)
@@ -681,7 +682,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.ALIKE
             /// <summary>
             /// The three parts C, slash and O are matched in order.
             /// </summary>
-            public Co(bool optional) : base(new List<ITokenComparerPlus> { CComparer, OComparer }, optional)
+            public Co(bool optional) : base(new List<ITokenComparerPlus> { CComparer, CSlashComparer, OComparer }, optional)
             {
             }
         }

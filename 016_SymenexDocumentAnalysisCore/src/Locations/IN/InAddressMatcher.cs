@@ -1060,8 +1060,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.IN
         }
 
         /// <summary>
-        /// Matches "C" followed by "O". The slash comparer is declared but never placed in the
-        /// group, so any slash between them must be handled elsewhere.
+        /// Matches "C", slash and "O" in order.
         /// </summary>
         internal class Co : GroupComparer
         {
@@ -1075,7 +1074,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.IN
             #region Constructor
 
             public Co(bool optional)
-                : base(new List<ITokenComparerPlus> { CComparer, OComparer }, optional)
+                : base(new List<ITokenComparerPlus> { CComparer, CSlashComparer, OComparer }, optional)
             {
             }
 
