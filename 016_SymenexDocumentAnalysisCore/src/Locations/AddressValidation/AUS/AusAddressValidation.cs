@@ -416,11 +416,13 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.AUS
             {
                 //Get unique invalid post codes
                 HashSet<AddressItem> uniqueAddressItems = GetUniquePostCodeItems( invalidPostCodes, PostalCode.Type.State );
-                // With zero or several distinct postcodes, a count message is set only for
-                // InvalidPostCode and no token is marked; the result still counts as set.
+                // With zero or several distinct postcodes, a count message is set and no token is
+                // marked; the result still counts as set.
                 if ( uniqueAddressItems.Count != 1 )
                 {
-                    if ( errors == AddressValidationResult.Results.InvalidPostCode )
+                    if ( errors == AddressValidationResult.Results.InvalidPostCode ||
+                        errors == AddressValidationResult.Results.InvalidPostCodePoBox ||
+                        errors == AddressValidationResult.Results.InvalidPostCodePoBoxNot )
                     {
                         //Invalid Postal Codes
                         tokenResult.Severity = TokenResultSeverity.Error;
@@ -433,7 +435,9 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.AUS
                     AddressItem postalCodeItem = uniqueAddressItems.First();
                     if ( postalCodeItem != null )
                     {
-                        if ( errors == AddressValidationResult.Results.InvalidPostCode )
+                        if ( errors == AddressValidationResult.Results.InvalidPostCode ||
+                            errors == AddressValidationResult.Results.InvalidPostCodePoBox ||
+                            errors == AddressValidationResult.Results.InvalidPostCodePoBoxNot )
                         {
                             //Invalid Postal Code
                             tokenResult.Severity = TokenResultSeverity.Error;
