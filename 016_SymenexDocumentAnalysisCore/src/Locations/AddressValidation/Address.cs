@@ -275,7 +275,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation
                                 // Special case: If only tokens in between are allowed punctuation, then assume adjacency
                                 if (previousToken + 1 < currentTokenIndex)
                                 {
-                                    if (PunctuationAllowed == null || !PunctuationAllowed.Contains(tokens[previousToken + 1].Text)) // same sequence
+                                    if (PunctuationAllowed == null || Enumerable.Range(previousToken + 1, currentTokenIndex - previousToken - 1).Any(t => !PunctuationAllowed.Contains(tokens[t].Text))) // same sequence
                                     {
                                         currentSequenceIndex++;    // next sequence
                                     }
