@@ -172,14 +172,28 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation
                                     if (Address.IsInvalidPunctuation(token, punctuationAllowed))
                                     {
                                         // Disallowed punctuation that no comparer covers is
-                                        // inserted at i, in both comparers and tokens, so later
-                                        // indexes stay aligned; when it is covered, nothing is
-                                        // inserted.
+                                        // inserted at i (or appended when i is past the end), in
+                                        // both comparers and tokens, so later indexes stay aligned;
+                                        // when it is covered, nothing is inserted.
                                         if (!validCompare)
                                         {
                                             // Invalid punctuation
-                                            matchedSequence.Comparers.Insert(i, new TokenComparerPlus(relevantCategories, false));
-                                            matchedSequence.Tokens.Insert(i, token);
+                                            if (i <= matchedSequence.Comparers.Count)
+                                            {
+                                                matchedSequence.Comparers.Insert(i, new TokenComparerPlus(relevantCategories, false));
+                                            }
+                                            else
+                                            {
+                                                matchedSequence.Comparers.Add(new TokenComparerPlus(relevantCategories, false));
+                                            }
+                                            if (i <= matchedSequence.Tokens.Count)
+                                            {
+                                                matchedSequence.Tokens.Insert(i, token);
+                                            }
+                                            else
+                                            {
+                                                matchedSequence.Tokens.Add(token);
+                                            }
                                         }
                                         // Else delete the token as it has no content or value
                                     }
