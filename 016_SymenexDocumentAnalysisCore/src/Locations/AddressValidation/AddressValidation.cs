@@ -260,7 +260,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation
         {
             Boolean itemRemoved = false;
 
-            if ((searchResults.Match != null) && (addresses != null) && (addresses.Count > 0) && (tokenResult != null) && (tokenResult.Severity != TokenResultSeverity.None))
+            if ((searchResults?.Match != null) && (addresses != null) && (addresses.Count > 0) && (tokenResult != null) && (tokenResult.Severity != TokenResultSeverity.None))
             {
                 for (Int32 addressIndex = 0; addressIndex < addresses.Count && !itemRemoved; addressIndex++)
                 {
@@ -466,10 +466,9 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation
                         if (tokenForMark != null)
                         {
                             tokenResult.TextSources[0].Mark = tokenForMark;
-                            // The tag holds the message as it was before this call's text was
-                            // appended; the post code removal step compares against that stored
-                            // text.
-                            tokenForMark.Tag = tokenResult.Message;
+                            // The tag holds the message including this call's text; the post
+                            // code removal step compares against that stored text.
+                            tokenForMark.Tag = warningString.ToString();
                         }
                     }
                     tokenResult.Severity = TokenResultSeverity.Error;
@@ -580,7 +579,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation
                 RemovePostCodeItemIfInvalid(searchResults, addresses, tokenResult);
             }
 
-            if (searchResults.Match != null)
+            if (searchResults?.Match != null)
             {
                 tokenResult.TextSources[0].Tokens.AddRange(searchResults.Match);
             }

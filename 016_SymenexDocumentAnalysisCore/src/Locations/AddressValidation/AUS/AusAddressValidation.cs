@@ -645,7 +645,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.AUS
 
             //Safeguard to indicate that the user needs to correct the marked sections of the original document. It also
             //ensures that if a valid address was not found that the marked text gets colored for this result enum.
-            if ( searchResults.Match != null )
+            if ( searchResults?.Match != null )
             {
                 // Marked text is added whether or not the address passed, so the document shows it
                 // with this result's severity.

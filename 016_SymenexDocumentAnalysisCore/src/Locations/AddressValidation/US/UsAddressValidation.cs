@@ -706,7 +706,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
             }
 
             // The matched tokens are attached whether or not a problem was found.
-            if (searchResults.Match != null)
+            if (searchResults?.Match != null)
             {
                 tokenResult.TextSources[0].Tokens.AddRange(searchResults.Match);
             }
