@@ -70,11 +70,11 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation
                             }
 
                             itemRequirement.Sequences++;
+                        }
 
-                            if (!comparer.Optional)
-                            {
-                                itemRequirement.Optional = false;
-                            }
+                        if (!string.IsNullOrEmpty(parentCategory) && !comparer.Optional)
+                        {
+                            ItemCount[parentCategory].Optional = false;
                         }
 
                         // This is also set for comparers with no relevant category, so a gap
