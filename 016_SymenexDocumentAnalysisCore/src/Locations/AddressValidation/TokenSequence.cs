@@ -46,8 +46,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation
         {
             get
             {
-                // The text is cached. Replacing the list resets it, but tokens added through Add
-                // do not, so text read earlier goes stale.
+                // The text is cached. Replacing the list or adding tokens through Add resets it.
                 return _text ?? (_text = TokenHelper.GetCombinedText(Tokens, " "));
             }
         }
@@ -92,6 +91,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation
             if (token != null)
             {
                 Tokens.Add(token);
+                _text = null;
                 return true;
             }
             return false;
