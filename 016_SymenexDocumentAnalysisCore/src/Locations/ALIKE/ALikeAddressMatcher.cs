@@ -312,15 +312,15 @@ namespace Symenex.DocumentAnalysis.Core.Locations.ALIKE
             PurgeDuplicateTokens(tokensToProcess, excludedFromResults);
             var postCodeTokens = PopulateAnchorTokens(sortedTokensByText, anchorCategories);
             PurgeFalseAnchors(postCodeTokens);
+            postCodeTokens.RemoveAll(anchor => !anchor.HasCategory(anchorCategories));
             return Process(tokensToProcess, postCodeTokens);
         }
 
         /// <summary>
         /// An anchor that starts its line, with no token before it or the previous token on another
         /// line, is treated as false. That anchor and the run of tokens after it on the same line
-        /// with the same category lose that category. This must run before Process, because the
-        /// anchor list built earlier still holds these tokens and IsTokenWithinRange will measure
-        /// windows from them.
+        /// with the same category lose that category. This must run before Process; anchors left
+        /// with no anchor category are then dropped from the list, so they open no window.
         /// </summary>
         private static void PurgeFalseAnchors(List<ISequentialTokenPlus> anchorTokens)
         {

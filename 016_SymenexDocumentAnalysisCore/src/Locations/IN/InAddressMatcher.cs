@@ -244,6 +244,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.IN
             // document order. Process sorts them afterwards.
             List<ISequentialTokenPlus> anchorTokens = PopulateAnchorTokens(sortedTokensByText, anchorCategories);
             PurgeFalseAnchors(anchorTokens);
+            anchorTokens.RemoveAll(anchor => !anchor.HasCategory(anchorCategories));
             List<TokenResult> result = Process(tokensToProcess, anchorTokens);
             return result;
         }
