@@ -353,14 +353,19 @@ namespace Symenex.DocumentAnalysis.Core
                 tokens.Add(textToAppend);
                 textToAppend = (SequentialTokenPlus)(appendToFront ? textToAppend.Next : textToAppend.Previous);
             }
+            var otherEdgeToken = (SequentialTokenPlus)(appendToFront ? taCodeTokenResult.TailToken : taCodeTokenResult.HeadToken);
+            while (edgeToken.ParagraphCharacterOffset != otherEdgeToken.ParagraphCharacterOffset)
+            {
+                tokens.Add(edgeToken);
+                edgeToken = (SequentialTokenPlus)(appendToFront ? edgeToken.Next : edgeToken.Previous);
+            }
             tokens.Add(edgeToken);
             // Tokens were collected from the tag backwards when appending at the tail, so
             // reversing puts them back in document order.
             if (!appendToFront) tokens.Reverse();
 
-            // The new result covers only the appended tokens up to and including the tag's edge
-            // token, not the tag's other tokens. It keeps the tag's data and is always marked
-            // adjacent and matched.
+            // The new result covers the appended tokens and all of the tag's tokens. It keeps the
+            // tag's data and is always marked adjacent and matched.
             var taCodeTokenResultAppended = new TokenResult(tokens, taCodeTokenResult.GroupNameId,
                                                    taCodeTokenResult.MessageTitle, taCodeTokenResult.Message,
                                                    taCodeTokenResult.Severity)
