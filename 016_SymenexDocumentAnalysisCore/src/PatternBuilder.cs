@@ -244,10 +244,10 @@ namespace Symenex.DocumentAnalysis.Core
                         var tempResult = new List<TokenSequenceMatcherPlus>();
                         foreach (var matcher in result)
                         {
-                            // The child context is offset by this matcher's comparer count so
-                            // comparers built from the remaining tokens get positions that
-                            // continue after this matcher's own comparers.
-                            var ctx = buildContext.CreateChildContext(remainingTokens, matcher.Comparers.Count);
+                            // Merging offsets by this matcher's comparer count so comparers built
+                            // from the remaining tokens get positions that continue after this
+                            // matcher's own comparers.
+                            var ctx = buildContext.CreateChildContext(remainingTokens);
                             tempResult.AddRange(MergePatternTokensIntoMatcher(ctx, matcher, remainingTokens, null));
                         }
                         return tempResult;
@@ -685,7 +685,7 @@ namespace Symenex.DocumentAnalysis.Core
                 // in a very hacky kind of way... (1) scan the optional clause into a list of matchers
                 // (2) if the list has 1 element with 1 comparer - convert that to an optional and we're done!
                 // otherwise we need to do a tedious insert and no match possible operation
-                var optionalMatchers = BuildClause(buildContext, clauseName, new TokenSequenceMatcherPlus());
+                var optionalMatchers = BuildClause(buildContext.CreateChildContext(nextPattern, incomingResult.Comparers.Count), clauseName, new TokenSequenceMatcherPlus());
                 // A clause that reduces to one comparer is made optional on a fresh matcher copy,
                 // leaving incomingResult itself unchanged.
                 if (optionalMatchers.Count == 1 && optionalMatchers[0].Comparers.Count == 1)
