@@ -380,6 +380,15 @@ namespace Symenex.DocumentAnalysis.Core
                 {
                     GetCharacter(_faster, faster_LineNumber, faster_MaxLineCharacterIndex, faster_LineCharacterIndex + i);
 
+                    if (_faster.Character == '\0')
+                    {
+                        if (position == null)
+                        {
+                            position = new Position(_xmlParserDataChunk.ParagraphStoryLineNumber - _trackChangesSkippedParagraphCorrection, _trackChangesSkippedCharacterCorrection);
+                        }
+                        break;
+                    }
+
                     _xmlParserDataChunk.SetParagraphIndex(_faster.LineNumber);
                     _xmlParserDataChunk.SetParagraphCharIndex(_faster.LineCharacterIndex);
 
