@@ -376,11 +376,10 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
 						//- Numbered item: no context (/n)
 						if ((referenceElement.RefSwitch & ERefSwitch.N) != 0 && ((referenceElement.RefSwitch & ERefSwitch.W) == 0 && (referenceElement.RefSwitch & ERefSwitch.fullPathNotIncludingTheItem) == 0 && (referenceElement.RefSwitch & ERefSwitch.R) == 0 && (referenceElement.RefSwitch & ERefSwitch.NumberedItemNormalContext) == 0) || (!String.IsNullOrEmpty(reflBookmark) && outOfDateList.Count == 0))
 						{
-							outOfDateList = seedDataBookmarks[reflBookmark];
+							outOfDateList = seedDataBookmarks[reflBookmark].ToList();
 
-							// These RemoveAt calls act on the list stored in seedDataBookmarks, so
-							// the trimmed list is what later references to the same bookmark will
-							// see.
+							// These RemoveAt calls act on a copy, so the list stored in
+							// seedDataBookmarks stays whole for later references to the same bookmark.
 							if (outOfDateList.Count > 1 && outOfDateList[outOfDateList.Count - 1].NumberingElement != null)
 							{
 								outOfDateList.RemoveAt(outOfDateList.Count - 1);
@@ -421,7 +420,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
 
 								if (firstTokenInTheLine.Id != targetToken.Id)
 								{
-									outOfDateList.Insert(0, firstTokenInTheLine);
+									outOfDateList = new[] { firstTokenInTheLine }.Concat(outOfDateList).ToList();
 								}
 
 								outOfDateList = Shared.SelectFirstSentenceOrUpToNCharacters(targetToken, 50, 50);
@@ -468,7 +467,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Auto
 
 								if (firstTokenInTheLine.Id != targetToken.Id)
 								{
-									outOfDateList.Insert(0, firstTokenInTheLine);
+									outOfDateList = new[] { firstTokenInTheLine }.Concat(outOfDateList).ToList();
 								}
 
 								outOfDateList = Shared.SelectFirstSentenceOrUpToNCharacters(targetToken, 50, 50);
