@@ -352,7 +352,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 
                 if (index != InvalidIndex)
                 {
-                    for (int nextIndex = index + 1; nextIndex <= Count; nextIndex++)
+                    for (int nextIndex = index + 1; nextIndex < Count; nextIndex++)
                     {
                         var nextReference = GetAt(nextIndex);
                         if (requirementsMet == null || requirementsMet(nextReference))
