@@ -26,6 +26,8 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                     case NumberingComponent.ComponentType.Format: FormatCount++; break;
                     case NumberingComponent.ComponentType.Number: NumberCount++; break;
                 }
+
+                return true;
             }
 
             return false;
