@@ -105,6 +105,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
         {
             if (reference != null)
             {
+                ProcessClusterReference(reference);
                 var element = new ReferenceClusterElement(reference);
                 Add(element);
                 CreateOrUpdateSearchRequests(Shared.ReferenceTargetKeywords);
