@@ -70,7 +70,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 							break;
 
 							case ElementType.Reference:
-							result = Reference.Description;
+							result = (Reference != null) ? Reference.Description : result;
 							break;
 					}
 
