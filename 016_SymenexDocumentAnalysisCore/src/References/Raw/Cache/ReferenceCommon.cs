@@ -465,7 +465,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                 }
                 if (startIndex >= 0)
                 {
-                    int lastEndIndex = -1;
+                    int lastEndIndex = startIndex;
                     // The search stops above startIndex, so it finds the last styled token only
                     // when it lies after the first one.
                     for (int i = tokens.Count - 1; i > startIndex; i--)
@@ -669,6 +669,8 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
             if (startingToken != null && tokensToMatch != null && tokensToMatch.Count > 0)
             {
                 ISequentialToken currentToken = GetPreviousToken(startingToken, skipPunctuation, true);
+                if (currentToken == startingToken || currentToken.IsNullOrDifferentParagraph(startingToken))
+                    return false;
                 ISequentialToken lastTokenToMatch = tokensToMatch[tokensToMatch.Count - 1];
                 // A trailing punctuation pattern token never gets compared, so the
                 // plural-stripping target moves back to the word before it.
@@ -700,9 +702,10 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                             {
                                 return true;
                             }
-                            currentToken = GetPreviousToken(currentToken, skipPunctuation, true);
-                            if (currentToken == null)
+                            ISequentialToken previousToken = GetPreviousToken(currentToken, skipPunctuation, true);
+                            if (previousToken == currentToken || previousToken.IsNullOrDifferentParagraph(startingToken))
                                 return false;
+                            currentToken = previousToken;
                         }
                     }
                 }
@@ -726,6 +729,8 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
             if (startingToken != null && tokensToMatch != null && tokensToMatch.Count > 0)
             {
                 ISequentialToken currentToken = GetNextToken(startingToken, skipPunctuation, true);
+                if (currentToken == startingToken || currentToken.IsNullOrDifferentParagraph(startingToken))
+                    return false;
                 ISequentialToken lastTokenToMatch = tokensToMatch[tokensToMatch.Count - 1];
                 // The last pattern token is found by walking back along the pattern's own token
                 // chain, which is why GetPreviousToken is used here as well.
@@ -757,9 +762,10 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                             {
                                 return true;
                             }
-                            currentToken = GetNextToken(currentToken, skipPunctuation, true);
-                            if (currentToken == null)
+                            ISequentialToken nextToken = GetNextToken(currentToken, skipPunctuation, true);
+                            if (nextToken == currentToken || nextToken.IsNullOrDifferentParagraph(startingToken))
                                 return false;
+                            currentToken = nextToken;
                         }
                     }
                 }
