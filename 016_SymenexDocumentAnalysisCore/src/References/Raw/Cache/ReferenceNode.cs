@@ -1865,9 +1865,10 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 											}
 										}
 										count += childGroup.Count;
+										continue;
 									}
-									// When the removed lone child had no children, nothing is left
-									// to place, so the loop moves to the next group.
+									// An empty group has nothing to place, so the loop moves to
+									// the next group.
 									if (grandChildrenAdopted.Count == 0)
 									{
 										continue;
