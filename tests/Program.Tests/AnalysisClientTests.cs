@@ -96,6 +96,22 @@ namespace Program.Tests
             }
         }
 
+        [Fact]
+        public void LogOutIsNotUndoneByRenewingAnExpiredAccessToken()
+        {
+            using (var server = new Server((path, body) => path != "/OAuth/Token" ? (404, "")
+                : HttpUtility.ParseQueryString(body)["grant_type"] == "password" ? (200, "{\"access_token\":\"A1\",\"refresh_token\":\"R1\",\"expires_in\":-60}") : Token(body)))
+            {
+                var login = new AuthorizationService(Configuration(server, true)).CreateUserLoginObject();
+                login.LogIn("ann@x.example", "pw", false);
+
+                login.LogOut();
+
+                Assert.Null(login.GetAuthorization());
+                Assert.False(login.IsLoggedIn);
+            }
+        }
+
         private const string FlatOpc = "<?xml version=\"1.0\" standalone=\"yes\"?><pkg:package xmlns:pkg=\"http://schemas.microsoft.com/office/2006/xmlPackage\">" +
             "<pkg:part pkg:name=\"/word/document.xml\" pkg:contentType=\"application/xml\"><pkg:xmlData>" +
             "<w:document xmlns:w=\"urn:w\"><w:t>The Lessee shall pay.</w:t></w:document>" +
