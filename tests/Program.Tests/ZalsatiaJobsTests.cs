@@ -71,6 +71,14 @@ namespace Program.Tests
             if (found == "Success") Assert.Contains(result.suggestedQuote.TrimEnd(','), Source);
         }
 
+        // Paste with Citation, quote and cite: a quote copied with its closing quote mark is quoted once, the comma inside.
+        [Fact]
+        public void QuoteAndCite_AQuoteEndingInAQuoteMarkIsClosedAfterTheComma()
+        {
+            Document doc = Brief("the right of privacy includes the abortion decision'");
+            Assert.Contains("\"the right of privacy includes the abortion decision,\" ", doc.Content.Text);
+        }
+
         // Check Cite Format: the case name is italicized, the statute is already right.
         [Fact]
         public void CheckCiteFormat_ProposesTheFormattedCase()
