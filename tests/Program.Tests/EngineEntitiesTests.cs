@@ -45,5 +45,15 @@ namespace Program.Tests
             var mismatch = Response.Value.Lists.Single(x => x.GroupName == "Written numbers");
             Assert.Contains(Response.Value.Tiles.Single(t => t.TileAbbreviation == "TEM").Groups, g => g.GroupName == mismatch.GroupName && g.EngineName == mismatch.EngineName);
         }
+
+        // A comma after a phone number is only an optional lead-in to "ext": a word after it and the next number are no extension.
+        [Fact]
+        public void PhoneNumberAfterCommaAndWord_IsNotTakenAsAnExtension()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "phones-" + Guid.NewGuid().ToString("N") + ".txt");
+            File.WriteAllText(file, "Call 212-555-0100, or 212-555-0199 today.\r");
+            var r = EngineTests.Analyze(file, DocumentType.Openxml);
+            Assert.Equal(new[] { ("212-555-0100", 0, 5), ("212-555-0199", 0, 22) }, EngineTests.Found(r, "Phone numbers").OrderBy(f => f.Offset));
+        }
     }
 }
