@@ -37,5 +37,14 @@ namespace Program.Tests
             var run = Assert.Single(ParsedRuns.GetParsedRuns(marker.Body, marker.Prefix, marker.Postfix, marker.Style));
             Assert.Equal(("TBD", "[", "]", 1, WdColorIndex.wdYellow), (marker.Title, run.Prefix, run.Postfix, run.Bold, run.Background));
         }
+
+        // A marker body as Word writes it: an RGB colour, the size in half-points, a non-breaking hyphen between two texts.
+        [Fact]
+        public void MarkIncompleteBody_ParsesWordsColourSizeAndEveryText()
+        {
+            var run = Assert.Single(ParsedRuns.GetParsedRuns(
+                "<w:r><w:rPr><w:color w:val=\"FF0000\"/><w:sz w:val=\"24\"/></w:rPr><w:t>e</w:t><w:noBreakHyphen/><w:t>mail</w:t></w:r>", "", "", ""));
+            Assert.Equal(("e\u001Email", WdColor.wdColorRed, 12f), (run.Body, run.Color, run.FontSize));
+        }
     }
 }
