@@ -241,6 +241,18 @@ namespace Program.Tests
             Assert.EndsWith("We ask in order to be heard on a short motion.", _brief.Content.Text.TrimEnd('\r'));
         }
 
+        // Accept and go to next, for the document: the suggestion at the selection goes and the next one is selected.
+        [Fact]
+        public void WordRake_AcceptGotoNext_SelectsTheNextSuggestion()
+        {
+            _brief.Content.InsertAfter("We ask in order to be heard on a very short motion.");
+            AddinContext.GetDocumentWrapper(_brief).PerformRake();
+            int at = _brief.Content.Text.IndexOf("order", StringComparison.Ordinal);
+            _brief.Application.Selection.SetRange(at, at);
+            ribbon.OnAcceptGotoNextClick(_brief);
+            Assert.Contains("very", _brief.Application.Selection.Text);
+        }
+
         // Saving with WordRake suggestions pending asks to remove them; "Yes" rejects them all before the save.
         [Fact]
         public void FileSave_RemovesPendingRakeSuggestions()
