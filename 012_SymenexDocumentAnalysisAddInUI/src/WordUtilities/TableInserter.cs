@@ -293,8 +293,6 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
             {
                 return false;
             }
-
-            return true;
         }
     }
 }
