@@ -415,14 +415,17 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
         {
             if (searchRequest != null)
             {
-                // MemberwiseClone is shallow: the clone shares its results list storage, grouping
-                // dictionary and cluster with this instance, and only SearchRequest is replaced.
-                ReferenceSearchResult searchResult = this.MemberwiseClone() as ReferenceSearchResult;
-                if (searchResult != null)
-                {
-                    searchResult.SearchRequest = searchRequest;
-                    return searchResult;
-                }
+                // The copy gets its own results list and grouping dictionary; it shares the cluster
+                // and result objects with this instance, and only SearchRequest is replaced.
+                ReferenceSearchResult searchResult = new ReferenceSearchResult(searchRequest);
+                searchResult._comparisonResult = _comparisonResult;
+                searchResult._referenceToFind = _referenceToFind;
+                searchResult.SearchCriteria = SearchCriteria;
+                searchResult.Cluster = Cluster;
+                searchResult.OverallResult = OverallResult;
+                searchResult.SearchCriteriaToEndMatchMet = SearchCriteriaToEndMatchMet;
+                searchResult.Add(this);
+                return searchResult;
             }
 
             return null;
