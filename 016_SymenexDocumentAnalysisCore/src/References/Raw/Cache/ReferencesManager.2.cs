@@ -75,12 +75,11 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 					// Get the first reference found.
 					//
 					Reference firstReference = null;
-					// The parent node takes its text from the first entry in the inner map, as the
-					// comment below says. That entry may be a null value skipped by the loop
-					// above.
+					// The parent node takes its text from the first non-null entry in the inner map,
+					// as the comment below says.
 					if( referencesNodeXref != null && referencesNodeXref.Count > 0 )
 					{
-						firstReference = referencesNodeXref.Values[0];
+						firstReference = referencesNodeXref.Values.FirstOrDefault( r => r != null );
 					}
 
 					// Create the parent node for this Header.
@@ -858,7 +857,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 
 		/// <summary>
 		/// Matching uses OrdinalIgnoreCase whatever comparison is passed in. The lineage filter
-		/// here is IsReferenceWithoutHeading, unlike the keyword lookups.
+		/// here is IsReferenceWithHeading, as in the keyword lookups.
 		/// </summary>
 		public Reference GetReferenceHeading( ISequentialToken token, string heading, 
                                                  StringComparison stringComparisonForKeyword = StringComparison.OrdinalIgnoreCase )
@@ -874,7 +873,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 																false,
 																ReferencesHierarchy,
 																null,
-																IsReferenceWithoutHeading );
+																IsReferenceWithHeading );
 					if( lineage != null )
 					{
 						foreach( var cursorReference in lineage )
@@ -972,10 +971,9 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 			{
 				foreach( var tokenResult in tokenResults )
 				{
-					// The null-conditional operator guards only tokenResult. A null TextSources
-					// list would throw here, unlike the explicit check in
-					// UpdateTokenResultDisplayText.
-					if( tokenResult?.TextSources[0] != null &&
+					// The null-conditional operators guard both tokenResult and its TextSources
+					// list, like the explicit check in UpdateTokenResultDisplayText.
+					if( tokenResult?.TextSources?[0] != null &&
 						tokenResult.TextSources[0].Anchor &&
 						tokenResult.Children != null )
 					{
