@@ -238,7 +238,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 			typedReferenceResults.SectionReferencesAmbiguous.ApplyAboveBelowLogic();
 			typedReferenceResults.BrokenReferences.ApplyAboveBelowLogic();
 			typedReferenceResults.SectionReferencesDefinitions.ApplyAboveBelowLogic();
-			typedReferenceResults.SectionReferencesDefinitions.ApplyAboveBelowLogic();
+			typedReferenceResults.SectionReferencesTyped.ApplyAboveBelowLogic();
 		}
 		#endregion
 
