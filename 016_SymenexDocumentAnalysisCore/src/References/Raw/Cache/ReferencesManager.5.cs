@@ -812,7 +812,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
       if ((referencesToSearch != null) && (referencesToSearch.Count > 0)) // Do not offer this function when the set is null or empty.
       {
         byStoryLineNumberReferences = new List<References>();
-        int storyLineNumber = -1;
+        int storyLineNumber = referencesToSearch[0].StoryLineNumber;
         // The first reference always opens the first group and skips the keyword and
         // term-definition filter applied to the rest.
         References collector = new References(){ referencesToSearch[0] };
