@@ -275,9 +275,8 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
         {
             if (reference != null)
             {
-                // The oldest child is read from ReferencesHierarchy, not from the reference
-                // argument; the argument is used only for the null check.
-                ReferenceNode childNode = ReferencesHierarchy.GetOldestChild();
+                // The oldest child is read from the node of the reference argument.
+                ReferenceNode childNode = reference.Node != null ? reference.Node.GetOldestChild() : null;
                 if (childNode != null)
                 {
                     return childNode.Reference;
