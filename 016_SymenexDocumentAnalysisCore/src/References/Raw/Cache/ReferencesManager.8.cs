@@ -915,7 +915,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                         return false;
                     }
                     else if(reference.IsBetweenPunctuation(ReferenceBetweenPunctuationIsNotTarget) && 
-                        reference.Cluster.IsReferencePrecededByReferenceAndPunctuation(reference, ReferenceBetweenPunctuationIsNotTarget, false))
+                        reference.Cluster != null && reference.Cluster.IsReferencePrecededByReferenceAndPunctuation(reference, ReferenceBetweenPunctuationIsNotTarget, false))
                     {
                         return false;
                     }
