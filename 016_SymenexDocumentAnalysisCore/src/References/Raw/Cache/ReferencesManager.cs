@@ -195,6 +195,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 		{
 			if (searchResults != null)
 			{
+				bool allReferencesFound = true;
 				for (int searchResultIndex = 0; searchResultIndex < searchResults.Count; searchResultIndex++)
 				{
 					var searchResult = searchResults[searchResultIndex];
@@ -225,7 +226,8 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 							// insufficient-directions heuristics reject weak candidates.
 							invalidReference = IsReferenceSourceInvalid(searchResult, previousSearchResult, true);
 						}
-						searchResults.AllReferencesFound = !invalidReference;
+						allReferencesFound = allReferencesFound && !invalidReference;
+						searchResults.AllReferencesFound = allReferencesFound;
 					}
 				}
 			}
