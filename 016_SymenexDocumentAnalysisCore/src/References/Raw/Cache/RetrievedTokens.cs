@@ -286,7 +286,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
       {
         var prevToken = tokenStart.Previous as ISequentialTokenPlus;
 
-        if (prevToken != null)
+        if (prevToken != null && prevToken.LineNumber == tokenStart.LineNumber)
         {
           int tokenLine = tokenStart.LineNumber;
 
@@ -338,7 +338,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
       if (tokenStart != null)
       {
         var nextToken = tokenStart.Next as ISequentialTokenPlus;
-        if (nextToken != null)
+        if (nextToken != null && nextToken.LineNumber == tokenStart.LineNumber)
         {
           int tokenLine = tokenStart.LineNumber;
 
