@@ -226,9 +226,9 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 			}
 			else
 			{
-				// Because of the OR, a digit and a letter still pass this test, since neither is
-				// punctuation-like. Comparisons across types fall through to a code point order.
-				if ((Char.IsDigit(thisCharacter) == Char.IsDigit(thatCharacter)) || (Char.IsLetter(thisCharacter) == Char.IsLetter(thatCharacter)))
+				// Both characters must be of the same kind (digit, letter or other) before they are
+				// ordered by code point. Comparisons across types stay Incompatible.
+				if ((Char.IsDigit(thisCharacter) == Char.IsDigit(thatCharacter)) && (Char.IsLetter(thisCharacter) == Char.IsLetter(thatCharacter)))
 				{
 					if (IsEndingValue(thisCharacter) && IsStartingValue(thatCharacter))
 					{
@@ -474,7 +474,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 					{
 						// When we have a roll over, it's equivalent to starting over again and so the sequential cannot count anymore
 						OverallResult |= comparisonResult;
-						if (OverallResult.IsSequential())
+						if (IsSequential || OverallResult.IsSequential())
 						{
 							OverallResult = OverallResult.RemoveAttribute(TextComparison.ComparisonResult.Sequential);
 							IsSequential = false;
