@@ -564,10 +564,9 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 
         public bool IsFollowedBy(string category)
         {
-            // The guard checks the token after the non-delimiter end, but the category is read
-            // from the token after LastToken; these are different tokens once the end has been
-            // widened.
-            return (LastTokenNonDelimiter?.Next != null &&
+            // The guard and the category test both use the token after LastToken, even when the
+            // non-delimiter end has been widened.
+            return (LastToken?.Next != null &&
                     LastToken.Next.HasCategory(category));
         }
        
