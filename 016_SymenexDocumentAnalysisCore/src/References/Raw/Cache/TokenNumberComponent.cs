@@ -182,7 +182,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 					var acceptableDifferences = TextComparison.ComparisonResult.Equal | TextComparison.ComparisonResult.Following;
 					// A single-character comparison allows any difference, so "a" against "c"
 					// yields a result rather than Incompatible.
-					if(count == 1)
+					if(Math.Min(count, maximumCharactersToCompare) == 1)
 					{
 						acceptableDifferences = TextComparison.ComparisonResult.All;
                     }
