@@ -80,8 +80,10 @@ namespace Symenex.DocumentAnalysis.Core.RelatedDocuments
                 microEngineResult.GuiState = microEngineResult.GuiState | EGuiState.RelatedDocuments;
 
                 // An anchor found outside the main document gets one line naming the anchor's own
-                // document. TokenIds[0] is not guarded here, so an empty first source throws.
-                if (microEngineResult.Sources[0].Anchor && microEngineResult.Sources[0].TokenIds[0].DocumentId != MAIN_DOCUMENT_ID)
+                // document. A first source without tokens is skipped, as elsewhere.
+                if (microEngineResult.Sources[0].Anchor && microEngineResult.Sources[0].TokenIds != null
+                    && microEngineResult.Sources[0].TokenIds.Count > 0
+                    && microEngineResult.Sources[0].TokenIds[0].DocumentId != MAIN_DOCUMENT_ID)
                 {
                     FormatTheMessage(documentNameLookup, microEngineResult);
                     continue;
