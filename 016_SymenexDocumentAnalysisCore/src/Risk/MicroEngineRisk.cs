@@ -97,6 +97,11 @@ namespace Symenex.DocumentAnalysis.Core.Risk
                 var listRiskRiskDetail = new List<RiskContainer>();
                 foreach (var tile in response.Tiles)
                 {
+                    if (tile.Groups == null)
+                    {
+                        continue;
+                    }
+
                     foreach (var group in tile.Groups)
                     {
                         if (group.GroupName != microEngineResult.GroupName ||
@@ -116,6 +121,11 @@ namespace Symenex.DocumentAnalysis.Core.Risk
 
                 foreach (var tile in response.Tiles)
                 {
+                    if (tile.Groups == null)
+                    {
+                        continue;
+                    }
+
                     foreach (var group in tile.Groups)
                     {
                         if (group.GroupName != microEngineResult.GroupName || group.EngineName != riskEngineName)
@@ -143,6 +153,11 @@ namespace Symenex.DocumentAnalysis.Core.Risk
                 var listGroupRiskDefinition = new List<GroupRiskDefinition>();                
                 foreach (var tile in response.Tiles)
                 {
+                    if (tile.Groups == null)
+                    {
+                        continue;
+                    }
+
                     foreach (var group in tile.Groups)
                     {
                         if (group.GroupName != microEngineResult.GroupName ||
@@ -269,8 +284,7 @@ namespace Symenex.DocumentAnalysis.Core.Risk
                     continue;
                 }
 
-                // These counters rise once per percentage definition, so a finding shown on two
-                // percentage tiles is counted twice in each container.
+                // These counters rise once per finding, however many percentage tiles show it.
                 foreach (var riskContainer in listRiskRiskDetail)
                 {
                     if (!info)
@@ -295,6 +309,7 @@ namespace Symenex.DocumentAnalysis.Core.Risk
                     groupRiskDefinition.TileName,
                     microEngineResultCopy.EngineName,
                     microEngineResultCopy.GroupName);
+                break;
             }
         }
 
