@@ -155,8 +155,7 @@
                  else if (string.Compare(Path.GetExtension(fileNameToProcess), ".docx", StringComparison.OrdinalIgnoreCase) == 0 ||
                           string.Compare(Path.GetExtension(fileNameToProcess), ".docm", StringComparison.OrdinalIgnoreCase) == 0 ||
                           string.Compare(Path.GetExtension(fileNameToProcess), ".dotx", StringComparison.OrdinalIgnoreCase) == 0 ||
-                          string.Compare(Path.GetExtension(fileNameToProcess), ".dotm", StringComparison.OrdinalIgnoreCase) == 0 ||
-                          string.Compare(Path.GetExtension(fileNameToProcess), ".doc", StringComparison.OrdinalIgnoreCase) == 0)
+                          string.Compare(Path.GetExtension(fileNameToProcess), ".dotm", StringComparison.OrdinalIgnoreCase) == 0)
                  {
                      xmlRawText = OpcToXml.ConvertOpcToXml(fileNameToProcess).ToString();
                      response.AddProcessingTime("DocxToXml.OpcToFlat", sw.ElapsedMilliseconds);
