@@ -84,7 +84,8 @@ namespace Symenex.DocumentAnalysis.Core.SectionHeadings.Cache
                     }
                 }
 
-                WordsForComparison.Add(wordSet);
+                if (wordSet.Count > 0)
+                    WordsForComparison.Add(wordSet);
             }
         }
 
