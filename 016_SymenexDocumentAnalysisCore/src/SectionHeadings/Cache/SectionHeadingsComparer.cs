@@ -203,7 +203,7 @@ namespace Symenex.DocumentAnalysis.Core.SectionHeadings.Cache
                         break;
                     }
 
-                    lastIndex = i;
+                    lastIndex = i - 1;
                 }
 
                 for (int i = firstIndex; i <= lastIndex; i++)
