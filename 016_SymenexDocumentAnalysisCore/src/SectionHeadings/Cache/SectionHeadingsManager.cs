@@ -151,11 +151,11 @@ namespace Symenex.DocumentAnalysis.Core.SectionHeadings.Cache
                 return SectionHeadings.Values[indexOrInsertionIndexOfSectionHeadingForToken];
             }
 
-            // The bitwise complement gives the insertion index; it is clamped into range so a
-            // token before the first heading maps to the first, and one after the last maps to the
-            // last.
-            var insertionIndex = ~indexOrInsertionIndexOfSectionHeadingForToken;
-            if(insertionIndex < 0)
+            // The heading before the bitwise-complement insertion index contains the token; the
+            // index is clamped into range so a token before the first heading maps to the first,
+            // and one after the last maps to the last.
+            var insertionIndex = ~indexOrInsertionIndexOfSectionHeadingForToken - 1;
+            if((insertionIndex < 0) && (SectionHeadings.Count > 0))
             {
                 insertionIndex = 0;
             }
@@ -165,8 +165,8 @@ namespace Symenex.DocumentAnalysis.Core.SectionHeadings.Cache
                 insertionIndex = SectionHeadings.Count - 1;
             }
 
-            // An interior insertion index selects the heading that follows the token, not the one
-            // before it.
+            // An interior token selects the heading that precedes it; with no headings the index
+            // stays -1.
             if(insertionIndex >= 0)
             {
                 return SectionHeadings.Values[insertionIndex];
