@@ -865,7 +865,7 @@ namespace Symenex.DocumentAnalysis.Core
                 string newValue;
                 // The first matching key with an entry for the old value wins. A matching key
                 // without that value falls through to shorter keys.
-                if (clientVersion.StartsWith(versionKey) && newValuesByVersionDictionary[versionKey].TryGetValue(oldValue, out newValue))
+                if (oldValue != null && clientVersion.StartsWith(versionKey) && newValuesByVersionDictionary[versionKey].TryGetValue(oldValue, out newValue))
                 {
                     return newValue;
                 }
@@ -877,6 +877,7 @@ namespace Symenex.DocumentAnalysis.Core
         {
             foreach (var tile in tiles)
             {
+                if (tile.Groups == null) continue;
                 HashSet<string> composites = new HashSet<string>();
                 // Walks backwards so removal keeps earlier indices valid. The last duplicate is
                 // removed, keeping the first occurrence of each group and engine pair.
