@@ -77,12 +77,16 @@ namespace Symenex.DocumentAnalysis.Core.Subjects.Instances
                     // tokens A, B, C the forms are A, AB and ABC.
                     for (int startConcatenateAt = 1; startConcatenateAt <= MaxConcatenationCount && startConcatenateAt < tokens.Count; startConcatenateAt++)
                     {
-                        // A null combined form is not added, so later steps may index past the end
-                        // of the list and throw.
+                        // A null combined form is not added, and no longer forms are built after
+                        // it.
                         var concatenated = SubjectHelpers.CreateNewConcatenated(result[startConcatenateAt - 1], tokens[startConcatenateAt] as ISequentialToken);
                         if (concatenated != null)
                         {
                             result.Add(concatenated);
+                        }
+                        else
+                        {
+                            break;
                         }
                     }
                 }
