@@ -221,25 +221,19 @@ namespace Symenex.DocumentAnalysis.Core.Subjects
 
               // Trailing skip-tokens are passed over so that ending punctuation does not make
               // otherwise equal subjects unequal.
-              while (_skipTokenTextWhenNormalizing(tok1Enumerator.Current))
+              while (moveNextTok1 && _skipTokenTextWhenNormalizing(tok1Enumerator.Current))
               {
-                if (!tok1Enumerator.MoveNext())
-                {
-                  break;
-                }
+                moveNextTok1 = tok1Enumerator.MoveNext();
               }
 
-              while (_skipTokenTextWhenNormalizing(tok2Enumerator.Current))
+              while (moveNextTok2 && _skipTokenTextWhenNormalizing(tok2Enumerator.Current))
               {
-                if (!tok2Enumerator.MoveNext())
-                {
-                  break;
-                }
+                moveNextTok2 = tok2Enumerator.MoveNext();
               }
 
               // ensure both collections are exhausted, if not the result should be inequal
               // (remembering we've come all the way out of the loop effectively)
-              if (result && !tok1Enumerator.MoveNext() && !tok2Enumerator.MoveNext())
+              if (result && !moveNextTok1 && !moveNextTok2)
               {
                 return true;
               }
