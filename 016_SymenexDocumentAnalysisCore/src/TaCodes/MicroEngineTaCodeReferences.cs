@@ -424,9 +424,15 @@ namespace Symenex.DocumentAnalysis.Core.TaCodes
 			var codeCharacterIndex = fieldCode.CharacterIndex;
 
 			// Each iteration either yields a result or advances one token. When tokens run out,
-			// the method returns null and the field code produces no result.
+			// or the scan reaches a later paragraph, the method returns null and the field code
+			// produces no result.
 			while (tokenResult == null && currentDocumentToken != null)
 			{
+				if (currentDocumentToken.LineNumber > codeParagraphIndex)
+				{
+					break;
+				}
+
 				if (currentDocumentToken.LineNumber == codeParagraphIndex)
 				{
 					var previousToken = currentDocumentToken.Previous;
