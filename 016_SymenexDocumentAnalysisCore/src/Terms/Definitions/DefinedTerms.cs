@@ -149,7 +149,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
 
                 // lastWordIndex carries over between start tokens; step back while it points past
                 // the new start, then forward to the first end candidate after it.
-                while (lastWordIndex > 0 && lastTextMatchedTokens[lastWordIndex].TextIndex > startOfDefinition.TextIndex)
+                while (lastWordIndex > 0 && (lastWordIndex >= lastTextMatchedTokens.Count || lastTextMatchedTokens[lastWordIndex].TextIndex > startOfDefinition.TextIndex))
                 {
                     lastWordIndex--;
                 }
