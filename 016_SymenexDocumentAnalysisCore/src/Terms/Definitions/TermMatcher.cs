@@ -273,11 +273,11 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
                 else if (currentToken.LineNumber != startingToken.LineNumber)
                 {
                     // On a new line the pending phrase is flushed, and the next phrase starts at
-                    // the token after this one, not at this one.
+                    // this token.
                     AddToTree(root, tokens, startingToken, endingToken, inReverseOrder, ignoreThisEndingTokenText, StringComparison.InvariantCultureIgnoreCase);
 
-                    startingToken = currentToken.Next as SequentialTokenPlus;
-                    endingToken = currentToken.Next as SequentialTokenPlus;
+                    startingToken = currentToken;
+                    endingToken = currentToken;
                 }
                 else if (currentToken.Text == ignoreThisEndingTokenText)
                 {
