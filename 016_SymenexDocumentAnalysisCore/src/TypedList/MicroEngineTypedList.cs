@@ -53,10 +53,10 @@ namespace Symenex.DocumentAnalysis.Core.TypedList
                     if (foundMatches != null)
                     {
                         // Appends so that typed matches already stored for this document are kept.
-                        if (document.Matches.TocTyped != null)
-                            document.Matches.TocTyped.AddRange(foundMatches);
+                        if (document.Matches.ListTyped != null)
+                            document.Matches.ListTyped.AddRange(foundMatches);
                         else
-                            document.Matches.TocTyped = foundMatches;
+                            document.Matches.ListTyped = foundMatches;
                     }
 
                     response.Register(foundMatches, document.Id, GetMicroEngineType(), MicroEngineGroupNames.GroupsByGroup[EGroupName.SectionAssociation].GroupNameId, Member.GetName(() => document.Matches.ListTyped));
