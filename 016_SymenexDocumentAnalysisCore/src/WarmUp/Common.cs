@@ -441,7 +441,7 @@ namespace Symenex.DocumentAnalysis.Core.WarmUp
                         }
                         if (!string.IsNullOrEmpty(followingText))
                         {
-                            stringPhraseBuilder.Append(followingText);
+                            stringPhraseBuilder.Insert(0, followingText);
                         }
                         if (quoteOpen != Characters.CharacterNull)
                         {
