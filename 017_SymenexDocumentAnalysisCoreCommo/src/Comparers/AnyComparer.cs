@@ -43,6 +43,7 @@ namespace Symenex.DocumentAnalysis.Core.Common.Comparers
         protected class State
         {
             public List<List<ITokenComparerPlus>> ComparersStack;
+            public List<List<ITokenComparerPlus>> ActiveStack;
             public List<ITokenComparerPlus> ActiveComparers = new List<ITokenComparerPlus>();
 
             public bool HasResults
@@ -93,6 +94,7 @@ namespace Symenex.DocumentAnalysis.Core.Common.Comparers
             state.ActiveComparers.Clear();
             state.ActiveComparers.AddRange(_allComparers);
             state.ComparersStack = null;
+            state.ActiveStack = null;
         }
 
         #endregion
@@ -128,6 +130,8 @@ namespace Symenex.DocumentAnalysis.Core.Common.Comparers
                 ResetComparers(searchContext);
             }
 
+            List<ITokenComparerPlus> activeBefore = new List<ITokenComparerPlus>(state.ActiveComparers);
+            List<ITokenComparerPlus> matched = new List<ITokenComparerPlus>();
             bool hasPartial = false;
             bool hasFull = false;
             // Loops over a copy, because finished alternatives are removed from the live list
@@ -135,6 +139,11 @@ namespace Symenex.DocumentAnalysis.Core.Common.Comparers
             foreach (ITokenComparerPlus comparer in state.ActiveComparers.ToList())
             {
                 CompareResult localResult = comparer.EqualsPlus(searchContext, token);
+
+                if (localResult != CompareResult.NoMatch)
+                {
+                    matched.Add(comparer);
+                }
 
                 if ((localResult & CompareResult.FullMatch) > 0)
                 {
@@ -181,10 +190,12 @@ namespace Symenex.DocumentAnalysis.Core.Common.Comparers
                 if (state.ComparersStack==null)
                 {
                     state.ComparersStack = new List<List<ITokenComparerPlus>>();
+                    state.ActiveStack = new List<List<ITokenComparerPlus>>();
                 }
-                // The snapshot is taken after the removals, so it records which alternatives were
-                // still active after this token.
-                state.ComparersStack.Add(new List<ITokenComparerPlus>(state.ActiveComparers));
+                // The snapshot records which alternatives matched this token, and which were
+                // active before it.
+                state.ComparersStack.Add(matched);
+                state.ActiveStack.Add(activeBefore);
             }
 
             // Done
@@ -212,7 +223,7 @@ namespace Symenex.DocumentAnalysis.Core.Common.Comparers
                 // Pop the most recent one off the stack and release it
                 int indexLast = state.ComparersStack.Count - 1;
 
-                // Releases only the alternatives still active after that token. Alternatives
+                // Releases only the alternatives that matched that token. Alternatives
                 // removed earlier are not released here.
                 if (indexLast >= 0)
                 {
@@ -221,8 +232,11 @@ namespace Symenex.DocumentAnalysis.Core.Common.Comparers
                     {
                         comparer.ReleaseResult(searchContext);
                     }
+                    // Restore the alternatives active before that token
+                    state.ActiveComparers = state.ActiveStack[indexLast];
                     // Remove  from parent
                     state.ComparersStack.RemoveAt(indexLast);
+                    state.ActiveStack.RemoveAt(indexLast);
 
                 }
                 // Once the last snapshot is popped, all alternatives are restored as a fresh
@@ -233,6 +247,7 @@ namespace Symenex.DocumentAnalysis.Core.Common.Comparers
                     state.ActiveComparers.Clear();
                     state.ActiveComparers.AddRange(_allComparers);
                     state.ComparersStack = null;
+                    state.ActiveStack = null;
                 }
             }
             // Always call base implementation
