@@ -79,7 +79,7 @@ namespace Symenex.DocumentAnalysis.Core.Common.Comparers
             {
                 // Stops at the first full match, so children after it are not evaluated for this
                 // token.
-                if (comparer.EqualsPlus(searchContext, token) == CompareResult.FullMatch)
+                if ((comparer.EqualsPlus(searchContext, token) & CompareResult.FullMatch) == CompareResult.FullMatch)
                 {
                     result = CompareResult.FullMatch;
                     break;
