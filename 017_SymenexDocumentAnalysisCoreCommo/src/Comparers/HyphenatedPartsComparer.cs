@@ -19,16 +19,16 @@ namespace Symenex.DocumentAnalysis.Core.Common.Comparers
     public abstract class HyphenatedPartsComparer : CustomComparerBase
     {
         /// <summary>
-        /// Static, so separators are shared by every instance and by all derived types.
+        /// Held per instance, so extra separators apply only to the instance that was given them.
         /// </summary>
-        private static readonly HashSet<string> Separators = new HashSet<string>(StringHelper.HyphenStrings);
+        private readonly HashSet<string> Separators = new HashSet<string>(StringHelper.HyphenStrings);
         private readonly HashSet<string> _firstPartCategories;
         private readonly HashSet<string> _secondPartCategories;
         private readonly bool _matchFirstPartAlone;
         /// <summary>
-        /// Built from the shared set, so it sees separators added later by any constructor.
+        /// Built from this instance's set, so it sees separators added later by the constructors.
         /// </summary>
-        private static readonly TokenSelectionCriteria TokenSelectCriteria = new TokenSelectionCriteria(null, false, true, Separators);
+        private readonly TokenSelectionCriteria TokenSelectCriteria;
 
         /// <summary>
         /// Member variable matchFirstPartAlone, specifies whether to treat the hyphen token as optional within the
@@ -44,6 +44,7 @@ namespace Symenex.DocumentAnalysis.Core.Common.Comparers
             _firstPartCategories = firstPartCategories;
             _secondPartCategories = secondPartCategories;
             _matchFirstPartAlone = matchFirstPartAlone;
+            TokenSelectCriteria = new TokenSelectionCriteria(null, false, true, Separators);
         }
 
         /// <summary>
@@ -60,8 +61,7 @@ namespace Symenex.DocumentAnalysis.Core.Common.Comparers
         {
             if (additionalSeparators != null)
             {
-                // UnionWith changes the shared static set, so extra separators given to one
-                // instance apply to all instances and are never removed.
+                // UnionWith changes this instance's set, so extra separators apply only here.
                 Separators.UnionWith(additionalSeparators);
             }
         }
