@@ -264,7 +264,7 @@ namespace Symenex.DocumentAnalysis.Core.Common.Comparers
                 if (NotCategories != null && token.HasCategory(NotCategories))
                     compareResult = CompareResult.NoMatch;
                 else if (IsWildcard)
-                    return CompareResult.FullMatch;
+                    compareResult = CompareResult.FullMatch;
                 else if (Texts != null)
                 {
                     if (!EqualsText(token.Text))
