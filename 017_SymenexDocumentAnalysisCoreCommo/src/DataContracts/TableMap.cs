@@ -18,13 +18,14 @@ namespace Symenex.DocumentAnalysis.Core.Common.DataContracts
         }
 
         /// <summary>
-        /// Derived from TableKeys and has no setter. A serializer that needs a setter on read may
-        /// reject it or drop it. It throws if TableKeys is set to null.
+        /// Derived from TableKeys; its private setter exists only for serializers and ignores the
+        /// value read. It throws if TableKeys is set to null.
         /// </summary>
         [DataMember]
         public int NestingLevel
         {
             get { return TableKeys.Count; }
+            private set { }
         }
         [DataMember]
         public List<TableKey> TableKeys { get; set; }
