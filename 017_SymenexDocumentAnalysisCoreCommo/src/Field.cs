@@ -21,14 +21,14 @@ namespace Symenex.DocumentAnalysis.Core.Common
         /// Position is fixed at construction because the setter is private; only the field code,
         /// text and flags change later.
         /// </summary>
-        public int ParagraphIndex { get; private set; }
-        public int CharacterIndex { get; private set; }
-        public EFieldCode FieldCode { get; set; }
-        public string InstrText { get; set; }
-        public bool IsInstrText { get; set; }
-        public bool AfterSeparator { get; set; }
-        public bool Lock { get; set; }
-        public bool FieldData { get; set; }
+        [DataMember] public int ParagraphIndex { get; private set; }
+        [DataMember] public int CharacterIndex { get; private set; }
+        [DataMember] public EFieldCode FieldCode { get; set; }
+        [DataMember] public string InstrText { get; set; }
+        [DataMember] public bool IsInstrText { get; set; }
+        [DataMember] public bool AfterSeparator { get; set; }
+        [DataMember] public bool Lock { get; set; }
+        [DataMember] public bool FieldData { get; set; }
         public NumberingElement NumberingElement { get; set; }
         public int Id { get; set; }
     }
