@@ -331,7 +331,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
 				// Restores order by DocumentId, then Id, so that the appended tokens fall into
 				// place. This assumes the existing tokens were already in that order, which a
 				// single insertion would otherwise disturb.
-				if (GuiTableEmptyCellsTokens.Count > 1)
+				if (GuiTableEmptyCellsTokens.Count > 0)
 				{
 					Tokens.Sort((a, b) =>
 					{
