@@ -21,6 +21,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         private List<string> _patternArray = new List<string>();
         private List<ENumberingPatternType> _patternArrayTypes = new List<ENumberingPatternType>();
         private string _stringPattern = string.Empty;
+        private string _stringPatternNumberingElement = string.Empty;
         #endregion
 
         #region constructor and properities
@@ -484,8 +485,8 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
-                // The result is cached in _stringPattern and shared with PatternNumberingElement,
-                // so whichever is read first after a parse fills the cache for both.
+                // The result is cached in _stringPattern; PatternNumberingElement keeps its own
+                // cache, and a parse resets both.
                 if (_stringPattern == string.Empty)
                 {
                     if (this.PatternArrayRaw != null)
@@ -531,7 +532,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
-                if (_stringPattern == string.Empty)
+                if (_stringPatternNumberingElement == string.Empty)
                 {
                     StringBuilder sbPattern = new StringBuilder();
                     for (int i = 0; i < this.PatternArrayRaw.Count; i++)
@@ -561,14 +562,13 @@ namespace Symenex.DocumentAnalysis.Core.Common
                             }
                         } //for (int j = 0; j < patternArrayRaw.Length; j++)
 
-                        // The check starts at j = 2, so the first two characters are never
-                        // compared; a part whose characters from index 1 on are all equal
-                        // collapses to its first character, e.g. "NN" → "N".
+                        // A part whose characters are all equal collapses to its first
+                        // character, e.g. "NN" → "N".
                         bool boolSame = true;
                         string s = sbPatternPart.ToString();
                         for (int j = 0; j < s.Length; j++)
                         {
-                            if (j > 1 && s[j] != s[j-1])
+                            if (j > 0 && s[j] != s[j-1])
                             {
                                 boolSame = false;
                                 break;
@@ -607,9 +607,9 @@ namespace Symenex.DocumentAnalysis.Core.Common
                             sbPattern.Append(sbPatternPart);
                         }
                     } // for (int i = 0; i < this.PatternArrayRaw.Count; i++)
-                    _stringPattern = sbPattern.ToString();
-                } // if (_stringPattern == string.Empty)
-                return _stringPattern;
+                    _stringPatternNumberingElement = sbPattern.ToString();
+                } // if (_stringPatternNumberingElement == string.Empty)
+                return _stringPatternNumberingElement;
             } // get
         } // string PatternNumberingElement
 
@@ -642,6 +642,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             this.Text = stringPattern;
             this._stringPattern = string.Empty;
+            this._stringPatternNumberingElement = string.Empty;
             NumberingElement.ParseNumberingPattern(this.Text,
                 numberinElementPrevious,
                 numberingElementNext,
