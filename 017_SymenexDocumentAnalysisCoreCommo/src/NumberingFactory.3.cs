@@ -4,6 +4,8 @@ namespace Symenex.DocumentAnalysis.Core.Common
 {
     public partial class NumberingFactory
     {
+        private static readonly object _dictionaryOrdinalNumericLock = new object();
+
         #region properties
 
         /// <summary>
@@ -22,6 +24,8 @@ namespace Symenex.DocumentAnalysis.Core.Common
             {
                 // Only a null field starts the build. Once the field holds a dictionary, even one
                 // with fewer than 1000 entries, it is returned as it stands.
+                lock (_dictionaryOrdinalNumericLock)
+                {
                 if (_dictionaryOrdinalNumeric == null)
                 {
                     // Created with the default capacity, so the dictionary resizes several times
@@ -1108,6 +1112,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
                     // and a null key throws ArgumentNullException either way. Keys run from 3
                     // characters ("1st") to 6 characters ("1000th").
                     _dictionaryOrdinalNumeric.Add("1000th", _dictionaryOrdinalNumeric.Count + 1);
+                }
                 }
                 // Returns the shared instance itself rather than a copy, so callers that need to
                 // change entries must copy it first to avoid affecting every other caller.
