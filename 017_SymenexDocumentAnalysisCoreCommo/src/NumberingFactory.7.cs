@@ -761,12 +761,11 @@ namespace Symenex.DocumentAnalysis.Core.Common
             if (stringStyleId != null && _styles.ContainsKey(stringStyleId))
             {
                 Style style = _styles[stringStyleId];
-                // A font set on the style, or on a base style, makes this return a new FontIq
-                // rather than that style's own font. Only the default style's Font object is
+                // A font set on the style, or on the nearest base style that has one, is
                 // returned as it is.
                 if (style.Font != null)
                 {
-                    font = GetFont();
+                    font = style.Font;
                 }
                 else
                 {
@@ -777,7 +776,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
                         
                         if (style.Font != null)
                         {
-                            font = GetFont();
+                            font = style.Font;
                             break;
                         }
                     }
