@@ -41,11 +41,11 @@ namespace Symenex.DocumentAnalysis.Core.Common
                 }
                 else
                 {
-                    // Walks the BasedOn chain until a style sets a justification. The first pass
-                    // checks the starting style again, which is already known to be empty. A cycle
-                    // in BasedOn would loop forever.
+                    // Walks the BasedOn chain until a style sets a justification. Each pass moves
+                    // to the parent before checking it. A cycle in BasedOn would loop forever.
                     while (!string.IsNullOrEmpty(oStyle.BasedOn) && _styles.ContainsKey(oStyle.BasedOn))
                     {
+                        oStyle = _styles[oStyle.BasedOn];
                         if (!string.IsNullOrEmpty(oStyle.Justification))
                         {
                             try
@@ -59,8 +59,6 @@ namespace Symenex.DocumentAnalysis.Core.Common
 
                             break;
                         }
-
-                        oStyle = _styles[oStyle.BasedOn];
                     }
                 }
             }
@@ -646,10 +644,10 @@ namespace Symenex.DocumentAnalysis.Core.Common
                         {
                             if (levelsRequested.ContainsKey(textDrivenLevelIndex))
                             {
-                                // The slot is read by level number, not by key position, so this
-                                // only lines up when the requested keys run "0", "1", "2"... with
-                                // no gaps.
-                                if ((levelDefinitions[Convert.ToInt32(textDrivenLevelIndex)].Item1 == numPatternType) || ((levelDefinitions[Convert.ToInt32(textDrivenLevelIndex)].Item1 & ENumberingPatternType.Roman) != ENumberingPatternType.Roman))
+                                // The slot is read by key position; a level with no slot reuses
+                                // the pattern held in the requested list.
+                                Tuple<ENumberingPatternType, Lvl, int> referencedDefinition = levelDefinitions[levelsRequested.IndexOfKey(textDrivenLevelIndex)];
+                                if (referencedDefinition == null || (referencedDefinition.Item1 == numPatternType) || ((referencedDefinition.Item1 & ENumberingPatternType.Roman) != ENumberingPatternType.Roman))
                                 {
                                     // The referenced level is reused as already rendered, unless
                                     // it is roman and this level's type differs.
@@ -658,12 +656,12 @@ namespace Symenex.DocumentAnalysis.Core.Common
                                 else
                                 {
                                     // get the template text pattern for this level
-                                    int tempElementIndex = levelDefinitions[Convert.ToInt32(textDrivenLevelIndex)].Item3;
+                                    int tempElementIndex = referencedDefinition.Item3;
                                     // A roman parent referenced from a level of another type is
                                     // rendered again in this level's type. Its stored value is
                                     // copied to a local so the ref increment in GetPattern does
                                     // not change the parent's slot.
-                                    requestedTextDrivenLevels[j][2] = GetPattern(numPatternType, levelDefinitions[Convert.ToInt32(textDrivenLevelIndex)].Item2, ref tempElementIndex);
+                                    requestedTextDrivenLevels[j][2] = GetPattern(numPatternType, referencedDefinition.Item2, ref tempElementIndex);
                                 }
                             }
                         }
