@@ -344,6 +344,7 @@ namespace Symenex.DocumentAnalysis.Core.Common.Plus
                 CitationLookups = microEngineResultPlus.CitationLookups,
                 TableOfAuthoritiesCategory = microEngineResultPlus.TableOfAuthoritiesCategory,
                 TaCodeShortForm = microEngineResultPlus.TaCodeShortForm,
+                Replacements = microEngineResultPlus.Replacements,
                 Pattern = microEngineResultPlus.Pattern,
                 PatternHitPath = microEngineResultPlus.PatternHitPath,
             };
