@@ -230,7 +230,7 @@ namespace Symenex.DocumentAnalysis.Core.Common.Plus
 
         public static void PurgeDuplicatesSortByPosition(List<ISequentialTokenPlus> tokens, HashSet<string> exludedCategories)
         {
-            var processed = new HashSet<int>();
+            var processed = new HashSet<long>();
             var newTokens = new List<ISequentialTokenPlus>();
             foreach (var token in tokens)
             {
@@ -242,7 +242,7 @@ namespace Symenex.DocumentAnalysis.Core.Common.Plus
                 // Packs the document into the bits above 26 and the token id below. Ids of 2^26 or
                 // more collide across documents, e.g. document 0 gives (1 << 26) | id. The first
                 // occurrence wins.
-                var id = ((token.DocumentId + 1) << 26) | token.Id;
+                var id = ((long)(token.DocumentId + 1) << 26) | token.Id;
                 if (processed.Add(id))
                 {
                     newTokens.Add(token);
