@@ -364,7 +364,7 @@ namespace Symenex.DocumentAnalysis.Core.Common.Reports
             {
                 var name = Path.GetFileName(file);
                 // Take the only XSLT, or the first one whose name starts with the given prefix
-                if (fileInfos.Length == 1 || (name != null && name.StartsWith(defaultReportPrefix, StringComparison.InvariantCultureIgnoreCase)))
+                if (fileInfos.Length == 1 || (name != null && defaultReportPrefix != null && name.StartsWith(defaultReportPrefix, StringComparison.InvariantCultureIgnoreCase)))
                 {
                     fileName = file;
                     break;
