@@ -84,6 +84,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
                     MatchCount = numberOfMatchedTokens;
                     MatchedSequences.Clear();
                     TokenEnd = token;
+                    _match = null;
                 }
 
                 foreach (var node in matcherTreeNode.LeafTokenSequenceMatcherPluses.Values)
@@ -93,6 +94,11 @@ namespace Symenex.DocumentAnalysis.Core.Common
                     {
                         if (matchedSequence != null)
                         {
+                            if (list == null)
+                            {
+                                list = new List<MatchedSequence>();
+                                MatchedSequences[node] = list;
+                            }
                             list.Add(matchedSequence.Clone());
                         }
                     }
