@@ -386,16 +386,17 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             int lineTolerance = 2;
             var lineNumber = token.LineNumber;
-            // Previous.LineNumber - lineNumber is zero or negative for earlier lines, so this
-            // bound never stops the walk. The loop ends at a token with a NumberingElement, or at
-            // the list head.
-            while (token != null && token.Previous != null && token.Previous.LineNumber - lineNumber <= lineTolerance)
+            // lineNumber - Previous.LineNumber is the distance back to the earlier line, so the
+            // walk stops once that distance exceeds the tolerance. The loop ends at a token with a
+            // NumberingElement, at the tolerance bound, or at the list head.
+            while (token != null && token.Previous != null && lineNumber - token.Previous.LineNumber <= lineTolerance)
             {
                 if (token.NumberingElement != null) break;
                 token = token.Previous as ISequentialTokenPlus;
             }
-            // When no token has a NumberingElement, the list head is returned, not null. A null
-            // argument throws on the LineNumber read.
+            // When no token within the tolerance has a NumberingElement, the earliest token within
+            // it is returned, not null; callers check its NumberingElement. A null argument throws
+            // on the LineNumber read.
             return token;
         }
 
