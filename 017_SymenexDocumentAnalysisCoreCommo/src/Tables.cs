@@ -62,7 +62,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         /// Nested means the first token of row key 0 sits in a cell that has a parent cell; a table
         /// without a row keyed 0 is reported as not nested.
         /// </summary>
-        public bool IsNested => Rows.Count > 0 && Rows[0].Cells.Count > 0 && Rows[0].Cells[0].Tokens.Count > 0 &&
+        public bool IsNested => Rows.ContainsKey(0) && Rows[0].Cells.ContainsKey(0) && Rows[0].Cells[0].Tokens.Count > 0 &&
                                 Rows[0].Cells[0].Tokens[0].TableCell != null &&
                                 Rows[0].Cells[0].Tokens[0].TableCell.ParentCell != null;
 
