@@ -48,7 +48,7 @@ namespace Belrorix.Licensing.Client.Configuration
 
             foreach (var child in (System.Collections.IEnumerable) obj)
             {
-                var cast = Convert.ChangeType(child, innerType);
+                var cast = innerType.IsInstanceOfType(child) ? child : Convert.ChangeType(child, innerType);
                 list.Add(cast);
             }
 
