@@ -185,6 +185,8 @@ namespace Telbeno.Zalsatia.ContractCompanion
         /// </summary>
         public async void GetApiAsync()
         {
+            try
+            {
             DeleteEagleEyeFile();
 
             var configKey = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("CCProductKey");
@@ -210,6 +212,11 @@ namespace Telbeno.Zalsatia.ContractCompanion
                        );
 
             _subwayApi = api;
+            }
+            catch (Exception ex)
+            {
+                ex.WriteException();
+            }
         }
 
         public void CCActiveDraftingUndo()
