@@ -517,8 +517,8 @@ namespace Telbeno.Zalsatia.Preferences
                 }
 
                 TelbenoApplicationState state = StateManager.Validate();
-                if (state.Equals(TelbenoApplicationState.ClientIdNotRequired)
-                    && state.Equals(TelbenoApplicationState.Ready)
+                if ((state.Equals(TelbenoApplicationState.ClientIdNotRequired)
+                    || state.Equals(TelbenoApplicationState.Ready))
                     && Helper.Preferences.Current.TelbenoUserEntitlement.LsaFirm)
                 {
                     SetLsaFirmAppDetails();
