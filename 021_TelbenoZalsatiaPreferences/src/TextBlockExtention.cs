@@ -76,13 +76,13 @@ namespace Telbeno.Zalsatia.Preferences
 
                 // get the stored Linq To Xml document
                 XElement doc = e.NewValue as XElement;
-                // Setting the property to null leaves the existing inlines in place; nothing is
-                // cleared.
+                // Existing inlines are cleared first, so setting the property to null leaves the
+                // TextBlock empty.
+                textBlock.Inlines.Clear();
                 if (doc == null)
                     return;
 
-                // Inlines are appended and never cleared, so assigning a new value adds to the
-                // text already shown.
+                // Inlines are rebuilt from the new value, replacing the text previously shown.
                 Run run = null;
 
                 //if there are no child element, assume its plain string.
