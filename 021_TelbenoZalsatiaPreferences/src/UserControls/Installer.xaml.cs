@@ -22,8 +22,8 @@ namespace Telbeno.Zalsatia.Preferences.UserControls
         #region Constructor
 
         /// <summary>
-        /// Subscribes to a static event, so the view model keeps this control alive and calls it
-        /// after it leaves the visual tree.
+        /// Subscribes to a static event while the control is in the visual tree; the subscription
+        /// is dropped on unload and restored on load.
         /// </summary>
         public InstallerWindow()
         {
@@ -31,6 +31,12 @@ namespace Telbeno.Zalsatia.Preferences.UserControls
             {
                 InitializeComponent();
                 InstallerViewModel.OnStatusUpdated += InstallerViewModel_OnStatusUpdated;
+                Loaded += (s, a) =>
+                {
+                    InstallerViewModel.OnStatusUpdated -= InstallerViewModel_OnStatusUpdated;
+                    InstallerViewModel.OnStatusUpdated += InstallerViewModel_OnStatusUpdated;
+                };
+                Unloaded += (s, a) => InstallerViewModel.OnStatusUpdated -= InstallerViewModel_OnStatusUpdated;
             }
             catch (Exception e)
             {
