@@ -505,9 +505,8 @@ namespace Telbeno.Zalsatia.Preferences.ViewModel
 
             if (attribute != null)
             {
-              // First throws when no radio matches the stored case name, so the remaining setup is
-              // skipped and the exception is logged by the catch below.
-              XElement e = m_CitationFormatFromConfig.Descendants("radio").First(element =>
+              // When no radio matches the stored case name, no id is taken from the preference.
+              XElement e = m_CitationFormatFromConfig.Descendants("radio").FirstOrDefault(element =>
                                       element.Attribute("value").Value.ToUpper() == attribute.Value.ToUpper());
 
               if (e != null)
@@ -692,14 +691,13 @@ namespace Telbeno.Zalsatia.Preferences.ViewModel
         }
 
         XElement tableOfAuthorities = userPreferences.Element("tableofauthorities");
-        // This assumes tableofauthorities exists. If it is absent, the save throws and returns
-        // false after the earlier changes have already been applied.
-        if (tableOfAuthorities.Element("excludecitationsindocheading") != null)
+        // When tableofauthorities is absent, this setting is not written.
+        if (tableOfAuthorities != null && tableOfAuthorities.Element("excludecitationsindocheading") != null)
         {
           tableOfAuthorities.Element("excludecitationsindocheading").SetAttributeValue(
               "value", ExcludeCitationsInDocHeading.ToString().ToLower());
         }
-        else
+        else if (tableOfAuthorities != null)
         {
           tableOfAuthorities.Add(new XElement("excludecitationsindocheading",
                                new XAttribute("value", ExcludeCitationsInDocHeading.ToString().ToLower())));
