@@ -189,6 +189,12 @@ namespace Telbeno.Zalsatia.Preferences.ViewModel
           return false;
         }
 
+        // Modules were never loaded, so the stored module list is kept as it is.
+        if (SelectedFormsModulesLPA == null)
+        {
+          return true;
+        }
+
         if (userPreferences.Elements("lpaformsmodules").Any())
         {
           userPreferences.Element("lpaformsmodules").Remove();
