@@ -101,9 +101,9 @@ namespace Telbeno.Zalsatia.Preferences.ViewModel
                     return;
                 HtmlElement head = signInRequest.Document.GetElementById("TelbenoId");
                 signInRequest.Document.GetElementById("ribbonProfile");
-                // A missing TelbenoId element yields "None", which is non-blank, so it is saved
-                // and counted as a successful sign-in.
-                var request = (head != null) ? head.GetAttribute("content") : "None";
+                // A missing TelbenoId element yields an empty value, so nothing is saved and the
+                // sign-in is not counted as successful.
+                var request = (head != null) ? head.GetAttribute("content") : string.Empty;
                 ClientIdManager.SetIsMandatoryClientId(CheckForMandatoryFlag(signInRequest));
                 if (!string.IsNullOrWhiteSpace(request))
                 {
