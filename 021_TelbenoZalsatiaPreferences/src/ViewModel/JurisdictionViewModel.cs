@@ -363,8 +363,7 @@ namespace Telbeno.Zalsatia.Preferences.ViewModel
         /// <summary>
         /// Turns the checkbox tables into the "jurisdictions" element that gets saved. A full group
         /// collapses into its header with selected="true". Only if every group is full does the
-        /// result reduce to the config's "All" node. On an exception it returns whatever was built
-        /// so far, possibly a partly filled or empty element.
+        /// result reduce to the config's "All" node. On an exception it returns null.
         /// </summary>
         private XElement SetSelectedCourt()
         {
@@ -527,6 +526,7 @@ namespace Telbeno.Zalsatia.Preferences.ViewModel
 
                         if (federalCourts.Count > 0 || federalCircuits.Count > 0)
                         {
+                            FederalElement.SetAttributeValue("selected", null);
 
                             // all federal by court element
                             if (federalCourts.Count > 0)
@@ -575,6 +575,7 @@ namespace Telbeno.Zalsatia.Preferences.ViewModel
                         }
                         else
                         {
+                            StateElement.SetAttributeValue("selected", null);
                             foreach (string jurisdiction in states)
                             {
                                 // States are looked up two levels down by exact title. Courts and
@@ -592,6 +593,7 @@ namespace Telbeno.Zalsatia.Preferences.ViewModel
             catch (Exception ex)
             {
                 Telbeno.Zalsatia.Logger.AddInTrace.WriteException(ex);
+                return null;
             }
             return tempJurisdictionEle;
         }
@@ -613,11 +615,13 @@ namespace Telbeno.Zalsatia.Preferences.ViewModel
             {
                 if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation.Equals(TelbenoAdaptation.LN_US))
                 {
+                    var selectedJurisdiction = SetSelectedCourt();
+                    // If SetSelectedCourt returned null, the old "jurisdictions" element is
+                    // kept and the save is reported as failed.
+                    if (selectedJurisdiction == null)
+                        return false;
                     if (userPreferences.Element(XName.Get("jurisdictions")) != null)
                         userPreferences.Element(XName.Get("jurisdictions")).Remove();
-                    var selectedJurisdiction = SetSelectedCourt();
-                    // If SetSelectedCourt returned null, Add does nothing, so the old
-                    // "jurisdictions" element, already removed above, is simply gone.
                     userPreferences.Add(selectedJurisdiction);
 
                 }
