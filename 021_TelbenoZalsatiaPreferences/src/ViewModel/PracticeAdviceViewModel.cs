@@ -224,6 +224,10 @@ namespace Telbeno.Zalsatia.Preferences.ViewModel
                 // A null argument returns false without changing anything.
                 if (userPreferences != null)
                 {
+                    // Modules were not loaded, so the saved selection is kept as it is.
+                    if (SelectedPracticeAdviceModules == null)
+                        return true;
+
                     //Save selected modules as :
                     // <preferences>
                     //  <practiceadvicemodules>
