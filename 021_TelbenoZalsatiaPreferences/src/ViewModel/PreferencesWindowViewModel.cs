@@ -61,10 +61,11 @@ namespace Telbeno.Zalsatia.Preferences.ViewModel
                 if (m_CallerType == PreferenceCallerType.InstallationWizard)
                 {
                     m_SignInStatus = new SignInStatusEventArgs { IsSignedIn = true };
-                    // Subscribed on a static event, so this instance receives installer status
-                    // updates for as long as the subscription lasts.
+                    // Subscribed on a static event until the window closes (ReleaseStatusEvents),
+                    // so this instance receives installer status updates only while it is shown.
                     InstallerViewModel.OnStatusUpdated += InstallerViewModel_OnStatusUpdated;
                     ActiveWorkSpace = new InstallerViewModel();
+                    return;
                 }
 
                 // In the law edition, LPA users are sent straight to the page their caller asked
@@ -165,6 +166,14 @@ namespace Telbeno.Zalsatia.Preferences.ViewModel
         #endregion Constructor
 
         #region Event handling
+
+        /// <summary>
+        /// Called when the window closes: drops the static installer status subscription.
+        /// </summary>
+        internal void ReleaseStatusEvents()
+        {
+            InstallerViewModel.OnStatusUpdated -= InstallerViewModel_OnStatusUpdated;
+        }
 
         /// <summary>
         /// Enables the pages only after the installer reports that sign-in is finished and
@@ -450,6 +459,9 @@ namespace Telbeno.Zalsatia.Preferences.ViewModel
                 m_DialogBoxSettingsViewModel = null;
                 m_CheckQuotesViewModel = null;
                 m_NotificationsViewModel = null;
+                m_AnalyzeDocumentViewModel = null;
+                m_PracticeAdviceViewModel = null;
+                m_FormsViewModel = null;
                 m_searchViewModel = null;   
             }
             catch (Exception exception)
@@ -649,9 +661,12 @@ namespace Telbeno.Zalsatia.Preferences.ViewModel
         private void ToaOnCiteFormatOpenClicked(object sender, EventArgs e)
         {
             LoadCitationSettings();
-            CommandViewModel selectedItem = Commands.First(cmd => cmd.DisplayName == "Citation Format");
-            selectedItem.Command.Execute(null);
-            selectedItem.IsActive = true;
+            CommandViewModel selectedItem = Commands.FirstOrDefault(cmd => cmd.DisplayName == "Citation Format");
+            if (selectedItem != null)
+            {
+                selectedItem.Command.Execute(null);
+                selectedItem.IsActive = true;
+            }
         }
 
         /// <summary>
