@@ -84,7 +84,7 @@ namespace Telbeno.Zalsatia.Preferences.ViewModel
                 // untouched.
                 if (data.Count() != 0)
                 {
-                    var dataXml = new XDocument(data);
+                    var dataXml = new XDocument(new XElement("Template", data));
                     this.SearchList = this.GetSearchList(dataXml, MergedConfigElement);
                 }
             }
@@ -339,14 +339,16 @@ namespace Telbeno.Zalsatia.Preferences.ViewModel
                 if (null == userPreferences)
                     return false;
 
+                // If SaveSearch returns null, XElement.Parse throws and the method returns false
+                // before the old "search" element is removed.
+                var newSearch = XElement.Parse(SaveSearch());
+
                 if (null != userPreferences.Element("search"))
                 {
                     userPreferences.Element("search").Remove();
                 }
 
-                // If SaveSearch returns null, XElement.Parse throws and the method returns false
-                // after the old "search" element has already been removed.
-                userPreferences.Add(XElement.Parse(SaveSearch()));
+                userPreferences.Add(newSearch);
 
                 return true;
             }
