@@ -1087,10 +1087,10 @@ namespace Telbeno.Zalsatia.Preferences
                         {
                             _isForgotClicked = true;
                         }
-                    // Any element whose outer HTML contains "cancel" sends the browser back to the
-                    // configured sign-in URL and skips the SAML file URL. The credential capture
-                    // below still runs.
-                    if (!string.IsNullOrWhiteSpace(element.OuterHtml) && element.OuterHtml.ToLower().Contains("cancel"))
+                    // Any element other than the page body whose outer HTML contains "cancel" sends
+                    // the browser back to the configured sign-in URL and skips the SAML file URL.
+                    // The credential capture below still runs.
+                    if (element != _wbTelbenoWebBrowser.Document.Body && !string.IsNullOrWhiteSpace(element.OuterHtml) && element.OuterHtml.ToLower().Contains("cancel"))
                     {
                         _returnToSignin = true;
                         m_shouldCancelNavigation = false;
