@@ -84,7 +84,8 @@ namespace Minerex.AbstractDocLibrary
             {
                 // Carriage return, \a and form feed become spaces so each paragraph stays on one
                 // line.
-                var text = segment.Range.Text.Replace("\r", " ").Replace("\a", " ").Replace("\f", " ");
+                var text = segment.Range.Text.Replace("\r", " ").Replace("\a", " ").Replace("\f", " ")
+                    .Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
                 if (stories.ContainsKey(segment.story))
                     stories[segment.story].AppendFormat("<p>{0}</p>", text);
             }
