@@ -84,14 +84,13 @@ namespace Minerex.AbstractDocLibrary
             }
             set
             {
-                // Replacement keeps text up to Start - 1, so one character before Start is also
-                // dropped.
+                // Replacement keeps the text before Start and the text from End onwards.
                 if (_Text == null || _Text.Length == 0)
                     _Text = value;
                 else if (this.Start > 0 && this.End < _Text.Length)
-                    _Text = _Text.Substring(0, this.Start - 1) + value + _Text.Substring(this.End);
+                    _Text = _Text.Substring(0, this.Start) + value + _Text.Substring(this.End);
                 else if (this.Start > 0)
-                    _Text = _Text.Substring(0, this.Start - 1) + value;
+                    _Text = _Text.Substring(0, this.Start) + value;
                 else if (this.End < _Text.Length)
                     _Text = value + _Text.Substring(this.End);
                 else
