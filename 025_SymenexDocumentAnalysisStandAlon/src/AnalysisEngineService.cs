@@ -344,6 +344,8 @@ namespace Symenex.DocumentAnalysis.StandAloneService
             // Process enumeration and the coordinator call can be slow. Stopping here keeps ticks
             // from overlapping until Start at the end.
             TriggerProcessWatchingTimer.Stop();
+            try
+            {
 
             var iSeeTriggerProcessThisTimeAround = CanSeeTriggerProcess(_dormantTrigger);
             // When this process also hosts the coordinator and it answers with a task pane count,
@@ -410,6 +412,9 @@ namespace Symenex.DocumentAnalysis.StandAloneService
                 EmptyWorkingSet(System.Diagnostics.Process.GetCurrentProcess().Handle);
             }
 
+            }
+            finally
+            {
             // The first 50 ms tick switches to the configured interval. Later ticks leave it
             // unchanged.
             if ((int)TriggerProcessWatchingTimer.Interval != _dormantCheckInterval * 1000)
@@ -417,6 +422,7 @@ namespace Symenex.DocumentAnalysis.StandAloneService
                 TriggerProcessWatchingTimer.Interval = _dormantCheckInterval * 1000;
             }
             TriggerProcessWatchingTimer.Start();
+            }
         }
 
 
