@@ -428,6 +428,7 @@ namespace Symenex.DocumentAnalysis.AddIn
 
                 if (image == null)
                 {
+                    stringImage = Path.GetFileName(stringImage);
                     var manifestResources = Assembly.GetExecutingAssembly().GetManifestResourceNames();
                     // Embedded resource names are the default namespace, folder and file name
                     // joined by dots, compared without regard to case.
