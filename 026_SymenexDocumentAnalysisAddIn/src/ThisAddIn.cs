@@ -78,6 +78,7 @@ namespace Symenex.DocumentAnalysis.AddIn
         private SymenexContext _logger;
         private bool? _productKeyValid;
         private RibbonXml _symenexApi;
+        private bool _startupRan;
 
         private string ProductTypeString
         {
@@ -206,6 +207,11 @@ namespace Symenex.DocumentAnalysis.AddIn
 
         private void ThisAddIn_Startup(object sender, EventArgs e)
         {
+            if (_startupRan)
+            {
+                return;
+            }
+            _startupRan = true;
             Dictionary<string, double> timeDictionary = new Dictionary<string, double>();
             try
             {
@@ -1334,8 +1340,8 @@ namespace Symenex.DocumentAnalysis.AddIn
                 addIn.Startup += new EventHandler(ThisAddIn_Startup);
                 addIn.Shutdown += new System.EventHandler(ThisAddIn_Shutdown);
 
-                // Startup is run once now and again when the host raises its Startup event;
-                // EnableLogging only sets up logging the first time.
+                // Startup is run now; when the host raises its Startup event later, the
+                // handler finds startup already done and returns.
                 ThisAddIn_Startup(null, null);
             }
             const string timingName = "StartupGetSymenexApiTime (including ThisAddIn_Startup method), ms";
@@ -1544,7 +1550,7 @@ namespace Symenex.DocumentAnalysis.AddIn
             if (document != null && DocumentHelper.CheckForProtectedDocument(document))
             {
                 var taskPaneVm = CurrentTaskPaneViewModel(document);
-                AnalyzeAndRunAction(() => RemoveTableOfAuthoritiesInternal(taskPaneVm, includeTaCodes));
+                AnalyzeAndRunAction(() => RemoveTableOfAuthoritiesInternal(taskPaneVm ?? CurrentTaskPaneViewModel(document), includeTaCodes));
             }
         }
 
