@@ -139,8 +139,13 @@ namespace Symenex.ExcelXmlParser
                 if (xmlReader.NodeType == XmlNodeType.Element && xmlReader.Name == "font")
                 {
                     var font = new FontAttributes();
-                    
-                    while (xmlReader.Read())
+                    var isEmptyFont = xmlReader.IsEmptyElement;
+                    if (isEmptyFont)
+                    {
+                        fonts.Add(fonts.Count, font);
+                    }
+
+                    while (!isEmptyFont && xmlReader.Read())
                     {
                         // The first end element closes the font, so every font child must be
                         // empty. If a child has content, the font is stored early and any later
@@ -235,9 +240,10 @@ namespace Symenex.ExcelXmlParser
             {
                 var row = new Row {Id = Convert.ToInt32(xmlReader.GetAttribute("r"))};
                 var cells = new List<Cell>();
+                var isEmptyRow = xmlReader.IsEmptyElement;
 
 
-                while (xmlReader.Read())
+                while (!isEmptyRow && xmlReader.Read())
                 {
                     if (xmlReader.NodeType == XmlNodeType.Element && xmlReader.Name == "c")
                     {
@@ -255,13 +261,18 @@ namespace Symenex.ExcelXmlParser
                             // A missing "s" attribute converts to style 0.
                             var cell = new Cell {Column = colName, StyleId = Convert.ToInt32(xmlReader.GetAttribute("s"))};
                             var styleId = Convert.ToInt32(xmlReader.GetAttribute("s"));
+                            var cellType = xmlReader.GetAttribute("t");
                             while (xmlReader.Read())
                             {
-                                // The first text node is taken as an index into the shared
-                                // strings. A numeric or inline value that is not a whole number
-                                // makes Convert.ToInt32 throw, and one outside the table leaves
-                                // the cell with no value.
-                                if (xmlReader.NodeType == XmlNodeType.Text)
+                                if (xmlReader.NodeType == XmlNodeType.EndElement && xmlReader.Name == "c")
+                                {
+                                    break;
+                                }
+                                // For a shared string cell (t="s") the text node is taken as an
+                                // index into the shared strings. Other cells are left with no
+                                // value, and an index outside the table also leaves the cell
+                                // with no value.
+                                if (xmlReader.NodeType == XmlNodeType.Text && cellType == "s")
                                 {
                                     int index = Convert.ToInt32(xmlReader.Value);
                                     string value;
@@ -426,7 +437,12 @@ namespace Symenex.ExcelXmlParser
                 modifiedCellString.Append(
                     "<w:p xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\">");
                 bool hasRun = false;
-                while (xmlReader.Read())
+                var isEmptyString = xmlReader.IsEmptyElement;
+                if (isEmptyString)
+                {
+                    modifiedCellString.Append("</w:p>");
+                }
+                while (!isEmptyString && xmlReader.Read())
                 {
                     if (xmlReader.Name == "si" && (xmlReader.NodeType == XmlNodeType.EndElement))
                     {
@@ -455,7 +471,7 @@ namespace Symenex.ExcelXmlParser
                                         // "w:" prefix, for example val="subscript" becomes
                                         // w:val="subscript". Attribute values are not escaped.
                                         modifiedCellString.Append(string.Format(" w:{0}=\"{1}\"",
-                                                                                xmlReader.Name,
+                                                                                xmlReader.LocalName,
                                                                                 xmlReader.GetAttribute(
                                                                                     xmlReader.Name)));
                                     }
@@ -502,8 +518,8 @@ namespace Symenex.ExcelXmlParser
                 {
                     // A plain string such as "<t>Total</t>" becomes "<w:r><w:t>Total</w:t></w:r>".
                     // The text needs a run before formatting can be added to it.
-                    modifiedCellString.Replace("<w:t>", "<w:r><w:t>");
-                    modifiedCellString.Replace("</w:t>", "</w:t></w:r>");
+                    modifiedCellString = new StringBuilder(Regex.Replace(modifiedCellString.ToString(),
+                        "<w:t(?: [^>]*)?/>|<w:t(?: [^>]*)?>.*?</w:t>", "<w:r>$0</w:r>", RegexOptions.Singleline));
                 }
                 string modifiedCellStringValue = modifiedCellString.ToString();
                 sharedStrings.Add(sharedStrings.Count, modifiedCellStringValue);
