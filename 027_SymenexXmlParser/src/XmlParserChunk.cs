@@ -476,24 +476,21 @@ namespace Symenex.XmlParser
                 Dictionary<int, NETCore.Symbol> info;
                 NETCore.Symbol info1;
 
-                if (!_xmlParserData.MapSymbols.TryGetValue(_indexParagraph, out info))
+                // The dictionary itself is not concurrent, so writes from parallel chunks are
+                // serialised by locking on the map.
+                lock (_xmlParserData.MapSymbols) // lock for possible parallel write
                 {
-                    info = new Dictionary<int, NETCore.Symbol>();
-                    // The dictionary itself is not concurrent, so writes from parallel chunks are
-                    // serialised by locking on the map.
-                    lock (_xmlParserData.MapSymbols) // lock for possible parallel write
+                    if (!_xmlParserData.MapSymbols.TryGetValue(_indexParagraph, out info))
                     {
+                        info = new Dictionary<int, NETCore.Symbol>();
                         _xmlParserData.MapSymbols[_indexParagraph] = info;
                     }
-                }
 
-                // Only the first symbol stored at a character position is kept. Later sets for the
-                // same position are ignored.
-                if (!info.TryGetValue(_indexCharacterParagraph, out info1))
-                    lock (_xmlParserData.MapSymbols) // lock for possible parallel write
-                    {
+                    // Only the first symbol stored at a character position is kept. Later sets for the
+                    // same position are ignored.
+                    if (!info.TryGetValue(_indexCharacterParagraph, out info1))
                         info[_indexCharacterParagraph] = value;
-                    }
+                }
             }
         }
 
