@@ -2158,12 +2158,11 @@ namespace Symenex.XmlParser
                                 case "w:tblPr":
 
                                     #region Handle w:tblPr open and closing context
-                                    if (xmlReader.NodeType == XmlNodeType.Element)
+                                    if (xmlReader.NodeType == XmlNodeType.Element && !xmlReader.IsEmptyElement)
                                     {
                                         tblPrDepth++;
                                     }
-                                    else if (xmlReader.NodeType == XmlNodeType.EndElement ||
-                                             xmlReader.IsEmptyElement)
+                                    else if (xmlReader.NodeType == XmlNodeType.EndElement)
                                     {
                                         tblPrDepth--;
 
@@ -3097,10 +3096,15 @@ namespace Symenex.XmlParser
 
                                             fieldCodesFollower.InstrText = xmlReader.Value;
 
+                                            if (listnumNumberingElement == null)
+                                            {
+                                                break;
+                                            }
+
                                             // The instruction is decoded again on each further
                                             // w:instrText, because one instruction can be split
                                             // over several runs.
-                                            DecodeReferenceDefinition(listnumNumberingElement, fieldCodesFollower.InstrText);
+                                            DecodeListNumDefinition(listnumNumberingElement, fieldCodesFollower.InstrText);
 
                                             listnumFieldLevel = 0;
 
