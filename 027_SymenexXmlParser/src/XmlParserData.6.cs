@@ -811,7 +811,7 @@ namespace Symenex.XmlParser
                         break;
                     }
                 }
-                lastIndex = x;
+                lastIndex = Math.Min(x, MapText.Count - 1);
                 listMetadata.Add(new XmlParserChunkData(lastStoryType, startIndex, lastIndex));
                 startIndex = lastIndex + 1;
             }
