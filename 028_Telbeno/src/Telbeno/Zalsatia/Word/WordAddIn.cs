@@ -389,9 +389,9 @@ namespace Telbeno.Zalsatia.Word
                         }
                         else
                         {
-                            // A Cancel choice in undoRake also leads here, so the close is not
-                            // stopped.
-                            cancel = false;
+                            // A Cancel choice in undoRake leaves the suggestions in place, which
+                            // stops the close.
+                            cancel = WRManager.Current.NavigationModel != null && WRManager.Current.NavigationModel.WRMatches.Count > 0;
                         }
                     }
                 }
@@ -678,7 +678,7 @@ namespace Telbeno.Zalsatia.Word
             if (officeWindow != null)
             {
                 // Tracking is switched off so that rejecting suggestions is not recorded as
-                // revisions; on the paths that return true it is left off.
+                // revisions, and restored before returning.
                 var trackRevisions = officeWindow.Document.TrackRevisions;
                 officeWindow.Document.TrackRevisions = false;
 
@@ -693,20 +693,24 @@ namespace Telbeno.Zalsatia.Word
                         if (dialogResult == DialogResult.Yes)
                         {
                             WRManager.Current.RejectAll(Doc);
+                            officeWindow.Document.TrackRevisions = trackRevisions;
                             return true;
                         }
                         else if (dialogResult == DialogResult.No)
                         {
                             // No keeps the suggestions in place but still lets the save prompt
                             // follow.
+                            officeWindow.Document.TrackRevisions = trackRevisions;
                             return true;
                         }
                         else if (dialogResult == DialogResult.Cancel)
                         {
+                            officeWindow.Document.TrackRevisions = trackRevisions;
                             return false;
                         }
                     }
                     WRManager.Current.RejectAll(Doc);
+                    officeWindow.Document.TrackRevisions = trackRevisions;
                     return true;
                 }
                 officeWindow.Document.TrackRevisions = trackRevisions;
