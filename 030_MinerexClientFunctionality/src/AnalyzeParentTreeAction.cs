@@ -1,6 +1,7 @@
 using Minerex.AbstractDocLibrary;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using Microsoft.Office.Interop.Word;
 using Telbeno.Zalsatia.ExceptionHandler;
@@ -57,7 +58,7 @@ namespace Minerex.ClientFunctionality
                 // cites dropped from _ccf.Cites before markup.
                 if (operation.Equals("RevertToCitation"))
                 {
-                    foreach (Bookmark bm in oDoc.Application.Selection.Range.Bookmarks)
+                    foreach (Bookmark bm in oDoc.Application.Selection.Range.Bookmarks.Cast<Bookmark>().ToList())
                     {
 
                         if (bm.Name.Contains("CITRUS_IGNORE_BOOKMARK"))
