@@ -49,8 +49,8 @@ namespace Minerex.ClientFunctionality
             int i = 1;
             double percentComplete = 1.0;
             double oneCitePercentage = 0;
-            // This returns after the handler was disabled, so a null list leaves it off.
-            if (theCites == null) return;
+            // A null list re-enables the handler before returning.
+            if (theCites == null) { VBAMacros.EnableSelectionHandler(); return; }
             if (theCites.Count > 0)
                     oneCitePercentage = (theCites.Count == 1) ? 100 : 100.0 / theCites.Count;
 
