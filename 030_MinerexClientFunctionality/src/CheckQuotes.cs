@@ -100,6 +100,8 @@ namespace Minerex.ClientFunctionality
 			this.OverlappingQuotesList = new List<Quotation>();
 			this._sortedBookmarks = new List<BookmarkSortObject>();
 
+			this._zalsatiaApi = ZalsatiaAPI.Instance;
+
 			// The Analyze call inside fetches and marks up cites before the selection is
 			// classified. A document without managed-cite bookmarks stops here with
 			// NoManagedCitations.
@@ -168,9 +170,9 @@ namespace Minerex.ClientFunctionality
 					}
 				}
 
-				// progressScreen is dynamic, so a null progressScreen throws here at runtime,
-				// before the null checks below.
-				adoc.extractSegmentedText(null, true, progressScreen.CancelToken, null, officeAppType);
+				// progressScreen is dynamic, so a null progressScreen is replaced by an empty
+				// token here, before the null checks below.
+				adoc.extractSegmentedText(null, true, progressScreen != null ? progressScreen.CancelToken : System.Threading.CancellationToken.None, null, officeAppType);
 
 				adoc.ADoc.variables["modification_serialize_changed"] = "";
 				adoc.ADoc.variables["modification_get_refers_to"] = "";
@@ -716,7 +718,7 @@ namespace Minerex.ClientFunctionality
 					// Starts one character past the cite within the note's own story, so the
 					// cite's last character is not rescanned.
 					restOfDoc.SetRange(bmToSearchFrowardFrom.Bm.Range.End + 1, restOfDoc.End);
-					listOfSentences = extractListOfSentences(restOfDoc, 2, bmToSearchFrowardFrom.Bm, bm, SearchDirection.Forward);
+					listOfSentences = extractListOfSentences(restOfDoc, 2, bm, bmToSearchFrowardFrom.Bm, SearchDirection.Forward);
 					this.getQuotesFromSentenceListAndPutInQuoteList(bm, bmToSearchFrowardFrom.Bm, bmToSearchFrowardFrom.Var, listOfSentences, alternateCite);
 				}
 			}
