@@ -26,10 +26,21 @@ namespace Minerex.ClientFunctionality
             object start = this.citeRange.Start;
             object end = this.citeRange.End;
             // removing the cite from list so that, we donot end up pairing with the same cite internal mark
-            this.ccf.Cites.Remove(this.cite);
+            int citeIndex = this.ccf.Cites.IndexOf(this.cite);
+            if (citeIndex >= 0)
+                this.ccf.Cites.RemoveAt(citeIndex);
             EditCiteBoundaryAction editCiteBoundaryAction = new EditCiteBoundaryAction();
 
-            editCiteBoundaryAction.EditCiteBoundary(this.ccf, citeRange, (dynamic)progressScreen, this.ccf.GetParentListForCite(cite, citeRange));
+            try
+            {
+                editCiteBoundaryAction.EditCiteBoundary(this.ccf, citeRange, (dynamic)progressScreen, this.ccf.GetParentListForCite(cite, citeRange));
+            }
+            catch
+            {
+                if (citeIndex >= 0)
+                    this.ccf.Cites.Insert(Math.Min(citeIndex, this.ccf.Cites.Count), this.cite);
+                throw;
+            }
             // start and end were boxed before the edit, so this range covers the span the edit was
             // asked to cover, whatever citeRange becomes afterwards.
             Range changedCitationRange                    = this.ccf.ODoc.Range(ref start, ref end);
