@@ -660,7 +660,7 @@ namespace Minerex.ClientFunctionality
             // With "X (LA) Y" the result is "X Y", keeping whatever follows the last ')'.
             if (!isParentCite && !string.IsNullOrWhiteSpace(citeProp.ReporterPubDom))
             {
-                int startIndex = citeProp.ReporterPubDom.IndexOf(citeProp.ReporterPubDomLa);
+                int startIndex = citeProp.ReporterPubDomLa == null ? -1 : citeProp.ReporterPubDom.IndexOf(citeProp.ReporterPubDomLa);
 
                 // startIndex must be above zero so that startIndex - 1 can be indexed; a reporter
                 // that starts with the LA text is left as it is.
@@ -678,7 +678,8 @@ namespace Minerex.ClientFunctionality
                     }
 
                     updateCitationString = beginString + lastString;
-                    updateCitationString = updateCitationString.Replace(citeProp.ReporterPubDomLaPage, citeProp.ReporterPubDomLaPage.Trim());
+                    if (!string.IsNullOrEmpty(citeProp.ReporterPubDomLaPage))
+                        updateCitationString = updateCitationString.Replace(citeProp.ReporterPubDomLaPage, citeProp.ReporterPubDomLaPage.Trim());
                 }
             }
 
@@ -780,7 +781,7 @@ namespace Minerex.ClientFunctionality
                 }
                 else
                 {
-                    childCite.current_string = citeString.Replace(match.Value, string.Empty);
+                    childCite.current_string = match.Success ? citeString.Replace(match.Value, string.Empty) : citeString;
                 }
             }
             else
@@ -886,7 +887,7 @@ namespace Minerex.ClientFunctionality
                     {
                         // For a non-Id cite, "at p."/"at pp."/"at" becomes a comma, so "at 45"
                         // reads ", 45" right after the reporter.
-                        pattern = "at p.|at pp.|at";
+                        pattern = "at pp.|at p.|at";
                         Match match = Regex.Match(pagePattern, pattern, RegexOptions.IgnoreCase);
 
                         if (match.Success)
