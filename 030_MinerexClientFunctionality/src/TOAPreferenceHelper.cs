@@ -151,9 +151,8 @@ namespace Minerex.ClientFunctionality {
 			set {
 				XElement sortByTableElement = toaPreferencesElement.Element("sortbytableofauthority");
 				if (sortByTableElement != null) {
-					// The getter tolerates a missing attribute, but this setter throws if the
-					// element exists without the attribute.
-					sortByTableElement.Attribute("RemoveModifiersFromSort").Value = value ? "true" : "false";
+					// SetAttributeValue adds the attribute if an older document lacks it.
+					sortByTableElement.SetAttributeValue("RemoveModifiersFromSort", value ? "true" : "false");
 				}
 				toaPreferenceString = toaPreferencesElement.ToString();
 			}
@@ -472,7 +471,7 @@ namespace Minerex.ClientFunctionality {
 				return Resources.TOADefaultFontName;
 			}
 			set {
-				toaPreferencesElement.Element("pageHeader").Attribute("font").Value = value;
+				toaPreferencesElement.Element("pageHeader").SetAttributeValue("font", value);
 			}
 		}
 
@@ -531,7 +530,7 @@ namespace Minerex.ClientFunctionality {
 
 			}
 			set {
-				toaPreferencesElement.Element("pageHeader").Attribute("fontSize").Value = value;
+				toaPreferencesElement.Element("pageHeader").SetAttributeValue("fontSize", value);
 			}
 		}
 
