@@ -192,7 +192,7 @@ namespace Minerex.ClientFunctionality
                 // so "A & B" becomes "A &amp; B" while "&amp;" stays as it is.
                 if (cite.kernel_data.Contains("&"))
                 {
-                    cite.kernel_data = Regex.Replace(cite.kernel_data, "&(?!(amp|apos|quot|lt|gt|nbsp);)", "&amp;");
+                    cite.kernel_data = Regex.Replace(cite.kernel_data.Replace("&nbsp;", "&#160;"), "&(?!(amp|apos|quot|lt|gt|#[0-9]+|#x[0-9a-fA-F]+);)", "&amp;");
                 }
 
                 xdoc.LoadXml(cite.kernel_data);
