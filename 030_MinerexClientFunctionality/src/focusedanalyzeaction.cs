@@ -51,9 +51,9 @@ namespace Minerex.ClientFunctionality
                 }
             }
 
-            // progressScreen is dereferenced here before the null check below, so a null
-            // progressScreen throws at this point rather than skipping processing.
-            _ccf.WDoc.extractSegmentedText(range, false, progressScreen.CancelToken, null, currentAddInType, parentList);
+            // A null progressScreen passes an empty cancellation token here; processing below
+            // is still skipped when progressScreen is null.
+            _ccf.WDoc.extractSegmentedText(range, false, progressScreen != null ? progressScreen.CancelToken : System.Threading.CancellationToken.None, null, currentAddInType, parentList);
 
             // These variables are reset on every run, so values from an earlier analysis are not
             // carried into this document.
