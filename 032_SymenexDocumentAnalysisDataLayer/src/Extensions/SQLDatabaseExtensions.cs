@@ -48,17 +48,20 @@ namespace Symenex.DocumentAnalysis.DataLayer.Extensions
                     sb.Password = password;
                 }
 
-                // Always assigned, so the default false turns integrated security off even if the
-                // config string turns it on.
-                sb.IntegratedSecurity = integratedSecuity;
+                // Assigned only when requested or when a user ID is given, so the configured
+                // setting is otherwise kept.
+                if (integratedSecuity || !string.IsNullOrEmpty(userId))
+                {
+                    sb.IntegratedSecurity = integratedSecuity;
+                }
 
                 // This takes effect only while the connection is closed; setting it on an open
-                // connection throws and is swallowed below.
+                // connection throws and is passed on to the caller.
                 source.Database.Connection.ConnectionString = sb.ConnectionString;
             }
             catch (Exception)
             {
-
+                throw;
             }
         }
     }
