@@ -1094,7 +1094,7 @@ namespace Symenex.DocumentAnalysis.DataLayer.Implementations
                 {
                     abbreviations.Add(new MasterListValueSetting
                     {
-                        Id = list.Id,
+                        Id = value.Id,
                         MasterListId = value.MasterListId,
                         AbbreviatedForm = value.AbbreviatedForm,
                         ExpandedForm = value.ExpandedForm,
@@ -1142,7 +1142,7 @@ namespace Symenex.DocumentAnalysis.DataLayer.Implementations
 
                     // ReSharper disable once UseObjectOrCollectionInitializer
                     var aPhraseSetting = new PhraseGroupSetting();
-                    aPhraseSetting.Id = list.Id;
+                    aPhraseSetting.Id = aPhraseGroup.Id;
                     aPhraseSetting.PhraseGroupListId = list.Id;
                     // The stored integer is cast to the enum unchecked, so undefined numbers pass
                     // through as they are.
