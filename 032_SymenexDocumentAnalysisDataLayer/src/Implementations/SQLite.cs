@@ -2993,6 +2993,7 @@ namespace Symenex.DocumentAnalysis.DataLayer.Implementations
 
             // delete existing addendums
             cmd.CommandText = "DELETE FROM Resources WHERE ProfileId = @ProfileId";
+            cmd.Parameters.Clear();
             cmd.Parameters.AddWithValue( "@ProfileId", profileId );
             cmd.ExecuteNonQuery();
 
