@@ -47,5 +47,14 @@ namespace Program.Tests
             Assert.Equal("5", gap.Title);
             Assert.Equal(new List<(int, int)> { (7, 0) }, Places(gap));
         }
+
+        [Fact]
+        public void CentredArticleHeading_TakesOnlyTheTitleLineBelowIt_NotTheBodyAfterIt()
+        {
+            // "ARTICLE 1" and "Definitions" centred on their own lines, then the body paragraph.
+            var r = EngineTests.Analyze(Path.Combine(Path.GetDirectoryName(typeof(EngineReferencesTests).Assembly.Location), "Data", "Engine", "References", "centred.xml"), DocumentType.Xml);
+            var hierarchy = (r.Lists ?? new List<MicroEngineResult>()).Where(x => x.GroupName == "References hierarchy").Select(x => (x.Title, x.Message)).ToList();
+            Assert.Equal(new List<(string, string)> { ("ARTICLE 1", "Definitions"), ("ARTICLE 2", "Services") }, hierarchy);
+        }
     }
 }
