@@ -68,6 +68,11 @@ namespace Symenex.DocumentAnalysis.Core.Localization
             // localize tile group names
             foreach (var tile in rawResponse.Tiles)
             {
+                if (tile.Groups == null)
+                {
+                    continue;
+                }
+
                 foreach (var microEngineGroup in tile.Groups)
                 {
                     // the group name in this group is actually the GroupNameId until it is replaced by the localized group name.
