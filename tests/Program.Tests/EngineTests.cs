@@ -33,7 +33,7 @@ namespace Program.Tests
                 .SelectMany(x => (x.Sources ?? new List<MicroEnginePhrase>()).Select(s => (Symenex.DocumentAnalysis.Core.Common.Plus.SequentialTokenPlus)r.GetToken(s.TokenIds[0])).Select(t => (x.Title, t.StoryLineNumber, t.ParagraphCharacterOffset))).ToList();
 
         // 024's TokenizeAndAnalyzeDocument on a file, with the CONTRACTS tiles and the DEFAULT profile's settings of the test store.
-        internal static SoftResponse Analyze(string path, DocumentType type, string tileSet = "CONTRACTS")
+        internal static SoftResponse Analyze(string path, DocumentType type, string tileSet = "CONTRACTS", string clientVersion = null, string productKey = null)
         {
             var store = new SQLite(Store);
             var tiles = new TilesConfig(store, "Graphics", tileSet);
@@ -43,6 +43,7 @@ namespace Program.Tests
             {
                 DocumentsXml = new List<DocumentXml> { type == DocumentType.Document ? new DocumentXml(name, File.ReadAllBytes(path)) : new DocumentXml(name, File.ReadAllText(path)) },
                 DocumentType = type, RequestSource = RequestSource.Web, Tiles = tiles.GetThinTiles(), ExeMap = tiles.ExeMap, LanguageRequested = "en-US",
+                ClientVersion = clientVersion, ProductKey = productKey,
                 AnalysisPreferences = DataShaperHelper.ShapeSettingsForRequest(new SettingsResponse { DefinedTermSettings = store.GetDefinedTermSettings(user),
                     DictionaryEntries = store.GetAllAddendums(user), MasterLists = store.GetMasterList(user), PhraseGroupLists = store.GetPhraseSettings(user) })
             };
@@ -59,6 +60,27 @@ namespace Program.Tests
         {
             var r = Analyze(Path.Combine(Data, file), type);
             Assert.Equal(new[] { ("January 15, 2020", 1, 60), ("December 31, 2021", 11, 27) }, Found(r, "Dates"));
+        }
+
+        // A 4.x client gets the versioned tile labels; tile groups without a report group keep theirs.
+        [Fact]
+        public void TokenizeAndAnalyzeDocument_ForAVersion4Client_RelabelsTheTiles()
+        {
+            var r = Analyze(Path.Combine(Data, "contract.txt"), DocumentType.Openxml, "CONTRACTS", "4.0", "XX");
+            Assert.Equal(new[] { ("January 15, 2020", 1, 60), ("December 31, 2021", 11, 27) }, Found(r, "Dates"));
+            Assert.Contains(r.Tiles, t => t.Title == "Specifics" && t.Groups.All(g => g.ReportGroup == null));
+        }
+
+        // A binary Word 97-2003 file is not a package: it is not read, and the files before it still are.
+        [Fact]
+        public void SampleProcessFiles_DoesNotReadABinaryDocAsAPackage()
+        {
+            var doc = Path.Combine(Path.GetTempPath(), "old-" + Guid.NewGuid().ToString("N") + ".doc");
+            File.WriteAllBytes(doc, new byte[] { 0xD0, 0xCF, 0x11, 0xE0, 0xA1, 0xB1, 0x1A, 0xE1 }.Concat(new byte[504]).ToArray());
+            var txt = Path.Combine(Data, "contract.txt");
+            var r = new Sample().ProcessFiles(false, false, ETrackChangesView.Final, RequestSource.Web, new[] { txt, doc });
+            Assert.Equal(new[] { txt }, r.Documents.Select(d => d.Name));
+            Assert.Equal(2, Found(r, "Dates").Count);
         }
 
         [Fact]
