@@ -34,19 +34,23 @@ namespace Telbeno.Zalsatia.Preferences.UserControls
             for (int i = 0; i < paEntitySource.Items.Count; i++)
             {
                 // ContainerFromItem returns null for items whose container has not been generated,
-                // such as rows scrolled out of a virtualized list, so those rows keep their
-                // selection.
+                // such as rows scrolled out of a virtualized list, so those rows are selected
+                // through SelectedItems instead.
                 ListViewItem item = (ListViewItem)paEntitySource.ItemContainerGenerator.ContainerFromItem(paEntitySource.Items[i]);
                 if (item != null)
                 {
                     item.IsSelected = true;
                 }
+                else if (!paEntitySource.SelectedItems.Contains(paEntitySource.Items[i]))
+                {
+                    paEntitySource.SelectedItems.Add(paEntitySource.Items[i]);
+                }
             }
         }
 
         /// <summary>
-        /// Clears selection only on generated containers; items without a container are left as
-        /// they were.
+        /// Clears selection on generated containers, and through SelectedItems on items without
+        /// a container.
         /// </summary>
         public void btn_UnCheckAll(object sender, RoutedEventArgs e)
         {
@@ -56,6 +60,10 @@ namespace Telbeno.Zalsatia.Preferences.UserControls
                 if (item != null)
                 {
                     item.IsSelected = false;
+                }
+                else
+                {
+                    paEntitySource.SelectedItems.Remove(paEntitySource.Items[i]);
                 }
             }
         }
