@@ -137,7 +137,12 @@ namespace Telbeno.Zalsatia.Preferences
             try
             {
                 // Runs on every close path, whether OK, Cancel or sign-out, so the user ID is
-                // refreshed and events are cleared even when OK was not pressed.
+                // refreshed and events are cleared even when OK was not pressed. The closed window
+                // stops listening to the static status events.
+                WebBrowerSettings.OnStatusUpdated -= SignInSettings_OnStatusUpdated;
+                SignOutSettingsViewModel.OnSignOutStatusUpdated -= OnSignOutStatusUpdated_OnSignOutStatusUpdated;
+                if (m_pwVM != null)
+                    m_pwVM.ReleaseStatusEvents();
                 Preferences.Current.UpdateUserID();
                 ClearInstrumentationData();
             }
