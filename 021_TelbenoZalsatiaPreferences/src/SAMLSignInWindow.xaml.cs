@@ -44,8 +44,7 @@ namespace Telbeno.Zalsatia.Preferences
                 // means a sign-in from this window.
                 Helper.Preferences.Current.LNA2TokenInBrowser = string.Empty;
                 m_pwVM = new SAMLSignInViewModel(caller);
-                // These static event subscriptions are never removed, so every window created
-                // stays subscribed and reachable after it closes.
+                // These static event subscriptions are removed when the window closes.
                 WebBrowerSettings.OnStatusUpdated += new UpdateStatusDelegate(SignInSettings_OnStatusUpdated);
                 WebBrowerSettings.OnSigninStatusChanged += new UpdateStatusDelegate(SignInSettings_OnSigninStatusChanged);
                 this.DataContext = m_pwVM;
@@ -141,6 +140,8 @@ namespace Telbeno.Zalsatia.Preferences
         {
             try
             {
+                WebBrowerSettings.OnStatusUpdated -= SignInSettings_OnStatusUpdated;
+                WebBrowerSettings.OnSigninStatusChanged -= SignInSettings_OnSigninStatusChanged;
                 this.m_pwVM.SaveDialogSize(this.ActualHeight.ToString(),
                     this.ActualWidth.ToString());
                 ClearInstrumentationData();
