@@ -83,5 +83,32 @@ namespace Program.Tests
             Assert.True(page.UseIdInShortFormCitation);
             Assert.True(page.MakePartyNameBold);
         }
+
+        // The module list could not be fetched (no module service here): OK keeps the modules the user chose before.
+        [Fact]
+        public void ModulePages_NotLoaded_KeepSavedModules()
+        {
+            XElement prefs = Preferences.Current.UserPreferencesElement;
+            prefs.Add(new XElement("lpaformsmodules", new XElement("checkbox", new XAttribute("value", "contracts"), "Contracts")),
+                new XElement("practiceadvicemodules", new XElement("checkbox", new XAttribute("value", "tax"), "Tax")));
+
+            Assert.True(new FormsViewModel(new XElement("configuration", prefs)).SaveSettings(prefs));
+            Assert.True(new PracticeAdviceViewModel(new XElement("configuration", prefs)).SaveSettings(prefs));
+
+            Assert.Equal("Contracts", (string)prefs.Element("lpaformsmodules").Element("checkbox"));
+            Assert.Equal("Tax", (string)prefs.Element("practiceadvicemodules").Element("checkbox"));
+        }
+
+        // The search page was opened but its source list never built: OK keeps the saved search tab.
+        [Fact]
+        public void SearchPage_NotBuilt_KeepsSavedSearch()
+        {
+            XElement prefs = Preferences.Current.UserPreferencesElement;
+            prefs.Add(new XElement("search", new XElement("searchtab", new XAttribute("contenttype", "Cases"), new XAttribute("highlevelcontenttype", "Telbeno Advance®"))));
+
+            new SearchViewModel(new XElement("configuration", prefs)).SaveSettings(prefs);
+
+            Assert.Equal("Cases", Preferences.Current.SearchTab.ContentType);
+        }
     }
 }
