@@ -497,7 +497,7 @@ namespace Symenex.XmlParser
 								boolBreak = true;
 							}
 						}
-						else if (xmlReader.NodeType == XmlNodeType.Element)
+						else if (xmlReader.NodeType == XmlNodeType.Element && !xmlReader.IsEmptyElement)
 						{
 							intDepth++;
 						}
