@@ -26,6 +26,10 @@ namespace Program.Tests
             + Part("/word/media/image1.png", "image/png", "<pkg:binaryData>iVBORw0KGgo=</pkg:binaryData>")
             + "</pkg:package>";
 
+        // The Flat OPC package above with another document body.
+        private static string WithBody(string body) =>
+            FlatOpc.Substring(0, FlatOpc.IndexOf("<w:body>") + "<w:body>".Length) + body + FlatOpc.Substring(FlatOpc.IndexOf("</w:body>"));
+
         private static XmlParserData Parse(string xml) =>
             new XmlParserData(0, xml, false, false, ETrackChangesView.None, NumberingFactory.HashSetNumberingKeyWords);
 
@@ -56,6 +60,49 @@ namespace Program.Tests
             Assert.DoesNotContain("image1.png", noGraphics);
             Assert.Equal(Parse(FlatOpc).MapText, Parse(noGraphics).MapText);
             Assert.Throws<System.FormatException>(() => OpcToXml.XmlToXmlNoGraphics("<pkg:package", "Invalid XML file format"));
+        }
+
+        [Fact]
+        public void TrackedEmptyTablePropertiesDoNotHideTheRestOfTheDocument()
+        {
+            var data = Parse(WithBody(
+                "<w:tbl><w:tblPr><w:tblW w:w=\"0\" w:type=\"auto\"/><w:tblPrChange w:id=\"1\" w:author=\"A\" w:date=\"2020-01-01T00:00:00Z\"><w:tblPr/></w:tblPrChange></w:tblPr>"
+                + "<w:tr><w:tc><w:p><w:r><w:t>Cell</w:t></w:r></w:p></w:tc></w:tr></w:tbl>"
+                + "<w:p><w:r><w:t>After the table</w:t></w:r></w:p>"));
+            Assert.Contains("After the table\r", data.MapText.Values);
+        }
+
+        [Fact]
+        public void ChunkMapEndsAtTheLastParagraphWhenItEndsInATrackedInsertion()
+        {
+            var data = Parse(WithBody(
+                "<w:p><w:r><w:t>First</w:t></w:r></w:p>"
+                + "<w:p><w:pPr><w:rPr><w:ins w:id=\"1\" w:author=\"A\" w:date=\"2020-01-01T00:00:00Z\"/></w:rPr></w:pPr>"
+                + "<w:ins w:id=\"2\" w:author=\"A\" w:date=\"2020-01-01T00:00:00Z\"><w:r><w:t>Added</w:t></w:r></w:ins></w:p>"));
+            Assert.Equal(data.MapText.Count - 1, data.GetChunkMap().Last().ParagraphEnd);
+        }
+
+        [Fact]
+        public void WorkbookWithNumbersAndEmptyRowsKeepsEachRowsText()
+        {
+            const string S = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
+            var xml = "<?xml version=\"1.0\" standalone=\"yes\"?><pkg:package xmlns:pkg=\"http://schemas.microsoft.com/office/2006/xmlPackage\">"
+                + Part("/xl/sharedStrings.xml", "application/vnd.openxmlformats-officedocument.spreadsheetml.sharedStrings+xml", "<pkg:xmlData><sst xmlns=\"" + S + "\"><si><t>Item</t></si><si><t xml:space=\"preserve\">Total </t></si></sst></pkg:xmlData>")
+                + Part("/xl/_rels/workbook.xml.rels", "application/vnd.openxmlformats-package.relationships+xml", "<pkg:xmlData><Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/worksheet\" Target=\"worksheets/sheet1.xml\"/></Relationships></pkg:xmlData>")
+                + Part("/xl/workbook.xml", "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet.main+xml", "<pkg:xmlData><workbook xmlns=\"" + S + "\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"><sheets><sheet name=\"Sheet1\" sheetId=\"1\" r:id=\"rId1\"/></sheets></workbook></pkg:xmlData>")
+                + Part("/xl/worksheets/sheet1.xml", "application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml", "<pkg:xmlData><worksheet xmlns=\"" + S + "\"><sheetData>"
+                    + "<row r=\"1\"><c r=\"A1\" t=\"s\"><v>0</v></c><c r=\"B1\"><v>2.5</v></c></row>"
+                    + "<row r=\"2\"/>"
+                    + "<row r=\"3\"><c r=\"A3\" t=\"s\"><v>1</v></c><c r=\"B3\"><v>1</v></c></row>"
+                    + "</sheetData></worksheet></pkg:xmlData>")
+                + "</pkg:package>";
+
+            var rows = new Symenex.ExcelXmlParser.ExcelXmlParserData(0, xml).SheetsByName["Sheet1"].Rows;
+            Assert.Equal(new[] { 1, 3 }, rows.Select(r => r.Id).ToArray());
+            // Cell values are paragraphs whose text sits in a run; numbers are not shared strings.
+            var texts = rows.Select(r => r.Cells.Where(c => c.XmlValue != null).Select(c => System.Xml.Linq.XElement.Parse(c.XmlValue))
+                .Select(p => string.Concat(p.Elements(System.Xml.Linq.XName.Get("r", W)).Select(x => x.Value))).ToArray()).ToArray();
+            Assert.Equal(new[] { new[] { "Item" }, new[] { "Total " } }, texts);
         }
     }
 }
