@@ -104,5 +104,21 @@ namespace Program.Tests
                 .Select(p => string.Concat(p.Elements(System.Xml.Linq.XName.Get("r", W)).Select(x => x.Value))).ToArray()).ToArray();
             Assert.Equal(new[] { new[] { "Item" }, new[] { "Total " } }, texts);
         }
+
+        [Fact]
+        public void ListNumSplitOverRunsKeepsItsLevel()
+        {
+            string Field(string instr) => "<w:p><w:r><w:t xml:space=\"preserve\">Item </w:t></w:r><w:r><w:fldChar w:fldCharType=\"begin\"/></w:r>"
+                + instr + "<w:r><w:fldChar w:fldCharType=\"end\"/></w:r></w:p>";
+            string Level(XmlParserData data)
+            {
+                var chunk = new XmlParserChunk(data, data.GetChunkMap().First());
+                chunk.SetParagraphIndex(0);
+                return chunk.ListnumData.Values.Single().ListNumLevel;
+            }
+            // "\l 3" is stored zero-based, as "2".
+            Assert.Equal("2", Level(Parse(WithBody(Field("<w:r><w:instrText xml:space=\"preserve\"> LISTNUM \\l 3 </w:instrText></w:r>")))));
+            Assert.Equal("2", Level(Parse(WithBody(Field("<w:r><w:instrText xml:space=\"preserve\"> LISTNUM </w:instrText></w:r><w:r><w:instrText xml:space=\"preserve\">\\l 3 </w:instrText></w:r>")))));
+        }
     }
 }
