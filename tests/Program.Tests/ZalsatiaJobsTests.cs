@@ -71,6 +71,16 @@ namespace Program.Tests
             if (found == "Success") Assert.Contains(result.suggestedQuote.TrimEnd(','), Source);
         }
 
+        // Check Quotes made from Word's application (its active brief) lists the quote as well.
+        [Fact]
+        public void CheckQuotes_MadeFromTheApplication_ListsTheQuote()
+        {
+            _server.AddDocument("410 U.S. 113", Source);
+            var cq = new CheckQuotes(Brief("the right of personal privacy includes the abortion decision").Application);
+            cq.Initialize(new ProgressFormViewModel());
+            Assert.Equal(Roe, cq.getQuoteList().Single().citation);
+        }
+
         // Paste with Citation, quote and cite: a quote copied with its closing quote mark is quoted once, the comma inside.
         [Fact]
         public void QuoteAndCite_AQuoteEndingInAQuoteMarkIsClosedAfterTheComma()
