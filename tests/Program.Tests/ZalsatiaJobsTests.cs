@@ -101,6 +101,20 @@ namespace Program.Tests
             Assert.False(statute.changed);
         }
 
+        // Edit Cite Boundary with no progress form: the cite's mark is moved onto the text chosen.
+        [Fact]
+        public void EditCiteBoundary_WithNoProgressForm_MovesTheMark()
+        {
+            Document doc = Brief("the right of personal privacy includes the abortion decision");
+            var ccf = new CheckCiteFormat(doc);
+            new CCFAnalyzeAction(ccf).Analyze(new ProgressFormViewModel(), true);
+            string mark = ccf.Cites.Single(c => c.original_string == Roe).name;
+            int at = doc.Content.Text.IndexOf("410 U.S.", StringComparison.Ordinal);
+            doc.Application.Selection.SetRange(at, at + "410 U.S. 113 (1973)".Length);
+            new EditCiteBoundaryAction().EditCiteBoundary(ccf, doc.Application.Selection.Range);
+            Assert.Equal("410 U.S. 113 (1973)", doc.Bookmarks[mark].Range.Text);
+        }
+
         // A brief whose cite the user typed: check quotes lists the quote before the cite the service found, check
         // cite format proposes it (marking it), and the table of authorities, run next on the marked brief, lists it.
         [Fact]
