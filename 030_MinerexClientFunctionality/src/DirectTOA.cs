@@ -424,7 +424,7 @@ namespace Minerex.ClientFunctionality
 
             // Ignore-marks inside the selection are removed so that the user's explicit add is not
             // suppressed when the document is analyzed again.
-            foreach (Bookmark bookmark in selection.Bookmarks)
+            foreach (Bookmark bookmark in selection.Bookmarks.Cast<Bookmark>().ToList())
             {
                 var bookmarkName = bookmark.Name;
                 if (WordHelpers.IsCitrusIgnoreBookmark(bookmarkName))
