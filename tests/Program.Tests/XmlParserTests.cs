@@ -48,6 +48,33 @@ namespace Program.Tests
             Assert.Equal(Enumerable.Range(4, 5), bold);
         }
 
+        // A Flat OPC document with the given style definitions and body paragraphs.
+        private static string FlatOpcWith(string styles, string body) =>
+            "<?xml version=\"1.0\" standalone=\"yes\"?><pkg:package xmlns:pkg=\"http://schemas.microsoft.com/office/2006/xmlPackage\">"
+            + Part("/_rels/.rels", "application/vnd.openxmlformats-package.relationships+xml", "<pkg:xmlData><Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"word/document.xml\"/></Relationships></pkg:xmlData>")
+            + Part("/word/styles.xml", "application/vnd.openxmlformats-officedocument.wordprocessingml.styles+xml", "<pkg:xmlData><w:styles xmlns:w=\"" + W + "\"><w:style w:type=\"paragraph\" w:default=\"1\" w:styleId=\"Normal\"><w:name w:val=\"Normal\"/></w:style>" + styles + "</w:styles></pkg:xmlData>")
+            + Part("/word/document.xml", "application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml", "<pkg:xmlData><w:document xmlns:w=\"" + W + "\"><w:body>" + body + "</w:body></w:document></pkg:xmlData>")
+            + "</pkg:package>";
+
+        // A paragraph style's own font, and a justification inherited from the style it is based on, reach the text.
+        [Fact]
+        public void ParagraphStyleFontAndInheritedJustificationApply()
+        {
+            var data = Parse(FlatOpcWith(
+                "<w:style w:type=\"paragraph\" w:styleId=\"Code\"><w:name w:val=\"Code\"/><w:rPr><w:rFonts w:ascii=\"Courier New\" w:hAnsi=\"Courier New\"/></w:rPr></w:style>"
+                + "<w:style w:type=\"paragraph\" w:styleId=\"Centered\"><w:name w:val=\"Centered\"/><w:pPr><w:jc w:val=\"center\"/></w:pPr></w:style>"
+                + "<w:style w:type=\"paragraph\" w:styleId=\"Caption\"><w:name w:val=\"Caption\"/><w:basedOn w:val=\"Centered\"/></w:style>",
+                "<w:p><w:pPr><w:pStyle w:val=\"Code\"/></w:pPr><w:r><w:t>int x;</w:t></w:r></w:p>"
+                + "<w:p><w:pPr><w:pStyle w:val=\"Caption\"/></w:pPr><w:r><w:t>Figure 1</w:t></w:r></w:p>"));
+
+            var chunk = new XmlParserChunk(data, data.GetChunkMap().First());
+            chunk.SetParagraphIndex(0);
+            chunk.SetParagraphCharIndex(0);
+            Assert.Equal("Courier New", chunk.Font);
+            chunk.SetParagraphIndex(1);
+            Assert.Equal(EJustfication.Center, chunk.ParagraphJustification);
+        }
+
         [Fact]
         public void OpcRoundTripKeepsTextAndNoGraphicsDropsPictures()
         {
