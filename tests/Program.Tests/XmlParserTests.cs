@@ -49,10 +49,11 @@ namespace Program.Tests
         }
 
         // A Flat OPC document with the given style definitions and body paragraphs.
-        private static string FlatOpcWith(string styles, string body) =>
+        private static string FlatOpcWith(string styles, string body, string numbering = null) =>
             "<?xml version=\"1.0\" standalone=\"yes\"?><pkg:package xmlns:pkg=\"http://schemas.microsoft.com/office/2006/xmlPackage\">"
             + Part("/_rels/.rels", "application/vnd.openxmlformats-package.relationships+xml", "<pkg:xmlData><Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"word/document.xml\"/></Relationships></pkg:xmlData>")
             + Part("/word/styles.xml", "application/vnd.openxmlformats-officedocument.wordprocessingml.styles+xml", "<pkg:xmlData><w:styles xmlns:w=\"" + W + "\"><w:style w:type=\"paragraph\" w:default=\"1\" w:styleId=\"Normal\"><w:name w:val=\"Normal\"/></w:style>" + styles + "</w:styles></pkg:xmlData>")
+            + (numbering == null ? "" : Part("/word/numbering.xml", "application/vnd.openxmlformats-officedocument.wordprocessingml.numbering+xml", "<pkg:xmlData><w:numbering xmlns:w=\"" + W + "\">" + numbering + "</w:numbering></pkg:xmlData>"))
             + Part("/word/document.xml", "application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml", "<pkg:xmlData><w:document xmlns:w=\"" + W + "\"><w:body>" + body + "</w:body></w:document></pkg:xmlData>")
             + "</pkg:package>";
 
@@ -73,6 +74,19 @@ namespace Program.Tests
             Assert.Equal("Courier New", chunk.Font);
             chunk.SetParagraphIndex(1);
             Assert.Equal(EJustfication.Center, chunk.ParagraphJustification);
+        }
+
+        // A list whose first level starts at 0 ("0.", "0.1") parses: the second level's "%1" refers to a level left unrendered.
+        [Fact]
+        public void ListStartingAtZeroParses()
+        {
+            string Item(int ilvl, string text) => "<w:p><w:pPr><w:numPr><w:ilvl w:val=\"" + ilvl + "\"/><w:numId w:val=\"1\"/></w:numPr></w:pPr><w:r><w:t>" + text + "</w:t></w:r></w:p>";
+            var data = Parse(FlatOpcWith("",
+                Item(0, "Introduction") + Item(1, "Scope"),
+                "<w:abstractNum w:abstractNumId=\"0\"><w:lvl w:ilvl=\"0\"><w:start w:val=\"0\"/><w:numFmt w:val=\"decimal\"/><w:lvlText w:val=\"%1.\"/></w:lvl>"
+                + "<w:lvl w:ilvl=\"1\"><w:start w:val=\"1\"/><w:numFmt w:val=\"decimal\"/><w:lvlText w:val=\"%1.%2\"/></w:lvl></w:abstractNum>"
+                + "<w:num w:numId=\"1\"><w:abstractNumId w:val=\"0\"/></w:num>"));
+            Assert.Equal(new[] { "Introduction\r", "Scope\r" }, data.MapText.Values.ToArray());
         }
 
         [Fact]
