@@ -83,6 +83,20 @@ namespace Program.Tests
             Assert.Equal(2, Found(r, "Dates").Count);
         }
 
+        // A one-row table gives a single empty cell token (the row end); put back into the response, it takes its place in document order.
+        [Fact]
+        public void TokenizeAndAnalyzeDocument_KeepsTokensInOrderAfterAOneRowTable()
+        {
+            var xml = File.ReadAllText(Path.Combine(Data, "contract.xml"));
+            int start = xml.IndexOf("<w:body>") + "<w:body>".Length, end = xml.IndexOf("</w:body>");
+            var path = Path.Combine(Path.GetTempPath(), "emptycell-" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, xml.Substring(0, start)
+                + "<w:tbl><w:tr><w:tc><w:p><w:r><w:t>Name</w:t></w:r></w:p></w:tc><w:tc><w:p><w:r><w:t>Acme</w:t></w:r></w:p></w:tc></w:tr></w:tbl>"
+                + "<w:p><w:r><w:t xml:space=\"preserve\">The parties sign below.</w:t></w:r></w:p>" + xml.Substring(end));
+            var ids = Analyze(path, DocumentType.Xml).Documents.Single().Tokens.Select(t => t.Id).ToList();
+            Assert.Equal(ids.OrderBy(i => i), ids);
+        }
+
         [Fact]
         public void SampleProcessFiles_TokenizesEveryFileOfTheFolder()
         {
