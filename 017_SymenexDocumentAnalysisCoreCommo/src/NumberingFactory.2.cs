@@ -27,6 +27,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
             {
                 // Only null triggers a build. A dictionary that is empty but not null is returned
                 // unchanged.
+                lock (_tablesLock)
                 if (_dictionaryRomanNumbers == null)
                 {
                     // The new dictionary is stored in the field before it is filled because every

@@ -20,6 +20,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
                 // The table is built only while the field is null, so the thousand Add calls run
                 // once and every later call returns that same instance. Setting the field back to
                 // null is the only way shown here to make the getter build a fresh table.
+                lock (_tablesLock)
                 if (_dictionaryOrdinal == null)
                 {
                     // The new table is stored in the field before it is filled. If any Add throws,

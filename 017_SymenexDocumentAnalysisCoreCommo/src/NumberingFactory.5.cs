@@ -22,6 +22,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
                 // kept afterwards. Later reads skip this whole block and return the stored
                 // instance. Nothing in this getter sets the field back to null, so the entries are
                 // built once per process.
+                lock (_tablesLock)
                 if (_dictionaryOrdinal == null)
                 {
                     // The table starts empty so that the Count + 1 numbering below begins at 1. It

@@ -21,6 +21,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
             {
                 // The null check is the only guard against rebuilding. Once the backing field is
                 // non-null, the list below is never run again for the life of the process.
+                lock (_tablesLock)
                 if (_dictionaryCardinal == null)
                 {
                     // The new dictionary is stored in the backing field before any entry is added.

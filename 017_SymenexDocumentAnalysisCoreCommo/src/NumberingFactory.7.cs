@@ -14,9 +14,10 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
-                // The lazy setup here and in the other static tables has no lock. Two threads
-                // making the first call at once can each build the table, or one can see it half
+                // The lazy setup here and in the other static tables runs under _tablesLock, so two
+                // threads making the first call at once cannot build the table twice or see it half
                 // filled.
+                lock (_tablesLock)
                 if (_dictionaryAlphaCharacters == null)
                 {
                     _dictionaryAlphaCharacters = new Dictionary<char, int>();
@@ -58,6 +59,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
+                lock (_tablesLock)
                 if (_listRomanNumbers == null)
                 {
                     _listRomanNumbers = new List<string>();
@@ -80,6 +82,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
+                lock (_tablesLock)
                 if (_listOrdinalNumeric == null)
                 {
                     _listOrdinalNumeric = new List<string>();
@@ -97,6 +100,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
+                lock (_tablesLock)
                 if (_listOrdinal == null)
                 {
                     _listOrdinal = new List<string>();
@@ -118,6 +122,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
+                lock (_tablesLock)
                 if (_listCardinal == null)
                 {
                     _listCardinal = new List<string>();
@@ -135,6 +140,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
+                lock (_tablesLock)
                 if (_listAlphaCharacters == null)
                 {
                     _listAlphaCharacters = new List<char>();
@@ -152,6 +158,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
+                lock (_tablesLock)
                 if (_hashtableCharactersExcluded == null)
                 {
                     _hashtableCharactersExcluded = new Hashtable();
@@ -231,6 +238,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
+                lock (_tablesLock)
                 if (_hashtableOrdinalAtoms == null)
                 {
                     _hashtableOrdinalAtoms = new Hashtable();
@@ -254,6 +262,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
+                lock (_tablesLock)
                 if (_hashtableOrdinalNumericAtoms == null)
                 {
                     _hashtableOrdinalNumericAtoms = new Hashtable();
@@ -267,6 +276,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
+                lock (_tablesLock)
                 if (_hashtableCardinalAtoms == null)
                 {
                     _hashtableCardinalAtoms = new Hashtable();
@@ -290,6 +300,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
+                lock (_tablesLock)
                 if (_hashtableWordsExcluded == null)
                 {
                     _hashtableWordsExcluded = new Hashtable();

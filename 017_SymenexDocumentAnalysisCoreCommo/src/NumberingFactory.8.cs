@@ -984,6 +984,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
             // first calls may each build it.
             get
             {
+                lock (_tablesLock)
                 if (_listNumberingKeyWords == null)
                 {
                     _listNumberingKeyWords = new List<string>();
@@ -1007,6 +1008,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
+                lock (_tablesLock)
                 if (_hashsetNumberingKeyWordsSingular == null)
                 {
                     // All keyword sets compare with ordinal ignore-case, so "Clause" and "CLAUSE"
@@ -1097,6 +1099,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
+                lock (_tablesLock)
                 if (_hashsetNumberingKeyWordsPlural == null)
                 {
                     HashSet<string> hashsetNumberingKeyWordsPlural = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
@@ -1183,6 +1186,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
+                lock (_tablesLock)
                 if (_hashsetNumberingKeyWords == null)
                 {
                     // A new set is built from a copy of the singular set, so adding to it does not
@@ -1289,6 +1293,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
+                lock (_tablesLock)
                 if (_hashtableSentenceEndingOrBreakingCharacters == null)
                 {
                     _hashtableSentenceEndingOrBreakingCharacters = new Hashtable
@@ -1316,6 +1321,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
+                lock (_tablesLock)
                 if (_hashtableReferenceKeyWords == null)
                 {
                     _hashtableReferenceKeyWords = new Hashtable();
@@ -1358,6 +1364,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
+                lock (_tablesLock)
                 if (_hashtableReferenceTriggerLocatorAbove == null)
                 {
                     _hashtableReferenceTriggerLocatorAbove = new Hashtable();
@@ -1378,6 +1385,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
+                lock (_tablesLock)
                 if (_hashtableReferenceTriggerLocatorBelow == null)
                 {
                     _hashtableReferenceTriggerLocatorBelow = new Hashtable();
@@ -1404,6 +1412,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
+                lock (_tablesLock)
                 if (_hashtableNumberingDoublePunctuation == null)
                 {
                     _hashtableNumberingDoublePunctuation = new Hashtable();
@@ -1428,6 +1437,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         {
             get
             {
+                lock (_tablesLock)
                 if (_hashtableNumberingDoubleSpaceRequired == null)
                 {
                     _hashtableNumberingDoubleSpaceRequired = new Hashtable();

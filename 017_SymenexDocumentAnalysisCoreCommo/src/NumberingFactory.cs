@@ -17,6 +17,11 @@ namespace Symenex.DocumentAnalysis.Core.Common
   {
     #region properties
 
+    /// <summary>
+    /// Guards the lazy build of the static tables below, which are published before they are filled.
+    /// </summary>
+    private static readonly object _tablesLock = new object();
+
     // character sets enabling ordinal identification
     private static Dictionary<string, int> _dictionaryRomanNumbers;
 
@@ -31,9 +36,9 @@ namespace Symenex.DocumentAnalysis.Core.Common
     {
       get
       {
-        // The null check and fill are not synchronised, so two threads reading this first can each
-        // build the table. The field is assigned before it is filled, so another thread can see it
-        // part-filled.
+        // The null check and fill run under _tablesLock, so a table is built once and no thread sees
+        // it part-filled.
+        lock (_tablesLock)
         if (_dictionaryRomanValues == null)
         {
           _dictionaryRomanValues = new Dictionary<int, string>();
