@@ -1,6 +1,0 @@
-namespace Symenex.XmlParser
-{
-    public partial class XmlParserData
-    {
-    }
-}
