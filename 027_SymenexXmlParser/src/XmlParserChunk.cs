@@ -3,7 +3,7 @@ using System.Diagnostics.Contracts;
 using System.Linq;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
 using Symenex.XmlParser.Properties;
-using NETCore = Symenex.DocumentAnalysis.Core.Common;
+using CoreCommon = Symenex.DocumentAnalysis.Core.Common;
 
 namespace Symenex.XmlParser
 {
@@ -18,9 +18,9 @@ namespace Symenex.XmlParser
         public int ParagraphStart { get; private set; }
         public int ParagraphEnd { get; private set; }
 
-        public NETCore.EStoryType StoryType { get; private set; }
+        public CoreCommon.EStoryType StoryType { get; private set; }
 
-        public XmlParserChunkData(NETCore.EStoryType storyType, int start, int end)
+        public XmlParserChunkData(CoreCommon.EStoryType storyType, int start, int end)
         {
             StoryType = storyType;
             ParagraphStart = start;
@@ -87,7 +87,7 @@ namespace Symenex.XmlParser
             }
         }
 
-        private readonly HashSet<NETCore.FieldInfo> _noFieldCodes = new HashSet<NETCore.FieldInfo>();
+        private readonly HashSet<CoreCommon.FieldInfo> _noFieldCodes = new HashSet<CoreCommon.FieldInfo>();
 
         private object bookmarkLock = new object();
 
@@ -113,7 +113,7 @@ namespace Symenex.XmlParser
         }
 
 
-        public NETCore.ETrackChangesView TrackChangesView => _xmlParserData.TrackChangesView;
+        public CoreCommon.ETrackChangesView TrackChangesView => _xmlParserData.TrackChangesView;
 
         public void SetParagraphIndex(int intLineNumber)
         {
@@ -139,15 +139,15 @@ namespace Symenex.XmlParser
             return intIndex + _paragraphCorrection;
         }
 
-        public List<NETCore.Tab> ParagraphTabs                     {
+        public List<CoreCommon.Tab> ParagraphTabs                     {
             get
             {
-                List<NETCore.Tab> info;
+                List<CoreCommon.Tab> info;
 
                 if (_xmlParserData.MapTabsByParagraph.TryGetValue(_indexParagraph, out info))
                     return info;
 
-                return new List<NETCore.Tab>();
+                return new List<CoreCommon.Tab>();
             }
         }
 
@@ -165,24 +165,24 @@ namespace Symenex.XmlParser
             }
         }
 
-        public Dictionary<int, NETCore.Symbol> ParagraphMapSymbols
+        public Dictionary<int, CoreCommon.Symbol> ParagraphMapSymbols
         {
             get
             {
-                Dictionary<int, NETCore.Symbol> info;
+                Dictionary<int, CoreCommon.Symbol> info;
 
                 if (_xmlParserData.MapSymbols.TryGetValue(_indexParagraph, out info))
                     return info;
 
-                return new Dictionary<int, NETCore.Symbol>();
+                return new Dictionary<int, CoreCommon.Symbol>();
             }
         }
 
-        public NETCore.NumberingElement ParagraphNumbering
+        public CoreCommon.NumberingElement ParagraphNumbering
         {
             get
             {
-                NETCore.NumberingElement info;
+                CoreCommon.NumberingElement info;
 
                 if (_xmlParserData.MapNumbering.TryGetValue(_indexParagraph, out info))
                     return info;
@@ -231,7 +231,7 @@ namespace Symenex.XmlParser
         {
             get
             {
-                NETCore.NumberingElement info;
+                CoreCommon.NumberingElement info;
 
                 if (_xmlParserData.MapNumbering.TryGetValue(_indexParagraph, out info) && info != null)
                     return info.PatternArrayRawNoPunctuation;
@@ -240,27 +240,27 @@ namespace Symenex.XmlParser
             }
         }
 
-        public NETCore.NumberingElement ParagraphNumberingElement
+        public CoreCommon.NumberingElement ParagraphNumberingElement
         {
             get
             {
-                NETCore.NumberingElement info;
+                CoreCommon.NumberingElement info;
 
                 // A paragraph whose first character is a tracked deletion reports no numbering,
                 // even when numbering is mapped.
                 if (!_xmlParserData.MapNumbering.TryGetValue(_indexParagraph, out info) || 
-                    TrackChangesFirstCharacterInParagraph == NETCore.ETrackChanges.Delete)
+                    TrackChangesFirstCharacterInParagraph == CoreCommon.ETrackChanges.Delete)
                     return null;
 
                 return info;
             }
         }
 
-        public Dictionary<int, NETCore.NumberingElement>  ListnumData
+        public Dictionary<int, CoreCommon.NumberingElement>  ListnumData
         {
             get
             {
-                Dictionary<int, NETCore.NumberingElement> info;
+                Dictionary<int, CoreCommon.NumberingElement> info;
 
                 if (!_xmlParserData.MapListNums.TryGetValue(_indexParagraph, out info))
                     return null;
@@ -269,16 +269,16 @@ namespace Symenex.XmlParser
             }
         }
 
-        public NETCore.NumberingElement ListNum
+        public CoreCommon.NumberingElement ListNum
         {
             get
             {
-                Dictionary<int, NETCore.NumberingElement> info;
+                Dictionary<int, CoreCommon.NumberingElement> info;
 
                 if (!_xmlParserData.MapListNums.TryGetValue(_indexParagraph, out info))
                     return null;
 
-                NETCore.NumberingElement info1;
+                CoreCommon.NumberingElement info1;
 
                 if (!info.TryGetValue(_indexCharacterParagraph, out info1))
                     return null;
@@ -288,11 +288,11 @@ namespace Symenex.XmlParser
         }
 
 
-        public Dictionary<int, NETCore.NumberingElement> ReferenceData
+        public Dictionary<int, CoreCommon.NumberingElement> ReferenceData
         {
             get
             {
-                Dictionary<int, NETCore.NumberingElement> info;
+                Dictionary<int, CoreCommon.NumberingElement> info;
 
                 if (!_xmlParserData.MapReferences.TryGetValue(_indexParagraph, out info))
                     return null;
@@ -301,16 +301,16 @@ namespace Symenex.XmlParser
             }
         }
 
-        public NETCore.NumberingElement Reference
+        public CoreCommon.NumberingElement Reference
         {
             get
             {
-                Dictionary<int, NETCore.NumberingElement> info;
+                Dictionary<int, CoreCommon.NumberingElement> info;
 
                 if (!_xmlParserData.MapReferences.TryGetValue(_indexParagraph, out info))
                     return null;
 
-                NETCore.NumberingElement info1;
+                CoreCommon.NumberingElement info1;
 
                 if (!info.TryGetValue(_indexCharacterParagraph, out info1))
                     return null;
@@ -319,18 +319,18 @@ namespace Symenex.XmlParser
             }
         }
 
-        public NETCore.TableCell ParagraphTableCell => _xmlParserData?.MapTableCells?.ContainsKey(_indexParagraph) != true
+        public CoreCommon.TableCell ParagraphTableCell => _xmlParserData?.MapTableCells?.ContainsKey(_indexParagraph) != true
             ? null
             : _xmlParserData.MapTableCells[_indexParagraph];
 
-        public NETCore.EStoryType ParagraphStoryType
+        public CoreCommon.EStoryType ParagraphStoryType
         {
             get
             {
                 if (_xmlParserData.MapStoryType.Count > 0 && _xmlParserData.MapStoryType.ContainsKey(_indexParagraph))
                     return _xmlParserData.MapStoryType[_indexParagraph];
 
-                return NETCore.EStoryType.Unknown;
+                return CoreCommon.EStoryType.Unknown;
             }
         }
 
@@ -355,7 +355,7 @@ namespace Symenex.XmlParser
                 if (!_xmlParserData.MapParagraphsSections.TryGetValue(_indexParagraph, out index))
                     return _indexParagraph;
 
-                Dictionary<NETCore.EStoryType, int> storyDictionary;
+                Dictionary<CoreCommon.EStoryType, int> storyDictionary;
                 if (!_xmlParserData.MapSectionStoryParagraphIndexCorrection
                     .TryGetValue(index, out storyDictionary))
                     return _indexParagraph;
@@ -374,16 +374,16 @@ namespace Symenex.XmlParser
         }
 
 
-        public NETCore.Anchor ParagraphCharacterAnchor
+        public CoreCommon.Anchor ParagraphCharacterAnchor
         {
             get
             {
-                Dictionary<int, NETCore.Anchor> info;
+                Dictionary<int, CoreCommon.Anchor> info;
 
                     if (!_xmlParserData.MapParagraphStoryTypeElementIndexes.TryGetValue(_indexParagraph, out info))
                         return null;
 
-                NETCore.Anchor info1;
+                CoreCommon.Anchor info1;
 
                 if (!info.TryGetValue(_indexCharacterParagraph, out info1))
                     return null;
@@ -392,25 +392,25 @@ namespace Symenex.XmlParser
             }
         }
 
-        public NETCore.EJustfication ParagraphJustification
+        public CoreCommon.EJustfication ParagraphJustification
         {
             get
             {
                 if (_xmlParserData.MapParagraphJustification.Count > 0 && _xmlParserData.MapParagraphJustification.ContainsKey(_indexParagraph))
                     return _xmlParserData.MapParagraphJustification[_indexParagraph];
 
-                return NETCore.EJustfication.Unknown;
+                return CoreCommon.EJustfication.Unknown;
             }
         }
 
-        public NETCore.Indent ParagraphIndent
+        public CoreCommon.Indent ParagraphIndent
         {
             get
             {
                 if (_xmlParserData.MapParagraphIndent.Count > 0 && _xmlParserData.MapParagraphIndent.ContainsKey(_indexParagraph))
-                    return _xmlParserData.MapParagraphIndent[_indexParagraph] ?? new NETCore.Indent(0,0,0,0);
+                    return _xmlParserData.MapParagraphIndent[_indexParagraph] ?? new CoreCommon.Indent(0,0,0,0);
 
-                return new NETCore.Indent(0, 0, 0, 0);
+                return new CoreCommon.Indent(0, 0, 0, 0);
             }
         }
 
@@ -424,16 +424,16 @@ namespace Symenex.XmlParser
             }
         }
 
-        public HashSet<NETCore.FieldInfo> FieldCodeInfo
+        public HashSet<CoreCommon.FieldInfo> FieldCodeInfo
         {
             get
             {
-                Dictionary<int, HashSet<NETCore.FieldInfo>> info;
+                Dictionary<int, HashSet<CoreCommon.FieldInfo>> info;
 
                 if (!_xmlParserData.MapFieldCodeText.TryGetValue(_indexParagraph, out info))
                     return _noFieldCodes;
 
-                HashSet<NETCore.FieldInfo> info1;
+                HashSet<CoreCommon.FieldInfo> info1;
 
                 if (!info.TryGetValue(_indexCharacterParagraph, out info1))
                     return _noFieldCodes;
@@ -442,11 +442,11 @@ namespace Symenex.XmlParser
             }
         }
 
-        public HashSet<NETCore.EFieldCode> FieldCode
+        public HashSet<CoreCommon.EFieldCode> FieldCode
         {
             get 
             {
-                HashSet<NETCore.EFieldCode> result = new HashSet<NETCore.EFieldCode>();
+                HashSet<CoreCommon.EFieldCode> result = new HashSet<CoreCommon.EFieldCode>();
                 // if empty - return an empty set
                 foreach (var field in FieldCodeInfo)
                     result.Add(field.FieldCode);
@@ -455,16 +455,16 @@ namespace Symenex.XmlParser
         }
 
         // If this is a symbol character, what is the associated data?
-        public NETCore.Symbol Symbol
+        public CoreCommon.Symbol Symbol
         {
             get
             {
-                Dictionary<int, NETCore.Symbol> info;
+                Dictionary<int, CoreCommon.Symbol> info;
 
                 if (!_xmlParserData.MapSymbols.TryGetValue(_indexParagraph, out info))
                     return null;
 
-                NETCore.Symbol info1;
+                CoreCommon.Symbol info1;
 
                 if (!info.TryGetValue(_indexCharacterParagraph, out info1))
                     return null;
@@ -473,8 +473,8 @@ namespace Symenex.XmlParser
             }
             set
             {
-                Dictionary<int, NETCore.Symbol> info;
-                NETCore.Symbol info1;
+                Dictionary<int, CoreCommon.Symbol> info;
+                CoreCommon.Symbol info1;
 
                 // The dictionary itself is not concurrent, so writes from parallel chunks are
                 // serialised by locking on the map.
@@ -482,7 +482,7 @@ namespace Symenex.XmlParser
                 {
                     if (!_xmlParserData.MapSymbols.TryGetValue(_indexParagraph, out info))
                     {
-                        info = new Dictionary<int, NETCore.Symbol>();
+                        info = new Dictionary<int, CoreCommon.Symbol>();
                         _xmlParserData.MapSymbols[_indexParagraph] = info;
                     }
 
@@ -543,76 +543,76 @@ namespace Symenex.XmlParser
         }
 
         // What formatting flags are used at this character?
-        public NETCore.EFontEffect FontEffect
+        public CoreCommon.EFontEffect FontEffect
         {
             get
             {
-                Dictionary<int, NETCore.EFontEffect> info;
+                Dictionary<int, CoreCommon.EFontEffect> info;
 
                 if (!_xmlParserData.MapFontEffect.TryGetValue(_indexParagraph, out info))
-                    return NETCore.EFontEffect.None;
+                    return CoreCommon.EFontEffect.None;
 
-                NETCore.EFontEffect info1;
+                CoreCommon.EFontEffect info1;
 
                 if (!info.TryGetValue(_indexCharacterParagraph, out info1))
-                    return NETCore.EFontEffect.None;
+                    return CoreCommon.EFontEffect.None;
 
                 return info1;
             }
         }
 
         // What style flags are used at this character?
-        public NETCore.EFontStyle FontStyle
+        public CoreCommon.EFontStyle FontStyle
         {
             get
             {
-                Dictionary<int, NETCore.EFontStyle> info;
+                Dictionary<int, CoreCommon.EFontStyle> info;
 
                 if (!_xmlParserData.MapFontStyle.TryGetValue(_indexParagraph, out info))
-                    return NETCore.EFontStyle.None;
+                    return CoreCommon.EFontStyle.None;
 
-                NETCore.EFontStyle info1;
+                CoreCommon.EFontStyle info1;
 
                 if (!info.TryGetValue(_indexCharacterParagraph, out info1))
-                    return NETCore.EFontStyle.None;
+                    return CoreCommon.EFontStyle.None;
 
                 return info1;
             }
         }
 
         // What underline flags are used at this character?
-        public NETCore.EFontUnderlineStyle FontUnderlineStyle
+        public CoreCommon.EFontUnderlineStyle FontUnderlineStyle
         {
             get
             {
-                Dictionary<int, NETCore.EFontUnderlineStyle> info;
+                Dictionary<int, CoreCommon.EFontUnderlineStyle> info;
 
                 if (!_xmlParserData.MapFontUnderlineStyle.TryGetValue(_indexParagraph, out info))
-                    return NETCore.EFontUnderlineStyle.Undefined;
+                    return CoreCommon.EFontUnderlineStyle.Undefined;
 
-                NETCore.EFontUnderlineStyle info1;
+                CoreCommon.EFontUnderlineStyle info1;
 
                 if (!info.TryGetValue(_indexCharacterParagraph, out info1))
-                    return NETCore.EFontUnderlineStyle.Undefined;
+                    return CoreCommon.EFontUnderlineStyle.Undefined;
 
                 return info1;
             }
         }
 
 
-        public NETCore.ETrackChanges TrackChanges
+        public CoreCommon.ETrackChanges TrackChanges
         {
             get
             {
-                Dictionary<int, NETCore.ETrackChanges> info;
+                Dictionary<int, CoreCommon.ETrackChanges> info;
 
                 if (!_xmlParserData.MapTrackChanges.TryGetValue(_indexParagraph, out info))
-                    return NETCore.ETrackChanges.None;
+                    return CoreCommon.ETrackChanges.None;
 
-                NETCore.ETrackChanges info1;
+                CoreCommon.ETrackChanges info1;
 
                 if (!info.TryGetValue(_indexCharacterParagraph, out info1))
-                    return NETCore.ETrackChanges.None;
+                    return CoreCommon.ETrackChanges.None;
 
                 return info1;
             }
@@ -621,15 +621,15 @@ namespace Symenex.XmlParser
         /// <summary>
         /// Returns null rather than an empty dictionary whenever nothing applies.
         /// </summary>
-        public Dictionary<string, NETCore.Bookmark> Bookmarks              {
+        public Dictionary<string, CoreCommon.Bookmark> Bookmarks              {
             get
             {
-                Dictionary<int, Dictionary<string, NETCore.Bookmark>> info;
+                Dictionary<int, Dictionary<string, CoreCommon.Bookmark>> info;
 
                 if (!_xmlParserData.MapBookmarks.TryGetValue(_indexParagraph, out info))
                     return null;
 
-                Dictionary<string, NETCore.Bookmark> info1;
+                Dictionary<string, CoreCommon.Bookmark> info1;
 
                 if (!info.TryGetValue(_indexCharacterParagraph, out info1))
                     return null;
@@ -666,20 +666,20 @@ namespace Symenex.XmlParser
             }
         }
 
-        private NETCore.ETrackChanges TrackChangesFirstCharacterInParagraph
+        private CoreCommon.ETrackChanges TrackChangesFirstCharacterInParagraph
         {
             get
             {
-                Dictionary<int, NETCore.ETrackChanges> info;
+                Dictionary<int, CoreCommon.ETrackChanges> info;
 
                 if (!_xmlParserData.MapTrackChanges.TryGetValue(_indexParagraph, out info))
-                    return NETCore.ETrackChanges.None;
+                    return CoreCommon.ETrackChanges.None;
 
-                NETCore.ETrackChanges info1;
+                CoreCommon.ETrackChanges info1;
 
                 // Character position 0 is taken to be the paragraph's first character.
                 if (!info.TryGetValue(0, out info1))
-                    return NETCore.ETrackChanges.None;
+                    return CoreCommon.ETrackChanges.None;
 
                 return info1;
             }
