@@ -394,9 +394,9 @@ namespace Symenex.NaturalLanguageProcessor
             if (texts != null)
             {
                 string text = Text; // We don't know how "expensive" the Text property is, so get it once.
-                foreach (string text2 in texts)
+                foreach (string candidate in texts)
                 {
-                    if (string.Equals(text, text2, comparison))
+                    if (string.Equals(text, candidate, comparison))
                         return true;
                 }
             }
@@ -408,9 +408,9 @@ namespace Symenex.NaturalLanguageProcessor
             if (texts != null)
             {
                 string text = Text; // We don't know how "expensive" the Text property is, so get it once.
-                foreach (string text2 in texts)
+                foreach (string candidate in texts)
                 {
-                    if (string.Equals(text, text2, comparison))
+                    if (string.Equals(text, candidate, comparison))
                         return true;
                 }
             }
@@ -1337,43 +1337,43 @@ namespace Symenex.NaturalLanguageProcessor
         /// <summary>
         /// Returns the <see cref="IToken"/> that precedes the other one, within a string of text.
         /// </summary>
-        /// <param name="thingA">One of the tokens to compare.</param>
-        /// <param name="thing1">One of the tokens to compare.</param>
+        /// <param name="tokenA">One of the tokens to compare.</param>
+        /// <param name="tokenB">One of the tokens to compare.</param>
         /// <returns>
         /// Returns the <see cref="IToken"/> that precedes the other one.
         /// If only one <see cref="IToken"/> is not <c>null</c>, it is returned.
         /// Returns <c>null</c> if both tokens are <c>null</c>.
         /// </returns>
-        public static IToken Precedes(IToken thingA, IToken thing1)
+        public static IToken Precedes(IToken tokenA, IToken tokenB)
         {
-            if (thingA != null)
+            if (tokenA != null)
             {
                 // On equal text indexes the first argument counts as preceding, whereas Follows
                 // returns the second. The same pair can therefore come back from both.
-                if (thing1 == null || (thingA.TextIndex <= thing1.TextIndex))
-                    return thingA;
+                if (tokenB == null || (tokenA.TextIndex <= tokenB.TextIndex))
+                    return tokenA;
             }
-            return thing1;
+            return tokenB;
         }
 
         /// <summary>
         /// Returns the <see cref="IToken"/> that follows the other one, within a string of text.
         /// </summary>
-        /// <param name="thingA">One of the tokens to compare.</param>
-        /// <param name="thing1">One of the tokens to compare.</param>
+        /// <param name="tokenA">One of the tokens to compare.</param>
+        /// <param name="tokenB">One of the tokens to compare.</param>
         /// <returns>
         /// Returns the <see cref="IToken"/> that follows the other one.
         /// If only one <see cref="IToken"/> is not <c>null</c>, it is returned.
         /// Returns <c>null</c> if both tokens are <c>null</c>.
         /// </returns>
-        public static IToken Follows(IToken thingA, IToken thing1)
+        public static IToken Follows(IToken tokenA, IToken tokenB)
         {
-            if (thingA != null)
+            if (tokenA != null)
             {
-                if (thing1 == null || (thingA.TextIndex > thing1.TextIndex))
-                    return thingA;
+                if (tokenB == null || (tokenA.TextIndex > tokenB.TextIndex))
+                    return tokenA;
             }
-            return thing1;
+            return tokenB;
         }
 
         public static int TextOrdinalIgnoreCaseComparison(IToken first, IToken second)
