@@ -225,10 +225,10 @@ namespace Symenex.DocumentAnalysis.Core.Common
                             sb.Append(atoms[k]);
                         }
                     }
-                    string atom5 = sb.ToString();
-                    if (!hashtableAtoms.ContainsKey(atom5))
+                    string hyphenatedAtom = sb.ToString();
+                    if (!hashtableAtoms.ContainsKey(hyphenatedAtom))
                     {
-                        hashtableAtoms.Add(atom5, null);
+                        hashtableAtoms.Add(hyphenatedAtom, null);
                     }
                 }
             }
