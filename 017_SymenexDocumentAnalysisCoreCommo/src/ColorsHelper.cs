@@ -146,8 +146,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
 		{
 			// Packs the colour as blue-green-red, with red in the low byte. For example R=0xC0,
 			// G=0, B=0 gives 192, and pure blue gives 16711680. Alpha is ignored.
-			int r = c.R + c.G * 256 + c.B * 65536;
-			return r;
+			return c.R + c.G * 256 + c.B * 65536;
 		}
     }
 }

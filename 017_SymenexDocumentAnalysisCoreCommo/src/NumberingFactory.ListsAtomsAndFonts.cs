@@ -474,8 +474,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
 
         private static AbstractNum CreateListDef(string abstractNumId)
         {
-            var abstractNum = new AbstractNum(abstractNumId);
-            return abstractNum;
+            return new AbstractNum(abstractNumId);
         }
 
         private static Lvl CreateListLevel(string ilvl, string nfc, string lvlText)

@@ -620,12 +620,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
 
                 if (listDef.Levels.ContainsKey(ilvl))
                 {
-                    Lvl item = null;
-                    Lvl item2 = listDef.Levels[ilvl];
-                    if (item == null)
-                    {
-                        item = item2;
-                    }
+                    Lvl item = listDef.Levels[ilvl];
 
                     ENumberingPatternType numPatternType = item.NumberStyle;
 

@@ -276,8 +276,7 @@ namespace Symenex.DocumentAnalysis.Core.Common.Plus
                 const Int32 iSubstring = 12;
                 var hexCandidates = bookmark.FunctionalName.Substring(iSubstring);
                 var realCandidates = BookmarkName.GenerateFromString("_Read000000000" + tokenText).ToString().Substring(14);
-                var couldBeEqual = hexCandidates == realCandidates;
-                return couldBeEqual;
+                return hexCandidates == realCandidates;
             }
             catch
             {

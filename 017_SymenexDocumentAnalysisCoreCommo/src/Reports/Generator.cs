@@ -23,8 +23,7 @@ namespace Symenex.DocumentAnalysis.Core.Common.Reports
             // When no result list is passed, the response's own Lists are reported, so callers may
             // pass a filtered or reordered subset instead.
             var reportData = GetReportDataFromResultsData(microEngineResponse, microEngineResults ?? microEngineResponse.Lists);
-            var stringBuilder = SerializationHelper.Serialize(reportData, false, false);
-            return stringBuilder;
+            return SerializationHelper.Serialize(reportData, false, false);
         }
 
         /// <summary>
