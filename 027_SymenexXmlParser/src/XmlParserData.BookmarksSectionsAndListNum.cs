@@ -398,9 +398,7 @@ namespace Symenex.XmlParser
 				Dictionary<string, Bookmark> clonedBookmarkMap = new Dictionary<string, Bookmark>();
 				foreach (var item in bookmarkMap.Values)
 				{
-					// The cast to object makes this a plain reference check, bypassing any
-					// overloaded equality on Bookmark.
-					if ((object)item != null)
+					if (item != null)
 					{
 						clonedBookmarkMap[item.Id] = item;
 					}
