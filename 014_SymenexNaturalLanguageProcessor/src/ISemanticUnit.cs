@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Collections.Generic;
 using Symenex.Common;
 
 namespace Symenex.NaturalLanguageProcessor
