@@ -108,7 +108,7 @@ namespace Symenex.DocumentAnalysis.Core.Common
         private string Escape(string text)
         {
             return text
-                .Replace("^nbs", '\u00A0'.ToString())
+                .Replace("^nbs", Characters.SpaceNonbreaking.ToString())
                 .Replace("^nbh", StringHelper.NonBreakingHyphenSubstituteString);
         }
 

@@ -2457,7 +2457,7 @@ namespace Symenex.XmlParser
                         // instruction text instead of output.
                         if (fieldCodesFollower.HasFieldCodes && fieldCodesFollower.FieldCode == EFieldCode.MergeFormat)
                         {
-                            fieldCodesFollower.InstrText = Convert.ToChar(0x0B).ToString();
+                            fieldCodesFollower.InstrText = Characters.SoftLineBreak.ToString();
 
                             continue;
                         }
