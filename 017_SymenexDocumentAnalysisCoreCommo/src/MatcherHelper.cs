@@ -277,12 +277,12 @@ namespace Symenex.DocumentAnalysis.Core.Common
                             }
 
                             // any category passed in, let's put them in the group
-                            var tok2 = (ISequentialTokenPlus)tok;
-                            if (tok2.GroupIds == null)
+                            var tokenPlus = (ISequentialTokenPlus)tok;
+                            if (tokenPlus.GroupIds == null)
                             {
-                                tok2.GroupIds = new Dictionary<string, HashSet<int>>();
+                                tokenPlus.GroupIds = new Dictionary<string, HashSet<int>>();
                             }
-                            var dictionary = tok2.GroupIds;
+                            var dictionary = tokenPlus.GroupIds;
 
                             foreach (var category in CategoryBrooker.GetCategories(rootOfMatchTextTreeNode, rootMatcher.LeafTokenCategories))
                             {
@@ -366,16 +366,16 @@ namespace Symenex.DocumentAnalysis.Core.Common
                 {
                     if (!(removePunctuation && excludedPunctuationFromGroupSequence.Contains(tok.Text)))
                     {
-                        var tok2 = tok as SequentialTokenPlus;
-                        if (tok2 != null && tok2.HasCategory(addGroupSequenceForTheseCategories))
+                        var tokenPlus = tok as SequentialTokenPlus;
+                        if (tokenPlus != null && tokenPlus.HasCategory(addGroupSequenceForTheseCategories))
                         {
-                            if (tok2.GroupPosition == null)
+                            if (tokenPlus.GroupPosition == null)
                             {
-                                tok2.GroupPosition = new Dictionary<int, GroupSequence>();
+                                tokenPlus.GroupPosition = new Dictionary<int, GroupSequence>();
                             }
                             // The GroupSequence objects are shared by every group of the same
                             // length, so they must never be changed.
-                            tok2.GroupPosition[categoryGroupId] = recycledList[position];
+                            tokenPlus.GroupPosition[categoryGroupId] = recycledList[position];
                         }
                         // Tokens that lack the categories still take up a position, so the numbers
                         // can have gaps among the tokens that receive one.
