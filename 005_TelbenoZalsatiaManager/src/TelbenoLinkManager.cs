@@ -1199,7 +1199,7 @@ namespace Telbeno.Zalsatia.Manager
 
                     object missingType = System.Reflection.Missing.Value;
 
-                    /* Begin, Changes as part of US# 157962 - TA# 164822.
+                    /*
                        Evaluates all the fields in a paragraph to check if the citationrange is in RANGE of a field, and if in range of a field or INCLUDED in field,
                        we will not create a hyperlink. 
                      */
@@ -1492,7 +1492,7 @@ namespace Telbeno.Zalsatia.Manager
                 {
                     /* LWTM Telbeno Canada does not show any signal type i.e. visible, hidden, suppressed, if it is a neutral signal. */
                     /* Similarly for all subsequent adaptations we show only negative signals, 
-                     * and do not show positive ones. This has been done as part of TA 159041 - US# 157937 */
+                     * and do not show positive ones. */
                     int signalInt = signalData.ShepardsSignal;
                     // IndexOf returns the first equal entry, so duplicate entries in the list all
                     // get the index of the first one.
@@ -1575,7 +1575,7 @@ namespace Telbeno.Zalsatia.Manager
 
                 /* LWTM Telbeno Canada does not show any signal type i.e. visible, hidden, suppressed, if it is a neutral signal. */
                 /* Similarly for all subsequent adaptations we show only negative signals, 
-                 * and do not show positive ones. This has been done as part of TA 159041 - US# 157937 */
+                 * and do not show positive ones. */
                 int signalInt = cite.Signal;
                 // The positive-signal filter is applied before any text is inserted, so a filtered
                 // signal leaves the document unchanged.
@@ -1731,7 +1731,7 @@ namespace Telbeno.Zalsatia.Manager
                     // A null entity gives an empty link data string, and the link is still added.
                     object item = ConvertToEntityLink(entity);
 
-                    /* Begin, Changes as part of US# 157962 - TA# 164822.
+                    /*
                          Evaluates all the fields in a paragraph to check if the citationrange is in RANGE of a field, and if in range of a field or INCLUDED in field,
                          we will not create a hyperlink. 
                         */
@@ -2035,7 +2035,7 @@ namespace Telbeno.Zalsatia.Manager
                     return false;
                 }
 
-                /* US# 157962 - TA# 164822 : To fix Infinite loop issue, we restrict Hyperlink Insertion in texts that contain line feed characters.
+                /* To fix Infinite loop issue, we restrict Hyperlink Insertion in texts that contain line feed characters.
                  * For a special case where document Match and Format tags Citation already", there were some undefined texts that led to limitless iteration of the loop for creating hyperlinks.
                  * To avoid this, since in most cases, these undefined text do not contain the line feed characters, a check has added to the text of range, not to try hyperlink creation of texts that contains line feed characters.In real scenarios, line feed characters do not exist in the citations. 
                  * */
