@@ -52,7 +52,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
             Boolean performSearch = false;
             try
             {
-                //If exception is thrown when validating the credentials, do not proceed. (CR#2211).
+                //If exception is thrown when validating the credentials, do not proceed.
                 if (!Facade.ValidateAndOpenForms())
                 {
                     // Validation failing means the login check did not pass, so nothing is traced
@@ -116,7 +116,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                 m_ribbon.InvalidateControl("togglbtnSearch");
 
                 AddInTrace.WriteException(ex);
-                //CR#2122: Call error event.
+                //Call error event.
                 Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.ZalsaRen_Word_Search.ToString(),
                     InstrumentationCategory.Error.ToString(), OfficeAppType.Word.ToString(), null, null, null, null,
                     "wa_ErrorMessage:" + ex.Message.ToString() + "|" + Preferences.Current.LNSessionId.ToString() + "|" + "|"));
