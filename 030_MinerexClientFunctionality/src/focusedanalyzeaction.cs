@@ -36,7 +36,7 @@ namespace Minerex.ClientFunctionality
 
             _ccf.WDoc = new WordAbstractDoc(oDoc, zalsatiaAPI, (UserPreferenceDataResponse)null);
 
-            //Defect#101062 : Setting the area type as Preview Footnotes or Preview Endnotes when focus analyze action performs
+            //Setting the area type as Preview Footnotes or Preview Endnotes when focus analyze action performs
             //For fix where we are not doing the refresh cite, the footnote/endnote ranges are not able to get appropriate preview footnote/preview endnote type when focus command runs.
             var currentAddInType = OfficeAppType.WORD;
 
@@ -65,7 +65,7 @@ namespace Minerex.ClientFunctionality
             // A null preference element is passed through unchanged when no citation format is
             // set.
             _ccf.WDoc.addDocumentTagAsVariable(CallGetCitePreferences());
-            // defect #111091 and 111102 Added below code to pass this tag in case of Revert to cite
+            // Added below code to pass this tag in case of Revert to cite
             if (isRevertToCite)
                 _ccf.WDoc.ADoc.variables["isRevertToCite"] = "true";
             if (progressScreen != null)
