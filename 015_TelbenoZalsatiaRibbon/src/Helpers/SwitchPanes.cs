@@ -231,10 +231,9 @@ namespace Telbeno.Zalsatia.Ribbon.Helpers
             }
 
 
-            //Code added to close/hide the existing Contract Companion new pane for ERC-7530
+            //Code added to close/hide the existing Contract Companion new pane
             if(TelbenoConfiguration.TelbenoConfigurationInstance.IsContractCompanionInstalled && ContractCompanion.ContractCompanionModule.Instance.IsContractCompanionPaneActive)
                 {
-                //Code added for ERC-10708
                 if ((int)TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == 1001039 || (int)TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == 1510934)
                 {
                     // When the notification preference is off, the Contract Companion panes are
@@ -280,7 +279,7 @@ namespace Telbeno.Zalsatia.Ribbon.Helpers
                 // without closing the pane. The button can then act on its own earlier result.
                 if (!(ctrl.Id.Equals("btnShowCitedCases") && officeWindow.GetCitedDocButtonLabel.Equals("Undo Get Cited Docs")))
                 {
-                    //Adding a condition to check DT new mode is on or off for ERC-8671                    
+                    //Adding a condition to check DT new mode is on or off                    
                     if ((int)TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == 1001039
                     || (int)TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == 1510934)
                     {
@@ -594,7 +593,7 @@ namespace Telbeno.Zalsatia.Ribbon.Helpers
             
             if (officeWindow != null && officeWindow.Pane.Visible == true)
             {
-                //Adding a condition to check DT new mode is on or off for ERC-8671                    
+                //Adding a condition to check DT new mode is on or off                    
                 if ((int)TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == 1001039
                 || (int)TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == 1510934)
                 {
@@ -670,7 +669,6 @@ namespace Telbeno.Zalsatia.Ribbon.Helpers
                 {
                     if (TelbenoConfiguration.TelbenoConfigurationInstance.IsContractCompanionInstalled && ContractCompanion.ContractCompanionModule.Instance.IsContractCompanionPaneActive)
                     {
-                        //Code added for ERC-10708
                         if ((int)TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == 1001039 || (int)TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == 1510934)
                         {
                             if (Convert.ToBoolean(Preferences.Current.ShowNotificationMessageBox))
