@@ -138,7 +138,7 @@ namespace Minerex.ClientFunctionality
             {
                 #region - Clear Temp Bookmarks -
 
-                //DAK-6362 - Remove quote_is_confirmed bookmarks
+                //Remove quote_is_confirmed bookmarks
                 WordHelpers.clear_psych_bookmarks(_oDoc);
                 // Temporary bookmarks are cleared before text extraction so they are not sent
                 // along with the document text.
@@ -162,7 +162,7 @@ namespace Minerex.ClientFunctionality
                 _wDoc.extractSegmentedText(selectedRange, true, cancelToken, "tableofauthorities", appType, null);
 
                 var context = officeWindow.Context;
-                //DAK-11275 StoryRanges of OfficeWindow isn't refreshed with the latest changes (like adding CITRUS_TOA bookmark) as synchronizing is always set with false
+                //StoryRanges of OfficeWindow isn't refreshed with the latest changes (like adding CITRUS_TOA bookmark) as synchronizing is always set with false
                 // This call responsible for that refresh
                 context.InitCitationRangeOffsets(officeWindow.TelbenoDocument.RangeOffsets);
                 if (!cancelToken.IsCancellationRequested)
@@ -309,7 +309,7 @@ namespace Minerex.ClientFunctionality
                     return null;
                 }
 
-                //DAK-11159 For a cite in footnotes and a pair cite in doc, only pair cite was getting added to TOA. 
+                //For a cite in footnotes and a pair cite in doc, only pair cite was getting added to TOA. 
                 //Now foonote bookmarks are added to Context.Offset in server side.
                 //... For cite in footnote, we are dynamically positionbing the range to the footnote reference as for footnotes Client still uses doc range to markup
 
@@ -872,7 +872,7 @@ namespace Minerex.ClientFunctionality
             List<Tuple<string, List<WordAbstractDoc.TOA_Entry>>> toaList = new List<Tuple<string, List<WordAbstractDoc.TOA_Entry>>>();
             XmlDocument xDoc = new XmlDocument();
 
-            //DAK-9781 Validation error in xml fetched from server
+            //Validation error in xml fetched from server
             //There are cases where parallel may have & which will never be &amp; in the xml becuase its reserved character
             //Hence even XmlElement.OwnerDocument.CreateTextNode will fail to convert it
             //Solution is to parse the xml as string and replace the only inherent scenario where we are joining basic formatting tags by a space 
@@ -1418,7 +1418,7 @@ namespace Minerex.ClientFunctionality
                     if (cite.isUnknown && !cite.isUnmanaged)
                     {
                         cite.suggestions = new List<string>();
-                        //We had non breaking white space characters in the cite_text, we needed to remove this.(PIE-3429)
+                        //We had non breaking white space characters in the cite_text, we needed to remove this.
                         cite.fullText = cite.fullText.Replace("\u00A0", " ");
                         cite.current_string = cite.current_string.Replace("\u00A0", " ");
                         if (cite.fullText.Equals(cite.current_string))
