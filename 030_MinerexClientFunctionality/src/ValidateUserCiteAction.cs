@@ -60,7 +60,7 @@ namespace Minerex.ClientFunctionality
        
                 retDoc = CallMinerexManagerProcessDoc(procDoc);
 
-                //BJDD-7597 Validate Cite Toolbar Action for a new Suggested Cite
+                //Validate Cite Toolbar Action for a new Suggested Cite
                 //Check for <NOT_CACHED>
                 while (retDoc.IndexOf("<NOT_CACHED>", StringComparison.Ordinal) != -1)
                 {
