@@ -237,9 +237,9 @@ namespace Telbeno.Zalsatia.Manager
 
 			XmlDocument doc = new XmlDocument();
 			string parent= string.Empty;
-			//Temporary fix for LN:829536_Long Title: Remove space after citation in superscript	
+			//Temporary fix: Remove space after citation in superscript	
 			//When changed to short form, remove extra space between italics and super.
-			//Temporary fix for LN:829538_Long Title: Remove italics from preceding comma and space after citation	
+			//Temporary fix: Remove italics from preceding comma and space after citation	
 			//When changed to short form, remove preceding comma and space between italics and italics.
 
 			string preCorruptXmlRepresentation_ii = "</i> <i>";
@@ -305,9 +305,9 @@ namespace Telbeno.Zalsatia.Manager
 				// create the Word document
 				XmlDocument doc = new XmlDocument();
 
-				//Temporary fix for LN:829536_Long Title: Remove space after citation in superscript	
+				//Temporary fix: Remove space after citation in superscript	
 				//When changed to short form, remove extra space between italics and super.
-				//Temporary fix for LN:829538_Long Title: Remove italics from preceding comma and space after citation	
+				//Temporary fix: Remove italics from preceding comma and space after citation	
 				//When changed to short form, remove preceding comma and space between italics and italics.
 
 				string preCorruptXmlRepresentation_ii = "</i> <i>";
