@@ -109,7 +109,6 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                     officeWindow.IsProcessing = false;
                 }
 
-                //Fixed for ZALSATIA-I54
                 m_ribbon.InvalidateControl("menuribbonsearch");
                 // Invalidating both controls makes the ribbon re-query their state, so toggle
                 // buttons don't stay pressed after a failed open.
