@@ -499,9 +499,9 @@ namespace Telbeno.Zalsatia.Manager
         {
             // Only sets the flag; once set it stays set for the whole session because the state is
             // a singleton.
-            if (((CitrusState)state).EventHandlersSet || ((CitrusState)state).HandlersDisabled)
+            if (state.EventHandlersSet || state.HandlersDisabled)
                 return;
-            ((CitrusState)state).EventHandlersSet = true;
+            state.EventHandlersSet = true;
         }
 
         /// <summary>
