@@ -98,7 +98,7 @@ namespace Telbeno.Zalsatia.Manager
                 // headers are not walked through NextStoryRange.
                 foreach (MSWord.Range r in doc.StoryRanges)
                 {
-                    var storyType = (MSWord.WdStoryType)r.StoryType;
+                    var storyType = r.StoryType;
 
                     foreach (MSWord.Hyperlink hl in doc.StoryRanges[storyType].Hyperlinks)
                     {
@@ -175,7 +175,7 @@ namespace Telbeno.Zalsatia.Manager
 
                 foreach (MSWord.Range r in doc.StoryRanges)
                 {
-                    var storyType = (MSWord.WdStoryType)r.StoryType;
+                    var storyType = r.StoryType;
                     foreach (MSWord.Hyperlink hl in doc.StoryRanges[storyType].Hyperlinks)
                     {
                         if (GetLinkType(hl, isActiveDocument) == TelbenoLinkType.CitationOrSignal)
@@ -215,7 +215,7 @@ namespace Telbeno.Zalsatia.Manager
 
                 foreach (MSWord.Range r in doc.StoryRanges)
                 {
-                    var storyType = (MSWord.WdStoryType)r.StoryType;
+                    var storyType = r.StoryType;
 
 
                     foreach (MSWord.Hyperlink hl in doc.StoryRanges[storyType].Hyperlinks)
@@ -253,7 +253,7 @@ namespace Telbeno.Zalsatia.Manager
 
                 foreach (MSWord.Range r in doc.StoryRanges)
                 {
-                    var storyType = (MSWord.WdStoryType)r.StoryType;
+                    var storyType = r.StoryType;
 
                     foreach (MSWord.Hyperlink hl in doc.StoryRanges[storyType].Hyperlinks)
                     {
@@ -330,7 +330,7 @@ namespace Telbeno.Zalsatia.Manager
 
                 foreach (MSWord.Range r in doc.StoryRanges)
                 {
-                    var storyType = (MSWord.WdStoryType)r.StoryType;
+                    var storyType = r.StoryType;
 
                     foreach (MSWord.Hyperlink hl in doc.StoryRanges[storyType].Hyperlinks)
                     {
@@ -360,7 +360,7 @@ namespace Telbeno.Zalsatia.Manager
 
                 foreach (MSWord.Range r in doc.StoryRanges)
                 {
-                    var storyType = (MSWord.WdStoryType)r.StoryType;
+                    var storyType = r.StoryType;
 
                     foreach (MSWord.Hyperlink hl in doc.StoryRanges[storyType].Hyperlinks)
                     {
@@ -777,7 +777,7 @@ namespace Telbeno.Zalsatia.Manager
                     // DoEvents keeps the Word UI responsive during long scans. It also lets queued
                     // window messages run, and they may change the document between steps.
                     System.Windows.Forms.Application.DoEvents();
-                    var storyType = (MSWord.WdStoryType)r.StoryType;
+                    var storyType = r.StoryType;
 
                     foreach (MSWord.Hyperlink hl in document.StoryRanges[storyType].Hyperlinks)
                     {
@@ -890,7 +890,7 @@ namespace Telbeno.Zalsatia.Manager
                     // The StoryRanges collection is fetched again on each pass. The following
                     // index into storyRanges uses this fresh object, not the one being enumerated.
                     storyRanges = document.StoryRanges;
-                    var storyType = (MSWord.WdStoryType)r.StoryType;
+                    var storyType = r.StoryType;
 
                     foreach (MSWord.Hyperlink hl in storyRanges[storyType].Hyperlinks)
                     {
@@ -987,7 +987,7 @@ namespace Telbeno.Zalsatia.Manager
 
                 foreach (MSWord.Range r in document.StoryRanges)
                 {
-                    var storyType = (MSWord.WdStoryType)r.StoryType;
+                    var storyType = r.StoryType;
 
                     foreach (MSWord.Hyperlink hl in document.StoryRanges[storyType].Hyperlinks)
                     {
@@ -1033,7 +1033,7 @@ namespace Telbeno.Zalsatia.Manager
 
                 foreach (MSWord.Range r in document.StoryRanges)
                 {
-                    var storyType = (MSWord.WdStoryType)r.StoryType;
+                    var storyType = r.StoryType;
 
                     foreach (MSWord.Hyperlink hl in document.StoryRanges[storyType].Hyperlinks)
                     {
@@ -1086,7 +1086,7 @@ namespace Telbeno.Zalsatia.Manager
 
                 foreach (MSWord.Range r in document.StoryRanges)
                 {
-                    var storyType = (MSWord.WdStoryType)r.StoryType;
+                    var storyType = r.StoryType;
 
                     foreach (MSWord.Hyperlink hl in document.StoryRanges[storyType].Hyperlinks)
                     {
@@ -1127,7 +1127,7 @@ namespace Telbeno.Zalsatia.Manager
                 var brokenLinks = new List<MSWord.Hyperlink>();
                 foreach (MSWord.Range r in document.StoryRanges)
                 {
-                    var storyType = (MSWord.WdStoryType)r.StoryType;
+                    var storyType = r.StoryType;
 
                     foreach (MSWord.Hyperlink hl in document.StoryRanges[storyType].Hyperlinks)
                     {
