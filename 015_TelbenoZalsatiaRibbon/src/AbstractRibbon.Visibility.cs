@@ -436,7 +436,7 @@ namespace Telbeno.Zalsatia.Ribbon
                 {
                     // Each property is read inside its own try block, and any exception while
                     // reading it is ignored.
-                    foreach (DocumentProperty prop in objDocCustomProperties as DocumentProperties )
+                    foreach (DocumentProperty prop in objDocCustomProperties)
                     {
                         object value = null;
                         try
