@@ -30,7 +30,7 @@ namespace Telbeno.Zalsatia.Ribbon.Helpers
                 if (customDocumentProperties != null && customDocumentProperties.Count > 0)
                 {
                     if (customDocumentProperties[propertyName] != null)
-                        return (string)customDocumentProperties[propertyName].Value.ToString();
+                        return customDocumentProperties[propertyName].Value.ToString();
                 }
                 return null;
             }
