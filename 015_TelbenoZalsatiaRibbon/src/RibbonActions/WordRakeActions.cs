@@ -316,7 +316,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                 // This picks the first match whose text equals the selection exactly (untrimmed)
                 // and does not end before the selection starts. It is null when no match
                 // qualifies.
-                WRManager.Current.NavigationModel.DocumentSelectionWRNavigationEntry = (WRNavigationEntry)
+                WRManager.Current.NavigationModel.DocumentSelectionWRNavigationEntry =
                 WRManager.Current.NavigationModel.WRMatches.Where(nvEntry => ((nvEntry.Entry.Equals(activeDoc.Application.Selection.Text)) &&
                     (!(nvEntry.End < activeDoc.Application.Selection.Range.Start)))).FirstOrDefault();
                 // The suggestion list is marked for rebuilding whenever the cached entry is
