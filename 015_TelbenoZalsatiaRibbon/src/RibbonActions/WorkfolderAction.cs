@@ -61,7 +61,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                 // application the dynamic lookup throws and ends in the general catch.
                 object context = new object();
                 if (ctrl != null)
-                    context = (object)ctrl.Context;
+                    context = ctrl.Context;
 
                 if (_application == null)
                 {
