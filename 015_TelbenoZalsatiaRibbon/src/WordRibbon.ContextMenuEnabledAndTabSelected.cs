@@ -273,7 +273,7 @@ namespace Telbeno.Zalsatia.Ribbon
             }
             // The pending-suggestion check runs only for these two adaptations; for every other
             // one the result flag stays false.
-            if ((TelbenoAdaptation)TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.CanadaMultiOffice || (TelbenoAdaptation)TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.Telbeno8)
+            if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.CanadaMultiOffice || TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.Telbeno8)
             {
                 hasPendingSuggestion = HasPendingWordRakeSuggestion(m_WordApp.ActiveDocument);
             }
