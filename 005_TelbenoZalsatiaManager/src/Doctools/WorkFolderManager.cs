@@ -34,8 +34,7 @@ namespace Telbeno.ZALSATIA.Manager.Doctools
                 request.ClientUsed = "VSTO Client";
                 request.FolderItemId = folderItemId;
                 request.CoreDataItem = coreDataItem;
-                string courierjobId = WorkFolderServiceClient.GetCourierJobId(request);
-                return courierjobId;
+                return WorkFolderServiceClient.GetCourierJobId(request);
             }
             catch (Exception ex)
             {
