@@ -674,8 +674,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
             try
             {
                 FindDTCitations findDt = new FindDTCitations();
-                List<DTCitations> dt = findDt.Execute(wordDocumentInstance, telbenoDocument, operation, progressViewModel, selectedRange);
-                return dt;
+                return findDt.Execute(wordDocumentInstance, telbenoDocument, operation, progressViewModel, selectedRange);
             }
             catch (TelbenoAuthenticationException)
             {
