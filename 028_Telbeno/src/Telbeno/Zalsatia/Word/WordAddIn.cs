@@ -67,8 +67,7 @@ namespace Telbeno.Zalsatia.Word
         {
             try
             {
-                var d = Globals.Factory.GetVstoObject(doc);
-                return d;
+                return Globals.Factory.GetVstoObject(doc);
             }
             catch (Exception exc)
             {
