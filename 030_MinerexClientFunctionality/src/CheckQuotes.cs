@@ -1063,8 +1063,7 @@ namespace Minerex.ClientFunctionality
 			var userCite = new Citation(bm.Name, var, "Not Used", bm.Range);
 			var altCite = new Citation(bm.Name, alternateCite, "Not Used", bm.Range);
 
-			var q1 = new Quotation(quoteRange.Text, quoteRange, userCite, altCite);
-			return q1;
+			return new Quotation(quoteRange.Text, quoteRange, userCite, altCite);
 		}
 
 		private int sortOnQuoteLocation(Quotation a, Quotation b)
@@ -1406,8 +1405,7 @@ namespace Minerex.ClientFunctionality
 					//If we are switching story Types then return to the story we are analyzing.
 					if (i != sentenceListStartIndex && s.StoryType != previousStoryType)
 					{
-						var val = this.getFirstQuoteInSentenceList(sentenceList, previousBookmark, i);
-						return val;
+						return this.getFirstQuoteInSentenceList(sentenceList, previousBookmark, i);
 					}
 
 					previousStoryType = s.StoryType;
