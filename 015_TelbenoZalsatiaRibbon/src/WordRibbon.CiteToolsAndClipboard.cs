@@ -13,7 +13,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using Application = Microsoft.Office.Interop.Word.Application;
 using Document = Microsoft.Office.Interop.Word.Document;
-using ZalsatiaManager = Telbeno.Zalsatia.WordRake.WordRakeManager;
+using WordRakeManager = Telbeno.Zalsatia.WordRake.WordRakeManager;
 
 namespace Telbeno.Zalsatia.Ribbon
 {
@@ -79,7 +79,7 @@ namespace Telbeno.Zalsatia.Ribbon
 
         public void InitWordRake()
         {
-            ZalsatiaManager.Current.InitWordRake();
+            WordRakeManager.Current.InitWordRake();
         }
 
         /// <summary>
