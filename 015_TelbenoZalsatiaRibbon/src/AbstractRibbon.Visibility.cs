@@ -459,8 +459,8 @@ namespace Telbeno.Zalsatia.Ribbon
                                     string metatValue = String.Concat(@"LADocumentID:urn:contentItem:", @"([0-9A-Z]{4}\-){4}([A-Z0-9]{5}\-){1}([A-Z0-9]{2})");
                                     Regex regex = new Regex(metatValue, RegexOptions.IgnoreCase);
 
-                                    bool value2 = regex.Match(docPropName).Success;
-                                    if (value2)
+                                    bool matchesDocumentId = regex.Match(docPropName).Success;
+                                    if (matchesDocumentId)
                                     {
 
                                         // Duplicate names are skipped, so the count below is a
