@@ -4,7 +4,7 @@ using System.ComponentModel;
 
 namespace Telbeno.Zalsatia.UI.ViewModel
 {
-    public class TreeViewItemBase: INotifyPropertyChanged
+    public partial class TreeViewItemBase: INotifyPropertyChanged
     {
         private bool isSelected;
         private bool isExpanded;
