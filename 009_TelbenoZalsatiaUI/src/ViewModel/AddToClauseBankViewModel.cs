@@ -547,8 +547,7 @@ namespace Telbeno.Zalsatia.UI.ViewModel
                 WorkFolderServiceClient proxy = new WorkFolderServiceClient();
                 // isSuccess is whatever the service call reports. It stays false if the call
                 // throws.
-                ClauseBankMetaData uploadResult = proxy.UploadClauseBankFolderItem(selectedFolder, clientID, atcbUploadData, out isSuccess);
-                return uploadResult;
+                return proxy.UploadClauseBankFolderItem(selectedFolder, clientID, atcbUploadData, out isSuccess);
             }
             catch (SystemException sysEx)
             {
@@ -567,8 +566,7 @@ namespace Telbeno.Zalsatia.UI.ViewModel
             try
             {
                 WorkFolderServiceClient proxy = new WorkFolderServiceClient();
-                string result = proxy.UpdateClauseBankFile(atcbUpdateData, out isSuccess);
-                return result;
+                return proxy.UpdateClauseBankFile(atcbUpdateData, out isSuccess);
             }
             catch (Exception ex)
             {

@@ -481,8 +481,7 @@ namespace Telbeno.Zalsatia.UI.ViewModel
                      clientID = TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("DefaultClientID");
                 }
                 var wfclient = new WorkFolderServiceClient();
-               var result = wfclient.UploadWorkFolderFile(selectFolderItem.FolderUrl, clientID,  wfUploadData,out isSuccess);
-               return result;
+               return wfclient.UploadWorkFolderFile(selectFolderItem.FolderUrl, clientID,  wfUploadData,out isSuccess);
             }
             catch
             {
@@ -497,8 +496,7 @@ namespace Telbeno.Zalsatia.UI.ViewModel
             try
             {
                 var wfclient = new WorkFolderServiceClient();
-                string status = wfclient.UpdateWorkFolderFile(wfUpdateData, out isSuccess);
-                return status;
+                return wfclient.UpdateWorkFolderFile(wfUpdateData, out isSuccess);
 
             }
             catch (Exception ex)
