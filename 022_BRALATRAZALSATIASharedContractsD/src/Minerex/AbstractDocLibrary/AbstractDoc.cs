@@ -55,8 +55,7 @@ namespace Minerex.AbstractDocLibrary
                 stream = new MemoryStream();
                 serializer.WriteObject(stream, this);
                 // Decodes the stream bytes as UTF-8 to produce the returned XML text.
-                String result = (new UTF8Encoding()).GetString(stream.ToArray());
-                return result;
+                return (new UTF8Encoding()).GetString(stream.ToArray());
             }
             catch (Exception)
             { return base.ToString(); }
