@@ -516,7 +516,7 @@ namespace Telbeno.Zalsatia.Preferences.ViewModel
                             // selected="true" and a tribal flag. This is the shape that the
                             // merge's "Federal selected" branch reads back.
                             FederalElement.SetAttributeValue("selected", "true");
-                            FederalElement.SetAttributeValue("tribal", (bool)isTribalSelected);
+                            FederalElement.SetAttributeValue("tribal", isTribalSelected);
                         }
                         tempJurisdictionEle.Add(FederalElement);
 
