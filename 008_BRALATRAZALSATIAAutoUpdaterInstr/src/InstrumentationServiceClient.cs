@@ -200,7 +200,7 @@ namespace BRALATRA.ZALSATIA.AutoUpdater.Instrumentation
 
                         // This sets a process-wide callback, which affects every HTTPS request in
                         // the process, not only this one.
-                        ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(CustomXertificateValidation);
+                        ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(CustomCertificateValidation);
                         
                         requestData.Request = request;
                         requestData.Request.Method = "POST";
@@ -230,7 +230,7 @@ namespace BRALATRA.ZALSATIA.AutoUpdater.Instrumentation
         /// <summary>
         /// Accepts a server certificate only when there are no policy errors.
         /// </summary>
-        private static bool CustomXertificateValidation(object sender, X509Certificate cert, X509Chain chain, SslPolicyErrors error)
+        private static bool CustomCertificateValidation(object sender, X509Certificate cert, X509Chain chain, SslPolicyErrors error)
         {
             try
             {
