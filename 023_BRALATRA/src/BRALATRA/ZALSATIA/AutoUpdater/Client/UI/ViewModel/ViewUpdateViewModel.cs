@@ -98,7 +98,7 @@ namespace BRALATRA.ZALSATIA.AutoUpdater.Client.UI.ViewModel
 				{
 					if (prodlist.Count > 4)
 					{
-						ListBoxViewUpdatesHeight = Convert.ToDouble(listBoxViewUpdateHeight + (prodlist.Count - 4) * 23);
+						ListBoxViewUpdatesHeight = listBoxViewUpdateHeight + (prodlist.Count - 4) * 23;
 					}
 					else
 					{
