@@ -44,7 +44,7 @@ namespace Symenex.DocumentAnalysis.Core.Agencies
                 Dictionary<string, List<ISequentialTokenPlus>> exclusiveTermsSeeds =
                     document.Seeds.GetMicroEngineSeedDictionary(document.Id, EMicroEngineSeedType.TokenText);
 
-                // BUG 11706 Frequent crashing on parsing test LOAs
+                // Frequent crashing on parsing test LOAs
                 if (stopWordSeedsAndSequenceAndExcludedWordCategories == null || exclusiveTermsSeeds == null)
                 {                
                     // Notifies the GUI that seeds are bad!!! Please fix it!

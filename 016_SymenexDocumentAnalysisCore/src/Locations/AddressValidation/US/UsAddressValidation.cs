@@ -715,7 +715,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
         }
 
         /// <summary>
-        /// Validate address with zip code (item 8 (bold) from Sequences for Phase 1 - United States).
+        /// Validate address with zip code.
         /// UsZip --> UsAddress
         /// </summary>
         /// <param name="address">Address to validate ZIP code.</param>
@@ -802,7 +802,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
         }
 
         /// <summary>
-        /// Validate address with state (item 9 (bold) from Sequences for Phase 1 - United States).
+        /// Validate address with state.
         /// UsState --> Address.
         /// </summary>
         /// <param name="address">Address to validate State.</param>

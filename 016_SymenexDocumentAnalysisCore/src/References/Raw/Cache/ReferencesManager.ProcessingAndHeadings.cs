@@ -1014,7 +1014,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 		{
 			if( document != null )
 			{
-				// TFS#20274 - Check matches for null before accessing.
+				// Check matches for null before accessing.
 				//
 				if( document.Matches?.SectionReferences?.Count > 0 )
 				{
