@@ -212,7 +212,7 @@ namespace Symenex.DocumentAnalysis.Core.OxfordComma
     /// </summary>
     private static ISequentialToken StartOfSentenceOrBreakToken(ISequentialToken token, string breakTokenText = null)
     {
-      var nextToken = (ISequentialToken)token;
+      var nextToken = token;
       if (nextToken != null && nextToken.WordNumber > 1)
       {
         var sentenceNumber = nextToken.SentenceNumber;

@@ -289,7 +289,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Instances
                                                 // already belongs to a definition or instance, the
                                                 // multi-token match is abandoned, so instances never
                                                 // overlap claimed text.
-                                                definitionToken = (ISequentialTokenPlus)SearchCriteria.SelectNextToken(definitionToken, true, false);
+                                                definitionToken = SearchCriteria.SelectNextToken(definitionToken, true, false);
                                                 if (definitionToken != null)
                                                 {
                                                     if (i + 1 < tokenCount)

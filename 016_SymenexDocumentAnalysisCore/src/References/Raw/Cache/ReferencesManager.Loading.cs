@@ -386,7 +386,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                     {
                         foreach (ISequentialTokenPlus tokenPlus in cluster)
                         {
-                            ISequentialTokenPlus tokenPlus2 = tokenPlus as ISequentialTokenPlus;
+                            ISequentialTokenPlus tokenPlus2 = tokenPlus;
                             if (tokenPlus2 != null)
                             {
                                 // only include terms that have not already been used to define another reference AND match the certain categories
