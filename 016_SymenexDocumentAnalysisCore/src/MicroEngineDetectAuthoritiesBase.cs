@@ -366,7 +366,7 @@ namespace Symenex.DocumentAnalysis.Core
 
             // The new result covers the appended tokens and all of the tag's tokens. It keeps the
             // tag's data and is always marked adjacent and matched.
-            var taCodeTokenResultAppended = new TokenResult(tokens, taCodeTokenResult.GroupNameId,
+            return new TokenResult(tokens, taCodeTokenResult.GroupNameId,
                                                    taCodeTokenResult.MessageTitle, taCodeTokenResult.Message,
                                                    taCodeTokenResult.Severity)
             {
@@ -380,8 +380,6 @@ namespace Symenex.DocumentAnalysis.Core
                 EngineName = taCodeTokenResult.EngineName,
                 IsTaCodeResultUnmatched = false
             };
-
-            return taCodeTokenResultAppended;
         }
     }
 }

@@ -228,11 +228,10 @@
                  PhraseGroupLists = dataContext.GetPhraseSettings(userId)
              };
              var analysisPreferences = DataShaperHelper.ShapeSettingsForRequest(settings);
-             var request = new TokenizeAndAnalyzeDocumentRequest
+             return new TokenizeAndAnalyzeDocumentRequest
              {
                  AnalysisPreferences = analysisPreferences,
              };
-             return request;
          }
      }
  }

@@ -90,14 +90,12 @@ namespace Symenex.DocumentAnalysis.Core
 
         protected virtual ITokenComparerPlus GetEnforcedTextComparer(ISequentialToken token)
         {
-            ITokenComparerPlus comparer = new TokenComparerPlus(true, token.Text);
-            return comparer;
+            return new TokenComparerPlus(true, token.Text);
         }
 
         protected virtual ITokenComparerPlus GetCapitalizedComparer()
         {
-            ITokenComparerPlus comparer = new TokenComparerPlus(CapitalizedComparerCategories);
-            return comparer;
+            return new TokenComparerPlus(CapitalizedComparerCategories);
         }
 
         protected virtual HashSet<string> CapitalizedComparerCategories

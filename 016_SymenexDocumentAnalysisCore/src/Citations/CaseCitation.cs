@@ -767,11 +767,10 @@ namespace Symenex.DocumentAnalysis.Core.Citations
             // XOR requires the pairing in exactly one direction. If both citations have a short
             // name and a single party, this returns false and the party comparison is used
             // instead.
-            var longAndShort =
+            return
                 (HasCategory(CitationCategory.DistinctShortName) &&
                  otherCitation.HasCategory(CitationCategory.SingleParty)) ^
                 (otherCitation.HasCategory(CitationCategory.DistinctShortName) && HasCategory(CitationCategory.SingleParty));
-            return longAndShort;
         }
 
         /// <summary> Performs the comparison of reporters. </summary>

@@ -96,15 +96,13 @@ namespace Symenex.DocumentAnalysis.Core.PersonsName
             {
                 // to match a token that must be two uppercase initials, we match on upper case words of two characters length
 
-                NameUppercaseInitialsComparer comparer = new NameUppercaseInitialsComparer(2);
-                return comparer;
+                return new NameUppercaseInitialsComparer(2);
             }
             else if (string.Compare(tokenCondition.Text, TokenCategory.UppercaseInitials3, StringComparison.OrdinalIgnoreCase) == 0)
             {
                 // to match a token that must be three uppercase initials, we match on upper case words of three characters length
 
-                NameUppercaseInitialsComparer comparer = new NameUppercaseInitialsComparer(3);
-                return comparer;
+                return new NameUppercaseInitialsComparer(3);
             }
             else if (string.Compare(tokenCondition.Text, TokenCategory.SurnamePrefix, StringComparison.OrdinalIgnoreCase) == 0)
             {
@@ -277,9 +275,7 @@ namespace Symenex.DocumentAnalysis.Core.PersonsName
             // contain these tokens are rejected by the check above.
             Token.AddCategory(searchResults.Match, MatcherCategories);
 
-            var result = new TokenResult(new List<IToken>(searchResults.Match), string.Empty, namePartial, null, TokenResultSeverity.Info);
-
-            return result;
+            return new TokenResult(new List<IToken>(searchResults.Match), string.Empty, namePartial, null, TokenResultSeverity.Info);
         }
     }
 

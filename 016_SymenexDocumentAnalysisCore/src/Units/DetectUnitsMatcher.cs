@@ -81,8 +81,7 @@ namespace Symenex.DocumentAnalysis.Core.Units
             // The category is added before the result is built, so the tagged tokens are the ones
             // placed in the result.
             searchResults.Match.AddCategory(MatcherCategories);
-            var result = new TokenResult(new List<IToken>(searchResults.Match), GroupNameId);
-            return result;
+            return new TokenResult(new List<IToken>(searchResults.Match), GroupNameId);
         }
 
         protected override SearchCriteria SearchCriteria

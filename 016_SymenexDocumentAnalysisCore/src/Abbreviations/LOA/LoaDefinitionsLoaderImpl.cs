@@ -63,9 +63,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.LOA
             
             // The aggregator result is cast with 'as', so any result that is not a TokenResult
             // becomes null.
-            TokenResult abbreviationDefinitionTokenResult = this.AbbreviationDefinitionAggregator.TryAddAbbreviationDefinition(abbreviationList, definitionList, out IAbbreviationDefinition _) as TokenResult;
-
-            return abbreviationDefinitionTokenResult;
+            return this.AbbreviationDefinitionAggregator.TryAddAbbreviationDefinition(abbreviationList, definitionList, out IAbbreviationDefinition _) as TokenResult;
         }
     }
 }

@@ -98,8 +98,7 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes.Hyphens
             // Both sides are normalized the same way, so plurals and possessives of a phrase
             // compare as equal, ignoring case.
             var singularized = StringPluralization.RemovePossessivesAndSingularPlural(source);
-            var result = StringPluralization.Singularize(singularized);
-            return result;
+            return StringPluralization.Singularize(singularized);
         }
     }
 }

@@ -245,8 +245,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.IN
             List<ISequentialTokenPlus> anchorTokens = PopulateAnchorTokens(sortedTokensByText, anchorCategories);
             PurgeFalseAnchors(anchorTokens);
             anchorTokens.RemoveAll(anchor => !anchor.HasCategory(anchorCategories));
-            List<TokenResult> result = Process(tokensToProcess, anchorTokens);
-            return result;
+            return Process(tokensToProcess, anchorTokens);
         }
 
         /// <summary>

@@ -115,7 +115,7 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
             // phrase is dropped by Build, so "collectively, the," yields the phrase "collectively
             // , the". Straight and curly quote variants are both listed because they tokenize
             // differently.
-            var example = new List<TermMatcher>
+            return new List<TermMatcher>
             {
                 new TermMatcher(
                     @"(""Sample Term"")", "a,\nan,\nthe,\ncollectively,\ncollectively, the,\nhereinafter", null),
@@ -128,8 +128,6 @@ namespace Symenex.DocumentAnalysis.Core.Terms.Definitions
                     "“Sample Term”", "hereinafter as,\nhereinafter referred to as,\nhereinafter referred to as a,\n" +
                         "hereinafter referred to as an,\nhereinafter known as the", null)
             };
-
-            return example;
         }
 
         /// <param name="format">format</param>

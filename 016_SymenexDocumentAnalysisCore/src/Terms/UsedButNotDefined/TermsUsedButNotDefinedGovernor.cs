@@ -780,9 +780,8 @@ namespace Symenex.DocumentAnalysis.Core.Terms.UsedButNotDefined
         /// </summary>
         private static List<ISequentialToken> GetConnectivePrepositions(this ISemanticUnit unit)
         {
-            var retValue = unit.Tokens.Where(t => t.HasCategory("Preposition") && !t.HasCategory("TermInstance") && !t.Categories.ContainsBannedTokens() && !t.HasCategory(SpecificAndCommonCategories) &&
+            return unit.Tokens.Where(t => t.HasCategory("Preposition") && !t.HasCategory("TermInstance") && !t.Categories.ContainsBannedTokens() && !t.HasCategory(SpecificAndCommonCategories) &&
                                                 t.IsNotSurroundedByHyphen()).ToList();
-            return retValue;
         }
 
         private static bool IsUndefined(this ISemanticUnit unit)
