@@ -798,9 +798,9 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 					{
 						if (reference.HasKeyword())
 						{
-							// Only whether any target carries the keyword matters here; 32767 sets
+							// Only whether any target carries the keyword matters here; Int16.MaxValue sets
 							// the count requested.
-							ReferencesById referenceTargets = GetReferenceTargetsWithKeyword(reference.Keyword, 32767);
+							ReferencesById referenceTargets = GetReferenceTargetsWithKeyword(reference.Keyword, Int16.MaxValue);
 							if (referenceTargets != null)
 							{
 								reference.AddCategoryIfCategoriesExist(ReferenceKeywordCategories, ReferenceSectionKeywordCategories);

@@ -846,7 +846,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
     /// <param name="referenceToFind">The reference whose reference number must be matched.</param>
     /// <param name="maximumNumberToGet">The maximum number of reference targets to return.</param>
     /// <returns>References that match the reference number of a reference.</returns>
-    public References GetReferenceTargetsMatchingUndecoratedNumber(Reference referenceToFind, int maximumNumberToGet = 32767)
+    public References GetReferenceTargetsMatchingUndecoratedNumber(Reference referenceToFind, int maximumNumberToGet = Int16.MaxValue)
     {
       References referenceTargetsToReturn = null;
       if (referenceToFind != null)
@@ -866,7 +866,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
     /// <param name="keyword">The keyword to find.</param>
     /// <param name="maximumNumberToGet">The maximum number to get.</param>
     /// <returns>References referring to the indicated keyword.</returns>
-    public ReferencesById GetReferenceTargetsWithKeyword(string keyword, int maximumNumberToGet = 32767)
+    public ReferencesById GetReferenceTargetsWithKeyword(string keyword, int maximumNumberToGet = Int16.MaxValue)
     {
       ReferencesById referenceTargetsKeyWithMatch = null;
       if (!string.IsNullOrEmpty(keyword))
@@ -889,7 +889,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
     /// <param name="referenceToFind">A reference to find.</param>
     /// <param name="maximumNumberToGet">The maximum number to get.</param>
     /// <returns>References referring to the indicated keyword.</returns>
-    public References GetReferenceTargetsWithKeyword(Reference referenceToFind, int maximumNumberToGet = 32767)
+    public References GetReferenceTargetsWithKeyword(Reference referenceToFind, int maximumNumberToGet = Int16.MaxValue)
     {
       References referenceTargetsWithKeyword = null;
       if ((referenceToFind != null) && (referenceToFind.HasKeyword()))

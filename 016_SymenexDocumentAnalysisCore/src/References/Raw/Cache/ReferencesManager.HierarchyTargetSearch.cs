@@ -163,7 +163,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 		/// </summary>
 		/// <param name="referenceNode"></param>
 		/// <returns></returns>
-		protected void GetChildrenAsTokenResult(ReferenceNode referenceNode, TokenResult tokenResult, string groupName, int currentDepth, int maximumDepth = 32767)
+		protected void GetChildrenAsTokenResult(ReferenceNode referenceNode, TokenResult tokenResult, string groupName, int currentDepth, int maximumDepth = Int16.MaxValue)
 		{
 			// The depth is checked before it is incremented. Starting at 0 with maximumDepth 0,
 			// only the node's direct children are added; with 1, grandchildren are added too.
@@ -199,7 +199,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 		/// </summary>
 		/// <param name="reference"></param>
 		/// <returns></returns>
-		public TokenResult GetChildrenAsTokenResult(ReferenceNode referenceNode, string groupName, int maximumDepth = 32767)
+		public TokenResult GetChildrenAsTokenResult(ReferenceNode referenceNode, string groupName, int maximumDepth = Int16.MaxValue)
 		{
 			if (referenceNode != null)
 			{

@@ -203,7 +203,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
             if (tokenPlus != null)
             {
                 // get the first reference with a definition(target) in the current paragraph (target tokens can span a larger scope than the reference they reside in)
-                References referencesBySortingOrder = GetReferenceTargetsInParagraph(tokenPlus, ReferenceNavigation.Direction.Above, 32767);
+                References referencesBySortingOrder = GetReferenceTargetsInParagraph(tokenPlus, ReferenceNavigation.Direction.Above, Int16.MaxValue);
                 if (referencesBySortingOrder != null && referencesBySortingOrder.Count > 0)
                 {
                     // Of the targets found, the latest one whose adjusted Id comes before the

@@ -127,7 +127,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
         {
             // The hierarchy children are read once and the same collection feeds every lookup
             // below.
-            References referencesInHierarchy = ReferencesHierarchy.GetChildren(32767);
+            References referencesInHierarchy = ReferencesHierarchy.GetChildren(Int16.MaxValue);
             ReferencesByKeyword.Clear();
             ReferencesByFormat.Clear();
             ReferencesByPrimitiveFormat.Clear();

@@ -949,7 +949,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
         /// reference to find, and for Below, it keeps those from that position on. The maximum
         /// count argument is not applied.
         /// </summary>
-        public References FilterReferenceTargets(ReferencesById referencesById, Reference referenceToFind, ReferenceNavigation.Direction direction, int maximumNumberToGet = 32767)
+        public References FilterReferenceTargets(ReferencesById referencesById, Reference referenceToFind, ReferenceNavigation.Direction direction, int maximumNumberToGet = Int16.MaxValue)
         {
             References result = null;
             if (referencesById != null && referenceToFind != null)
