@@ -160,7 +160,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 			if (referenceToProcess.HasCategory(TokenNumber.NumberCategories))
 			{
 				// Values above 99 exceed the maximum; 99 itself does not.
-				if (referenceToProcess.Number.Value > 99)
+				if (referenceToProcess.Number.Value > ReferenceNumberMaximumValue)
 				{
 					return true;
 				}
