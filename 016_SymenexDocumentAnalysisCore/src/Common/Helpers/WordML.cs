@@ -261,9 +261,9 @@ namespace Symenex.DocumentAnalysis.Core.Common.Helpers
                 get
                 {
                     var hasTextFormatting = RunProperties != null && RunProperties.Any();
-                    var obj = SymbolChar != null || NoBreakHyphen != null;
+                    var hasSymbolOrNoBreakHyphen = SymbolChar != null || NoBreakHyphen != null;
                     // A non-breaking space in the text also counts as rich text.
-                    return hasTextFormatting || obj || StringHelper.Contains(Text, Characters.SpaceNonbreaking);
+                    return hasTextFormatting || hasSymbolOrNoBreakHyphen || StringHelper.Contains(Text, Characters.SpaceNonbreaking);
                 }
             }
 

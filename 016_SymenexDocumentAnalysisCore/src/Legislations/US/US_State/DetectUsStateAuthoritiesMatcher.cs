@@ -386,19 +386,19 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US.US_State
         {
             if (NameOfActDictionary != null)
             {
-                HashSet<string> temp = new HashSet<string>
+                HashSet<string> nameOfActCategories = new HashSet<string>
                 {
                     "UsLegislationStateIlNameOfAct"
                 };
-                HashSet<string> temp1 = new HashSet<string>
+                HashSet<string> idOfActCategories = new HashSet<string>
                 {
                     "UsLegislationStateIlIdOfAct"
                 };
                 MergeTriggers(CacheVersion, "LegislationUsStateActIds", TextTriggers, NameOfActDictionary,
-                    temp1, false, false, true, true, true,
+                    idOfActCategories, false, false, true, true, true,
                     false, EValueToList.FirstWordOfValue, false);
                 MergeTriggers(CacheVersion, "LegislationUsStateActNames", TextTriggers, NameOfActDictionary,
-                    temp, false, false, true, true, true,
+                    nameOfActCategories, false, false, true, true, true,
                     false, EValueToList.LastWordOfValue, false);
             }
         }
@@ -453,22 +453,22 @@ namespace Symenex.DocumentAnalysis.Core.Legislations.US.US_State
 
         protected override void BuildTriggers()
         {
-            List<Dictionary<string, string>> temp = new List<Dictionary<string, string>>
+            List<Dictionary<string, string>> stateSubjectDictionaries = new List<Dictionary<string, string>>
             {
                 MicroDictionaries.Shared.UsLegislationSubjectsStateCA,
                 MicroDictionaries.Shared.UsLegislationSubjectsStateMD,
                 MicroDictionaries.Shared.UsLegislationSubjectsStateNY,
                 MicroDictionaries.Shared.UsLegislationSubjectsStateTX
             };
-            HashSet<string> temp1 = new HashSet<string> { "UsLegislationStateSubject" };
+            HashSet<string> stateSubjectCategories = new HashSet<string> { "UsLegislationStateSubject" };
             // Both the key and the value of every subject entry become triggers carrying
             // "UsLegislationStateSubject", so either form of a subject is recognised.
-            foreach (Dictionary<string, string> t in temp)
+            foreach (Dictionary<string, string> t in stateSubjectDictionaries)
             {
                 foreach (KeyValuePair<string, string> p in t)
                 {
-                    MergeTriggers(TextTriggers, p.Key, temp1, true, false, true, true, true, false);
-                    MergeTriggers(TextTriggers, p.Value, temp1, true, false, true, true, true, false);
+                    MergeTriggers(TextTriggers, p.Key, stateSubjectCategories, true, false, true, true, true, false);
+                    MergeTriggers(TextTriggers, p.Value, stateSubjectCategories, true, false, true, true, true, false);
                 }
             }
 
