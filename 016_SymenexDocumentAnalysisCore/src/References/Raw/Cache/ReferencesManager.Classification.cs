@@ -133,7 +133,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 				{
 					// Mixed number-and-text references are passed to the number's constraint check
 					// with a value limit of 99 and a length limit of 2; all other references pass.
-					return referenceToProcess.Number.MeetsValueAndLengthConstraints(99, 2);
+					return referenceToProcess.Number.MeetsValueAndLengthConstraints(99, ReferenceTextLengthMaximumValue);
 				}
 			}
 
@@ -174,7 +174,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 			if (referenceToProcess.HasCategory("Decimal"))
 			{
 				// At most two decimal places are allowed, so 1.25 passes and 1.255 does not.
-				if (referenceToProcess.Number.GetNumberOfDecimalPlaces() > 2)
+				if (referenceToProcess.Number.GetNumberOfDecimalPlaces() > ReferenceNumberDecimalPlaceMaximumValue)
 				{
 					return true;
 				}

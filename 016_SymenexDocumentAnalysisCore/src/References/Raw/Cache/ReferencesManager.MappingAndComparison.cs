@@ -506,7 +506,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                     // a sibling; for example 1.0 against 1.3 gives 0.3 and passes, 1.0 against 1.5
                     // fails, and equal values fail because the difference must be above zero.
                     double difference = (double)(referenceToFind.LevelCalculated - referenceToCompareTo.LevelCalculated);
-                    if (difference > 0 && difference < .5)
+                    if (difference > 0 && difference < SiblingLevelThreshold)
                     {
                         return true;
                     }
@@ -521,7 +521,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
         /// <param name="referenceToFind"></param>
         /// <param name="threshold"></param>
         /// <returns></returns>
-        public bool HasLowerOrEqualFirstLinePlusLeft(Reference referenceToCompareTo, Reference referenceToFind, double threshold = 360)
+        public bool HasLowerOrEqualFirstLinePlusLeft(Reference referenceToCompareTo, Reference referenceToFind, double threshold = SiblingLevelWhitespaceThreshold)
         {
             if (referenceToCompareTo != null && referenceToFind != null && referenceToCompareTo.Node != null && !referenceToCompareTo.Node.IsRoot)
             {
