@@ -95,7 +95,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.US
 						// exactly 5 characters; "1234" fails.
 						case 0:
 							// if the count->0 then we need a zip regardless here
-							if ( token.Text.Length != 5 )
+							if ( token.Text.Length != ZipCodeLength )
 							{
 								result = CompareResult.NoMatch;
 							}
@@ -106,7 +106,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.US
 						// is rejected as a whole rather than matching as a bare "12345".
 						case 2:
 							// if the count-> 2, the extension must be 4 digits long
-							if ( token.Text.Length != 4 )
+							if ( token.Text.Length != ZipCodeExtensionLength )
 							{
 								result = CompareResult.NoMatch;
 								ChangeAllResults( searchContext, CompareResult.NoMatch );

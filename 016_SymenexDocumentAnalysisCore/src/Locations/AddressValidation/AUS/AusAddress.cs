@@ -135,7 +135,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.AUS
 				// postcode category, so "3000" in plain text is still a candidate; the lookup in
 				// GetPostalCodeFromToken decides whether it exists.
 				if ( !isPotentialPostCode && token.HasCategory( "Integer",
-					"HyphenatedNumber" ) && token.Text.Length == 4 )
+					"HyphenatedNumber" ) && token.Text.Length == PostCodeStandardLength )
 				{
 					isPotentialPostCode = true;
 				}
