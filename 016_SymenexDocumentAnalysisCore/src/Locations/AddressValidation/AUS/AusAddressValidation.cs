@@ -448,7 +448,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.AUS
 
                         // Postcode items hold one token; it becomes the mark and carries the
                         // message in its tag.
-                        ISequentialToken invalidPostCode = postalCodeItem.GetTokenAtIndex( 0 );
+                        ISequentialToken invalidPostCode = postalCodeItem.GetTokenAtIndex( AusAddress.PostCodeIndex );
                         if ( invalidPostCode != null )
                         {
                             //Associate the marked token with the result, thi is for code in example file tab

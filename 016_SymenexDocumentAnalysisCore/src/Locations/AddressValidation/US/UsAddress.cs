@@ -252,17 +252,17 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
                 // The tokens of a ZIP code item are the five digits, then possibly the hyphen and
                 // the four digits. Only the first token is tested for the category and for its
                 // length.
-                ISequentialToken token = zipCodeItem.Tokens[0];
+                ISequentialToken token = zipCodeItem.Tokens[ZipCodeIndex];
                 valid = token.HasCategory(UsAddress.UsAddressPostCodeCategories);
                 // A null Text on the first token would throw here. Callers must pass tokens that
                 // have text.
                 if (!valid && token.Text.Length == Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US.UsAddress.ZipCodeStandardLength)
                 {
-                    if (zipCodeItem.Tokens.Count == 1)
+                    if (zipCodeItem.Tokens.Count == ZipCodeStandardTokenLength)
                     {
                         valid = true;
                     }
-                    else if (zipCodeItem.Tokens.Count == 3 && zipCodeItem.Tokens[2].Text.Length == 4)
+                    else if (zipCodeItem.Tokens.Count == ZipCodeExtendedTokenLength && zipCodeItem.Tokens[2].Text.Length == 4)
                     {
                         valid = true;
                     }

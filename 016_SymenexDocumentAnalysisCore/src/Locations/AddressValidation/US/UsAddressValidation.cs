@@ -439,7 +439,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
                 if (postCodeItem != null)
                 {
                     usPostalCode = this.GetPostalCodeFromToken(
-                        postCodeItem.GetTokenAtIndex(0)) as UsPostalCode;
+                        postCodeItem.GetTokenAtIndex(UsAddress.ZipCodeIndex)) as UsPostalCode;
                 }
             }
 
@@ -594,7 +594,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
                                 break;
                         }
 
-                        ISequentialToken token = postCodeItem.GetTokenAtIndex(0);
+                        ISequentialToken token = postCodeItem.GetTokenAtIndex(UsAddress.ZipCodeIndex);
                         if (token != null)
                         {
                             // The first ZIP code token is marked in the first text source and
