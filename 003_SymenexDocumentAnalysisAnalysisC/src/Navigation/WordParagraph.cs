@@ -444,8 +444,7 @@ namespace Symenex.DocumentAnalysis.AnalysisClient.Word.Navigation
                     }
                 }
 
-                bool isNotHidden = (hidden == 0);
-                return isNotHidden;
+                return hidden == 0;
             }
             catch
             {
