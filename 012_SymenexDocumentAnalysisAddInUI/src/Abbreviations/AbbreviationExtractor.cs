@@ -626,8 +626,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Abbreviations
         {
             // Only the first paragraph of the selection is read. A selection that spans paragraphs
             // is matched only where its bookmark markers fall inside that paragraph.
-            var xmlOfParagraph = WordApplication.Selection.Paragraphs[1].Range.WordOpenXML;
-            return xmlOfParagraph;
+            return WordApplication.Selection.Paragraphs[1].Range.WordOpenXML;
         }
 
         private void AddBookMarkToSelection()

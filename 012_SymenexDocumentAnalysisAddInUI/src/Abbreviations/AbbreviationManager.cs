@@ -228,8 +228,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Abbreviations
             // And a defintion to be inside the parentheses
             WordText desc = CleanRuns(parenthesesCorrectedResults[1]);
             // The extracted abbreviation is always built as not being inside parentheses.
-            Abbreviation result = new Abbreviation(abb, desc, false);
-            return result;
+            return new Abbreviation(abb, desc, false);
         }
         public CustomAbbreviationList DocumentCustomAbbreviations
         {

@@ -1412,8 +1412,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Services
                     throw new Exception("Unable to create TOA category.");
                 }
             }
-            var result = _authorityTypeToCategoryIndex[authorityType];
-            return result;
+            return _authorityTypeToCategoryIndex[authorityType];
         }
 
         /// <summary>

@@ -182,8 +182,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
             AbbreviationsResultsViewModel resultsViewModel, string caption,
             IData data, IBookmarker bookmarker, MicroEngineGroup category, ILiveLinkService liveLink)
         {
-            var newVm = new AbbreviationItemViewModel(resultsViewModel, apiResult, context, caption, data, bookmarker, category, liveLink);
-            return newVm;
+            return new AbbreviationItemViewModel(resultsViewModel, apiResult, context, caption, data, bookmarker, category, liveLink);
         }
 
         protected override ItemSourceList CreateSourceList()

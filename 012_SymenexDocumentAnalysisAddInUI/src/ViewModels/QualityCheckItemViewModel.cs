@@ -34,8 +34,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
             {
                 return base.CreateFixTool();
             }
-            IFixTool newVm = new FixAbbreviationsPanelViewModel(Document, this, LiveLink, Dashboard, _parentViewModel);
-            return newVm;
+            return new FixAbbreviationsPanelViewModel(Document, this, LiveLink, Dashboard, _parentViewModel);
         }
 
     }

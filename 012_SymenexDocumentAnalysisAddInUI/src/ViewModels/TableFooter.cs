@@ -1029,8 +1029,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
         private static WordText WordTextFromParagraph(XElement paragraphElement)
         {
             var runs = paragraphElement.Descendants(w_r);
-            var wpText = new WordText(runs.Aggregate("", (current, run) => current + run));
-            return wpText;
+            return new WordText(runs.Aggregate("", (current, run) => current + run));
         }
 
         private static XElement ParagraphElementFromXml(string xml)

@@ -84,16 +84,14 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
         {
             var tableParagraph = table.Range.Paragraphs.Last;
             // Next() returns null when the table ends the document.
-            var followingParagraph = tableParagraph.Next();
-            return followingParagraph;
+            return tableParagraph.Next();
         }
 
         public static Word.Paragraph ParagraphPreceedingTable(Word.Table table)
         {
             var tableParagraph = table.Range.Paragraphs.First;
             // Previous() returns null when the table starts the document.
-            var precedingParagraph = tableParagraph.Previous();
-            return precedingParagraph;
+            return tableParagraph.Previous();
         }
 
         public static string GetWordOpenXML(Word.Paragraph paragraph)
