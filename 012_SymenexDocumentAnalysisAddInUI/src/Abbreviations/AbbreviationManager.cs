@@ -664,7 +664,6 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Abbreviations
             // It relies on a certain AbbreviationsLocation relationship to the Source, etc.,
             // which would be the way in which we would create a footer example--but it
             // could all be wrong if the user created their footer example differently.
-            // See desciption in bug 605
 
             if (_tfPrefix == null || (needSourceRelativeLocation && !_tfHaveSourceRelativeLocation) ||
                 (needNotesRelativeLocation && !_tfHaveNotesRelativeLocation))

@@ -92,7 +92,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TileDashboard {
         /// later, its too late to update the count on that already up & showing
         /// window (since we're in the middle of computing the total count). So
         /// we capture the count when RA items are passed to the client and base
-        /// the teaser part of the risk window on that. Bug #3866107
+        /// the teaser part of the risk window on that.
         /// </summary>
         public int CountOfFlags { get; set; }
 
