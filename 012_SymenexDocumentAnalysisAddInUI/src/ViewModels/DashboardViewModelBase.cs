@@ -465,9 +465,8 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 							new SuppressableMessageBoxViewModel(string.Format(Resources.InsertCommentWarningDialogText,
 								CommentWarningThreshold), true, true);
 						DialogService.Instance.ShowDialog(dialogViewModel);
-						// Result is cast directly, so a null dialog result throws here.
 						// Suppression is stored only when the user accepts.
-						if ((bool)dialogViewModel.Result)
+						if (dialogViewModel.Result)
 						{
 							Configuration.SuppressInsertCommentMessage =
 								dialogViewModel.IsSuppressionChecked;

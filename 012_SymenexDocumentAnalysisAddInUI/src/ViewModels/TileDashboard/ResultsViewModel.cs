@@ -1254,7 +1254,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels.TileDashboard
             {
                 if (tile.ResultsPane is ResultsViewModel)
                 {
-                    List<ItemViewModel> items = ((IEnumerable) tile.ResultsPane.ItemsView.SourceCollection).Cast<ItemViewModel>().ToList();
+                    List<ItemViewModel> items = tile.ResultsPane.ItemsView.SourceCollection.Cast<ItemViewModel>().ToList();
                     foreach (ItemViewModel oldItem in items)
                     {
                         if (oldItem.Similar(item, allowEmpty))
