@@ -41,7 +41,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.IncompleteItems.Helpers
                 IsNextCharSpace = (int?)nextChar == Characters.Space;
                 // No right space is added before a space, a tab (9), or punctuation, or at the end
                 // where there is no next character.
-                if ((int?)nextChar != Characters.Space && (int?)nextChar != 9 && !char.IsPunctuation(nextChar.Value))
+                if ((int?)nextChar != Characters.Space && (int?)nextChar != Characters.Tab && !char.IsPunctuation(nextChar.Value))
                 {
                     rigthSpace = Space;
                 }
