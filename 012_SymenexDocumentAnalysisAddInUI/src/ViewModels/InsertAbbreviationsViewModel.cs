@@ -1077,9 +1077,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
         }
       }
 
-      var results = abbreviations.GroupBy(a => a.AbbreviationForm.GetTextToCompare()).Select(group => group.First()).ToList();
-
-      return results;
+      return abbreviations.GroupBy(a => a.AbbreviationForm.GetTextToCompare()).Select(group => group.First()).ToList();
     }
 
     protected override void Dispose(bool disposing)

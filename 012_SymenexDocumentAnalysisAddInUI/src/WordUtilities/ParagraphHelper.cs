@@ -165,11 +165,10 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.WordUtilities
         public static bool HasEndOfCellMark(Word.Range range)
         {
             // The "End of Cell" marker is character 7
-            bool endsWithEndOfCell = (range.Tables != null) &&
+            return (range.Tables != null) &&
                            range.Tables.Count > 0 &&
                            !string.IsNullOrEmpty(range.Text) &&
                            range.Text[range.Text.Length - 1] == 0x07; 
-            return endsWithEndOfCell;
         }
 
         public static bool IsNumbered(Word.Paragraph paragraph)
