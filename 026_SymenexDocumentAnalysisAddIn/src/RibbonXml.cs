@@ -160,9 +160,7 @@ namespace Symenex.DocumentAnalysis.AddIn
             // directly as the file name, so the option doubles as a file name.
             var option = Configuration.RibbonOption;
 
-            var retVal = option == "Custom" ? Configuration.RibbonPath : option;
-
-            return retVal;
+            return option == "Custom" ? Configuration.RibbonPath : option;
         }
 
         #endregion
@@ -279,11 +277,9 @@ namespace Symenex.DocumentAnalysis.AddIn
         {
             var viewModel  = Globals.ThisAddIn.CurrentTaskPaneViewModel();
 
-            var retVal = ((control.Id == "toggleActiveDrafting"
+            return ((control.Id == "toggleActiveDrafting"
                 || control.Id == "toggleHighlightCitations"))
                  && (viewModel?.IsMarkupButtonPressed ?? false);
-
-            return retVal;
             
         }
 
