@@ -728,7 +728,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
 
                 // The abbreviation must be at most 20 characters and shorter than its description,
                 // e.g. "DB=Database" passes while "Database=DB" fails.
-                if (abbreviationLongForm.Count > 20 || abbreviationLongForm.Count >= description.Count)
+                if (abbreviationLongForm.Count > AbbreviationManager.MaxLengthOfAbbreviation || abbreviationLongForm.Count >= description.Count)
                 {
                     isAbbreviations = false;
                     break;
