@@ -2074,36 +2074,36 @@ namespace Symenex.NaturalLanguageProcessor
                 // Stays in one sentence and one line, on tokens that are unclaimed or already
                 // company names, and stops at a quote, ")" or "[" so the closing delimiter is
                 // never included.
-                for (var honeydew = start; honeydew != null
-                    && (!honeydew.IsClaimed || honeydew.HasCategory("CompanyName"))
-                    && (honeydew.SentenceNumber == sentence && !honeydew.LineBreakBefore && honeydew.LineNumber == line
-                        && !honeydew.Text.IsQuote() && honeydew.Text != ")" && honeydew.Text != "["); )
+                for (var aliasToken = start; aliasToken != null
+                    && (!aliasToken.IsClaimed || aliasToken.HasCategory("CompanyName"))
+                    && (aliasToken.SentenceNumber == sentence && !aliasToken.LineBreakBefore && aliasToken.LineNumber == line
+                        && !aliasToken.Text.IsQuote() && aliasToken.Text != ")" && aliasToken.Text != "["); )
                 {
                     // Inside quotes or brackets every token belongs to the alias. Otherwise it
                     // ends at a lowercase word (other than a connecting "and" before a capitalized
                     // word) or a number above 9, and the end moves only to capitalized tokens.
                     if (quoted)
                     {
-                        end = honeydew;
+                        end = aliasToken;
                     }
                     else
                     {
-                        if ((honeydew.HasCategory("MathNumber") && honeydew.NumericValue > 9)
-                            || (honeydew.HasCategory("Lowercase") && !IsPermittedAnd(tokens, honeydew)))
+                        if ((aliasToken.HasCategory("MathNumber") && aliasToken.NumericValue > 9)
+                            || (aliasToken.HasCategory("Lowercase") && !IsPermittedAnd(tokens, aliasToken)))
                         {
                             break;
                         }
 
-                        if (honeydew.HasCategory("Uppercase", "Capitalized", "MixedCase"))
+                        if (aliasToken.HasCategory("Uppercase", "Capitalized", "MixedCase"))
                         {
-                            end = honeydew;
+                            end = aliasToken;
                         }
                     }
 
-                    honeydew = tokens.NextRestrictive(honeydew);
-                    if (honeydew != null && honeydew.LineBreakBefore)
+                    aliasToken = tokens.NextRestrictive(aliasToken);
+                    if (aliasToken != null && aliasToken.LineBreakBefore)
                     {
-                        honeydew = null;
+                        aliasToken = null;
                     }
                 }
             }
