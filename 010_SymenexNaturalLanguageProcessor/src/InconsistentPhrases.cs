@@ -332,14 +332,14 @@ namespace Symenex.NaturalLanguageProcessor {
 				AddResults(results, 0);
 			}
 
-			var lockLobster = new object();
+			var caseDifferenceLock = new object();
 			// Case-difference results may exceed the limit by up to 25%. Because the count is read
 			// without the lock, the cap is approximate.
 			var secondaryLimit = _resultLimit * 1.25;
 			foreach (var familyPair in sorted) {
 				Parallel.ForEach(familyPair.Value, delegate(InconsistentPhraseFamily family) {
 				                                   	if (family != null && results.Count < secondaryLimit) {
-				                                   		family.AddCaseDifferenceResult(_tokens, results, lockLobster);
+				                                   		family.AddCaseDifferenceResult(_tokens, results, caseDifferenceLock);
 				                                   	}
 				                                   });
 			}
