@@ -327,13 +327,13 @@ namespace Symenex.NaturalLanguageProcessor
         if (_isMatchingStory == null || _isMatchingStory(token, LastOpeningResultWithNoMatchSinceToken))
         {
           var tokenBeforeOpening = Tokens.PreviousRestrictive(LastOpeningResultWithNoMatchSinceToken);
-          bool laden = false;
+          bool skippedNumberingOrPunctuation = false;
           while (tokenBeforeOpening != null && (tokenBeforeOpening.HasCategory(TokenLinkedList.StartOfSentenceNumbering) || StartOfLinePunctuation.Contains(tokenBeforeOpening.Text)))
           {
-            laden = true;
+            skippedNumberingOrPunctuation = true;
             tokenBeforeOpening = Tokens.PreviousRestrictive(tokenBeforeOpening);
           }
-          if (laden && tokenBeforeOpening != null && MicroDictionaries.Shared.References.ContainsKey(tokenBeforeOpening.Text))
+          if (skippedNumberingOrPunctuation && tokenBeforeOpening != null && MicroDictionaries.Shared.References.ContainsKey(tokenBeforeOpening.Text))
             tokenBeforeOpening = Tokens.PreviousRestrictive(tokenBeforeOpening);
           if (tokenBeforeOpening == null || tokenBeforeOpening.LineNumber != LastOpeningResultWithNoMatchSinceToken.LineNumber)
           {
