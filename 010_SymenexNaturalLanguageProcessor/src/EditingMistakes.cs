@@ -607,9 +607,9 @@ namespace Symenex.NaturalLanguageProcessor
 						}
 						if (cardinalToken2 != null)
 						{
-							var gobblegook = TokenLinkedList.ToITokenList(cardinalToken1, cardinalToken2);
-							Token.AddCategoriesToTokens(gobblegook, null, null, "CardinalNumber");
-							Token.AddCategoriesToTokens(gobblegook, null, null, "RedundantNumber");
+							var cardinalTokens = TokenLinkedList.ToITokenList(cardinalToken1, cardinalToken2);
+							Token.AddCategoriesToTokens(cardinalTokens, null, null, "CardinalNumber");
+							Token.AddCategoriesToTokens(cardinalTokens, null, null, "RedundantNumber");
 							// Both sides are tagged redundant even when they match, so later
 							// passes can recognise the restated number.
 							mathToken.AddCategories("RedundantNumber");
