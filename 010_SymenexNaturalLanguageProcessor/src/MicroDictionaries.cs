@@ -711,15 +711,15 @@ namespace Symenex.NaturalLanguageProcessor
 
             // File contents are joined with nothing between them, so each file needs a trailing
             // line break to keep its last entry apart from the next file's first.
-            var reoult = "";
+            var companiesText = "";
             foreach (var path in pathsAndFileNames)
             {
-                reoult += PathAndFileHelper.ReadAllText(path);
+                companiesText += PathAndFileHelper.ReadAllText(path);
             }
 
             // An empty list throws InvalidOperationException at First(). The tree's Text records
             // only the first path.
-            return ProcessCompanies(reoult, punctuated, pathsAndFileNames.First());
+            return ProcessCompanies(companiesText, punctuated, pathsAndFileNames.First());
         }
 
         private static DictionaryCompanyTreeNode ProcessCompanies(string source, DictionaryStringTreeNode punctuated, string pathAndFileName)
