@@ -516,8 +516,8 @@ namespace Symenex.NaturalLanguageProcessor
                         // ("1,000 items") is a count, not a year.
                         if (token.NumericValueAsInt.ToString().Length == 4 && token.HasCategory("IntegerWithCommas") && !this._date.HasDayOfMonth && !this._date.HasMonth)
                         {
-                            ISequentialToken chechDeleteMe = _tokens.Next(token);
-                            if (chechDeleteMe != null && chechDeleteMe.HasCategory("Word") && StringPluralization.IsPlural(chechDeleteMe.Text))
+                            ISequentialToken followingToken = _tokens.Next(token);
+                            if (followingToken != null && followingToken.HasCategory("Word") && StringPluralization.IsPlural(followingToken.Text))
                             {
                                 return 0;
                             }
