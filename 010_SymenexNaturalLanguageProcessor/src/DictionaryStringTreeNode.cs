@@ -318,7 +318,7 @@ namespace Symenex.NaturalLanguageProcessor
 
                 // Collects the words of the current line, only when they are needed for reversing
                 // or for the marker; it is cleared after each line that uses it.
-                var reverseLogginReverseLoggin = new List<string>();
+                var lineWords = new List<string>();
                 while (sourceReader.IsNotAtEnd) //read each line
                 {
                     // Reads words until the end of the line; an empty field ends the line, so two
@@ -333,13 +333,13 @@ namespace Symenex.NaturalLanguageProcessor
 
                             if (reverseLineOrder)
                             {
-                                reverseLogginReverseLoggin.Add(key);
+                                lineWords.Add(key);
                             }
                             else
                             {
                                 if (marker != null)
                                 {
-                                    reverseLogginReverseLoggin.Add(key);
+                                    lineWords.Add(key);
                                 }
                                 var child = currentNode.GetOrAdd(key);
                                 if (child != null) //false only in the string empty case
@@ -354,9 +354,9 @@ namespace Symenex.NaturalLanguageProcessor
                         {
                             // In reverse mode the words are inserted last first, so "a b c"
                             // becomes the path c→b→a, as FindPreviousRestrictive needs.
-                            for (int texti = reverseLogginReverseLoggin.Count - 1; texti >= 0; texti--)
+                            for (int texti = lineWords.Count - 1; texti >= 0; texti--)
                             {
-                                var child = currentNode.GetOrAdd(reverseLogginReverseLoggin[texti]); // dumps the node list into the tree
+                                var child = currentNode.GetOrAdd(lineWords[texti]); // dumps the node list into the tree
                                 if (child != null) //false only in the string empty case
                                 {
                                     currentNode = child;
@@ -370,16 +370,16 @@ namespace Symenex.NaturalLanguageProcessor
                             currentNode.SetNodeAsLeaf(currentNode);
                             if (marker != null)
                             {
-                                marker(currentNode, reverseLogginReverseLoggin);
+                                marker(currentNode, lineWords);
                                 // Cleared only when a marker ran; in forward mode with no marker
                                 // the list is never filled.
-                                reverseLogginReverseLoggin.Clear();
+                                lineWords.Clear();
                             }
                         }
 
                         if (reverseLineOrder)
                         {
-                            reverseLogginReverseLoggin.Clear();
+                            lineWords.Clear();
                         }
                     }
                     // Moves past the line end left after the last tab field.
