@@ -1094,11 +1094,11 @@ namespace Symenex.NaturalLanguageProcessor
 
                             // Steps over connector modifiers after the conjunction so the next
                             // part of the name starts on a content token.
-                            var letsCheckToSeeIfThereIIstAnEndingRecapTokenAfterThiss = tokens.NextRestrictive(next);
-                            while (letsCheckToSeeIfThereIIstAnEndingRecapTokenAfterThiss != null && _connectorModifiers.Contains(letsCheckToSeeIfThereIIstAnEndingRecapTokenAfterThiss.Text))
+                            var afterNext = tokens.NextRestrictive(next);
+                            while (afterNext != null && _connectorModifiers.Contains(afterNext.Text))
                             {
-                                next = letsCheckToSeeIfThereIIstAnEndingRecapTokenAfterThiss;
-                                letsCheckToSeeIfThereIIstAnEndingRecapTokenAfterThiss = tokens.NextRestrictive(next);
+                                next = afterNext;
+                                afterNext = tokens.NextRestrictive(next);
                             }
 
                             ignoreAndOrCount++;
