@@ -150,13 +150,13 @@ namespace Symenex.DocumentAnalysis.AnalysisService
                 swInternal.Stop();
                 soft.AddProcessingTime("Seeds", swInternal.ElapsedMilliseconds);
                 swInternal.Restart();
-                var predencePlus = Symenex.DocumentAnalysis.Core.WarmUp.Common.GetPreferencesPlus(request);
+                var preferencesPlus = Symenex.DocumentAnalysis.Core.WarmUp.Common.GetPreferencesPlus(request);
                 swInternal.Stop();
                 soft.AddProcessingTime("Preferences", swInternal.ElapsedMilliseconds);
                 swInternal.Restart();
 
                 soft.RequestSource = request.RequestSource;
-                Symenex.DocumentAnalysis.Core.WarmUp.Common.RunMicroEngines(engines, soft, predencePlus);
+                Symenex.DocumentAnalysis.Core.WarmUp.Common.RunMicroEngines(engines, soft, preferencesPlus);
                 swInternal.Stop();
                 soft.AddProcessingTime("Engines", swInternal.ElapsedMilliseconds);
                 swInternal.Restart();
@@ -190,9 +190,9 @@ namespace Symenex.DocumentAnalysis.AnalysisService
                 var hashContentSet = new HashSet<string>();
                 // Filtered tokens and empty table cell tokens are kept only for callers other than
                 // the add-in.
-                var serializine = (request.RequestSource != RequestSource.Addin);
-                response.Response.ReduceTokenContentForSerialization(gentle: false, nullifyCategoriesUnlessContains: hashContentSet, forWeb: serializine);
-                if (serializine)
+                var forWeb = (request.RequestSource != RequestSource.Addin);
+                response.Response.ReduceTokenContentForSerialization(gentle: false, nullifyCategoriesUnlessContains: hashContentSet, forWeb: forWeb);
+                if (forWeb)
                 {
                     response.Response.AddTableEmptyCellsTokens();
                 }
