@@ -68,8 +68,7 @@ namespace Symenex.NaturalLanguageProcessor
         {
             // Only a name column can end a name; tabs or newlines after option columns must not
             // mark the node again.
-            bool result = (treeNode != null && _parseColumn == ColumnValue.CorporationName && base.SetNodeAsLeaf(treeNode));
-            return result;
+            return (treeNode != null && _parseColumn == ColumnValue.CorporationName && base.SetNodeAsLeaf(treeNode));
         }
 
         private void ResetParseColumn()
