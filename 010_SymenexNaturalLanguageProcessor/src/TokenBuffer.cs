@@ -24,8 +24,7 @@ namespace Symenex.NaturalLanguageProcessor
                 return token;
             }
 
-            T newToken = new T();
-            return newToken;
+            return new T();
         }
 
         public void Add( IEnumerable<T> tokens)
