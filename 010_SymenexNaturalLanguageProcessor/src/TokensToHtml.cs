@@ -85,8 +85,7 @@ namespace Symenex.NaturalLanguageProcessor
         }
       }
 
-      string result = string.Format(pageFormat, title, css, bodyHtml);
-      return result;
+      return string.Format(pageFormat, title, css, bodyHtml);
     }
 
     /// <summary>
@@ -174,8 +173,7 @@ namespace Symenex.NaturalLanguageProcessor
       }
 
       // A span still open after the last token is not closed here.
-      string result = string.Format(pageFormat, title, css, bodyHtml);
-      return result;
+      return string.Format(pageFormat, title, css, bodyHtml);
     }
   }
 }
