@@ -77,7 +77,7 @@ namespace Symenex.NaturalLanguageProcessor
                             // front in their own order, so "Exchange Commission" read backwards
                             // with first letters gives "EC".
                             if (forwards || increment >= builder.Length) { builder.Append(character); }
-                            else { builder.Insert(((int)increment), character); }
+                            else { builder.Insert(increment, character); }
                             increment++;
                         }
                         // Beginning Characters Only get out before falling to end
