@@ -171,7 +171,7 @@ namespace Symenex.NaturalLanguageProcessor
                         if (next != null && (next).HasCategory("WholeNumber") && (next).Text.Length <= 4)
                         {
                             next = tokens.Next(next);
-                            if (next != null && (((IToken)next).Text == "-" || ((IToken)next).Text == "/" || ((IToken)next).Text == @"\")) 
+                            if (next != null && (next.Text == "-" || next.Text == "/" || next.Text == @"\")) 
                             {
                                 next = tokens.Next(next);
                                 if (next != null && (next).HasCategory("WholeNumber") && (next).Text.Length <= 4) 
