@@ -134,7 +134,7 @@ namespace Symenex.NaturalLanguageProcessor
                             //check category and startOfSection property
                             if (sectionDef.StartsWithNewLine)
                             {
-                                if (token.Previous == null || ((IToken)token.Previous).LineNumber < ((IToken)token).LineNumber)
+                                if (token.Previous == null || token.Previous.LineNumber < token.LineNumber)
                                 {
                                     if ((token).HasCategory(phrase.Trim(new[] { '{', '}' })))
                                     {
@@ -156,7 +156,7 @@ namespace Symenex.NaturalLanguageProcessor
                             {
                                 if ((token).HasCategory(phrase.Trim(new[] { '{', '}' })))
                                 {
-                                    if (token.Next == null || ((IToken)token.Next).LineNumber > ((IToken)token).LineNumber)
+                                    if (token.Next == null || token.Next.LineNumber > token.LineNumber)
                                     {
                                         return token;
                                     }
