@@ -283,7 +283,7 @@ namespace Symenex.NaturalLanguageProcessor
                                 typoVariation.DiagnosticMessageWhenNotAValidResult = "#1090 prefix- word";
                             }
                         }
-                        else if (MicroDictionaries.IsUnit(text, _tokens.NextText(token)) > 0 && _tokens.IsPreviousCategory(token, "MathNumber"))
+                        else if (MicroDictionaries.IsUnit(text, _tokens.NextText(token)) > MeasurementTypes.NotFound && _tokens.IsPreviousCategory(token, "MathNumber"))
                         {
                             if (includeRejections)
                             {
