@@ -941,7 +941,7 @@ namespace Symenex.NaturalLanguageProcessor
         /// It stops at lowercase words, stop words, punctuation, line breaks or claimed tokens, and
         /// returns null when more than nameWordLimit words are passed.
         /// </summary>
-        private ISequentialToken ScanBackFromCompanyEnding(TokenLinkedList tokens, ISequentialToken currentToken, ISequentialToken endingToken, IncorporatedFlag flags, int nameWordLimit = 10)
+        private ISequentialToken ScanBackFromCompanyEnding(TokenLinkedList tokens, ISequentialToken currentToken, ISequentialToken endingToken, IncorporatedFlag flags, int nameWordLimit = CompanyNameByEndingWordLimit)
         {
             if (endingToken == null)
             {
