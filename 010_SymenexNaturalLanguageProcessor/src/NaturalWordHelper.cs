@@ -975,14 +975,14 @@ namespace Symenex.NaturalLanguageProcessor
                                         text = text.ReplaceEnding(5);
                                     break;
                                 case ']':
-                                    string check4 = text.ToLower();
-                                    if (check4.EndsWith("[s]") || check4.EndsWith("[S]"))
+                                    string lowercaseText = text.ToLower();
+                                    if (lowercaseText.EndsWith("[s]") || lowercaseText.EndsWith("[S]"))
                                         text = text.ReplaceEnding(3);
-                                    else if (check4.EndsWith("[es]") || check4.EndsWith("[ES]"))
+                                    else if (lowercaseText.EndsWith("[es]") || lowercaseText.EndsWith("[ES]"))
                                         text = text.ReplaceEnding(4);
-                                    else if (check4.EndsWith("[ies]") || check4.EndsWith("[IES]"))
+                                    else if (lowercaseText.EndsWith("[ies]") || lowercaseText.EndsWith("[IES]"))
                                         text = text.ReplaceEnding(5);
-                                    else if (check4.EndsWith("[ves]") || check4.EndsWith("[VES]"))
+                                    else if (lowercaseText.EndsWith("[ves]") || lowercaseText.EndsWith("[VES]"))
                                         text = text.ReplaceEnding(5);
                                     break;
                             }
