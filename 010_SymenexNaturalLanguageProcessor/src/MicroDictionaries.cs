@@ -138,10 +138,10 @@ namespace Symenex.NaturalLanguageProcessor
         /// <summary>
         /// Status text written by DebugDictionary; it reads "Not loaded" until that runs.
         /// </summary>
-        public static string Numberwang = "Not loaded";
+        public static string DebugDictionaryStatus = "Not loaded";
 
         /// <summary>
-        /// Records in Numberwang why a dictionary might be empty, checking in order: missing file,
+        /// Records in DebugDictionaryStatus why a dictionary might be empty, checking in order: missing file,
         /// blank file, empty collection. Any exception while reading leaves its message there
         /// instead.
         /// </summary>
@@ -149,7 +149,7 @@ namespace Symenex.NaturalLanguageProcessor
         {
             if (!File.Exists(pathAndFileName))
             {
-                Numberwang = "Does not exist";
+                DebugDictionaryStatus = "Does not exist";
                 return;
             }
 
@@ -157,21 +157,21 @@ namespace Symenex.NaturalLanguageProcessor
             {
                 if (string.IsNullOrEmpty(PathAndFileHelper.ReadAllText(pathAndFileName)))
                 {
-                    Numberwang = "File empty";
+                    DebugDictionaryStatus = "File empty";
                     return;
                 }
 
                 if (collectionCount == 0)
                 {
-                    Numberwang = "Dictionary empty";
+                    DebugDictionaryStatus = "Dictionary empty";
                     return;
                 }
 
-                Numberwang = "Should be good";
+                DebugDictionaryStatus = "Should be good";
             }
             catch (Exception e)
             {
-                Numberwang = e.Message;
+                DebugDictionaryStatus = e.Message;
             }
         }
 

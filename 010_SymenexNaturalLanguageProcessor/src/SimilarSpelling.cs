@@ -290,7 +290,7 @@ namespace Symenex.NaturalLanguageProcessor
                                 typoVariation.DiagnosticMessageWhenNotAValidResult = "#1100 Measurement unit";
                             }
                         }
-                        else if (IsThatDoubleNumberwang(token))
+                        else if (IsNextToAnotherCardinalNumber(token))
                         {
                             if (includeRejections)
                             {
@@ -586,7 +586,7 @@ namespace Symenex.NaturalLanguageProcessor
         /// True when the suspect is a cardinal number word and a neighbour, ignoring hyphens, is
         /// one too.
         /// </summary>
-        private bool IsThatDoubleNumberwang(ISequentialToken suspectToken)
+        private bool IsNextToAnotherCardinalNumber(ISequentialToken suspectToken)
         {
             if (suspectToken != null && MicroDictionaries.Shared.CardinalNumberContains(suspectToken.Text))
             {
