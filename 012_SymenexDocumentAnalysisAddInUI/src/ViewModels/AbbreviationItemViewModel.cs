@@ -55,13 +55,13 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
             get
             {
                 AbbreviationDefinition definition = null;
-                var ashText = IsTitleWordML
+                var titleText = IsTitleWordML
                     ? new WordText(TitleWordML)
                     : WordText.FromStringWithNoFormatting(Title);
-                var ash = Abbreviation.FromDisplayForm(ashText);
-                if (ash != null)
+                var abbreviation = Abbreviation.FromDisplayForm(titleText);
+                if (abbreviation != null)
                 {
-                    definition = new AbbreviationDefinition(ash);
+                    definition = new AbbreviationDefinition(abbreviation);
                 }
 
                 return definition;
@@ -122,13 +122,13 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
         {
             // we need to pause live link while we insert something manually
             // so as not to confuse the live link watchdog
-            var wasRinging = false;
+            var wasRunning = false;
             // Captured before the edit so only pending changes produced by this fix are cleared
             // afterwards; changes that were already pending are kept.
             var havePendingChanges = LiveLink.HavePendingChanges;
             if (LiveLink.IsRunning)
             {
-                wasRinging = true;
+                wasRunning = true;
                 LiveLink.Stop(false);
             }
 
@@ -150,7 +150,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
                 LiveLink.ClearPendingChanges();
             }
 
-            if (wasRinging)
+            if (wasRunning)
             {
                 LiveLink.Start();
             }
