@@ -242,7 +242,7 @@ namespace Symenex.NaturalLanguageProcessor
     {
       if (_closingSuppression && _closingResults.Count >= howManyInARow)
       {
-        var killAway = new HashSet<TokenResult>();
+        var resultsToRemove = new HashSet<TokenResult>();
         var fragmentsAndNonFragments = new List<TokenResult>();
         ISequentialToken lastTokenSeen = null;
         foreach (var result in _closingResults)
@@ -258,7 +258,7 @@ namespace Symenex.NaturalLanguageProcessor
           if (lastTokenSeen != null && token.LineNumber != lastTokenSeen.LineNumber && token.LineNumber != lastTokenSeen.LineNumber + 1 && token.Previous != lastTokenSeen)
           {
             if (fragmentsAndNonFragments.Count >= howManyInARow || TheseAllStartOrEndLines(fragmentsAndNonFragments))
-              killAway.UnionWith(fragmentsAndNonFragments);
+              resultsToRemove.UnionWith(fragmentsAndNonFragments);
             fragmentsAndNonFragments.Clear();
           }
 
@@ -267,16 +267,16 @@ namespace Symenex.NaturalLanguageProcessor
         }
         // The last run has no following gap, so it is checked here.
         if (fragmentsAndNonFragments.Count >= howManyInARow || TheseAllStartOrEndLines(fragmentsAndNonFragments))
-          killAway.UnionWith(fragmentsAndNonFragments);
+          resultsToRemove.UnionWith(fragmentsAndNonFragments);
         fragmentsAndNonFragments.Clear();
 
-        if (killAway.Count > 0 && Results != null && Results.Count > 0)
+        if (resultsToRemove.Count > 0 && Results != null && Results.Count > 0)
           for (int i = Results.Count - 1; i >= 0; i--)
           {
             var test = Results[i];
             if (test == null)
               continue;
-            if (killAway.Contains(test))
+            if (resultsToRemove.Contains(test))
             {
               Results.RemoveAt(i);
 
