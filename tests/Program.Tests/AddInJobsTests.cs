@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // Jobs of the document-analysis add-in (026, 012) that run without WPF, on the stand-in Word.
+    // Jobs of the document-analysis add-in (Symenex.DocumentAnalysis.AddIn, Symenex.DocumentAnalysis.AddIn.UI) that run without WPF, on the stand-in Word.
     public class AddInJobsTests
     {
         private static Document Open(string name)

@@ -29,7 +29,7 @@ using AnalysisRequest = Symenex.DocumentAnalysis.Core.Common.DataContracts.Analy
 
 namespace Program.Tests
 {
-    // The document-analysis add-in (026) on the stand-in Word, and the analysis path behind its product-key check.
+    // The document-analysis add-in (Symenex.DocumentAnalysis.AddIn) on the stand-in Word, and the analysis path behind its product-key check.
     public class AddInTests
     {
         private static readonly string Agreement = Path.Combine(Path.GetDirectoryName(typeof(AddInTests).Assembly.Location), "Data", "AddIn", "agreement.xml");
@@ -91,7 +91,7 @@ namespace Program.Tests
             }
         }
 
-        // 004's PostXml after its key check, in-process: the request the client built goes to 024's engine.
+        // Symenex.DocumentAnalysis.AnalysisEngine's PostXml after its key check, in-process: the request the client built goes to Symenex.DocumentAnalysis.AnalysisService's engine.
         private class EngineHandler : HttpMessageHandler
         {
             protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage message, CancellationToken cancellationToken)
@@ -121,7 +121,7 @@ namespace Program.Tests
             public void LogOut() { }
         }
 
-        // A ribbon tile button runs RunTileAnalysis(tag), and the task pane opens the tile whose Id is that tag: 004 gives the engine's tiles
+        // A ribbon tile button runs RunTileAnalysis(tag), and the task pane opens the tile whose Id is that tag: Symenex.DocumentAnalysis.AnalysisEngine gives the engine's tiles
         // their TileAbbreviation as Id (TilesConfig.AddTileDisplayInfo). Every tag of Ribbon.xml but TFC (no engine runs final checks) is one.
         [Fact]
         public void RibbonTileButtonTags_AreTileIdsOfTheContractsTileSet()

@@ -17,7 +17,7 @@ namespace Program.Tests
 {
     public class AnalysisClientWordTests
     {
-        // 004's reply for the lease: "Lessee" at offset 14 of paragraph 2 (StoryLine 1, counted from 0), counted on the visible text "Clause 1: the Lessee shall pay.".
+        // Symenex.DocumentAnalysis.AnalysisEngine's reply for the lease: "Lessee" at offset 14 of paragraph 2 (StoryLine 1, counted from 0), counted on the visible text "Clause 1: the Lessee shall pay.".
         private const string Reply = "{\"IsSuccess\":true,\"Version\":\"9.1\",\"Messages\":[],\"Response\":{\"IsSuccess\":true," +
             "\"Documents\":[{\"AllTokensCount\":1,\"Tokens\":[{\"Id\":1,\"Text\":\"Lessee\",\"StoryType\":0,\"StoryLine\":1,\"Offset\":14}]}]," +
             "\"Groups\":[{\"Group\":\"CompanyName\",\"GroupNameId\":\"g7\",\"GroupName\":\"Parties\"}],\"Tiles\":[],\"ProcessingTimeInMilliseconds\":{}," +

@@ -5,8 +5,8 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // US case citations and US statutes (016 MicroEngineDetectUsCitations, MicroEngineDetectUs(Extended)Legislations with the
-    // US citation / legislation pattern files of 010) through 024's service on a Word XML document.
+    // US case citations and US statutes (Symenex.DocumentAnalysis.Core MicroEngineDetectUsCitations, MicroEngineDetectUs(Extended)Legislations with the
+    // US citation / legislation pattern files of Symenex.NaturalLanguageProcessor) through Symenex.DocumentAnalysis.AnalysisService's service on a Word XML document.
     public class EngineCitationsTests
     {
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 namespace Program.Tests
 {
     // Checks that read the dictionaries Reference Broken, Abbreviation Unknown Patterns, Written Number Patterns and
-    // Spelling valid, and the positions of plain text with "\r\n" or "\n" line ends, through 024's TokenizeAndAnalyzeDocument.
+    // Spelling valid, and the positions of plain text with "\r\n" or "\n" line ends, through Symenex.DocumentAnalysis.AnalysisService's TokenizeAndAnalyzeDocument.
     public class EngineEditingTests
     {
         private static readonly string Data = Path.Combine(Path.GetDirectoryName(typeof(EngineEditingTests).Assembly.Location), "Data", "Engine");

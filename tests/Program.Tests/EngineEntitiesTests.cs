@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // Currency, US addresses, names, written-number mismatches and editing mistakes through 024's TokenizeAndAnalyzeDocument on Word XML.
+    // Currency, US addresses, names, written-number mismatches and editing mistakes through Symenex.DocumentAnalysis.AnalysisService's TokenizeAndAnalyzeDocument on Word XML.
     public class EngineEntitiesTests
     {
         private static readonly Lazy<SoftResponse> Response = new Lazy<SoftResponse>(() => EngineTests.Analyze(

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // 016 MicroEngineInconsistentPhrases with 010's InconsistentPhrases: a phrase of 4+ tokens used 3+ times makes a family;
+    // Symenex.DocumentAnalysis.Core MicroEngineInconsistentPhrases with Symenex.NaturalLanguageProcessor's InconsistentPhrases: a phrase of 4+ tokens used 3+ times makes a family;
     // a use with a few tokens missed, or in another case, is flagged under the family's most popular form.
     public class EngineInconsistentPhrasesTests
     {

@@ -4,8 +4,8 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // UK, Australian, Canadian and New Zealand addresses, case citations and legislation (016's address, citation and
-    // legislation engines with the jurisdictions' pattern files of 010) through 024's service on Word XML documents.
+    // UK, Australian, Canadian and New Zealand addresses, case citations and legislation (Symenex.DocumentAnalysis.Core's address, citation and
+    // legislation engines with the jurisdictions' pattern files of Symenex.NaturalLanguageProcessor) through Symenex.DocumentAnalysis.AnalysisService's service on Word XML documents.
     public class EngineJurisdictionsTests
     {
         private static string Doc(string name) =>

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // Cross references and numbering (016 MicroEngineReferences) through 024's service on a Word XML document with
+    // Cross references and numbering (Symenex.DocumentAnalysis.Core MicroEngineReferences) through Symenex.DocumentAnalysis.AnalysisService's service on a Word XML document with
     // typed section numbers "1." "2." "3." "5." and references to them ("Section 2", "Sections 2 and 3", "Section 9").
     public class EngineReferencesTests
     {

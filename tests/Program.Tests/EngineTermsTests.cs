@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // Defined terms, abbreviations and improper phrases through 024's TokenizeAndAnalyzeDocument with the DEFAULT profile.
+    // Defined terms, abbreviations and improper phrases through Symenex.DocumentAnalysis.AnalysisService's TokenizeAndAnalyzeDocument with the DEFAULT profile.
     public class EngineTermsTests
     {
         private static readonly string Data = Path.Combine(Path.GetDirectoryName(typeof(EngineTermsTests).Assembly.Location), "Data", "Engine", "Terms");

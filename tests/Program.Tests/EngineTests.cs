@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // The engine (016) through 024's service, Sample and the warm-up, over a store built by the DbUpgrade code path.
+    // The engine (Symenex.DocumentAnalysis.Core) through Symenex.DocumentAnalysis.AnalysisService's service, Sample and the warm-up, over a store built by the DbUpgrade code path.
     public class EngineTests
     {
         private static readonly string Data = Path.Combine(Path.GetDirectoryName(typeof(EngineTests).Assembly.Location), "Data", "Engine");
@@ -32,7 +32,7 @@ namespace Program.Tests
             (r.Lists ?? new List<MicroEngineResult>()).Concat(r.Issues ?? new List<MicroEngineResult>()).Where(x => x.GroupName == group)
                 .SelectMany(x => (x.Sources ?? new List<MicroEnginePhrase>()).Select(s => (Symenex.DocumentAnalysis.Core.Common.Plus.SequentialTokenPlus)r.GetToken(s.TokenIds[0])).Select(t => (x.Title, t.StoryLineNumber, t.ParagraphCharacterOffset))).ToList();
 
-        // 024's TokenizeAndAnalyzeDocument on a file, with the CONTRACTS tiles and the DEFAULT profile's settings of the test store.
+        // Symenex.DocumentAnalysis.AnalysisService's TokenizeAndAnalyzeDocument on a file, with the CONTRACTS tiles and the DEFAULT profile's settings of the test store.
         internal static SoftResponse Analyze(string path, DocumentType type, string tileSet = "CONTRACTS", string clientVersion = null, string productKey = null)
         {
             var store = new SQLite(Store);

@@ -44,7 +44,7 @@ namespace Program.Tests
         public RunningAnalysisService()
         {
             var exe = typeof(Symenex.DocumentAnalysis.StandAloneService.AnalysisEngineService).Assembly.Location;
-            var shipped = Path.Combine(Path.GetDirectoryName(exe), "../../../../025_SymenexDocumentAnalysisStandAlon/bin/Debug");
+            var shipped = Path.Combine(Path.GetDirectoryName(exe), "../../../../Symenex.DocumentAnalysis.StandAloneService/bin/Debug");
             var binaries = Path.GetDirectoryName(exe);
             foreach (var file in Directory.GetFiles(binaries, "*", SearchOption.AllDirectories).Select(f => f.Substring(binaries.Length + 1))
                 .Select(f => (from: Path.Combine(binaries, f), to: f)).Concat(new[] { "Store/DocumentAnalysis.sqlite", "Reports/default.xslt" }.Select(f => (from: Path.Combine(shipped, f), to: f))))
@@ -68,7 +68,7 @@ namespace Program.Tests
             }
         }
 
-        // The 007 client, called as the add-in calls it.
+        // The Symenex.DocumentAnalysis.AnalysisClient client, called as the add-in calls it.
         public Analysis Client() => new Analysis(new ApiConfiguration { ServerBaseAddress = BaseAddress.TrimEnd('/'), ProductKey = "NO-KEY", CustomerId = "C1" }, () => new HttpClientHandler(), "en-US");
 
         public void Dispose()

@@ -15,7 +15,7 @@ using ApplicationFactory = Microsoft.Office.Tools.Word.ApplicationFactory;
 
 namespace Program.Tests
 {
-    // The Telbeno Zalsatia add-in (028) on the stand-in Word: its start-up, and ribbon jobs fired through the ribbon callbacks.
+    // The Telbeno Zalsatia add-in (Telbeno.Zalsatia.Word) on the stand-in Word: its start-up, and ribbon jobs fired through the ribbon callbacks.
     public class ZalsatiaAddInTests : IDisposable
     {
         private static readonly string[] WordEvents = { "WindowActivate", "DocumentBeforeClose", "WindowSelectionChange", "MailMergeBeforeMerge", "ProtectedViewWindowDeactivate" };

@@ -38,7 +38,7 @@ namespace StartZalsatiaAddIn
             var config = TelbenoConfiguration.TelbenoConfigurationInstance;
             Console.WriteLine($"Services: {config.GetSingleValue("ServiceUrl")} (ServiceUrl in {configFile}), adaptation {config.Adaptation}");
 
-            // The installer puts the context menu into the roaming folder (033 copies the bundled files there).
+            // The installer puts the context menu into the roaming folder (Telbeno.Zalsatia.UserStorageDataUpdater copies the bundled files there).
             if (!File.Exists(config.TelbenoCommonUserFolderPath + "ContextMenu.xml"))
                 File.Copy(Path.Combine(config.TelbenoFolderPath, "ZalsaRen", "LMOLA", "ContextMenu.xml"), config.TelbenoCommonUserFolderPath + "ContextMenu.xml");
 
