@@ -321,8 +321,8 @@ namespace Symenex.DocumentAnalysis.Core.Terms.UsedButNotDefined
                     continue;
                 }
 
-                var sew = true;
-                // sew stays true only if every token after the prefix, up to the tail, is a
+                var onlyNumberingAfterPrefix = true;
+                // It stays true only if every token after the prefix, up to the tail, is a
                 // numbering piece.
                 while (numberToken != electedUnit.TailToken)
                 {
@@ -330,11 +330,11 @@ namespace Symenex.DocumentAnalysis.Core.Terms.UsedButNotDefined
                     if (numberToken.Text == "." || numberToken.Text.IsHyphen() ||
                         numberToken.HasCategory("Integer", "MixedLettersAndDigits", "MixedLettersAndDigitsHyphenated", "SingleLetter", "IncompleteItem")) continue;
 
-                    sew = false;
+                    onlyNumberingAfterPrefix = false;
                     break;
                 }
 
-                if (sew)
+                if (onlyNumberingAfterPrefix)
                     electedUnits.Remove(electedUnit);
             }
         }
