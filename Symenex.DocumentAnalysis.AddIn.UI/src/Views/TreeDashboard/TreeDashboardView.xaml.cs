@@ -486,8 +486,8 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Views.TreeDashboard
 
         private void OnLoadItemNodeViewModel(object sender, ItemNodeEventArgs e)
         {
-            var llmViewModel = e.ItemNode;
-            var catViewModel = llmViewModel.Category;
+            var itemNodeViewModel = e.ItemNode;
+            var catViewModel = itemNodeViewModel.Category;
             var featureViewModel = catViewModel.Feature;
 
             // The chain walks feature, category and item containers, so the item's container is
@@ -495,7 +495,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.Views.TreeDashboard
             this.ResultsTree
                 .GetDirectTreeDescendant(featureViewModel)
                 .GetDirectTreeDescendant(catViewModel)
-                .GetDirectTreeDescendant(llmViewModel);
+                .GetDirectTreeDescendant(itemNodeViewModel);
         }
 
         private void BringIntoView(ItemsControl parent, int childIndex)
