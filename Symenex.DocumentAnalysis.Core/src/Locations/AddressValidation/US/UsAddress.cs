@@ -262,7 +262,7 @@ namespace Symenex.DocumentAnalysis.Core.Locations.AddressValidation.US
                     {
                         valid = true;
                     }
-                    else if (zipCodeItem.Tokens.Count == ZipCodeExtendedTokenLength && zipCodeItem.Tokens[2].Text.Length == 4)
+                    else if (zipCodeItem.Tokens.Count == ZipCodeExtendedTokenLength && zipCodeItem.Tokens[ZipCodeExtensionIndex].Text.Length == ZipCodeExtensionLength)
                     {
                         valid = true;
                     }
