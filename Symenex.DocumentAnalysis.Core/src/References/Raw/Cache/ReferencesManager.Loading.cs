@@ -386,13 +386,12 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                     {
                         foreach (ISequentialTokenPlus tokenPlus in cluster)
                         {
-                            ISequentialTokenPlus tokenPlus2 = tokenPlus;
-                            if (tokenPlus2 != null)
+                            if (tokenPlus != null)
                             {
                                 // only include terms that have not already been used to define another reference AND match the certain categories
-                                if (TokenReferenceMap.Get(tokenPlus2) == null && tokenPlus.HasCategory(CategoriesThatCanBeReferenceClusterAdded))
+                                if (TokenReferenceMap.Get(tokenPlus) == null && tokenPlus.HasCategory(CategoriesThatCanBeReferenceClusterAdded))
                                 {
-                                    addedReferenceNumbering.Add(tokenPlus2);
+                                    addedReferenceNumbering.Add(tokenPlus);
                                 }
                                 else
                                 {
