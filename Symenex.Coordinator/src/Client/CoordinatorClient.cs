@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using System.Threading;
 using Symenex.Coordinator.Client.CoordinatorService;
 
 namespace Symenex.Coordinator.Client
@@ -130,8 +131,7 @@ namespace Symenex.Coordinator.Client
             IClientChannel channel = null;
             try
             {
-                // Mono connects here already, so an unreachable coordinator fails inside the try too.
-                channel = (IClientChannel)_factory.CreateChannel();
+                channel = (IClientChannel)OpenChannel(ref _factory);
                 call((ICoordinator)channel);
                 channel.Close();
                 return OnLine = true;
@@ -140,6 +140,37 @@ namespace Symenex.Coordinator.Client
             {
                 channel?.Abort();
                 return OnLine = false;
+            }
+        }
+
+        /// <summary>How long an open may take before it is taken as lost (see <see cref="OpenChannel{T}(ref ChannelFactory{T})"/>); twice this stays under the send timeout.</summary>
+        private static readonly TimeSpan LostOpenTimeout = TimeSpan.FromSeconds(20);
+
+        /// <summary>
+        /// A channel of the factory, opened. Under Mono a net.tcp listener can take a connection and never answer it,
+        /// while the opening side waits without a timeout; an open that outlasts <see cref="LostOpenTimeout"/> is
+        /// therefore aborted and tried once more on a new connection, from a new factory.
+        /// </summary>
+        internal static T OpenChannel<T>(ref ChannelFactory<T> factory)
+        {
+            for (var attempt = 1; ; attempt++)
+            {
+                // Mono connects here already, so an unreachable peer fails here.
+                var channel = (IClientChannel)factory.CreateChannel();
+                var expired = false;
+                using (new Timer(_ => { expired = true; channel.Abort(); }, null, LostOpenTimeout, Timeout.InfiniteTimeSpan))
+                {
+                    try
+                    {
+                        channel.Open();
+                        return (T)channel;
+                    }
+                    catch (Exception) when (expired && attempt == 1)
+                    {
+                        // Mono aborts the factory with its channel.
+                        factory = new ChannelFactory<T>(factory.Endpoint.Binding, factory.Endpoint.Address);
+                    }
+                }
             }
         }
 

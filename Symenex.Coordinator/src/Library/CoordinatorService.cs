@@ -55,7 +55,7 @@ namespace Symenex.Coordinator.Library
                 var factory = new ChannelFactory<ICoordinatorCallback>(CoordinatorClient.CreateBinding(), subscription.CallbackAddress);
                 try
                 {
-                    data = factory.CreateChannel().Communicate(data);
+                    data = CoordinatorClient.OpenChannel(ref factory).Communicate(data);
                     factory.Close();
                 }
                 catch (FaultException)
