@@ -158,9 +158,9 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.IncompleteItems
             ApplyPrefix(runsParser.Prefix, runsParser.Font);
             ApplyPostfix(runsParser.Postfix, runsParser.Font);
 
-            // Run formatting is applied only to a run with no prefix or postfix. A run that
-            // carries brackets keeps whatever format was pasted onto it.
-            if (!string.IsNullOrEmpty(_selectedRange.Text) && string.IsNullOrEmpty(runsParser.Prefix) && string.IsNullOrEmpty(runsParser.Postfix))
+            // Run formatting covers the run together with its prefix and postfix, so the brackets
+            // carry the run's styles over the format pasted onto them.
+            if (!string.IsNullOrEmpty(_selectedRange.Text))
             {
                 if (!string.IsNullOrEmpty(runsParser.Font))
                     _selectedRange.Font.Name = runsParser.Font;
