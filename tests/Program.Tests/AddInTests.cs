@@ -133,6 +133,19 @@ namespace Program.Tests
             Assert.Equal(new[] { "TFC" }, tags.Except(ids));
         }
 
+        // Live-Link asks for an analysis while a scan runs: the request is turned away, and the running scan stays
+        // marked as running and completes on its own.
+        [Fact]
+        public void Analysis_ARequestDuringARunningScanLeavesThatScanRunning()
+        {
+            var data = (Data)Activator.CreateInstance(typeof(Data), new object[5]); // no document, service or dispatcher: the request is turned away first
+            data.IsAnalysing = true;
+            var completed = false;
+            data.AnalysisComplete += (sender, e) => completed = true;
+            data.Analyze(AnalysisInitiatingAction.LiveLink, AnalysisDocumentScope.Full).Wait();
+            Assert.Equal((true, false), (data.IsAnalysing, completed));
+        }
+
         [Fact]
         public void Analysis_TheEngineFindsTheDateAndNavigationSelectsItInWord()
         {

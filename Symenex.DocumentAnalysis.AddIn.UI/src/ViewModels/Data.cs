@@ -310,12 +310,12 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
         public async Task Analyze(AnalysisInitiatingAction initiatingAction, AnalysisDocumentScope documentScope, List<string> relatedDocumentsNames = null)
         {
             bool success = false;
+            // This guard rejects a second run while one is in progress. It stands before the try,
+            // so the finally block below is left to the run in progress.
+            if (IsAnalysing)
+                return;
             try
             {
-                // This guard rejects a second run while one is in progress. Even so, the finally
-                // block below still raises AnalysisComplete with false for the rejected call.
-                if (IsAnalysing)
-                    return;
                 IsAnalysing = true;
 
                 IAnalysisContextWordUi result;
