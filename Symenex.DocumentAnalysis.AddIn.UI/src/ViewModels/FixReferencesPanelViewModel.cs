@@ -170,7 +170,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
                         {
                             if (!source.IsFixed)
                             {
-                                var response = _fixService.Fix(Item, source, shouldSelectFix: true);
+                                var response = _fixService.Fix(Item, source, shouldSelectFix: false);
                                 added &= response == FixResult.Fixed;
                                 hasFixErrors |= response == FixResult.Error;
                             }
@@ -264,9 +264,9 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
                     {
                         var source = Item.ChildrenFromCurrentDocument[Item.SelectedChildIndex];
 
-                        // forFixAll is true here even for a single source, unlike the per-source
-                        // call in FixInstances.
-                        var response = _fixService.Fix(Item, source, shouldSelectFix: false);
+                        // The single fix selects its result, unlike the per-source calls of a
+                        // bulk fix in FixInstances.
+                        var response = _fixService.Fix(Item, source, shouldSelectFix: true);
                         fixAssistant.AnyFixErrors = response == FixResult.Error;
                     }
                 }
