@@ -625,7 +625,7 @@ namespace Symenex.DocumentAnalysis.AddIn.UI.ViewModels
       }
     }
 
-    public string InsertLoaButtonText => _checkAllButtonText;
+    public string InsertLoaButtonText => Resources.MassActionsInsertLoaButtonText;
     public string InsertAbbreviatedFormButtonText => Resources.InsertAbbreviatedFormButtonText;
     public string InsertExpandedFormButtonText => Resources.InsertExpandedFormButtonText;
     public string InsertDefinitionButtonText => Resources.InsertDefinitionButtonText;
