@@ -392,8 +392,8 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.DocumentTable
                     int currentLinenumber = currentToken.LineNumber;
                     do
                     {
-                        // The first token of each later line is not yielded; only tokens after it
-                        // on that line are.
+                        // Each new line is checked to still lie in the first row before its
+                        // tokens are yielded.
                         if (currentToken.LineNumber != currentLinenumber)
                         {
                             Common.TableCell tableCell = currentToken.TableCell;
@@ -401,8 +401,7 @@ namespace Symenex.DocumentAnalysis.Core.Abbreviations.DocumentTable
                                 break;
                             currentLinenumber = currentToken.LineNumber;
                         }
-                        else
-                            yield return currentToken;
+                        yield return currentToken;
                         currentToken = currentToken.Next as ISequentialTokenPlus;
                     } while (currentToken != null);
                 }
