@@ -68,7 +68,7 @@ namespace Symenex.DocumentAnalysis.Core.EditingMistakes.Hyphens
             // Null or empty input and a null destination all return null.
             if (hyphenationTokens != null && hyphenationTokens.Any() && Hyphenations != null)
             {
-                var hyphenation = new Hyphenation(hyphenationTokens, false);
+                var hyphenation = new Hyphenation(hyphenationTokens, false) { Category = category };
 
                 // get first token, start to finish
                 string seed = hyphenationTokens.First().Text.ToLower();
