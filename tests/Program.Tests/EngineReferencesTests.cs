@@ -8,6 +8,7 @@ using Symenex.DocumentAnalysis.Core.Common;
 using Symenex.DocumentAnalysis.Core.Common.DataContracts;
 using Symenex.DocumentAnalysis.Core.Common.Helpers;
 using Symenex.DocumentAnalysis.Core.Common.Plus;
+using Symenex.DocumentAnalysis.Core.References.Raw.Cache;
 using Symenex.DocumentAnalysis.DataLayer.Implementations;
 using Xunit;
 
@@ -46,6 +47,13 @@ namespace Program.Tests
             var gap = Group("Skipped numbers").Single(); // 1. 2. 3. then 5.
             Assert.Equal("5", gap.Title);
             Assert.Equal(new List<(int, int)> { (7, 0) }, Places(gap));
+        }
+
+        // The directional search widens its distance one step at a time; the widest, Document, stays the widest.
+        [Fact]
+        public void SearchDistance_StopsWideningAtDocument()
+        {
+            Assert.Equal(ReferenceNavigation.Distance.Document, ReferenceNavigation.IncrementSearchDistance(ReferenceNavigation.Distance.Document));
         }
 
         [Fact]

@@ -243,12 +243,12 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 		}
 
 		/// <summary>
-		/// Moves one step outward. For Document this yields the value just past Document, which has
-		/// no name in the enum. For example, Page becomes Document, and Document becomes seven.
+		/// Moves one step outward; Document, the widest distance, stays Document. For example, Page
+		/// becomes Document.
 		/// </summary>
 		public static Distance IncrementSearchDistance(Distance currentDistance)
 		{
-			if (currentDistance <= Distance.Document)
+			if (currentDistance < Distance.Document)
 			{
 				return currentDistance + 1;
 			}
