@@ -12,8 +12,7 @@ namespace Symenex.DocumentAnalysis.Core.Cultures
     {
 		public override EMicroEngineSeedType GetSeedType()
 		{
-			// This engine reports the Currency seed type and reads the same currency seed
-			// dictionaries as the currency engine.
+			// The document's tokens by text and by category, as the currency engine reads them.
 			return (EMicroEngineSeedType.TokenText | EMicroEngineSeedType.TokenCategoryType);
 		}
 		public override void Think(SoftResponse response, PreferencesPlus preferences)
