@@ -687,7 +687,8 @@ namespace Minerex.ClientFunctionality
         public void DeleteEntry(WordAbstractDoc.TOA_Entry entry)
         {
             // An entry without cites stands for a heading. Its entries move to an "Other" heading,
-            // which is created if missing, rather than being lost.
+            // which is created if missing, rather than being lost; "Other" itself, while it holds
+            // entries, stays, as they have no other heading to move to.
             if ((entry.cites == null) || (entry.cites.Count == 0))
             {
                 if (string.IsNullOrEmpty(entry.entry_text))
@@ -706,7 +707,7 @@ namespace Minerex.ClientFunctionality
                 {
                     TOA_List.Remove(result);
                 }
-                else
+                else if (!result.Item1.Equals("Other", StringComparison.InvariantCultureIgnoreCase))
                 {
                     // AddTOAHeading also snapshots and fires the update event, so creating "Other"
                     // here causes an extra notification.

@@ -164,6 +164,19 @@ namespace Program.Tests
             Assert.Equal(new[] { "28 U.S.C. § 1331", "42 U.S.C. § 1983" }, toa.get_toa_entry_by_heading("Statutes"));
         }
 
+        // Task pane table: a deleted heading's entries move to "Other"; deleting "Other" then keeps them there.
+        [Fact]
+        public void TableOfAuthorities_DeletedHeadingsEntriesStayUnderOther()
+        {
+            Document doc = Brief("the right of personal privacy includes the abortion decision");
+            var toa = new DirectTOA(doc);
+            toa.Analyze(null, false, new ProgressFormViewModel());
+            toa.DeleteEntry(new WordAbstractDoc.TOA_Entry("Statutes", null));
+            toa.DeleteEntry(new WordAbstractDoc.TOA_Entry("Other", null));
+            Assert.Equal(new[] { "Cases", "Other" }, toa.get_toa_heading_list());
+            Assert.Equal(new[] { "42 U.S.C. § 1983" }, toa.get_toa_entry_by_heading("Other"));
+        }
+
         // Work folders and clause bank, as the upload windows' view models call the services (the windows and their view
         // models are WPF): a folder made, the brief put in the folder picked (its URL), a new version, a stale one refused.
         [Fact]
