@@ -269,8 +269,8 @@ namespace Telbeno.Zalsatia.Manager
 			{
 				MinerexClientLoggingManager.Instance.LogException(MethodInfo.GetCurrentMethod(), exc);
 			}
-			// Turns off change tracking and the selection handler, and this method never turns
-			// them back on.
+			// Turns off change tracking and the selection handler while the cites are read, and
+			// turns them back on before returning.
 			VBAMacros.TrackingOn = false;
 			VBAMacros.DisableSelectionHandler();
 
@@ -289,6 +289,8 @@ namespace Telbeno.Zalsatia.Manager
 								   .Replace("</u>","");
 				}
 			}
+			VBAMacros.TrackingOn = true;
+			VBAMacros.EnableSelectionHandler();
 			return parent;
 		}
 

@@ -164,6 +164,15 @@ namespace Program.Tests
             Assert.Equal(new[] { "28 U.S.C. § 1331", "42 U.S.C. § 1983" }, toa.get_toa_entry_by_heading("Statutes"));
         }
 
+        // The parent cite read from the service's reply, its markup plain; change tracking is on again after.
+        [Fact]
+        public void ParentInRange_IsReadAndTrackingStaysOn()
+        {
+            var abstractDoc = new WordAbstractDoc(new DocumentClass(), ZalsatiaAPI.Instance);
+            Assert.Equal("Roe v. Wade, 410 U.S. 113", abstractDoc.getParentinRangeAdoc("<doc><cite><markup><i>Roe v. Wade</i>, 410 U.S. 113</markup></cite></doc>"));
+            Assert.True(VBAMacros.TrackingOn);
+        }
+
         // Task pane table: a deleted heading's entries move to "Other"; deleting "Other" then keeps them there.
         [Fact]
         public void TableOfAuthorities_DeletedHeadingsEntriesStayUnderOther()
