@@ -108,12 +108,11 @@ namespace Minerex.ClientFunctionality
                     ccfHelperMethods.MarkAsNotACite(bookmarkString);
                     runCount++;
                 }
-                // Cancellation is only checked after every mark has been applied, and this return
-                // leaves the selection handler disabled.
+                VBAMacros.EnableSelectionHandler();
+
+                // Cancellation is only checked after every mark has been applied.
                 if (progressViewModel != null && progressViewModel.CancelToken.IsCancellationRequested)
                     return;
-
-                VBAMacros.EnableSelectionHandler();
 
                 // All bookmarks found may already have been ignore marks, in which case nothing
                 // was marked.

@@ -115,6 +115,20 @@ namespace Program.Tests
             Assert.Equal("410 U.S. 113 (1973)", doc.Bookmarks[mark].Range.Text);
         }
 
+        // Not a Citation for the selection, cancelled on the progress form: the selection handler is on again after.
+        [Fact]
+        public void BatchNotCite_Cancelled_TurnsTheSelectionHandlerBackOn()
+        {
+            Document doc = Brief("the right of personal privacy includes the abortion decision");
+            var ccf = new CheckCiteFormat(doc);
+            new CCFAnalyzeAction(ccf).Analyze(new ProgressFormViewModel(), true);
+            doc.Application.Selection.SetRange(0, doc.Content.End);
+            var progress = new ProgressFormViewModel();
+            progress.Cancel();
+            new BatchNotCiteAction(ccf).BatchNotCite(progress);
+            Assert.True((bool)typeof(VBAMacros).GetField("SelectionChangeHandlerEnabled", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
+        }
+
         // A brief whose cite the user typed: check quotes lists the quote before the cite the service found, check
         // cite format proposes it (marking it), and the table of authorities, run next on the marked brief, lists it.
         [Fact]
