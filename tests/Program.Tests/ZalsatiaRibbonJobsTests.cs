@@ -202,6 +202,24 @@ namespace Program.Tests
             Assert.True(Received("/DynamicUIService/GetDUIforPageId", "<PageId>" + page + "</PageId>"));
         }
 
+        // A pane clicked while its window is still busy with an earlier request: the click is ignored, the window stays busy.
+        [Theory]
+        [InlineData("togglbtnPracticeAdvice")]
+        [InlineData("togglbtnForms")]
+        [InlineData("togglbtnSearch")]
+        public void Panes_ClickedWhileBusy_LeaveTheWindowBusy(string id)
+        {
+            IOfficeWindow window = OfficeWindowManager.Current.GetOfficeWindow(Word.ActiveWindow, false);
+            window.IsProcessing = true;
+            try
+            {
+                Click(() => new RibbonHost(ribbon, "Microsoft.Word.Document").OnAction(id, Word.ActiveWindow));
+                Assert.False(Received("/DynamicUIService/GetDUIforPageId"));
+                Assert.True(window.IsProcessing);
+            }
+            finally { window.IsProcessing = false; }
+        }
+
         // Every onAction of the ribbon and of its right-click menus (which this adaptation carries) reaches a callback that
         // takes what Word passes for the control's kind; Send Feedback reaches the feedback callback, Prepare TOA the TOA one.
         [Fact]

@@ -80,7 +80,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                     if (canProcess)
                     {
                         // A request already in progress blocks a second one. The flag is set
-                        // before each Notifier call and reset below in every case.
+                        // before each Notifier call and reset below once the call returns.
                         if (!officeWindow.IsProcessing)
                         {
                             // The current selection becomes the search text; an empty selection
@@ -122,8 +122,8 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                                 officeWindow.IsProcessing = true;
                                 officeWindow.Notifier.ShowForms(officeWindow.SearchText, "LpaFormsSearch");
                             }
+                            officeWindow.IsProcessing = false;
                         }
-                        officeWindow.IsProcessing = false;
                     }
                 }
                 m_ribbon.InvalidateControl("togglbtnForms");

@@ -144,11 +144,12 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                                     window.IsProcessing = true;
                                     ((IView)window).Notifier.ShowPracticeAdvice(string.Empty, "LPABrowse", PreferenceCallerType.DefaultCall);
                                 }
-                            }
 
-                            // This is cleared as soon as the notifier call returns, so the guard
-                            // only blocks clicks that re-enter during that call.
-                            window.IsProcessing = false;
+                                // This is cleared as soon as the notifier call returns, so the guard
+                                // only blocks clicks that re-enter during that call. An ignored
+                                // click leaves the flag to the request that set it.
+                                window.IsProcessing = false;
+                            }
                         }
                     }
 

@@ -92,10 +92,10 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
                             Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.ZalsaRen_Word_Search.ToString(), null, OfficeAppType.Word.ToString()));
                             officeWindow.IsProcessing = true;
                             officeWindow.Notifier.OpenRhp(officeWindow.Pane.Visible, PreferenceCallerType.Search_SideToggle_Opened_From_LxNx_Menu);
+                            // Cleared once the pane call returns; a click the guard skipped leaves
+                            // the flag to the request that set it.
+                            officeWindow.IsProcessing = false;
                         }
-                        // Cleared on every search path, including when the guard skipped the work,
-                        // so a window is never left marked busy.
-                        officeWindow.IsProcessing = false;
                     }
                 }
             }
