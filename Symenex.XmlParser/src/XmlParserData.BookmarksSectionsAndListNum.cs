@@ -262,11 +262,10 @@ namespace Symenex.XmlParser
 								AddEntryToMapSectionIndexStoryTypesIfPreviousExists(EStoryType.HeaderEven, tmpMapSectionIndexStoryTypes, sectionIndex, sectionIndex - 1, EStoryType.Unknown);
 								AddEntryToMapSectionIndexStoryTypesIfPreviousExists(EStoryType.FooterEven, tmpMapSectionIndexStoryTypes, sectionIndex, sectionIndex - 1, EStoryType.Unknown);
 							}
-							// The previous default part is also stored under the even slot of this
-							// section, so even pages fall back to the default header or footer
-							// when none of their own exists.
-							AddEntryToMapSectionIndexStoryTypesIfPreviousExists(EStoryType.HeaderEven, tmpMapSectionIndexStoryTypes, sectionIndex, sectionIndex - 1, EStoryType.HeaderPrimary);
-							AddEntryToMapSectionIndexStoryTypesIfPreviousExists(EStoryType.FooterEven, tmpMapSectionIndexStoryTypes, sectionIndex, sectionIndex - 1, EStoryType.FooterPrimary);
+							// The previous default part is also inherited as this section's
+							// default header or footer.
+							AddEntryToMapSectionIndexStoryTypesIfPreviousExists(EStoryType.HeaderPrimary, tmpMapSectionIndexStoryTypes, sectionIndex, sectionIndex - 1, EStoryType.Unknown);
+							AddEntryToMapSectionIndexStoryTypesIfPreviousExists(EStoryType.FooterPrimary, tmpMapSectionIndexStoryTypes, sectionIndex, sectionIndex - 1, EStoryType.Unknown);
 						}
 						else
 						{

@@ -89,6 +89,30 @@ namespace Program.Tests
             Assert.Equal(new[] { "Introduction\r", "Scope\r" }, data.MapText.Values.ToArray());
         }
 
+        // A document of one paragraph per section; each section's default header is the part named (header1.xml, ...),
+        // or none where the number is 0.
+        private static XmlParserData ParseSections(params int[] headers)
+        {
+            const string R = "http://schemas.openxmlformats.org/officeDocument/2006/relationships";
+            string SectPr(int n) => "<w:sectPr xmlns:r=\"" + R + "\">" + (n == 0 ? "" : "<w:headerReference w:type=\"default\" r:id=\"rIdH" + n + "\"/>")
+                + "<w:pgSz w:w=\"12240\" w:h=\"15840\"/></w:sectPr>";
+            var body = string.Concat(headers.Take(headers.Length - 1).Select((n, i) => "<w:p><w:pPr>" + SectPr(n) + "</w:pPr><w:r><w:t>Section " + i + "</w:t></w:r></w:p>"))
+                + "<w:p><w:r><w:t>Last section</w:t></w:r></w:p>" + SectPr(headers.Last());
+            var parts = Part("/word/_rels/document.xml.rels", "application/vnd.openxmlformats-package.relationships+xml", "<pkg:xmlData><Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\">"
+                + string.Concat(headers.Where(n => n > 0).Select(n => "<Relationship Id=\"rIdH" + n + "\" Type=\"" + R + "/header\" Target=\"header" + n + ".xml\"/>")) + "</Relationships></pkg:xmlData>")
+                + string.Concat(headers.Where(n => n > 0).Select(n => Part("/word/header" + n + ".xml", "application/vnd.openxmlformats-officedocument.wordprocessingml.header+xml",
+                    "<pkg:xmlData><w:hdr xmlns:w=\"" + W + "\"><w:p><w:r><w:t>Header " + n + "</w:t></w:r></w:p></w:hdr></pkg:xmlData>")));
+            return Parse(FlatOpcWith("", body).Replace("</pkg:package>", parts + "</pkg:package>"));
+        }
+
+        // A section with no header references of its own takes the previous one's default header, so the header of a
+        // later section that has its own is still read.
+        [Fact]
+        public void HeaderOfASectionAfterOneWithoutReferencesIsRead()
+        {
+            Assert.Contains("Header 2\r", ParseSections(1, 0, 2).MapText.Values);
+        }
+
         [Fact]
         public void OpcRoundTripKeepsTextAndNoGraphicsDropsPictures()
         {
