@@ -150,11 +150,11 @@ namespace Symenex.XmlParser
 
 		private static void UpdateMapDocumentSection(Dictionary<string, Tuple<int, EStoryType>> mapDocumentSection, Dictionary<int, Dictionary<EStoryType, string>> tmpMapSectionIndexStoryTypes)
 		{
-			// This sorted list is not read; the loop below walks indexes 0 to Count - 1 and skips
-			// missing ones, so a section index at or above the count is never reached.
+			// The sections are walked in index order; a section without headers or footers has
+			// no entry, so the indexes may have gaps.
 			List<int> rawSectionIndexes = tmpMapSectionIndexStoryTypes.Keys.ToList();
 			rawSectionIndexes.Sort();
-			for (int sectionIndex = 0; sectionIndex < tmpMapSectionIndexStoryTypes.Count; sectionIndex++)
+			foreach (int sectionIndex in rawSectionIndexes)
 			{
 				Dictionary<EStoryType, string> fileByStoryType;
 				if (!tmpMapSectionIndexStoryTypes.TryGetValue(sectionIndex, out fileByStoryType)) continue;

@@ -113,6 +113,13 @@ namespace Program.Tests
             Assert.Contains("Header 2\r", ParseSections(1, 0, 2).MapText.Values);
         }
 
+        // A first section without a header (a cover page) does not hide the header of the next section.
+        [Fact]
+        public void HeaderOfASectionAfterAFirstSectionWithoutHeaderIsRead()
+        {
+            Assert.Contains("Header 1\r", ParseSections(0, 1).MapText.Values);
+        }
+
         [Fact]
         public void OpcRoundTripKeepsTextAndNoGraphicsDropsPictures()
         {
