@@ -94,8 +94,10 @@ namespace Symenex.DocumentAnalysis.Core.Common
                 case "ordinal":
                     // The "ordinal" format is marked Cardinal, while "cardinalText" is marked
                     // Ordinal and "ordinalText" Cardinal; callers that test these flags depend on
-                    // this mapping.
-                    return ENumberingPatternType.AlphaNumeric | ENumberingPatternType.Lowercase | ENumberingPatternType.Cardinal;
+                    // this mapping: NumberingFactory.GetPattern renders Cardinal from ListCardinal
+                    // ("first") or, with Numeric, ListCardinalNumeric ("1st"), and Ordinal from
+                    // ListOrdinal ("one").
+                    return ENumberingPatternType.Numeric | ENumberingPatternType.Lowercase | ENumberingPatternType.Cardinal;
                 case "cardinalText":
                     return ENumberingPatternType.Alpha | ENumberingPatternType.Mixedcase | ENumberingPatternType.Ordinal;
                 case "ordinalText":

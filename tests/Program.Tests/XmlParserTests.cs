@@ -120,6 +120,18 @@ namespace Program.Tests
             Assert.Contains("Header 1\r", ParseSections(0, 1).MapText.Values);
         }
 
+        // A list level in the "ordinal" format is numbered "1st", "2nd", as Word shows it.
+        [Fact]
+        public void OrdinalListLevelIsNumberedWithDigitsAndSuffix()
+        {
+            string Item(string text) => "<w:p><w:pPr><w:numPr><w:ilvl w:val=\"0\"/><w:numId w:val=\"1\"/></w:numPr></w:pPr><w:r><w:t>" + text + "</w:t></w:r></w:p>";
+            var data = Parse(FlatOpcWith("", Item("Scope") + Item("Term"),
+                "<w:abstractNum w:abstractNumId=\"0\"><w:lvl w:ilvl=\"0\"><w:start w:val=\"1\"/><w:numFmt w:val=\"ordinal\"/><w:lvlText w:val=\"%1.\"/></w:lvl></w:abstractNum>"
+                + "<w:num w:numId=\"1\"><w:abstractNumId w:val=\"0\"/></w:num>"));
+            var chunk = new XmlParserChunk(data, data.GetChunkMap().First());
+            Assert.Equal(new[] { "1st.", "2nd." }, Enumerable.Range(0, 2).Select(i => { chunk.SetParagraphIndex(i); return chunk.ParagraphNumbering.Text; }));
+        }
+
         [Fact]
         public void OpcRoundTripKeepsTextAndNoGraphicsDropsPictures()
         {
