@@ -16,6 +16,11 @@ namespace Symenex.NaturalLanguageProcessor
         /// </summary>
         private static readonly Regex EauRegex = new Regex("^.+(eau|ieu)$", RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture);
         private static readonly Regex EauxRegex = new Regex("^.+(eaux|ieux)$", RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture);
+        /// <summary>
+        /// Regular nouns ending in "man" that are not compounds of "man", for example "human" and
+        /// "German", which take an s.
+        /// </summary>
+        private static readonly Regex RegularManRegex = new Regex("(hu|ger|ro|nor|otto|sha|talis|cai)man$", RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture);
 
         private readonly Dictionary<string, List<string>> _bySingulars = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, string> _byPlurals = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -86,9 +91,9 @@ namespace Symenex.NaturalLanguageProcessor
                 return true;
             }
 
-            // Any word ending in "man" takes this path, so "woman" becomes "women"; this also
-            // applies to words such as "human".
-            if (singular.EndsWith("man", StringComparison.OrdinalIgnoreCase))
+            // A word ending in "man" takes this path, so "woman" becomes "women"; regular nouns
+            // such as "human" do not.
+            if (singular.EndsWith("man", StringComparison.OrdinalIgnoreCase) && !RegularManRegex.IsMatch(singular))
             {
                 plurals = new List<string> { singular.Substring(0, singular.Length - 2) + "en" };
                 return true;
@@ -183,7 +188,7 @@ namespace Symenex.NaturalLanguageProcessor
                    || word.EndsWith("foot", StringComparison.OrdinalIgnoreCase)
                    || word.EndsWith("deer", StringComparison.OrdinalIgnoreCase)
                    || word.EndsWith("fish", StringComparison.OrdinalIgnoreCase)
-                   || word.EndsWith("man", StringComparison.OrdinalIgnoreCase)
+                   || (word.EndsWith("man", StringComparison.OrdinalIgnoreCase) && !RegularManRegex.IsMatch(word))
                    || word.EndsWith("mouse", StringComparison.OrdinalIgnoreCase)
                    || word.EndsWith("louse", StringComparison.OrdinalIgnoreCase);
         }

@@ -24,6 +24,16 @@ namespace Program.Tests
             Assert.Equal(expected, Token.GetFirstUnpairedEnclosingPunctuation(null, 1, tokens)?.Text);
         }
 
+        // Only compounds of "man" change it to "men"; a regular noun ending in those letters takes an s.
+        [Theory]
+        [InlineData("chairman", "chairmen")]
+        [InlineData("human", "humans")]
+        [InlineData("German", "Germans")]
+        public void NounsEndingInManArePluralized(string singular, string plural)
+        {
+            Assert.Equal(plural, StringPluralization.Pluralize(singular, out _));
+        }
+
         [Fact]
         public void ShapeSettingsForRequestDropsUnparsableAndEmptyEntries()
         {
