@@ -236,17 +236,19 @@ namespace Symenex.NaturalLanguageProcessor {
         }
 
         /// <summary>
-        /// Takes only the chain heads of the other dictionary, so its chained variants are not
-        /// merged. An entry already present gets the incoming categories, SeeText and custom
-        /// values; a new one is stored as the same object, not a copy.
+        /// Takes every entry of the other dictionary, chained variants included. An entry already
+        /// present gets the incoming categories, SeeText and custom values; a new one is stored as
+        /// a copy without the NextEntry link, so the two dictionaries share no chain.
         /// </summary>
         public void Merge(MicroDictionary<T> overallDictionary)
         {
             if (overallDictionary != null && overallDictionary != this)
             {
-                foreach (var hint in overallDictionary.Entries.Values)
+                foreach (var hint in overallDictionary)
                 {
-                    var hint2 = this.Add(hint);
+                    var copy = new T { Text = hint.Text, PartsOfSpeech = hint.PartsOfSpeech };
+                    copy.Merge(hint);
+                    var hint2 = this.Add(copy);
                     if (hint2 != null)
                     {
                         hint2.Merge(hint);

@@ -34,6 +34,24 @@ namespace Program.Tests
             Assert.Equal(plural, StringPluralization.Pluralize(singular, out _));
         }
 
+        // Entries merged from another dictionary, case variants chained under one key included, are its own: adding to
+        // or removing from one dictionary leaves the other as it was.
+        [Fact]
+        public void MergedDictionaryDoesNotShareChains()
+        {
+            var source = new MicroDictionary<MicroDictionaryEntry> { Comparison = System.StringComparison.Ordinal };
+            source.Add("Bank", null, "Organization");
+            source.Add("BANK", null, "Acronym");
+            var target = new MicroDictionary<MicroDictionaryEntry> { Comparison = System.StringComparison.Ordinal };
+            target.Merge(source);
+            target.Add("bank", null);
+            target.Remove("Bank");
+
+            Assert.Equal(new[] { "Bank", "BANK" }, source.Select(e => e.Text));
+            Assert.Equal(new[] { "BANK", "bank" }, target.Select(e => e.Text));
+            Assert.Contains("Acronym", target.Get("BANK").Categories);
+        }
+
         [Fact]
         public void ShapeSettingsForRequestDropsUnparsableAndEmptyEntries()
         {
