@@ -457,7 +457,8 @@ namespace Symenex.XmlParser
             }
             else if (string.CompareOrdinal(hint, "default") == 0)
             {
-                returnValue.Hint = FontIq.EHint.EastAsia;
+                // The default hint is the High ANSI font (ST_Hint).
+                returnValue.Hint = FontIq.EHint.HAnsi;
             }
             else
             {
