@@ -81,14 +81,14 @@ namespace Telbeno.Zalsatia.Ribbon
         {
             ShepardAction shepardAction = new ShepardAction(m_ribbon, m_WordApp);
 
-            shepardAction.OnShepardJobClick(ctrl, isPressed, WordCtrlClickHyperlinkToOpen, ref _permanentLinkPressed, ref _permanentShepLinkPressed, ref _isWordCtrlClickHyperlinkToOpenChanged);
+            shepardAction.OnShepardJobClick(ctrl, isPressed, ref _wordCtrlClickHyperlinkToOpen, ref _permanentLinkPressed, ref _permanentShepLinkPressed, ref _isWordCtrlClickHyperlinkToOpenChanged);
         }
 
         public void OnPermanentHyperLinkJobClick(IRibbonControl ctrl, bool isPressed)
         {
             PermanentHyperLinkAction permanentHyperLinkAction = new PermanentHyperLinkAction(m_ribbon, m_WordApp);
 
-            permanentHyperLinkAction.OnPermanentHyperLinkJobClick(ctrl, isPressed, WordCtrlClickHyperlinkToOpen, ref _permanentLinkPressed, ref _permanentShepLinkPressed, ref _isWordCtrlClickHyperlinkToOpenChanged);
+            permanentHyperLinkAction.OnPermanentHyperLinkJobClick(ctrl, isPressed, ref _wordCtrlClickHyperlinkToOpen, ref _permanentLinkPressed, ref _permanentShepLinkPressed, ref _isWordCtrlClickHyperlinkToOpenChanged);
         }      
 
         private void DisplayWarningMessage(string message)
@@ -138,7 +138,7 @@ namespace Telbeno.Zalsatia.Ribbon
         {
             GetCitedDocsAction getCitedDocsAction = new GetCitedDocsAction(m_ribbon, m_WordApp);
 
-            getCitedDocsAction.OnShowCitedCasesJobClick(ctrl, isPressed, WordCtrlClickHyperlinkToOpen, ref _permanentLinkPressed, ref _permanentShepLinkPressed, ref _isWordCtrlClickHyperlinkToOpenChanged);
+            getCitedDocsAction.OnShowCitedCasesJobClick(ctrl, isPressed, ref _wordCtrlClickHyperlinkToOpen, ref _permanentLinkPressed, ref _permanentShepLinkPressed, ref _isWordCtrlClickHyperlinkToOpenChanged);
         }
 
         public void OnAppendCitedDocsJobClick(IRibbonControl ctrl, bool isPressed)
@@ -156,7 +156,7 @@ namespace Telbeno.Zalsatia.Ribbon
         {
             AnalyzeAction analyzeAction = new AnalyzeAction(m_ribbon, m_WordApp);
 
-            analyzeAction.OnBackgroundJobClick(ctrl, isPressed, WordCtrlClickHyperlinkToOpen, ref _permanentLinkPressed, ref _permanentShepLinkPressed, ref _isWordCtrlClickHyperlinkToOpenChanged);
+            analyzeAction.OnBackgroundJobClick(ctrl, isPressed, ref _wordCtrlClickHyperlinkToOpen, ref _permanentLinkPressed, ref _permanentShepLinkPressed, ref _isWordCtrlClickHyperlinkToOpenChanged);
         }
 
         /// <summary>

@@ -30,6 +30,7 @@ namespace Telbeno.Zalsatia.Ribbon
         private Office.IRibbonUI m_ribbon;
         private MSWord.Application m_WordApp;
         private bool _isWordCtrlClickHyperlinkToOpenChanged;
+        private bool _wordCtrlClickHyperlinkToOpen;
         private bool saveAsOnSaveWithChange;
         private bool firstTimeSaveOrSaveAs;
         private static bool _isDocToolEnabled;
@@ -73,7 +74,11 @@ namespace Telbeno.Zalsatia.Ribbon
         /// <value>
         ///   <c>true</c> if [word ctrl click hyperlink to open]; otherwise, <c>false</c>.
         /// </value>
-        public bool WordCtrlClickHyperlinkToOpen { get; set; }
+        public bool WordCtrlClickHyperlinkToOpen
+        {
+            get { return _wordCtrlClickHyperlinkToOpen; }
+            set { _wordCtrlClickHyperlinkToOpen = value; }
+        }
 
         /// <summary>
         /// Gets a value indicating whether document tools are enabled.

@@ -173,6 +173,27 @@ namespace Program.Tests
             Assert.Equal(Roe, _brief.Hyperlinks.Cast<Hyperlink>().Single().Range.Text);
         }
 
+        // A linking job pressed turns Ctrl+click off; released, it puts back the user's setting as it was at the press,
+        // also when the user changed it after start-up.
+        [Theory]
+        [InlineData("OnShepardJobClick", "btnShepardize")]
+        [InlineData("OnShowCitedCasesJobClick", "btnShowCitedCases")]
+        [InlineData("OnBackgroundJobClick", "btnAnalyze")]
+        [InlineData("OnPermanentHyperLinkJobClick", "btnPermanentHyperlink")]
+        public void LinkingJob_Released_RestoresTheUsersCtrlClickSetting(string callback, string id)
+        {
+            ribbon.IsWordCtrlClickHyperlinkToOpenChanged = false;
+            ribbon.WordCtrlClickHyperlinkToOpen = true; // as read at start-up
+            Word.Options.CtrlClickHyperlinkToOpen = false; // the user's choice, made after start-up
+            try
+            {
+                Click(() => typeof(WordRibbon).GetMethod(callback).Invoke(ribbon, new object[] { Control(id), true }));
+                Click(() => typeof(WordRibbon).GetMethod(callback).Invoke(ribbon, new object[] { Control(id), false }));
+                Assert.False(Word.Options.CtrlClickHyperlinkToOpen);
+            }
+            finally { Word.Options.CtrlClickHyperlinkToOpen = true; }
+        }
+
         // Open Work Folders lists the work folders in the pane, and closing the document hides the pane. (Upload and Add to
         // Clause Bank open their windows, which are WPF: ZalsatiaJobsTests calls the services as their view models do.)
         [Fact]

@@ -53,7 +53,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
         /// </summary>
         public void OnBackgroundJobClick(IRibbonControl ctrl,
             bool isPressed,
-            bool WordCtrlClickHyperlinkToOpen,
+            ref bool WordCtrlClickHyperlinkToOpen,
             ref bool _permanentLinkPressed,
             ref bool _permanentShepLinkPressed,
             ref bool _isWordCtrlClickHyperlinkToOpenChanged)

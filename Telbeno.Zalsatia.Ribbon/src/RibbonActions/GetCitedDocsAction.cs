@@ -63,7 +63,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
         /// </summary>
         /// <param name="ctrl">button control</param>
         /// <param name="isPressed">Property to check if the button is pressed or not</param>
-        public void OnShowCitedCasesJobClick(IRibbonControl ctrl, bool isPressed, bool WordCtrlClickHyperlinkToOpen, ref bool _permanentLinkPressed, ref bool _permanentShepLinkPressed, ref bool _isWordCtrlClickHyperlinkToOpenChanged)
+        public void OnShowCitedCasesJobClick(IRibbonControl ctrl, bool isPressed, ref bool WordCtrlClickHyperlinkToOpen, ref bool _permanentLinkPressed, ref bool _permanentShepLinkPressed, ref bool _isWordCtrlClickHyperlinkToOpenChanged)
         {
             object parameter = new object();
             if (ctrl != null)

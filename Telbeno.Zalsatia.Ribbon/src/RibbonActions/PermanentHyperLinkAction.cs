@@ -42,7 +42,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
         /// <summary>
         /// This function is responsible for Permanenet Hyperlink button
         /// </summary>
-        public void OnPermanentHyperLinkJobClick(IRibbonControl ctrl, bool isPressed, bool WordCtrlClickHyperlinkToOpen, ref bool _permanentLinkPressed, ref bool _permanentShepLinkPressed, ref bool _isWordCtrlClickHyperlinkToOpenChanged)
+        public void OnPermanentHyperLinkJobClick(IRibbonControl ctrl, bool isPressed, ref bool WordCtrlClickHyperlinkToOpen, ref bool _permanentLinkPressed, ref bool _permanentShepLinkPressed, ref bool _isWordCtrlClickHyperlinkToOpenChanged)
         {
             AddInTrace.WriteInfo("Permanent HyperLink is clicked");
             OfficeWindow.IsBackgroundClick = false;

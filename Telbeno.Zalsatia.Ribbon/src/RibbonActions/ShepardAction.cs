@@ -63,7 +63,7 @@ namespace Telbeno.Zalsatia.Ribbon.RibbonActions
         /// </summary>
         /// <param name="ctrl"></param>
         /// <param name="isPressed"></param>
-        public void OnShepardJobClick(IRibbonControl ctrl, bool isPressed, bool WordCtrlClickHyperlinkToOpen, ref bool _permanentLinkPressed, ref bool _permanentShepLinkPressed, ref bool _isWordCtrlClickHyperlinkToOpenChanged)
+        public void OnShepardJobClick(IRibbonControl ctrl, bool isPressed, ref bool WordCtrlClickHyperlinkToOpen, ref bool _permanentLinkPressed, ref bool _permanentShepLinkPressed, ref bool _isWordCtrlClickHyperlinkToOpenChanged)
         {
             AddInTrace.WriteInfo("Shepard is clicked");
             OfficeWindow.IsBackgroundClick = false;
