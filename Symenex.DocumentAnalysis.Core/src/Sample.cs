@@ -174,9 +174,9 @@
                  }
                  else
                  {
-                     // An unsupported extension ends the whole loop, so files listed after it are
-                     // skipped and only earlier documents are returned.
-                     return response;
+                     // A file with an unsupported extension is skipped; the files listed after it
+                     // are still read.
+                     continue;
                  }
                  response.AddProcessingTime("XmlParser._tor", sw.ElapsedMilliseconds);
                  sw.Restart();
@@ -189,7 +189,7 @@
                  // The parser data is disposed only after the document object has taken its custom
                  // XML map, empty cell tokens and fields.
                  xmlParserData.Dispose();
-                 // Documents stays null when the first file has an unsupported extension.
+                 // Documents stays null when no file has a supported extension.
                  if (response.Documents == null) response.Documents = new List<MicroEngineDocument<SequentialTokenPlus>>();
                  response.Documents.Add(documentObject);
                  response.AddProcessingTime("Create Document Object, index text", sw.ElapsedMilliseconds);

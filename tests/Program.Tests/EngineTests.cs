@@ -71,7 +71,7 @@ namespace Program.Tests
             Assert.Contains(r.Tiles, t => t.Title == "Specifics" && t.Groups.All(g => g.ReportGroup == null));
         }
 
-        // A binary Word 97-2003 file is not a package: it is not read, and the files before it still are.
+        // A binary Word 97-2003 file is not a package: it is not read, and the files before and after it still are.
         [Fact]
         public void SampleProcessFiles_DoesNotReadABinaryDocAsAPackage()
         {
@@ -81,6 +81,7 @@ namespace Program.Tests
             var r = new Sample().ProcessFiles(false, false, ETrackChangesView.Final, RequestSource.Web, new[] { txt, doc });
             Assert.Equal(new[] { txt }, r.Documents.Select(d => d.Name));
             Assert.Equal(2, Found(r, "Dates").Count);
+            Assert.Equal(new[] { txt }, new Sample().ProcessFiles(false, false, ETrackChangesView.Final, RequestSource.Web, new[] { doc, txt }).Documents.Select(d => d.Name));
         }
 
         // A one-row table gives a single empty cell token (the row end); put back into the response, it takes its place in document order.
