@@ -1,6 +1,8 @@
 using System.IO;
 using System.Linq;
 using Symenex.DocumentAnalysis.Core.Common;
+using Symenex.DocumentAnalysis.Core.Common.DataContracts;
+using Symenex.DocumentAnalysis.Core.WarmUp;
 using Xunit;
 
 namespace Program.Tests
@@ -32,6 +34,15 @@ namespace Program.Tests
         {
             var r = EngineTests.Analyze(Path.Combine(Path.GetDirectoryName(typeof(EngineCitationsTests).Assembly.Location), "Data", "Engine", "Citations", "docket.xml"), DocumentType.Xml);
             Assert.Equal(new[] { ("No. 96-1234 (9th Cir. 1997)", 1, 42) }, EngineTests.Found(r, "US citations"));
+        }
+
+        // The table of authorities engine also finishes a document that no TA code engine looked at (its TA code lists are null).
+        [Fact]
+        public void TypedToa_FinishesADocumentWithoutTaCodeResults()
+        {
+            var r = EngineTests.Analyze(Path.Combine(Path.GetDirectoryName(typeof(EngineCitationsTests).Assembly.Location), "Data", "Engine", "Citations", "citations.xml"), DocumentType.Xml);
+            new Symenex.DocumentAnalysis.Core.TypedToa.MicroEngineTypedToa().Think(r, new TokenizeAndAnalyzeDocumentRequest().GetPreferencesPlus());
+            Assert.Equal(new[] { ("410 U.S. 113, 120 (1973)", 1, 32) }, EngineTests.Found(r, "US citations"));
         }
     }
 }

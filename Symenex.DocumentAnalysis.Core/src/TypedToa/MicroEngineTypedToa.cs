@@ -1664,8 +1664,9 @@ namespace Symenex.DocumentAnalysis.Core.TypedToa
         /// <param name="results"></param>
         public void RemoveSupercededResults(List<TokenResult> results)
         {
-            // Iterates over a copy so that removal is allowed. The list must not be null.
-            foreach (TokenResult result in results.ToList())
+            // Iterates over a copy so that removal is allowed; a list no engine filled (null) has
+            // nothing to remove.
+            foreach (TokenResult result in results?.ToList() ?? new List<TokenResult>())
             {
                 if (result.IsTaCodeResultSuperceded)
                 {
