@@ -29,7 +29,8 @@ namespace Symenex.DocumentAnalysis.Core.Citations
             ParentCitation = this;
             AuthorityClass authority;
             // A GroupNameId missing from the map is treated as Custom, and IsLongFormCitation
-            // counts every Custom citation as long form.
+            // counts every Custom citation as long form unless it is an Id or Ibid or names a
+            // single party.
             if (!GroupNameIdToAuthorityClass.TryGetValue(tokenResult.GroupNameId, out authority))
             {
                 authority = AuthorityClass.Custom;
@@ -320,10 +321,11 @@ namespace Symenex.DocumentAnalysis.Core.Citations
                 CitationCategories[partyCategory] = CitationCategories[CitationCategory.Party];
             }
 
-            // IsInRe must be set before IsLongForm, because IsLongFormCitation reads it.
+            // IsInRe and IsImplicitShortForm must be set before IsLongForm, because
+            // IsLongFormCitation reads them.
             IsInRe = HasInRe();
-            IsLongForm = IsLongFormCitation();
             IsImplicitShortForm = HasIdOrIbid();
+            IsLongForm = IsLongFormCitation();
         }
 
         /// <summary> Sets the indices for this <see cref="CaseCitation" />, if needed. </summary>
@@ -423,9 +425,10 @@ namespace Symenex.DocumentAnalysis.Core.Citations
         /// <summary> Performs the long form citation analysis. </summary>
         private bool IsLongFormCitation()
         {
-            // A citation with a SingleParty component is never long form, whatever else it
-            // contains. Otherwise it is long form when it is In re, belongs to a LegislationOrRule
-            // or Custom authority, or has every category of one of the three groups below.
+            // An Id or Ibid citation, or one with a SingleParty component, is never long form,
+            // whatever else it contains. Otherwise it is long form when it is In re, belongs to a
+            // LegislationOrRule or Custom authority, or has every category of one of the three
+            // groups below.
             return !IsImplicitShortForm && !HasAtLeastOneCategory(Excluded) &&
                    (IsInRe ||
                     AuthorityClass == AuthorityClass.LegislationOrRule ||
