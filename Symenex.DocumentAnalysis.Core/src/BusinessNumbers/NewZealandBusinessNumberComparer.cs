@@ -41,9 +41,13 @@ namespace Symenex.DocumentAnalysis.Core.BusinessNumbers
     {
       public bool Validate(string nzbn)
       {
-        // Checks only the length and the prefix "94"; no checksum is computed. For example,
-        // 9429041234567 passes.
-        return nzbn?.Length == 13 && nzbn[0] == '9' && nzbn[1] == '4';
+        // Checks the length, the prefix "94" and the GS1 check digit: with the digits weighted
+        // 1, 3, 1, 3, ... from the left, the sum divides by 10. For example, 9429041234563
+        // passes and 9429041234567 does not.
+        int sum = 0;
+        for (int i = 0; i < (nzbn?.Length ?? 0); i++)
+          sum += (nzbn[i] - '0') * (i % 2 == 0 ? 1 : 3);
+        return nzbn?.Length == 13 && nzbn[0] == '9' && nzbn[1] == '4' && sum % 10 == 0;
       }
     }
   }
