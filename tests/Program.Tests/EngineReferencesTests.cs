@@ -28,6 +28,10 @@ namespace Program.Tests
         private static List<MicroEngineResult> Group(string group) =>
             (Result.Lists ?? new List<MicroEngineResult>()).Concat(Result.Issues ?? new List<MicroEngineResult>()).Where(x => x.GroupName == group).ToList();
 
+        // A reference made of the tokens of Result with these ids, e.g. 21, 22 for the heading "1." of "1. Definitions".
+        private static Reference Ref(params int[] ids) =>
+            new Reference(Result.Documents.Single().Tokens.Where(t => ids.Contains(t.Id)).Cast<ISequentialTokenPlus>().ToList(), null);
+
         [Fact]
         public void CrossReferences_AreJoinedToTheirSection_AndAMissingSectionIsFlagged()
         {
@@ -63,6 +67,14 @@ namespace Program.Tests
             var r = EngineTests.Analyze(Path.Combine(Path.GetDirectoryName(typeof(EngineReferencesTests).Assembly.Location), "Data", "Engine", "References", "centred.xml"), DocumentType.Xml);
             var hierarchy = (r.Lists ?? new List<MicroEngineResult>()).Where(x => x.GroupName == "References hierarchy").Select(x => (x.Title, x.Message)).ToList();
             Assert.Equal(new List<(string, string)> { ("ARTICLE 1", "Definitions"), ("ARTICLE 2", "Services") }, hierarchy);
+        }
+
+        // Below keeps the targets from the position of the reference to find on: "3." comes after both "1." and "2.", so none.
+        [Fact]
+        public void FilterReferenceTargets_BelowTheLastTarget_KeepsNone()
+        {
+            var targets = new ReferencesById { Ref(21, 22), Ref(103, 104) };
+            Assert.Empty(new ReferencesManager().FilterReferenceTargets(targets, Ref(205, 206), ReferenceNavigation.Direction.Below));
         }
     }
 }

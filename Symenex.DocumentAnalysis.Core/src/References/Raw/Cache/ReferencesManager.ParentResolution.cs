@@ -971,7 +971,7 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
                     }
                     else
                     {
-                        if(index < referencesById.Count)
+                        if(index <= referencesById.Count)
                             result.RemoveRange(0, index);
                     }
                 }
