@@ -76,5 +76,19 @@ namespace Program.Tests
             var targets = new ReferencesById { Ref(21, 22), Ref(103, 104) };
             Assert.Empty(new ReferencesManager().FilterReferenceTargets(targets, Ref(205, 206), ReferenceNavigation.Direction.Below));
         }
+
+        // Checking whether a format exists at a level filters a copy: the root's map of formats by level keeps both headings.
+        [Fact]
+        public void FormatExistsAtLevel_LeavesTheRootsMapAsItWas()
+        {
+            var root = ReferenceNode.CreateRootReferenceNode(null);
+            var first = new ReferenceNode(Ref(21, 22));
+            var second = new ReferenceNode(Ref(103, 104));
+            root.AddChild(first);
+            root.AddChild(second);
+            root.MapReferencesToNodes();
+            second.FormatExistsAtLevel(first, second.LevelForHierarchy, false, true);
+            Assert.Equal(2, root.GetNodesWithFormat("Integer.").Get(second.LevelForHierarchy).Count);
+        }
     }
 }

@@ -1623,8 +1623,8 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 		}
 		/// <summary>
 		/// The lookup uses the format-by-level map of the tree's root, so it only sees references
-		/// mapped by the last MapReferencesToNodes call. The list returned by the map is filtered
-		/// in place by RemoveIfCriteriaMet, so the filtering may change the map's contents.
+		/// mapped by the last MapReferencesToNodes call. A copy of the list returned by the map is
+		/// filtered by RemoveIfCriteriaMet, so the map's contents stay as they were.
 		/// </summary>
 		public bool FormatExistsAtLevel(ReferenceNode potentialParentNode, int levelToCheck, bool requirePathFormatMatch, bool includeInline)
 		{
@@ -1634,9 +1634,11 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
 				var levelsForFormat = rootNode?.ReferenceFormatsByLevel;
 				if (levelsForFormat != null && Reference != null)
 				{
-					var referencesForLevel = levelsForFormat.Get(Reference.Number.FormatSelected)?.Get(levelToCheck);
-					if (referencesForLevel != null)
+					var nodesForLevel = levelsForFormat.Get(Reference.Number.FormatSelected)?.Get(levelToCheck);
+					if (nodesForLevel != null)
 					{
+						var referencesForLevel = new ReferenceNodes();
+						referencesForLevel.AddRange(nodesForLevel);
 						// Candidates whose special-group value disagrees with the potential
 						// parent's are discarded before any further test.
 						referencesForLevel.RemoveIfCriteriaMet(potentialParentNode, HasNonMatchingSpecialGroupValueAndNotNull);
