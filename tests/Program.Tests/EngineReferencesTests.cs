@@ -90,5 +90,16 @@ namespace Program.Tests
             second.FormatExistsAtLevel(first, second.LevelForHierarchy, false, true);
             Assert.Equal(2, root.GetNodesWithFormat("Integer.").Get(second.LevelForHierarchy).Count);
         }
+
+        // "1." is stored under "Integer", its format without the trailing period, and removed from there.
+        [Fact]
+        public void ReferencesByFormat_RemovesAReferenceWhoseFormatEndsWithAPeriod()
+        {
+            var byFormat = new ReferencesByFormat(StringComparer.Ordinal);
+            var heading = Ref(21, 22);
+            byFormat.Add(heading);
+            Assert.True(byFormat.Remove(heading));
+            Assert.Null(byFormat.Get("Integer"));
+        }
     }
 }

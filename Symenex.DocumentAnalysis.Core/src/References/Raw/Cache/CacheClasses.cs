@@ -472,10 +472,10 @@ namespace Symenex.DocumentAnalysis.Core.References.Raw.Cache
         }
 
         /// <summary>
-        /// Removes using the format unchanged. A reference that was added with its trailing period
-        /// stripped will not be found under that unchanged key.
+        /// Removes under the key that Add uses by default, the format with a single trailing period
+        /// removed.
         /// </summary>
-        public virtual bool Remove(Reference reference) => reference != null && this.Remove(reference.Number.Format, reference);
+        public virtual bool Remove(Reference reference) => reference != null && this.Remove(reference.Number.Format.EndsWith(".") ? reference.Number.Format.Substring(0, reference.Number.Format.Length - 1) : reference.Number.Format, reference);
 
         public int GetNumberOfItemsWithFormat(string format)
         {
