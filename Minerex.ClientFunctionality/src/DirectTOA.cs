@@ -1761,7 +1761,7 @@ namespace Minerex.ClientFunctionality
             }
 
             // Cites of the other entries are added to the first entry, and those entries are then
-            // deleted. DeleteEntry also marks their cites as not cites in the document.
+            // taken out of their headings; their cites stay cites in the document.
             WordAbstractDoc.TOA_Entry mergedEntry = findEntry(itemList[0]);
             for (int i = 1; i < itemList.Count; i++)
             {
@@ -1770,9 +1770,11 @@ namespace Minerex.ClientFunctionality
                     mergedEntry.cites.Add(cite);
                 }
 
-                DeleteEntry(itemList[i]);
+                WordAbstractDoc.TOA_Entry merged = itemList[i];
+                TOA_List.ForEach(category => category.Item2.RemoveAll(head => head.cites[0] == merged.cites[0]));
             }
 
+            CustomSnapShot();
             fireListUpdatedEvent();
         }
 

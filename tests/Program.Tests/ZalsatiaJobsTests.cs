@@ -200,6 +200,18 @@ namespace Program.Tests
             Assert.Equal(new[] { "42 U.S.C. § 1983" }, toa.get_toa_entry_by_heading("Other"));
         }
 
+        // Task pane table: merging keeps the cites merged in marked as cites, not as text to ignore.
+        [Fact]
+        public void TableOfAuthorities_MergedEntriesCitesStayCites()
+        {
+            var toa = new DirectTOA(Brief("the right of personal privacy includes the abortion decision"));
+            toa.Analyze(null, false, new ProgressFormViewModel());
+            toa.MergeEntries(toa.TOA_List.Select(h => h.Item2[0]).ToList());
+            var cites = toa.TOA_List.Single(h => h.Item2.Count > 0).Item2.Single().cites;
+            Assert.Equal(2, cites.Count);
+            Assert.DoesNotContain(cites, c => WordHelpers.IsCitrusIgnoreBookmark(c.name));
+        }
+
         // Work folders and clause bank, as the upload windows' view models call the services (the windows and their view
         // models are WPF): a folder made, the brief put in the folder picked (its URL), a new version, a stale one refused.
         [Fact]
