@@ -1671,9 +1671,6 @@ namespace Minerex.ClientFunctionality
                     {
                         category = element.Item2;
                         foundEntry = foundEntryElement;
-                        // Removing inside the foreach is safe only because the loop breaks at
-                        // once.
-                        element.Item2.Remove(foundEntryElement);
                         foundEntryValue = true;
                         break;
                     }
@@ -1692,17 +1689,24 @@ namespace Minerex.ClientFunctionality
             foundEntryValue = false;
             foreach (var element in TOA_List)
             {
-                // Heading names are compared case-sensitively here. If no heading matches, the
-                // entry is already removed and is lost from the list, and no update event fires.
-                if (element.Item1.Equals(newHeading))
+                // Heading names are compared without regard to case, as elsewhere; the entry leaves
+                // its heading only once the new heading is found.
+                if (element.Item1.Equals(newHeading, StringComparison.InvariantCultureIgnoreCase))
                 {
+                    category.Remove(foundEntry);
                     element.Item2.Add(foundEntry);
                     sort_category_entries(element.Item2);
                     SnapShot();
                     CustomSnapShot();
+                    fireListUpdatedEvent();
                     foundEntryValue = true;
                     break;
                 }
+            }
+
+            if (!foundEntryValue)
+            {
+                throw new TableOfAuthorityException("Table of Authority heading was not found.");
             }
         }
 

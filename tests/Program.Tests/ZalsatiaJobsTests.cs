@@ -10,6 +10,7 @@ using BRALATRA.ZALSATIA.Shared.Contracts.Data;
 using Telbeno.Zalsatia.Client;
 using Telbeno.Zalsatia.ClientProxy;
 using Telbeno.Zalsatia.Common;
+using Telbeno.Zalsatia.ExceptionHandler;
 using Telbeno.Zalsatia.Helper.ViewModels;
 using Telbeno.Zalsatia.Manager;
 using Telbeno.ZALSATIA.Manager.Doctools;
@@ -210,6 +211,23 @@ namespace Program.Tests
             var cites = toa.TOA_List.Single(h => h.Item2.Count > 0).Item2.Single().cites;
             Assert.Equal(2, cites.Count);
             Assert.DoesNotContain(cites, c => WordHelpers.IsCitrusIgnoreBookmark(c.name));
+        }
+
+        // Task pane table: an entry moved to a heading named in other case moves there; to no heading, stays.
+        [Fact]
+        public void TableOfAuthorities_MovedEntryIsNeverLost()
+        {
+            Document doc = Brief("the right of personal privacy includes the abortion decision");
+            var toa = new DirectTOA(doc);
+            toa.Analyze(null, false, new ProgressFormViewModel());
+            int updates = 0;
+            toa.OnTOAListUpdate += (sender, e) => updates++;
+            WordAbstractDoc.TOA_Entry statute = toa.TOA_List.Single(h => h.Item1 == "Statutes").Item2[0];
+            Assert.Throws<TableOfAuthorityException>(() => toa.MoveTOACitation(statute, "Rules"));
+            Assert.Equal(new[] { "42 U.S.C. § 1983" }, toa.get_toa_entry_by_heading("Statutes"));
+            toa.MoveTOACitation(statute, "cases");
+            Assert.Equal(2, toa.get_toa_entry_by_heading("Cases").Count);
+            Assert.Equal(1, updates);
         }
 
         // Work folders and clause bank, as the upload windows' view models call the services (the windows and their view
