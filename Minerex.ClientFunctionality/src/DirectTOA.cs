@@ -1197,8 +1197,7 @@ namespace Minerex.ClientFunctionality
             }
             else if (_toaHelper.isJurisdictionTOA)
             {
-                // These sort strings look swapped compared with isAlphabetic; left as they are.
-                layoutString = _toaHelper.isAlphabetic ? "<sort>Jurisdiction,Appearance</sort>" : "<sort>Jurisdiction,Alphabetic</sort>";
+                layoutString = _toaHelper.isAlphabetic ? "<sort>Jurisdiction,Alphabetic</sort>" : "<sort>Jurisdiction,Appearance</sort>";
                 // With no court chosen, the jurisdiction layout has only a sort element and
                 // base_Layout_Value stays empty.
                 if (string.IsNullOrEmpty(_toaHelper.JurisdictionCourt))

@@ -230,6 +230,19 @@ namespace Program.Tests
             Assert.Equal(1, updates);
         }
 
+        // A jurisdiction table asks the service for the order the preferences choose.
+        [Theory]
+        [InlineData("alphabetic", "Jurisdiction,Alphabetic")]
+        [InlineData("Order of appearance", "Jurisdiction,Appearance")]
+        public void TableOfAuthorities_JurisdictionLayoutAsksForTheChosenOrder(string sort, string asked)
+        {
+            string prefs = Preferences.Current.TableOfAuthoritiesPreferenceXml
+                .Replace("\"JurisdictionTOA\" value=\"false\"", "\"JurisdictionTOA\" value=\"true\"").Replace("\"CasesStatutesTOA\" value=\"true\"", "\"CasesStatutesTOA\" value=\"false\"")
+                .Replace("\"alphabetic\"", "\"" + sort + "\"");
+            new DirectTOA(Brief("the right of personal privacy includes the abortion decision")).Analyze(prefs, false, new ProgressFormViewModel());
+            Assert.Contains(_server.Requests, r => r.Contains(asked));
+        }
+
         // Work folders and clause bank, as the upload windows' view models call the services (the windows and their view
         // models are WPF): a folder made, the brief put in the folder picked (its URL), a new version, a stale one refused.
         [Fact]
