@@ -452,7 +452,7 @@ namespace Minerex.ClientFunctionality
             try
             {
                 // Requires _toaHelper to be set by an earlier Analyze; before that, ToString on
-                // null throws here and the exception is only traced.
+                // null throws here, and the exception is traced and passed on to the caller.
                 Analyze(_toaHelper.ToString(), true, progressScreen.ViewModel);
 
             }
@@ -460,6 +460,7 @@ namespace Minerex.ClientFunctionality
             {
                 progressScreen.Close();
                 AddInTrace.WriteException(exc);
+                throw;
             }
             finally
             {

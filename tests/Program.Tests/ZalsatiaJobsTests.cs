@@ -243,6 +243,19 @@ namespace Program.Tests
             Assert.Contains(_server.Requests, r => r.Contains(asked));
         }
 
+        // Adding the selection as an entry before the table was analyzed fails, and says so: no update is announced.
+        [Fact]
+        public void TableOfAuthorities_FailedAddIsNotAnnounced()
+        {
+            Document doc = Brief("the right of personal privacy includes the abortion decision");
+            var toa = new DirectTOA(doc);
+            int updates = 0;
+            toa.OnTOAListUpdate += (sender, e) => updates++;
+            doc.Application.Selection.SetRange(0, 9);
+            Assert.ThrowsAny<Exception>(() => toa.AddToaEntry());
+            Assert.Equal(0, updates);
+        }
+
         // Work folders and clause bank, as the upload windows' view models call the services (the windows and their view
         // models are WPF): a folder made, the brief put in the folder picked (its URL), a new version, a stale one refused.
         [Fact]
