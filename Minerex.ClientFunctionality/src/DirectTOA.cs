@@ -2449,8 +2449,9 @@ namespace Minerex.ClientFunctionality
             }
             catch (Exception e)
             {
-                //Throwing exception causes Toa properties to be null, which leads to exception if addition of citations are performed before Create TOA is successful
+                // The failure is passed on, so the caller does not report a table that was not written.
                 MinerexClientLoggingManager.Instance.LogException(MethodBase.GetCurrentMethod(), e);
+                throw;
             }
             finally
             {

@@ -256,6 +256,20 @@ namespace Program.Tests
             Assert.Equal(0, updates);
         }
 
+        // Preferences without the entries' look: writing the table fails, and the failure reaches the caller.
+        [Fact]
+        public void TableOfAuthorities_FailureWhileWritingReachesTheCaller()
+        {
+            System.Xml.Linq.XElement entries = Preferences.Current.UserPreferencesElement.Element("tableofauthorities").Element("entries");
+            entries.Remove();
+            Document doc = Brief("the right of personal privacy includes the abortion decision");
+            doc.Application.Selection.SetRange(0, 0);
+            var window = new WordWindow(doc, doc.ActiveWindow, null) { Context = new Context() };
+            var toa = new DirectTOA(doc);
+            Assert.ThrowsAny<Exception>(() => toa.GetTOACiteList(window, toa.ReadMainStory(window.TelbenoDocument), new ProgressFormViewModel(), CancellationToken.None, null));
+            Preferences.Current.UserPreferencesElement.Element("tableofauthorities").Add(entries);
+        }
+
         // Work folders and clause bank, as the upload windows' view models call the services (the windows and their view
         // models are WPF): a folder made, the brief put in the folder picked (its URL), a new version, a stale one refused.
         [Fact]
