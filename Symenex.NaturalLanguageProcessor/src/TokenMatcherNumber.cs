@@ -89,8 +89,8 @@ namespace Symenex.NaturalLanguageProcessor
                     _secondDot = true;
                     return TokenMatch.Partial;
                 }
-                // Otherwise a decimal point is taken only after thousands groups ("1,234.50") or right
-                // after a currency symbol ("$3.50"): "1.1" stays 1 . 1, which CheckForDotNumbers
+                // Otherwise a decimal point is taken only after thousands groups ("1,234.50") or
+                // after a currency symbol ("$3.50", "$ 3.50"): "1.1" stays 1 . 1, which CheckForDotNumbers
                 // joins into the DotNumber the numbering and reference matchers read.
                 IToken previousToken = Context?.PreviousToken;
                 if (_commaIndex < 0 && !(previousToken != null && previousToken.Text.Length == 1 && char.GetUnicodeCategory(previousToken.Text[0]) == UnicodeCategory.CurrencySymbol))

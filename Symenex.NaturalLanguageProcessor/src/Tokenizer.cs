@@ -855,7 +855,8 @@ namespace Symenex.NaturalLanguageProcessor
                             previousToken.HasTabAfter = true;
                         }
                     }
-                    previousToken = newToken;
+                    // Whitespace builds no token, so the token before it stays the previous one.
+                    previousToken = newToken ?? previousToken;
                     previousTokenWhiteSpaceAfter = whiteSpace;
                     previousTokenTabAfter = whiteSpaceTab;
                     index += matchLength;

@@ -83,5 +83,16 @@ namespace Program.Tests
             Assert.True(tokens[2].HasCategory("HasNonBreakingSpaceAfter"));
             Assert.True(tokens[5].HasWhiteSpaceAfter);
         }
+
+        // The token before whitespace stays the previous token: the next line's first token has a line break before it,
+        // and a number after "$ " is read as an amount.
+        [Fact]
+        public void TokenAfterWhiteSpaceSeesTheTokenBeforeIt()
+        {
+            var tokens = Split("a\r\nb $ 3.50");
+
+            Assert.Equal(new[] { "a", "b", "$", "3.50" }, tokens.Select(t => t.Text));
+            Assert.Equal(new[] { false, true, false, false }, tokens.Select(t => t.LineBreakBefore));
+        }
     }
 }
