@@ -125,6 +125,11 @@ namespace Symenex.NaturalLanguageProcessor
         private static readonly Regex EseLikeRegex = new Regex(@"^[A-Z].*[Ee][Ss][Ee]$");
 
         /// <summary>
+        /// Plurals of common nouns ending in oe, such as shoes, toes and canoes, which lose only the s
+        /// </summary>
+        private static readonly Regex OePluralRegex = new Regex("^(.*sh|t|tipt|f|h|w|fl|thr|al|ob|can)oes$", RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.Compiled);
+
+        /// <summary>
         /// Whether the word is plural
         /// </summary>
         /// <param name="word">The words to parse</param>
@@ -449,10 +454,10 @@ namespace Symenex.NaturalLanguageProcessor
                 if (word.EndsWith("xes", StringComparison.OrdinalIgnoreCase)
                     || word.EndsWith("ches", StringComparison.OrdinalIgnoreCase)
                     || word.EndsWith("shes", StringComparison.OrdinalIgnoreCase)
-                    || word.EndsWith("oes", StringComparison.OrdinalIgnoreCase))
+                    || (word.EndsWith("oes", StringComparison.OrdinalIgnoreCase) && !OePluralRegex.IsMatch(word)))
                 {
                     // Two characters are removed: "watches" becomes "watch" and "potatoes" becomes
-                    // "potato".
+                    // "potato"; "shoes" loses only the s below.
                     return word.Substring(0, word.Length - 2);
                 }
 

@@ -34,6 +34,17 @@ namespace Program.Tests
             Assert.Equal(plural, StringPluralization.Pluralize(singular, out _));
         }
 
+        // A plural in "oes" singularizes back to the word Pluralize made it from: "es" goes after an "o", only "s" after an "oe".
+        [Theory]
+        [InlineData("potato", "potatoes")]
+        [InlineData("shoe", "shoes")]
+        [InlineData("canoe", "canoes")]
+        public void PluralsEndingInOesAreSingularized(string singular, string plural)
+        {
+            Assert.Equal(plural, StringPluralization.Pluralize(singular, out _));
+            Assert.Equal(singular, plural.Singularize());
+        }
+
         // Entries merged from another dictionary, case variants chained under one key included, are its own: adding to
         // or removing from one dictionary leaves the other as it was.
         [Fact]
