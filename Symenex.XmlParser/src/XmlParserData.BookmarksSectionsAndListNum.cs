@@ -279,8 +279,9 @@ namespace Symenex.XmlParser
 								AddPreviousEntryToMapSectionIndexStoryTypesIfIsNoSectionValue(mapFileNameByStoryType, EStoryType.HeaderEven, tmpMapSectionIndexStoryTypes, sectionIndex, EStoryType.Unknown);
 								AddPreviousEntryToMapSectionIndexStoryTypesIfIsNoSectionValue(mapFileNameByStoryType, EStoryType.FooterEven, tmpMapSectionIndexStoryTypes, sectionIndex, EStoryType.Unknown);
 							}
-							AddPreviousEntryToMapSectionIndexStoryTypesIfIsNoSectionValue(mapFileNameByStoryType, EStoryType.HeaderEven, tmpMapSectionIndexStoryTypes, sectionIndex, EStoryType.HeaderPrimary);
-							AddPreviousEntryToMapSectionIndexStoryTypesIfIsNoSectionValue(mapFileNameByStoryType, EStoryType.FooterEven, tmpMapSectionIndexStoryTypes, sectionIndex, EStoryType.FooterPrimary);
+							// A default header or footer missing from the section is inherited too.
+							AddPreviousEntryToMapSectionIndexStoryTypesIfIsNoSectionValue(mapFileNameByStoryType, EStoryType.HeaderPrimary, tmpMapSectionIndexStoryTypes, sectionIndex, EStoryType.Unknown);
+							AddPreviousEntryToMapSectionIndexStoryTypesIfIsNoSectionValue(mapFileNameByStoryType, EStoryType.FooterPrimary, tmpMapSectionIndexStoryTypes, sectionIndex, EStoryType.Unknown);
 						}
 					}
 					// The index moves on once per closed sectPr, so the next call fills the next
