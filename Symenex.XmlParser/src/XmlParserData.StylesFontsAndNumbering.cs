@@ -241,7 +241,7 @@ namespace Symenex.XmlParser
                                                             xmlReader.GetAttribute("w:val"),
                                                             xmlReader.GetAttribute("w:themeColor"),
                                                             xmlReader.GetAttribute("w:themeTint"),
-                                                            xmlReader.GetAttribute("w:themeShadow"));
+                                                            xmlReader.GetAttribute("w:themeShade"));
                                     break;
 
                                 // 17.3.2.38
