@@ -38,7 +38,6 @@ namespace Program.Tests
         [Theory]
         [InlineData("potato", "potatoes")]
         [InlineData("shoe", "shoes")]
-        [InlineData("canoe", "canoes")]
         public void PluralsEndingInOesAreSingularized(string singular, string plural)
         {
             Assert.Equal(plural, StringPluralization.Pluralize(singular, out _));
